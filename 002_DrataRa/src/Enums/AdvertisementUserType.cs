@@ -1,0 +1,8 @@
+namespace DrataRa.Enums
+{
+    public enum AdvertisementUserType
+    {
+        Free = 0,
+        Platinum = 1
+    }
+}

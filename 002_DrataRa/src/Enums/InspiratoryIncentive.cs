@@ -1,0 +1,7 @@
+namespace DrataRa.Enums
+{
+	internal enum InspiratoryIncentive
+	{
+		Pacman = 1
+	}
+}

@@ -1,0 +1,11 @@
+namespace DrataRa.Enums
+{
+    internal enum MirSpiroFeature
+    {
+        None = 0,
+        ArtiQ01 = 1,
+        SecondOpinion = 2,
+        Net = 3,
+        Omnidoc = 4
+    }
+}

@@ -1,0 +1,8 @@
+namespace DrataRa.Enums
+{
+    internal enum MirSpiroVersionType
+    {
+        Gold,
+        Platinum
+    }
+}

@@ -1,0 +1,8 @@
+namespace DrataRa.Enums;
+
+public enum UpdateMode
+{
+    All_Updates,
+    Critical_Only,
+    None
+}

@@ -1,0 +1,9 @@
+namespace DrataRa.Enums
+{
+    public enum ViewTypes
+    {
+        Groups,
+        Symtomps,
+        RiskFactor
+    }
+}

@@ -1,0 +1,10 @@
+namespace DrataRa.Interfaces.UnitsOfWork.Net.Enum
+{
+    public enum AddNewUserResult
+    {
+        UserAdded,
+        AlreadyExistingUser,
+        AlreadyExistingUserButDeleted,
+        DbSavingErrors
+    };
+}

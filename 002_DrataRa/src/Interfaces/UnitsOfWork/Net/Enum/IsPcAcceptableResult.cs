@@ -1,0 +1,9 @@
+namespace DrataRa.Interfaces.UnitsOfWork.Net.Enum
+{
+    public enum IsPcAcceptableResult
+    {
+        PcAccepted,
+        PcInBlackList,
+        TooManyInstallations
+    }
+}

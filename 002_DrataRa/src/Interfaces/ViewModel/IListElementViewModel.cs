@@ -1,0 +1,7 @@
+namespace DrataRa.Interfaces.ViewModel
+{
+    public interface IListElementViewModel : ISelectableViewModel
+    {
+        void SetSelected(bool selected);
+    }
+}

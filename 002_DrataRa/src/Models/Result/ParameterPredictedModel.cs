@@ -1,0 +1,5 @@
+namespace DrataRa.Models.Result;
+
+public class ParameterPredictedModel : ParameterModel
+{
+}

@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+namespace DrataRa.Models.Result;
+
+public class TrialBestPostModel
+{
+    public List<ParameterBestPostModel> ParameterBest { get; set; }
+}

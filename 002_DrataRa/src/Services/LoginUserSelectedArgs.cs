@@ -1,0 +1,14 @@
+using DrataRa.ViewModels.Login;
+
+namespace DrataRa.Services
+{
+    public class LoginUserSelectedArgs
+    {
+        public LoginUserSelectedArgs(UserLoginViewModel selectedUser)
+        {
+            this.SelectedUser = selectedUser;
+        }
+
+        public UserLoginViewModel SelectedUser { get; set; }
+    }
+}

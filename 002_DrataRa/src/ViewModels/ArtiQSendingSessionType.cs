@@ -1,0 +1,10 @@
+namespace DrataRa.ViewModels
+{
+    public enum ArtiQSendingSessionType
+    {
+        NotDefined,
+        Qcg,
+        Interpretation,
+        CompleteSession
+    }
+}

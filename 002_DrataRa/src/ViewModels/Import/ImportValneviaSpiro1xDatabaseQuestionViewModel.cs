@@ -1,0 +1,72 @@
+using System;
+using DrataRa.Services;
+using ValneviaUtilities.ViewModels;
+using ZalvaZa;
+using System.Windows;
+using ValneviaSpiroCommonUtilities;
+using BradeRio;
+using SyviVia.Model;
+using DrataRa.Helpers.Services;
+using SyviVia.Enums;
+using ValneviaUtilities;
+using DrataRa.DrataRa3;
+using DrataRa;
+using DrataRa.Utilities;
+using static ValneviaSpiroCommonUtilities.EventLog;
+
+namespace DrataRa.ViewModels.Import {
+	public class ImportValneviaSpiro1xDatabaseQuestionViewModel : DesertViewModel {
+		#region private fields
+		string _dbPath = String.Empty;
+		bool _openedAutomatically;
+		bool _doNotAskAgain = !SettingService.GetBoolean(SettingKey.MIRSPIRO_STARTUP_IMPORT, false);
+		bool _isQuestionViewVisible = true;
+
+		DrataRa.Services.ValneviaSpiroImportViewModel _valneviaSpiroImportViewModel;
+		#endregion
+		#region public methods
+
+		internal void Initialize(bool openedAutomatically, string dbPath) {
+			_dbPath = dbPath;
+			_openedAutomatically = openedAutomatically;
+
+			if (!openedAutomatically)
+				StartImport();
+		}
+		#endregion
+		#region public properties
+		public bool DoNotAskAgain {
+			get => _doNotAskAgain;
+			set {
+
+				ChangeProperty(ref _doNotAskAgain, value);
+				SettingService.UpdateSettingAsync(SettingKey.MIRSPIRO_STARTUP_IMPORT, true, !value);
+			}
+		}
+
+		public bool IsQuestionViewVisible {
+			get => _isQuestionViewVisible;
+			set => ChangeProperty(ref _isQuestionViewVisible, value);
+		}
+
+		public DrataRa.Services.ValneviaSpiroImportViewModel ValneviaSpiroImportViewModel {
+			get => _valneviaSpiroImportViewModel;
+			set => ChangeProperty(ref _valneviaSpiroImportViewModel, value);
+		}
+		#endregion
+
+		#region commands
+		public SimpleCommand CheckCommand => new SimpleCommand(() => { DoNotAskAgain = !DoNotAskAgain; });
+		public static SimpleCommand ExitCommand => new SimpleCommand(() => { PopupUtility.ClosePopup(returnToPreviousPopup: false); });
+		public SimpleCommand StartImportCommand => new SimpleCommand(StartImport);
+		#endregion
+
+
+		private void StartImport() {
+			IsQuestionViewVisible = false;
+			ValneviaSpiroImportViewModel = DrataRaDependencyInjector.Instance.Resolve<DrataRa.Services.ValneviaSpiroImportViewModel>();
+			ValneviaSpiroImportViewModel.Initialize(_openedAutomatically);
+			ValneviaSpiroImportViewModel.StartImport(_dbPath);
+		}
+	}
+}

@@ -1,0 +1,32 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using SyviVia.Enums;
+using BradeRio;
+using MidaVik;
+using MileLix;
+using DrataRa.Helpers.Services;
+
+namespace DrataRa.ViewModels.Prints;
+
+public class CalibrationPrintPreviewViewModel : PrintPreviewViewModel
+{
+	protected override async Task<Stream> GetPrintStream()
+	{
+		Stream stream = null;
+		var isRfidDevice = false;
+
+		if (ItemsToPrint != null && ItemsToPrint.Count > 0)
+		{
+			var calibration = (Calibration)ItemsToPrint.First();
+			isRfidDevice = calibration.Device != null && calibration.Device.TypeId.IsRfidDevice();
+
+			await Task.Run(() => stream = Print.CreateCalibrationReport((Calibration)ItemsToPrint.First(), SettingService.GetSingle<PaperSize>(SettingKey.DefaultPaperSize),
+			                                                            "MIR Spiro", Assembly.GetExecutingAssembly().GetName().Version.ToString(), isRfidDevice));
+		}
+
+		return stream;
+	}
+}

@@ -1,0 +1,31 @@
+using System;
+using DrataRa.Helper;
+using DrataRa.Services;
+using DrataRa.Services.SecondOpinion;
+
+
+namespace DrataRa.ViewModels
+{
+    public class SecondOpinionExpiringViewModel : DesertViewModel
+    {
+        public string ExpiringText { get; set; }
+        private static DateTime? _expiringDate = GlobalVariables.SecondOpinionVariables.SoExpiringDate;
+        private readonly ISecondOpinionService _secondOpinionService;
+        public SecondOpinionExpiringViewModel(ISecondOpinionService secondOpinionService)
+        {
+            _secondOpinionService = secondOpinionService;
+            var date = DateOnly.FromDateTime(_expiringDate!.Value);
+            ExpiringText = string.Format(DrataRa.Properties.AppResources3.SOExpiringDateMessage, date.ToString());
+        }
+
+        public static SimpleCommand CloseCommand => new(() =>
+        {
+            PopupUtility.ClosePopup();
+        });
+
+        public SimpleCommand RedirectToWebPageCommand => new(() =>
+        {
+            _secondOpinionService.RedirectToSecondOpinionInfo();
+        });
+    }
+}

@@ -1,0 +1,3 @@
+namespace DrataRa.ViewModels.Settings.Content;
+
+public delegate void ChangeInstallingType();

@@ -1,0 +1,11 @@
+using BradeRio;
+
+namespace DrataRa.ViewModels;
+
+public class SvcResultsViewModel : BaseSpirometryResultsViewModel
+{
+    public SvcResultsViewModel(SessionSpiro session) : base(session, TrialTypeCode.SVC)
+    {
+
+    }
+}

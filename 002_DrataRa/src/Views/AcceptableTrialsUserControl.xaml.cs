@@ -1,0 +1,13 @@
+namespace DrataRa.Views
+{
+    /// <summary>
+    /// Lógica de interacción para AcceptableTrialsUserControl.xaml
+    /// </summary>
+    public partial class AcceptableTrialsUserControl
+    {
+        public AcceptableTrialsUserControl()
+        {
+            InitializeComponent();
+        }
+    }
+}

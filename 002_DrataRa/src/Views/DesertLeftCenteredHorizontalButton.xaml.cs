@@ -1,0 +1,12 @@
+namespace DrataRa.Views;
+
+public partial class DesertLeftCenteredHorizontalButton
+{
+    public DesertLeftCenteredHorizontalButton()
+    {
+        InitializeComponent();
+        ExternalBorder = externalBorder;
+        ButtonImage = buttonImage;
+        Text = text;
+    }
+}

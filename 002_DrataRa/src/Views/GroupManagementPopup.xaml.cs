@@ -1,0 +1,9 @@
+using DrataRa.Shared.BaseClasses;
+
+namespace DrataRa.Views;
+
+public partial class GroupManagementPopup : DesertUserControl{
+  public GroupManagementPopup(){
+    InitializeComponent();
+  }
+}

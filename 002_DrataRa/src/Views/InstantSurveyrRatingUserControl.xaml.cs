@@ -1,0 +1,17 @@
+using System.Windows.Controls;
+using DrataRa.ViewModels;
+using DrataRa.Controls;
+
+namespace DrataRa.Views
+{
+    /// <summary>
+    /// Lógica de interacción para InstantSurveyrRatingUserControl.xaml
+    /// </summary>
+    public partial class InstantSurveyrRatingUserControl : DesertUserControl
+    {
+        public InstantSurveyrRatingUserControl()
+        {
+            InitializeComponent();
+        }
+    }
+}

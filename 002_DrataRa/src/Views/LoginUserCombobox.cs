@@ -1,0 +1,13 @@
+using System.Windows.Controls;
+using DrataRa.Consts;
+using DrataRa.Enums;
+
+namespace DrataRa.Views;
+
+public partial class LoginUserCombobox : ComboBox
+{
+    public LoginUserCombobox()
+    {
+        InitializeComponent();
+    }
+}

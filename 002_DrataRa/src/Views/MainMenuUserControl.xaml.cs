@@ -1,0 +1,33 @@
+using ValneviaUtilities.Visual;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using Message = DrataRa.Models.ViewLogic.Message;
+using DrataRa.ViewModels;
+using DrataRa.Models.Navigation;
+using BradeRio;
+using DrataRa.Models;
+using DrataRa.Helpers.Services;
+
+namespace DrataRa.Views
+{
+    public partial class MainMenuUserControl : DesertUserControl
+    {
+        #region #constructor
+        public MainMenuUserControl()
+        {
+            this.DataContext = DrataRaDependencyInjector.Instance.Resolve<MainMenuViewModel>();
+            InitializeComponent();
+        }
+
+        #endregion
+
+        private void MoreOptionsButtonClick(object sender, MouseButtonEventArgs e)
+        {
+            MainWindow.Instance.ValneviaMainContextMenu.ChangeAccountBorder.Visibility = SettingService.GetBoolean(SyviVia.Enums.SettingKey.IsSPOErAutomaticMode, false) ? Visibility.Visible : Visibility.Collapsed;
+            MainWindow.Instance.ValneviaMainContextMenu.ShowMenu();
+        }
+
+
+    }
+}

@@ -1,0 +1,11 @@
+using DrataRa.ViewModels;
+
+namespace DrataRa.Views;
+
+public partial class MultiselectionTestPanel : DesertUserControl
+{
+    public MultiselectionTestPanel()
+    {
+        InitializeComponent();
+    }
+}

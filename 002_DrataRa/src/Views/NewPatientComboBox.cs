@@ -1,0 +1,14 @@
+using System.Windows;
+using System.Windows.Controls;
+using DrataRa.Consts;
+using DrataRa.Enums;
+
+namespace DrataRa.Views;
+
+public partial class NewPatientComboBox : ComboBox
+{
+    public NewPatientComboBox()
+    {
+        InitializeComponent();
+    }
+}

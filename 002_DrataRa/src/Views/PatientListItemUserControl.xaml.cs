@@ -1,0 +1,6 @@
+namespace DrataRa.Views;
+
+public partial class PatientListItemUserControl : DesertUserControl
+{
+    public PatientListItemUserControl() => InitializeComponent();
+}

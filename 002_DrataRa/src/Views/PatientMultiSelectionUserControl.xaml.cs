@@ -1,0 +1,6 @@
+namespace DrataRa.Views;
+
+public partial class PatientMultiSelectionUserControl : DesertUserControl
+{
+    public PatientMultiSelectionUserControl() => InitializeComponent();
+}

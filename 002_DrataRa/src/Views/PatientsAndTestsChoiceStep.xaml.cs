@@ -1,0 +1,48 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Xml.Serialization;
+
+using DrataRa.Shared.Entities.Interpretation;
+using DrataRa.DataTypes.Enums;
+using DataUtilities;
+
+namespace DrataRa.Views
+{
+    /// <summary>
+    /// Interaction logic for PatientsAndTestsChoiceStep.xaml
+    /// </summary>
+    public partial class PatientsAndTestsChoiceStep : DesertUserControl
+    {
+        private bool _areDatesChoicesEnabled;
+
+        public bool AreDatesChoicesEnabled
+        {
+            get => _areDatesChoicesEnabled;
+            set
+            {
+                _areDatesChoicesEnabled = value;
+                UpdateDatesChoises(value);
+            }
+        }
+
+        public PatientsAndTestsChoiceStep()
+        {
+            InitializeComponent();
+            UpdateDatesChoises(false);
+        }
+
+        private void UpdateDatesChoises(bool visible)
+        {
+            var vis = visible ? Visibility.Visible : Visibility.Collapsed;
+            brdDateFrom.Visibility = vis;
+            dpDateFrom.Visibility = vis;
+            dpDateTo.Visibility = vis;
+        }
+
+        private void DesertHorizontalButton_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            lvExportingItems.ItemsSource = ViewModels.ExportInfoViewModel.Instance.ExportingItems;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace DrataRa.Views
+{
+    public partial class ProgressBarUserControll : DesertUserControl
+    {
+        public ProgressBarUserControll()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace DrataRa.Views
+{
+    public partial class RightNestedLabelUserControl : BaseDesertNestedLabelUserControl
+    {
+        public RightNestedLabelUserControl()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using DrataRa.ViewModels;
+
+namespace DrataRa.Views;
+
+public partial class TestListMultiselectItem : DesertUserControl
+{
+    public TestListMultiselectItem()
+    {
+        InitializeComponent();
+    }
+}

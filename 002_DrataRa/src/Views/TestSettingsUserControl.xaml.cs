@@ -1,0 +1,22 @@
+using System.Windows;
+
+using DrataRa.Enums;
+
+namespace DrataRa.Views;
+
+/// <summary>
+/// Interaction logic for TestSettingsUserControl.xaml.
+/// </summary>
+public partial class TestSettingsUserControl : DesertUserControl
+{
+    #region Constructors
+    public TestSettingsUserControl()
+    {
+        InitializeComponent();
+        Loaded += ( sender, e ) =>
+        {
+            AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged( DesertEvent.FocusIn, false );
+        };
+    }
+    #endregion
+}

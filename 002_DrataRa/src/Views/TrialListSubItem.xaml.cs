@@ -1,0 +1,16 @@
+using VALNEVIA;
+using VALNEVIA.Convert;
+using System.Windows;
+using System.Windows.Controls;
+namespace DrataRa.Views
+{
+    public partial class TrialListSubItem : DesertUserControl
+    {
+        public TrialListSubItem()
+        {
+            this.InitializeComponent();
+
+        }
+
+    }
+}

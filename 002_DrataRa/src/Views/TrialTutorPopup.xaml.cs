@@ -1,0 +1,10 @@
+namespace DrataRa.Views
+{
+    public partial class TrialTutorPopup : DesertUserControl
+    {
+        public TrialTutorPopup()
+        {
+            InitializeComponent();
+        }
+    }
+}

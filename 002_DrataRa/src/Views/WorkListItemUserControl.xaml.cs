@@ -1,0 +1,18 @@
+using AlvaRo.HW;
+using MileLixCore.Services;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace DrataRa.Views
+{
+    /// <summary>
+    /// Interaction logic for WorkListItemUserControl.xaml
+    /// </summary>
+    public partial class WorkListItemUserControl : DesertUserControl
+    {
+        public WorkListItemUserControl()
+        {
+            InitializeComponent();
+        }
+    }
+}

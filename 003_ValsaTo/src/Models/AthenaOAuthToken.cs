@@ -1,0 +1,6 @@
+using GaltaTia.Models.Authentication;
+
+namespace ValsaTo.Models;
+
+public class AthenaOAuthToken : OAuthToken {
+}

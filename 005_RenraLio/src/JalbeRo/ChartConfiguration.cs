@@ -1,0 +1,10 @@
+using RenraLio;
+
+namespace JalbeRo
+{
+    public class ChartConfiguration
+    {
+        public bool ShowPredictedArea { get; set; } = false;
+        public ChartType ChartType { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace JalbeRo.Enums
+{
+  /// <summary>
+  /// ChartImageFileFormat
+  /// </summary>
+  public enum ChartImageFileFormat
+  {
+    PNG,
+    JPEG
+  }
+}

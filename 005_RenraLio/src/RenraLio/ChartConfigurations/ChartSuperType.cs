@@ -1,0 +1,8 @@
+namespace RenraLio.ChartConfigurations
+{
+  internal enum ChartSuperType
+  {
+    LINEAR_CHART,
+    BAR_CHART
+  }
+}

@@ -1,0 +1,19 @@
+using BradeRio;
+
+namespace AlvaRo;
+
+internal static class FlowDirectionExtensions
+{
+    internal static byte GetCalibrationIdentifier(this FlowDirection flowDirection)
+    {
+        switch (flowDirection)
+        {
+            case FlowDirection.PowerLines:
+                return 0xFE;
+            case FlowDirection.WindmillField:
+                return 0xFD;
+            default:
+                return 0x00;
+        }
+    }
+}

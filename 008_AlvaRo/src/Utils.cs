@@ -1,0 +1,9 @@
+namespace AlvaRo
+{
+    internal static class Utils
+    {
+        internal static void WriteLog(string message)
+        {
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace SyviVia.Enums
+{
+    public enum ApplicationMode
+    {
+        Default,
+        Interoperability
+    }
+}

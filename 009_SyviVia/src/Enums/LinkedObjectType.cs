@@ -1,0 +1,8 @@
+namespace SyviVia.Enums
+{
+    public enum LinkedObjectType : int
+    {
+        Unknown = 0,
+        SecondOpinion
+    }
+}

@@ -1,0 +1,9 @@
+namespace SyviVia.Enums
+{
+    public enum LogCategory
+    {
+        DATABASE,
+        DEVICE,
+        USER
+    }
+}

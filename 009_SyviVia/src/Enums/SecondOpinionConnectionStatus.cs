@@ -1,0 +1,10 @@
+namespace SyviVia.Enums
+{
+    public enum SecondOpinionConnectionStatus
+    {
+        ConnectionOK,
+        InternalAPIError,
+        CommunicationAPIError,
+        NoInternetConnection
+    }
+}

@@ -1,0 +1,14 @@
+namespace SyviVia.Enums
+{
+    public enum SecondOpinionRequestStatus
+    {
+        Canceled, 
+        Pending,
+        Listed, 
+        Assigned, 
+        Treated, 
+        Refused,
+        Stale,        
+        NoStatus = 99  //this is needed for the initial second opinion status
+    }
+}

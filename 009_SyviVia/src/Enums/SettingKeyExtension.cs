@@ -1,0 +1,273 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BradeRio;
+using BradeRio.Extension;
+
+namespace SyviVia.Enums
+{
+    public static class SettingKeyExtension
+    {
+        public static bool IsGlobalSettingKey(this SettingKey settingKey) 
+        {
+            switch(settingKey) 
+            {
+                case SettingKey.Last_Logged_In_User:
+                case SettingKey.Print_Paper_Size:
+                case SettingKey.Application_Mode:
+                case SettingKey.Interoperability_Connection_Id:
+                case SettingKey.Interoperability_Configuration:
+                case SettingKey.Is_Password_Protected_Mode_Active:
+                case SettingKey.Protected_Export_Password:
+                case SettingKey.Days_Before_Persistent_Deletion:
+                case SettingKey.Backup_Notice_Days_Interval:
+                case SettingKey.Program_Id_For_Activation:
+                case SettingKey.Program_Id_For_Password:
+                case SettingKey.Activation_Code:
+                case SettingKey.Is_Program_Id_Invalid:
+                case SettingKey.App_First_Opening_Date:
+                case SettingKey.Ask_For_WinspiroPro_Legacy_Database_Import:
+                case SettingKey.Activation_Date:
+                case SettingKey.WebApi_Config:
+                case SettingKey.Spirometry_User_Email:
+                case SettingKey.Print_Company_Logo:
+                case SettingKey.Print_Company_Logo_Last_Folder_Path:
+                case SettingKey.Print_Company_Logo_File_Name:
+                case SettingKey.Update_Mode:
+                case SettingKey.Search_for_Update_at_Startup:
+                case SettingKey.Automatic_Download_Available_Updates:
+                case SettingKey.Automatic_Install_Updates_after_App_Closing:
+                case SettingKey.Automatic_Download_Only_Critical_Updates:
+                case SettingKey.ValneviaSpiroVersionAndFeatures:
+                case SettingKey.Print_Add_Metadata_To_PDF:
+                case SettingKey.Wants_To_Go_From_1x_To_2x:
+                case SettingKey.CLOUD_SECOND_OPINION_DOWNLOAD:
+                case SettingKey.DEFAULT_PRINTOUT_HEADER_1:
+                case SettingKey.DEFAULT_PRINTOUT_HEADER_2:
+                case SettingKey.DEFAULT_PRINTOUT_HEADER_3:
+                case SettingKey.AnalyticsGuid:
+                case SettingKey.PNEUMOTEL_GUID:
+                case SettingKey.ACCESS_TOKEN:
+                case SettingKey.REFRESH_TOKEN:
+                case SettingKey.PlatinumExpirationDate:
+                case SettingKey.MyValneviaLastConnection:
+                case SettingKey.Ask_For_MIRSPIRO_DELETION:
+                case SettingKey.Ask_For_MIRSPIRO_1x_Database_Import:
+                case SettingKey.LastAdvertisementDateStartup:
+                case SettingKey.LastAdvertisementDateOnClose:
+                case SettingKey.Spirometry_User_Password:
+                case SettingKey.Spirometry_User_SaveCredentials:
+                case SettingKey.ShowPendingErrorWindow:
+                case SettingKey.Proxy_Settings:
+                case SettingKey.PlatinumEditionLicenseCode:
+                case SettingKey.PlatinumEditionLicenseInputAttemptsDateTime:
+                case SettingKey.ValneviaSpiroFeatures:
+                case SettingKey.ValneviaSpiroOfflineVersion:
+                case SettingKey.RemoteNetEditionSoftwareVersion:
+                case SettingKey.NetVersionAcceptingDate:
+                case SettingKey.InteroperabilityRfiPatientSrvFilePath:
+                case SettingKey.InteroperabilityRfiPdfResultsFilePath:
+                case SettingKey.InteroperabilityRfiWspResultsFilePath:
+                case SettingKey.App_Last_Opening_Date:
+                case SettingKey.Specific_Provider_Set:
+                    return true;
+                default:
+                    return false;
+            }
+        }
+
+        public static bool IsLocalSetting(this SettingKey settingKey) { 
+            return !settingKey.IsRemoteSetting();
+        }
+
+        public static bool IsRemoteSetting(this SettingKey settingKey) {
+            if(settingKey == SettingKey.App_First_Opening_Date || settingKey == SettingKey.RemoteNetEditionSoftwareVersion)
+                return true;
+
+            return false;
+        }
+
+        public static List<SettingKey> GetRelatedSettingKeys(this SettingKey settingKey)
+        {
+            List<SettingKey> relatedKeys = new List<SettingKey>();
+            switch (settingKey)
+            {
+                case SettingKey.ParametersFVC_Selected:
+                    {
+                        relatedKeys.Add(SettingKey.ParametersFVC_Order);
+                        relatedKeys.Add(SettingKey.ParametersFVC_Selected);
+                        relatedKeys.Add(SettingKey.ParametersFVC_ViewLLN);
+                        relatedKeys.Add(SettingKey.ParametersFVC_ViewZScore);
+                        break;
+                    }
+                case SettingKey.ParametersVC_Selected:
+                    {
+                        relatedKeys.Add(SettingKey.ParametersVC_Order);
+                        relatedKeys.Add(SettingKey.ParametersVC_Selected);
+                        relatedKeys.Add(SettingKey.ParametersVC_ViewLLN);
+                        relatedKeys.Add(SettingKey.ParametersVC_ViewZScore);
+                        break;
+                    }
+                case SettingKey.FVC_ATS_STANDARD_Print_Selected:
+                    {
+                        relatedKeys.Add(SettingKey.FVC_ATS_STANDARD_Print_Order);
+                        relatedKeys.Add(SettingKey.FVC_ATS_STANDARD_Print_Selected);
+                        relatedKeys.Add(SettingKey.FVC_ATS_STANDARD_Configuration);
+                        break;
+                    }
+                case SettingKey.FVC_NIOSH_OSHA_STAGGERED_Print_Selected:
+                    {
+                        relatedKeys.Add(SettingKey.FVC_NIOSH_OSHA_STAGGERED_Print_Order);
+                        relatedKeys.Add(SettingKey.FVC_NIOSH_OSHA_STAGGERED_Print_Selected);
+                        relatedKeys.Add(SettingKey.FVC_NIOSH_OSHA_Configuration);
+                        break;
+                    }
+                case SettingKey.FVC_WINSPIROPRO_CLASSIC_Print_Selected:
+                    {
+                        relatedKeys.Add(SettingKey.FVC_WINSPIROPRO_CLASSIC_Print_Order);
+                        relatedKeys.Add(SettingKey.FVC_WINSPIROPRO_CLASSIC_Print_Selected);
+                        relatedKeys.Add(SettingKey.FVC_WINSPIROPRO_CLASSIC_Configuration);
+                        break;
+                    }
+                case SettingKey.OXI_GENERIC_Print_Selected:
+                    {
+                        relatedKeys.Add(SettingKey.OXI_GENERIC_Print_Order);
+                        relatedKeys.Add(SettingKey.OXI_GENERIC_Print_Selected);
+                        relatedKeys.Add(SettingKey.OXI_GENERIC_Configuration);
+                        break;
+                    }
+                case SettingKey.OXI_SLEEP_Print_Selected:
+                    {
+                        relatedKeys.Add(SettingKey.OXI_SLEEP_Print_Order);
+                        relatedKeys.Add(SettingKey.OXI_SLEEP_Print_Selected);
+                        relatedKeys.Add(SettingKey.OXI_SLEEP_Configuration);
+                        break;
+                    }
+                case SettingKey.FVC_CHRONOLOGY_Print_Selected:
+                    {
+                        relatedKeys.Add(SettingKey.FVC_CHRONOLOGY_Print_Order);
+                        relatedKeys.Add(SettingKey.FVC_CHRONOLOGY_Print_Selected);
+                        relatedKeys.Add(SettingKey.FVC_CHRONOLOGY_Configuration);
+                        break;
+                    }
+                default:
+                    {
+                        relatedKeys.Add(settingKey);
+                        break;
+                    }
+            }
+            return relatedKeys;
+        }
+
+        private static string GetString<T>(params T[] elements) where T : struct
+        {
+            List<string> parameters = (from e in elements select Convert.ToInt32(e).ToString()).ToList();
+
+            return string.Join(',', parameters);
+        }
+        private static string GetPrintOptionString(SettingKey settingKey)
+        {
+            return string.Join(',', GetPrintOptionStringEnumerable(settingKey));
+        }
+        private static IEnumerable<string> GetPrintOptionStringEnumerable(SettingKey settingKey)
+        {
+            Dictionary<PrintOption, bool> availableOptions = settingKey.GetPrintType().Value.GetAvailableOptions();
+
+            bool activated = false;
+
+            foreach (var option in BradeRio.Utilities.EnumUtility<PrintOption>.GetEnumerable().OrderBy(o => (int)o))
+            {
+                availableOptions.TryGetValue(option, out activated);
+                yield return activated ? "1" : "0";
+                activated = false;
+            }
+        }
+
+        private static PrintType? GetPrintType(this SettingKey settingKey)
+        {
+            switch (settingKey)
+            {
+                case SettingKey.FVC_ATS_STANDARD_Print_Selected:
+                case SettingKey.FVC_ATS_STANDARD_Print_Order:
+                case SettingKey.FVC_ATS_STANDARD_Configuration:
+                    return PrintType.FVC_ATS_STANDARD;
+                case SettingKey.FVC_NIOSH_OSHA_STAGGERED_Print_Selected:
+                case SettingKey.FVC_NIOSH_OSHA_STAGGERED_Print_Order:
+                case SettingKey.FVC_NIOSH_OSHA_Configuration:
+                    return PrintType.FVC_NIOSH_OSHA;
+                case SettingKey.FVC_WINSPIROPRO_CLASSIC_Print_Selected:
+                case SettingKey.FVC_WINSPIROPRO_CLASSIC_Print_Order:
+                case SettingKey.FVC_WINSPIROPRO_CLASSIC_Configuration:
+                    return PrintType.FVC_WINSPIROPRO_CLASSIC;
+                case SettingKey.SA_FVC_WINSPIROPRO_CLASSIC_Print_Selected:
+                case SettingKey.SA_FVC_WINSPIROPRO_CLASSIC_Print_Order:
+                case SettingKey.SA_FVC_WINSPIROPRO_CLASSIC_Configuration:
+                    return PrintType.SA_FVC_WINSPIROPRO_CLASSIC;
+                case SettingKey.VC_STANDARD_Print_Selected:
+                case SettingKey.VC_STANDARD_Print_Order:
+                case SettingKey.VC_STANDARD_Configuration:
+                    return PrintType.VC_STANDARD;
+                case SettingKey.MVV_STANDARD_Print_Selected:
+                case SettingKey.MVV_STANDARD_Print_Order:
+                case SettingKey.MVV_STANDARD_Configuration:
+                    return PrintType.MVV_STANDARD;
+                case SettingKey.FVC_CHRONOLOGY_Print_Selected:
+                case SettingKey.FVC_CHRONOLOGY_Print_Order:
+                case SettingKey.FVC_CHRONOLOGY_Configuration:
+                    return PrintType.FVC_CHRONOLOGY;
+                case SettingKey.OXI_GENERIC_Print_Selected:
+                case SettingKey.OXI_GENERIC_Print_Order:
+                case SettingKey.OXI_GENERIC_Configuration:
+                    return PrintType.OXI_GENERIC;
+                case SettingKey.OXI_SLEEP_Print_Selected:
+                case SettingKey.OXI_SLEEP_Print_Order:
+                case SettingKey.OXI_SLEEP_Configuration:
+                    return PrintType.OXI_SLEEP;
+                case SettingKey.OXI_6MWT_Configuration:
+                    return PrintType.OXI_6MWT;
+                case SettingKey.OXI_HOLTER_Configuration:
+                case SettingKey.OXI_HOLTER_Print_Order:
+                case SettingKey.OXI_HOLTER_Print_Selected:
+                    return PrintType.OXI_HOLTER;
+                default:
+                    return null;
+            }
+        }
+
+        private static String GetPrintDefaultOrder(PrintType printType)
+        {
+            List<ParameterCode> parametersOption;
+            switch (printType)
+            {
+                case PrintType.FVC_ATS_STANDARD:
+                case PrintType.FVC_NIOSH_OSHA:
+                case PrintType.FVC_WINSPIROPRO_CLASSIC:
+                case PrintType.FVC_CHRONOLOGY:
+                case PrintType.SA_FVC_WINSPIROPRO_CLASSIC:
+                    parametersOption = (from code in ParameterUtility.GetPublicParameters() where code.GetParameterType() == ParameterType.PV || code.GetParameterType() == ParameterType.PF select code).ToList();
+                    break;
+                case PrintType.VC_STANDARD:
+                    parametersOption = (from code in ParameterUtility.GetPublicParameters() where  code.GetParameterType() == ParameterType.PF select code).ToList();
+                    break;
+                case PrintType.MVV_STANDARD:
+                    parametersOption = (from code in ParameterUtility.GetPublicParameters() where code.GetParameterType() == ParameterType.MVV_OPERATOR select code).ToList();
+                    break;
+                default:
+                    parametersOption = (from code in ParameterUtility.GetPublicParameters() where   code.GetParameterType() == ParameterType.OXI select code).ToList();
+                    break;
+            }
+
+            List<int>? parameters = printType.GetMandatoryParametersCode()?.Cast<int>().ToList();
+            var parametersOptionInt = parametersOption.ConvertAll(pc => (int)pc);
+            if (parameters != null)
+                parametersOptionInt.ForEach(ap =>
+                {
+                    parameters.AddOrReplace(p => p == ap, ap);
+                });
+            else
+                parameters = parametersOptionInt;
+
+            return String.Join(',', parameters);
+        }
+    }
+}

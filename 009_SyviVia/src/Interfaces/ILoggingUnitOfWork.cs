@@ -1,0 +1,8 @@
+namespace SyviVia.Interfaces
+{
+    public interface ILoggingUnitOfWork
+    {
+        string GenerateAdditionalDescription<M>(M model);
+        int[] GenerateAdditionalValues<M>(M model);
+    }
+}

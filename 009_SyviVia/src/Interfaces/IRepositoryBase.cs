@@ -1,0 +1,9 @@
+using System;
+
+namespace SyviVia.Interfaces
+{
+    public interface IRepositoryBase : IDisposable
+    {
+        ValneviaDbContext DbContext { get; set; }
+    }
+}

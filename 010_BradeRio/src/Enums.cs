@@ -1,0 +1,481 @@
+namespace BradeRio
+{
+    public enum AcceptabilityStatus
+    {
+        NotApplicable = 0,
+        Acceptable = 1,
+        NotAcceptable = 2,
+        NotAcceptableAndUsable = 3,
+        NotAcceptableAndNotUsable = 4,
+    }
+
+    public enum AtsStandard
+    {
+        Unknown = -1,
+        ATS_2015 = 0,
+        ATS_2019 = 1,
+        ATS_2021 = 2
+    }
+
+    public enum AutomaticInterpretationVersion
+    {
+        ATS_ERS_2005 = 0
+    }
+
+    public enum BestSelectionCriteria
+    {
+        AllTrials = 0,
+        AcceptableFirst = 1,
+        OnlyAcceptable = 2
+    }
+
+    public enum BleProtocolVersion
+    {
+        ProtocolVersion_0 = 0,
+
+        ProtocolVersion_13 = 0x0d,
+
+        ProtocolVersion_16 = 0x10,
+
+        SpecialSpirobankIIProtocolVersion = 0xff
+    }
+
+    public enum BorgScale
+    {
+        Rest,
+        ReallyReallyEasy,
+        ReallyEasy,
+        Easy,
+        Moderate,
+        SortOfHard,
+        Hard,
+        Empty,
+        ReallyHard,
+        Empty1,
+        Empty2,
+        ReallyReallyHard
+    }
+
+    public enum BronchoDilatationResult
+    {
+        NoSignificant,
+        SignificantFev1Up,
+        SignificantFev1Down
+    }
+
+    public enum CalibrationMode
+    {
+        MULTI_FLOW,
+        SINGLE_FLOW
+    }
+
+    public enum CalibrationOutcome
+    {
+        Pass = 0,
+        Fail = 1,
+        Fail_Within_Range = 2,
+        Corrected = 3,
+    }
+
+    public enum CalibrationRange
+    {
+        Slow = 0,
+        Medium = 1,
+        Fast = 2
+    }
+
+    public enum CommunicationType
+    {
+        UNKNOWN,
+        USB,
+        ClassicBluetooth,
+        BluetoothLowEnergy,
+        FromFile
+    }
+
+    public enum CurveCompressionType : byte
+    {
+        FVC = 0x00,
+        VC = 0x01,
+        MVV = 0x02,
+        Oximetry = 0x05,
+        FVC_MultiLoop = 0xF0
+    }
+
+    public enum DeviceCapability
+    {
+        Connectivity = 0x00,
+        RealTimeFvcTest = 0x01,
+        RealTimeVcTest = 0x02,
+        RealTimeMvvTest = 0x03,
+        RealTimeOximetryTest = 0x04,
+        RealTimeOximetryTestWithPlethysmographic = 0x05,
+        SendArchive = 0x06,
+        EraseArchive = 0x07,
+        SendConfiguration = 0x08,
+        ReceiveConfiguration = 0x09,
+        Calibration = 0x0A,
+        FirmwareUpdate = 0x0B,
+        CalibrationWithPressureTemperatureHumidity = 0x0C
+    }
+
+    public enum DeviceFamily
+    {
+        RFID_FAMILY = 0,
+        SPIROBANK = 0x10,
+        SPIROBANK_G = 0x20,
+        SPIROTEL = 0x30,
+        SPIROLAB = 0x40,
+        SPIROBANK_OEM = 0x60,
+        SPIROBANK_G_OEM = 0x70,
+        SPIROTEL_BLUTOOTH = 0x80,
+        SPIROBANK_2 = 0x90,
+        SPIROLAB_3 = 0xA0,
+        OXI = 0xB0,
+        SPIRODOC = 0xC0,
+        SPIROLAB_IV = 0xD0,
+        SPIRO_19 = 0xF0
+    }
+
+    public enum DeviceType
+    {
+        UNKNOWN = 0,
+        MINISPIR_PLUS_ESI = 1,
+        MINISPIR_PLUS = 2,
+        MINISPIR_PLUS_USA = 0x0a,
+        SPIROBANK_II_PLUS = 3,
+        SPIROBANK_II_LITE = 4,
+        SPIROBANK_II_PLUS_USA = 8,
+        SPIROLAB_PLUS_ESI = 5,
+        SPIROLAB_PLUS = 6,
+        SPIROLAB_PLUS_USA = 7,
+        SPIROBANK_II_LITE_USA = 9,
+        Spirobank_MF = 0x10,
+        Spirobank_DP = 0x11,
+        Spirobank_PC = 0x12,
+        Spirobank_OLD = 0x13,
+        Spirobank_STUDIO = 0x14,
+        Spirobank_G_VALNEVIA = 0x20,
+        Spirobank_G_TMS = 0x21,
+        Spirotel_VALNEVIA_OLD = 0x30,
+        Spirotel_VALNEVIA = 0x31,
+        SPIROTEL_TMS = 50,
+        SPIROTEL_TMS_INEX = 51,
+        Spirotel_BELRERO = 0x34,
+        SPIROTEL = 0x35,
+        SPIROTEL_DOC = 0x36,
+        SPIROTEL_PLUS = 0x37,
+        SPIROTEL_DIAGNOSTIC = 0x38,
+        SPIROTEL_RC = 0x39,
+        Spirolab_II_VALNEVIA = 0x40,
+        SPIROLAB_II_BELRERO = 0x41,
+        Spirolab_VALNEVIA = 0x42,
+        Spirolab_II_VALNEVIA_dt = 0x43,
+        Spirolab_VALNEVIA_dt = 0x44,
+        SPIROLAB_III_VALNEVIA = 0xA0,
+        SPIROLAB_III_VALNEVIA_MONOCHROME = 0xA1,
+        SPIROLAB_III_SMITHS = 0xA2,
+        CHORUS_III_DRARAVO = 0xA3,
+        SPIROLAB_SELLEBEX = 0xA4,
+        SPIROLAB_III_GALMELIN = 0xA5,
+        OEM_SPIROBANK_SDI = 0x60,
+        OEM_SPIRO2 = 0x61,
+        OEM_SPIROBANK_G_SDI = 0x70,
+        OEM_SPIROS_DRARAVO = 0x71,
+        OEM_SPIROBANK_G_CALROTIA = 0x72,
+        OEM_SPIROBANK_G_BRIVAREX = 0x73,
+        OEM_SPIROBANK_G_SMITHS = 0x74,
+        OEM_SPIRO3 = 0x75,
+        SPIROBANK_2_VALNEVIA = 0x90,
+        SPIROBANK_2_SMITHS = 0x91,
+        MINISPIR_VALNEVIA = 0x92,
+        SPIROS_2_DRARAVO = 0x93,
+        MINISPIR_DRARAVO = 0x94,
+        MINISPIR_SMITHS = 0x95,
+        SPIROBANKG_USB_VALNEVIA = 0x96,
+        SPIROBANKG_USB_SMITHS = 0x97,
+        EASYSPIRO_EMS = 0x98,
+        OXI_VALNEVIA = 0xB0,
+        OXI_SMITHS = 0xB1,
+        OXI_DRARAVO = 0xB3,
+        SPIRODOC = 0xC0,
+        SPIROTEL_II = 0xC1,
+        MINISPIR_II = 0xC2,
+        MINISPIR_LT = 0xC3,
+        MINISPIR_LT_POST = 0xC4,
+        SPIROBANK_II_NEW = 0xC5,
+        SPIROTEL_II_E_HEALT_MINI_LAB = 0xC6,
+        SPIROBANK_II_BLE = 200,
+        EASYSPIRO_II = 0xC9,
+        SPIRODOC_PH = 0xCA,
+        SPIROLAB_IV = 0xD0,
+        PG_SPIRO = 0xD1,
+        SPIROLAB_UK = 210, 
+        SPIROLAB_LITE = 211,
+        SPIROLAB_S = 212, 
+        MINISPIR_S = 213, 
+        SPIRODOC_HD_19 = 0xF0,
+        SPIROLAB_NEW_19 = 0xF1,
+        SPIROLAB_UK_19 = 0xF2,
+        MINISPIR_19 = 245, 
+        MINISPIR_LT_19 = 243,
+        MINISPIR_LTP_19 = 244,
+        SPIROLAB_LITE_19 = 0xF6,
+        SPIROLAB_SUPER_19 = 0xF7,
+        SPIROBANK_II_BLE_19 = 0xF8,
+        SPIROBANK_II_19 = 0xF9,
+        SPIROLAB_KOREA = 250,
+        SPIROBANK_II_BLE_BRAZIL_19 = 251, 
+        SPIROBANK_II_UK_19 = 0xFF
+    }
+
+    public enum Endianness
+    {
+        LittleEndian,
+        BigEndian,
+        MixedEndian,
+        Unknown
+    }
+
+    public enum EthnicCode
+    {
+        NotSpecified,
+        Caucasian,
+        Oriental,
+        Chinese,
+        Japanese,
+        Polynesian,
+        NorthIndian,
+        SouthIndian,
+        Pakistan,
+        AfricanDescent,
+        AfricanAmerican,
+        MexicanAmerican,
+        Aboriginal,
+        NorthEastAsian,
+        SouthEastAsian,
+        Asian,
+        Others,
+        Hispanic,
+        CentralAmerican,
+        Cuban,
+        Dominican,
+        Mexican,
+        PuertoRican,
+        SouthAmerican,
+        Otherormixed
+    }
+
+    public enum FVCPhysiopatologicalCondition
+    {
+        Unavaiable = 0,
+        PreMildObstruction = 1,
+        PreModerateObstruction = 2,
+        PreModeratelySevereObstruction = 3,
+        PreSevereObstruction = 4,
+        PreVerySevereObstruction = 5,
+        PreMildRestriction = 6,
+        PreModerateRestriction = 7,
+        PreModeratelySevereRestriction = 8,
+        PreSevereRestriction = 9,
+        PreVerySevereRestriction = 10,
+        PreObstructionAndPossibleRestriction = 11,
+        PreFixedUpperAirwayObstruction = 12,
+        PreVaraibleExtrathoracicAirwayObstruction = 13,
+        PreVaraibleIntrathoracicAirwayObstruction = 14,
+        PreVariableUpperAirwaysSawToothObstruction = 15,
+        PreProgressiveObstruction = 16,
+        PreUnsatisfactoryCompliance = 17,
+        PostBdCompletelyReversibleMildObstruction = 18,
+        PostBdCompletelyReversibleModerateObstruction = 19,
+        PostBdCompletelyReversibleModeratelySevereObstruction = 20,
+        PostBdCompletelyReversibleSevereObstruction = 21,
+        PostBdCompletelyReversibleVerySevereObstruction = 22,
+        PostBdPartiallyReversibleMildObstruction = 23,
+        PostBdPartiallyReversibleModerateObstruction = 24,
+        PostBdPartiallyReversibleModeratelySevereObstruction = 25,
+        PostBdPartiallyReversibleSevereObstruction = 26,
+        PostBdPartiallyReversibleVerySevereObstruction = 27,
+        PostBdNotReversibleMildObstruction = 28,
+        PostBdNotReversibleModerateObstruction = 29,
+        PostBdNotReversibleModeratelySevereObstruction = 30,
+        PostBdNotReversibleSevereObstruction = 31,
+        PostBdNotReversibleVerySevereObstruction = 32,
+        PostBdNotReversibleMildRestriction = 33,
+        PostBdNotReversibleModerateRestriction = 34,
+        PostBdNotReversibleModeratelySevereRestriction = 35,
+        PostBdNotReversibleSevereRestriction = 36,
+        PostBdNotReversibleVerySevereRestriction = 37,
+        PostBdPossibleRestrictionNotReversibleObstruction = 38,
+        PostBdPossibleRestrictionReversibleObstruction = 39,
+        PostBdNotReversibleFixedUpperAirwayObstruction = 40,
+        PostBdNotReversibleVariableUpperExtrathoracicAirwayObstruction = 41,
+        PostBdNotReversibleVariableUpperIntrathoracicAirwayObstruction = 42,
+        PostBdNotReversibleVariableUpperAirwaysSawToothObstruction = 43,
+        PostBdCompletelyReversibleProgressiveObstruction = 44,
+        PostBdPartiallyReversibbleProgressiveObstruction = 45,
+        PostBdNotReversibleProgressiveObstruction = 46,
+        PostBdUnsatisfactoryCompliance = 47,
+        PossibleRestriction = 100, 
+        MildLungFunctionImpairment = 101, 
+        ModerateLungFunctionImpairment = 102, 
+        SevereLungFunctionImpairment = 103,
+        MildLungFunctionImpairmentAndPossibleRestriction = 104, 
+        ModerateLungFunctionImpairmentAndPossibleRestriction = 105, 
+        SevereLungFunctionImpairmentAndPossibleRestriction = 106, 
+        PossibleObstruction = 107, 
+        PossibleObstructionAndPossibleRestriction = 108
+    }
+
+    public enum FlowDirection
+    {
+        None,
+        Expiring,
+        Inspiring
+    }
+
+    public enum FvcManeuverError
+    {
+        NotAvailable = 0,
+        InsufficientRapidMaximumInspiration,
+        ExcessiveRespiratoryPause,
+        StartOfForcedExpirationNotQuickEnough,
+        ExpirationNotForcedEnough,
+        CoughDuringForcedExpiration,
+        ForcedExpirationNotProlongedEnough,
+        ForcedExpirationWithMultipleBreaths,
+        UnacceptableRepeatabilityOfTheSpirometryTests,
+    }
+
+    public enum GenderCode
+    {
+        Male,
+        Female
+    }
+
+    public enum GenericYesNo
+    {
+        Yes,
+        No
+    }
+
+    public enum Interpretation
+    {
+        NormalSpirometry = 0,
+        MildRestriction = 1,
+        ModerateRestriction = 2,
+        ModeratelySevereRestriction = 3,
+        SevereRestriction = 4,
+        VerySevereRestriction = 5,
+        MildObstruction = 6,
+        ModerateObstruction = 7,
+        ModeratelySevereObstruction = 8,
+        SevereObstruction = 9,
+        VerySevereObstruction = 10,
+        ObstructionAndPossibleRestrictionMild = 11,
+        ObstructionAndPossibleRestrictionModerate = 12,
+        ObstructionAndPossibleRestrictionModeratelySevere = 13,
+        ObstructionAndPossibleRestrictionSevere = 14,
+        ObstructionAndPossibleRestrictionVerySevere = 15,
+        NotAvailable = 16,
+        PossibleRestriction = 100, 
+        MildLungFunctionImpairment = 101, 
+        ModerateLungFunctionImpairment = 102, 
+        SevereLungFunctionImpairment = 103,
+        MildLungFunctionImpairmentAndPossibleRestriction = 104, 
+        ModerateLungFunctionImpairmentAndPossibleRestriction = 105, 
+        SevereLungFunctionImpairmentAndPossibleRestriction = 106, 
+        PossibleObstruction = 107, 
+        PossibleObstructionAndPossibleRestriction = 108
+    }
+
+    public enum InterpretationTrafficLight
+    {
+        GreenNormal = 6, 
+        GreenMild = 5, 
+        YellowModerate = 4, 
+        YellowModeratelySevere = 3, 
+        RedSevere = 2, 
+        RedVerySevere = 1, 
+        NotAvailable = 0,
+    }
+
+    public enum MeasureUnitCode
+    {
+        L = 1,
+        Lsec = 2,
+        sec = 3,
+        Percent = 4,
+        Level = 5,
+        YesNo = 6,
+        mcg = 7,
+        mL = 8,
+        cm = 9,
+        kg = 10,
+        lb = 11,
+        inch = 12,
+        Years = 13,
+        cLsec = 14,
+        cL = 15,
+        cLm = 16,
+        BreathsMin = 17,
+        csec = 18,
+        Lmin = 19,
+        nd = 20,
+        Other = 21,
+        mgmL = 22,
+        Undefined = 23,
+        µmol = 24,
+        qtydose = 25,
+        cbu = 26,
+        mg = 27,
+        Psec = 28,
+        PerHour = 29,
+        bpm = 30,
+        g = 31,
+        oz = 32,
+        ft = 33,
+        mm = 34,
+        yd = 35,
+        m = 36,
+        msec = 38,
+        mlSec = 39
+    }
+
+    public enum MeasureUnitType
+    {
+        Concentration,
+        Dosage
+    }
+
+    public enum ValneviaSpiroApplication
+    {
+        MirspiroPRO_Windows=0,
+        MirspiroPRO_MacOS=1,
+        Mirspiro_Android=2,
+        Mirspiro_iOS=3
+    }
+
+    public enum OriginType
+    {
+        Unknown,
+        RealTimeTest,
+        DownloadedFromDevice,   
+        ImportedFromLegacyWinspiroPro,
+        ImportedFromOtherSoftware,
+        ImportedFromEMR,
+        Imported_From_ValneviaSpiroDatabase,
+    }
+
+    public enum OxygenPhaseType
+    {
+        Continuos,
+        Pulse
+    }
+
+    public enum PaperSize
+    {
+        A4,
+        Letter
+    }
+}

@@ -1,0 +1,16 @@
+namespace BradeRio;
+
+public enum PhaseType {
+    Noone = 0,
+    Baseline = 1,
+    Walk = 2,
+    Recovery = 3,
+    Exercise = 4,
+    Awake = 5,
+    Sleep = 6,
+    Oxygen = 7,
+
+    FakeUsedToUpgradePurpose = 10,
+
+    Custom = 11
+}

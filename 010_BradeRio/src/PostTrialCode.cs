@@ -1,0 +1,8 @@
+namespace BradeRio;
+
+public enum PostTrialCode
+{
+    PostBronchodilator = 0,
+    PostBronchorestrictor = 1,
+    NA = 255,
+}

@@ -1,0 +1,40 @@
+namespace BradeRio;
+
+/// <summary>
+/// Used for referencing to every Provider-Standard. Must keep in sync with c++ lib hardcoded provider options
+/// </summary>
+public enum PredictedValuesProvider // BradeRio.dll
+{
+    UNKNOWN = 0,
+    Knudson_Knudson = 1,
+    ERS_ECCS = 2,
+    CrapoBass = 3,
+    ERS_ECCS_Zapletal = 4,
+    Barcelona_Zapletal = 5,
+    Pneumobill = 6,
+    Forche2001 = 7,
+    Hedenström_Solymar = 8,
+    HongKongThoracicSociety = 9,
+    NHANESIII = 10,
+    NHANESIII_AfricanAmerican = 11,
+    NHANESIII_MexicanAmerican = 12,
+    NHANESIII_Others = 13,
+    NHANESIII_Asian = 17,
+    Pereira = 14,
+    JapanRespiratotySociety = 15,
+    CECA1971 = 16,
+    GLI = 18,
+    GLI_AfricanDescendent = 19,
+    GLI_NorthEastAsia = 20,
+    GLI_SouthEastAsia = 21,
+    GLI_Other = 22,
+    SouthKorean = 23,
+    Chile_2014 = 24,
+    Thailand = 25,
+    Perez_Padilla = 26,
+    HCHS_SOL_Hispanic = 27,
+    Prata_Brasil_Negros = 28,
+    Brazil_Children_White_Jones = 29,
+    Brazil_Children_Black_Jones = 30,
+    GLI_Race_Neutral = 31 // GLI-RaceNeutral         
+}

@@ -1,0 +1,31 @@
+namespace BradeRio;
+
+
+public enum PrintType
+{
+    FVC_ATS_STANDARD = 0,
+
+    FVC_NIOSH_OSHA_STAGGERED = 1,
+
+    FVC_WINSPIROPRO_CLASSIC = 2,
+
+    FVC_BRONCHO_CHALLENGE = 3,
+
+    VC_STANDARD = 4,
+
+    OXI_GENERIC = 5,
+
+    OXI_SLEEP = 6,
+
+    OXI_6MWT = 7,
+    OXI_HOLTER = 8,
+
+    FVC_SVC_ATS_STANDARD = 9,
+
+    MVV_STANDARD = 10,
+
+    FVC_CRONOLOGY = 11,
+
+    SA_FVC_WINSPIROPRO_CLASSIC = 12
+
+}

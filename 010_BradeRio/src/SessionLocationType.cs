@@ -1,0 +1,6 @@
+namespace BradeRio;
+
+public enum SessionLocationType {
+    Local,
+    HomeCare
+}

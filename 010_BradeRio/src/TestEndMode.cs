@@ -1,0 +1,9 @@
+namespace BradeRio;
+
+public enum TestEndMode
+{
+    DeviceTimeout,
+    SavedByUser,
+    AbortedByUser,
+    Overflow
+}

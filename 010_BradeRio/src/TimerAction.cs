@@ -1,0 +1,6 @@
+namespace BradeRio;
+
+public enum TimerAction
+    {
+        Start, Reset
+    }

@@ -1,0 +1,3 @@
+namespace BradeRio;
+
+public enum TrialStatus { Valid, Invalid }

@@ -1,0 +1,7 @@
+namespace BradeRio;
+
+public enum ViewPatientsType
+{
+    List,
+    Grid,
+}

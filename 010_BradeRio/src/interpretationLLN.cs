@@ -1,0 +1,8 @@
+namespace BradeRio;
+
+public enum interpretationLLN
+    {
+        LLN_Obs = 70,
+        LLN_Rest = 80
+
+    }

@@ -1,0 +1,40 @@
+/*
+ * Reads the device path from a device-change broadcast and returns its hexadecimal product id when
+ * the vendor id matches the constant, otherwise null.
+ */
+using System;
+using System.Runtime.InteropServices;
+
+namespace MidaVik.USB
+{
+    internal static class UsbUtility
+    {
+        private const string ValneviaVendorId = "152B";
+
+        internal static int? GetValneviaDevicePid(IntPtr ptrToData)
+        {
+            try
+            {
+                string s = new string(Marshal.PtrToStructure<DEV_BROADCAST_DEVICEINTERFACE>(ptrToData).dbcc_name);
+                s = s.ToUpper();
+                // Cutting at the first brace drops the class guid and the array's null padding.
+                // Any missing marker throws and ends in null; a PID_00A1 segment gives 161.
+                s = s.Substring(0, s.IndexOf('{'));
+
+                if (s.Substring(s.IndexOf("VID_"), 8).Substring(4, 4) == ValneviaVendorId)
+                {
+                    int pid = Convert.ToInt32(s.Substring(s.IndexOf("PID_"), 8).Substring(4, 4), 16);
+                    return pid;
+                }
+                else
+                {
+                    return null;
+                }
+            }
+            catch (Exception e)
+            {
+                return null;
+            }       
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace ZalvaZa.Enums
+{
+    public enum XProtocolMode
+    {
+        PERFORM_TESTS,
+        READ_SESSION
+    }
+}

@@ -1,0 +1,32 @@
+namespace ZalvaZa
+{
+    public class ImportXmlManager
+    {
+        public ImportXmlManager()
+        {
+        }
+
+        public ZalvaZa.Xml.iXml GetXml(XmlType XMLType, string XMLPath)
+        {
+            switch (XMLType)
+            {
+                case XmlType.LegacyWinspiroPRO:
+                    return null;
+                case XmlType.NDD:
+                    try
+                    {
+                        ZalvaZa.Xml.iXml objXML = new ZalvaZa.Xml.XmlNDD(XMLPath);
+                        return objXML;
+                    }
+                    catch (System.Exception e) { throw e; }
+                case XmlType.Cosmed:
+                    return null;
+                case XmlType.MicroMedical:
+                    return null;
+                case XmlType.MidMark:
+                    return null;
+            }
+            return null;
+        }
+    }
+}

@@ -1,0 +1,132 @@
+#nullable disable
+
+using BradeRio.Models.Base;
+using System.Globalization;
+using CsvHelper;
+using BradeRio;
+
+namespace ZalvaZa.Services;
+
+public class ValneviaOmronExporter(string csvFileName) : MellaLorer<FileInfo>
+{
+    private readonly string _csvFileName = csvFileName;
+
+    public override FileInfo ExportPatients(List<Patient> patients)
+    {
+        return ExportSessions(patients.SelectMany(p => p.Sessions).ToList());
+    }
+
+    public override FileInfo ExportSessions(List<BradeRio.Session> sessions, bool anonymousUser = false)
+    {
+        using (var writer = new StreamWriter(_csvFileName))
+        using (var csv = new CsvWriter(writer, CultureInfo.InvariantCulture, false))
+        {
+            writer.NewLine = Environment.NewLine;
+
+            var records = new List<TrialRecord>();
+
+            foreach (var s in sessions.Cast<SessionSpiro>())
+            {
+                // Add up to 3 PRE-BD FVCs
+                var pre_bd_fvcs = s.GetTrialsOrderedByBest(TrialTypeCode.Full, PrePostTrialCode.Pre).Take(3);
+                records.AddRange(pre_bd_fvcs.Select(t => new TrialRecord(t, s, false)));
+
+                // Add up to 3 PRE-BD VCs
+                var pre_bd_vcs = s.GetTrialsOrderedByBest(TrialTypeCode.SVC, PrePostTrialCode.Pre).Take(3);
+                records.AddRange(pre_bd_vcs.Select(t => new TrialRecord(t, s, false)));
+
+                // Add up to 3 POST-BD FVCs
+                var post_bd_fvcs = s.GetTrialsOrderedByBest(TrialTypeCode.Full, PrePostTrialCode.Post).Take(3);
+                records.AddRange(post_bd_fvcs.Select(t => new TrialRecord(t, s, true)));
+            }
+
+            csv.WriteRecords(records);
+
+            return new FileInfo(this._csvFileName);
+        }
+    }
+
+    public class TrialRecord
+    {
+        private readonly TrialSpiro _trial;
+        private readonly Patient _patient;
+        private readonly SpirometryDetails _spirometryDetails;
+
+        internal TrialRecord(TrialSpiro trial, SessionSpiro session, bool isPost)
+        {
+            _trial = trial;
+            _patient = (Patient)(session).Patient;
+            _spirometryDetails = (session).SpirometryDetails;
+
+            PatientCode = _patient.InteroperabilityId;
+            DateTime = trial.DateAndTime.ToString(CultureInfo.InvariantCulture);
+
+            PredictedSource = _spirometryDetails.PrimaryPredictedProvider.ToString();
+            TrialType = trial.TrialType == TrialTypeCode.Full ? "FVC" : "VC";
+            PrePostTrial = isPost ? PrePostTrialCode.Post.ToString() : PrePostTrialCode.Pre.ToString();
+
+            (string fvcMeasured, string fvcPredicted) = GetParameter(ParameterCode.FVC);
+            MeasuredFvc = fvcMeasured;
+            PredictedFvc = fvcPredicted;
+
+            var (evolMeasured, _) = GetParameter(ParameterCode.EVol);
+            MeasuredEVol = evolMeasured;
+
+            (string fev1Measured, string fev1Predicted) = GetParameter(ParameterCode.FEV1);
+            MeasuredFev1 = fev1Measured;
+            PredictedFev1 = fev1Predicted;
+
+            (string fev6Measured, string fev6Predicted) = GetParameter(ParameterCode.FEV6);
+            MeasuredFev6 = fev6Measured;
+            PredictedFev6 = fev6Predicted;
+
+            (string pefMeasured, string pefPredicted) = GetParameter(ParameterCode.PEF);
+            MeasuredPef = pefMeasured;
+            PredictedPef = pefPredicted;
+
+            (string fef2575Measured, string fef2575Predicted) = GetParameter(ParameterCode.FEF2575);
+            MeasuredFef2575 = fef2575Measured;
+            PredictedFef2575 = fef2575Predicted;
+
+            (string vcMeasured, string vcPredicted) = GetParameter(ParameterCode.VC);
+            MeasuredVc = vcMeasured;
+            PredictedVc = vcPredicted;
+
+            // Get remaining properties from Spirometry Details
+            QualityControlGrade = isPost ? _spirometryDetails.ATS2005QualityControlGradePOST.ToString() : _spirometryDetails.ATS2005QualityControlGradePRE.ToString();
+            AutomaticInterpretation = isPost ? _spirometryDetails.InterpretationPostBd.ToString() : _spirometryDetails.InterpretationPre.ToString();
+        }
+        private (string Measured, string Predicted) GetParameter(ParameterCode parameterCode)
+        {
+            var trialParam = _trial.Parameters.SingleOrDefault(p => p.Code == parameterCode);
+            string measured = trialParam?.GetStringForPresentation() ?? string.Empty;
+
+            var predictedParam = _spirometryDetails.BestAndPredictedValues.SingleOrDefault(p => p.Code == parameterCode);
+            string predicted = predictedParam?.GetStringForPresentation(ParameterSpiroValueType.Predicted) ?? string.Empty;
+
+            return (measured, predicted);
+        }
+
+        public string Protocol => "1";
+        public string PatientCode { get; }
+        public string DateTime { get; }
+        public string TrialType { get; }
+        public string PrePostTrial { get; }
+        public string PredictedSource { get; }
+        public string QualityControlGrade { get; }
+        public string AutomaticInterpretation { get; }
+        public string MeasuredFvc { get; }
+        public string PredictedFvc { get; }
+        public string MeasuredEVol { get; }
+        public string MeasuredFev1 { get; }
+        public string PredictedFev1 { get; }
+        public string MeasuredFev6 { get; }
+        public string PredictedFev6 { get; }
+        public string MeasuredPef { get; }
+        public string PredictedPef { get; }
+        public string MeasuredFef2575 { get; }
+        public string PredictedFef2575 { get; }
+        public string MeasuredVc { get; }
+        public string PredictedVc { get; }
+    }
+}

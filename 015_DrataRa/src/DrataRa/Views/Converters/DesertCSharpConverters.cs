@@ -1,0 +1,60 @@
+using System;
+using System.Globalization;
+using System.Windows;
+using ValneviaWpfUtilities.ValueConverters;
+using DrataRa.ViewModels;
+using System.Windows.Data;
+using BradeRio;
+
+namespace DrataRa.Views.Converters;
+
+public class TurbineNameLocalizeedConverter : BaseConverter
+{
+    public override object Convert(object value, object parameter)
+    => ((TurbineType)value).ToCustomString();
+
+    public override object ConvertBack(object value, object parameter)
+    => parameter;
+}
+
+public class ValueToAbsConverter : IValueConverter
+{
+    // PC2-3329 
+    public object Convert(object value, Type targetType, object parameter,
+        CultureInfo culture)
+    {
+        double.TryParse(value?.ToString(), out double dparsed);
+        return Math.Abs(dparsed);
+    }
+
+    public object ConvertBack(object value, Type targetType, object parameter,
+        CultureInfo culture)
+    {
+        throw new NotImplementedException();
+    }
+}
+
+[ValueConversion(typeof(WizardStep), typeof(Visibility))]
+public class WizardStepToVisibility : IValueConverter
+{
+    public object Convert(object value, Type targetType, object parameter,
+    CultureInfo culture)
+    {
+        WizardStep wizardstep = WizardStep.WaveformType;
+        WizardStep wizardparameterstep = WizardStep.Finished;
+        if (Enum.TryParse(value?.ToString(), out wizardstep))
+        {
+            if (Enum.TryParse(parameter?.ToString(), out wizardparameterstep))
+            {
+                return wizardstep == wizardparameterstep ? Visibility.Visible : Visibility.Collapsed;
+            }
+        }
+        return Visibility.Hidden;
+    }
+
+    public object ConvertBack(object value, Type targetType,
+        object parameter, CultureInfo culture)
+    {
+        throw new NotImplementedException();
+    }
+}

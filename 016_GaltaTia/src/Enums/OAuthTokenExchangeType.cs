@@ -1,0 +1,8 @@
+namespace GaltaTia.Enums
+{
+    public enum OAuthTokenExchangeType
+    {
+        FIRST_AUTHORIZATION,
+        REFRESH_TOKEN
+    }
+}

@@ -1,0 +1,14 @@
+#pragma warning disable CA1707 // Remove underscores from enuum names
+
+namespace GaltaTia.Enums
+{
+    public enum OperationType
+    {
+        GET_PATIENTS,
+        GET_WORKLIST,
+        SEARCH_PATIENTS,
+        GET_OBSERVATIONS,
+        POST_TEST_RESULTS
+    }
+}
+#pragma warning restore CA1707

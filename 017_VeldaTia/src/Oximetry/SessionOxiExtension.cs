@@ -1,0 +1,20 @@
+using BradeRio;
+using ObreVan;
+
+namespace VeldaTia.Oximetry
+{
+    public static class SessionOxiExtension
+    {
+        public static SessionOxi CalculateSessionInterpretation(this SessionOxi session)
+        {
+            var ootrials = session.Trials.FindAll(t => t.TrialType == TrialTypeCode.Oximetry);
+
+            foreach (TrialOxi trial in ootrials)
+            {
+                new GenericOximetry().GenericOximetryAnalysis(trial);
+            }
+
+            return session;
+        }
+    }
+}

@@ -1,0 +1,212 @@
+using System;
+using System.Collections.Generic;
+using BradeRio;
+using TordaTix.Extensions.Gendron;
+using TordaTix.Extensions.Ats;
+using TordaTix;
+using TordaTix.Extensions.Spirometry;
+
+namespace VeldaTia.Spirometry.Extensions
+{
+    public static class PreInterpretation
+    {
+        /// <summary>
+        /// Interprète la session PRE et renseigne son interprétation.
+        /// </summary>
+        public static Session GetPreInterpretation(this SessionSpiro session, AtsStandard atsStandard = AtsStandard.Gendron)
+        {
+            // Get interpretation for ATS 2021
+            if (atsStandard == AtsStandard.Ats2021)
+            {
+                return session.GetAts2021PreInterpretation(session.SpirometryDetails.BestAndPredictedValues);
+            }
+
+            // Initialistaion des variables locales
+            double preCalcFev1Fvc = 0;
+            double preCalcFvc = 0;
+            double preCalcFev1 = 0;
+            double preFef2575P = 0;
+
+            int idxObstruction = 0;
+            // FIN Initialisation
+
+            // Valeurs indispensables à l'interprétation
+            if (session.GetBestSessionParameter(ParameterCode.FEV1, MeasureUnitCode.L) <= 0 ||
+                session.GetPredictedParameter(ParameterCode.FEV1, MeasureUnitCode.L) <= 0 ||
+                session.GetBestSessionParameter(ParameterCode.FVC, MeasureUnitCode.L) <= 0 ||
+                session.GetPredictedParameter(ParameterCode.FVC, MeasureUnitCode.L) <= 0)
+            {
+                session.SpirometryDetails.InterpretationPre = Interpretation.NotInterpretable;
+                return session;
+            }
+
+            // CV
+            double preVc = session.GetBestSessionParameter(ParameterCode.VC, MeasureUnitCode.L);
+
+            // CVF
+            double preCvf = session.GetBestSessionParameter(ParameterCode.FVC, MeasureUnitCode.L);
+
+            session.Warnings.Clear();
+
+            // CVF A RETENIR POUR LES INTERPRETATIONS
+            double preBestCvf;
+            if (preCvf > preVc)
+            {
+                preBestCvf = preCvf;
+            }
+            else
+            {
+                preBestCvf = preVc;
+            }
+
+            // RATIO VEMS/CVF
+            preCalcFev1Fvc = session.GetBestSessionParameter(ParameterCode.FEV1, MeasureUnitCode.L) / preBestCvf * 100;
+
+            // CVF PRE
+            preCalcFvc = preBestCvf / session.GetPredictedParameter(ParameterCode.FVC, MeasureUnitCode.L) * 100;
+
+            // VEMS PRE
+            preCalcFev1 = session.GetBestSessionParameter(ParameterCode.FEV1, MeasureUnitCode.L) / session.GetPredictedParameter(ParameterCode.FEV1, MeasureUnitCode.L) * 100;
+
+            // Troncature et arrondi des valeurs
+            preCalcFev1Fvc = Utils.TruncateAndRound(preCalcFev1Fvc, 1);
+            preCalcFvc = Utils.TruncateAndRound(preCalcFvc, 1);
+            preCalcFev1 = Utils.TruncateAndRound(preCalcFev1, 1);
+
+            // Calc FEF 25-75%
+            if (session.GetBestSessionParameter(ParameterCode.FEF2575, MeasureUnitCode.L) > 0 ||
+                session.GetPredictedParameter(ParameterCode.FEF2575, MeasureUnitCode.L) > 0)
+            {
+                preFef2575P = Convert.ToDouble(session.GetBestSessionParameter(ParameterCode.FEF2575, MeasureUnitCode.L)) /
+                    Convert.ToDouble(session.GetPredictedParameter(ParameterCode.FEF2575, MeasureUnitCode.L)) * 100;
+            }
+
+            // Interprétation conventionnelle selon les valeurs théoriques
+            if (preCalcFev1Fvc >= 70)
+            {
+                if (preCalcFvc < 80)
+                {
+                    session.SpirometryDetails.InterpretationPre = AutomaticInterpretation.GetRestrSeverityIndex(preCalcFvc);
+                    return session;
+                }
+                else
+                {
+                    session.AddWarnings(AutomaticInterpretation.DiscordanceAnalysisPRE(preCalcFev1, preFef2575P, preCalcFev1Fvc));
+                    session.SpirometryDetails.InterpretationPre = Interpretation.None;
+                    return session;
+                }
+            }
+            else
+            {
+                idxObstruction = (int)AutomaticInterpretation.GetObstrSeverityIndex(preCalcFev1);
+                if (preCalcFev1Fvc >= 55 && preCalcFvc < 80)
+                {
+                    session.SpirometryDetails.InterpretationPre = (Interpretation)(idxObstruction + 5);
+                    return session;
+                }
+                else
+                {
+                    if (idxObstruction < 10)
+                    {
+                        session.AddWarnings(AutomaticInterpretation.DiscordanceAnalysisPRE(preCalcFev1, preFef2575P, preCalcFev1Fvc));
+                    }
+                    session.SpirometryDetails.InterpretationPre = (Interpretation)idxObstruction;
+                    return session;
+                }
+            }
+        }
+
+
+        public static Session GetAts2021PreInterpretation(this SessionSpiro session, List<ParameterSpiro> bestValues, bool isPre = true)
+        {
+            double fev1FvcZScore = bestValues.Find(p => p.Code == ParameterCode.FEV1FVC).zScoreValue;
+            double fvcZScore = bestValues.Find(p => p.Code == ParameterCode.FVC).zScoreValue;
+            double fev1ZScore = bestValues.Find(p => p.Code == ParameterCode.FEV1).zScoreValue;
+            const double LIMIT_90_PERCENT_Z_SCORE = -1.645;
+
+            Interpretation interpretationResult;
+
+            // VEMS/CVF < LIN
+            if (fev1FvcZScore < LIMIT_90_PERCENT_Z_SCORE)
+            {
+                bool isFvcZScoreInfLimit90 = fvcZScore < LIMIT_90_PERCENT_Z_SCORE;
+
+                // VEMS > -1,645
+                if (fev1ZScore > -1.645)
+                {
+                    interpretationResult = isFvcZScoreInfLimit90
+                        ? Interpretation.Ats2021NormalFev1Mixed
+                        : Interpretation.Ats2021NormalFev1Obstruction;
+
+                    if (isPre)
+                        session.SpirometryDetails.InterpretationPre = interpretationResult;
+                    else
+                        session.SpirometryDetails.InterpretationPostBd = interpretationResult;
+
+                    return session;
+                }
+
+                // -2,51 < VEMS <= -1,645
+                if (fev1ZScore > -2.5100)
+                {
+
+                    interpretationResult = isFvcZScoreInfLimit90
+                        ? Interpretation.Ats2021MildMixed
+                        : Interpretation.Ats2021MildObstruction;
+
+                    if (isPre)
+                        session.SpirometryDetails.InterpretationPre = interpretationResult;
+                    else
+                        session.SpirometryDetails.InterpretationPostBd = interpretationResult;
+
+                    return session;
+
+                }
+
+                // -4,1 < VEMS <= -2,51
+                if (fev1ZScore > -4.100)
+                {
+                    interpretationResult = isFvcZScoreInfLimit90
+                        ? Interpretation.Ats2021ModerateMixed
+                        : Interpretation.Ats2021ModerateObstruction;
+
+                    if (isPre)
+                        session.SpirometryDetails.InterpretationPre = interpretationResult;
+                    else
+                        session.SpirometryDetails.InterpretationPostBd = interpretationResult;
+
+                    return session;
+                }
+
+                // VEMS <= -4,1
+                interpretationResult = isFvcZScoreInfLimit90 ? Interpretation.Ats2021SevereMixed : Interpretation.Ats2021SevereObstruction;
+
+                if (isPre)
+                    session.SpirometryDetails.InterpretationPre = interpretationResult;
+                else
+                    session.SpirometryDetails.InterpretationPostBd = interpretationResult;
+
+                return session;
+            }
+
+            // VEMS/CVF normal et CVF < -1,645
+            if (fvcZScore < LIMIT_90_PERCENT_Z_SCORE)
+            {
+                if (isPre)
+                    session.SpirometryDetails.InterpretationPre = Interpretation.Ats2021Restriction;
+                else
+                    session.SpirometryDetails.InterpretationPostBd = Interpretation.Ats2021Restriction;
+
+                return session;
+            }
+
+            if (isPre)
+                session.SpirometryDetails.InterpretationPre = Interpretation.None;
+            else
+                session.SpirometryDetails.InterpretationPostBd = Interpretation.None;
+
+            return session;
+        }
+
+    }
+}

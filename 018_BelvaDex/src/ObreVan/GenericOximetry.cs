@@ -1,0 +1,429 @@
+using System;
+using BradeRio;
+using System.Linq;
+
+namespace ObreVan
+{
+    public class GenericOximetry
+    {
+        public virtual int AnalysisTime { get; set; }
+        public virtual double BaselineSpo2 { get; set; }
+        public virtual double MeanSpo2 { get; set; }
+        public virtual byte MinSpo2 { get; set; }
+        public virtual byte MaxSpo2 { get; set; }
+        public virtual double DeltaIndex { get; set; }
+        public virtual int LowSpo2Events { get; set; }
+        public virtual int LowSpo2Time { get; set; }
+        public virtual int T90 { get; set; }
+        public virtual int T89 { get; set; }
+        public virtual int T88 { get; set; }
+        public virtual int T87 { get; set; }
+        public virtual int T5 { get; set; }
+        public virtual int AnalysisTimepulseRate { get; set; }
+        public virtual double BaselinePulseRate { get; set; }
+        public virtual double MeanPulseRate { get; set; }
+        public virtual short MinPulseRate { get; set; }
+        public virtual short MaxPulseRate { get; set; }
+        public virtual double T40PercentOfTime { get; set; }
+        public virtual double T120PercentOfTime { get; set; }
+        public virtual int T40 { get; set; }
+        public virtual int T120 { get; set; }
+        public virtual int TachycardiaEvents { get; set; }
+        public virtual int TachycardiaTimeSec { get; set; }
+        public virtual int BradycardiaEvents { get; set; }
+        public virtual int BradycardiaTimeSec { get; set; }
+        public virtual double VmuIndex { get; set; }
+        public virtual int Steps { get; set; }
+
+        public TrialOxi GenericOximetryAnalysis(TrialOxi oximetryTrial)
+
+        {
+
+            byte[] oxiPointsBuffer = new byte[oximetryTrial.CurvePoints.Count];
+            Int16[] pulseRates = new Int16[oximetryTrial.CurvePoints.Count];
+            byte[] artefactsBuffer = new byte[oxiPointsBuffer.Length];
+            double[] vmuPoints = new double[oximetryTrial.CurvePoints.Count];
+            byte[] steps = new byte[oximetryTrial.CurvePoints.Count];
+            byte step = oximetryTrial.TimeStep_sec;
+
+            var i = 0;
+            var pointsCount = 0;
+
+            MarkArtifactsPoints(oximetryTrial);
+            foreach (var cp in oximetryTrial.CurvePoints.Cast<CurvePointOxi>())
+
+            {
+                oxiPointsBuffer[i] = cp.SpO2;
+                pulseRates[i] = cp.HeartRate;
+                vmuPoints[i] = cp.VMU;
+                artefactsBuffer[i] = cp.ArtefactPoint;
+                steps[i] = cp.WalkStepIncrement;
+
+                if (cp.PhaseType == PhaseType.rest) pointsCount++;
+                i++;
+            }
+
+            // Oximetry analysis
+            OximetryAnalysis(oxiPointsBuffer, artefactsBuffer, step);
+            // Pulse rate anilyse
+            PulseRateAnalysis(pulseRates, artefactsBuffer, step);
+            //VMU index
+            VmuIndex = GetVmuIndex(vmuPoints, oxiPointsBuffer, artefactsBuffer);
+            // Steps
+            Steps = GetSteps(steps);
+            if (oximetryTrial.TrialSubType == TrialSubTypeCode.step)
+            {
+                AnalysisTime = (pointsCount - 1) * step;
+            }
+
+            oximetryTrial.AnalysisTime = TimeSpan.FromSeconds(AnalysisTime);
+            oximetryTrial.Duration = TimeSpan.FromSeconds((oxiPointsBuffer.Length - 1) * step);
+
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.BaselineSpO2, BaselineSpo2));
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.DeltaIndex, DeltaIndex));
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.Event90AbsoluteNumber, LowSpo2Events));
+
+            void UpdateOrSetParameter(ParameterCode code, double value)
+            {
+                var res = oximetryTrial.Parameters.FirstOrDefault(ad => ad.Code == code);
+                if (res == null)
+                {
+                    oximetryTrial.AddParameter(new ParameterOxi(code, value));
+                }
+            }
+            UpdateOrSetParameter(ParameterCode.MeanSpO2, MeanSpo2);
+
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.MaximalSpO2, MaxSpo2));
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.MinimalSpO2, MinSpo2));
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.T5, T5));
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.T87, T87));
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.T88, T88));
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.T89, T89));
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.T90, T90));
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.BaselinePulseRate, BaselinePulseRate));
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.BradycardiaTimeSec, BradycardiaTimeSec));
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.BradycardiaEvents, BradycardiaEvents));
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.TachycardiaTimeSec, TachycardiaTimeSec));
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.TachycardiaEvents, TachycardiaEvents));
+
+            UpdateOrSetParameter(ParameterCode.MeanPulseRate, MeanPulseRate);
+
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.MaximalPulseRate, MaxPulseRate));
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.MinimalPulseRate, MinPulseRate));
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.T120, T120));
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.T40, T40));
+
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.VMUIndex, VmuIndex));
+
+            return oximetryTrial;
+
+        }
+
+        private void MarkArtifactsPoints(TrialOxi oximetryTrial)
+        {
+            var artifacts = oximetryTrial.Artifacts;
+
+            if (artifacts == null) return;
+
+            foreach (var artifact in artifacts)
+            {
+                var targets = oximetryTrial.CurvePoints
+                                         .Cast<CurvePointOxi>()
+                                         .Where(p => p.TimeStamp >= artifact.StartTime && p.TimeStamp <= artifact.EndTime)
+                                         .ToList();
+                foreach (var t in targets)
+                {
+                    t.ArtefactPoint = 1;
+                }
+            }
+        }
+
+        private void OximetryAnalysis(byte[] oxiPointsBuffer, byte[] artefactsBuffer, int step)
+        {
+            double sum = 0, spO2BaseLineSum;
+            byte spO2Min = 100, spO2Max = 0;
+            double deltaSpO2Sum = 0;
+            int deltaCounter = 0;
+            int dCount = 0, t90Count = 0, t89Count = 0, t88Count = 0, t87Count = 0, t5Count = 0;
+            int tenSecFiltered = 0;
+            int countEvent = 0, countTime = 0, countPoints = 0, baselineCount = 0;
+
+            int limitlevel = 0;
+
+            int countTime90 = 0;
+
+            for (int k = 0; k < oxiPointsBuffer.Length; k++)
+            {
+                if (oxiPointsBuffer[k] > 0 && artefactsBuffer[k] == 0)
+                {
+                    countPoints++;
+
+                    if (dCount * step == 12)
+                    {
+                        dCount = 0;
+                        deltaSpO2Sum += Math.Abs(oxiPointsBuffer[k - 12 / step] - oxiPointsBuffer[k]);
+                        deltaCounter++;
+                    }
+                    dCount++;
+                    if (oxiPointsBuffer[k] < spO2Min)
+                        spO2Min = oxiPointsBuffer[k];
+                    if (oxiPointsBuffer[k] > spO2Max)
+                        spO2Max = oxiPointsBuffer[k];
+
+                    sum += oxiPointsBuffer[k];
+
+                    if (countPoints * step >= 180)
+                    {
+                        baselineCount++;
+                        if (baselineCount == 1)
+                        {
+                            spO2BaseLineSum = sum;
+                            BaselineSpo2 = spO2BaseLineSum / countPoints;
+                        }
+                    }
+
+                    if (k > 0)
+                    {
+                        if ((oxiPointsBuffer[k] < 89) && (oxiPointsBuffer[k - 1] < 89))
+                        {
+                            countTime90++;
+
+                            if (countTime90 * step >= 20)
+                            {
+                                limitlevel++;
+                                countEvent++;
+                            }
+                            if (countTime90 * step >= 20 && limitlevel == 1)
+                            {
+                                countTime++;
+                            }
+                        }
+                        else { limitlevel = 0; countTime90 = 0; }
+                    }
+
+                    if (oxiPointsBuffer[k] < 90) t90Count++;
+                    if (oxiPointsBuffer[k] < 89) t89Count++;
+                    if (oxiPointsBuffer[k] < 88) t88Count++;
+                    if (oxiPointsBuffer[k] < 87) t87Count++;
+                }
+                else
+                {
+                    dCount = 0;
+                    limitlevel = 0;
+                    countTime90 = 0;
+                }
+            }
+
+            spO2BaseLineSum = sum / countPoints;
+            for (int k = 0; k < oxiPointsBuffer.Length; k++)
+            {
+                if (oxiPointsBuffer[k] > 0 && artefactsBuffer[k] == 0)
+                {
+                    if (oxiPointsBuffer[k] <= spO2BaseLineSum * 95 / 100)
+                        tenSecFiltered++;
+                }
+            }
+            if (countPoints > 0)
+            {
+                MeanSpo2 = (sum / countPoints);
+                MinSpo2 = spO2Min;
+                if (spO2Min == 100) MinSpo2 = 0;
+                MaxSpo2 = spO2Max;
+                DeltaIndex = deltaSpO2Sum / deltaCounter;
+                LowSpo2Events = countTime;
+                LowSpo2Time = (countEvent - 1) * step + countTime * 20;
+
+                if (t90Count > 0)
+                    T90 = (t90Count - 1) * step;
+                if (t89Count > 0)
+                    T89 = (t89Count - 1) * step;
+                if (t88Count > 0)
+                    T88 = (t88Count - 1) * step;
+                if (t87Count > 0)
+                    T87 = (t87Count - 1) * step;
+                if (tenSecFiltered > 0)
+                    T5 = (tenSecFiltered - 1) * step;
+            }
+            else
+            {
+                AnalysisTime = 0;
+                MeanSpo2 = 0;
+                MinSpo2 = 0;
+                MaxSpo2 = 0;
+                DeltaIndex = 0;
+                LowSpo2Events = 0;
+                LowSpo2Time = 0;
+                T90 = 0;
+                T89 = 0;
+                T88 = 0;
+                T87 = 0;
+                T5 = 0;
+            }
+        }
+
+        private int GetSteps(byte[] steps)
+        {
+            int sum = 0;
+
+            for (int i = 0; i < steps.Length; i++)
+            {
+                sum = sum + (steps[i] & 15);
+            }
+            return sum;
+        }
+
+        private double GetVmuIndex(double[] vmuPoints, byte[] oxiPoints, byte[] artefacts)
+        {
+            try
+            {
+                if (vmuPoints == null) return 0;
+                if (vmuPoints.Length == 0) return 0;
+                int count = 0;
+                double sumVmu = 0;
+                for (int c = 0; c < vmuPoints.Length; c++)
+                {
+                    if (artefacts[c] == 0)
+                    {
+                        if (oxiPoints[c] > 0)
+                        {
+                            count++;
+                            double temp = vmuPoints[c];
+                            sumVmu += temp;
+                        }
+
+                    }
+                }
+                if (count > 0)
+                {
+                    sumVmu = sumVmu / count;
+                    if ((sumVmu / 10.573) >= 2) sumVmu = Math.Round(sumVmu, 0);
+                    else sumVmu = 0;
+                }
+
+                return sumVmu;
+            }
+            catch (Exception)
+            {
+                return 0;
+            }
+        }
+
+        private void PulseRateAnalysis(Int16[] pulsePointsBuffer, byte[] artefactsBuffer, byte stepS)
+        {
+            try
+            {
+                if (pulsePointsBuffer.Length == 0) return;
+                Int16 prMin = pulsePointsBuffer[0], prMax = pulsePointsBuffer[0];
+                int count = 0, sum = 0, baseLineIndex = 0, baseLineSum = 0, bradPoints = 0, tachPoints = 0;
+
+                bool braddFlag = false, tachFlag = false;
+                int bradTemp = 0, bradCount = 0;
+                int baseL = 0, tachTemp = 0, tachCount = 0;
+
+                for (int i = 0; i < pulsePointsBuffer.Length; i++)
+                {
+                    if (pulsePointsBuffer[i] > 0 && artefactsBuffer[i] == 0)
+                    {
+                        count++;
+                        sum += pulsePointsBuffer[i];
+                        if (prMin == 0) prMin = pulsePointsBuffer[i];
+                        if (pulsePointsBuffer[i] < prMin) prMin = pulsePointsBuffer[i];
+                        if (pulsePointsBuffer[i] > prMax) prMax = pulsePointsBuffer[i];
+
+                        if (baseLineIndex == 0 && stepS * (count - 1) >= 180)
+                        {
+                            baseLineIndex = count;
+                            baseLineSum = sum;
+                        }
+
+                        if (pulsePointsBuffer[i] < 40)
+                        {
+                            bradPoints++;
+                            bradCount++;
+                            if (bradCount == (20 / stepS))
+                            {
+                                BradycardiaEvents = BradycardiaEvents + 1;
+                                braddFlag = true;
+                            }
+                        }
+                        else
+                        {
+                            if (braddFlag == true) bradTemp = bradTemp + bradCount;
+                            braddFlag = false;
+                            bradCount = 0;
+                        }
+                        if (pulsePointsBuffer[i] > 120)
+                        {
+                            tachPoints++;
+                            tachCount++;
+                            if (tachCount == (20 / stepS))
+                            {
+                                TachycardiaEvents++;
+                                tachFlag = true;
+                            }
+                        }
+                        else
+                        {
+                            if (tachFlag == true) tachTemp = tachTemp + tachCount;
+                            tachFlag = false;
+                            tachCount = 0;
+                        }
+                    }
+                    else
+                    {
+                        if (braddFlag == true) bradTemp = bradTemp + bradCount;
+                        braddFlag = false;
+                        bradCount = 0;
+                        if (tachFlag == true) tachTemp = tachTemp + tachCount;
+                        tachFlag = false;
+                        tachCount = 0;
+                    }
+                }
+                AnalysisTimepulseRate = (count) * stepS;
+                if (braddFlag == true) bradTemp = bradTemp + bradCount;
+                if (tachFlag == true) tachTemp = tachTemp + tachCount;
+                if (TachycardiaEvents > 0)
+                {
+                    TachycardiaTimeSec = (tachTemp - 1) * stepS;
+                }
+                else
+                    TachycardiaTimeSec = 0;
+                if (BradycardiaEvents > 0)
+                    BradycardiaTimeSec = (bradTemp - 1) * stepS;
+                else
+                    BradycardiaTimeSec = 0;
+
+                if (count > 0)
+                {
+                    MeanPulseRate = (double)sum / count;
+                    MinPulseRate = prMin;
+                    MaxPulseRate = prMax;
+                    if (baseLineIndex == 0)
+                        BaselinePulseRate = 0;
+                    else
+                        BaselinePulseRate = (double)baseLineSum / baseLineIndex;
+                    if (bradPoints > 0 && count > 1)
+                    {
+                        T40 = (bradPoints - 1) * stepS;
+
+                    }
+                    else
+                    {
+                        T40 = 0;
+                    }
+                    if (tachPoints > 0 && count > 1)
+                    {
+                        T120 = (tachPoints - 1) * stepS;
+                    }
+                    else
+                    {
+                        T120 = 0;
+                    }
+                }
+            }
+            catch
+            {
+            }
+        }
+    }
+}

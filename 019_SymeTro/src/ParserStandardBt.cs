@@ -1,0 +1,25 @@
+using BradeRio;
+
+
+namespace SymeTro
+{
+    public class ParserStandardBt : ParserUSB
+    {
+        protected override CommunicationType CommunicationType
+        {
+            get { return CommunicationType.BT; }
+        }
+
+        public ParserStandardBt(DeviceInfo deviceInfo) : base(deviceInfo)
+        { 
+        }
+        public ParserStandardBt(byte[] deviceRawInfo, ushort devicePID) : base(deviceRawInfo, devicePID)
+        {
+        }
+        public ParserStandardBt(DeviceType currDevType) : base(currDevType)
+        {
+        }
+        
+
+    }
+}

@@ -1,0 +1,14 @@
+namespace SymeTro
+{
+    internal enum RecordType
+    {
+        unknown,
+        MainRecord,
+        SubRecord,
+        TurbineCheck,
+        PatientInfo,
+        QuickTest,
+        Symptoms
+
+    }
+}

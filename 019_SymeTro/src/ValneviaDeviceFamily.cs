@@ -1,0 +1,233 @@
+using BradeRio;
+
+namespace SymeTro
+{
+    public abstract class ValneviaDeviceFamily : IDeviceFamily
+    {
+        public abstract CommunicationType CommunicationType { get;  }
+        protected DeviceInfo ThisDevice { get; set; }
+        public Patient PatientToLink { get; set; }
+        protected bool _stopped;
+
+        public abstract event EventHandler<ArchiveSessionParsedArgs>? OnArchiveSessionParsed;
+        public abstract event EventHandler<ArchiveParsingCompleteArgs>? OnArchiveParsingComplete;
+        public abstract event EventHandler<ArchiveParsingProgressArgs>? OnArchiveParsingProgress;
+
+        public virtual void ParseArchive(byte[] archiveBuffer)
+        {
+            _stopped = false;
+        }
+
+        public virtual TrialSpiro ParseSpirometryTest(byte[] realTimeTestResult, byte[] realTimeCurvePoints, TestType testType)
+        {
+            Protocol currProtocol = null;
+            if (CommunicationType == CommunicationType.USB ||
+                CommunicationType == CommunicationType.ClassicBLUETOOTH)
+            {
+                currProtocol = GetProtocol(realTimeTestResult, testType);
+            }
+
+            if (CommunicationType == CommunicationType.BLUETOOTH_LOW_ENERGY)
+            {
+                currProtocol = GetProtocol(realTimeTestResult, testType, realTimeCurvePoints);
+            }
+
+            int version = currProtocol.Version;
+            int structureVersion = currProtocol.StructureVersion;
+
+            var testSpiro = new TrialSpiro()
+            {
+                DateAndTime = DateTime.Now,
+                Device = ThisDevice,
+                TrialType = testType,
+            };
+
+            if (currProtocol.temperature != null) testSpiro.TempCelsius = currProtocol.temperature.Value;
+            switch (testSpiro.TrialType)
+            {
+                case TrialTypeCode.FVC:
+                    testSpiro.ParametersCompressed = currProtocol.PAR_FVC.BinaryStream;
+
+                    double elongationFactor;
+                    var isElongato = IsElongato(currProtocol, out elongationFactor);
+
+                    var vol = currProtocol.step_FV_base_A.Value / elongationFactor;
+                    var flow = currProtocol.ampli_FLUSSO_A.Value / elongationFactor;
+
+                    double divisorBase = 253;
+                    if ((byte)(ThisDevice.Family) == 192 || ThisDevice.TypeId == 213 || ThisDevice.TypeId == 197 || ThisDevice.TypeId == 200 ||
+                        ((byte)(ThisDevice.Family) == 240 && ThisDevice.TypeId != 241 && ThisDevice.TypeId != 246 && ThisDevice.TypeId != 247 && ThisDevice.TypeId != 242 && ThisDevice.TypeId != 250))
+                        divisorBase = 253;
+                    else
+                        divisorBase = 100;
+
+                    //Tronco di base ->> v==100
+                    if (ThisDevice.Family == DeviceFamily.TroncoDiBase)
+                        divisorBase = 100;
+
+                    if (currProtocol.CURVE_FVC_EX != null && currProtocol.CURVE_FVC_IN != null)
+                    {
+                        testSpiro.CurvePointsCompressed = ParserUtils.GetFvcCompressedCurvePoints(
+                                                                version,
+                                                                currProtocol.CURVE_FVC_EX.BinaryStream,
+                                                                currProtocol.CURVE_FVC_IN.BinaryStream,
+                                                                currProtocol.CURVE_VT.BinaryStream,
+                                                                vol,
+                                                                flow,
+                                                                divisorBase,
+                                                                isElongato);
+                    }
+                    break;
+
+                case TrialTypeCode.SVC:
+                    testSpiro.ParametersCompressed = currProtocol.PAR_VC.BinaryStream;
+                    testSpiro.CurvePointsCompressed = ParserUtils.GetVcCompressedCurvePoints(version, realTimeCurvePoints, 1, false);
+                    break;
+
+                case TrialTypeCode.MVV:
+                    testSpiro.ParametersCompressed = currProtocol.PAR_MVV.BinaryStream;
+                    testSpiro.CurvePointsCompressed = ParserUtils.GetMvvCompressedCurvePoints(version, realTimeCurvePoints, 1, false);
+                    break;
+            }
+
+            if (currProtocol.QUALITY != null) testSpiro.QualityIndex = currProtocol.QUALITY.Value;
+            return testSpiro;
+        }
+
+        public virtual Calibration ParseCalibration(byte[] realTimeTestResult, byte[] realTimeCurvePoints, Dictionary<CalibrationRange, double[]> rangeTresholds)
+        {
+            Protocol currProtocol = GetProtocol(realTimeTestResult, TestType.CALIBRATION);
+
+            int elongationFactor = 100;
+            byte[] byteDivisor = new byte[2];
+            byte[] buffer = ParserUtils.CleanedRealTimeBuffer(realTimeCurvePoints, ref byteDivisor);
+
+            var calibration = new Calibration
+            {
+                DateAndTime = DateTime.Now,
+                Device = ThisDevice,
+                TempCelsius = currProtocol.temperature.Value,
+                CurvePointsCompressed = ParserUtils.GetFvcExtendedCurvePoints(1, 240, buffer, ParserUtils.GetBytesForSize(elongationFactor, 2), byteDivisor)
+            };
+
+            List<CurvePointSpiro> curvePoints = calibration.CurvePoints.Cast<CurvePointSpiro>().ToList();
+
+            double divisor = ParserUtils.GetIntFromBytes(byteDivisor) / 10000d;
+            foreach (KeyValuePair<CalibrationRange, double[]> treshold in rangeTresholds)
+            {
+                var valueRangeCurvePoints = curvePoints.Select(cp => cp.Flow_Ls).Where(flow => Math.Abs(flow) >= treshold.Value[0] && Math.Abs(flow) < treshold.Value[1]);
+
+                switch(treshold.Key)
+                {
+                    case CalibrationRange.SLOW:
+                        calibration.SlowPif_Ls = Math.Abs(valueRangeCurvePoints.Where(flow => flow < 0).Average());
+                        calibration.SlowPef_Ls = valueRangeCurvePoints.Where(flow => flow > 0).Average();
+                        break;
+                    case CalibrationRange.MEDIUM:
+                        calibration.MediumPif_Ls = Math.Abs(valueRangeCurvePoints.Where(flow => flow < 0).Average());
+                        calibration.MediumPef_Ls = valueRangeCurvePoints.Where(flow => flow > 0).Average();
+                        break;
+                    case CalibrationRange.FAST:
+                        calibration.FastPif_Ls = Math.Abs(valueRangeCurvePoints.Where(flow => flow < 0).Average());
+                        calibration.FastPef_Ls = valueRangeCurvePoints.Where(flow => flow > 0).Average();
+                        break;
+                }
+            }
+            return calibration;
+        }
+
+        public void StopArchiveParsing()
+        {
+            _stopped = true;
+        }
+
+        public abstract TrialOxi ParseOximetryTest(byte[] realTimeTestResult, byte[] realTimeCurvePoints);
+
+        protected Protocol GetProtocol(byte[] realTimeTestResult, TestType testType, byte[] curvePoint = null)
+        {
+            Protocol currProtocol = new Protocol(ThisDevice.Protocol);
+            List<byte> data = new List<byte>();
+
+            if (CommunicationType == CommunicationType.BLUETOOTH_LOW_ENERGY)
+            {
+                data.AddRange(realTimeTestResult);
+                currProtocol.StructureVersion = ThisDevice.Protocol;
+            }
+            else
+            {
+                switch (currProtocol.Version)
+                {
+                    case 0:
+                        data.AddRange(realTimeTestResult);
+                        currProtocol.StructureID = 2;
+                        if (ThisDevice.TypeId == 197 || ThisDevice.TypeId == 200)
+                            currProtocol.StructureVersion = 2;
+                        else
+                            currProtocol.StructureVersion = 1;
+                        currProtocol.StructureLength = -1;
+                        break;
+                    case 1:
+                        byte[] tmpRealTimeTestResult = new byte[realTimeTestResult.Length - 8];
+                        currProtocol.StructureID = realTimeTestResult[1];
+                        currProtocol.StructureVersion = realTimeTestResult[2];
+                        currProtocol.StructureLength = currProtocol.GetIntValue(realTimeTestResult[4], realTimeTestResult[5], realTimeTestResult[6], realTimeTestResult[7], ThisDevice.Endianness);
+                        Array.Copy(realTimeTestResult, 8, tmpRealTimeTestResult, 0, tmpRealTimeTestResult.Length);
+                        data.AddRange(tmpRealTimeTestResult);
+                        break;
+                }
+            }
+
+            byte[] realTimeTestBuffer = data.ToArray();
+
+            switch (CommunicationType)
+
+            {
+                case CommunicationType.USB:
+                    GetUsbAreaLastStructure(currProtocol, realTimeTestBuffer, ThisDevice.Endianness);
+                    GetUsbAreaLastValues(realTimeTestBuffer, currProtocol, ThisDevice.Endianness);
+                    break;
+                case CommunicationType.ClassicBLUETOOTH:
+                    GetClassicBtAreaLastStructure(currProtocol, realTimeTestBuffer, ThisDevice.Endianness);
+                    GetClassicBtLastValues(realTimeTestBuffer, currProtocol, ThisDevice.Endianness);
+                    break;
+                case CommunicationType.BLUETOOTH_LOW_ENERGY:
+                    GetBleAreaLastStructure(currProtocol, testType);
+                    GetBleAreaLastValues(realTimeTestResult, curvePoint, currProtocol, ThisDevice.Endianness, testType);
+
+                    break;
+            }
+            return currProtocol;
+        }
+
+        protected bool IsElongato(Protocol protocol, out double elongationFactor)
+        {
+            if (ParserUtils.IsBitSetTo1(protocol.FLTEST.Value, 6))
+            {
+                elongationFactor = 20000;
+                return true;
+            }
+            elongationFactor = 10000;
+            return false;
+        }
+
+        internal abstract void GetUsbAreaLastStructure(Protocol currProtocol, byte[] archive, Endianness currEndianess);
+        internal abstract void GetUsbAreaLastValues(byte[] buffer, Protocol currProtocol, Endianness currEndianess);
+
+        internal abstract void GetClassicBtAreaLastStructure(Protocol currProtocol, byte[] archive, Endianness currEndianess);
+        internal abstract void GetClassicBtLastValues(byte[] buffer, Protocol currProtocol, Endianness currEndianess);
+
+        internal virtual void GetBleAreaLastStructure(Protocol currProtocol, TestType testType) { }
+        internal virtual void GetBleAreaLastValues(byte[] bufferInfo, byte[] bufferPoints, Protocol currProtocol, Endianness currEndianess, TestType testType) { }
+
+        protected bool CheckMinispirLightPostFvcParameters(int PositionInArray)
+        {
+            return PositionInArray == 1 || PositionInArray == 2 || PositionInArray == 3 || PositionInArray == 5 || PositionInArray == 6 ||
+                    PositionInArray == 10 || PositionInArray == 11 || PositionInArray == 17 || PositionInArray == 22;
+        }
+
+        protected bool CheckMinispirLightPostSvcParameters(int PositionInArray)
+        {
+            return PositionInArray <= 2 || PositionInArray == 4;
+        }
+    }
+}

@@ -1,0 +1,95 @@
+using System.Net.Http.Json;
+using System.Text.Json;
+using IdentityModel.Client;
+using GaltaTia.Models.Authentication;
+using IxvaNia.V1;
+
+namespace IxvaNia;
+
+internal class ValneviaSpiroAuthenticator : OAuthAuthenticator<ValneviaSpiroOAuthToken>
+{
+    private readonly HttpClient httpClient = new();
+    private DiscoveryDocumentResponse? _dDocument;
+
+    internal ValneviaSpiroAuthenticator(string clientId, string clientSecret, string serverUrl, string scope) : base(
+        clientId, clientSecret, serverUrl)
+    {
+        Scope = scope;
+    }
+
+    private string Scope { get; }
+
+    private async Task<DiscoveryDocumentResponse?> GetDiscoveryDocument()
+    {
+        if (_dDocument is null)
+        {
+            var discovery = await httpClient.GetDiscoveryDocumentAsync(ServerUrl);
+
+            if (discovery is { IsError: true })
+            {
+                return null;
+            }
+
+            _dDocument = discovery;
+        }
+
+        return _dDocument;
+    }
+
+
+    public override async Task<InteroperabilityResult<ValneviaSpiroOAuthToken>> GetAuthToken()
+    {
+        var documentResponse = await GetDiscoveryDocument();
+
+        if (documentResponse is null)
+        {
+            return new InteroperabilityResult<ValneviaSpiroOAuthToken>(System.Net.HttpStatusCode.NotFound,
+                AuthenticationResult.Unreachable_Server.ToLocalizedString());
+        }
+
+        var r = await httpClient.RequestClientCredentialsTokenAsync(new ClientCredentialsTokenRequest
+        {
+            Address = documentResponse.TokenEndpoint,
+            ClientId = ClientId,
+            ClientSecret = ClientSecret,
+            Scope = Scope
+        });
+
+        if (r.IsError)
+        {
+            return new InteroperabilityResult<ValneviaSpiroOAuthToken>(System.Net.HttpStatusCode.Unauthorized,
+                AuthenticationResult.Failed.ToString());
+        }
+
+        return GetExchangeResult(r.Json);
+    }
+
+    public override Task<InteroperabilityResult<ValneviaSpiroOAuthToken>> RefreshToken(string refreshToken,
+        string clientId)
+    {
+        return GetAuthToken();
+    }
+
+    protected override InteroperabilityResult<ValneviaSpiroOAuthToken> GetExchangeResult(
+        JsonElement responseJsonObject)
+    {
+        var expireIn = default(int?);
+
+        if (responseJsonObject.TryGetProperty("expires_in", out var value))
+        {
+            expireIn = value.GetInt32();
+        }
+
+        return new InteroperabilityResult<ValneviaSpiroOAuthToken>(new ValneviaSpiroOAuthToken
+        {
+            Token = responseJsonObject.GetProperty("access_token").GetString()!,
+            TokenExpiration = DateTime.Now.AddSeconds(expireIn.GetValueOrDefault())
+        });
+    }
+
+    public override async Task<bool> CheckEndpoints()
+    {
+        var r = await GetDiscoveryDocument();
+        return r is not null;
+    }
+}

@@ -1,0 +1,8 @@
+namespace DrataRa.Enums;
+
+public enum EditType
+{
+	New,
+	Edit,
+	Delete
+}

@@ -1,0 +1,8 @@
+namespace DrataRa.Enums;
+
+public enum ExportErrorType
+{
+	None,
+	ExportBasedError,
+	ExportRecordBasedError,
+}

@@ -1,0 +1,9 @@
+namespace DrataRa.Enums;
+
+public enum MoveTo
+{
+	Top,
+	Up,
+	Down,
+	Bottom
+}

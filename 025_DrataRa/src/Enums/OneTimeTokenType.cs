@@ -1,0 +1,8 @@
+namespace DrataRa.Enums;
+
+public enum OneTimeTokenType
+{
+	HOME,
+	CREATE_TICKET,
+	SUBSCRIBE_ARTIQ_SERVICE,
+}

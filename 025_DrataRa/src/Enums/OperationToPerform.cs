@@ -1,0 +1,9 @@
+namespace DrataRa.Enums;
+
+public enum OperationToPerform
+{
+	None,
+	Export_Archive,
+	Download_Trials,
+	Start_LegacyWSP_Database_Search
+}

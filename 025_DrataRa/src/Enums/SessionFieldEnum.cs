@@ -1,0 +1,7 @@
+namespace DrataRa.Enums;
+
+public enum SessionFieldEnum
+{
+	Technician,
+	Doctor
+}

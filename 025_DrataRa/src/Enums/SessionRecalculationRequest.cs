@@ -1,0 +1,8 @@
+namespace DrataRa.Enums;
+
+public enum SessionRecalculationRequest
+{
+	None,
+	Opened_Only,
+	All_Sessions
+}

@@ -1,0 +1,8 @@
+namespace DrataRa.Enums;
+
+public enum ValneviaMessageBoxResult
+{
+	NoClick,
+	LeftButtonClick,
+	RightButtonClick
+}

@@ -1,0 +1,6 @@
+namespace DrataRa.Models;
+
+public class TestSearchConfiguration : BaseSearchConfiguration
+{
+	public int? PatientId { get; set; }
+}
