@@ -1,6 +1,3 @@
-using BradeRio.Enums;
-using BradeRio.Enums.Interpretation;
-using BradeRio.Helper;
 
 namespace BradeRio
 {
@@ -19,7 +16,6 @@ namespace BradeRio
                 CurveCompressionType.Oximetry => TrialTypeCode.Oximetry,
 
                 // Not applicable:
-                CurveCompressionType.SVC or CurveCompressionType.IVC => TrialTypeCode.FVC,
                 _ => TrialTypeCode.FVC,
             };
         }

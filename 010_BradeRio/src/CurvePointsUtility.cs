@@ -396,7 +396,7 @@ namespace BradeRio
                 // write Len and start offset for POSITION data
                 int lenPosition = lenSpO2;
                 int startPosition = startSpO2 + lenSpO2 + lenSpO2 * 2 + lenArtefact + lenSignal + lenVmu;
-                if (!curvePointsOxi.Any(c => c.Position != PositionCode.Inconclusive))
+                if (!curvePointsOxi.Any(c => c.Position != PositionCode.DontCare))
                 {
                     lenPosition = 0;
                     startPosition = 0;
@@ -418,7 +418,7 @@ namespace BradeRio
                 // write Len and offset start for PHASE - ACTIVITY data
                 int lenPhase = lenSpO2;
                 int startPhase = startSpO2 + lenSpO2 + lenSpO2 * 2 + lenArtefact + lenSignal + lenVmu + lenPosition + lenWalkStepIncrement;
-                if (!curvePointsOxi.Any(c => c.PhaseType != PhaseType.Unknown))
+                if (!curvePointsOxi.Any(c => c.PhaseType != PhaseType.Noone))
                 {
                     lenPhase = 0;
                     startPhase = 0;

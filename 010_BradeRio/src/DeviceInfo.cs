@@ -95,9 +95,9 @@ namespace BradeRio
                     return "Spirolab Plus";
                 case DeviceType.MINISPIR_PLUS_ESI:
                     return "Minispir Plus ESI";
-                case DeviceType.SPIROS_2_LINDE:
+                case DeviceType.SPIROS_2_DRARAVO:
                     return "Spiros II Linde";
-                case DeviceType.MINISPIR_LINDE:
+                case DeviceType.MINISPIR_DRARAVO:
                     return "Minispir Linde";
                 case DeviceType.MINISPIR_SMITHS:
                     return "Minispir Smiths";
@@ -111,7 +111,7 @@ namespace BradeRio
                     return "Miroxi";
                 case DeviceType.OXI_SMITHS:
                     return "Miroxi Smiths";
-                case DeviceType.OXI_LINDE:
+                case DeviceType.OXI_DRARAVO:
                     return "Miroxi Linde";
                 case DeviceType.SPIRODOC:
                     return "Spirodoc";

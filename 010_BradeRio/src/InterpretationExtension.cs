@@ -1,6 +1,3 @@
-using BradeRio.Enums;
-using BradeRio.Enums.Interpretation;
-using BradeRio.Helper;
 
 namespace BradeRio
 {

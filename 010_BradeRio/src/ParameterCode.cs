@@ -94,6 +94,9 @@ public enum ParameterCode
     [Description("TV")]
     TV = 28,
 
+    [Description("VTOT")]
+    VTOT = 29,
+
     [Description("RR")]
     RR = 30,
 
@@ -292,6 +295,9 @@ public enum ParameterCode
     [Description("FEV6/FVC")]
     FEV6FVC = 93,
 
+    [Description("FEV6/VC")]
+    FEV6VC = 94,
+
     [Description("IT")]
     IT = 95,
 
@@ -324,6 +330,9 @@ public enum ParameterCode
 
     [Description("RFEV")]
     RFEV = 105,
+
+    [Description("RSI")]
+    RSI = 106,
 
     [Description("VE")]
     VE = 107,
