@@ -2,8 +2,6 @@ namespace ELLERA
 {
     using System;
     using System.Runtime.InteropServices;
-    using CalroFen.Data;
-    using System.Windows.Forms;
     
     [ComVisible(true), Guid("B81554CB-F236-4B3A-B771-591E63CC4AF6"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface ICalroFenEvents

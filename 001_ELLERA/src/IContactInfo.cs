@@ -1,7 +1,6 @@
 namespace ELLERA
 {
     using System.Runtime.InteropServices;
-    using CalroFen.Data;
 
     [ComVisible(true)]
     public interface IContactInfo

@@ -2,7 +2,6 @@ namespace ELLERA
 {
     using System;
     using System.Runtime.InteropServices;
-    using CalroFen.Data;
 
     [ComVisible(true)]
     public interface ITest

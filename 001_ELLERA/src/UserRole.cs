@@ -1,5 +1,3 @@
-using System.Xml.Serialization;
-
 namespace ELLERA
 {
     [System.Runtime.InteropServices.ComVisible(true)]

@@ -14,7 +14,12 @@ namespace BradeRio
         Unknown = -1,
         ATS_2015 = 0,
         ATS_2019 = 1,
-        ATS_2021 = 2
+        ATS_2021 = 2,
+        // names the device parsers (SymeTro) use
+        Ats2020 = 20,
+        Ats1987 = 21,
+        StandardEur = 22,
+        StandardUsa = 23
     }
 
     public enum AutomaticInterpretationVersion
@@ -37,7 +42,9 @@ namespace BradeRio
 
         ProtocolVersion_16 = 0x10,
 
-        SpecialSpirobankIIProtocolVersion = 0xff
+        SpecialSpirobankIIProtocolVersion = 0xff,
+        // names the device parsers (SymeTro) use
+        Version1 = 1
     }
 
     public enum BorgScale
@@ -60,7 +67,11 @@ namespace BradeRio
     {
         NoSignificant,
         SignificantFev1Up,
-        SignificantFev1Down
+        SignificantFev1Down,
+        // names VeldaTia uses
+        Reversible = 10,
+        NonReversible = 11,
+        Nonevaluable = 12
     }
 
     public enum CalibrationMode
@@ -116,7 +127,23 @@ namespace BradeRio
         ReceiveConfiguration = 0x09,
         Calibration = 0x0A,
         FirmwareUpdate = 0x0B,
-        CalibrationWithPressureTemperatureHumidity = 0x0C
+        CalibrationWithPressureTemperatureHumidity = 0x0C,
+        // names the device parsers (SymeTro) use
+        Oximeter = 20,
+        Graphics = 21,
+        RealTimePlot = 22,
+        O3 = 23,
+        Co = 24,
+        Lungage = 25,
+        ForcedBtpsCorrection = 26,
+        ManualBtpsCorrection = 27,
+        Kco = 28,
+        Tlco = 29,
+        Nitrogen = 30,
+        PressureTemperatureHumidity = 31,
+        FVC = 32,
+        Spirometer = 33,
+        Synchrone = 34
     }
 
     public enum DeviceFamily
@@ -134,7 +161,17 @@ namespace BradeRio
         OXI = 0xB0,
         SPIRODOC = 0xC0,
         SPIROLAB_IV = 0xD0,
-        SPIRO_19 = 0xF0
+        SPIRO_19 = 0xF0,
+        // names the device parsers (SymeTro) use
+        Ats2016new = 256,
+        Ats1987 = 257,
+        ST_1costo = 258,
+        VALNEVIA = 259,
+        KFS = 260,
+        Consumer = 261,
+        TroncoDiBase = 262,
+        SpirobankII = 263,
+        EasyOne = 264
     }
 
     public enum DeviceType
@@ -226,7 +263,78 @@ namespace BradeRio
         SPIROBANK_II_19 = 0xF9,
         SPIROLAB_KOREA = 250,
         SPIROBANK_II_BLE_BRAZIL_19 = 251, 
-        SPIROBANK_II_UK_19 = 0xFF
+        SPIROBANK_II_UK_19 = 0xFF,
+        // names the device parsers (SymeTro) use
+        Spirobank = 4096,
+        SpirobankBt = 4097,
+        SpirodocBt = 4098,
+        SpirobankDesktop = 4099,
+        SpirodocWlPulse = 4100,
+        SpirodocUsb = 4101,
+        SpirodocWlMasterPulse = 4102,
+        SpirolabPlusUSB = 4103,
+        SpirolabPlusOxi = 4104,
+        SpirolabPlusCard = 4105,
+        SpirolabPlusUSBCard = 4106,
+        Spirobank2 = 4107,
+        Spirolab3Usb = 4108,
+        Spirolab3Wl = 4109,
+        Spirolab3Card = 4110,
+        Spirolab3Bt3009 = 4111,
+        Spirolab3Bt = 4112,
+        Spirolab3Wl3009 = 4113,
+        Spirolab3Oxi = 4114,
+        Spirolab3Pro = 4115,
+        Spirolab3Bt3011 = 4116,
+        Spirolab3Wl3011 = 4117,
+        Spirolab3Bt3013 = 4118,
+        Spirolab3Wl3013 = 4119,
+        MicroUSBModuleProtocol = 4120,
+        SpirodocMaster = 4121,
+        Spirodoc = 4122,
+        SpirodocMate = 4123,
+        Spidrolab = 4124,
+        Spider = 4125,
+        Spiroscout = 4126,
+        SpirodocBtPulse = 4127,
+        SpirodocUsbPulse = 4128,
+        SpirodocBtMasterPulse = 4129,
+        SpirolabUK = 4130,
+        Spirolab3UK = 4131,
+        USB = 4132,
+        NoDevice = 4133,
+        QRK = 4134,
+        SPIROLAB = 4135,
+        ATPD = 4136,
+        ATS = 4137,
+        SAFETYCHECK = 4138,
+        KFS_SPIROLAB = 4139,
+        KFS_SPIROBANK = 4140,
+        KFS_SPIROBANKGP = 4141,
+        OXIMETER = 4142,
+        QRK_OX = 4143,
+        SECU_TEST = 4144,
+        SPIROBANKGP = 4145,
+        BTHV = 4146,
+        SL = 4147,
+        Master = 4148,
+        SP = 4149,
+        SB = 4150,
+        EasyOne = 4151,
+        typeSpirolabPlus = 4152,
+        typeSpirolab = 4153,
+        typeSpirolabXS = 4154,
+        typePiccolo = 4155,
+        typePiccoloXS = 4156,
+        SpirobankII = 4157,
+        ONEFLOW = 4158,
+        MinispirLight = 4159,
+        MS50U = 4160,
+        MS40_ST = 4161,
+        Spida5 = 4162,
+        SpidaWeb = 4163,
+        EasyOneConnect = 4164,
+        BabyBody = 4165
     }
 
     public enum Endianness
@@ -234,7 +342,10 @@ namespace BradeRio
         LittleEndian,
         BigEndian,
         MixedEndian,
-        Unknown
+        Unknown,
+        // names the device parsers (SymeTro) use
+        Module4312 = 20,
+        LittleEndianSwapped = 21
     }
 
     public enum EthnicCode
@@ -263,7 +374,27 @@ namespace BradeRio
         Mexican,
         PuertoRican,
         SouthAmerican,
-        Otherormixed
+        Otherormixed,
+        // names the device parsers (SymeTro) use
+        MiddleEastern = 30,
+        LatinAmerican = 31,
+        MalagasyRepublic = 32,
+        Bangladesh = 33,
+        Indian = 34,
+        Hawaiian = 35,
+        // ATS ethnic groups the predicted-value corrections (TordaTix) use
+        CARIBBEAN = 40,
+        KOREAN = 41,
+        MENAS = 42,
+        OTHER_PACIFIC_ISLANDER_ORIGIN = 43,
+        OTHER_ASIAN_ORIGIN = 44,
+        US_MEXICAN = 45,
+        OTHER_HISPANIC = 46,
+        MULTIRACIAL = 47,
+        OTHER_EAST_INDIAN = 48,
+        INDIAN_PAKISTANI_BANGLADESHI = 49,
+        PERTO_RICAN = 50,
+        CENTRAL_MEXICO = 51
     }
 
     public enum FVCPhysiopatologicalCondition
@@ -324,7 +455,50 @@ namespace BradeRio
         ModerateLungFunctionImpairmentAndPossibleRestriction = 105, 
         SevereLungFunctionImpairmentAndPossibleRestriction = 106, 
         PossibleObstruction = 107, 
-        PossibleObstructionAndPossibleRestriction = 108
+        PossibleObstructionAndPossibleRestriction = 108,
+        // names VeldaTia uses
+        AirwayObstructionMildGradeNonevaluableBronchodilatation = 200,
+        AirwayObstructionMildToSevereGrade = 201,
+        AirwayObstructionMildToSevereGradeNegativeBronchodilatation = 202,
+        AirwayObstructionMildToSevereGradeNoBronchodilatation = 203,
+        AirwayObstructionModerateGradeNonevaluableBronchodilatation = 204,
+        AirwayObstructionModerateToSevereGrade = 205,
+        AirwayObstructionModerateToSevereGradeNegativeBronchodilatation = 206,
+        AirwayObstructionModerateToSevereGradeNoBronchodilatation = 207,
+        AirwayObstructionSevereGradeNegativeBronchodilatation = 208,
+        AirwayObstructionSevereGradeNoBronchodilatation = 209,
+        AirwayObstructionSevereGradeNonevaluableBronchodilatation = 210,
+        AirwayObstructionSevereGradePostBd = 211,
+        AirwayObstructionVeryMildGradeNonevaluableBronchodilatation = 212,
+        AirwayObstructionVerySevereGradeNegativeBronchodilatation = 213,
+        AirwayObstructionVerySevereGradeNoBronchodilatation = 214,
+        AirwayObstructionVerySevereGradeNonevaluableBronchodilatation = 215,
+        AirwayObstructionVerySevereGradePostBd = 216,
+        EANTest2021 = 217,
+        EUTest2021 = 218,
+        FEV1LowerThan808012021 = 219,
+        FVCAndFEV1LowerThan808012021 = 220,
+        FVCLowerThan808012021 = 221,
+        MixedDisorder = 222,
+        MixedDisorderNoBronchodilatation = 223,
+        NonSpecificPattern2021 = 224,
+        NormalPattern2021 = 225,
+        NormalSpirometricBehavior = 226,
+        NormalSpirometricBehaviorNegativeBronchodilatation = 227,
+        NormalSpirometricBehaviorNoBronchodilatationDoidNotFulfillTestAcceptabilityCriteria = 228,
+        NotInterpretable2021 = 229,
+        PreTestUnclearTestNotAcceptableHigherStandardBronchoContractionGradeLessThanThreeMeetsMomentaryLimitation = 230,
+        PreTestUnclearTestNotAcceptableHigherStandardBronchoContractionGradeMoreThanThreeMeetsMomentaryLimitation = 231,
+        PreTestUnclearTestNotAcceptableHigherStandardNoBronchoDilatationMetDueToAcceptabilityCriteria = 232,
+        PresenceOfBronchoconstrictionViaSpirometryWithNormalBehavior = 233,
+        PresenceOfBronchoconstrictionViaSpirometrywithAirwaysObstructionObstructionMildToSevereGrade = 234,
+        PresenceOfBronchoconstrictionViaSpirometrywithAirwaysObstructionObstructionModerateToSevereGrade = 235,
+        PresenceOfBronchoconstrictionViaSpirometrywithAirwaysObstructionObstructionSevereInDegree = 236,
+        PresenceOfBronchoconstrictionViaSpirometrywithAirwaysObstructionObstructionVerySevereDegree = 237,
+        SPUTest2021 = 238,
+        TestNotAcceptableUnclearConditionsPreAndPostTestDespiteMultipleHigherStandard = 239,
+        UnclearTestNotAcceptableAcceptabilityCriteriaNotMet = 240,
+        UnclearTestNotAcceptableRepeatabilityOfFev1ControlNotMet = 241
     }
 
     public enum FlowDirection
@@ -345,6 +519,9 @@ namespace BradeRio
         ForcedExpirationNotProlongedEnough,
         ForcedExpirationWithMultipleBreaths,
         UnacceptableRepeatabilityOfTheSpirometryTests,
+        // names VeldaTia uses
+        VariableEffortOverTime = 20,
+        PefDifferenceFromBestValueGreaterThan67ms = 21
     }
 
     public enum GenderCode
@@ -386,7 +563,27 @@ namespace BradeRio
         ModerateLungFunctionImpairmentAndPossibleRestriction = 105, 
         SevereLungFunctionImpairmentAndPossibleRestriction = 106, 
         PossibleObstruction = 107, 
-        PossibleObstructionAndPossibleRestriction = 108
+        PossibleObstructionAndPossibleRestriction = 108,
+        // names VeldaTia uses
+        EANTest2021 = 200,
+        EUTest2021 = 201,
+        MixedPattern2021 = 202,
+        NonSpecificPattern2021 = 203,
+        Normal2021 = 204,
+        NotInterpretable2021 = 205,
+        ObstructivePattern2021 = 206,
+        PostMixedDefectMildToSevere = 207,
+        PostMixedDefectModerateToSevere = 208,
+        PostMixedDefectSevere = 209,
+        PostMixedDefectVeryMild = 210,
+        PostMixedDefectVerySevere = 211,
+        PostNormal = 212,
+        PostObstructionMildToSevere = 213,
+        PostObstructionModerateToSevere = 214,
+        PostObstructionSevere = 215,
+        PostObstructionVerySevere = 216,
+        RestrictivePattern2021 = 217,
+        SPUTest2021 = 218
     }
 
     public enum InterpretationTrafficLight

@@ -12,6 +12,11 @@ namespace BradeRio
         {
         }
 
+        public ParameterSpiro(ParameterCode code)
+        {
+            Code = code;
+        }
+
         public ParameterSpiro(ParameterCode code, double valueInStandardMeasureUnit) : base(code, valueInStandardMeasureUnit)
         {
         }
@@ -29,10 +34,15 @@ namespace BradeRio
         public double zScoreValue { get; set; }
 
         /// <summary>
-        /// measured value as percent of the predicted value
+        /// z-score formula of the measured value MD (NCalc expression), when the standard gives one
         /// </summary>
-        public double MeasuredValuePercPred => PredictedValue == 0 || double.IsNaN(PredictedValue)
-            ? double.NaN
+        public string zScoreFormula { get; set; }
+
+        /// <summary>
+        /// measured value as percent of the predicted value (0 when there is no predicted value)
+        /// </summary>
+        public double MeasuredValuePercPred => PredictedValue == 0
+            ? 0
             : MeasuredValue / PredictedValue * 100;
     }
 }

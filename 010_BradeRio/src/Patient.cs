@@ -14,7 +14,7 @@ public class Patient : BaseInteroperableModel
     {
     }
 
-    public Patient(DateTime dateOfBirth, GenderCode gender, double height, double weight, EthnicCode ethnicity, string firstName, string lastName)
+    public Patient(DateTime dateOfBirth, GenderCode gender, double height, double weight, EthnicCode ethnicity, string firstName = null, string lastName = null)
     {
         DateOfBirth = dateOfBirth;
         Gender = gender;

@@ -6,7 +6,7 @@ namespace BradeRio
     {
         public static int GetSmokePackPerYears(int cigarettesPerDay, DateTime startingSmokeDate)
         {
-            return (int)Math.Round((cigarettesPerDay / 20.0) * (DateTime.Now - startingSmokeDate).TotalDays);
+            return (int)Math.Round((cigarettesPerDay / 20.0) * (DateTime.Now - startingSmokeDate).TotalDays / 365.25);
         }
     }
 }

@@ -12,5 +12,7 @@ public enum PhaseType {
 
     FakeUsedToUpgradePurpose = 10,
 
-    Custom = 11
+    Custom = 11,
+    // names the device parsers (SymeTro) use
+    Warm = 20
 }

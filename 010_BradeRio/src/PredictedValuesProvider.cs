@@ -36,5 +36,20 @@ public enum PredictedValuesProvider // BradeRio.dll
     Prata_Brasil_Negros = 28,
     Brazil_Children_White_Jones = 29,
     Brazil_Children_Black_Jones = 30,
-    GLI_Race_Neutral = 31 // GLI-RaceNeutral         
+    GLI_Race_Neutral = 31, // GLI-RaceNeutral
+    // names the device parsers (SymeTro) use
+    PredictedQANTMBH = 32,
+    PredictedECSC2005 = 33,
+    PredictedNH061 = 34,
+    PredictedQuanjer1983ECCS61 = 35,
+    PredictedNH062 = 36,
+    PredictedESP68 = 37,
+    PredictedEnglish1991 = 38,
+    PredictedNH061ER4 = 39,
+    PredictedOliviera2019ERS2019 = 40,
+    PredictedOST2ERS2001 = 41,
+    PredictedOlder22ERS2001 = 42,
+    PredictedArcoER5 = 43,
+    PredictedOST2ERS2001BR = 44,
+    PredictedQuanjer2012ERS2019 = 45
 }

@@ -15,17 +15,17 @@ public abstract class Session : BaseInteroperableModel
 
     protected Session()
     {
-    }
-
-    protected Session(Patient patient, DateTime date)
-    {
-        Patient = patient;
-        PatientId = patient?.Id ?? 0;
-        DateAndTime = date;
         SessionType = this is SessionOxi ? SessionType.Oximetry : SessionType.Spirometry;
     }
 
-    public int PatientId { get; set; }
+    protected Session(Patient patient, DateTime date) : this()
+    {
+        Patient = patient;
+        PatientId = patient?.Id;
+        DateAndTime = date;
+    }
+
+    public int? PatientId { get; set; }
     public virtual Patient Patient { get; set; }
 
     public int? PatientDetailsId { get; set; }

@@ -8,4 +8,8 @@ public enum TestType
     Oximetry = 5,
     Calibration = 6,
     Undefined = 255,
+    // names the device parsers (SymeTro) use
+    SixMinuteWalk = 7,
+    LastInvalid = 8,
+    Dms = 9
 }

@@ -11,5 +11,11 @@ public enum TrialSubTypeCode
     Oxi6MWT = 4,
     OxiExercise = 5,
     OxiHolter = 6,
-    OxiSpot = 7
+    OxiSpot = 7,
+    // names the device parsers (SymeTro) use
+    FULLTEST = 20,
+    REST = 21,
+    DESAT = 22,
+    HYPO = 23,
+    APNEA = 24
 }

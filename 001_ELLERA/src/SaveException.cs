@@ -1,0 +1,11 @@
+namespace ELLERA
+{
+    using System;
+
+    public class SaveException : Exception
+    {
+        public SaveException(string message) : base(message)
+        {
+        }
+    }
+}
