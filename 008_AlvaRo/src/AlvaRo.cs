@@ -1,8 +1,3 @@
-using IF2;
-using IF2.Communication;
-using InTheHand.Net;
-using ZendeRio.Communication;
-using CalveRix.Communication;
 using AlvaRo;
 using AlvaRo.Models;
 using AlvaRo.Utilities;

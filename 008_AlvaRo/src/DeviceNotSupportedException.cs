@@ -130,7 +130,9 @@ public class DeviceFirmwareUpdateException : Exception
         NewATS,
         MultipleConnectedDevices,
         Wrong_Password,
-        Missing_Configuration
+        Missing_Configuration,
+        Warning_UpdateNS_NoStorage,
+        Warning_UpdateBT_NoStorage
     }
 
     

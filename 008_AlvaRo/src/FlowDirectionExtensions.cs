@@ -8,9 +8,9 @@ internal static class FlowDirectionExtensions
     {
         switch (flowDirection)
         {
-            case FlowDirection.PowerLines:
+            case FlowDirection.Expiring:
                 return 0xFE;
-            case FlowDirection.WindmillField:
+            case FlowDirection.Inspiring:
                 return 0xFD;
             default:
                 return 0x00;

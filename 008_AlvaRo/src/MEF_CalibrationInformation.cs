@@ -133,9 +133,9 @@ namespace AlvaRo
         {
             switch (flowDirection)
             {
-                case FlowDirection.Exp:
+                case FlowDirection.Expiring:
                     return ExpError;
-                case FlowDirection.Insp:
+                case FlowDirection.Inspiring:
                     return InspError;
                 default:
                     return 0;
@@ -146,9 +146,9 @@ namespace AlvaRo
         {
             switch (flowDirection)
             {
-                case FlowDirection.Exp:
+                case FlowDirection.Expiring:
                     return ExpErrorPerc;
-                case FlowDirection.Insp:
+                case FlowDirection.Inspiring:
                     return InspErrorPerc;
                 default:
                     return 0;

@@ -611,7 +611,7 @@ namespace BradeRio
 
             return curvePointList;
         }
-        public static List<CurvePointSpiro> TransformCurveToCurveSpiro(List<CurvePoint> curve)
+        public static List<CurvePointSpiro> TransformCurveToCurveSpiro(this List<CurvePoint> curve)
         {
             List<CurvePointSpiro> tempCurvePoints = new List<CurvePointSpiro>();
             foreach (var point in curve)

@@ -334,7 +334,9 @@ namespace BradeRio
         Spida5 = 4162,
         SpidaWeb = 4163,
         EasyOneConnect = 4164,
-        BabyBody = 4165
+        BabyBody = 4165,
+        // named by the firmware update (AlvaRo)
+        SPIROLAB_BETA = 4166
     }
 
     public enum Endianness
@@ -662,6 +664,7 @@ namespace BradeRio
         ImportedFromOtherSoftware,
         ImportedFromEMR,
         Imported_From_ValneviaSpiroDatabase,
+        FILE,
     }
 
     public enum OxygenPhaseType

@@ -41,6 +41,13 @@ public class SessionSpiro : Session
                !spiroTrials.Any(t => t.PrePostTrial == PrePostTrialCode.BRCH);
     }
 
+    public bool IsPost()
+    {
+        var spiroTrials = GetEnabledAndUndeletedTrials();
+        return spiroTrials.Any(t => t.PrePostTrial == PrePostTrialCode.Post) &&
+               !spiroTrials.Any(t => t.PrePostTrial == PrePostTrialCode.BRCH);
+    }
+
     public bool IsBronchoChall(TrialTypeCode trialType)
     {
         return GetEnabledAndUndeletedTrials(trialType).Any(t => t.PrePostTrial == PrePostTrialCode.BRCH);

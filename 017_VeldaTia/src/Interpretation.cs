@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using BradeRio;
 using VeldaTia.Spirometry;
 using VeldaTia.Oximetry;
-using TordaTix;
 
 namespace VeldaTia
 {
@@ -94,7 +93,7 @@ namespace VeldaTia
                 {
                     oxiSession.CalculateSessionInterpretation();
 
-                    foreach (Trial t in session.Trials.FindAll(t => t.TrialType == TrialTypeCode.OXI_SPO_COMPRESSED_CURVES))
+                    foreach (Trial t in session.Trials.FindAll(t => t.TrialType == TrialTypeCode.Oximetry))
                     {
                         _ = ((TrialOxi)t).ParametersCompressed;
                     }
@@ -168,9 +167,9 @@ namespace VeldaTia
             
             switch(trialTypeCode)
             {
-                case TrialTypeCode.SPIRO_FVC_BEST: FvcPost = FvcPre = null; break;
-                case TrialTypeCode.SPIRO_VC_BEST: VcPost = VcPre = null; break;
-                case TrialTypeCode.SPIRO_MVV_BEST: MvvPost = MvvPre = null; break;
+                case TrialTypeCode.FVC: FvcPost = FvcPre = null; break;
+                case TrialTypeCode.VC: VcPost = VcPre = null; break;
+                case TrialTypeCode.MVV: MvvPost = MvvPre = null; break;
             }
         }
 
@@ -196,15 +195,15 @@ namespace VeldaTia
 
             switch(dependentTrialTypeCode)
             {
-                case TrialTypeCode.SPIRO_FVC_BEST:
+                case TrialTypeCode.FVC:
                     FvcPre  = dependentPreTrial;
                     FvcPost = dependentPostTrial;
                     break;
-                case TrialTypeCode.SPIRO_VC_BEST: 
+                case TrialTypeCode.VC: 
                     VcPre   = dependentPreTrial;
                     VcPost  = dependentPostTrial;
                     break;
-                case TrialTypeCode.SPIRO_MVV_BEST: 
+                case TrialTypeCode.MVV: 
                     MvvPre  = dependentPreTrial;
                     MvvPost = dependentPostTrial;
                     break;
@@ -217,27 +216,27 @@ namespace VeldaTia
             {
                 throw new ArgumentException("Passed trial cannot be null.", nameof(forcedBestTrial));
             }
-            if (forcedBestTrial.TrialType == TrialTypeCode.SPIRO_FVC_BEST && forcedBestTrial.PrePostTrial == PrePostTrialCode.PreTrial)
+            if (forcedBestTrial.TrialType == TrialTypeCode.FVC && forcedBestTrial.PrePostTrial == PrePostTrialCode.Pre)
             {
                 FvcPre = forcedBestTrial;
             }
-            if (forcedBestTrial.TrialType == TrialTypeCode.SPIRO_FVC_BEST && forcedBestTrial.PrePostTrial == PrePostTrialCode.PostTrial)
+            if (forcedBestTrial.TrialType == TrialTypeCode.FVC && forcedBestTrial.PrePostTrial == PrePostTrialCode.Post)
             {
                 FvcPost = forcedBestTrial;
             }
-            if (forcedBestTrial.TrialType == TrialTypeCode.SPIRO_VC_BEST && forcedBestTrial.PrePostTrial == PrePostTrialCode.PreTrial)
+            if (forcedBestTrial.TrialType == TrialTypeCode.VC && forcedBestTrial.PrePostTrial == PrePostTrialCode.Pre)
             {
                 VcPre = forcedBestTrial;
             }
-            if (forcedBestTrial.TrialType == TrialTypeCode.SPIRO_VC_BEST && forcedBestTrial.PrePostTrial == PrePostTrialCode.PostTrial)
+            if (forcedBestTrial.TrialType == TrialTypeCode.VC && forcedBestTrial.PrePostTrial == PrePostTrialCode.Post)
             {
                 VcPost = forcedBestTrial;
             }
-            if (forcedBestTrial.TrialType == TrialTypeCode.SPIRO_MVV_BEST && forcedBestTrial.PrePostTrial == PrePostTrialCode.PreTrial)
+            if (forcedBestTrial.TrialType == TrialTypeCode.MVV && forcedBestTrial.PrePostTrial == PrePostTrialCode.Pre)
             {
                 MvvPre = forcedBestTrial;
             }
-            if (forcedBestTrial.TrialType == TrialTypeCode.SPIRO_MVV_BEST && forcedBestTrial.PrePostTrial == PrePostTrialCode.PostTrial)
+            if (forcedBestTrial.TrialType == TrialTypeCode.MVV && forcedBestTrial.PrePostTrial == PrePostTrialCode.Post)
             {
                 MvvPost = forcedBestTrial;
             }
@@ -259,27 +258,27 @@ namespace VeldaTia
                         $"{nameof(dependentTrialTypeCode)}, {nameof(prePostTrialCode)}");
                 }
             }
-            if (dependentTrialTypeCode == TrialTypeCode.SPIRO_FVC_BEST && prePostTrialCode == PrePostTrialCode.PreTrial)
+            if (dependentTrialTypeCode == TrialTypeCode.FVC && prePostTrialCode == PrePostTrialCode.Pre)
             {
                 FvcPre = dependentForcedTrial;
             }
-            if (dependentTrialTypeCode == TrialTypeCode.SPIRO_FVC_BEST && prePostTrialCode == PrePostTrialCode.PostTrial)
+            if (dependentTrialTypeCode == TrialTypeCode.FVC && prePostTrialCode == PrePostTrialCode.Post)
             {
                 FvcPost = dependentForcedTrial;
             }
-            if (dependentTrialTypeCode == TrialTypeCode.SPIRO_VC_BEST && prePostTrialCode == PrePostTrialCode.PreTrial)
+            if (dependentTrialTypeCode == TrialTypeCode.VC && prePostTrialCode == PrePostTrialCode.Pre)
             {
                 VcPre = dependentForcedTrial;
             }
-            if (dependentTrialTypeCode == TrialTypeCode.SPIRO_VC_BEST && prePostTrialCode == PrePostTrialCode.PostTrial)
+            if (dependentTrialTypeCode == TrialTypeCode.VC && prePostTrialCode == PrePostTrialCode.Post)
             {
                 VcPost = dependentForcedTrial;
             }
-            if (dependentTrialTypeCode == TrialTypeCode.SPIRO_MVV_BEST && prePostTrialCode == PrePostTrialCode.PreTrial)
+            if (dependentTrialTypeCode == TrialTypeCode.MVV && prePostTrialCode == PrePostTrialCode.Pre)
             {
                 MvvPre = dependentForcedTrial;
             }
-            if (dependentTrialTypeCode == TrialTypeCode.SPIRO_MVV_BEST && prePostTrialCode == PrePostTrialCode.PostTrial)
+            if (dependentTrialTypeCode == TrialTypeCode.MVV && prePostTrialCode == PrePostTrialCode.Post)
             {
                 MvvPost = dependentForcedTrial;
             }
@@ -294,12 +293,12 @@ namespace VeldaTia
         private void GetForcedBestTrialConfiguration(TrialSpiro fvcPre, TrialSpiro fvcPost, TrialSpiro vcPre, 
             TrialSpiro vcPost, TrialSpiro mvvPre, TrialSpiro mvvPost)
         {
-            FvcPre  = GetBestTrialValue(fvcPre, PrePostTrialCode.PreTrial, TrialTypeCode.SPIRO_FVC_BEST, nameof(fvcPre));
-            FvcPost = GetBestTrialValue(fvcPost, PrePostTrialCode.PostTrial, TrialTypeCode.SPIRO_FVC_BEST, nameof(fvcPost));
-            VcPre   = GetBestTrialValue(vcPre, PrePostTrialCode.PreTrial, TrialTypeCode.SPIRO_VC_BEST, nameof(vcPre));
-            VcPost  = GetBestTrialValue(vcPost, PrePostTrialCode.PostTrial, TrialTypeCode.SPIRO_VC_BEST, nameof(vcPost));
-            MvvPre  = GetBestTrialValue(mvvPre, PrePostTrialCode.PreTrial, TrialTypeCode.SPIRO_MVV_BEST, nameof(mvvPre));
-            MvvPost = GetBestTrialValue(mvvPost, PrePostTrialCode.PostTrial, TrialTypeCode.SPIRO_MVV_BEST, nameof(mvvPost));
+            FvcPre  = GetBestTrialValue(fvcPre, PrePostTrialCode.Pre, TrialTypeCode.FVC, nameof(fvcPre));
+            FvcPost = GetBestTrialValue(fvcPost, PrePostTrialCode.Post, TrialTypeCode.FVC, nameof(fvcPost));
+            VcPre   = GetBestTrialValue(vcPre, PrePostTrialCode.Pre, TrialTypeCode.VC, nameof(vcPre));
+            VcPost  = GetBestTrialValue(vcPost, PrePostTrialCode.Post, TrialTypeCode.VC, nameof(vcPost));
+            MvvPre  = GetBestTrialValue(mvvPre, PrePostTrialCode.Pre, TrialTypeCode.MVV, nameof(mvvPre));
+            MvvPost = GetBestTrialValue(mvvPost, PrePostTrialCode.Post, TrialTypeCode.MVV, nameof(mvvPost));
         }
 
         internal bool IsFvcPreSet()

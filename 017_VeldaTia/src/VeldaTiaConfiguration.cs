@@ -4,7 +4,7 @@ namespace VeldaTia
 {
     public class VeldaTiaConfiguration
     {
-        public AtsStandard AtsStandard { get; set; } = AtsStandard.IPCS;
+        public AtsStandard AtsStandard { get; set; } = AtsStandard.ATS_2015;
 
         public VeldaTiaConfiguration(PredictedValuesProvider primaryPredictedProvider, 
         PredictedValuesProvider? secondaryPredictedProvider, 
@@ -31,13 +31,13 @@ namespace VeldaTia
         public bool OverrideSessionPredictedProviders { get; }
         public bool ShouldTakeHeightFromPatientDetails { get;}
 
-        public static VeldaTiaConfiguration GenerateDefault(PredictedValuesProvider primaryPredicted = PredictedValuesProvider.ECCS) =>
+        public static VeldaTiaConfiguration GenerateDefault(PredictedValuesProvider primaryPredicted = PredictedValuesProvider.ERS_ECCS) =>
             new VeldaTiaConfiguration(
                 primaryPredicted, 
                 null, 
-                QualityControlGradeVersion.ATS1994, 
-                AutomaticInterpretationVersion.Baylet, 
-                BestSelectionCriteria.FEV1, 
+                QualityControlGradeVersion.ATS_ERS_2005, 
+                AutomaticInterpretationVersion.ATS_ERS_2005, 
+                BestSelectionCriteria.AcceptableFirst, 
                 overrideSessionPredictedProviders: true,
                 true);
     }

@@ -817,7 +817,7 @@ namespace SymeTro
                 AddUnicodeArea(pat.Code, 32); AddUnicodeArea(pat.FirstName, 28); AddUnicodeArea(pat.LastName, 28);
                 area[currentIndex++] = (byte)pat.DateOfBirth.Day; area[currentIndex++] = (byte)pat.DateOfBirth.Month;
                 AddIntArea(pat.DateOfBirth.Year); AddIntArea((int)(pat.Height * 10)); AddIntArea((int)(pat.Weight * 10));
-                area[currentIndex++] = (byte)(pat.Gender == GenderCode.M ? 'M' : 'F'); area[currentIndex++] = (byte)pat.Ethnicity;
+                area[currentIndex++] = (byte)(pat.Gender == GenderCode.Male ? 'M' : 'F'); area[currentIndex++] = (byte)pat.Ethnicity;
                 area[currentIndex++] = (byte)configuration.PredictedValuesProvider;
                 currentIndex += 3;
             }
@@ -863,7 +863,7 @@ namespace SymeTro
                 currentIndex += 2;
                 currPatient.Weight = ParserUtils.GetIntFromBytes(area.Skip(currentIndex).Take(2).ToArray()) / 10.0;
                 currentIndex += 2;
-                currPatient.Gender = area[currentIndex] == 'M' ? GenderCode.M : GenderCode.F;
+                currPatient.Gender = area[currentIndex] == 'M' ? GenderCode.Male : GenderCode.Female;
                 currPatient.Ethnicity = (EthnicCode)area[++currentIndex];
                 currentIndex += 5;
                 retVal.Add(currPatient);

@@ -11,7 +11,7 @@ namespace SymeTro
         #region KFSBluetooth
         protected override CommunicationType CommunicationType
         {
-            get { return CommunicationType.BLE; }
+            get { return CommunicationType.BluetoothLowEnergy; }
         }
         private string _connectedDeviceName;
         private IDeviceFamily _currDevParser;
@@ -96,7 +96,7 @@ namespace SymeTro
                 result.FormerDeviceInspirationError = formerInspirationDeviceCorrection_perc;
                 result.ExpirationError = expirationCorrection_percent;
                 result.InspirationError = inspirationCorrection_percent;
-                result.SyringeVolume = (double)syringeVolume_cL / 100;
+                result.SyringeVolume = syringeVolume_cL / 100;
 
                 return result;
 
@@ -313,7 +313,7 @@ namespace SymeTro
                     {
                         capabilities.Add(DeviceCapability.Spirometer);
                         capabilities.Add(DeviceCapability.Synchrone);
-                        if (ParserUtils.IsInCurrentBleProtocol(currentProtocol, BleProtocolVersion.VERSION_1_3))
+                        if (ParserUtils.IsInCurrentBleProtocol(currentProtocol, BleProtocolVersion.ProtocolVersion_13))
                         {
                             capabilities.Add(DeviceCapability.Calibration);
                         }
@@ -383,7 +383,7 @@ namespace SymeTro
                 case DeviceType.KFS_SPIROBANK:
                 case DeviceType.KFS_SPIROBANKGP:
 
-                    return new ValneviaSpirodocFamily(currDevice, CommunicationType.BLE);
+                    return new ValneviaSpirodocFamily(currDevice, CommunicationType.BluetoothLowEnergy);
                 default:
                     return null;
             }

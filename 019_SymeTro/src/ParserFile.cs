@@ -22,7 +22,7 @@ namespace SymeTro
 
         protected override CommunicationType CommunicationType
         {
-            get { return CommunicationType.FILE; }
+            get { return CommunicationType.FromFile; }
         }
 
         public static byte[] GetRawArchiveFromValneviaXFile(byte[] fileContent)

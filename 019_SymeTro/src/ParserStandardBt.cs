@@ -7,7 +7,7 @@ namespace SymeTro
     {
         protected override CommunicationType CommunicationType
         {
-            get { return CommunicationType.BT; }
+            get { return CommunicationType.ClassicBluetooth; }
         }
 
         public ParserStandardBt(DeviceInfo deviceInfo) : base(deviceInfo)

@@ -63,7 +63,7 @@ namespace SymeTro
         internal static bool IsInCurrentBleProtocol(byte currentBleProtocolVersion, BradeRio.BleProtocolVersion referenceBlePV)
         {
             BleProtocolVersion v = (BleProtocolVersion)currentBleProtocolVersion;
-            return ((v >= referenceBlePV) && (v < BleProtocolVersion.v255_notSupported));
+            return ((v >= referenceBlePV) && (v < BleProtocolVersion.SpecialSpirobankIIProtocolVersion));
         }
 
         /// <summary>
@@ -226,7 +226,7 @@ namespace SymeTro
         /// <param name="value"></param>
         /// <param name="arraySize"></param>
         /// <returns></returns>
-        public static byte[] GetBytesForSize(int value, int arraySize)
+        public static byte[] GetBytesForSize(this int value, int arraySize)
         {
             byte[] bytes = BitConverter.GetBytes(value);
 
@@ -656,7 +656,7 @@ namespace SymeTro
                             return PredictedValuesProvider.PredictedOliviera2019ERS2019;
 
                         default:
-                            return PredictedValuesProvider.None;
+                            return PredictedValuesProvider.UNKNOWN;
                     }
                 case DeviceType.SP:
                 case DeviceType.SB:
@@ -693,10 +693,10 @@ namespace SymeTro
                             return PredictedValuesProvider.PredictedQuanjer2012ERS2019;
 
                         default:
-                            return PredictedValuesProvider.None;
+                            return PredictedValuesProvider.UNKNOWN;
                     }
                 default:
-                    return PredictedValuesProvider.None;
+                    return PredictedValuesProvider.UNKNOWN;
             }
         }
         #region Last Calibrated Date

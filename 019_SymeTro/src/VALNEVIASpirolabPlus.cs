@@ -37,7 +37,7 @@ namespace SymeTro
 			currProtocol.RecordType = currProtocol.GetRecordType(currProtocol.GetIntValue(Archive[currProtocol.INFOREC.offset], Archive[currProtocol.INFOREC.offset + 1], currEndianess), ThisDevice.Family,
 				ThisDevice.TypeId);
 
-			if (currProtocol.RecordType == BradeRio.RecordType.MainRecord)
+			if (currProtocol.RecordType == RecordType.MainRecord)
 			{
 				localoffset += 2; //skip the size in bytes of field ARCHIVIO
 
@@ -185,7 +185,7 @@ namespace SymeTro
 				// Calibration hour
 				currProtocol.CalibrationTagHour = ParserUtils.CreateProtocolItem(ref localoffset, 2);
 			}
-			else if (currProtocol.RecordType == BradeRio.RecordType.SubRecord)
+			else if (currProtocol.RecordType == RecordType.SubRecord)
 			{
 				currProtocol.FARMACO = ParserUtils.CreateProtocolItem(ref localoffset, 2);
 				currProtocol.TIMEPOST = ParserUtils.CreateProtocolItem(ref localoffset, 2);
@@ -200,7 +200,7 @@ namespace SymeTro
 
 			if (currProtocol.isSpirometryRecord(currProtocol.GetIntValue(Archive[currProtocol.FLTEST.offset], Archive[currProtocol.FLTEST.offset + 1], currEndianess), currProtocol))
 			{
-				currProtocol.RecordTestType = BradeRio.RecordTestType.Spirometry;
+				currProtocol.RecordTestType = RecordTestType.Spirometry;
 				// spirometry parameters array (Value bytes)
 				currProtocol.PAR_FVC = new ProtocolItem(localoffset, 102);
 				currProtocol.PAR_VC = new ProtocolItem(localoffset + 102, 30);
@@ -278,7 +278,7 @@ namespace SymeTro
 			currProtocol.MIN_TEST.Value = currProtocol.GetIntValue(currArchive, currProtocol.MIN_TEST.offset, currProtocol.MIN_TEST.Lenght, currEndianess);
 			currProtocol.SEC_TEST.Value = currProtocol.GetIntValue(currArchive, currProtocol.SEC_TEST.offset, currProtocol.SEC_TEST.Lenght, currEndianess);
 
-			if (currProtocol.RecordType == BradeRio.RecordType.MainRecord)
+			if (currProtocol.RecordType == RecordType.MainRecord)
 			{
 				// patient's etnic origin
 				currProtocol.ETNIC_VAL.Value = currProtocol.GetIntValue(currArchive, currProtocol.ETNIC_VAL.offset, currProtocol.ETNIC_VAL.Lenght, currEndianess);
@@ -479,7 +479,7 @@ namespace SymeTro
 					currProtocol.PAR_OXI.offset,
 					currProtocol.PAR_OXI.Lenght,
 					currEndianess,
-					TrialTypeCode.OXI);
+					TrialTypeCode.Oximetry);
 
 				if (currProtocol.CURVE_OSS.Lenght > 0)
 				{
@@ -611,11 +611,11 @@ namespace SymeTro
 						case 3:
 							return ParameterCode.FEV1;
 						case 4:
-							return ParameterCode.FEV1ViVc;
+							return ParameterCode.FEV1VC;
 						case 5:
 							return ParameterCode.PEF;
 						case 6:
-							return ParameterCode.TEMPOPEF;
+							return ParameterCode.PEFTIME;
 						case 7:
 							return ParameterCode.FEF2575;
 						case 8:
@@ -739,7 +739,7 @@ namespace SymeTro
 							return ParameterCode.UNKNOWN;
 					}
 				case BradeRio.TrialTypeCode.MVV:
-				case BradeRio.TrialTypeCode.OXI:
+				case BradeRio.TrialTypeCode.Oximetry:
 					return base.GetParameterCode(Ttype, PositionInArray, ref ParameterLength);
 				default:
 					return ParameterCode.UNKNOWN;

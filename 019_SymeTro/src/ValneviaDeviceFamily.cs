@@ -22,24 +22,24 @@ namespace SymeTro
         {
             Protocol currProtocol = null;
             if (CommunicationType == CommunicationType.USB ||
-                CommunicationType == CommunicationType.ClassicBLUETOOTH)
+                CommunicationType == CommunicationType.ClassicBluetooth)
             {
                 currProtocol = GetProtocol(realTimeTestResult, testType);
             }
 
-            if (CommunicationType == CommunicationType.BLUETOOTH_LOW_ENERGY)
+            if (CommunicationType == CommunicationType.BluetoothLowEnergy)
             {
                 currProtocol = GetProtocol(realTimeTestResult, testType, realTimeCurvePoints);
             }
 
-            int version = currProtocol.Version;
+            byte version = currProtocol.Version;
             int structureVersion = currProtocol.StructureVersion;
 
             var testSpiro = new TrialSpiro()
             {
                 DateAndTime = DateTime.Now,
                 Device = ThisDevice,
-                TrialType = testType,
+                TrialType = (TrialTypeCode)testType,
             };
 
             if (currProtocol.temperature != null) testSpiro.TempCelsius = currProtocol.temperature.Value;
@@ -55,8 +55,8 @@ namespace SymeTro
                     var flow = currProtocol.ampli_FLUSSO_A.Value / elongationFactor;
 
                     double divisorBase = 253;
-                    if ((byte)(ThisDevice.Family) == 192 || ThisDevice.TypeId == 213 || ThisDevice.TypeId == 197 || ThisDevice.TypeId == 200 ||
-                        ((byte)(ThisDevice.Family) == 240 && ThisDevice.TypeId != 241 && ThisDevice.TypeId != 246 && ThisDevice.TypeId != 247 && ThisDevice.TypeId != 242 && ThisDevice.TypeId != 250))
+                    if ((byte)(ThisDevice.Family) == 192 || (int)ThisDevice.TypeId == 213 || (int)ThisDevice.TypeId == 197 || (int)ThisDevice.TypeId == 200 ||
+                        ((byte)(ThisDevice.Family) == 240 && (int)ThisDevice.TypeId != 241 && (int)ThisDevice.TypeId != 246 && (int)ThisDevice.TypeId != 247 && (int)ThisDevice.TypeId != 242 && (int)ThisDevice.TypeId != 250))
                         divisorBase = 253;
                     else
                         divisorBase = 100;
@@ -79,7 +79,7 @@ namespace SymeTro
                     }
                     break;
 
-                case TrialTypeCode.SVC:
+                case TrialTypeCode.VC:
                     testSpiro.ParametersCompressed = currProtocol.PAR_VC.BinaryStream;
                     testSpiro.CurvePointsCompressed = ParserUtils.GetVcCompressedCurvePoints(version, realTimeCurvePoints, 1, false);
                     break;
@@ -96,7 +96,7 @@ namespace SymeTro
 
         public virtual Calibration ParseCalibration(byte[] realTimeTestResult, byte[] realTimeCurvePoints, Dictionary<CalibrationRange, double[]> rangeTresholds)
         {
-            Protocol currProtocol = GetProtocol(realTimeTestResult, TestType.CALIBRATION);
+            Protocol currProtocol = GetProtocol(realTimeTestResult, TestType.Calibration);
 
             int elongationFactor = 100;
             byte[] byteDivisor = new byte[2];
@@ -119,15 +119,15 @@ namespace SymeTro
 
                 switch(treshold.Key)
                 {
-                    case CalibrationRange.SLOW:
+                    case CalibrationRange.Slow:
                         calibration.SlowPif_Ls = Math.Abs(valueRangeCurvePoints.Where(flow => flow < 0).Average());
                         calibration.SlowPef_Ls = valueRangeCurvePoints.Where(flow => flow > 0).Average();
                         break;
-                    case CalibrationRange.MEDIUM:
+                    case CalibrationRange.Medium:
                         calibration.MediumPif_Ls = Math.Abs(valueRangeCurvePoints.Where(flow => flow < 0).Average());
                         calibration.MediumPef_Ls = valueRangeCurvePoints.Where(flow => flow > 0).Average();
                         break;
-                    case CalibrationRange.FAST:
+                    case CalibrationRange.Fast:
                         calibration.FastPif_Ls = Math.Abs(valueRangeCurvePoints.Where(flow => flow < 0).Average());
                         calibration.FastPef_Ls = valueRangeCurvePoints.Where(flow => flow > 0).Average();
                         break;
@@ -148,7 +148,7 @@ namespace SymeTro
             Protocol currProtocol = new Protocol(ThisDevice.Protocol);
             List<byte> data = new List<byte>();
 
-            if (CommunicationType == CommunicationType.BLUETOOTH_LOW_ENERGY)
+            if (CommunicationType == CommunicationType.BluetoothLowEnergy)
             {
                 data.AddRange(realTimeTestResult);
                 currProtocol.StructureVersion = ThisDevice.Protocol;
@@ -160,7 +160,7 @@ namespace SymeTro
                     case 0:
                         data.AddRange(realTimeTestResult);
                         currProtocol.StructureID = 2;
-                        if (ThisDevice.TypeId == 197 || ThisDevice.TypeId == 200)
+                        if ((int)ThisDevice.TypeId == 197 || (int)ThisDevice.TypeId == 200)
                             currProtocol.StructureVersion = 2;
                         else
                             currProtocol.StructureVersion = 1;
@@ -186,11 +186,11 @@ namespace SymeTro
                     GetUsbAreaLastStructure(currProtocol, realTimeTestBuffer, ThisDevice.Endianness);
                     GetUsbAreaLastValues(realTimeTestBuffer, currProtocol, ThisDevice.Endianness);
                     break;
-                case CommunicationType.ClassicBLUETOOTH:
+                case CommunicationType.ClassicBluetooth:
                     GetClassicBtAreaLastStructure(currProtocol, realTimeTestBuffer, ThisDevice.Endianness);
                     GetClassicBtLastValues(realTimeTestBuffer, currProtocol, ThisDevice.Endianness);
                     break;
-                case CommunicationType.BLUETOOTH_LOW_ENERGY:
+                case CommunicationType.BluetoothLowEnergy:
                     GetBleAreaLastStructure(currProtocol, testType);
                     GetBleAreaLastValues(realTimeTestResult, curvePoint, currProtocol, ThisDevice.Endianness, testType);
 
@@ -213,8 +213,8 @@ namespace SymeTro
         internal abstract void GetUsbAreaLastStructure(Protocol currProtocol, byte[] archive, Endianness currEndianess);
         internal abstract void GetUsbAreaLastValues(byte[] buffer, Protocol currProtocol, Endianness currEndianess);
 
-        internal abstract void GetClassicBtAreaLastStructure(Protocol currProtocol, byte[] archive, Endianness currEndianess);
-        internal abstract void GetClassicBtLastValues(byte[] buffer, Protocol currProtocol, Endianness currEndianess);
+        internal virtual void GetClassicBtAreaLastStructure(Protocol currProtocol, byte[] archive, Endianness currEndianess) => GetUsbAreaLastStructure(currProtocol, archive, currEndianess);
+        internal virtual void GetClassicBtLastValues(byte[] buffer, Protocol currProtocol, Endianness currEndianess) => GetUsbAreaLastValues(buffer, currProtocol, currEndianess);
 
         internal virtual void GetBleAreaLastStructure(Protocol currProtocol, TestType testType) { }
         internal virtual void GetBleAreaLastValues(byte[] bufferInfo, byte[] bufferPoints, Protocol currProtocol, Endianness currEndianess, TestType testType) { }

@@ -276,7 +276,7 @@ namespace SymeTro
             if (currProtocol.RecordTestType == RecordTestType.Spirometry)
             {
                 currProtocol.PAR_FVC.BinaryStream = GetFormattedParameterArray(1, currArchive, currProtocol.PAR_FVC.offset, currProtocol.PAR_FVC.Lenght, currEndianess, TrialTypeCode.FVC);
-                currProtocol.PAR_VC.BinaryStream = GetFormattedParameterArray(1, currArchive, currProtocol.PAR_VC.offset, currProtocol.PAR_VC.Lenght, currEndianess, TrialTypeCode.SVC);
+                currProtocol.PAR_VC.BinaryStream = GetFormattedParameterArray(1, currArchive, currProtocol.PAR_VC.offset, currProtocol.PAR_VC.Lenght, currEndianess, TrialTypeCode.VC);
                 currProtocol.PAR_MVV.BinaryStream = GetFormattedParameterArray(1, currArchive, currProtocol.PAR_MVV.offset, currProtocol.PAR_MVV.Lenght, currEndianess, TrialTypeCode.MVV);
 
                 currProtocol.FVC.Value = currProtocol.GetIntValue(currArchive, currProtocol.FVC.offset, currProtocol.FVC.Lenght, currEndianess);
@@ -367,7 +367,7 @@ namespace SymeTro
         {
             switch (testType)
             {
-                case TestType.Spirometry:
+                case TestType.FVC:
                                        
                     // In theory we shouldn't correct the record length no more, but this will be
                     // performed in the last fw 5.18 update.
@@ -425,7 +425,7 @@ namespace SymeTro
                     currProtocol.FEF0212 = new ProtocolItem(74 , 2);                  
                     break;     
 
-                case TestType.Vitalcapacity:
+                case TestType.VC:
                     if (ParserUtils.IsInCurrentBleProtocol(currProtocol.StructureVersion, BleProtocolVersion.Version1))
                     {
                         currProtocol.PAR_VC = new ProtocolItem(0, 28);
@@ -437,11 +437,11 @@ namespace SymeTro
                     }
                     break;
 
-                case TestType.MaximalVoluntaryVentilation:
+                case TestType.MVV:
                     currProtocol.PAR_MVV = new ProtocolItem(0 , 2);
                     break;
 
-                case TestType.Unknown:
+                case TestType.Undefined:
                 case TestType.SixMinuteWalk:
                 case TestType.LastInvalid:
                     throw new ArgumentException("Test type not supported");
@@ -458,7 +458,7 @@ namespace SymeTro
             {
                 switch (testType)
                 {
-                    case TestType.Spirometry:
+                    case TestType.FVC:
                         currProtocol.temperature.Value = currProtocol.GetIntValue(bufferInfo[currProtocol.temperature.offset],
                                                                    bufferInfo[currProtocol.temperature.offset + 1], currEndianess);
                         currProtocol.step_FV_base_A.Value = currProtocol.GetIntValue(bufferInfo[currProtocol.step_FV_base_A.offset],
@@ -551,7 +551,7 @@ namespace SymeTro
 
                         break;
 
-                    case TestType.Vitalcapacity:
+                    case TestType.VC:
                         if (ParserUtils.IsInCurrentBleProtocol(currProtocol.StructureVersion, BleProtocolVersion.Version1))
                         {
                             currProtocol.QUALITY.Value = currProtocol.GetIntValue(bufferInfo[currProtocol.QUALITY.offset],
@@ -559,16 +559,16 @@ namespace SymeTro
                         }
 
                         currProtocol.PAR_VC.BinaryStream = GetFormattedParameterArray(1, bufferInfo, currProtocol.PAR_VC.offset,
-                                                                   currProtocol.PAR_VC.Lenght, currEndianess, TrialTypeCode.SVC, true);
+                                                                   currProtocol.PAR_VC.Lenght, currEndianess, TrialTypeCode.VC, true);
                         break;
-                    case TestType.MaximalVoluntaryVentilation:
+                    case TestType.MVV:
                         currProtocol.PAR_MVV.BinaryStream = GetFormattedParameterArray(1, bufferInfo, currProtocol.PAR_MVV.offset,
                                                                       currProtocol.PAR_MVV.Lenght, currEndianess, TrialTypeCode.MVV, true);
                         break;
 
                     case TestType.Oximetry:
                     case TestType.Dms:
-                    case TestType.Unknown:
+                    case TestType.Undefined:
                     case TestType.SixMinuteWalk:
                     case TestType.LastInvalid:
                         break;
@@ -677,7 +677,7 @@ namespace SymeTro
                         case 23: return ParameterCode.FEF0212;
                         case 24: return ParameterCode.FEV3;
                         case 25: return ParameterCode.PIF;
-                        case 26: return ParameterCode.FEV0_5;
+                        case 26: return ParameterCode.FEV05;
                         case 27: return ParameterCode.FIF25;
                         case 28: return ParameterCode.FIF50;
                         case 29: return ParameterCode.PER;
@@ -716,7 +716,7 @@ namespace SymeTro
                         case 62: return ParameterCode.NoParam;
                         default: return ParameterCode.NoParam;
                     }
-                case TrialTypeCode.SVC:
+                case TrialTypeCode.VC:
                     ParameterLength = 2;
                     switch (PositionInArray)
                     {
@@ -798,13 +798,13 @@ namespace SymeTro
                         case 29: return ParameterCode.FEV1FVCV;
                         case 30: return ParameterCode.R50_V;
                         case 31: return ParameterCode.AVEBEV;
-                        case 32: return ParameterCode.Fev075P;
+                        case 32: return ParameterCode.FEV075PERCENT;
                         case 33: return ParameterCode.VCFVC;
                         case 34: return ParameterCode.ValTest;
                         default: return ParameterCode.NoParam;
                     }
 
-                case TrialTypeCode.SVC:
+                case TrialTypeCode.VC:
                     ParameterLength = 2;
                     switch (PositionInArray)
                     {

@@ -16,7 +16,7 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
     public ValneviaSpirodocFamily(DeviceInfo currDevice, CommunicationType communicationType)
     {
         CommunicationType = communicationType;
-        if (currDevice.Endianness == Endianness.None)
+        if (currDevice.Endianness == Endianness.Unknown)
             currDevice.Endianness = Endianness.BigEndian;
         ThisDevice = currDevice;
     }
@@ -46,7 +46,7 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
         // se è 0 il contenuto del bif è la finalArray
         // se è 1 prendo il contenuto e lo inserisco nella finalArray
 
-        if (CommunicationType == CommunicationType.GenericDevice)
+        if (CommunicationType == CommunicationType.BluetoothLowEnergy)
         {
             finalArray.AddRange(residualRawArchive);
             currProtocol.StructureVersion = ThisDevice.Protocol;
@@ -87,8 +87,8 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
 
         switch (CommunicationType)
         {
-            case CommunicationType.Usb:
-            case CommunicationType.Wifi:
+            case CommunicationType.USB:
+            case CommunicationType.FromFile:
                 {
                     GetUsbArchiveHeaderStructure(currProtocol);
 
@@ -194,7 +194,7 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
         var archive = new Archive();
         Trial? NewTrial = null;
         Patient? NewPatient = null;
-        var preDose = PrePostTrialCode.WithoutDose;
+        var preDose = PrePostTrialCode.Pre;
 
         var protoVersion = currProtocol.Version;
         var structVersion = currProtocol.StructureVersion;
@@ -231,11 +231,11 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
                     if (currProtocol.statura.Value >= 100) currProtocol.statura.Value /= 10;
 
                     pstatura =
-                        MeasureUnitConverter.ConvertMeasureUnit(MeasureUnitCode.Centimeter,
+                        MeasureUnitConverter.ConvertMeasureUnit(MeasureUnitCode.cm,
                             currProtocol.statura.Value,
-                            MeasureUnitCode.Inch);
-                    ppeso = MeasureUnitConverter.ConvertMeasureUnit(MeasureUnitCode.Kilogram, currProtocol.peso.Value,
-                        MeasureUnitCode.Pounds);
+                            MeasureUnitCode.inch);
+                    ppeso = MeasureUnitConverter.ConvertMeasureUnit(MeasureUnitCode.kg, currProtocol.peso.Value,
+                        MeasureUnitCode.lb);
                 }
                 else
                 {
@@ -251,8 +251,8 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
                 if (currProtocol.RecordType == RecordType.MainRecord)
                     // il record è una visita (main o post) non una sottoquota distaccata
                     preDose = currProtocol.PROGPRE.Value == 0
-                        ? PrePostTrialCode.WithoutDose
-                        : PrePostTrialCode.WithDose;
+                        ? PrePostTrialCode.Pre
+                        : PrePostTrialCode.Post;
 
                 var pdateOfBirth = new DateTime(1900, 1, 1);
 
@@ -296,11 +296,11 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
 
                 if (currProtocol.FUMO.Value == 0)
                 {
-                    NewPatient.SmokingStatus = SmokingStatus.NonSmoker;
+                    NewPatient.SmokingStatus = SmokingStatus.Non_Smoker;
                 }
                 else if (currProtocol.FUMO.Value == 1)
                 {
-                    NewPatient.SmokingStatus = SmokingStatus.ExSmoker;
+                    NewPatient.SmokingStatus = SmokingStatus.Former_Smoker;
                     if (currProtocol.SIGARETTE.Value > 0)
                     {
                         NewPatient.CigarettesPerDay = currProtocol.SIGARETTE.Value;
@@ -388,7 +388,7 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
                         NewTrial.Device = ThisDevice;
                         NewTrial.TempCelsius = currProtocol.temperature.Value;
 
-                        NewTrial.TrialType = TrialTypeCode.SVC;
+                        NewTrial.TrialType = TrialTypeCode.VC;
                         ((TrialSpiro)NewTrial).PrePostTrial = preDose;
 
                         NewTrial.ParametersCompressed = currProtocol.PAR_VC.BinaryStream;
@@ -555,11 +555,11 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
 
                                 var analPhase1 = (_5byte & 0x20) != 0;
                                 var analPhase0 = (_5byte & 0x10) != 0;
-                                var analPhase = PhaseType.Rest;
+                                var analPhase = PhaseType.Baseline;
 
                                 if (analPhase1 == false && analPhase0 == true) analPhase = PhaseType.Warm;
 
-                                if (analPhase1 == true && analPhase0 == false) analPhase = PhaseType.Work;
+                                if (analPhase1 == true && analPhase0 == false) analPhase = PhaseType.Exercise;
 
                                 if (analPhase1 == true && analPhase0 == true) analPhase = PhaseType.Recovery;
 
@@ -686,7 +686,7 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
         OnArchiveParsingProgress?.Invoke(this, new ArchiveParsingProgressArgs((int)state));
     }
 
-    private void GetUsbArchiveRecordStructure(int recordOffset, byte[] Archive, Protocol currProtocol,
+    internal virtual void GetUsbArchiveRecordStructure(int recordOffset, byte[] Archive, Protocol currProtocol,
         Endianness currEndianess)
     {
 
@@ -1060,7 +1060,7 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
                 currEndianess, TrialTypeCode.FVC);
             currProtocol.PAR_VC.BinaryStream = GetFormattedParameterArray(1, currArchive, currProtocol.PAR_VC.offset,
                 currProtocol.PAR_VC.Lenght, currEndianess,
-                TrialTypeCode.SVC);
+                TrialTypeCode.VC);
             currProtocol.PAR_MVV.BinaryStream = GetFormattedParameterArray(1, currArchive, currProtocol.PAR_MVV.offset,
                 currProtocol.PAR_MVV.Lenght,
                 currEndianess, TrialTypeCode.MVV);
@@ -1131,7 +1131,7 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
 
     public override TrialOxi? ParseOximetryTest(byte[] realTimeTestResult, byte[] RealTimeCurvePoints)
     {
-        if (CommunicationType == CommunicationType.GenericDevice)
+        if (CommunicationType == CommunicationType.BluetoothLowEnergy)
             OXI_TIME_STEP_SEC = 2;
 
         var num_zeri_analisi = 0;
@@ -1148,7 +1148,7 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
             NewTrial = new TrialOxi();
             NewTrial.TrialType = TrialTypeCode.Oximetry;
             NewTrial.Device = ThisDevice;
-            NewTrial.TrialSubType = TrialSubTypeCode.Sleep;
+            NewTrial.TrialSubType = TrialSubTypeCode.OxiSleep;
 
             var pDec1 = new List<byte>();
             var pDec2 = new List<byte>();
@@ -1198,7 +1198,7 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
             tempCompressedPoints.Add(1); // protocol version
             tempCompressedPoints.Add((byte)TrialTypeCode.Oximetry);
             tempCompressedPoints.Add(0);
-            if (CommunicationType == CommunicationType.GenericDevice)
+            if (CommunicationType == CommunicationType.BluetoothLowEnergy)
                 tempCompressedPoints.Add(20);
             else
                 tempCompressedPoints.Add(10);
@@ -1369,7 +1369,7 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
                 currEndianess, TrialTypeCode.FVC, false);
             currProtocol.PAR_VC.BinaryStream = ValneviaSpirobankIIDevice.GetFormattedParameterArray(1, buffer, currProtocol.PAR_VC.offset,
                 currProtocol.PAR_VC.Lenght, currEndianess,
-                TrialTypeCode.SVC, false);
+                TrialTypeCode.VC, false);
             currProtocol.PAR_MVV.BinaryStream = ValneviaSpirobankIIDevice.GetFormattedParameterArray(1, buffer, currProtocol.PAR_MVV.offset,
                 currProtocol.PAR_MVV.Lenght,
                 currEndianess, TrialTypeCode.MVV, false);
@@ -1379,7 +1379,7 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
             currProtocol.PAR_FVC.BinaryStream = GetFormattedParameterArray(1, buffer, currProtocol.PAR_FVC.offset, currProtocol.PAR_FVC.Lenght,
                 currEndianess, TrialTypeCode.FVC);
 
-            currProtocol.PAR_VC.BinaryStream = GetFormattedParameterArray(1, buffer, currProtocol.PAR_VC.offset, currProtocol.PAR_VC.Lenght, currEndianess, TrialTypeCode.SVC);
+            currProtocol.PAR_VC.BinaryStream = GetFormattedParameterArray(1, buffer, currProtocol.PAR_VC.offset, currProtocol.PAR_VC.Lenght, currEndianess, TrialTypeCode.VC);
 
             currProtocol.PAR_MVV.BinaryStream = GetFormattedParameterArray(1, buffer, currProtocol.PAR_MVV.offset, currProtocol.PAR_MVV.Lenght,
                 currEndianess, TrialTypeCode.MVV);
@@ -1448,9 +1448,9 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
     {
         if (OnArchiveParsingComplete != null)
             if (o == null)
-                OnArchiveParsingComplete(this, new ArchiveParsingCompleteArgs(new Archive(), 0));
+                OnArchiveParsingComplete(this, new ArchiveParsingCompleteArgs(new Archive(), 0, null));
             else
-                OnArchiveParsingComplete(this, new ArchiveParsingCompleteArgs((Archive)o, ArchiveLen));
+                OnArchiveParsingComplete(this, new ArchiveParsingCompleteArgs((Archive)o, ArchiveLen, null));
     }
 
     #region Utilities
@@ -1465,7 +1465,7 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
                     case 0x00:
                         return EthnicCode.Caucasian;
                     case 0x01:
-                        return EthnicCode.African;
+                        return EthnicCode.AfricanDescent;
                     case 0x02:
                         return EthnicCode.Asian;
                     case 0x03:
@@ -1479,34 +1479,34 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
                     case 0x07:
                         return EthnicCode.MalagasyRepublic;
                     case 0x08:
-                        return EthnicCode.PuertoRico;
+                        return EthnicCode.PuertoRican;
                     case 0x09:
                         return EthnicCode.Bangladesh;
                     default:
-                        return EthnicCode.Unknown;
+                        return EthnicCode.NotSpecified;
                 }
             case 0x10:
                 switch ((ETNICO_ARC_LSB & 0xF0) >> 4)
                 {
                     case 0x00:
-                        return EthnicCode.African;
+                        return EthnicCode.AfricanDescent;
                     case 0x01:
                         return EthnicCode.Indian;
                     case 0x02:
                         return EthnicCode.Hawaiian;
                     case 0x03:
-                        return EthnicCode.Unknown;
+                        return EthnicCode.NotSpecified;
                     default:
-                        return EthnicCode.Unknown;
+                        return EthnicCode.NotSpecified;
                 }
             case 0x20:
-                return EthnicCode.Unknown; //etnico arc = 32
+                return EthnicCode.NotSpecified; //etnico arc = 32
             default:
                 return EthnicCode.Caucasian;
         }
     }
 
-    private byte[] GetFormattedParameterArray(byte CompressedParamsProtocolVersion, byte[] archive, int StartPosition,
+    protected byte[] GetFormattedParameterArray(byte CompressedParamsProtocolVersion, byte[] archive, int StartPosition,
         int ArrayLength, Endianness activeEndianess, TrialTypeCode trialType)
     {
         var tempParams = new List<byte>();
@@ -1543,7 +1543,7 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
         return tempParams.ToArray();
     }
 
-    private ParameterCode GetParameterCode(TrialTypeCode Ttype, int PositionInArray, ref byte ParameterLength)
+    protected virtual ParameterCode GetParameterCode(TrialTypeCode Ttype, int PositionInArray, ref byte ParameterLength)
     {
         switch (Ttype)
         {
@@ -1604,7 +1604,7 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
                     case 23:
                         return ParameterCode.FEF_0200;
                     case 24:
-                        return ParameterCode.FEF_2575;
+                        return ParameterCode.FEF2575;
                     case 25:
                         return ParameterCode.EEV1050;
                     case 26:
@@ -1636,9 +1636,9 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
                     case 39:
                         return ParameterCode.IC;
                     case 40:
-                        return ParameterCode.VT;
+                        return ParameterCode.TV;
                     case 41:
-                        return ParameterCode.FR;
+                        return ParameterCode.RR;
                     case 42:
                         return ParameterCode.EEF_25;
                     case 43:
@@ -1660,7 +1660,7 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
                 }
 
                 break;
-            case TrialTypeCode.SVC:
+            case TrialTypeCode.VC:
                 ParameterLength = 2;
 
                 if (ThisDevice.TypeId == DeviceType.MinispirLight || ThisDevice.TypeId == DeviceType.ONEFLOW)
@@ -1678,9 +1678,9 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
                     case 4:
                         return ParameterCode.IC;
                     case 5:
-                        return ParameterCode.VT;
+                        return ParameterCode.TV;
                     case 6:
-                        return ParameterCode.FR;
+                        return ParameterCode.RR;
                     case 7:
                         return ParameterCode.EEF_25;
                     case 8:

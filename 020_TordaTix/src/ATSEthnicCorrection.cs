@@ -12,23 +12,23 @@ namespace TordaTix
 
             switch (localpatient.Ethnicity)
             {
-                case EthnicCode.AFRICAN_AMERICAN:
+                case EthnicCode.AfricanAmerican:
                 case EthnicCode.CARIBBEAN:
-                case EthnicCode.JAPANESE:
+                case EthnicCode.Japanese:
                 case EthnicCode.KOREAN:
                 case EthnicCode.MENAS:
-                case EthnicCode.SEA_ASIAN_ORIGIN:
+                case EthnicCode.SouthEastAsian:
                 case EthnicCode.OTHER_PACIFIC_ISLANDER_ORIGIN:
                 case EthnicCode.OTHER_ASIAN_ORIGIN:
-                case EthnicCode.NON_HISPANIC_WHITES:
-                case EthnicCode.UNK:
+                case EthnicCode.Caucasian:
+                case EthnicCode.NotSpecified:
                 case EthnicCode.US_MEXICAN:
                 case EthnicCode.OTHER_HISPANIC:
                 case EthnicCode.MULTIRACIAL:
                 case EthnicCode.OTHER_EAST_INDIAN:
                 case EthnicCode.INDIAN_PAKISTANI_BANGLADESHI:
-                case EthnicCode.CHINESE:
-                case EthnicCode.CUBAN:
+                case EthnicCode.Chinese:
+                case EthnicCode.Cuban:
                     switch (Convert.ToInt32(localpatient.Gender))
                     {
                         case 0:
@@ -72,7 +72,7 @@ namespace TordaTix
                             return localPredictedValue;
 
                     }
-                case EthnicCode.MEXICAN_AMERICAN:
+                case EthnicCode.MexicanAmerican:
                     switch (Convert.ToInt32(localpatient.Gender))
                     {
                         case 0:
@@ -116,7 +116,7 @@ namespace TordaTix
                             return localPredictedValue;
 
                     }
-                case EthnicCode.MEXICO:
+                case EthnicCode.Mexican:
                     switch (Convert.ToInt32(localpatient.Gender))
                     {
                         case 0:
@@ -204,7 +204,7 @@ namespace TordaTix
                             return localPredictedValue;
 
                     }
-                case EthnicCode.SOUTH_AMERICA:
+                case EthnicCode.SouthAmerican:
                     switch (Convert.ToInt32(localpatient.Gender))
                     {
                         case 0:
@@ -248,7 +248,7 @@ namespace TordaTix
                             return localPredictedValue;
 
                     }
-                case EthnicCode.CENTRAL_AMERICA:
+                case EthnicCode.CentralAmerican:
                     switch (Convert.ToInt32(localpatient.Gender))
                     {
                         case 0:
@@ -336,7 +336,7 @@ namespace TordaTix
                             return localPredictedValue;
 
                     }
-                case EthnicCode.PUERTO_RICO:
+                case EthnicCode.PuertoRican:
                     switch (Convert.ToInt32(localpatient.Gender))
                     {
                         case 0:
@@ -395,13 +395,13 @@ namespace TordaTix
 
             switch (localPatient.Ethnicity)
             {
-                case EthnicCode.AFRICAN_AMERICAN:
+                case EthnicCode.AfricanAmerican:
                     return localPredictedValue;
 
                 case EthnicCode.CARIBBEAN:
                     return localPredictedValue;
 
-                case EthnicCode.JAPANESE:
+                case EthnicCode.Japanese:
                     switch (codeParameter)
                     {
                         case 1: return localPredictedValue * 0.89;
@@ -509,7 +509,7 @@ namespace TordaTix
                         case 37: return localPredictedValue * 1;
                         default: return localPredictedValue;
                     }
-                case EthnicCode.SEA_ASIAN_ORIGIN:
+                case EthnicCode.SouthEastAsian:
                     switch (codeParameter)
                     {
                         case 1: return localPredictedValue * 0.87;
@@ -619,25 +619,25 @@ namespace TordaTix
                         case 37: return localPredictedValue * 1;
                         default: return localPredictedValue;
                     }
-                case EthnicCode.MEXICAN_AMERICAN:
+                case EthnicCode.MexicanAmerican:
                     return localPredictedValue;
 
-                case EthnicCode.MEXICO:
+                case EthnicCode.Mexican:
                     return localPredictedValue;
 
-                case EthnicCode.NON_HISPANIC_WHITES:
+                case EthnicCode.Caucasian:
                     return localPredictedValue;
 
-                case EthnicCode.OTHER:
+                case EthnicCode.Others:
                     return localPredictedValue;
 
                 case EthnicCode.PERTO_RICAN:
                     return localPredictedValue;
 
-                case EthnicCode.SOUTH_AMERICA:
+                case EthnicCode.SouthAmerican:
                     return localPredictedValue;
 
-                case EthnicCode.UNK:
+                case EthnicCode.NotSpecified:
                     return localPredictedValue;
 
                 case EthnicCode.US_MEXICAN:
@@ -723,10 +723,10 @@ namespace TordaTix
                 case EthnicCode.INDIAN_PAKISTANI_BANGLADESHI:
                     return localPredictedValue;
 
-                case EthnicCode.CHINESE:
+                case EthnicCode.Chinese:
                     return localPredictedValue;
 
-                case EthnicCode.CUBAN:
+                case EthnicCode.Cuban:
                     return localPredictedValue;
 
                 default:
@@ -768,37 +768,37 @@ namespace TordaTix
         {
             switch (localpatient.Ethnicity)
             {
-                case EthnicCode.AFRICAN_AMERICAN:
+                case EthnicCode.AfricanAmerican:
                 case EthnicCode.CARIBBEAN:
-                case EthnicCode.JAPANESE:
+                case EthnicCode.Japanese:
                 case EthnicCode.KOREAN:
                 case EthnicCode.MENAS:
-                case EthnicCode.SEA_ASIAN_ORIGIN:
+                case EthnicCode.SouthEastAsian:
                 case EthnicCode.OTHER_PACIFIC_ISLANDER_ORIGIN:
                 case EthnicCode.OTHER_ASIAN_ORIGIN:
-                case EthnicCode.NON_HISPANIC_WHITES:
-                case EthnicCode.UNK:
+                case EthnicCode.Caucasian:
+                case EthnicCode.NotSpecified:
                 case EthnicCode.US_MEXICAN:
                 case EthnicCode.OTHER_HISPANIC:
                 case EthnicCode.MULTIRACIAL:
                 case EthnicCode.OTHER_EAST_INDIAN:
                 case EthnicCode.INDIAN_PAKISTANI_BANGLADESHI:
-                case EthnicCode.CHINESE:
-                case EthnicCode.CUBAN:
+                case EthnicCode.Chinese:
+                case EthnicCode.Cuban:
                     switch (Convert.ToInt32(localpatient.Gender))
                     {
                         case 0: return 3.2020;
                         case 1: return 2.6950;
                         default: return 0;
                     }
-                case EthnicCode.MEXICAN_AMERICAN:
+                case EthnicCode.MexicanAmerican:
                     switch (Convert.ToInt32(localpatient.Gender))
                     {
                         case 0: return 3.16;
                         case 1: return 2.730;
                         default: return 0;
                     }
-                case EthnicCode.MEXICO:
+                case EthnicCode.Mexican:
                     switch (Convert.ToInt32(localpatient.Gender))
                     {
                         case 0: return 3.169;
@@ -812,14 +812,14 @@ namespace TordaTix
                         case 1: return 2.586;
                         default: return 0;
                     }
-                case EthnicCode.SOUTH_AMERICA:
+                case EthnicCode.SouthAmerican:
                     switch (Convert.ToInt32(localpatient.Gender))
                     {
                         case 0: return 3.245;
                         case 1: return 2.763;
                         default: return 0;
                     }
-                case EthnicCode.CENTRAL_AMERICA:
+                case EthnicCode.CentralAmerican:
                     switch (Convert.ToInt32(localpatient.Gender))
                     {
                         case 0: return 3.006;
@@ -833,7 +833,7 @@ namespace TordaTix
                         case 1: return 2.781;
                         default: return 0;
                     }
-                case EthnicCode.PUERTO_RICO:
+                case EthnicCode.PuertoRican:
                     switch (Convert.ToInt32(localpatient.Gender))
                     {
                         case 0: return 3.2020;
@@ -850,13 +850,13 @@ namespace TordaTix
 
             switch (codeEthnic)
             {
-                case EthnicCode.AFRICAN_AMERICAN:
+                case EthnicCode.AfricanAmerican:
                     return 1;
 
                 case EthnicCode.CARIBBEAN:
                     return 1;
 
-                case EthnicCode.JAPANESE:
+                case EthnicCode.Japanese:
                     switch (parameter)
                     {
                         case 1: return 0.89;
@@ -964,7 +964,7 @@ namespace TordaTix
                         case 37: return 1;
                         default: return 1;
                     }
-                case EthnicCode.SEA_ASIAN_ORIGIN:
+                case EthnicCode.SouthEastAsian:
                     switch (parameter)
                     {
                         case 1: return 0.87;
@@ -1073,20 +1073,20 @@ namespace TordaTix
                         default: return 1;
                     }
 
-                case EthnicCode.NON_HISPANIC_WHITES:
+                case EthnicCode.Caucasian:
                     return 1;
 
-                case EthnicCode.OTHER:
+                case EthnicCode.Others:
                     return 1;
 
                 case EthnicCode.PERTO_RICAN:
                     return 1;
 
-                case EthnicCode.SOUTH_AMERICA:
+                case EthnicCode.SouthAmerican:
                     return 1;
 
 
-                case EthnicCode.UNK:
+                case EthnicCode.NotSpecified:
                     return 1;
 
                 case EthnicCode.OTHER_HISPANIC:
@@ -1169,10 +1169,10 @@ namespace TordaTix
                 case EthnicCode.INDIAN_PAKISTANI_BANGLADESHI:
                     return 1;
 
-                case EthnicCode.CHINESE:
+                case EthnicCode.Chinese:
                     return 1;
 
-                case EthnicCode.CUBAN:
+                case EthnicCode.Cuban:
                     return 1;
 
                 default:

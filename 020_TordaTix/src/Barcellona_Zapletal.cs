@@ -5,7 +5,7 @@ namespace TordaTix
 
     internal class Barcellona_Zapletal : BasePredicted
     {
-        internal Barcellona_Zapletal(Patient patient, DateTime? predictedReferenceDate, BasePredicted secondaryPredictedProvider) : base(patient, predictedReferenceDate, secondaryPredictedProvider, showLln: true)
+        internal Barcellona_Zapletal(Patient patient, DateTime? predictedReferenceDate, BasePredicted secondaryPredictedProvider) : base(patient, predictedReferenceDate, secondaryPredictedProvider, shouldInitializeErsKnudson: true)
         {
         }
 
@@ -13,7 +13,7 @@ namespace TordaTix
         {
             switch ((int)base.Patient.Gender)
             {                
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19) 
                     { 
                     //FVC (log) = -2.9236 + 2.936 x Log10 Height
@@ -41,7 +41,7 @@ namespace TordaTix
                         base.SecondaryPredictedProvider?.FVC(pParameter);
                     }
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         //FVC (log) = -2.704 + 2.8181 x Log10 Height
@@ -76,7 +76,7 @@ namespace TordaTix
         {
             switch ((int)base.Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         //FEV1 (log) = -2.8652 + 2.8729 x Log10 Height
@@ -104,7 +104,7 @@ namespace TordaTix
                         base.SecondaryPredictedProvider?.FEV1(pParameter);
                     }
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         //FEV1 (log) = -2.6056 + 2.7413 x Log10 Height
@@ -139,7 +139,7 @@ namespace TordaTix
         {
             switch ((int)base.Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         // PEF (log) = -4.3722 + 2.3422 x Log10 Height
@@ -167,7 +167,7 @@ namespace TordaTix
                         base.SecondaryPredictedProvider?.PEF(pParameter);
                     }
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         // PEF (log) = -4.3722 + 2.3422 x Log10 Height
@@ -202,7 +202,7 @@ namespace TordaTix
         {
             switch ((int)base.Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         //"FEF75 (log) = -4.5808 + 2.2116 x Log10 Height
@@ -230,7 +230,7 @@ namespace TordaTix
                         base.SecondaryPredictedProvider?.FEF75(pParameter);
                     }
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         //"FEF75 (log) = -4.5808 + 2.2116 x Log10 Height
@@ -265,7 +265,7 @@ namespace TordaTix
         {
             switch ((int)base.Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         //"FEF25_75 (log) = -4.6651 + 2.3588 x Log10 Height
@@ -293,7 +293,7 @@ namespace TordaTix
                         base.SecondaryPredictedProvider?.FEF2575(pParameter);
                     }
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         //"FEF25_75 (log) = -4.6651 + 2.3588 x Log10 Height
@@ -333,7 +333,7 @@ namespace TordaTix
         {
             switch ((int)base.Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         //(FEV1/FVC) % = 90.6043 - 0.04104 x Height
@@ -356,7 +356,7 @@ namespace TordaTix
                         base.SecondaryPredictedProvider?.FEV1_FVC(pParameter);
                     }
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         //(FEV1/FVC) % = 90.6043 - 0.04104 x Height
@@ -387,7 +387,7 @@ namespace TordaTix
         {
             switch ((int)base.Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         //FEV6 (log) = -2.9236 + 2.936 x Log10 Height
@@ -415,7 +415,7 @@ namespace TordaTix
                         base.SecondaryPredictedProvider?.FEV6(pParameter);
                     }
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         //FEV6 (log) = -2.704 + 2.8181 x Log10 Height
@@ -451,7 +451,7 @@ namespace TordaTix
         {
             switch ((int)base.Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         //"FEV3 = 0.066 x Age + 0.05197 x Height - 5.531
@@ -476,7 +476,7 @@ namespace TordaTix
                         base.SecondaryPredictedProvider?.FEV3(pParameter);
                     }
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         //"FEV3 = 0.086 x Age + 0.033 x Height - 3.417
@@ -511,7 +511,7 @@ namespace TordaTix
         {
             switch ((int)base.Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         //FEV1/FEV6 (%) = 100 x (Exp(-2.8652 + 2.8729 x ln(Height)) / 1000) / (Exp(-2.9236 + 2.936 x ln(Height))/ 1000)
@@ -529,7 +529,7 @@ namespace TordaTix
                         base.SecondaryPredictedProvider?.FEV1_FEV6(pParameter);
                     }
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         //FEV1/FEV6 (%) = 100 x (Exp(-2.6056 + 2.7413 x log(Height)) / 1000) / (Exp(-2.704 + 2.8181 x log(Height))/ 1000)
@@ -554,7 +554,7 @@ namespace TordaTix
         {
             switch ((int)base.Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         //FEF25 (log) = -4.0164 + 2.1541 x Log10 Height
@@ -582,7 +582,7 @@ namespace TordaTix
                         base.SecondaryPredictedProvider?.FEF25(pParameter);
                     }
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         //FEF25 (log) = -4.0164 + 2.1541 x Log10 Height
@@ -617,7 +617,7 @@ namespace TordaTix
         {
             switch ((int)base.Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         //FEF50 (log) = -4.2168 + 2.1771 x Log10 Height
@@ -645,7 +645,7 @@ namespace TordaTix
                         base.SecondaryPredictedProvider?.FEF50(pParameter);
                     }
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         //FEF50 (log) = -4.2168 + 2.1771 x Log10 Height
@@ -680,7 +680,7 @@ namespace TordaTix
         { 
             switch ((int)base.Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         // FIVC (log) = -2.9236 + 2.936 x Log10 Height
@@ -699,7 +699,7 @@ namespace TordaTix
                     }
                     if ((int)PatientAge >= 70 && (int)PatientAge <= 99) { base.SecondaryPredictedProvider?.FIVC(pParameter); }
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         //FIVC (log) = -2.704 + 2.8181 x Log10 Height
@@ -731,7 +731,7 @@ namespace TordaTix
         {
             switch ((int)base.Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         //FIV1 (log) = -2.8652 + 2.8729 x Log10 Height
@@ -759,7 +759,7 @@ namespace TordaTix
                         base.SecondaryPredictedProvider?.FIV1(pParameter);
                     }
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         //FIV1 (log) = -2.6056 + 2.7413 x Log10 Height
@@ -791,7 +791,7 @@ namespace TordaTix
         {
             switch ((int)base.Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         //FIV1/FIVC (%) = 90.6043 - 0.04104 x Height
@@ -814,7 +814,7 @@ namespace TordaTix
                         base.SecondaryPredictedProvider?.FIV1_FIVC(pParameter);
                     }
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         //FIV1/FIVC (%) = 90.6043 - 0.04104 x Height
@@ -841,7 +841,7 @@ namespace TordaTix
         {
             switch ((int)base.Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         //PIF (log) = -4.3722 + 2.3422 x Log10 Height
@@ -869,7 +869,7 @@ namespace TordaTix
                         base.SecondaryPredictedProvider?.PIF(pParameter);
                     }
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         //PIF (log) = -4.3722 + 2.3422 x Log10 Height
@@ -904,7 +904,7 @@ namespace TordaTix
         {
             switch ((int)base.Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         //FEF1/VC (%) = 100 x (Exp(-2.8652 + 2.8729 x ln(Height)) / 1000) / (Exp(-2.5768 + 2.7799 x ln(Height)) / 1000)
@@ -927,7 +927,7 @@ namespace TordaTix
                         base.SecondaryPredictedProvider?.FEV1_VC(pParameter);
                     }
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         //FEV1/VC (%) = 100 x (Exp(-2.6056 + 2.7413 x ln(Height)) / 1000) / (Exp(-2.297 + 2.6361 x ln(Height)) / 1000)
@@ -957,7 +957,7 @@ namespace TordaTix
         {
             switch ((int)base.Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         //FEV3/FVC (%) = 100 x (0.066 x Age + 0.05197 x Height - 5.531) / (Exp(-2.9236 + 2.936 x ln(Height)) / 1000)
@@ -975,7 +975,7 @@ namespace TordaTix
                         base.SecondaryPredictedProvider?.FEV3_FVC(pParameter);
                     }
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         //FEV3/FVC (%) = 100 x (0.086 x Age + 0.033 x Height - 3.417) / (Exp(-2.704 + 2.8181 x ln(Height)) / 1000)
@@ -1000,7 +1000,7 @@ namespace TordaTix
         {
             switch ((int)base.Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         //EVC (log) = -2.5768 + 2.7799 x Log10 Height
@@ -1028,7 +1028,7 @@ namespace TordaTix
                         base.SecondaryPredictedProvider?.EVC(pParameter);
                     }
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         //EVC (log) = -2.297 + 2.6361 x Log10 Height
@@ -1060,7 +1060,7 @@ namespace TordaTix
         {
             switch ((int)base.Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         //IVC (log) = -2.5768 + 2.7799 x Log10 Height
@@ -1085,7 +1085,7 @@ namespace TordaTix
                         base.SecondaryPredictedProvider?.IVC(pParameter);
                     }
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         //IVC (log) = -2.297 + 2.6361 x Log10 Height
@@ -1114,7 +1114,7 @@ namespace TordaTix
         {
             switch ((int)base.Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 0 && (int)PatientAge <= 12)
                     {
                         // IC (log) = -2.5768 + 2.7799 x Log10 Height - (Exp(-8.956 + 3.298 x ln(Height)) - Exp(-8.772 + 3.099 x ln(Height))) / 1000
@@ -1138,7 +1138,7 @@ namespace TordaTix
                         base.SecondaryPredictedProvider?.IC(pParameter);
                     }
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     if ((int)PatientAge >= 0 && (int)PatientAge <= 10)
                     {
                         //IC (l) = 1/1000 x [Exp (-2.297 + 2.6361 x ln Height)] - (-1.373 + 0.01494 x Height)
@@ -1169,7 +1169,7 @@ namespace TordaTix
         {
             switch ((int)base.Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         // VC (log) = -2.5768 + 2.7799 x Log10 Height
@@ -1191,7 +1191,7 @@ namespace TordaTix
                     }
                     if ((int)PatientAge >= 70 && (int)PatientAge <= 99) { base.SecondaryPredictedProvider?.VC(pParameter); }
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         // VC (log) = -2.297 + 2.6361 x Log10 Height
@@ -1223,7 +1223,7 @@ namespace TordaTix
         {
             switch ((int)base.Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 19 && (int)PatientAge < 70)
                     {
                         //ERV (l) = 0.14 + 0.01028 x Height - 0.013 x Age
@@ -1232,7 +1232,7 @@ namespace TordaTix
                     }
                     else { base.SecondaryPredictedProvider?.ERV(pParameter); }
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     if ((int)PatientAge >= 19 && (int)PatientAge < 70)
                     {
                         //ERV (l) = 1 + 0.00428 x Height - 0.015 x Age
@@ -1248,7 +1248,7 @@ namespace TordaTix
         {
             switch ((int)base.Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         //MVV(l/min) = 1.5 x Height - 134
@@ -1266,7 +1266,7 @@ namespace TordaTix
                         base.SecondaryPredictedProvider?.MVV(pParameter);
                     }
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         //MVV(l/min) = 1.5 x Height - 134
@@ -1291,7 +1291,7 @@ namespace TordaTix
         {
             switch ((int)base.Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         // PEF (l/h) = 60 x Exp(-4.3722 + 2.3422 x Log10 Height)
@@ -1313,7 +1313,7 @@ namespace TordaTix
                     }
                     if ((int)PatientAge >= 70 && (int)PatientAge <= 99) { base.SecondaryPredictedProvider?.PEF60(pParameter); }
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         // PEF (l/h) = 60 x Exp(-4.3722 + 2.3422 x Log10 Height)
@@ -1348,7 +1348,7 @@ namespace TordaTix
         {
             switch ((int)base.Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         // PIF (l/h) = 60 x Exp(-4.3722 + 2.3422 x Log10 Height)
@@ -1370,7 +1370,7 @@ namespace TordaTix
                     }
                     if ((int)PatientAge >= 70 && (int)PatientAge <= 99) { base.SecondaryPredictedProvider?.PIF60(pParameter); }
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     if ((int)PatientAge >= 0 && (int)PatientAge < 19)
                     {
                         // PIF (l/h) = (-4.3722 + 2.3422 x Log10 Height) x 60
@@ -1402,7 +1402,7 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 19 && (int)PatientAge < 70)
                     {
                         //"ela = R ( -(etnhicGroupCorrection(fev1) + m) ÷ q ); 0 )
@@ -1419,7 +1419,7 @@ namespace TordaTix
                         pParameter.MeasuredValue = (pParameter.MeasuredValue > 95) ? 95 : pParameter.MeasuredValue;
                     }
                 break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     if ((int)PatientAge >= 19 && (int)PatientAge < 70)
                     {
                         // "ela = R ( -(etnhicGroupCorrection(fev1) + m) ÷ q ); 0 )

@@ -44,7 +44,7 @@ namespace TordaTix
                 case ParameterCode.FET:
                     FET(parameter);
                     break;
-                case ParameterCode.FEV1_FVC:
+                case ParameterCode.FEV1FVC:
                     FEV1_FVC(parameter);
                     break;
                 case ParameterCode.FEV6:
@@ -53,7 +53,7 @@ namespace TordaTix
                 case ParameterCode.FEV3:
                     FEV3(parameter);
                     break;
-                case ParameterCode.FEV1_FEV6:
+                case ParameterCode.FEV1FEV6:
                     FEV1_FEV6(parameter);
                     break;
                 case ParameterCode.FEF25:
@@ -68,16 +68,16 @@ namespace TordaTix
                 case ParameterCode.FIV1:
                     FIV1(parameter);
                     break;
-                case ParameterCode.FIV1_FIVC:
+                case ParameterCode.FIV1FIVC:
                     FIV1_FIVC(parameter);
                     break;
                 case ParameterCode.PIF:
                     PIF(parameter);
                     break;
-                case ParameterCode.FEV1_VC:
+                case ParameterCode.FEV1VC:
                     FEV1_VC(parameter);
                     break;
-                case ParameterCode.FEV3_FVC:
+                case ParameterCode.FEV3FVC:
                     FEV3_FVC(parameter);
                     break;
                 case ParameterCode.EVC:
@@ -98,10 +98,10 @@ namespace TordaTix
                 case ParameterCode.MVV:
                     MVV(parameter);
                     break;
-                case ParameterCode.PEF60:
+                case ParameterCode.PEF_Lm:
                     PEF60(parameter);
                     break;
-                case ParameterCode.PIF60:
+                case ParameterCode.PIF_Lm:
                     PIF60(parameter);
                     break;
                 case ParameterCode.ELA:
@@ -109,219 +109,11 @@ namespace TordaTix
                         throw new ArgumentException("FEV1 measured value can't be null when trying to calculate predicted ELA");
                     parameter.PredictedValue = PatientAge;
                     break;
-                case ParameterCode.MMEF75_25:
-                    break;
-                case ParameterCode.DLCO:
-                    break;
-                case ParameterCode.KCO:
-                    break;
-                case ParameterCode.TLCO:
-                    break;
-                case ParameterCode.VA:
-                    break;
-                case ParameterCode.Dpmax:
-                    break;
-                case ParameterCode.PImax:
-                    break;
-                case ParameterCode.Pemax:
-                    break;
-                case ParameterCode.NIF:
-                    break;
-                case ParameterCode.P01:
-                    break;
-                case ParameterCode.P05:
-                    break;
-                case ParameterCode.P0125:
-                    break;
-                case ParameterCode.SNIP:
-                    break;
-                case ParameterCode.SPEP:
-                    break;
-                case ParameterCode.TIF:
-                    break;
-                case ParameterCode.TEF:
-                    break;
-                case ParameterCode.PTIF:
-                    break;
-                case ParameterCode.PTEF:
-                    break;
-                case ParameterCode.V_PTIF:
-                    break;
-                case ParameterCode.V_PTEF:
-                    break;
-                case ParameterCode.AREA:
-                    break;
-                case ParameterCode.ABND:
-                    break;
-                case ParameterCode.PEF_T:
-                    break;
-                case ParameterCode.TIFFMAX:
-                    break;
-                case ParameterCode.AvPPG:
-                    break;
-                case ParameterCode.MIP_CAP:
-                    break;
-                case ParameterCode.MIP:
-                    break;
-                case ParameterCode.DMI:
-                    break;
-                case ParameterCode.DEDIT:
-                    break;
-                case ParameterCode.MIPT:
-                    break;
-                case ParameterCode.PTF:
-                    break;
-                case ParameterCode.PLI:
-                    break;
-                case ParameterCode.PL:
-                    break;
-                case ParameterCode.RAW:
-                    break;
-                case ParameterCode.FRC:
-                    break;
-                case ParameterCode.FVC_I:
-                    break;
-                case ParameterCode.FVC_E:
-                    break;
-                case ParameterCode.FEV1_I:
-                    break;
-                case ParameterCode.FEV1_E:
-                    break;
-                case ParameterCode.SGAW:
-                    break;
-                case ParameterCode.SRAW:
-                    break;
-                case ParameterCode.PEF60_I:
-                    break;
-                case ParameterCode.PEF60_E:
-                    break;
-                case ParameterCode.PIF60_I:
-                    break;
-                case ParameterCode.PIF60_E:
-                    break;
-                case ParameterCode.E_E:
-                    break;
-                case ParameterCode.E:
-                    break;
-                case ParameterCode.Ohmega:
-                    break;
-                case ParameterCode.FOT_Zerp:
-                    break;
-                case ParameterCode.FOT_I:
-                    break;
-                case ParameterCode.FOT_E:
-                    break;
-                case ParameterCode.FOT_Zerp_Area:
-                    break;
-                case ParameterCode.FOT_I_Area:
-                    break;
-                case ParameterCode.FOT_E_Area:
-                    break;
-                case ParameterCode.FOT_5:
-                    break;
-                case ParameterCode.FOT_20:
-                    break;
-                case ParameterCode.FOT_10:
-                    break;
-                case ParameterCode.FOT_12:
-                    break;
-                case ParameterCode.FOT_16:
-                    break;
-                case ParameterCode.FOT_21:
-                    break;
-                case ParameterCode.FOT_5_E:
-                    break;
-                case ParameterCode.FOT_20_E:
-                    break;
-                case ParameterCode.IOS:
-                    break;
-                case ParameterCode.SRESP:
-                    break;
-                case ParameterCode.XRESP:
-                    break;
-                case ParameterCode.CLA_Plus:
-                    break;
-                case ParameterCode.CLA_Minus:
-                    break;
-                case ParameterCode.CLA_09_Plus:
-                    break;
-                case ParameterCode.CLA_09_Minus:
-                    break;
-                case ParameterCode.CLA_RATIO:
-                    break;
-                case ParameterCode.CLA_TIME:
-                    break;
-                case ParameterCode.CLA_VOLUME:
-                    break;
                 case ParameterCode.TV:
-                    break;
-                case ParameterCode.PTT:
                     break;
                 case ParameterCode.TI:
                     break;
-                case ParameterCode.TTOT:
-                    break;
                 case ParameterCode.TE:
-                    break;
-                case ParameterCode.T_ratio:
-                    break;
-                case ParameterCode.PTIF_sec:
-                    break;
-                case ParameterCode.PTEF_sec:
-                    break;
-                case ParameterCode.SOS:
-                    break;
-                case ParameterCode.BC_Cmr:
-                    break;
-                case ParameterCode.SR_Cmr:
-                    break;
-                case ParameterCode.DXRS:
-                    break;
-                case ParameterCode.DYN:
-                    break;
-                case ParameterCode.SRESISTANCE:
-                    break;
-                case ParameterCode.INCOUGHTOTAL:
-                    break;
-                case ParameterCode.EXCOUGHTOTAL:
-                    break;
-                case ParameterCode.EXCOUGHVOLUME:
-                    break;
-                case ParameterCode.TE_I:
-                    break;
-                case ParameterCode.TE_E:
-                    break;
-                case ParameterCode.QS_EELV:
-                    break;
-                case ParameterCode.CPOE:
-                    break;
-                case ParameterCode.CMR_EELV:
-                    break;
-                case ParameterCode.ISOG_EELV:
-                    break;
-                case ParameterCode.SFA_EELV:
-                    break;
-                case ParameterCode.DYNO_EELV:
-                    break;
-                case ParameterCode.DYNI_EELV:
-                    break;
-                case ParameterCode.RTC_EELV:
-                    break;
-                case ParameterCode.DZERS:
-                    break;
-                case ParameterCode.VALS:
-                    break;
-                case ParameterCode.TAU_VDOT_MAX_FRC:
-                    break;
-                case ParameterCode.QSVDOT_MEAN_IN_FRC:
-                    break;
-                case ParameterCode.SCO2_extendedFRC:
-                    break;
-                case ParameterCode.SCO2_savedFRC:
-                    break;
-                case ParameterCode.SCO2_FRC:
-                    break;
-                case ParameterCode.VC_IN:
                     break;
 
             }

@@ -1,4 +1,5 @@
 using System;
+using BradeRio;
 
 namespace TordaTix
 {
@@ -13,7 +14,7 @@ namespace TordaTix
         {
             switch(Patient.Gender)
             {
-                case BradeRio.GenderType.Male:
+                case GenderCode.Male:
                     /* Menino:
                     LN(FVC Predicted) = 2.329277 * LN(Altura) + 0.148168 * LN(Idade) -0.032887 - 10.990665
                     Limite inferior de normalidade: LN(FVC 5%) = 1.890179 * LN(Altura_ + 0.268924 * LN(Idade) -0.042377 - 9.32749
@@ -33,7 +34,7 @@ namespace TordaTix
                     }
                     break;
 
-                case BradeRio.GenderType.Female:
+                case GenderCode.Female:
                     /* Menina:
                     LN(FVC Predicted) = 2.21994 * LN(Altura) + 0.17866 * LN(Idade) - 0.04767 - 10.57518
                     Limite inferior de normalidade: LN(FVC 5%) = 2.098703 * LN(Altura_ + 0.23022 * LN(Idade) - 0.073692 - 10.325884
@@ -58,7 +59,7 @@ namespace TordaTix
         {
             switch(Patient.Gender)
             {
-                case BradeRio.GenderType.Male:
+                case GenderCode.Male:
                     /* Menino:
                     LN(FEV1 Predicted) = 2.220499 * LN(Altura) + 0.096022 * LN(Idade) –0.022727 - 10.461203 
                     Limite inferior de normalidade: LN(FEV1 5%) = 1.820202 * LN(Altura) + 0.208981 * LN(Idade) –0.026383 – 8.960184 
@@ -77,7 +78,7 @@ namespace TordaTix
                     }
                     break;
 
-                case BradeRio.GenderType.Female:
+                case GenderCode.Female:
                     /* Menina:
                     LN(FEV1) = 2.0952665 * LN(Altura) + 0.169894 * LN(Idade ) –0.043425 - 10.03917
                     Limite inferior de normalidade: LN(FEV5%) = 1.768038 * LN(Altura) + 0.290733 * LN(Idade) – 0.054695 – 8.934018 
@@ -102,11 +103,11 @@ namespace TordaTix
         {
             switch(Patient.Gender)
             {
-                case BradeRio.GenderType.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.PEF(pParameter);
                     break;
 
-                case BradeRio.GenderType.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.PEF(pParameter);
                     break;
             }
@@ -116,11 +117,11 @@ namespace TordaTix
         {
             switch(Patient.Gender)
             {
-                case BradeRio.GenderType.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.FEF75(pParameter);
                     break;
 
-                case BradeRio.GenderType.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.FEF75(pParameter);
                     break;
             }
@@ -130,7 +131,7 @@ namespace TordaTix
         {
             switch(Patient.Gender)
             {
-                case BradeRio.GenderType.Male:
+                case GenderCode.Male:
                     /* Menino:
                     LN(FEF25 – 75%predicted) = 1.446370 * LN(Altura) + 0.144161 * LN(Idade) – 6.58183 
                     Limite inferior de normalidade: LN(FEF25- 75 5%) = 1.085145 * LN(Altura) + 0.211021 * LN(Idade) – 5.356269
@@ -149,7 +150,7 @@ namespace TordaTix
                     }
                     break;
 
-                case BradeRio.GenderType.Female:
+                case GenderCode.Female:
                     /* Menina:
                     LN(FEF25-75 Predicted) = 1.60428 * LN(Altura) + 0.17286 * LN(Idade) - 7.37641 
                     Limite inferior de normalidade: LN(FEF25 -75 ) 1.673427 * LN(Altura) + 0.056126 * LN(Idade) - 7.85519 
@@ -179,7 +180,7 @@ namespace TordaTix
         {
             switch(Patient.Gender)
             {
-                case BradeRio.GenderType.Male:
+                case GenderCode.Male:
                     /* Menino:
                     FEV1/FVC Predicted =(-0.18563 * LN(H) + 1.80392)*100
                     Limite inferior de normalidade:LLN FEV1/FVC=(-0.231255 * LN(H) + 1.94278)*100
@@ -198,7 +199,7 @@ namespace TordaTix
                     }
                     break;
 
-                case BradeRio.GenderType.Female:
+                case GenderCode.Female:
                     /* Menina:
                     FEV1/FVC Predicted =(-0.10451 * LN(H) + 1.4257) * 100
                     Limite inferior de normalidade:LLN FEV1/FVC=(-0.100805 * LN(H) + 1.313149) * 100
@@ -223,7 +224,7 @@ namespace TordaTix
         {
             switch(Patient.Gender)
             {
-                case BradeRio.GenderType.Male:
+                case GenderCode.Male:
                     /* Menino:
                     LN(FEV6) Predicted = 2.329277 * LN(Altura) + 0.148168 * LN(Idade) -0.032887 - 10.990665
                     Limite inferior de normalidade: LN(FVC 5%) = 1.890179 * LN(Altura) + 0.268924 * LN(Idade) -0.042377 - 9.32749
@@ -242,7 +243,7 @@ namespace TordaTix
                     }
                     break;
 
-                case BradeRio.GenderType.Female:
+                case GenderCode.Female:
                     /* Menina:
                     LN(FEV6) Predicted = 2.21994 * LN(Altura) + 0.17866 * LN(Idade) – 0.04767 – 10.57518
                     Limite inferior de normalidade: LN(FEV6 5%) = 2.098703 * LN(Altura) + 0.23022 * LN(Idade) –0.073692 – 10.325884
@@ -267,7 +268,7 @@ namespace TordaTix
         {
             switch(Patient.Gender)
             {
-                case BradeRio.GenderType.Male:
+                case GenderCode.Male:
                     /* Menino:
                     FEV3/FVC = 0.95
                     Ln (FEV3) Predicted = 2.329277 * LN(Altura) + 0.148168 * LN(Idade) -0.032887 - 10.990665
@@ -287,7 +288,7 @@ namespace TordaTix
                     }
                     break;
 
-                case BradeRio.GenderType.Female:
+                case GenderCode.Female:
                     /* Menina:
                     FEV3/FVC = 0.95
                     LN(FEV3) Predicted = 2.21994 * LN(Altura) + 0.17866 * LN(Idade) – 0.04767 – 10.57518
@@ -313,7 +314,7 @@ namespace TordaTix
         {
             switch(Patient.Gender)
             {
-                case BradeRio.GenderType.Male:
+                case GenderCode.Male:
                     /* Menino:
                     FEV1/FEV6 Predicted =(-0.18563 * LN(H) + 1.80392)*100
                     Limite inferior de normalidade:LLN FEV1/FEV6=(-0.231255 * LN(H) + 1.94278)*100
@@ -332,7 +333,7 @@ namespace TordaTix
                     }
                     break;
 
-                case BradeRio.GenderType.Female:
+                case GenderCode.Female:
                     /* Menina:
                     FEV1/FEV6 Predicted =(-0.10451 * LN(H) + 1.4257) * 100
                     Limite inferior de normalidade:LLN FEV1/FEV6=(-0.100805 * LN(H) + 1.313149) * 100
@@ -357,11 +358,11 @@ namespace TordaTix
         {
             switch(Patient.Gender)
             {
-                case BradeRio.GenderType.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.FEF25(pParameter);
                     break;
 
-                case BradeRio.GenderType.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.FEF25(pParameter);
                     break;
             }
@@ -371,11 +372,11 @@ namespace TordaTix
         {
             switch(Patient.Gender)
             {
-                case BradeRio.GenderType.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.FEF50(pParameter);
                     break;
 
-                case BradeRio.GenderType.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.FEF50(pParameter);
                     break;
             }
@@ -385,7 +386,7 @@ namespace TordaTix
         {
             switch(Patient.Gender)
             {
-                case BradeRio.GenderType.Male:
+                case GenderCode.Male:
                     /* Menino:
                     LN(FVC Predicted) = 2.329277 * LN(Altura) + 0.148168 * LN(Idade) -0.032887 - 10.990665
                     Limite inferior de normalidade: LN(FVC 5%) = 1.890179 * LN(Altura_ + 0.268924 * LN(Idade) -0.042377 - 9.32749
@@ -405,7 +406,7 @@ namespace TordaTix
                     }
                     break;
 
-                case BradeRio.GenderType.Female:
+                case GenderCode.Female:
                     /* Menina:
                     LN(FVC Predicted) = 2.21994 * LN(Altura) + 0.17866 * LN(Idade) - 0.04767 - 10.57518
                     Limite inferior de normalidade: LN(FVC 5%) = 2.098703 * LN(Altura_ + 0.23022 * LN(Idade) - 0.073692 - 10.325884
@@ -430,7 +431,7 @@ namespace TordaTix
         {
             switch(Patient.Gender)
             {
-                case BradeRio.GenderType.Male:
+                case GenderCode.Male:
                     /* Menino:
                     LN(FEV1 Predicted) = 2.220499 * LN(Altura) + 0.096022 * LN(Idade) –0.022727 - 10.461203 
                     Limite inferior de normalidade: LN(FEV1 5%) = 1.820202 * LN(Altura) + 0.208981 * LN(Idade) –0.026383 – 8.960184 
@@ -449,7 +450,7 @@ namespace TordaTix
                     }
                     break;
 
-                case BradeRio.GenderType.Female:
+                case GenderCode.Female:
                     /* Menina:
                     LN(FEV1) = 2.0952665 * LN(Altura) + 0.169894 * LN(Idade ) –0.043425 - 10.03917
                     Limite inferior de normalidade: LN(FEV5%) = 1.768038 * LN(Altura) + 0.290733 * LN(Idade) – 0.054695 – 8.934018 
@@ -474,7 +475,7 @@ namespace TordaTix
         {
             switch(Patient.Gender)
             {
-                case BradeRio.GenderType.Male:
+                case GenderCode.Male:
                     /* Menino:
                     FEV1/FIVC Predicted =(-0.18563 * LN(H) + 1.80392)*100
                     Limite inferior de normalidade:LLN FEV1/FIVC=(-0.231255 * LN(H) + 1.94278)*100
@@ -493,7 +494,7 @@ namespace TordaTix
                     }
                     break;
 
-                case BradeRio.GenderType.Female:
+                case GenderCode.Female:
                     /* Menina:
                     FEV1/FIVC Predicted =(-0.10451 * LN(H) + 1.4257) * 100
                     Limite inferior de normalidade:LLN FEV1/FIVC=(-0.100805 * LN(H) + 1.313149) * 100
@@ -518,11 +519,11 @@ namespace TordaTix
         {
             switch(Patient.Gender)
             {
-                case BradeRio.GenderType.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.PIF(pParameter);
                     break;
 
-                case BradeRio.GenderType.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.PIF(pParameter);
                     break;
             }
@@ -532,7 +533,7 @@ namespace TordaTix
         {
             switch(Patient.Gender)
             {
-                case BradeRio.GenderType.Male:
+                case GenderCode.Male:
                     /* Menino:
                     FEV1/VC Predicted =(-0.18563 * LN(H) + 1.80392)*100
                     Limite inferior de normalidade:LLN FEV1/VC=(-0.231255 * LN(H) + 1.94278)*100
@@ -551,7 +552,7 @@ namespace TordaTix
                     }
                     break;
 
-                case BradeRio.GenderType.Female:
+                case GenderCode.Female:
                     /* Menina:
                     FEV1/VC Predicted =(-0.10451 * LN(H) + 1.4257) * 100
                     Limite inferior de normalidade:LLN FEV1/VC=(-0.100805 * LN(H) + 1.313149) * 100
@@ -576,11 +577,11 @@ namespace TordaTix
         {
             switch(Patient.Gender)
             {
-                case BradeRio.GenderType.Male:
+                case GenderCode.Male:
                     pParameter.PredictedValue = 95;
                     break;
 
-                case BradeRio.GenderType.Female:
+                case GenderCode.Female:
                     pParameter.PredictedValue = 95;
                     break;
             }
@@ -590,7 +591,7 @@ namespace TordaTix
         {
             switch(Patient.Gender)
             {
-                case BradeRio.GenderType.Male:
+                case GenderCode.Male:
                     /* Menino:
                     LN(FVC Predicted) = 2.329277 * LN(Altura) + 0.148168 * LN(Idade) -0.032887 - 10.990665
                     Limite inferior de normalidade: LN(FVC 5%) = 1.890179 * LN(Altura_ + 0.268924 * LN(Idade) -0.042377 - 9.32749
@@ -610,7 +611,7 @@ namespace TordaTix
                     }
                     break;
 
-                case BradeRio.GenderType.Female:
+                case GenderCode.Female:
                     /* Menina:
                     LN(FVC Predicted) = 2.21994 * LN(Altura) + 0.17866 * LN(Idade) - 0.04767 - 10.57518
                     Limite inferior de normalidade: LN(FVC 5%) = 2.098703 * LN(Altura_ + 0.23022 * LN(Idade) - 0.073692 - 10.325884
@@ -635,7 +636,7 @@ namespace TordaTix
         {
             switch(Patient.Gender)
             {
-                case BradeRio.GenderType.Male:
+                case GenderCode.Male:
                     /* Menino:
                     LN(FVC Predicted) = 2.329277 * LN(Altura) + 0.148168 * LN(Idade) -0.032887 - 10.990665
                     Limite inferior de normalidade: LN(FVC 5%) = 1.890179 * LN(Altura_ + 0.268924 * LN(Idade) -0.042377 - 9.32749
@@ -655,7 +656,7 @@ namespace TordaTix
                     }
                     break;
 
-                case BradeRio.GenderType.Female:
+                case GenderCode.Female:
                     /* Menina:
                     LN(FVC Predicted) = 2.21994 * LN(Altura) + 0.17866 * LN(Idade) - 0.04767 - 10.57518
                     Limite inferior de normalidade: LN(FVC 5%) = 2.098703 * LN(Altura_ + 0.23022 * LN(Idade) - 0.073692 - 10.325884
@@ -680,11 +681,11 @@ namespace TordaTix
         {
             switch(Patient.Gender)
             {
-                case BradeRio.GenderType.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.IC(pParameter);
                     break;
 
-                case BradeRio.GenderType.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.IC(pParameter);
                     break;
             }
@@ -694,7 +695,7 @@ namespace TordaTix
         {
             switch(Patient.Gender)
             {
-                case BradeRio.GenderType.Male:
+                case GenderCode.Male:
                     /* Menino:
                     LN(FVC Predicted) = 2.329277 * LN(Altura) + 0.148168 * LN(Idade) -0.032887 - 10.990665
                     Limite inferior de normalidade: LN(FVC 5%) = 1.890179 * LN(Altura_ + 0.268924 * LN(Idade) -0.042377 - 9.32749
@@ -714,7 +715,7 @@ namespace TordaTix
                     }
                     break;
 
-                case BradeRio.GenderType.Female:
+                case GenderCode.Female:
                     /* Menina:
                     LN(FVC Predicted) = 2.21994 * LN(Altura) + 0.17866 * LN(Idade) - 0.04767 - 10.57518
                     Limite inferior de normalidade: LN(FVC 5%) = 2.098703 * LN(Altura_ + 0.23022 * LN(Idade) - 0.073692 - 10.325884
@@ -739,11 +740,11 @@ namespace TordaTix
         {
             switch(Patient.Gender)
             {
-                case BradeRio.GenderType.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.ERV(pParameter);
                     break;
 
-                case BradeRio.GenderType.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.ERV(pParameter);
                     break;
             }
@@ -753,11 +754,11 @@ namespace TordaTix
         {
             switch(Patient.Gender)
             {
-                case BradeRio.GenderType.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.MVV(pParameter);
                     break;
 
-                case BradeRio.GenderType.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.MVV(pParameter);
                     break;
             }
@@ -767,11 +768,11 @@ namespace TordaTix
         {
             switch(Patient.Gender)
             {
-                case BradeRio.GenderType.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.PEF60(pParameter);
                     break;
 
-                case BradeRio.GenderType.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.PEF60(pParameter);
                     break;
             }
@@ -781,11 +782,11 @@ namespace TordaTix
         {
             switch(Patient.Gender)
             {
-                case BradeRio.GenderType.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.PIF60(pParameter);
                     break;
 
-                case BradeRio.GenderType.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.PIF60(pParameter);
                     break;
             }
@@ -795,11 +796,11 @@ namespace TordaTix
         {
             switch(Patient.Gender)
             {
-                case BradeRio.GenderType.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.ELA(pParameter, fev1MeasuredValue);
                     break;
 
-                case BradeRio.GenderType.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.ELA(pParameter, fev1MeasuredValue);
                     break;
             }

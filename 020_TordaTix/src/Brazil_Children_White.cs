@@ -18,7 +18,7 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 3 && (int)PatientAge <= 12)
                     {
                         pParameter.PredictedValue = Math.Pow(2.7183, (2.329277 * Math.Log(Patient.Height) + 0.148168 * Math.Log(PatientAge) - 10.990665));
@@ -35,7 +35,7 @@ namespace TordaTix
                     }
 
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     if ((int)PatientAge >= 3 && (int)PatientAge <= 12)
                     {
                         pParameter.PredictedValue = Math.Pow(2.7183, (2.21994 * Math.Log(Patient.Height) + 0.17866 * Math.Log(PatientAge) - 10.57518));
@@ -58,7 +58,7 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 0 && (int)PatientAge <= 12)
                     {
                         pParameter.PredictedValue = Math.Pow(2.7183, (2.220499 * Math.Log(Patient.Height) + 0.096022 * Math.Log(PatientAge) - 10.461203));
@@ -75,7 +75,7 @@ namespace TordaTix
                     }
 
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     if ((int)PatientAge >= 3 && (int)PatientAge <= 12)
                     {
                         pParameter.PredictedValue = Math.Pow(2.7183, (2.0952665 * Math.Log(Patient.Height) + 0.169894 * Math.Log(PatientAge) - 10.03917));
@@ -98,10 +98,10 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     this.SecondaryPredictedProvider?.PEF(pParameter);
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     this.SecondaryPredictedProvider?.PEF(pParameter);
                     break;
             }
@@ -110,10 +110,10 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     this.SecondaryPredictedProvider?.FEF75(pParameter);
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     this.SecondaryPredictedProvider?.FEF75(pParameter);
                     break;
             }
@@ -122,7 +122,7 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 3 && (int)PatientAge <= 12)
                     {
                         pParameter.PredictedValue = Math.Pow(2.7183, (1.44637 * Math.Log(Patient.Height) + 0.14416 * Math.Log(PatientAge) - 6.58183));
@@ -139,7 +139,7 @@ namespace TordaTix
                     }
 
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     if ((int)PatientAge >= 0 && (int)PatientAge <= 12)
                     {
                         pParameter.PredictedValue = Math.Pow(2.7183, (1.60428 * Math.Log(Patient.Height) + 0.17286 * Math.Log(PatientAge) - 7.37641));
@@ -166,7 +166,7 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 0 && (int)PatientAge <= 12)
                     {
                         pParameter.PredictedValue = ((-0.18563 * Math.Log(Patient.Height) + 1.80392) * 100);
@@ -183,7 +183,7 @@ namespace TordaTix
                     }
 
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     // get the age, using age range calculate predicted value
                     if ((int)PatientAge >= 0 && (int)PatientAge <= 12)
                     {
@@ -207,7 +207,7 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 3 && (int)PatientAge <= 12)
                     {
                         pParameter.PredictedValue = Math.Pow(2.7183, (2.329277 * Math.Log(Patient.Height) + 0.148168 * Math.Log(PatientAge) - 10.990665));
@@ -224,7 +224,7 @@ namespace TordaTix
                     }
 
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     if ((int)PatientAge >= 3 && (int)PatientAge <= 12)
                     {
                         pParameter.PredictedValue = Math.Pow(2.7183, (2.21994 * Math.Log(Patient.Height) + 0.17866 * Math.Log(PatientAge) - 10.57518));
@@ -247,7 +247,7 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 0 && (int)PatientAge <= 12)
                     {
                         pParameter.PredictedValue = (Math.Pow(2.7183, (2.329277 * Math.Log(Patient.Height) + 0.148168 * Math.Log(PatientAge) - 10.990665))) * 0.95;
@@ -264,7 +264,7 @@ namespace TordaTix
                     }
 
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     if ((int)PatientAge >= 0 && (int)PatientAge <= 12)
                     {
                         pParameter.PredictedValue = (Math.Pow(2.7183, (2.21994 * Math.Log(Patient.Height) + 0.17866 * Math.Log(PatientAge) - 10.57518))) * 0.95;
@@ -287,7 +287,7 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 0 && (int)PatientAge <= 12)
                     {
                         pParameter.PredictedValue = ((-0.18563 * Math.Log(Patient.Height) + 1.80392) * 100);
@@ -304,7 +304,7 @@ namespace TordaTix
                     }
 
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     // get the age, using age range calculate predicted value
                     if ((int)PatientAge >= 0 && (int)PatientAge <= 12)
                     {
@@ -328,10 +328,10 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     this.SecondaryPredictedProvider?.FEF25(pParameter);
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     this.SecondaryPredictedProvider?.FEF25(pParameter);
                     break;
             }
@@ -340,10 +340,10 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     this.SecondaryPredictedProvider?.FEF50(pParameter);
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     this.SecondaryPredictedProvider?.FEF50(pParameter);
                     break;
             }
@@ -352,7 +352,7 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 3 && (int)PatientAge <= 12)
                     {
                         pParameter.PredictedValue = Math.Pow(2.7183, (2.329277 * Math.Log(Patient.Height) + 0.148168 * Math.Log(PatientAge) - 10.990665));
@@ -369,7 +369,7 @@ namespace TordaTix
                     }
 
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     if ((int)PatientAge >= 3 && (int)PatientAge <= 12)
                     {
                         pParameter.PredictedValue = Math.Pow(2.7183, (2.21994 * Math.Log(Patient.Height) + 0.17866 * Math.Log(PatientAge) - 10.57518));
@@ -392,7 +392,7 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 0 && (int)PatientAge <= 12)
                     {
                         pParameter.PredictedValue = Math.Pow(2.7183, (2.220499 * Math.Log(Patient.Height) + 0.096022 * Math.Log(PatientAge) - 10.461203));
@@ -409,7 +409,7 @@ namespace TordaTix
                     }
 
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     if ((int)PatientAge >= 3 && (int)PatientAge <= 12)
                     {
                         pParameter.PredictedValue = Math.Pow(2.7183, (2.0952665 * Math.Log(Patient.Height) + 0.169894 * Math.Log(PatientAge) - 10.03917));
@@ -432,7 +432,7 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 0 && (int)PatientAge <= 12)
                     {
                         pParameter.PredictedValue = ((-0.18563 * Math.Log(Patient.Height) + 1.80392) * 100);
@@ -449,7 +449,7 @@ namespace TordaTix
                     }
 
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     // get the age, using age range calculate predicted value
                     if ((int)PatientAge >= 0 && (int)PatientAge <= 12)
                     {
@@ -473,10 +473,10 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     this.SecondaryPredictedProvider?.PIF(pParameter);
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     this.SecondaryPredictedProvider?.PIF(pParameter);
                     break;
             }
@@ -485,7 +485,7 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 0 && (int)PatientAge <= 12)
                     {
                         pParameter.PredictedValue = ((-0.18563 * Math.Log(Patient.Height) + 1.80392) * 100);
@@ -502,7 +502,7 @@ namespace TordaTix
                     }
 
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     // get the age, using age range calculate predicted value
                     if ((int)PatientAge >= 0 && (int)PatientAge <= 12)
                     {
@@ -526,10 +526,10 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     pParameter.PredictedValue = 95;
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     pParameter.PredictedValue = 95;
                     break;
             }
@@ -538,7 +538,7 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 3 && (int)PatientAge <= 12)
                     {
                         pParameter.PredictedValue = Math.Pow(2.7183, (2.329277 * Math.Log(Patient.Height) + 0.148168 * Math.Log(PatientAge) - 10.990665));
@@ -555,7 +555,7 @@ namespace TordaTix
                     }
 
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     if ((int)PatientAge >= 3 && (int)PatientAge <= 12)
                     {
                         pParameter.PredictedValue = Math.Pow(2.7183, (2.21994 * Math.Log(Patient.Height) + 0.17866 * Math.Log(PatientAge) - 10.57518));
@@ -578,7 +578,7 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 3 && (int)PatientAge <= 12)
                     {
                         pParameter.PredictedValue = Math.Pow(2.7183, (2.329277 * Math.Log(Patient.Height) + 0.148168 * Math.Log(PatientAge) - 10.990665));
@@ -595,7 +595,7 @@ namespace TordaTix
                     }
 
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     if ((int)PatientAge >= 3 && (int)PatientAge <= 12)
                     {
                         pParameter.PredictedValue = Math.Pow(2.7183, (2.21994 * Math.Log(Patient.Height) + 0.17866 * Math.Log(PatientAge) - 10.57518));
@@ -618,10 +618,10 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     this.SecondaryPredictedProvider?.IC(pParameter);
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     this.SecondaryPredictedProvider?.IC(pParameter);
                     break;
             }
@@ -630,7 +630,7 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     if ((int)PatientAge >= 3 && (int)PatientAge <= 12)
                     {
                         pParameter.PredictedValue = Math.Pow(2.7183, (2.329277 * Math.Log(Patient.Height) + 0.148168 * Math.Log(PatientAge) - 10.990665));
@@ -647,7 +647,7 @@ namespace TordaTix
                     }
 
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     if ((int)PatientAge >= 3 && (int)PatientAge <= 12)
                     {
                         pParameter.PredictedValue = Math.Pow(2.7183, (2.21994 * Math.Log(Patient.Height) + 0.17866 * Math.Log(PatientAge) - 10.57518));
@@ -670,10 +670,10 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     this.SecondaryPredictedProvider?.ERV(pParameter);
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     this.SecondaryPredictedProvider?.ERV(pParameter);
                     break;
             }
@@ -682,10 +682,10 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     this.SecondaryPredictedProvider?.MVV(pParameter);
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     this.SecondaryPredictedProvider?.MVV(pParameter);
                     break;
             }
@@ -694,10 +694,10 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     this.SecondaryPredictedProvider?.PEF60(pParameter);
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     this.SecondaryPredictedProvider?.PEF60(pParameter);
                     break;
             }
@@ -706,10 +706,10 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     this.SecondaryPredictedProvider?.PIF60(pParameter);
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     this.SecondaryPredictedProvider?.PIF60(pParameter);
                     break;
             }
@@ -718,11 +718,11 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     this.SecondaryPredictedProvider?.ELA(pParameter, fev1MeasuredValue);
 
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     this.SecondaryPredictedProvider?.ELA(pParameter, fev1MeasuredValue);
 
                     break;

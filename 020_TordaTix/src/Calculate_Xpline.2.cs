@@ -1,6 +1,6 @@
 namespace TordaTix
 {
-	internal class Calculate_Xpline
+	internal partial class Calculate_Xpline
 	{
 		private double FindParameterNeutralMsplineValue(
 			int idparameter,

@@ -1,3 +1,5 @@
+using static TordaTix.DBConnect;
+
 namespace TordaTix;
 
 internal partial class Calculate_Xpline

@@ -1,9 +1,6 @@
-using System.Runtime.CompilerServices;
-using BradeRio;
-
 namespace TordaTix
 {
-    class Calculate_Xpline
+    internal partial class Calculate_Xpline
     {
         private double FindParameterNeutralSsplineValue(int idparameter, double PatientAge, int gender)
         {

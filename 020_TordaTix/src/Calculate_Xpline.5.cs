@@ -1,7 +1,6 @@
 using BradeRio;
 using System;
 using static TordaTix.DBConnect;
-using static TordaTix.HelperFunctions;
 
 namespace TordaTix
 {

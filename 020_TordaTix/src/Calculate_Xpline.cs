@@ -1,5 +1,6 @@
 using System;
 using BradeRio;
+using static TordaTix.DBConnect;
 
 namespace TordaTix;
 

@@ -1,6 +1,5 @@
 using System;
 using BradeRio;
-using static TordaTix.VALNEVIA_ATS_EtnhicCorrection;
 
 
 namespace TordaTix
@@ -15,10 +14,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case GenderType.Male when PatientAge >= 18 && PatientAge <= 86:
+                case GenderCode.Male when PatientAge >= 18 && PatientAge <= 86:
                     pParameter.PredictedValue = Math.Pow(Patient.Height / 100, 3) * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75);
                     var auxVariable = pParameter.PredictedValue;
-                    pParameter.PredictedValue = EthnicGroupCorrection(pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     var ethnicCorrectionFactor = pParameter.PredictedValue / auxVariable;
                     
                     pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.2 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75) * ethnicCorrectionFactor;
@@ -28,15 +27,15 @@ namespace TordaTix
                     
                     break;
 
-                case GenderType.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.FVC(pParameter);
                     break;
 
-                case GenderType.Female when PatientAge >= 18 && PatientAge <= 86:
+                case GenderCode.Female when PatientAge >= 18 && PatientAge <= 86:
 
                     pParameter.PredictedValue = (Math.Pow(Patient.Height / 100, 3) / 1.1 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75));
                     auxVariable = pParameter.PredictedValue;
-                    pParameter.PredictedValue = EthnicGroupCorrection(pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     ethnicCorrectionFactor = pParameter.PredictedValue / auxVariable;
                     
                     
@@ -45,7 +44,7 @@ namespace TordaTix
                     if (pParameter.MeasuredValue > 0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) * 1.645 * 1.209 / (pParameter.PredictedValue * 0.209);
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.FVC(pParameter);
                     break;
             }
@@ -55,10 +54,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case GenderType.Male when PatientAge >= 18 && PatientAge <= 86:
+                case GenderCode.Male when PatientAge >= 18 && PatientAge <= 86:
                     pParameter.PredictedValue = Math.Pow(Patient.Height / 100, 3) * (0.82 - Math.Pow((PatientAge - 22), 2) / 10000);
                     var auxVariable = pParameter.PredictedValue;
-                    pParameter.PredictedValue = EthnicGroupCorrection(pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     var ethnicCorrectionFactor = pParameter.PredictedValue / auxVariable;
                     
                     pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.23 * (0.82 - Math.Pow((PatientAge - 22), 2) / 10000) * ethnicCorrectionFactor;
@@ -68,16 +67,16 @@ namespace TordaTix
                     
                     break;
 
-                case GenderType.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.FEV1(pParameter);
                     break;
 
-                case GenderType.Female when PatientAge >= 18 && PatientAge <= 86:
+                case GenderCode.Female when PatientAge >= 18 && PatientAge <= 86:
                     
                     pParameter.PredictedValue = Math.Pow(Patient.Height / 100, 3) * (0.82 - Math.Pow((PatientAge - 22), 2) / 10000);
                     
                     auxVariable = pParameter.PredictedValue;
-                    pParameter.PredictedValue = EthnicGroupCorrection(pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     ethnicCorrectionFactor = pParameter.PredictedValue / auxVariable;
                     
                     
@@ -87,7 +86,7 @@ namespace TordaTix
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) * 1.645 * 1.370 / (pParameter.PredictedValue * 0.370) * ethnicCorrectionFactor;
                     
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.FEV1(pParameter);
                     break;
             }
@@ -97,16 +96,16 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case GenderType.Male when PatientAge >= 18 && PatientAge <= 69:
+                case GenderCode.Male when PatientAge >= 18 && PatientAge <= 69:
                     RefToERS_Knudson?.PEF(pParameter);
                     break;
-                case GenderType.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.PEF(pParameter);
                     break;
-                case GenderType.Female when PatientAge >= 18 && PatientAge <= 69:
+                case GenderCode.Female when PatientAge >= 18 && PatientAge <= 69:
                     RefToERS_Knudson?.PEF(pParameter);
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.PEF(pParameter);
                     break;
             }
@@ -116,16 +115,16 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case GenderType.Male when PatientAge >= 18 && PatientAge <= 69:
+                case GenderCode.Male when PatientAge >= 18 && PatientAge <= 69:
                     RefToERS_Knudson?.FEF75(pParameter);
                     break;
-                case GenderType.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.FEF75(pParameter);
                     break;
-                case GenderType.Female when PatientAge >= 18 && PatientAge <= 69:
+                case GenderCode.Female when PatientAge >= 18 && PatientAge <= 69:
                     RefToERS_Knudson?.FEF75(pParameter);
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.FEF75(pParameter);
                     break;
             }
@@ -135,16 +134,16 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case GenderType.Male when PatientAge >= 18 && PatientAge <= 69:
+                case GenderCode.Male when PatientAge >= 18 && PatientAge <= 69:
                     RefToERS_Knudson?.FEF2575(pParameter);
                     break;
-                case GenderType.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.FEF2575(pParameter);
                     break;
-                case GenderType.Female when PatientAge >= 18 && PatientAge <= 69:
+                case GenderCode.Female when PatientAge >= 18 && PatientAge <= 69:
                     RefToERS_Knudson?.FEF2575(pParameter);
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.FEF2575(pParameter);
                     break;
             }
@@ -159,30 +158,30 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case GenderType.Male when PatientAge >= 18 && PatientAge <= 86:
+                case GenderCode.Male when PatientAge >= 18 && PatientAge <= 86:
                     pParameter.PredictedValue = (Math.Round(Math.Pow(Patient.Height / 100, 3) * (0.82 - Math.Pow((PatientAge - 22.0) / 100, 2)), 2) / Math.Round((Math.Pow((Patient.Height / 100), 3) * (1.03 - Math.Pow((PatientAge - 25.0) / 100, 2) * 0.75)), 2)) * 100;
-                    pParameter.PredictedValue = EthnicGroupCorrection(pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 10;
 
                     if (pParameter.MeasuredValue > 0)
                     pParameter.zScoreValue = ((pParameter.MeasuredValue) - pParameter.PredictedValue) / 6.07;                    
                     break;
                 
-                case GenderType.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.FEV1_FVC(pParameter);
                     break;
                 
-                case GenderType.Female when PatientAge >= 18 && PatientAge <= 86:
+                case GenderCode.Female when PatientAge >= 18 && PatientAge <= 86:
                     pParameter.PredictedValue = (Math.Round(Math.Pow(Patient.Height / 100, 3) * (0.82 - Math.Pow((PatientAge - 22), 2) / 10000), 2) /
                         Math.Round(Math.Pow(Patient.Height / 100, 3) / 1.1 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75), 2)) * 100;
-                    pParameter.PredictedValue = EthnicGroupCorrection(pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 10;
 
                     if (pParameter.MeasuredValue > 0)
                         pParameter.zScoreValue = ((pParameter.MeasuredValue) - pParameter.PredictedValue) / 6.07;
                     break;
                 
-                case GenderType.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.FEV1_FVC(pParameter);
                     break;
             }
@@ -192,11 +191,11 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case GenderType.Male when PatientAge >= 18 && PatientAge <= 86:
+                case GenderCode.Male when PatientAge >= 18 && PatientAge <= 86:
                     pParameter.PredictedValue = (Math.Pow(Patient.Height / 100, 3) * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75));
                     
                     var auxVariable = pParameter.PredictedValue;
-                    pParameter.PredictedValue = EthnicGroupCorrection(pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     var ethnicCorrectionFactor = pParameter.PredictedValue / auxVariable;
                     
                     
@@ -207,15 +206,15 @@ namespace TordaTix
                     
                     break;
                 
-                case GenderType.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.FEV6(pParameter);
                     break;
                 
-                case GenderType.Female when PatientAge >= 18 && PatientAge <= 86:
+                case GenderCode.Female when PatientAge >= 18 && PatientAge <= 86:
 
                     pParameter.PredictedValue = Math.Pow(Patient.Height / 100, 3) / 1.1 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75);
                     var auxiliary = pParameter.PredictedValue;
-                    pParameter.PredictedValue = EthnicGroupCorrection(pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     var auxiliary2 = pParameter.PredictedValue / auxiliary;
                     
                     pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.33 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75) * auxiliary2;
@@ -224,7 +223,7 @@ namespace TordaTix
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) * 1.645 * 1.209 / (pParameter.PredictedValue * 0.209);
                     break;
                 
-                case GenderType.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.FEV6(pParameter);
                     break;
             }
@@ -234,10 +233,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case GenderType.Male when PatientAge >= 18 && PatientAge <= 69:
+                case GenderCode.Male when PatientAge >= 18 && PatientAge <= 69:
                     pParameter.PredictedValue = Math.Pow(Patient.Height / 100, 3) * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75) * (95.0 / 100);
                     var auxiliary = pParameter.PredictedValue;
-                    pParameter.PredictedValue = EthnicGroupCorrection(pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     var auxiliary2 = pParameter.PredictedValue / auxiliary;
                     
                     pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.20 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75) * (95.0 / 100) * auxiliary2;
@@ -246,14 +245,14 @@ namespace TordaTix
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) * 1.645 * 1.200 / (pParameter.PredictedValue * 0.200);
                     break;
                 
-                case GenderType.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.FEV3(pParameter);
                     break;
                 
-                case GenderType.Female when PatientAge >= 18 && PatientAge <= 69:
+                case GenderCode.Female when PatientAge >= 18 && PatientAge <= 69:
                     pParameter.PredictedValue = (Math.Pow(Patient.Height / 100, 3) / 1.1 * (1.03 - Math.Pow((PatientAge - 25.0) / 100, 2) * 0.75)) * 95.0 / 100;
                     auxiliary = pParameter.PredictedValue;
-                    pParameter.PredictedValue = EthnicGroupCorrection(pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     auxiliary2 = pParameter.PredictedValue / auxiliary;
                     
                     pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.33 * (1.03 - Math.Pow((PatientAge - 25.0) / 100, 2) * 0.75) * (95.0 / 100) * auxiliary2;
@@ -262,7 +261,7 @@ namespace TordaTix
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) * 1.645 * 1.209 / (pParameter.PredictedValue * 0.209);
                     break;
                 
-                case GenderType.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.FEV3(pParameter);
                     break;
             }
@@ -272,31 +271,31 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case GenderType.Male when PatientAge >= 18 && PatientAge <= 86:
+                case GenderCode.Male when PatientAge >= 18 && PatientAge <= 86:
                     pParameter.PredictedValue = (Math.Round(Math.Pow(Patient.Height / 100, 3) * (0.82 - Math.Pow((PatientAge - 22), 2) / 10000), 2) / Math.Round((Math.Pow((Patient.Height / 100), 3) * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75)), 2)) * 100;
-                    pParameter.PredictedValue = EthnicGroupCorrection(pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 10;
                     if (pParameter.MeasuredValue > 0)
                         pParameter.zScoreValue = ((pParameter.MeasuredValue) - pParameter.PredictedValue) / 6.07;
                     
                     break;
                 
-                case GenderType.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.FEV1_FEV6(pParameter);
                     break;
                 
-                case GenderType.Female when PatientAge >= 18 && PatientAge <= 86:
+                case GenderCode.Female when PatientAge >= 18 && PatientAge <= 86:
                     pParameter.PredictedValue = (Math.Round(Math.Pow(Patient.Height / 100, 3) * (0.82 - Math.Pow((PatientAge - 22), 2) / 10000), 2) /
                                                 Math.Round(Math.Pow(Patient.Height / 100, 3) / 1.1 *
                                                            (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75), 2)) * 100;
-                    pParameter.PredictedValue = EthnicGroupCorrection(pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 10;
                     
                     if (pParameter.MeasuredValue > 0)
                         pParameter.zScoreValue = ((pParameter.MeasuredValue) - pParameter.PredictedValue) / 6.07;
                     break;
                 
-                case GenderType.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.FEV1_FEV6(pParameter);
                     break;
             }
@@ -306,16 +305,16 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case GenderType.Male when PatientAge >= 18 && PatientAge <= 69:
+                case GenderCode.Male when PatientAge >= 18 && PatientAge <= 69:
                     RefToERS_Knudson?.FEF25(pParameter);
                     break;
-                case GenderType.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.FEF25(pParameter);
                     break;
-                case GenderType.Female when PatientAge >= 18 && PatientAge <= 69:
+                case GenderCode.Female when PatientAge >= 18 && PatientAge <= 69:
                     RefToERS_Knudson?.FEF25(pParameter);
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.FEF25(pParameter);
                     break;
             }
@@ -326,16 +325,16 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case GenderType.Male when PatientAge >= 18 && PatientAge <= 69:
+                case GenderCode.Male when PatientAge >= 18 && PatientAge <= 69:
                     RefToERS_Knudson?.FEF50(pParameter);
                     break;
-                case GenderType.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.FEF50(pParameter);
                     break;
-                case GenderType.Female when PatientAge >= 18 && PatientAge <= 69:
+                case GenderCode.Female when PatientAge >= 18 && PatientAge <= 69:
                     RefToERS_Knudson?.FEF50(pParameter);
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.FEF50(pParameter);
                     break;
             }
@@ -345,10 +344,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case GenderType.Male when PatientAge >= 18 && PatientAge <= 86:
+                case GenderCode.Male when PatientAge >= 18 && PatientAge <= 86:
                     pParameter.PredictedValue = Math.Pow(Patient.Height / 100, 3) * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75);
                     var auxVariable = pParameter.PredictedValue;
-                    pParameter.PredictedValue = EthnicGroupCorrection(pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     var ethnicCorrectionFactor = pParameter.PredictedValue / auxVariable;
                     
                     pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.2 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75) * ethnicCorrectionFactor;
@@ -358,14 +357,14 @@ namespace TordaTix
                     
                     break;
                 
-                case GenderType.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.FIVC(pParameter);
                     break;
                 
-                case GenderType.Female when PatientAge >= 18 && PatientAge <= 86:
+                case GenderCode.Female when PatientAge >= 18 && PatientAge <= 86:
                     pParameter.PredictedValue = Math.Pow(Patient.Height / 100, 3) / 1.1 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75);
                     var auxiliary = pParameter.PredictedValue;
-                    pParameter.PredictedValue = EthnicGroupCorrection(pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     var auxiliary2 = pParameter.PredictedValue / auxiliary;
                     
                     pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.33 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75) * auxiliary2;
@@ -374,7 +373,7 @@ namespace TordaTix
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) * 1.645 * 1.209 / (pParameter.PredictedValue * 0.209);
                     break;
                 
-                case GenderType.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.FIVC(pParameter);
                     break;
             }
@@ -384,11 +383,11 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case GenderType.Male when PatientAge >= 18 && PatientAge <= 86:
+                case GenderCode.Male when PatientAge >= 18 && PatientAge <= 86:
                     
                     pParameter.PredictedValue = Math.Pow(Patient.Height / 100, 3) * (0.82 - Math.Pow((PatientAge - 22), 2) / 10000);
                     var auxVariable = pParameter.PredictedValue;
-                    pParameter.PredictedValue = EthnicGroupCorrection(pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     var ethnicCorrectionFactor = pParameter.PredictedValue / auxVariable;
                     
                     pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.23 * (0.82 - Math.Pow((PatientAge - 22), 2) / 10000) * ethnicCorrectionFactor;
@@ -398,14 +397,14 @@ namespace TordaTix
                     
                     break;
                 
-                case GenderType.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.FIV1(pParameter);
                     break;
                 
-                case GenderType.Female when PatientAge >= 18 && PatientAge <= 86:
+                case GenderCode.Female when PatientAge >= 18 && PatientAge <= 86:
                     pParameter.PredictedValue = Math.Pow(Patient.Height / 100, 3) * (0.82 - Math.Pow((PatientAge - 22), 2) / 10000);
                     var auxiliary = pParameter.PredictedValue;
-                    pParameter.PredictedValue = EthnicGroupCorrection(pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     var auxiliary2 = pParameter.PredictedValue / auxiliary;
                     
                     
@@ -415,7 +414,7 @@ namespace TordaTix
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) * 1.645 * 1.37 / (pParameter.PredictedValue * 0.37);
                     break;
                 
-                case GenderType.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.FIV1(pParameter);
                     break;
             }
@@ -425,29 +424,29 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case GenderType.Male when PatientAge >= 18 && PatientAge <= 86:
+                case GenderCode.Male when PatientAge >= 18 && PatientAge <= 86:
                 pParameter.PredictedValue = (Math.Round(Math.Pow(Patient.Height / 100, 3) * (0.82 - Math.Pow((PatientAge - 22.0) / 100, 2)), 2) / Math.Round((Math.Pow((Patient.Height / 100), 3) * (1.03 - Math.Pow((PatientAge - 25.0) / 100, 2) * 0.75)), 2)) * 100;
-                pParameter.PredictedValue = EthnicGroupCorrection(pParameter, Patient);
+                pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                 pParameter.LlnValue = pParameter.PredictedValue - 10;
                 if (pParameter.MeasuredValue > 0)
                     pParameter.zScoreValue = ((pParameter.MeasuredValue) - pParameter.PredictedValue) / 6.07;
                 break;
                 
-                case GenderType.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.FIV1_FIVC(pParameter);
                     break;
                 
-                case GenderType.Female when PatientAge >= 18 && PatientAge <= 86:
+                case GenderCode.Female when PatientAge >= 18 && PatientAge <= 86:
                     pParameter.PredictedValue = (Math.Round(Math.Pow(Patient.Height / 100, 3) * (0.82 - Math.Pow((PatientAge - 22), 2) / 10000), 2) /
                                                 Math.Round(Math.Pow(Patient.Height / 100, 3) / 1.1 *
                                                            (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75), 2)) * 100;
-                    pParameter.PredictedValue = EthnicGroupCorrection(pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 10;
                     if (pParameter.MeasuredValue > 0)
                         pParameter.zScoreValue = ((pParameter.MeasuredValue) - pParameter.PredictedValue) / 6.07;
                     break;
 
-                case GenderType.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.FIV1_FIVC(pParameter);
                     break;
             }
@@ -457,16 +456,16 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case GenderType.Male when PatientAge >= 18 && PatientAge <= 69:
+                case GenderCode.Male when PatientAge >= 18 && PatientAge <= 69:
                     RefToERS_Knudson?.PIF(pParameter);
                     break;
-                case GenderType.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.PIF(pParameter);
                     break;
-                case GenderType.Female when PatientAge >= 18 && PatientAge <= 69:
+                case GenderCode.Female when PatientAge >= 18 && PatientAge <= 69:
                     RefToERS_Knudson?.PIF(pParameter);
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.PIF(pParameter);
                     break;
             }
@@ -476,29 +475,29 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case GenderType.Male when PatientAge >= 18 && PatientAge <= 86:
+                case GenderCode.Male when PatientAge >= 18 && PatientAge <= 86:
                     pParameter.PredictedValue = (Math.Round(Math.Pow(Patient.Height / 100, 3) * (0.82 - Math.Pow((PatientAge - 22), 2) / 10000), 2) / Math.Round((Math.Pow((Patient.Height / 100), 3) * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75)), 2)) * 100;
-                    pParameter.PredictedValue = EthnicGroupCorrection(pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 10;
                     if (pParameter.MeasuredValue > 0)
                     pParameter.zScoreValue = ((pParameter.MeasuredValue) - pParameter.PredictedValue) / 6.07;
                 
                     break;
                 
-                case GenderType.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.FEV1_VC(pParameter);
                     break;
                 
-                case GenderType.Female when PatientAge >= 18 && PatientAge <= 86:
+                case GenderCode.Female when PatientAge >= 18 && PatientAge <= 86:
                     pParameter.PredictedValue = (Math.Round(Math.Pow(Patient.Height / 100, 3) * (0.82 - Math.Pow((PatientAge - 22), 2) / 10000), 2) /
                                                 Math.Round(Math.Pow(Patient.Height / 100, 3) / 1.1 *
                                                            (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75), 2)) * 100;
-                    pParameter.PredictedValue = EthnicGroupCorrection(pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 10;
                     if (pParameter.MeasuredValue > 0)
                         pParameter.zScoreValue = ((pParameter.MeasuredValue) - pParameter.PredictedValue) / 6.07;
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.FEV1_VC(pParameter);
                     break;
             }
@@ -508,21 +507,21 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case GenderType.Male when PatientAge >= 18 && PatientAge <= 69:
+                case GenderCode.Male when PatientAge >= 18 && PatientAge <= 69:
                 pParameter.PredictedValue = 95;
-                pParameter.PredictedValue = EthnicGroupCorrection(pParameter, Patient);
+                pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                 break;
                 
-                case GenderType.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.FEV3_FVC(pParameter);
                     break;
                 
-                case GenderType.Female when PatientAge >= 18 && PatientAge <= 69:
+                case GenderCode.Female when PatientAge >= 18 && PatientAge <= 69:
                 pParameter.PredictedValue = 95;
-                pParameter.PredictedValue = EthnicGroupCorrection(pParameter, Patient);
+                pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                 break;
                 
-                case GenderType.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.FEV3_FVC(pParameter);
                     break;
             }
@@ -532,10 +531,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case GenderType.Male when PatientAge >= 18 && PatientAge <= 86:
+                case GenderCode.Male when PatientAge >= 18 && PatientAge <= 86:
                     pParameter.PredictedValue = (Math.Pow(Patient.Height / 100, 3) * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75));
                     var auxVariable = pParameter.PredictedValue;
-                    pParameter.PredictedValue = EthnicGroupCorrection(pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     var ethnicCorrectionFactor = pParameter.PredictedValue / auxVariable;
                     
                     pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.2 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75) * ethnicCorrectionFactor;
@@ -544,14 +543,14 @@ namespace TordaTix
                     pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) * 1.645 * 1.200 / (pParameter.PredictedValue * 0.200);
                     break;
                 
-                case GenderType.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.EVC(pParameter);
                     break;
                 
-                case GenderType.Female when PatientAge >= 18 && PatientAge <= 86:
+                case GenderCode.Female when PatientAge >= 18 && PatientAge <= 86:
                     pParameter.PredictedValue = Math.Pow(Patient.Height / 100, 3) / 1.1 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75);
                     var auxiliary = pParameter.PredictedValue;
-                    pParameter.PredictedValue = EthnicGroupCorrection(pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     var auxiliary2 = pParameter.PredictedValue / auxiliary;
                     
                     pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.33 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75) * auxiliary2;
@@ -559,7 +558,7 @@ namespace TordaTix
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) * 1.645 * 1.209 / (pParameter.PredictedValue * 0.209);
                     break;
                 
-                case GenderType.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.EVC(pParameter);
                     break;
             }
@@ -569,10 +568,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case GenderType.Male when PatientAge >= 18 && PatientAge <= 86:
+                case GenderCode.Male when PatientAge >= 18 && PatientAge <= 86:
                     pParameter.PredictedValue = (Math.Pow(Patient.Height / 100, 3) * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75));
                     var auxVariable = pParameter.PredictedValue;
-                    pParameter.PredictedValue = EthnicGroupCorrection(pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     var ethnicCorrectionFactor = pParameter.PredictedValue / auxVariable;
                     
                     pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.2 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75) * ethnicCorrectionFactor;
@@ -581,14 +580,14 @@ namespace TordaTix
                     pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) * 1.645 * 1.200 / (pParameter.PredictedValue * 0.200);
                     break;
                 
-                case GenderType.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.IVC(pParameter);
                     break;
                 
-                case GenderType.Female when PatientAge >= 18 && PatientAge <= 86:
+                case GenderCode.Female when PatientAge >= 18 && PatientAge <= 86:
                     pParameter.PredictedValue = Math.Pow(Patient.Height / 100, 3) / 1.1 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75);
                     var auxiliary = pParameter.PredictedValue;
-                    pParameter.PredictedValue = EthnicGroupCorrection(pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     var auxiliary2 = pParameter.PredictedValue / auxiliary;
                     
                     pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.33 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75) * auxiliary2;
@@ -597,7 +596,7 @@ namespace TordaTix
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) * 1.645 * 1.209 / (pParameter.PredictedValue * 0.209);
                     break;
                 
-                case GenderType.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.IVC(pParameter);
                     break;
             }
@@ -607,31 +606,31 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case GenderType.Male when PatientAge >= 18 && PatientAge <= 69:
+                case GenderCode.Male when PatientAge >= 18 && PatientAge <= 69:
                     pParameter.PredictedValue = Math.Pow(Patient.Height / 100, 3) * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75) - (0.14 + 0.01028 * Patient.Height - 0.013 * PatientAge);
-                    pParameter.PredictedValue = EthnicGroupCorrection(pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     break;
                 
-                case GenderType.Male when PatientAge > 69 && PatientAge <= 86:
+                case GenderCode.Male when PatientAge > 69 && PatientAge <= 86:
                     pParameter.PredictedValue = Math.Pow(Patient.Height / 100, 3) * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75) - (-2.45 + 0.0256 * Patient.Height - 0.0117 * PatientAge);
-                    pParameter.PredictedValue = EthnicGroupCorrection(pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     break;
                 
-                case GenderType.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.IC(pParameter);
                     break;
                 
-                case GenderType.Female when PatientAge >= 18 && PatientAge <= 69:
+                case GenderCode.Female when PatientAge >= 18 && PatientAge <= 69:
                     pParameter.PredictedValue = Math.Pow(Patient.Height / 100, 3) / 1.1 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75) - (1 + 0.00428 * Patient.Height - 0.015 * PatientAge);
-                    pParameter.PredictedValue = EthnicGroupCorrection(pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     break;
                 
-                case GenderType.Female when PatientAge > 69 && PatientAge <= 86:
+                case GenderCode.Female when PatientAge > 69 && PatientAge <= 86:
                     pParameter.PredictedValue = Math.Pow(Patient.Height / 100, 3) / 1.1 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75) - (-0.761 + 0.01632 * Patient.Height - 0.017 * PatientAge);
-                    pParameter.PredictedValue = EthnicGroupCorrection(pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     break;
                 
-                case GenderType.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.IC(pParameter);
                     break;
             }
@@ -641,10 +640,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case GenderType.Male when PatientAge >= 18 && PatientAge <= 86:
+                case GenderCode.Male when PatientAge >= 18 && PatientAge <= 86:
                     pParameter.PredictedValue = (Math.Pow(Patient.Height / 100, 3) * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75));
                     var auxVariable = pParameter.PredictedValue;
-                    pParameter.PredictedValue = EthnicGroupCorrection(pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     var ethnicCorrectionFactor = pParameter.PredictedValue / auxVariable;
                     
                     pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.2 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75) * ethnicCorrectionFactor;
@@ -653,14 +652,14 @@ namespace TordaTix
                     pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) * 1.645 * 1.200 / (pParameter.PredictedValue * 0.200);
                     break;
                 
-                case GenderType.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.VC(pParameter);
                     break;
                 
-                case GenderType.Female when PatientAge >= 18 && PatientAge <= 86:
+                case GenderCode.Female when PatientAge >= 18 && PatientAge <= 86:
                     pParameter.PredictedValue = Math.Pow(Patient.Height / 100, 3) / 1.1 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75);
                     var auxiliary = pParameter.PredictedValue;
-                    pParameter.PredictedValue = EthnicGroupCorrection(pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     var auxiliary2 = pParameter.PredictedValue / auxiliary;
                     
                     pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.33 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75) * auxiliary2;
@@ -669,7 +668,7 @@ namespace TordaTix
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) * 1.645 * 1.209 / (pParameter.PredictedValue * 0.209);
                     break;
                 
-                case GenderType.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.VC(pParameter);
                     break;
             }
@@ -679,16 +678,16 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case GenderType.Male when PatientAge >= 18 && PatientAge <= 69:
+                case GenderCode.Male when PatientAge >= 18 && PatientAge <= 69:
                     RefToERS_Knudson?.ERV(pParameter);
                     break;
-                case GenderType.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.ERV(pParameter);
                     break;
-                case GenderType.Female when PatientAge >= 18 && PatientAge <= 69:
+                case GenderCode.Female when PatientAge >= 18 && PatientAge <= 69:
                     RefToERS_Knudson?.ERV(pParameter);
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.ERV(pParameter);
                     break;
             }
@@ -698,10 +697,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.MVV(pParameter);
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.MVV(pParameter);
                     break;
             }
@@ -711,10 +710,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case GenderType.Male when PatientAge >= 18 && PatientAge <= 69:
+                case GenderCode.Male when PatientAge >= 18 && PatientAge <= 69:
                     pParameter.PredictedValue = (0.15 + 0.0614 * Patient.Height - 0.043 * PatientAge) * 60;
                     var auxVariable = pParameter.PredictedValue;
-                    pParameter.PredictedValue = EthnicGroupCorrection(pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     var ethnicCorrectionFactor = pParameter.PredictedValue / auxVariable;
                     
                     pParameter.LlnValue = -1.99045 * ethnicCorrectionFactor;
@@ -723,15 +722,15 @@ namespace TordaTix
                     pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 2.0780;
                     break;
                 
-                case GenderType.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.PEF60(pParameter);
                     break;
                 
-                case GenderType.Female when PatientAge >= 18 && PatientAge <= 69:
+                case GenderCode.Female when PatientAge >= 18 && PatientAge <= 69:
                     pParameter.PredictedValue = (-1.11 + 0.055 * Patient.Height - 0.03 * PatientAge) * 60;
                     
                     var auxiliary = pParameter.PredictedValue;
-                    pParameter.PredictedValue = EthnicGroupCorrection(pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     var auxiliary2 = pParameter.PredictedValue / auxiliary;
                     
                     pParameter.LlnValue = -0.9 * 1.645 * auxiliary2;
@@ -740,7 +739,7 @@ namespace TordaTix
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.9000;
                     break;
                 
-                case GenderType.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.PEF60(pParameter);
                     break;
             }
@@ -750,10 +749,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case GenderType.Male when PatientAge >= 18 && PatientAge <= 69:
+                case GenderCode.Male when PatientAge >= 18 && PatientAge <= 69:
                     pParameter.PredictedValue = (0.15 + 0.0614 * Patient.Height - 0.043 * PatientAge) * 60;
                     var auxVariable = pParameter.PredictedValue;
-                    pParameter.PredictedValue = EthnicGroupCorrection(pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     var ethnicCorrectionFactor = pParameter.PredictedValue / auxVariable;
                     
                     pParameter.LlnValue = -1.99045 * ethnicCorrectionFactor;
@@ -762,11 +761,11 @@ namespace TordaTix
                     pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.210;
                     break;
                 
-                case GenderType.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.PIF60(pParameter);
                     break;
                 
-                case GenderType.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.PIF60(pParameter);
                     break;
             }
@@ -776,19 +775,19 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case GenderType.Male when PatientAge is >= 25 and <= 99:
-                    pParameter.MeasuredValue = Math.Round(22 + 100 * Math.Sqrt(0.82 - ethniGroupCorrectionELA(fev1MeasuredValue, Patient) * (Math.Pow(100, 3)) / Math.Pow(Patient.Height, 3)), 0);
+                case GenderCode.Male when PatientAge is >= 25 and <= 99:
+                    pParameter.MeasuredValue = Math.Round(22 + 100 * Math.Sqrt(0.82 - VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) * (Math.Pow(100, 3)) / Math.Pow(Patient.Height, 3)), 0);
                     break;
 
-                case GenderType.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.ELA(pParameter,fev1MeasuredValue);
                     break;
 
-                case GenderType.Female when PatientAge is >= 20 and <= 69:
-                    pParameter.MeasuredValue = Math.Round(22 + 100 * Math.Sqrt(0.82 - ethniGroupCorrectionELA(fev1MeasuredValue, Patient) * (Math.Pow(100, 3)) / Math.Pow(Patient.Height, 3)), 0);
+                case GenderCode.Female when PatientAge is >= 20 and <= 69:
+                    pParameter.MeasuredValue = Math.Round(22 + 100 * Math.Sqrt(0.82 - VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) * (Math.Pow(100, 3)) / Math.Pow(Patient.Height, 3)), 0);
                     break;
 
-                case GenderType.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.ELA(pParameter,fev1MeasuredValue);
                     break;
             }

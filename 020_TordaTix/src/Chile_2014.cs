@@ -44,11 +44,11 @@ namespace TordaTix
             {
                 // Ages are compared as whole numbers after the int cast, so everything up to and
                 // including 18 goes to the secondary set.
-                case (int)BradeRio.Gender.Male when (int)this.PatientAge <= 18:
+                case (int)GenderCode.Male when (int)this.PatientAge <= 18:
                     SecondaryPredictedProvider?.FVC(pParameter);
                     break;
                 // Men aged 19 to 84 inclusive are the only male ages computed here.
-                case (int)BradeRio.Gender.Male when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 84:
+                case (int)GenderCode.Male when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 84:
                 {
                     // Worked example: Height 175 and age 40 give -5.258 + 11.4625 - 0.988 =
                     // 5.2165.
@@ -85,15 +85,15 @@ namespace TordaTix
                 }
                 // Reached only by men whose age passed neither guard above, in practice those
                 // older than 84.
-                case (int)BradeRio.Gender.Male:
+                case (int)GenderCode.Male:
                     SecondaryPredictedProvider?.FVC(pParameter);
                     break;
-                case (int)BradeRio.Gender.Female when (int)this.PatientAge <= 18:
+                case (int)GenderCode.Female when (int)this.PatientAge <= 18:
                     SecondaryPredictedProvider?.FVC(pParameter);
                     break;
                 // Women aged 19 to 94 inclusive use the equations; older women fall to the
                 // unguarded case below.
-                case (int)BradeRio.Gender.Female when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 94:
+                case (int)GenderCode.Female when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 94:
                 {
                     // Worked example: Height 160 and age 50 give -1.964 + 6.384 - 0.97 = 3.45.
                     pParameter.PredictedValue = -1.964 + 0.0399 * Patient.Height - 0.0194 * (int)this.PatientAge;
@@ -118,7 +118,7 @@ namespace TordaTix
                 }
                 // Catches women whose age passed neither guard, so ages above 94 go to the
                 // secondary set.
-                case (int)BradeRio.Gender.Female:
+                case (int)GenderCode.Female:
                     SecondaryPredictedProvider?.FVC(pParameter);
                     break;
             }
@@ -132,10 +132,10 @@ namespace TordaTix
         {
             switch ((int)this.Patient.Gender)
             {
-                case (int)BradeRio.Gender.Male when (int)this.PatientAge <= 18:
+                case (int)GenderCode.Male when (int)this.PatientAge <= 18:
                     SecondaryPredictedProvider?.FEV1(pParameter);
                     break;
-                case (int)BradeRio.Gender.Male when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 84:
+                case (int)GenderCode.Male when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 84:
                 {
                     // Worked example: Height 175 and age 40 give -2.728 + 8.0675 - 1.196 = 4.1435.
                     pParameter.PredictedValue = -2.728 + 0.0461 * Patient.Height - 0.0299 * (int)this.PatientAge;
@@ -156,13 +156,13 @@ namespace TordaTix
                     }
                     break;
                 }
-                case (int)BradeRio.Gender.Male:
+                case (int)GenderCode.Male:
                     SecondaryPredictedProvider?.FEV1(pParameter);
                     break;
-                case (int)BradeRio.Gender.Female when (int)this.PatientAge <= 18:
+                case (int)GenderCode.Female when (int)this.PatientAge <= 18:
                     SecondaryPredictedProvider?.FEV1(pParameter);
                     break;
-                case (int)BradeRio.Gender.Female when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 94:
+                case (int)GenderCode.Female when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 94:
                 {
                     // Worked example: Height 160 and age 50 give -0.912 + 4.816 - 1.18 = 2.724.
                     pParameter.PredictedValue = -0.912 + 0.0301 * Patient.Height - 0.0236 * (int)this.PatientAge;
@@ -183,7 +183,7 @@ namespace TordaTix
                     }
                     break;
                 }
-                case (int)BradeRio.Gender.Female:
+                case (int)GenderCode.Female:
                     SecondaryPredictedProvider?.FEV1(pParameter);
                     break;
             }
@@ -197,10 +197,10 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     SecondaryPredictedProvider?.PEF(pParameter);
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     SecondaryPredictedProvider?.PEF(pParameter);
                     break;
             }
@@ -213,10 +213,10 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     SecondaryPredictedProvider?.FEF75(pParameter);
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     SecondaryPredictedProvider?.FEF75(pParameter);
                     break;
             }
@@ -230,10 +230,10 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male when (int)this.PatientAge <= 18:
+                case (int)GenderCode.Male when (int)this.PatientAge <= 18:
                     SecondaryPredictedProvider?.FEF2575(pParameter);
                     break;
-                case (int)Gender.Male when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 84:
+                case (int)GenderCode.Male when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 84:
                 {
                     // Worked example: Height 175 and age 40 give 1.438 + 4.6025 - 2.016 = 4.0245.
                     pParameter.PredictedValue = 1.438 + 0.0263 * Patient.Height - 0.0504 * (int)this.PatientAge;
@@ -254,13 +254,13 @@ namespace TordaTix
                     }    
                     break;
                 }
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     SecondaryPredictedProvider?.FEF2575(pParameter);
                     break;
-                case (int)Gender.Female when (int)this.PatientAge <= 18:
+                case (int)GenderCode.Female when (int)this.PatientAge <= 18:
                     SecondaryPredictedProvider?.FEF2575(pParameter);
                     break;
-                case (int)Gender.Female when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 94:
+                case (int)GenderCode.Female when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 94:
                 {
                     // Worked example: Height 160 and age 50 give 2.131 + 2.64 - 2.115 = 2.656.
                     pParameter.PredictedValue = 2.131 + 0.0165 * Patient.Height - 0.0423 * (int)this.PatientAge;
@@ -280,7 +280,7 @@ namespace TordaTix
                     }
                     break;
                 }
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     SecondaryPredictedProvider?.FEF2575(pParameter);
                     break;
             }
@@ -302,10 +302,10 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male when (int)this.PatientAge <= 18:
+                case (int)GenderCode.Male when (int)this.PatientAge <= 18:
                     SecondaryPredictedProvider?.FEV1_FVC(pParameter);
                     break;
-                case (int)Gender.Male when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 84:
+                case (int)GenderCode.Male when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 84:
                 {
                     // Height lowers the ratio here. Worked example: Height 175 and age 40 give
                     // 109.155 - 20.02 - 9.684 = 79.451.
@@ -327,13 +327,13 @@ namespace TordaTix
                     }
                     break;
                 }
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     SecondaryPredictedProvider?.FEV1_FVC(pParameter);
                     break;
-                case (int)Gender.Female when (int)this.PatientAge <= 18:
+                case (int)GenderCode.Female when (int)this.PatientAge <= 18:
                     SecondaryPredictedProvider?.FEV1_FVC(pParameter);
                     break;
-                case (int)Gender.Female when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 94:
+                case (int)GenderCode.Female when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 94:
                 {
                     // Worked example: Height 160 and age 50 give 101.484 - 9.888 - 12.83 = 78.766.
                     pParameter.PredictedValue = 101.484 - 0.0618 * Patient.Height - 0.2566 * (int)this.PatientAge;
@@ -352,7 +352,7 @@ namespace TordaTix
                     }
                     break;
                 }
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     SecondaryPredictedProvider?.FEV1_FVC(pParameter);
                     break;
             }
@@ -366,10 +366,10 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male when (int)this.PatientAge <= 18:
+                case (int)GenderCode.Male when (int)this.PatientAge <= 18:
                     SecondaryPredictedProvider?.FEV6(pParameter);
                     break;
-                case (int)Gender.Male when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 84:
+                case (int)GenderCode.Male when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 84:
                 {
                     // Identical to the male FVC prediction: 5.2165 for Height 175 and age 40.
                     pParameter.PredictedValue = -5.258 + 0.0655 * Patient.Height - 0.0247 * (int)this.PatientAge;
@@ -386,13 +386,13 @@ namespace TordaTix
                     }
                     break;
                 }
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     SecondaryPredictedProvider?.FEV6(pParameter);
                     break;
-                case (int)Gender.Female when (int)this.PatientAge <= 18:
+                case (int)GenderCode.Female when (int)this.PatientAge <= 18:
                     SecondaryPredictedProvider?.FEV6(pParameter);
                     break;
-                case (int)Gender.Female when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 94:
+                case (int)GenderCode.Female when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 94:
                 {
                     // Identical to the female FVC prediction: 3.45 for Height 160 and age 50.
                     pParameter.PredictedValue = -1.964 + 0.0399 * Patient.Height - 0.0194 * (int)this.PatientAge;
@@ -409,7 +409,7 @@ namespace TordaTix
                     }
                     break;
                 }
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     SecondaryPredictedProvider?.FEV6(pParameter);
                     break;
             }
@@ -423,10 +423,10 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male when (int)this.PatientAge <= 18:
+                case (int)GenderCode.Male when (int)this.PatientAge <= 18:
                     SecondaryPredictedProvider?.FEV3(pParameter);
                     break;
-                case (int)Gender.Male when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 84:
+                case (int)GenderCode.Male when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 84:
                 {
                     // Worked example: Height 175 and age 40 give 5.2165 * 0.95, about 4.956.
                     pParameter.PredictedValue = (-5.258 + 0.0655 * Patient.Height - 0.0247 * (int)this.PatientAge) * 0.95;
@@ -448,10 +448,10 @@ namespace TordaTix
                     }
                     break;
                 }
-                case (int)Gender.Female when (int)this.PatientAge <= 18:
+                case (int)GenderCode.Female when (int)this.PatientAge <= 18:
                     SecondaryPredictedProvider?.FEV3(pParameter);
                     break;
-                case (int)Gender.Female when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 94:
+                case (int)GenderCode.Female when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 94:
                 {
                     // Worked example: Height 160 and age 50 give 3.45 * 0.95 = 3.2775.
                     pParameter.PredictedValue = (-1.964 + 0.0399 * Patient.Height - 0.0194 * (int)this.PatientAge) * 0.95;
@@ -470,7 +470,7 @@ namespace TordaTix
                     }
                     break;
                 }
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     SecondaryPredictedProvider?.FEV3(pParameter);
                     break;
             }
@@ -484,10 +484,10 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male when (int)this.PatientAge <= 18:
+                case (int)GenderCode.Male when (int)this.PatientAge <= 18:
                     SecondaryPredictedProvider?.FEV1_FEV6(pParameter);
                     break;
-                case (int)Gender.Male when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 84:
+                case (int)GenderCode.Male when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 84:
                 {
                     // Same as the male FEV1/FVC prediction: 79.451 for Height 175 and age 40.
                     pParameter.PredictedValue = 109.155 - 0.1144 * Patient.Height - 0.2421 * (int)this.PatientAge;
@@ -504,13 +504,13 @@ namespace TordaTix
                     }
                     break;
                 }
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     SecondaryPredictedProvider?.FEV1_FEV6(pParameter);
                     break;
-                case (int)Gender.Female when (int)this.PatientAge <= 18:
+                case (int)GenderCode.Female when (int)this.PatientAge <= 18:
                     SecondaryPredictedProvider?.FEV1_FEV6(pParameter);
                     break;
-                case (int)Gender.Female when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 94:
+                case (int)GenderCode.Female when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 94:
                 {
                     pParameter.PredictedValue = 101.484 - 0.0618 * Patient.Height - 0.2566 * (int)this.PatientAge;
 
@@ -526,7 +526,7 @@ namespace TordaTix
                     }
                     break;
                 }
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     SecondaryPredictedProvider?.FEV1_FEV6(pParameter);
                     break;
             }
@@ -539,10 +539,10 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     SecondaryPredictedProvider?.FEF25(pParameter);
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     SecondaryPredictedProvider?.FEF25(pParameter);
                     break;
             }
@@ -555,10 +555,10 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     SecondaryPredictedProvider?.FEF50(pParameter);
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     SecondaryPredictedProvider?.FEF50(pParameter);
                     break;
             }
@@ -571,10 +571,10 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male when (int)this.PatientAge <= 18:
+                case (int)GenderCode.Male when (int)this.PatientAge <= 18:
                     SecondaryPredictedProvider?.FIVC(pParameter);
                     break;
-                case (int)Gender.Male when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 84:
+                case (int)GenderCode.Male when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 84:
                 {
                     // Same figure as male FVC: 5.2165 for Height 175 and age 40.
                     pParameter.PredictedValue = -5.258 + 0.0655 * Patient.Height - 0.0247 * (int)this.PatientAge;
@@ -591,13 +591,13 @@ namespace TordaTix
                     }
                     break;
                 }
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     SecondaryPredictedProvider?.FIVC(pParameter);
                     break;
-                case (int)Gender.Female when (int)this.PatientAge <= 18:
+                case (int)GenderCode.Female when (int)this.PatientAge <= 18:
                     SecondaryPredictedProvider?.FIVC(pParameter);
                     break;
-                case (int)Gender.Female when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 94:
+                case (int)GenderCode.Female when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 94:
                 {
                     pParameter.PredictedValue = -1.964 + 0.0399 * Patient.Height - 0.0194 * (int)this.PatientAge;
 
@@ -613,7 +613,7 @@ namespace TordaTix
                     }
                     break;
                 }
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     SecondaryPredictedProvider?.FIVC(pParameter);
                     break;
             }
@@ -626,10 +626,10 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male when (int)this.PatientAge <= 18:
+                case (int)GenderCode.Male when (int)this.PatientAge <= 18:
                     SecondaryPredictedProvider?.FIV1(pParameter);
                     break;
-                case (int)Gender.Male when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 84:
+                case (int)GenderCode.Male when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 84:
                 {
                     // Same figure as male FEV1: 4.1435 for Height 175 and age 40.
                     pParameter.PredictedValue = -2.728 + 0.0461 * Patient.Height - 0.0299 * (int)this.PatientAge;
@@ -645,13 +645,13 @@ namespace TordaTix
                     }
                     break;
                 }
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     SecondaryPredictedProvider?.FIV1(pParameter);
                     break;
-                case (int)Gender.Female when (int)this.PatientAge <= 18:
+                case (int)GenderCode.Female when (int)this.PatientAge <= 18:
                     SecondaryPredictedProvider?.FIV1(pParameter);
                     break;
-                case (int)Gender.Female when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 84:
+                case (int)GenderCode.Female when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 84:
                 {
                     // Same figure as female FEV1: 2.724 for Height 160 and age 50.
                     pParameter.PredictedValue = -0.912 + 0.0301 * Patient.Height - 0.0236 * (int)this.PatientAge;
@@ -668,7 +668,7 @@ namespace TordaTix
                     }
                     break;
                 }
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     SecondaryPredictedProvider?.FIV1(pParameter);
                     break;
             }
@@ -681,10 +681,10 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male when (int)this.PatientAge <= 18:
+                case (int)GenderCode.Male when (int)this.PatientAge <= 18:
                     SecondaryPredictedProvider?.FIV1_FIVC(pParameter);
                     break;
-                case (int)Gender.Male when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 84:
+                case (int)GenderCode.Male when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 84:
                 {
                     // Same figure as the male ratio: 79.451 for Height 175 and age 40.
                     pParameter.PredictedValue = 109.155 - 0.1144 * Patient.Height - 0.2421 * (int)this.PatientAge;
@@ -701,13 +701,13 @@ namespace TordaTix
                     }
                     break;
                 }
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     SecondaryPredictedProvider?.FIV1_FIVC(pParameter);
                     break;
-                case (int)Gender.Female when (int)this.PatientAge <= 18:
+                case (int)GenderCode.Female when (int)this.PatientAge <= 18:
                     SecondaryPredictedProvider?.FIV1_FIVC(pParameter);
                     break;
-                case (int)Gender.Female when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 84:
+                case (int)GenderCode.Female when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 84:
                 {
                     pParameter.PredictedValue = 101.484 - 0.0618 * Patient.Height - 0.2566 * (int)this.PatientAge;
 
@@ -723,7 +723,7 @@ namespace TordaTix
                     }
                     break;
                 }
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     SecondaryPredictedProvider?.FIV1_FIVC(pParameter);
                     break;
             }
@@ -736,10 +736,10 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     SecondaryPredictedProvider?.PIF(pParameter);
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     SecondaryPredictedProvider?.PIF(pParameter);
                     break;
             }
@@ -752,10 +752,10 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male when (int)this.PatientAge <= 18:
+                case (int)GenderCode.Male when (int)this.PatientAge <= 18:
                     SecondaryPredictedProvider?.FEV1_VC(pParameter);
                     break;
-                case (int)Gender.Male when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 84:
+                case (int)GenderCode.Male when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 84:
                 {
                     // Same figure as the male FEV1/FVC ratio: 79.451 for Height 175 and age 40.
                     pParameter.PredictedValue = 109.155 - 0.1144 * Patient.Height - 0.2421 * (int)this.PatientAge;
@@ -772,13 +772,13 @@ namespace TordaTix
                     }
                     break;
                 }
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     SecondaryPredictedProvider?.FEV1_VC(pParameter);
                     break;
-                case (int)Gender.Female when (int)this.PatientAge <= 18:
+                case (int)GenderCode.Female when (int)this.PatientAge <= 18:
                     SecondaryPredictedProvider?.FEV1_VC(pParameter);
                     break;
-                case (int)Gender.Female when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 94:
+                case (int)GenderCode.Female when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 94:
                 {
                     pParameter.PredictedValue = 101.484 - 0.0618 * Patient.Height - 0.2566 * (int)this.PatientAge;
 
@@ -794,7 +794,7 @@ namespace TordaTix
                     }
                     break;
                 }
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     SecondaryPredictedProvider?.FEV1_VC(pParameter);
                     break;
             }
@@ -808,10 +808,10 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male when (int)this.PatientAge <= 18:
+                case (int)GenderCode.Male when (int)this.PatientAge <= 18:
                     this.SecondaryPredictedProvider?.FEV3_FVC(pParameter);
                     break;
-                case (int)Gender.Male when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 84:
+                case (int)GenderCode.Male when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 84:
                     // 0.95 * 100 is 95, a percentage independent of height and age, in line with
                     // FEV3 being taken as 95 percent of FVC.
                     pParameter.PredictedValue = 0.95*100;
@@ -819,17 +819,17 @@ namespace TordaTix
                     // prediction can differ from 95.
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     break;
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     SecondaryPredictedProvider?.FEV3_FVC(pParameter);
                     break;
-                case (int)Gender.Female when (int)PatientAge <= 18:
+                case (int)GenderCode.Female when (int)PatientAge <= 18:
                     this.SecondaryPredictedProvider?.FEV3_FVC(pParameter);
                     break;
-                case (int)Gender.Female when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 84:
+                case (int)GenderCode.Female when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 84:
                     pParameter.PredictedValue = 0.95*100;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     this.SecondaryPredictedProvider?.FEV3_FVC(pParameter);
                     break;
             }
@@ -844,10 +844,10 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male when (int)this.PatientAge <= 18:
+                case (int)GenderCode.Male when (int)this.PatientAge <= 18:
                     SecondaryPredictedProvider?.EVC(pParameter);
                     break;
-                case (int)Gender.Male when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 84:
+                case (int)GenderCode.Male when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 84:
                     // Same figure as male FVC: 5.2165 for Height 175 and age 40.
                     pParameter.PredictedValue = -5.258 + 0.0655 * Patient.Height - 0.0247 * (int)this.PatientAge;
                     {
@@ -863,13 +863,13 @@ namespace TordaTix
                         }
                         break;
                     }
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     SecondaryPredictedProvider?.EVC(pParameter);
                     break;
-                case (int)Gender.Female when (int)PatientAge <= 18:
+                case (int)GenderCode.Female when (int)PatientAge <= 18:
                     SecondaryPredictedProvider?.EVC(pParameter);
                     break;
-                case (int)Gender.Female when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 94:
+                case (int)GenderCode.Female when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 94:
                     pParameter.PredictedValue = -1.964 + 0.0399 * Patient.Height - 0.0194 * (int)this.PatientAge;
                     {
                         var predValueCorrection = pParameter.PredictedValue;
@@ -884,7 +884,7 @@ namespace TordaTix
                         }
                         break;
                     }
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     this.SecondaryPredictedProvider?.EVC(pParameter);
                     break;
             }
@@ -898,10 +898,10 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male when (int)this.PatientAge <= 18:
+                case (int)GenderCode.Male when (int)this.PatientAge <= 18:
                     SecondaryPredictedProvider?.IVC(pParameter);
                     break;
-                case (int)Gender.Male when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 94:
+                case (int)GenderCode.Male when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 94:
                     // Men in the guarded range get the FVC equation: 5.2165 for Height 175 and age
                     // 40.
                     pParameter.PredictedValue = -5.258 + 0.0655 * Patient.Height - 0.0247 * (int)this.PatientAge;
@@ -919,13 +919,13 @@ namespace TordaTix
                         }
                         break;
                     }
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     SecondaryPredictedProvider?.IVC(pParameter);
                     break;
-                case (int)Gender.Female when (int)PatientAge <= 18:
+                case (int)GenderCode.Female when (int)PatientAge <= 18:
                     SecondaryPredictedProvider?.IVC(pParameter);
                     break;
-                case (int)Gender.Female when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 94:
+                case (int)GenderCode.Female when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 94:
                     pParameter.PredictedValue = -1.964 + 0.0399 * Patient.Height - 0.0194 * (int)this.PatientAge;
 
                     {
@@ -941,7 +941,7 @@ namespace TordaTix
                         }
                         break;
                     }
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     this.SecondaryPredictedProvider?.IVC(pParameter);
                     break;
             }
@@ -954,10 +954,10 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     SecondaryPredictedProvider?.IC(pParameter);
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     SecondaryPredictedProvider?.IC(pParameter);
                     break;
             }
@@ -971,10 +971,10 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male when (int)this.PatientAge <= 18:
+                case (int)GenderCode.Male when (int)this.PatientAge <= 18:
                     SecondaryPredictedProvider?.VC(pParameter);
                     break;
-                case (int)Gender.Male when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 84:
+                case (int)GenderCode.Male when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 84:
                     // Same figure as male FVC: 5.2165 for Height 175 and age 40.
                     pParameter.PredictedValue = -5.258 + 0.0655 * Patient.Height - 0.0247 * (int)this.PatientAge;
                     {
@@ -990,13 +990,13 @@ namespace TordaTix
                         }
                         break;
                     }
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     SecondaryPredictedProvider?.VC(pParameter);
                     break;
-                case (int)Gender.Female when (int)PatientAge <= 18:
+                case (int)GenderCode.Female when (int)PatientAge <= 18:
                     SecondaryPredictedProvider?.VC(pParameter);
                     break;
-                case (int)Gender.Female when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 94:
+                case (int)GenderCode.Female when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 94:
                     pParameter.PredictedValue = -1.964 + 0.0399 * Patient.Height - 0.0194 * (int)this.PatientAge;
                     {
                         var predValueCorrection = pParameter.PredictedValue;
@@ -1011,7 +1011,7 @@ namespace TordaTix
                         }
                         break;
                     }
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     this.SecondaryPredictedProvider?.VC(pParameter);
                     break;
             }
@@ -1024,10 +1024,10 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     this.SecondaryPredictedProvider?.ERV(pParameter);
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     this.SecondaryPredictedProvider?.ERV(pParameter);
                     break;
             }
@@ -1040,10 +1040,10 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     this.SecondaryPredictedProvider?.MVV(pParameter);
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     this.SecondaryPredictedProvider?.MVV(pParameter);
                     break;
             }
@@ -1056,10 +1056,10 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     SecondaryPredictedProvider?.PEF60(pParameter);
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     SecondaryPredictedProvider?.PEF60(pParameter);
                     break;
             }
@@ -1072,10 +1072,10 @@ namespace TordaTix
         {
             switch ((int)Patient.Gender)
             {
-                case (int)Gender.Male:
+                case (int)GenderCode.Male:
                     SecondaryPredictedProvider?.PIF60(pParameter);
                     break;
-                case (int)Gender.Female:
+                case (int)GenderCode.Female:
                     SecondaryPredictedProvider?.PIF60(pParameter);
                     break;
             }
@@ -1093,7 +1093,7 @@ namespace TordaTix
             {
                 // The lower bound of 25 differs from the 19 used by the parameter equations, so
                 // patients aged 19 to 24 are estimated by the secondary set.
-                case (int)Gender.Male when (int)this.PatientAge >= 25 && (int)this.PatientAge <= 84:
+                case (int)GenderCode.Male when (int)this.PatientAge >= 25 && (int)this.PatientAge <= 84:
                     // The male FEV1 equation solved for age: age = -(FEV1 + 2.728 - 0.0461 *
                     // Height) / 0.0299, with the value returned by ethniGroupCorrectionELA
                     // standing in for FEV1. Example: 3.5 at Height 175 gives 1.8395 / 0.0299,
@@ -1104,7 +1104,7 @@ namespace TordaTix
                     break;
                 // Women are computed from 25 to 94 inclusive, matching the upper bound of their
                 // parameter equations.
-                case (int)Gender.Female when (int)this.PatientAge >= 25 && (int)this.PatientAge <= 94:
+                case (int)GenderCode.Female when (int)this.PatientAge >= 25 && (int)this.PatientAge <= 94:
                     // Inverse of the female FEV1 equation: age = -(FEV1 + 0.912 - 0.0301 * Height)
                     // / 0.0236. Example: 2.5 at Height 160 gives 1.404 / 0.0236, about 59.5,
                     // rounded to 59 because exact halves go to the even number.
@@ -1112,8 +1112,8 @@ namespace TordaTix
                     break;
                 // Both unguarded labels share one body, so any sex outside its computed range is
                 // passed to the secondary set together with the raw FEV1.
-                case (int)Gender.Male:
-                case (int)Gender.Female:
+                case (int)GenderCode.Male:
+                case (int)GenderCode.Female:
                     this.SecondaryPredictedProvider?.ELA(pParameter, fev1MeasuredValue);
                     break;
             }

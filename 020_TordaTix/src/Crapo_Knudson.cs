@@ -16,7 +16,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case PatientGender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge >= 25 && (int)PatientAge <= 69)
                     {
                         pParameter.PredictedValue = -4.65 + 0.06 * Patient.Height - 0.0214 * (int)PatientAge; //PatientAge
@@ -30,7 +30,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.FVC(pParameter);
                     break;
-                case PatientGender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge >= 20 && (int)PatientAge <= 69)
                     {
                         pParameter.PredictedValue = -3.59 + 0.0491 * Patient.Height - 0.0216 * (int)PatientAge; //PatientAge
@@ -50,7 +50,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case PatientGender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge >= 25 && (int)PatientAge <= 69)
                     {
                         pParameter.PredictedValue = -2.19 + 0.0414 * Patient.Height - 0.0244 * (int)PatientAge; //PatientAge
@@ -64,7 +64,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.FEV1(pParameter);
                     break;
-                case PatientGender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge >= 20 && (int)PatientAge <= 69)
                     {
                         pParameter.PredictedValue = -1.578 + 0.0342 * Patient.Height - 0.0255 * (int)PatientAge; //PatientAge
@@ -87,10 +87,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case PatientGender.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.PEF(pParameter);
                     break;
-                case PatientGender.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.PEF(pParameter);
                     break;
             }
@@ -100,7 +100,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case PatientGender.Male: //LGH data
+                case GenderCode.Male: //LGH data
                     if ((int)PatientAge >= 25 && (int)PatientAge <= 69)
                     {
                         pParameter.PredictedValue = 1.61 - 0.024 * (int)PatientAge +
@@ -115,7 +115,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.FEF75(pParameter);
                     break;
-                case PatientGender.Female: //ERECO data
+                case GenderCode.Female: //ERECO data
                     if ((int)PatientAge >= 20 && (int)PatientAge <= 69)
                     {
                         pParameter.PredictedValue = 2.59 - 0.023 * (int)PatientAge; //PatientAge
@@ -134,7 +134,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case PatientGender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge >= 25 && (int)PatientAge <= 69)
                     {
                         pParameter.PredictedValue = 2.133 + 0.0204 * Patient.Height - 0.038 * (int)PatientAge; //PatientAge
@@ -146,7 +146,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.FEF2575(pParameter);
                     break;
-                case PatientGender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge >= 20 && (int)PatientAge <= 69)
                     {
                         pParameter.PredictedValue = 2.683 + 0.0154 * Patient.Height - 0.046 * (int)PatientAge; //PatientAge
@@ -170,7 +170,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case PatientGender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge >= 25 && (int)PatientAge <= 69)
                     {
                         pParameter.PredictedValue = 110.49 - 0.13 * Patient.Height - 0.152 * (int)PatientAge; //PatientAge
@@ -185,7 +185,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.FEV1_FVC(pParameter);
                     break;
-                case PatientGender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge >= 20 && (int)PatientAge <= 69)
                     {
                         pParameter.PredictedValue = 126.58 - 0.202 * Patient.Height - 0.252 * (int)PatientAge; //PatientAge
@@ -206,7 +206,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case PatientGender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge >= 25 && (int)PatientAge <= 69)
                     {
                         pParameter.PredictedValue = -4.65 + 0.06 * Patient.Height - 0.0214 * (int)PatientAge; //PatientAge
@@ -221,7 +221,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.FEV6(pParameter);
                     break;
-                case PatientGender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge >= 20 && (int)PatientAge <= 69)
                     {
                         pParameter.PredictedValue = -3.59 + 0.0491 * Patient.Height - 0.0216 * (int)PatientAge; //PatientAge
@@ -242,10 +242,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case PatientGender.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.FEV3(pParameter);
                     break;
-                case PatientGender.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.FEV3(pParameter);
                     break;
             }
@@ -255,7 +255,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case PatientGender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge >= 25 && (int)PatientAge <= 69)
                     {
                         pParameter.PredictedValue = Math.Round(-2.19 + 0.0414 * Patient.Height - 0.0244 * (int)PatientAge, 2) * 100 / Math.Round(-4.65 + 0.06 * Patient.Height - 0.0214 * (int)PatientAge, 2);
@@ -264,7 +264,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.FEV1_FEV6(pParameter);
                     break;
-                case PatientGender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge >= 20 && (int)PatientAge <= 69)
                     {
                         pParameter.PredictedValue = Math.Round(-1.578 + 0.0342 * Patient.Height - 0.0255 * (int)PatientAge, 2) * 100 / Math.Round(-3.59 + 0.0491 * Patient.Height - 0.0216 * (int)PatientAge, 2);
@@ -280,10 +280,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case PatientGender.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.FEF25(pParameter);
                     break;
-                case PatientGender.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.FEF25(pParameter);
                     break;
             }
@@ -293,7 +293,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case PatientGender.Male: //LGH data
+                case GenderCode.Male: //LGH data
                     if ((int)PatientAge >= 25 && (int)PatientAge <= 69)
                     {
                         pParameter.PredictedValue = 9.45 - 0.042 * Patient.Height - 0.038 * (int)PatientAge +
@@ -309,7 +309,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.FEF50(pParameter);
                     break;
-                case PatientGender.Female: //ERECO data
+                case GenderCode.Female: //ERECO data
                     if ((int)PatientAge >= 20 && (int)PatientAge <= 69)
                     {
                         pParameter.PredictedValue = 5.37 - 0.029 * (int)PatientAge; //PatientAge
@@ -328,7 +328,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case PatientGender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge >= 25 && (int)PatientAge <= 69)
                     {
                         pParameter.PredictedValue = -4.65 + 0.06 * Patient.Height - 0.0214 * (int)PatientAge; //PatientAge
@@ -342,7 +342,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.FIVC(pParameter);
                     break;
-                case PatientGender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge >= 20 && (int)PatientAge <= 69)
                     {
                         pParameter.PredictedValue = -3.59 + 0.0491 * Patient.Height - 0.0216 * (int)PatientAge; //PatientAge
@@ -363,7 +363,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case PatientGender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge >= 25 && (int)PatientAge <= 69)
                     {
                         pParameter.PredictedValue = -2.19 + 0.0414 * Patient.Height - 0.0244 * (int)PatientAge; //PatientAge
@@ -376,7 +376,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.FIV1(pParameter);
                     break;
-                case PatientGender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge >= 20 && (int)PatientAge <= 69)
                     {
                         pParameter.PredictedValue = -1.578 + 0.0342 * Patient.Height - 0.0255 * (int)PatientAge; //PatientAge
@@ -398,7 +398,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case PatientGender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge >= 25 && (int)PatientAge <= 69)
                     {
                         pParameter.PredictedValue = 110.49 - 0.13 * Patient.Height - 0.152 * (int)PatientAge; //PatientAge
@@ -413,7 +413,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.FIV1_FIVC(pParameter);
                     break;
-                case PatientGender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge >= 20 && (int)PatientAge <= 69)
                     {
                         pParameter.PredictedValue = 126.58 - 0.202 * Patient.Height - 0.252 * (int)PatientAge; //PatientAge
@@ -434,10 +434,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case PatientGender.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.PIF(pParameter);
                     break;
-                case PatientGender.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.PIF(pParameter);
                     break;
             }
@@ -447,7 +447,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case PatientGender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge >= 25 && (int)PatientAge <= 69)
                     {
                         pParameter.PredictedValue = 110.49 - 0.13 * Patient.Height - 0.152 * (int)PatientAge; //PatientAge
@@ -462,7 +462,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.FEV1_VC(pParameter);
                     break;
-                case PatientGender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge >= 20 && (int)PatientAge <= 69)
                     {
                         pParameter.PredictedValue = 126.58 - 0.202 * Patient.Height - 0.252 * (int)PatientAge; //PatientAge
@@ -483,10 +483,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case PatientGender.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.FEV3_FVC(pParameter);
                     break;
-                case PatientGender.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.FEV3_FVC(pParameter);
                     break;
             }
@@ -497,7 +497,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case PatientGender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge >= 25 && (int)PatientAge <= 69)
                     {
                         pParameter.PredictedValue = -4.65 + 0.06 * Patient.Height - 0.0214 * (int)PatientAge; //PatientAge
@@ -510,7 +510,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.EVC(pParameter);
                     break;
-                case PatientGender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge >= 20 && (int)PatientAge <= 69)
                     {
                         pParameter.PredictedValue = -3.59 + 0.0491 * Patient.Height - 0.0216 * (int)PatientAge; //PatientAge
@@ -530,7 +530,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case PatientGender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge >= 25 && (int)PatientAge <= 69)
                     {
                         pParameter.PredictedValue = -4.65 + 0.06 * Patient.Height - 0.0214 * (int)PatientAge; //PatientAge
@@ -543,7 +543,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.IVC(pParameter);
                     break;
-                case PatientGender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge >= 20 && (int)PatientAge <= 69)
                     {
                         pParameter.PredictedValue = -3.59 + 0.0491 * Patient.Height - 0.0216 * (int)PatientAge; //PatientAge
@@ -565,7 +565,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case PatientGender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge >= 25 && (int)PatientAge <= 69)
                     {
                         pParameter.PredictedValue = -4.65 + 0.06 * Patient.Height - 0.0214 * (int)PatientAge + 2.45 - 0.0256 * Patient.Height + 0.0117 * (int)PatientAge; //PatientAge
@@ -574,7 +574,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.IC(pParameter);
                     break;
-                case PatientGender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge >= 20 && (int)PatientAge <= 69)
                     {
                         pParameter.PredictedValue = -3.59 + 0.0491 * Patient.Height - 0.0216 * (int)PatientAge + 0.761 - 0.01632 * Patient.Height + 0.017 * (int)PatientAge; //PatientAge
@@ -589,7 +589,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case PatientGender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge >= 25 && (int)PatientAge <= 69)
                     {
                         pParameter.PredictedValue = -4.65 + 0.06 * Patient.Height - 0.0214 * (int)PatientAge; //PatientAge
@@ -604,7 +604,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.VC(pParameter);
                     break;
-                case PatientGender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge >= 20 && (int)PatientAge <= 69)
                     {
                         pParameter.PredictedValue = -3.59 + 0.0491 * Patient.Height - 0.0216 * (int)PatientAge; //PatientAge
@@ -625,10 +625,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case PatientGender.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.ERV(pParameter);
                     break;
-                case PatientGender.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.ERV(pParameter);
                     break;
             }
@@ -639,7 +639,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case PatientGender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge >= 25 && (int)PatientAge <= 69)
                     {
                         pParameter.PredictedValue = -21.4 + 1.34 * Patient.Height - 1.26 * (int)PatientAge; //PatientAge
@@ -649,7 +649,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.MVV(pParameter);
 
                     break;
-                case PatientGender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge >= 20 && (int)PatientAge <= 69)
                     {
                         pParameter.PredictedValue = -5.5 + 0.807 * Patient.Height - 0.57 * (int)PatientAge; //PatientAge
@@ -665,10 +665,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case PatientGender.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.PEF60(pParameter);
                     break;
-                case PatientGender.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.PEF60(pParameter);
                     break;
             }
@@ -678,10 +678,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case PatientGender.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.PIF60(pParameter);
                     break;
-                case PatientGender.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.PIF60(pParameter);
                     break;
             }
@@ -692,14 +692,14 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case PatientGender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge >= 25 && (int)PatientAge <= 69)
                         pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) 
                             + 2.19 - 0.0414 * Patient.Height) / 0.0244, 0); //PatientAge
                     else
                         SecondaryPredictedProvider?.ELA(pParameter, fev1MeasuredValue);
                     break;
-                case PatientGender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge >= 20 && (int)PatientAge <= 69)
                         pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) 
                             + 1.578 - 0.0342 * Patient.Height) / 0.0255, 0); //PatientAge

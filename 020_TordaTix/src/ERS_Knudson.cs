@@ -25,7 +25,7 @@ namespace TordaTix
             }
             switch (Patient.Gender)
             {
-                case EGender.Male:
+                case GenderCode.Male:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = (-4.34 + (0.0576 * Patient.Height) - (0.026 * _age));
@@ -38,7 +38,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.FVC(pParameter);
                     break;
-                case EGender.Female:
+                case GenderCode.Female:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = (-2.89 + (0.0443 * Patient.Height) - (0.026 * _age));
@@ -65,7 +65,7 @@ namespace TordaTix
             }
             switch (Patient.Gender)
             {
-                case EGender.Male:
+                case GenderCode.Male:
                     if ((_age >= 18) && (_age <= 69))
                     {
 
@@ -78,7 +78,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.FEV1(pParameter);
                     break;
-                case EGender.Female:
+                case GenderCode.Female:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = (-2.60 + (0.0395 * Patient.Height) - (0.025 * _age));
@@ -105,7 +105,7 @@ namespace TordaTix
             }
             switch (Patient.Gender)
             {
-                case EGender.Male:
+                case GenderCode.Male:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = (0.15 + (0.0614 * Patient.Height) - (0.043 * _age));
@@ -117,7 +117,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.PEF(pParameter);
                     break;
-                case EGender.Female:
+                case GenderCode.Female:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = (-1.11 + (0.055 * Patient.Height) - (0.03 * _age));
@@ -144,7 +144,7 @@ namespace TordaTix
             }
             switch (Patient.Gender)
             {
-                case EGender.Male:
+                case GenderCode.Male:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = (-1.34 + (0.0261 * Patient.Height) - (0.026 * _age));
@@ -157,7 +157,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.FEF75(pParameter);
                     break;
-                case EGender.Female:
+                case GenderCode.Female:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = (1.11 + (0.0105 * Patient.Height) - (0.025 * _age));
@@ -184,7 +184,7 @@ namespace TordaTix
             }
             switch (Patient.Gender)
             {
-                case EGender.Male:
+                case GenderCode.Male:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = (2.70 + (0.0194 * Patient.Height) - (0.043 * _age));
@@ -197,7 +197,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.FEF2575(pParameter);
                     break;
-                case EGender.Female:
+                case GenderCode.Female:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = (2.92 + (0.0125 * Patient.Height) - (0.034 * _age));
@@ -228,7 +228,7 @@ namespace TordaTix
             }
             switch (Patient.Gender)
             {
-                case EGender.Male:
+                case GenderCode.Male:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = 87.21 - 0.18 * _age;
@@ -240,7 +240,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.FEV1_FVC(pParameter);
                     break;
-                case EGender.Female:
+                case GenderCode.Female:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = 89.10 - 0.19 * _age;
@@ -266,7 +266,7 @@ namespace TordaTix
             }
             switch (Patient.Gender)
             {
-                case EGender.Male:
+                case GenderCode.Male:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = (-4.3400 + (0.0576 * Patient.Height) - (0.026 * _age));
@@ -278,7 +278,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.FEV6(pParameter);
                     break;
-                case EGender.Female:
+                case GenderCode.Female:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = (-2.89 + (0.0443 * Patient.Height) - (0.026 * _age));
@@ -305,7 +305,7 @@ namespace TordaTix
             }
             switch (Patient.Gender)
             {
-                case EGender.Male:
+                case GenderCode.Male:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = Math.Round(-4.3400 + (0.0576 * Patient.Height) - (0.026 * _age), 2) * 95 / 100;
@@ -317,7 +317,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.FEV3(pParameter);
                     break;
-                case EGender.Female:
+                case GenderCode.Female:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = Math.Round(-2.89 + (0.0443 * Patient.Height) - (0.026 * _age), 2) * 95 / 100;
@@ -345,7 +345,7 @@ namespace TordaTix
             }
             switch (Patient.Gender)
             {
-                case EGender.Male:
+                case GenderCode.Male:
                     if ((_age >= 18) && (_age <= 69))
                     {
 
@@ -357,7 +357,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.FEV1_FEV6(pParameter);
                     break;
-                case EGender.Female:
+                case GenderCode.Female:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue =
@@ -382,7 +382,7 @@ namespace TordaTix
             }
             switch (Patient.Gender)
             {
-                case EGender.Male:
+                case GenderCode.Male:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = (-0.47 + (0.0546 * Patient.Height) - (0.029 * _age));
@@ -395,7 +395,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.FEF25(pParameter);
                     break;
-                case EGender.Female:
+                case GenderCode.Female:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = (1.6 + (0.0322 * Patient.Height) - (0.025 * _age));
@@ -422,7 +422,7 @@ namespace TordaTix
             }
             switch (Patient.Gender)
             {
-                case EGender.Male:
+                case GenderCode.Male:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = (-0.35 + (0.0379 * Patient.Height) - (0.031 * _age));
@@ -435,7 +435,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.FEF50(pParameter);
                     break;
-                case EGender.Female:
+                case GenderCode.Female:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = (1.16 + (0.0245 * Patient.Height) - (0.025 * _age));
@@ -462,7 +462,7 @@ namespace TordaTix
             }
             switch (Patient.Gender)
             {
-                case EGender.Male:
+                case GenderCode.Male:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = (-4.34 + (0.0576 * Patient.Height) - (0.026 * _age));
@@ -475,7 +475,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.FIVC(pParameter);
                     break;
-                case EGender.Female:
+                case GenderCode.Female:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = (-2.89 + (0.0443 * Patient.Height) - (0.026 * _age));
@@ -502,7 +502,7 @@ namespace TordaTix
             }
             switch (Patient.Gender)
             {
-                case EGender.Male:
+                case GenderCode.Male:
                     if ((_age >= 25) && (_age <= 69))
                     {
                         pParameter.PredictedValue = (-2.49 + (0.043 * Patient.Height) - (0.029 * _age));
@@ -514,7 +514,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.FIV1(pParameter);
                     break;
-                case EGender.Female:
+                case GenderCode.Female:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = (-2.6 + (0.0395 * Patient.Height) - (0.025 * _age));
@@ -540,7 +540,7 @@ namespace TordaTix
             }
             switch (Patient.Gender)
             {
-                case EGender.Male:
+                case GenderCode.Male:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = 87.21 - 0.18 * _age;
@@ -552,7 +552,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.FIV1_FIVC(pParameter);
                     break;
-                case EGender.Female:
+                case GenderCode.Female:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = 89.10 - 0.19 * _age;
@@ -578,7 +578,7 @@ namespace TordaTix
             }
             switch (Patient.Gender)
             {
-                case EGender.Male:
+                case GenderCode.Male:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = (0.15 + (0.0614 * Patient.Height) - (0.043 * _age));
@@ -593,7 +593,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.PIF(pParameter);
                     break;
-                case EGender.Female:
+                case GenderCode.Female:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = (-1.11 + (0.055 * Patient.Height) - (0.030 * _age));
@@ -623,7 +623,7 @@ namespace TordaTix
             }
             switch (Patient.Gender)
             {
-                case EGender.Male:
+                case GenderCode.Male:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = 87.21 - 0.18 * _age;
@@ -635,7 +635,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.FEV1_VC(pParameter);
                     break;
-                case EGender.Female:
+                case GenderCode.Female:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = 89.10 - 0.19 * _age;
@@ -661,7 +661,7 @@ namespace TordaTix
             }
             switch (Patient.Gender)
             {
-                case EGender.Male:
+                case GenderCode.Male:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = Math.Round(-4.34 + 0.0576 * Patient.Height - 0.026 * _age, 2) * 95 /
@@ -672,7 +672,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.FEV3_FVC(pParameter);
                     break;
-                case EGender.Female:
+                case GenderCode.Female:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = Math.Round(-2.89 + 0.0443 * Patient.Height - 0.026 * _age, 2) * 95 /
@@ -696,7 +696,7 @@ namespace TordaTix
             }
             switch (Patient.Gender)
             {
-                case EGender.Male:
+                case GenderCode.Male:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = (-4.6500 + (0.0610 * Patient.Height) - (0.028 * _age));
@@ -709,7 +709,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.EVC(pParameter);
                     break;
-                case EGender.Female:
+                case GenderCode.Female:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = (-3.28 + (0.0466 * Patient.Height) - (0.026 * _age));
@@ -736,7 +736,7 @@ namespace TordaTix
             }
             switch (Patient.Gender)
             {
-                case EGender.Male:
+                case GenderCode.Male:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = (-4.65 + (0.0610 * Patient.Height) - (0.028 * _age));
@@ -749,7 +749,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.IVC(pParameter);
                     break;
-                case EGender.Female:
+                case GenderCode.Female:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = (-3.28 + (0.0466 * Patient.Height) - (0.026 * _age));
@@ -776,7 +776,7 @@ namespace TordaTix
             }
             switch (Patient.Gender)
             {
-                case EGender.Male:
+                case GenderCode.Male:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         //male
@@ -787,7 +787,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.IC(pParameter);
                     break;
-                case EGender.Female:
+                case GenderCode.Female:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = (-3.28) + (0.0466 * Patient.Height) - (0.026 * _age) - 1 -
@@ -811,7 +811,7 @@ namespace TordaTix
             }
             switch (Patient.Gender)
             {
-                case EGender.Male:
+                case GenderCode.Male:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = (-4.65 + (0.0610 * Patient.Height) - (0.028 * _age));
@@ -823,7 +823,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.VC(pParameter);
                     break;
-                case EGender.Female:
+                case GenderCode.Female:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = (-3.28 + (0.0466 * Patient.Height) - (0.026 * _age));
@@ -850,7 +850,7 @@ namespace TordaTix
             }
             switch (Patient.Gender)
             {
-                case EGender.Male:
+                case GenderCode.Male:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         //male
@@ -860,7 +860,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.ERV(pParameter);
                     break;
-                case EGender.Female:
+                case GenderCode.Female:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = 1 + 0.00428 * Patient.Height - 0.015 * _age;
@@ -875,10 +875,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case EGender.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.MVV(pParameter);
                     break;
-                case EGender.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.MVV(pParameter);
                     break;
             }
@@ -895,7 +895,7 @@ namespace TordaTix
             }
             switch (Patient.Gender)
             {
-                case EGender.Male:
+                case GenderCode.Male:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = (0.15 + (0.0614 * Patient.Height) - (0.043 * _age)) * 60;
@@ -908,7 +908,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.PEF60(pParameter);
                     break;
-                case EGender.Female:
+                case GenderCode.Female:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = (-1.11 + (0.055 * Patient.Height) - (0.03 * _age)) * 60;
@@ -935,7 +935,7 @@ namespace TordaTix
             }
             switch (Patient.Gender)
             {
-                case EGender.Male:
+                case GenderCode.Male:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = (0.15 + (0.0614 * Patient.Height) - (0.043 * _age)) * 60;
@@ -948,7 +948,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.PIF60(pParameter);
                     break;
-                case EGender.Female:
+                case GenderCode.Female:
                     if ((_age >= 18) && (_age <= 69))
                     {
                         pParameter.PredictedValue = (-1.11 + (0.055 * Patient.Height) - (0.030 * _age)) * 60;
@@ -967,7 +967,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case EGender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge >= 18 && (int)PatientAge <= 69)
                         pParameter.MeasuredValue =
                             (Math.Round(-((VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) +
@@ -975,7 +975,7 @@ namespace TordaTix
                     else
                         SecondaryPredictedProvider?.ELA(pParameter, fev1MeasuredValue);
                     break;
-                case EGender.Female:
+                case GenderCode.Female:
                     if (((int)PatientAge >= 18) && (int)PatientAge <= 69)
                         pParameter.MeasuredValue =
                             (Math.Round(

@@ -25,7 +25,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.FVC(pParameter);
@@ -42,7 +42,7 @@ namespace TordaTix
                     }
 
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.FVC(pParameter);
@@ -65,7 +65,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.FEV1(pParameter);
@@ -82,7 +82,7 @@ namespace TordaTix
                     }
 
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.FEV1(pParameter);
@@ -105,7 +105,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.PEF(pParameter);
@@ -122,7 +122,7 @@ namespace TordaTix
                     }
 
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.PEF(pParameter);
@@ -145,7 +145,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.FEF75(pParameter);
@@ -162,7 +162,7 @@ namespace TordaTix
                     }
 
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.FEF75(pParameter);
@@ -185,7 +185,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.FEF2575(pParameter);
@@ -202,7 +202,7 @@ namespace TordaTix
                     }
 
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.FEF2575(pParameter);
@@ -225,7 +225,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.FEV1_FVC(pParameter);
@@ -242,7 +242,7 @@ namespace TordaTix
                     }
 
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.FEV1_FVC(pParameter);
@@ -271,7 +271,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.FEV6(pParameter);
@@ -288,7 +288,7 @@ namespace TordaTix
                     }
 
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.FEV6(pParameter);
@@ -312,7 +312,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.FEV3(pParameter);
@@ -329,7 +329,7 @@ namespace TordaTix
                     }
 
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.FEV3(pParameter);
@@ -352,7 +352,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.FEV1_FEV6(pParameter);
@@ -369,7 +369,7 @@ namespace TordaTix
                     }
 
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.FEV1_FEV6(pParameter);
@@ -393,7 +393,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.FEF25(pParameter);
@@ -410,7 +410,7 @@ namespace TordaTix
                     }
 
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.FEF25(pParameter);
@@ -434,7 +434,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.FEF50(pParameter);
@@ -451,7 +451,7 @@ namespace TordaTix
                     }
 
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.FEF50(pParameter);
@@ -475,7 +475,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.FIVC(pParameter);
@@ -492,7 +492,7 @@ namespace TordaTix
                     }
 
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.FIVC(pParameter);
@@ -515,7 +515,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.FIV1(pParameter);
@@ -532,7 +532,7 @@ namespace TordaTix
                     }
 
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.FIV1(pParameter);
@@ -556,7 +556,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.FIV1_FIVC(pParameter);
@@ -573,7 +573,7 @@ namespace TordaTix
                     }
 
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.FIV1_FIVC(pParameter);
@@ -597,7 +597,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.PIF(pParameter);
@@ -614,7 +614,7 @@ namespace TordaTix
                     }
 
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.PIF(pParameter);
@@ -638,7 +638,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.FEV1_VC(pParameter);
@@ -655,7 +655,7 @@ namespace TordaTix
                     }
 
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.FEV1_VC(pParameter);
@@ -679,7 +679,7 @@ namespace TordaTix
         {
            switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.FEV3_FVC(pParameter);
@@ -696,7 +696,7 @@ namespace TordaTix
                     }
 
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.FEV3_FVC(pParameter);
@@ -720,7 +720,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.EVC(pParameter);
@@ -737,7 +737,7 @@ namespace TordaTix
                     }
 
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.EVC(pParameter);
@@ -761,7 +761,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.IVC(pParameter);
@@ -778,7 +778,7 @@ namespace TordaTix
                     }
 
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.IVC(pParameter);
@@ -802,7 +802,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.IC(pParameter);
@@ -819,7 +819,7 @@ namespace TordaTix
                     }
 
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.IC(pParameter);
@@ -843,7 +843,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.VC(pParameter);
@@ -860,7 +860,7 @@ namespace TordaTix
                     }
 
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.VC(pParameter);
@@ -884,7 +884,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.ERV(pParameter);
@@ -901,7 +901,7 @@ namespace TordaTix
                     }
 
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.ERV(pParameter);
@@ -924,7 +924,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.MVV(pParameter);
@@ -941,7 +941,7 @@ namespace TordaTix
                     }
 
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.MVV(pParameter);
@@ -964,7 +964,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.PEF60(pParameter);
@@ -981,7 +981,7 @@ namespace TordaTix
                     }
 
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.PEF60(pParameter);
@@ -1004,7 +1004,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.PIF60(pParameter);
@@ -1021,7 +1021,7 @@ namespace TordaTix
                     }
 
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 18)
                     {
                         Reftobarcellona.PIF60(pParameter);
@@ -1045,7 +1045,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 18 && PatientAge < 70)
                     {
                         pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, this.Patient) + 2.49 - 0.043 * this.Patient.Height) / 0.029, 0);
@@ -1056,7 +1056,7 @@ namespace TordaTix
                     }
 
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 18 && PatientAge < 70)
                     {
                         pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, this.Patient) + 2.60 - 0.0395 * this.Patient.Height) / 0.025, 0);

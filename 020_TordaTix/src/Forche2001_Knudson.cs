@@ -13,7 +13,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge <= 17)
                         {
@@ -32,7 +32,7 @@ namespace TordaTix
 
                         break;
                     }
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         if (PatientAge <= 15)
                         {
@@ -59,7 +59,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge <= 17)
                         {
@@ -80,7 +80,7 @@ namespace TordaTix
 
                         break;
                     }
-                case Gender.Female:
+                case GenderCode.Female:
                     {
 
                         if (PatientAge <= 15)
@@ -111,7 +111,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge <= 17)
                         {
@@ -134,7 +134,7 @@ namespace TordaTix
 
                         break;
                     }
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         if (PatientAge <= 15)
                         {
@@ -162,7 +162,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge <= 17)
                         {
@@ -184,7 +184,7 @@ namespace TordaTix
 
                         break;
                     }
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         if (PatientAge <= 15)
                         { 
@@ -214,7 +214,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge <= 17)
                         {
@@ -235,7 +235,7 @@ namespace TordaTix
 
                         break;
                     }
-                case Gender.Female:
+                case GenderCode.Female:
                     {
 
                         if (PatientAge <= 15)
@@ -271,7 +271,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge <= 17)
                         {
@@ -294,7 +294,7 @@ namespace TordaTix
 
                         break;
                     }
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         if (PatientAge <= 15)
                         {
@@ -324,7 +324,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge <= 17)
                         {
@@ -346,7 +346,7 @@ namespace TordaTix
 
                         break;
                     }
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         if (PatientAge <= 15)
                         {
@@ -373,7 +373,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge > 18 && PatientAge <= 69)
                         {
@@ -388,7 +388,7 @@ namespace TordaTix
                         }
                         break;
                     }
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         if (PatientAge > 18 && PatientAge <= 69)
                         {
@@ -411,7 +411,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge <= 69)
                         {
@@ -425,7 +425,7 @@ namespace TordaTix
                         }
                         break;
                     }
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         if (PatientAge <= 15)
                         {
@@ -452,7 +452,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge <= 17)
                         {
@@ -475,7 +475,7 @@ namespace TordaTix
 
                         break;
                     }
-                case Gender.Female:
+                case GenderCode.Female:
                     {
 
                         if (PatientAge <= 15)
@@ -507,7 +507,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge <= 17)
                         {
@@ -527,7 +527,7 @@ namespace TordaTix
                         }
                         break;
                     }
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         if (PatientAge <= 15)
                         {
@@ -558,7 +558,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge <= 17)
                         {
@@ -580,7 +580,7 @@ namespace TordaTix
 
                         break;
                     }
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         if (PatientAge <= 15)
                         {
@@ -606,7 +606,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge <= 17)
                         {
@@ -627,7 +627,7 @@ namespace TordaTix
 
                         break;
                     }
-                case Gender.Female:
+                case GenderCode.Female:
                     {
 
                         if (PatientAge <= 15)
@@ -658,7 +658,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge <= 69) 
                         {
@@ -674,7 +674,7 @@ namespace TordaTix
 
                         break;
                     }
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         if (PatientAge <= 15)
                         {
@@ -701,7 +701,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge <= 17)
                         {
@@ -721,7 +721,7 @@ namespace TordaTix
                         }
                         break;
                     }
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         if (PatientAge <= 15)
                         {
@@ -750,7 +750,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge <= 17)
                         {
@@ -770,7 +770,7 @@ namespace TordaTix
                         }
                         break;
                     }
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         if (PatientAge <= 15)
                         {
@@ -796,7 +796,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge <= 15)
                         {
@@ -816,7 +816,7 @@ namespace TordaTix
                         }
                         break;
                     }
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         if (PatientAge <= 15)
                         {
@@ -843,7 +843,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge <= 17)
                         {
@@ -863,7 +863,7 @@ namespace TordaTix
                         }
                         break;
                     }
-                case Gender.Female:
+                case GenderCode.Female:
                     {
 
                         if (PatientAge <= 15)
@@ -892,7 +892,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge <= 17)
                         {
@@ -914,7 +914,7 @@ namespace TordaTix
 
                         break;
                     }
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         if (PatientAge <= 15)
                         {
@@ -942,7 +942,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge <= 17)
                         {
@@ -962,7 +962,7 @@ namespace TordaTix
                         }
                         break;
                     }
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         if (PatientAge <= 15)
                         {
@@ -991,7 +991,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge <= 17)
                         {
@@ -1012,7 +1012,7 @@ namespace TordaTix
 
                         break;
                     }
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         if (PatientAge <= 15)
                         {
@@ -1039,7 +1039,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge <= 17)
                         {
@@ -1060,7 +1060,7 @@ namespace TordaTix
 
                         break;
                     }
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         if (PatientAge <= 15)
                         {
@@ -1090,7 +1090,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 18 && PatientAge <= 69) //69 años fijo
                         {
@@ -1105,7 +1105,7 @@ namespace TordaTix
 
                         break;
                     }
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 16 && PatientAge <= 69) //69 años fijo
                         {
@@ -1127,7 +1127,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge <= 17)
                         {
@@ -1147,7 +1147,7 @@ namespace TordaTix
 
                         break;
                     }
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         if (PatientAge <= 17)
                         {
@@ -1174,7 +1174,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge <= 17)
                         {
@@ -1194,7 +1194,7 @@ namespace TordaTix
 
                         break;
                     }
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         //Valores para infantiles
                         //PIF
@@ -1224,7 +1224,7 @@ namespace TordaTix
             string strFormula = string.Empty;
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 25 && PatientAge <= 69) // de 25 a 69 años.
                         {
@@ -1238,7 +1238,7 @@ namespace TordaTix
 
                         break;
                     }
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 25 && PatientAge <= 69) // de 25 a 69 años.
                         {

@@ -28,7 +28,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 3 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.FVC(pParameter);
 
@@ -45,7 +45,7 @@ namespace TordaTix
                         this.SecondaryPredictedProvider.FVC(pParameter);
 
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 3 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.FVC(pParameter);
                     if (this.PatientAge >= 3 && this.PatientAge < 96)
@@ -68,7 +68,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 3 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.FEV1(pParameter);
                     
@@ -84,7 +84,7 @@ namespace TordaTix
                     if (this.PatientAge >= 96 && this.PatientAge <= 99 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.FEV1(pParameter);
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 3 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.FEV1(pParameter);
                     if (this.PatientAge >= 3 && this.PatientAge < 96)
@@ -107,10 +107,10 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     this.SecondaryPredictedProvider?.PEF(pParameter);
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     this.SecondaryPredictedProvider?.PEF(pParameter);
                     break;
 
@@ -126,7 +126,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 3 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.FEF75(pParameter);
 
@@ -142,7 +142,7 @@ namespace TordaTix
                     if (this.PatientAge >= 91 && this.PatientAge <= 99 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.FEF75(pParameter);
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 3 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.FEF75(pParameter);
                     if (this.PatientAge >= 3 && this.PatientAge < 91)
@@ -165,7 +165,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 3 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.FEF2575(pParameter);
                     
@@ -182,7 +182,7 @@ namespace TordaTix
                         this.SecondaryPredictedProvider.FEF2575(pParameter);
 
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 3 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.FEF2575(pParameter);
                     if (this.PatientAge >= 3 && this.PatientAge < 91)
@@ -216,7 +216,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 3 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.FEV1_FVC(pParameter);
                     
@@ -232,7 +232,7 @@ namespace TordaTix
                     if (this.PatientAge >= 96 && this.PatientAge <= 99 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.FEV1_FVC(pParameter);
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 3 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.FEV1_FVC(pParameter);
                     if (this.PatientAge >= 3 && this.PatientAge < 96)
@@ -262,7 +262,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 3 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.FEV6(pParameter);
                     
@@ -278,7 +278,7 @@ namespace TordaTix
                     if (this.PatientAge >= 96 && this.PatientAge <= 99 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.FEV6(pParameter);
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 3 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.FEV6(pParameter);
                     if (this.PatientAge >= 3 && this.PatientAge < 96)
@@ -301,7 +301,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 3 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.FEV3(pParameter);
                     
@@ -315,7 +315,7 @@ namespace TordaTix
                     if (this.PatientAge >= 96 && this.PatientAge <= 99 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.FEV3(pParameter);
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 3 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.FEV3(pParameter);
                     
@@ -338,7 +338,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 3 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.FEV1_FEV6(pParameter);
                     
@@ -354,7 +354,7 @@ namespace TordaTix
                     if (this.PatientAge >= 96 && this.PatientAge <= 99 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.FEV1_FEV6(pParameter);
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 3 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.FEV1_FEV6(pParameter);
                     if (this.PatientAge >= 3 && this.PatientAge < 96)
@@ -377,9 +377,9 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     break;
             }
         }
@@ -391,9 +391,9 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     break;
             }
         }
@@ -405,7 +405,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 3 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.FIVC(pParameter);
 
@@ -421,7 +421,7 @@ namespace TordaTix
                     if (this.PatientAge >= 96 && this.PatientAge <= 99 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.FIVC(pParameter);
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 3 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.FIVC(pParameter);
                     if (this.PatientAge >= 3 && this.PatientAge < 96)
@@ -444,7 +444,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 3 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.FIV1(pParameter);
 
@@ -460,7 +460,7 @@ namespace TordaTix
                     if (this.PatientAge >= 96 && this.PatientAge <= 99 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.FIV1(pParameter);
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 3 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.FIV1(pParameter);
                     if (this.PatientAge >= 3 && this.PatientAge < 96)
@@ -483,7 +483,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 3 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.FIV1_FIVC(pParameter);
                     
@@ -499,7 +499,7 @@ namespace TordaTix
                     if (this.PatientAge >= 96 && this.PatientAge <= 99 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.FIV1_FIVC(pParameter);
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 3 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.FIV1_FIVC(pParameter);
                     if (this.PatientAge >= 3 && this.PatientAge < 96)
@@ -522,10 +522,10 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     this.SecondaryPredictedProvider?.PIF(pParameter);
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     this.SecondaryPredictedProvider?.PIF(pParameter);
                     break;
 
@@ -539,7 +539,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 3 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.FEV1_VC(pParameter);
                     
@@ -554,7 +554,7 @@ namespace TordaTix
                         this.SecondaryPredictedProvider.FEV1_VC(pParameter);
 
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 3 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.FEV1_VC(pParameter);
                     if (this.PatientAge >= 3 && this.PatientAge < 96)
@@ -577,7 +577,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 3 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.FEV3_FVC(pParameter);
                     
@@ -592,7 +592,7 @@ namespace TordaTix
                     if (this.PatientAge >= 96 && this.PatientAge <= 99 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.FEV3_FVC(pParameter);
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 3 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.FEV3_FVC(pParameter);
                     if (this.PatientAge >= 3 && this.PatientAge < 96)
@@ -615,7 +615,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 5 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.EVC(pParameter);
 
@@ -631,7 +631,7 @@ namespace TordaTix
                     if (this.PatientAge > 80 && this.PatientAge <= 99 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.EVC(pParameter);
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
 
                     if (this.PatientAge >= 0 && this.PatientAge < 5 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.EVC(pParameter);
@@ -657,7 +657,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
 
                     if (this.PatientAge >= 0 && this.PatientAge < 5 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.IVC(pParameter);
@@ -673,7 +673,7 @@ namespace TordaTix
                     if (this.PatientAge > 80 && this.PatientAge <= 99 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.IVC(pParameter);
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
 
                     if (this.PatientAge >= 0 && this.PatientAge < 5 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.IVC(pParameter);
@@ -699,7 +699,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 5 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.IC(pParameter);
 
@@ -714,7 +714,7 @@ namespace TordaTix
                     if (this.PatientAge > 80 && this.PatientAge <= 99 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.IC(pParameter);
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 5 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.IC(pParameter);
 
@@ -747,7 +747,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
 
                     if (this.PatientAge >= 0 && this.PatientAge < 5 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.VC(pParameter);
@@ -764,7 +764,7 @@ namespace TordaTix
                     if (this.PatientAge > 80 && this.PatientAge <= 99 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.VC(pParameter);
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
 
                     if (this.PatientAge >= 0 && this.PatientAge < 5 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.VC(pParameter);
@@ -790,7 +790,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 5 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.ERV(pParameter);
 
@@ -805,7 +805,7 @@ namespace TordaTix
                     if (this.PatientAge > 80 && this.PatientAge <= 99 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.ERV(pParameter);
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 5 && this.SecondaryPredictedProvider != null)
                         this.SecondaryPredictedProvider.ERV(pParameter);
 
@@ -829,10 +829,10 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     this.SecondaryPredictedProvider?.MVV(pParameter);
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     this.SecondaryPredictedProvider?.MVV(pParameter);
                     break;
 
@@ -846,10 +846,10 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     this.SecondaryPredictedProvider?.PEF60(pParameter);
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     this.SecondaryPredictedProvider?.PEF60(pParameter);
                     break;
             }
@@ -862,10 +862,10 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
                     this.SecondaryPredictedProvider?.PIF60(pParameter);
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     this.SecondaryPredictedProvider?.PIF60(pParameter);
                     break;
             }
@@ -880,7 +880,7 @@ namespace TordaTix
             var getExpression = "";
             switch (this.Patient.Gender)
             {
-                case GenderType.Male:
+                case GenderCode.Male:
 
                     if ((int)this.PatientAge >= 25 && (int)this.PatientAge < 96)
                     {
@@ -889,7 +889,7 @@ namespace TordaTix
                         pParameter.MeasuredValue = Math.Round(Calculate.CalculateELAGLI(getExpression), 0);
                     }
                     break;
-                case GenderType.Female:
+                case GenderCode.Female:
                     if ((int)this.PatientAge >= 25 && (int)this.PatientAge < 96)
                     {
                         getExpression = "(" + Math.Log(fev1MeasuredValue).ToString() + " + 9.6987 + 0.1484 - 2.1211 *" + Math.Log(this.Patient.Height).ToString() + "- (0.05520 + 1.60290 * (ageVALUE / 100) - 6.48449 * (ageVALUE / 100)*(ageVALUE / 100) + 10.27228 * (ageVALUE/ 100)*(ageVALUE / 100)*(ageVALUE / 100) - 9.86298 * (ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100) + 3.88024 *(ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100))) / -0.0270";

@@ -24,7 +24,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 3)
                         SecondaryPredictedProvider?.FVC(pParameter);
                     if (PatientAge >= 3 && PatientAge < 96)
@@ -37,7 +37,7 @@ namespace TordaTix
                     if (PatientAge >= 96 && PatientAge <= 99)
                         SecondaryPredictedProvider?.FVC(pParameter);
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 3)
                         SecondaryPredictedProvider?.FVC(pParameter);
                     if (PatientAge >= 3 && PatientAge < 96)
@@ -60,7 +60,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 3)
                         SecondaryPredictedProvider?.FEV1(pParameter);
                     if (PatientAge >= 3 && PatientAge < 96)
@@ -73,7 +73,7 @@ namespace TordaTix
                     if (PatientAge >= 96 && PatientAge <= 99)
                         SecondaryPredictedProvider?.FEV1(pParameter);
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 3)
                         SecondaryPredictedProvider?.FEV1(pParameter);
                     if (PatientAge >= 3 && PatientAge < 96)
@@ -96,10 +96,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.PEF(pParameter);
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.PEF(pParameter);
                     break;
             }
@@ -112,7 +112,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 3)
                         SecondaryPredictedProvider?.FEF75(pParameter);
                     if (PatientAge >= 3 && PatientAge < 91)
@@ -125,7 +125,7 @@ namespace TordaTix
                     if (PatientAge >= 91 && PatientAge <= 99)
                         SecondaryPredictedProvider?.FEF75(pParameter);
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 3)
                         SecondaryPredictedProvider?.FEF75(pParameter);
                     if (PatientAge >= 3 && PatientAge < 91)
@@ -148,7 +148,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 3)
                         SecondaryPredictedProvider?.FEF2575(pParameter);
                     if (PatientAge >= 3 && PatientAge < 91)
@@ -161,7 +161,7 @@ namespace TordaTix
                     if (PatientAge >= 91 && PatientAge <= 99)
                         SecondaryPredictedProvider?.FEF2575(pParameter);
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 3)
                         SecondaryPredictedProvider?.FEF2575(pParameter);
                     if (PatientAge >= 3 && PatientAge < 91)
@@ -189,7 +189,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 3)
                         SecondaryPredictedProvider?.FEV1_FVC(pParameter);
                     if (PatientAge >= 3 && PatientAge < 96)
@@ -202,7 +202,7 @@ namespace TordaTix
                     if (PatientAge >= 96 && PatientAge <= 99)
                         SecondaryPredictedProvider?.FEV1_FVC(pParameter);
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 3)
                         SecondaryPredictedProvider?.FEV1_FVC(pParameter);
                     if (PatientAge >= 3 && PatientAge < 96)
@@ -225,7 +225,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 3)
                         SecondaryPredictedProvider?.FEV6(pParameter);
                     if (PatientAge >= 3 && PatientAge < 96)
@@ -238,7 +238,7 @@ namespace TordaTix
                     if (PatientAge >= 96 && PatientAge <= 99)
                         SecondaryPredictedProvider?.FEV6(pParameter);
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 3)
                         SecondaryPredictedProvider?.FEV6(pParameter);
                     if (PatientAge >= 3 && PatientAge < 96)
@@ -261,7 +261,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 3)
                         SecondaryPredictedProvider?.FEV3(pParameter);
                     if (PatientAge >= 3 && PatientAge < 96)
@@ -273,7 +273,7 @@ namespace TordaTix
                     if (PatientAge >= 96 && PatientAge <= 99)
                         SecondaryPredictedProvider?.FEV3(pParameter);
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 3)
                         SecondaryPredictedProvider?.FEV3(pParameter);
                     if (PatientAge >= 3 && PatientAge < 96)
@@ -295,7 +295,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 3)
                         SecondaryPredictedProvider?.FEV1_FEV6(pParameter);
                     if (PatientAge >= 3 && PatientAge < 96)
@@ -308,7 +308,7 @@ namespace TordaTix
                     if (PatientAge >= 96 && PatientAge <= 99)
                         SecondaryPredictedProvider?.FEV1_FEV6(pParameter);
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 3)
                         SecondaryPredictedProvider?.FEV1_FEV6(pParameter);
                     if (PatientAge >= 3 && PatientAge < 96)
@@ -331,8 +331,8 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE: break;
-                case Gender.FEMALE: break;
+                case GenderCode.Male: break;
+                case GenderCode.Female: break;
             }
         }
         /// <summary>
@@ -343,8 +343,8 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE: break;
-                case Gender.FEMALE: break;
+                case GenderCode.Male: break;
+                case GenderCode.Female: break;
             }
         }
         /// <summary>
@@ -355,7 +355,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 3)
                         SecondaryPredictedProvider?.FIVC(pParameter);
                     if (PatientAge >= 3 && PatientAge < 96)
@@ -368,7 +368,7 @@ namespace TordaTix
                     if (PatientAge >= 96 && PatientAge <= 99)
                         SecondaryPredictedProvider?.FIVC(pParameter);
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 3)
                         SecondaryPredictedProvider?.FIVC(pParameter);
                     if (PatientAge >= 3 && PatientAge < 96)
@@ -391,7 +391,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 3)
                         SecondaryPredictedProvider?.FIV1(pParameter);
                     if (PatientAge >= 3 && PatientAge < 96)
@@ -404,7 +404,7 @@ namespace TordaTix
                     if (PatientAge >= 96 && PatientAge <= 99)
                         SecondaryPredictedProvider?.FIV1(pParameter);
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 3)
                         SecondaryPredictedProvider?.FIV1(pParameter);
                     if (PatientAge >= 3 && PatientAge < 96)
@@ -427,7 +427,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 3)
                         SecondaryPredictedProvider?.FEV1_FVC(pParameter);
                     if (PatientAge >= 3 && PatientAge < 96)
@@ -440,7 +440,7 @@ namespace TordaTix
                     if (PatientAge >= 96 && PatientAge <= 99)
                         SecondaryPredictedProvider?.FEV1_FVC(pParameter);
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 3)
                         SecondaryPredictedProvider?.FEV1_FVC(pParameter);
                     if (PatientAge >= 3 && PatientAge <= 96)
@@ -463,10 +463,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.PIF(pParameter);
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.PIF(pParameter);
                     break;
             }
@@ -480,7 +480,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 3)
                         SecondaryPredictedProvider?.FEV1_VC(pParameter);
                     if (PatientAge >= 3 && PatientAge < 96)
@@ -493,7 +493,7 @@ namespace TordaTix
                     if (PatientAge >= 96 && PatientAge <= 99)
                         SecondaryPredictedProvider?.FEV1_VC(pParameter);
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 3)
                         SecondaryPredictedProvider?.FEV1_VC(pParameter);
                     if (PatientAge >= 3 && PatientAge < 96)
@@ -516,7 +516,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 3)
                         SecondaryPredictedProvider?.FEV3_FVC(pParameter);
                     if (PatientAge >= 3 && PatientAge < 96)
@@ -527,7 +527,7 @@ namespace TordaTix
                     if (PatientAge >= 96 && PatientAge <= 99)
                         SecondaryPredictedProvider?.FEV3_FVC(pParameter);
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 3)
                         SecondaryPredictedProvider?.FEV3_FVC(pParameter);
                     if (PatientAge >= 3 && PatientAge < 96)
@@ -548,7 +548,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 5)
                         SecondaryPredictedProvider?.EVC(pParameter);
                     if (PatientAge >= 5 && PatientAge <= 80)
@@ -561,7 +561,7 @@ namespace TordaTix
                     if (PatientAge > 80 && PatientAge <= 99)
                         SecondaryPredictedProvider?.EVC(pParameter);
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 5)
                         SecondaryPredictedProvider?.EVC(pParameter);
                     if (PatientAge >= 5 && PatientAge <= 80)
@@ -584,7 +584,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 5)
                         SecondaryPredictedProvider?.IVC(pParameter);
                     if (PatientAge >= 5 && PatientAge <= 80)
@@ -597,7 +597,7 @@ namespace TordaTix
                     if (PatientAge > 80 && PatientAge <= 99)
                         SecondaryPredictedProvider?.IVC(pParameter);
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 5)
                         SecondaryPredictedProvider?.IVC(pParameter);
                     if (PatientAge >= 5 && PatientAge <= 80)
@@ -620,7 +620,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 5)
                         SecondaryPredictedProvider?.IC(pParameter);
                     if (PatientAge >= 5 && PatientAge <= 80)
@@ -633,7 +633,7 @@ namespace TordaTix
                     if (PatientAge > 80 && PatientAge <= 99)
                         SecondaryPredictedProvider?.IC(pParameter);
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     if (PatientAge >= 5 && PatientAge <= 80)
                     {
                         pParameter.PredictedValue = Math.Pow(2.7183, -9.4438787 + 2.0312769 * Math.Log(Patient.Height) - 0.0002484 * PatientAge + MSPLINE);
@@ -654,7 +654,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 5)
                         SecondaryPredictedProvider?.VC(pParameter);
                     if (PatientAge >= 5 && PatientAge <= 80)
@@ -667,7 +667,7 @@ namespace TordaTix
                     if (PatientAge > 80 && PatientAge <= 99)
                         SecondaryPredictedProvider?.VC(pParameter);
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 5)
                         SecondaryPredictedProvider?.VC(pParameter);
                     if (PatientAge >= 5 && PatientAge <= 80)
@@ -690,7 +690,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 5)
                         SecondaryPredictedProvider?.ERV(pParameter);
                     if (PatientAge >= 5 && PatientAge <= 80)
@@ -703,7 +703,7 @@ namespace TordaTix
                     if (PatientAge > 80 && PatientAge <= 99)
                         SecondaryPredictedProvider?.ERV(pParameter);
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 5)
                         SecondaryPredictedProvider?.ERV(pParameter);
                     if (PatientAge >= 5 && PatientAge <= 80)
@@ -726,10 +726,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.MVV(pParameter);
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.MVV(pParameter);
                     break;
             }
@@ -742,10 +742,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.PEF60(pParameter);
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.PEF60(pParameter);
                     break;
             }
@@ -758,10 +758,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.PIF60(pParameter);
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.PIF60(pParameter);
                     break;
             }
@@ -777,7 +777,7 @@ namespace TordaTix
             var equationFemale = string.Empty;
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     if ((int)PatientAge >= 25 && (int)PatientAge < 96)
                     {
                         equationMale = "(" + Math.Log(fev1MeasuredValue) + " + 10.342  - 2.2196 * " + Math.Log(Patient.Height) 
@@ -789,7 +789,7 @@ namespace TordaTix
                         pParameter.MeasuredValue = Math.Round(Calculate.CalculateELAGLI(equationMale), 0);
                     }
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     if ((int)PatientAge >= 25 && (int)PatientAge < 96)
                         try
                         {

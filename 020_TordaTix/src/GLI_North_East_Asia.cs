@@ -22,7 +22,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 0 && PatientAge < 3)
                         {
@@ -59,7 +59,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 0 && PatientAge < 3)
                         {
@@ -109,7 +109,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 0 && PatientAge < 3)
                         {
@@ -147,7 +147,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 0 && PatientAge < 3)
                         {
@@ -193,7 +193,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         #region Call Secondary Predicted Provider
 
@@ -203,7 +203,7 @@ namespace TordaTix
                         #endregion
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         #region Call Secondary Predicted Provider
 
@@ -230,7 +230,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 0 && PatientAge < 3)
                         {
@@ -266,7 +266,7 @@ namespace TordaTix
 
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 0 && PatientAge < 3)
                         {
@@ -318,7 +318,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 0 && PatientAge < 3)
                         {
@@ -351,7 +351,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 0 && PatientAge < 3)
                         {
@@ -414,7 +414,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 0 && PatientAge < 3)
                         {
@@ -447,7 +447,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 0 && PatientAge < 3)
                         {
@@ -497,7 +497,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 0 && PatientAge < 3)
                         {
@@ -530,7 +530,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 0 && PatientAge < 3)
                         {
@@ -580,7 +580,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 0 && PatientAge < 3)
                         {
@@ -612,7 +612,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 0 && PatientAge < 3)
                         {
@@ -659,7 +659,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 0 && PatientAge < 3)
                         {
@@ -691,7 +691,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 0 && PatientAge < 3)
                         {
@@ -733,12 +733,12 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
       
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     {
 
                     }
@@ -753,12 +753,12 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
 
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     {
 
                     }
@@ -779,7 +779,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 0 && PatientAge < 3)
                         {
@@ -811,7 +811,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 0 && PatientAge < 3)
                         {
@@ -858,7 +858,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 0 && PatientAge < 3)
                         {
@@ -890,7 +890,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 0 && PatientAge < 3)
                         {
@@ -938,7 +938,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 0 && PatientAge < 3)
                         {
@@ -973,7 +973,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 0 && PatientAge < 3)
                         {
@@ -1016,7 +1016,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         #region Call Secondary Predicted Provider
 
@@ -1026,7 +1026,7 @@ namespace TordaTix
                         #endregion
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         #region Call Secondary Predicted Provider
 
@@ -1051,7 +1051,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 0 && PatientAge < 3)
                         {
@@ -1083,7 +1083,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 0 && PatientAge < 3)
                         {
@@ -1124,7 +1124,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 0 && PatientAge < 3)
                         {
@@ -1154,7 +1154,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 0 && PatientAge < 3)
                         {
@@ -1193,7 +1193,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 0 && PatientAge < 5)
                         {
@@ -1240,7 +1240,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 0 && PatientAge < 5)
                         {
@@ -1295,7 +1295,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 0 && PatientAge < 5)
                         {
@@ -1342,7 +1342,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 0 && PatientAge < 5)
                         {
@@ -1398,7 +1398,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 0 && PatientAge < 5)
                         {
@@ -1436,7 +1436,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 0 && PatientAge < 5)
                         {
@@ -1482,7 +1482,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 0 && PatientAge < 5)
                         {
@@ -1518,7 +1518,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 0 && PatientAge < 5)
                         {
@@ -1564,7 +1564,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 0 && PatientAge < 5)
                         {
@@ -1601,7 +1601,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 0 && PatientAge < 5)
                         {
@@ -1647,7 +1647,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         #region Call Secondary Predicted Provider
 
@@ -1657,7 +1657,7 @@ namespace TordaTix
                         #endregion
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         #region Call Secondary Predicted Provider
 
@@ -1676,7 +1676,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         #region Call Secondary Predicted Provider
 
@@ -1686,7 +1686,7 @@ namespace TordaTix
                         #endregion
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         #region Call Secondary Predicted Provider
 
@@ -1703,7 +1703,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     {
                         #region Call Secondary Predicted Provider
 
@@ -1713,7 +1713,7 @@ namespace TordaTix
                         #endregion
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     {
                         #region Call Secondary Predicted Provider
 
@@ -1738,7 +1738,7 @@ namespace TordaTix
 
             switch (Patient.Gender)
             {
-                case Gender.Male: 
+                case GenderCode.Male: 
                     if ((int)PatientAge >= 25 && (int)PatientAge < 96)
                             {
                                 expression = "(" + Math.Log(fev1MeasuredValue).ToString() + " + 10.342 +0.0351  - 2.2196 * " + Math.Log(Patient.Height).ToString() + " - (0.3901 - 1.0579 * " +
@@ -1748,7 +1748,7 @@ namespace TordaTix
                                 pParameter.MeasuredValue = Math.Round(Calculate.CalculateELAGLI(expression), 0);
                             }
                     break;
-                case Gender.Female: 
+                case GenderCode.Female: 
                     if ((int)PatientAge >= 25 && (int)PatientAge < 96)
                             {
                                 expression = "(" + Math.Log(fev1MeasuredValue).ToString() + " + 9.6987 +0.0149 - 2.1211 *" + Math.Log(Patient.Height).ToString() + "- (0.05520 + 1.60290 * " +

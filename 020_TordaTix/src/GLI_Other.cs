@@ -22,7 +22,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // M
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
 
                     if (this.PatientAge >= 0 && this.PatientAge < 3)
                     {
@@ -45,7 +45,7 @@ namespace TordaTix
                     break;
 
                 // F
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
 
                     if (this.PatientAge >= 0 && this.PatientAge < 3)
                     {
@@ -79,7 +79,7 @@ namespace TordaTix
             {
 
                 // M
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 3)
                     {
                         this.SecondaryPredictedProvider?.FEV1(pParameter);
@@ -101,7 +101,7 @@ namespace TordaTix
                     break;
 
                 // F
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 3)
                     {
                         this.SecondaryPredictedProvider?.FEV1(pParameter);
@@ -133,12 +133,12 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // M
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     this.SecondaryPredictedProvider?.PEF(pParameter);
                     break;
 
                 // F
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     this.SecondaryPredictedProvider?.PEF(pParameter);
                     break;
             }
@@ -154,7 +154,7 @@ namespace TordaTix
             {
 
                 // M
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 3)
                     {
                         this.SecondaryPredictedProvider?.FEF75(pParameter);
@@ -176,7 +176,7 @@ namespace TordaTix
                     break;
 
                 // F
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 3)
                     {
                         this.SecondaryPredictedProvider?.FEF75(pParameter);
@@ -208,10 +208,10 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // M
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     break;
                 // F
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     break;
             }
         }
@@ -225,10 +225,10 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // M
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     break;
                 // F
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     break;
             }
         }
@@ -243,7 +243,7 @@ namespace TordaTix
             {
 
                 // M
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
 
                     if (this.PatientAge >= 0 && this.PatientAge < 3)
                     {
@@ -266,7 +266,7 @@ namespace TordaTix
                     break;
 
                 // F
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 3)
                     {
                         this.SecondaryPredictedProvider?.FEF2575(pParameter);
@@ -307,7 +307,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // M
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 3)
                     {
                         this.SecondaryPredictedProvider?.FEV1_FVC(pParameter);
@@ -329,7 +329,7 @@ namespace TordaTix
                     break;
 
                 // F
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 3)
                     {
                         this.SecondaryPredictedProvider?.FEV1_FVC(pParameter);
@@ -361,7 +361,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // M
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 3)
                     {
                         this.SecondaryPredictedProvider?.FEV6(pParameter);
@@ -383,7 +383,7 @@ namespace TordaTix
                     break;
 
                 // F
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 3)
                     {
                         this.SecondaryPredictedProvider?.FEV6(pParameter);
@@ -415,7 +415,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // M
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     {
                         if (this.PatientAge >= 0 && this.PatientAge < 3)
                         {
@@ -439,7 +439,7 @@ namespace TordaTix
                     break;
 
                 // F
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 3)
                     {
                         this.SecondaryPredictedProvider?.FEV3(pParameter);
@@ -470,7 +470,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // M
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 3)
                     {
                         this.SecondaryPredictedProvider?.FEV1_FEV6(pParameter);
@@ -492,7 +492,7 @@ namespace TordaTix
                     break;
 
                 // F
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 3)
                     {
                         this.SecondaryPredictedProvider?.FEV1_FEV6(pParameter);
@@ -524,7 +524,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // M
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 3)
                     {
                         this.SecondaryPredictedProvider?.FIVC(pParameter);
@@ -546,7 +546,7 @@ namespace TordaTix
                     break;
 
                 // F
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 3)
                     {
                         this.SecondaryPredictedProvider?.FIVC(pParameter);
@@ -578,7 +578,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // M
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 3)
                     {
                         this.SecondaryPredictedProvider?.FIV1(pParameter);
@@ -601,7 +601,7 @@ namespace TordaTix
                     break;
 
                 // F
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 3)
                     {
                         this.SecondaryPredictedProvider?.FIV1(pParameter);
@@ -634,7 +634,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // M
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 3)
                     {
                         this.SecondaryPredictedProvider?.FIV1_FIVC(pParameter);
@@ -656,7 +656,7 @@ namespace TordaTix
                     break;
 
                 // F
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 3)
                     {
                         this.SecondaryPredictedProvider?.FIV1_FIVC(pParameter);
@@ -688,12 +688,12 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // M
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     this.SecondaryPredictedProvider?.PIF(pParameter);
                     break;
 
                 // F
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     this.SecondaryPredictedProvider?.PIF(pParameter);
                     break;
             }
@@ -709,7 +709,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // M
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 3)
                     {
                         this.SecondaryPredictedProvider?.FEV1_VC(pParameter);
@@ -731,7 +731,7 @@ namespace TordaTix
                     break;
 
                 // F
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 3)
                     {
                         this.SecondaryPredictedProvider?.FEV1_VC(pParameter);
@@ -763,7 +763,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // M
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 3)
                     {
                         this.SecondaryPredictedProvider?.FEV3_FVC(pParameter);
@@ -783,7 +783,7 @@ namespace TordaTix
                     break;
 
                 // F
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 3)
                     {
                         this.SecondaryPredictedProvider?.FEV3_FVC(pParameter);
@@ -815,7 +815,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // M
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 5)
                     {
                         this.SecondaryPredictedProvider?.EVC(pParameter);
@@ -838,7 +838,7 @@ namespace TordaTix
                     break;
 
                 // F
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 5)
                     {
                         this.SecondaryPredictedProvider?.EVC(pParameter);
@@ -872,7 +872,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // M
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 5)
                     {
                         this.SecondaryPredictedProvider?.IVC(pParameter);
@@ -895,7 +895,7 @@ namespace TordaTix
                     break;
 
                 // F
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 5)
                     {
                         this.SecondaryPredictedProvider?.IVC(pParameter);
@@ -930,7 +930,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // M
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 5)
                     {
                         this.SecondaryPredictedProvider?.IC(pParameter);
@@ -953,7 +953,7 @@ namespace TordaTix
                     break;
 
                 // F
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 5)
                     {
                         this.SecondaryPredictedProvider?.IC(pParameter);
@@ -987,7 +987,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // M
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 5)
                     {
                         this.SecondaryPredictedProvider?.VC(pParameter);
@@ -1010,7 +1010,7 @@ namespace TordaTix
                     break;
 
                 // F
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 5)
                     {
                         this.SecondaryPredictedProvider?.VC(pParameter);
@@ -1045,7 +1045,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // M
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 0 && this.PatientAge < 5)
                     {
                         this.SecondaryPredictedProvider?.ERV(pParameter);
@@ -1068,7 +1068,7 @@ namespace TordaTix
                     break;
 
                 // F
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 0 && this.PatientAge < 5)
                     {
                         this.SecondaryPredictedProvider?.ERV(pParameter);
@@ -1102,12 +1102,12 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // M
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     this.SecondaryPredictedProvider?.MVV(pParameter);
                     break;
 
                 // F
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     this.SecondaryPredictedProvider?.MVV(pParameter);
                     break;
             }
@@ -1122,12 +1122,12 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // M
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     this.SecondaryPredictedProvider?.PEF60(pParameter);
                     break;
 
                 // F
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     this.SecondaryPredictedProvider?.PEF60(pParameter);
                     break;
             }
@@ -1142,12 +1142,12 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // M
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     this.SecondaryPredictedProvider?.PIF60(pParameter);
                     break;
 
                 // F
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     this.SecondaryPredictedProvider?.PIF60(pParameter);
                     break;
             }
@@ -1164,7 +1164,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // M
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     if ((int)this.PatientAge >= 25 && (int)this.PatientAge <= 95)
                     {
                         Equation = "(" + Log(fev1MeasuredValue) + " + 10.342  +0.0708 - 2.2196 * " + Log(Patient.Height) + " - " +
@@ -1177,7 +1177,7 @@ namespace TordaTix
                     break;
 
                 // F
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     if ((int)this.PatientAge >= 25 && (int)this.PatientAge <= 95)
                     {
                         Equation = "(" + Log(fev1MeasuredValue) + " + 9.6987 +0.0708 - 2.1211 *" + Log(Patient.Height) + "- (0.05520 + 1.60290 * (ageVALUE / 100) - 6.48449 * (ageVALUE / 100)*(ageVALUE / 100) + 10.27228 * (ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100) - 9.86298 * (ageVALUE / 100)*(ageVALUE" +

@@ -1,5 +1,4 @@
 using BradeRio;
-using BradeRio.Enums;
 using TordaTix.Base;
 
 namespace TordaTix;
@@ -16,7 +15,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
     {
         switch (Patient.Gender)
         {
-            case Gender.Masculino:
+            case GenderCode.Male:
                 if (PatientAge is >= 0 and < 3)
                     this.SecondaryPredictedProvider?.FVC(pParameter);
 
@@ -33,7 +32,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
                 if (PatientAge >= 96 && PatientAge <= 99)
                     this.SecondaryPredictedProvider?.FVC(pParameter);
                 break;
-            case Gender.Feminino:
+            case GenderCode.Female:
                 if (PatientAge >= 0 && PatientAge < 3)
                     this.SecondaryPredictedProvider?.FVC(pParameter);
 
@@ -56,7 +55,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
     {
         switch (Patient.Gender)
         {
-            case Gender.Masculino:
+            case GenderCode.Male:
                 if (PatientAge is >= 0 and < 3)
                     this.SecondaryPredictedProvider?.FEV1(pParameter);
 
@@ -73,7 +72,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
                 if (PatientAge >= 96 && PatientAge <= 99)
                     this.SecondaryPredictedProvider?.FEV1(pParameter);
                 break;
-            case Gender.Feminino:
+            case GenderCode.Female:
                 if (PatientAge >= 0 && PatientAge < 3)
                     this.SecondaryPredictedProvider?.FEV1(pParameter);
 
@@ -97,10 +96,10 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
     {
         switch (Patient.Gender)
         {
-            case Gender.Masculino:
+            case GenderCode.Male:
                 this.SecondaryPredictedProvider?.PEF(pParameter);
                 break;
-            case Gender.Feminino:
+            case GenderCode.Female:
                 this.SecondaryPredictedProvider?.PEF(pParameter);
                 break;
         }
@@ -110,10 +109,10 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
     {
         switch (Patient.Gender)
         {
-            case Gender.Masculino:
+            case GenderCode.Male:
                 this.SecondaryPredictedProvider?.FEF75(pParameter);
                 break;
-            case Gender.Feminino:
+            case GenderCode.Female:
                 this.SecondaryPredictedProvider?.FEF75(pParameter);
                 break;
         }
@@ -123,10 +122,10 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
     {
         switch (Patient.Gender)
         {
-            case Gender.Masculino:
+            case GenderCode.Male:
                 this.SecondaryPredictedProvider?.FEF2575(pParameter);
                 break;
-            case Gender.Feminino:
+            case GenderCode.Female:
                 this.SecondaryPredictedProvider?.FEF2575(pParameter);
                 break;
         }
@@ -141,7 +140,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
     {
         switch (Patient.Gender)
         {
-            case Gender.Masculino:
+            case GenderCode.Male:
                 if (PatientAge is >= 0 and < 3)
                     this.SecondaryPredictedProvider?.FEV1_FVC(pParameter);
 
@@ -158,7 +157,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
                 if (PatientAge >= 96 && PatientAge <= 99)
                     this.SecondaryPredictedProvider?.FEV1_FVC(pParameter);
                 break;
-            case Gender.Feminino:
+            case GenderCode.Female:
                 if (PatientAge >= 0 && PatientAge < 3)
                     this.SecondaryPredictedProvider?.FEV1_FVC(pParameter);
 
@@ -183,7 +182,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
     {
         switch (Patient.Gender)
         {
-            case Gender.Masculino:
+            case GenderCode.Male:
                 if (PatientAge is >= 0 and < 3)
                     this.SecondaryPredictedProvider?.FEV6(pParameter);
 
@@ -201,7 +200,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
                     this.SecondaryPredictedProvider?.FEV6(pParameter);
                 break;
 
-            case Gender.Feminino:
+            case GenderCode.Female:
                 if (PatientAge >= 0 && PatientAge < 3)
                     this.SecondaryPredictedProvider?.FEV6(pParameter);
 
@@ -225,7 +224,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
     {
         switch (Patient.Gender)
         {
-            case Gender.Masculino:
+            case GenderCode.Male:
                 if (PatientAge is >= 0 and < 3)
                     this.SecondaryPredictedProvider?.FEV3(pParameter);
 
@@ -240,7 +239,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
                 if (PatientAge >= 96 && PatientAge <= 99)
                     this.SecondaryPredictedProvider?.FEV3(pParameter);
                 break;
-            case Gender.Feminino:
+            case GenderCode.Female:
                 if (PatientAge >= 0 && PatientAge < 3)
                     this.SecondaryPredictedProvider?.FEV3(pParameter);
 
@@ -263,7 +262,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
     {
         switch (Patient.Gender)
         {
-            case Gender.Masculino:
+            case GenderCode.Male:
                 if (PatientAge is >= 0 and < 3)
                     this.SecondaryPredictedProvider?.FEV1_FEV6(pParameter);
 
@@ -280,7 +279,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
                 if (PatientAge >= 96 && PatientAge <= 99)
                     this.SecondaryPredictedProvider?.FEV1_FEV6(pParameter);
                 break;
-            case Gender.Feminino:
+            case GenderCode.Female:
                 if (PatientAge >= 0 && PatientAge < 3)
                     this.SecondaryPredictedProvider?.FEV1_FEV6(pParameter);
 
@@ -305,9 +304,9 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
     {
         switch (Patient.Gender)
         {
-            case Gender.Masculino:
+            case GenderCode.Male:
                 break;
-            case Gender.Feminino:
+            case GenderCode.Female:
                 break;
         }
     }
@@ -316,9 +315,9 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
     {
         switch (Patient.Gender)
         {
-            case Gender.Masculino:
+            case GenderCode.Male:
                 break;
-            case Gender.Feminino:
+            case GenderCode.Female:
                 break;
         }
     }
@@ -329,7 +328,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
     {
         switch (Patient.Gender)
         {
-            case Gender.Masculino:
+            case GenderCode.Male:
                 if (PatientAge is >= 0 and < 3)
                     this.SecondaryPredictedProvider?.FIVC(pParameter);
 
@@ -345,7 +344,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
                 if (PatientAge >= 96 && PatientAge <= 99)
                     this.SecondaryPredictedProvider?.FIVC(pParameter);
                 break;
-            case Gender.Feminino:
+            case GenderCode.Female:
                 if (PatientAge >= 0 && PatientAge < 3)
                     this.SecondaryPredictedProvider?.FIVC(pParameter);
 
@@ -369,7 +368,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
     {
         switch (Patient.Gender)
         {
-            case Gender.Masculino:
+            case GenderCode.Male:
                 if (PatientAge is >= 0 and < 3)
                     this.SecondaryPredictedProvider?.FIV1(pParameter);
 
@@ -386,7 +385,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
                 if (PatientAge >= 96 && PatientAge <= 99)
                     this.SecondaryPredictedProvider?.FIV1(pParameter);
                 break;
-            case Gender.Feminino:
+            case GenderCode.Female:
                 if (PatientAge >= 0 && PatientAge < 3)
                     this.SecondaryPredictedProvider?.FIV1(pParameter);
 
@@ -410,7 +409,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
     {
         switch (Patient.Gender)
         {
-            case Gender.Masculino:
+            case GenderCode.Male:
                 if (PatientAge is >= 0 and < 3)
                     this.SecondaryPredictedProvider?.FEV1_FVC(pParameter);
 
@@ -426,7 +425,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
                 if (PatientAge >= 96 && PatientAge <= 99)
                     this.SecondaryPredictedProvider?.FEV1_FVC(pParameter);
                 break;
-            case Gender.Feminino:
+            case GenderCode.Female:
                 if (PatientAge >= 0 && PatientAge < 3)
                     this.SecondaryPredictedProvider?.FEV1_FVC(pParameter);
 
@@ -451,10 +450,10 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
     {
         switch (Patient.Gender)
         {
-            case Gender.Masculino:
+            case GenderCode.Male:
                 this.SecondaryPredictedProvider?.PIF(pParameter);
                 break;
-            case Gender.Feminino:
+            case GenderCode.Female:
                 this.SecondaryPredictedProvider?.PIF(pParameter);
                 break;
         }
@@ -464,7 +463,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
     {
         switch (Patient.Gender)
         {
-            case Gender.Masculino:
+            case GenderCode.Male:
                 if (PatientAge is >= 0 and < 3)
                     this.SecondaryPredictedProvider?.FEV1_VC(pParameter);
 
@@ -480,7 +479,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
                 if (PatientAge >= 96 && PatientAge <= 99)
                     this.SecondaryPredictedProvider?.FEV1_VC(pParameter);
                 break;
-            case Gender.Feminino:
+            case GenderCode.Female:
                 if (PatientAge >= 0 && PatientAge < 3)
                     this.SecondaryPredictedProvider?.FEV1_VC(pParameter);
 
@@ -505,7 +504,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
     {
         switch (Patient.Gender)
         {
-            case Gender.Masculino:
+            case GenderCode.Male:
                 if (PatientAge is >= 0 and < 3)
                     this.SecondaryPredictedProvider?.FEV3_FVC(pParameter);
 
@@ -518,7 +517,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
                 if (PatientAge >= 96 && PatientAge <= 99)
                     this.SecondaryPredictedProvider?.FEV3_FVC(pParameter);
                 break;
-            case Gender.Feminino:
+            case GenderCode.Female:
                 if (PatientAge >= 0 && PatientAge < 3)
                     this.SecondaryPredictedProvider?.FEV3_FVC(pParameter);
 
@@ -538,7 +537,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
     {
         switch (Patient.Gender)
         {
-            case Gender.Masculino:
+            case GenderCode.Male:
                 if (PatientAge is >= 0 and < 3)
                     this.SecondaryPredictedProvider?.EVC(pParameter);
 
@@ -553,7 +552,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
                 if (PatientAge > 96 && PatientAge <= 99)
                     this.SecondaryPredictedProvider?.EVC(pParameter);
                 break;
-            case Gender.Feminino:
+            case GenderCode.Female:
                 if (PatientAge is >= 0 and < 5)
                     this.SecondaryPredictedProvider?.EVC(pParameter);
 
@@ -575,7 +574,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
     {
         switch (Patient.Gender)
         {
-            case Gender.Masculino:
+            case GenderCode.Male:
                 if (PatientAge is >= 0 and < 3)
                     this.SecondaryPredictedProvider?.EVC(pParameter);
 
@@ -590,7 +589,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
                 if (PatientAge > 96 && PatientAge <= 99)
                     this.SecondaryPredictedProvider?.EVC(pParameter);
                 break;
-            case Gender.Feminino:
+            case GenderCode.Female:
                 if (PatientAge is >= 0 and < 5)
                     this.SecondaryPredictedProvider?.IVC(pParameter);
 
@@ -612,7 +611,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
     {
         switch (Patient.Gender)
         {
-            case Gender.Masculino:
+            case GenderCode.Male:
                 if (PatientAge is >= 0 and < 5)
                     this.SecondaryPredictedProvider?.IC(pParameter);
 
@@ -627,7 +626,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
                 if (PatientAge > 80 && PatientAge <= 99)
                     this.SecondaryPredictedProvider?.IC(pParameter);
                 break;
-            case Gender.Feminino:
+            case GenderCode.Female:
                 if (PatientAge is >= 5 and <= 80)
                 {
                     pParameter.PredictedValue = Math.Pow(2.7183, -9.4438787 + 2.0312769 * Math.Log(Patient.Height) - 0.0002484 * PatientAge + MSPLINE);
@@ -646,7 +645,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
     {
         switch (Patient.Gender)
         {
-            case Gender.Masculino:
+            case GenderCode.Male:
                 if (PatientAge is >= 0 and < 3)
                     this.SecondaryPredictedProvider?.VC(pParameter);
 
@@ -661,7 +660,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
                 if (PatientAge > 96 && PatientAge <= 99)
                     this.SecondaryPredictedProvider?.VC(pParameter);
                 break;
-            case Gender.Feminino:
+            case GenderCode.Female:
                 if (PatientAge is >= 0 and < 3)
                     this.SecondaryPredictedProvider?.VC(pParameter);
 
@@ -683,7 +682,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
     {
         switch (Patient.Gender)
         {
-            case Gender.Masculino:
+            case GenderCode.Male:
                 if (PatientAge is >= 0 and < 5)
                     this.SecondaryPredictedProvider?.ERV(pParameter);
 
@@ -698,7 +697,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
                 if (PatientAge > 80 && PatientAge <= 99)
                     this.SecondaryPredictedProvider?.ERV(pParameter);
                 break;
-            case Gender.Feminino:
+            case GenderCode.Female:
                 if (PatientAge is >= 0 and < 5)
                     this.SecondaryPredictedProvider?.ERV(pParameter);
 
@@ -720,10 +719,10 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
     {
         switch (Patient.Gender)
         {
-            case Gender.Masculino:
+            case GenderCode.Male:
                 this.SecondaryPredictedProvider?.MVV(pParameter);
                 break;
-            case Gender.Feminino:
+            case GenderCode.Female:
                 this.SecondaryPredictedProvider?.MVV(pParameter);
                 break;
         }
@@ -733,10 +732,10 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
     {
         switch (Patient.Gender)
         {
-            case Gender.Masculino:
+            case GenderCode.Male:
                 this.SecondaryPredictedProvider?.PEF60(pParameter);
                 break;
-            case Gender.Feminino:
+            case GenderCode.Female:
                 this.SecondaryPredictedProvider?.PEF60(pParameter);
                 break;
         }
@@ -746,10 +745,10 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
     {
         switch (Patient.Gender)
         {
-            case Gender.Masculino:
+            case GenderCode.Male:
                 this.SecondaryPredictedProvider?.PIF60(pParameter);
                 break;
-            case Gender.Feminino:
+            case GenderCode.Female:
                 this.SecondaryPredictedProvider?.PIF60(pParameter);
                 break;
         }

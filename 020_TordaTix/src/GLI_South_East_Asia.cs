@@ -17,7 +17,7 @@ namespace TordaTix
 
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 3)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FVC(pParameter);
 
@@ -42,7 +42,7 @@ namespace TordaTix
                     if (PatientAge >= 96 && PatientAge <= 99)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FVC(pParameter);
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 3)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FVC(pParameter);
 
@@ -73,7 +73,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 3)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FEV1(pParameter);
 
@@ -97,7 +97,7 @@ namespace TordaTix
                     if (PatientAge >= 96 && PatientAge <= 99)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FEV1(pParameter);
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 3)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FEV1(pParameter);
 
@@ -128,10 +128,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.PEF(pParameter);
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.PEF(pParameter);
                     break;
             }
@@ -141,7 +141,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 3)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FEF75(pParameter);
 
@@ -166,7 +166,7 @@ namespace TordaTix
                     if (PatientAge >= 91 && PatientAge <= 99)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FEF75(pParameter);
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 3)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FEF75(pParameter);
 
@@ -198,7 +198,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 3)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FEF2575(pParameter);
 
@@ -223,7 +223,7 @@ namespace TordaTix
                     if (PatientAge >= 91 && PatientAge <= 99)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FEF2575(pParameter);
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 3)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FEF2575(pParameter);
 
@@ -259,7 +259,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 3)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FEV1_FVC(pParameter);
 
@@ -285,7 +285,7 @@ namespace TordaTix
                     if (PatientAge >= 96 && PatientAge <= 99)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FEV1_FVC(pParameter);
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 3)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FEV1_FVC(pParameter);
 
@@ -317,7 +317,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 3)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FEV6(pParameter);
 
@@ -342,7 +342,7 @@ namespace TordaTix
                     if (PatientAge >= 96 && PatientAge <= 99)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FEV6(pParameter);
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 3)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FEV6(pParameter);
 
@@ -374,7 +374,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 3)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FEV3(pParameter);
 
@@ -394,7 +394,7 @@ namespace TordaTix
                     if (PatientAge >= 96 && PatientAge <= 99)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FEV3(pParameter);
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 3)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FEV3(pParameter);
 
@@ -421,7 +421,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 3)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FEV1_FEV6(pParameter);
 
@@ -446,7 +446,7 @@ namespace TordaTix
                     if (PatientAge >= 96 && PatientAge <= 99)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FEV1_FEV6(pParameter);
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 3)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FEV1_FEV6(pParameter);
 
@@ -478,10 +478,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
 
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
 
                     break;
             }
@@ -491,10 +491,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
 
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
 
                     break;
             }
@@ -505,7 +505,7 @@ namespace TordaTix
 
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 3)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FIVC(pParameter);
 
@@ -530,7 +530,7 @@ namespace TordaTix
                     if (PatientAge >= 96 && PatientAge <= 99)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FIVC(pParameter);
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 3)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FIVC(pParameter);
 
@@ -561,7 +561,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 3)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FIV1(pParameter);
 
@@ -585,7 +585,7 @@ namespace TordaTix
                     if (PatientAge >= 96 && PatientAge <= 99)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FIV1(pParameter);
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 3)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FIV1(pParameter);
 
@@ -616,7 +616,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 3)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FEV1_FVC(pParameter);
 
@@ -642,7 +642,7 @@ namespace TordaTix
                     if (PatientAge >= 96 && PatientAge <= 99)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FEV1_FVC(pParameter);
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 3)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FEV1_FVC(pParameter);
 
@@ -674,10 +674,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.PIF(pParameter);
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.PIF(pParameter);
                     break;
             }
@@ -687,7 +687,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 3)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FEV1_VC(pParameter);
 
@@ -713,7 +713,7 @@ namespace TordaTix
                     if (PatientAge >= 96 && PatientAge <= 99)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FEV1_VC(pParameter);
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 3)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FEV1_VC(pParameter);
 
@@ -745,7 +745,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 3)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FEV3_FVC(pParameter);
 
@@ -760,7 +760,7 @@ namespace TordaTix
                     if (PatientAge >= 96 && PatientAge <= 99)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FEV3_FVC(pParameter);
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 3)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FEV3_FVC(pParameter);
 
@@ -782,7 +782,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 5)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.EVC(pParameter);
 
@@ -803,7 +803,7 @@ namespace TordaTix
                     if (PatientAge > 80 && PatientAge <= 99)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.EVC(pParameter);
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 5)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.EVC(pParameter);
 
@@ -831,7 +831,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 5)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.IVC(pParameter);
 
@@ -852,7 +852,7 @@ namespace TordaTix
                     if (PatientAge > 80 && PatientAge <= 99)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.IVC(pParameter);
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 5)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.IVC(pParameter);
 
@@ -880,7 +880,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 5)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.IC(pParameter);
 
@@ -901,7 +901,7 @@ namespace TordaTix
                     if (PatientAge > 80 && PatientAge <= 99)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.IC(pParameter);
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 5)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.IC(pParameter);
 
@@ -929,7 +929,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 5)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.VC(pParameter);
 
@@ -950,7 +950,7 @@ namespace TordaTix
                     if (PatientAge > 80 && PatientAge <= 99)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.VC(pParameter);
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 5)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.VC(pParameter);
 
@@ -978,7 +978,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 5)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.ERV(pParameter);
 
@@ -999,7 +999,7 @@ namespace TordaTix
                     if (PatientAge > 80 && PatientAge <= 99)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.ERV(pParameter);
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 5)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.ERV(pParameter);
 
@@ -1027,10 +1027,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.MVV(pParameter);
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.MVV(pParameter);
                     break;
             }
@@ -1040,10 +1040,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.PEF60(pParameter);
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.PEF60(pParameter);
                     break;
             }
@@ -1053,10 +1053,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.PIF60(pParameter);
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.PIF60(pParameter);
                     break;
             }
@@ -1067,7 +1067,7 @@ namespace TordaTix
             var equation = "";
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge >= 25 && (int)PatientAge <= 95)
                     {
                         equation = "(" + Math.Log(fev1MeasuredValue) + " + 10.342  - 2.2196 * " + Math.Log(Patient.Height) +
@@ -1078,7 +1078,7 @@ namespace TordaTix
                         pParameter.MeasuredValue = Math.Round(Calculate.CalculateELAGLI(equation), 0);
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge >= 25 && (int)PatientAge <= 95)
                     {
                         equation = "(" + Math.Log(fev1MeasuredValue) + " + 9.6987 - 2.1211 *" + Math.Log(Patient.Height) +

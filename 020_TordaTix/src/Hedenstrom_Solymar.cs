@@ -13,7 +13,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Genders.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = Math.Pow(10, 0.008 + (2.695/ Math.Log(10)) * Math.Log(Patient.Height / 100));
@@ -25,7 +25,7 @@ namespace TordaTix
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     break;
-                case Genders.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = Math.Pow(10, -0.052 + (2.857 / Math.Log(10)) * Math.Log(Patient.Height / 100));
@@ -44,7 +44,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Genders.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = Math.Pow(10, -0.053 + (2.71 / Math.Log(10)) * Math.Log(Patient.Height / 100));
@@ -56,7 +56,7 @@ namespace TordaTix
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     break;
-                case Genders.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = Math.Pow(10, -0.114 + (2.942 / Math.Log(10)) * Math.Log(Patient.Height / 100));
@@ -75,7 +75,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Genders.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = Math.Pow(10, 0.236 + (2.592 / Math.Log(10)) * Math.Log(Patient.Height / 100));
@@ -87,7 +87,7 @@ namespace TordaTix
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     break;
-                case Genders.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = Math.Pow(10, 0.225 + (2.671 / Math.Log(10)) * Math.Log(Patient.Height / 100));
@@ -106,7 +106,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Genders.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = Math.Pow(10, -0.251 + (2.762 / Math.Log(10)) * Math.Log(Patient.Height / 100));
@@ -118,7 +118,7 @@ namespace TordaTix
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     break;
-                case Genders.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = Math.Pow(10, -0.26 + (3.066 / Math.Log(10)) * Math.Log(Patient.Height / 100));
@@ -137,7 +137,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Genders.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = Math.Pow(10, 0.089 + (2.482 / Math.Log(10)) * Math.Log(Patient.Height / 100));
@@ -149,7 +149,7 @@ namespace TordaTix
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     break;
-                case Genders.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = Math.Pow(10, 0.055 + (2.815 / Math.Log(10)) * Math.Log(Patient.Height / 100));
@@ -173,7 +173,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Genders.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = 86;
@@ -185,7 +185,7 @@ namespace TordaTix
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     break;
-                case Genders.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = 87.9;
@@ -204,7 +204,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Genders.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = Math.Pow(10, 0.008 + (2.695 / Math.Log(10)) * Math.Log(Patient.Height / 100));
@@ -216,7 +216,7 @@ namespace TordaTix
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     break;
-                case Genders.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = Math.Pow(10, -0.052 + (2.857 / Math.Log(10)) * Math.Log(Patient.Height / 100));
@@ -235,10 +235,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Genders.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.FEV3(pParameter);
                     break;
-                case Genders.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.FEV3(pParameter);
                     break;
             }
@@ -248,7 +248,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Genders.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = 86;
@@ -260,7 +260,7 @@ namespace TordaTix
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     break;
-                case Genders.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = 87.9;
@@ -279,7 +279,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Genders.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = Math.Pow(10, 0.163 + (2.792 / Math.Log(10)) * Math.Log(Patient.Height / 100));
@@ -291,7 +291,7 @@ namespace TordaTix
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     break;
-                case Genders.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = Math.Pow(10, 0.173 + (2.79 / Math.Log(10)) * Math.Log(Patient.Height / 100));
@@ -310,7 +310,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Genders.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = Math.Pow(10, 0.089 + (2.482 / Math.Log(10)) * Math.Log(Patient.Height / 100));
@@ -322,7 +322,7 @@ namespace TordaTix
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     break;
-                case Genders.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = Math.Pow(10, 0.055 + (2.815 / Math.Log(10)) * Math.Log(Patient.Height / 100));
@@ -341,7 +341,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Genders.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = Math.Pow(10, 0.008 + (2.695 / Math.Log(10)) * Math.Log(Patient.Height / 100));
@@ -353,7 +353,7 @@ namespace TordaTix
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     break;
-                case Genders.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = Math.Pow(10, -0.052 + (2.857 / Math.Log(10)) * Math.Log(Patient.Height / 100));
@@ -372,7 +372,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Genders.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = Math.Pow(10, -0.032 + (2.754 / Math.Log(10)) * Math.Log(Patient.Height / 100));
@@ -384,7 +384,7 @@ namespace TordaTix
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     break;
-                case Genders.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = Math.Pow(10, -0.101 + (2.977 / Math.Log(10)) * Math.Log(Patient.Height / 100));
@@ -403,7 +403,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Genders.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = 86;
@@ -415,7 +415,7 @@ namespace TordaTix
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     break;
-                case Genders.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = 87.9;
@@ -434,7 +434,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Genders.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = Math.Pow(10, 0.21 + (2.525 / Math.Log(10)) * Math.Log(Patient.Height / 100));
@@ -446,7 +446,7 @@ namespace TordaTix
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     break;
-                case Genders.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = Math.Pow(10, 0.225 + (2.671 / Math.Log(10)) * Math.Log(Patient.Height / 100));
@@ -465,7 +465,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Genders.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = 86;
@@ -477,7 +477,7 @@ namespace TordaTix
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     break;
-                case Genders.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = 87.9;
@@ -496,10 +496,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Genders.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.FEV3_FVC(pParameter);
                     break;
-                case Genders.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.FEV3_FVC(pParameter);
                     break;
             }
@@ -509,7 +509,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Genders.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = Math.Pow(10, 0.008 + (2.695 / Math.Log(10)) * Math.Log(Patient.Height / 100));
@@ -521,7 +521,7 @@ namespace TordaTix
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     break;
-                case Genders.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = Math.Pow(10, -0.052 + (2.857 / Math.Log(10)) * Math.Log(Patient.Height / 100));
@@ -545,7 +545,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Genders.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = Math.Pow(10, 0.008 + (2.695 / Math.Log(10)) * Math.Log(Patient.Height / 100));
@@ -557,7 +557,7 @@ namespace TordaTix
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     break;
-                case Genders.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = Math.Pow(10, -0.052 + (2.857 / Math.Log(10)) * Math.Log(Patient.Height / 100));
@@ -577,7 +577,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Genders.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 10)
                     {
                         pParameter.PredictedValue = Math.Pow(10, 0.008 + (2.695 / Math.Log(10)) * Math.Log(Patient.Height / 100)) - (Math.Pow(Patient.Height, 3.298) / 7974482 - Math.Pow(Patient.Height, 3.099) / 6172840);
@@ -594,7 +594,7 @@ namespace TordaTix
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     break;
-                case Genders.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 10)
                     {
                         pParameter.PredictedValue = Math.Pow(10, -0.052 + (2.857 / Math.Log(10)) * Math.Log(Patient.Height / 100)) + 1.373 - 0.01494 * Patient.Height;
@@ -618,7 +618,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Genders.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = Math.Pow(10, 0.008 + (2.695 / Math.Log(10)) * Math.Log(Patient.Height / 100));
@@ -630,7 +630,7 @@ namespace TordaTix
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     break;
-                case Genders.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = Math.Pow(10, -0.052 + (2.857 / Math.Log(10)) * Math.Log(Patient.Height / 100));
@@ -649,10 +649,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Genders.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.ERV(pParameter);
                     break;
-                case Genders.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.ERV(pParameter);
                     break;
             }
@@ -662,7 +662,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Genders.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = Math.Pow(10, -0.053 + (2.71 / Math.Log(10)) * Math.Log(Patient.Height / 100)) * 30;
@@ -674,7 +674,7 @@ namespace TordaTix
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     break;
-                case Genders.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = Math.Pow(10, -0.114 + (2.942 / Math.Log(10)) * Math.Log(Patient.Height / 100)) * 30;
@@ -693,7 +693,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Genders.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = Math.Pow(10, 0.236 + (2.592 / Math.Log(10)) * Math.Log(Patient.Height / 100)) * 60;
@@ -705,7 +705,7 @@ namespace TordaTix
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     break;
-                case Genders.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = Math.Pow(10, 0.225 + (2.671 / Math.Log(10)) * Math.Log(Patient.Height / 100)) * 60;
@@ -724,7 +724,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Genders.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = Math.Pow(10, 0.210 + (2.525 / Math.Log(10)) * Math.Log(Patient.Height / 100)) * 60;
@@ -736,7 +736,7 @@ namespace TordaTix
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     break;
-                case Genders.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = Math.Pow(10, 0.225 + (2.671 / Math.Log(10)) * Math.Log(Patient.Height / 100)) * 60;
@@ -755,13 +755,13 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Genders.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 25 && PatientAge <= 99)
                     {
                         pParameter.MeasuredValue = Math.Round((0.0145 + Math.Sqrt(0.00021025 + 0.001624 * (0.0509 * Patient.Height - 4.67 - fev1MeasuredValue))) / 0.000812, 0);
                     }
                     break;
-                case Genders.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 25 && PatientAge <= 99)
                     { pParameter.MeasuredValue = Math.Round((0.13 + 0.0258 * Patient.Height - fev1MeasuredValue) / 0.0281, 0); }
                     break;

@@ -48,7 +48,7 @@ namespace TordaTix
                 // Male branches: under 12 depends on height only, 12–17 adds a rising age term,
                 // 18–74 uses a form centred on age 45 and height 160, and 75–99 is linear with a
                 // falling age term.
-                case Gender.MALE:
+                case GenderCode.Male:
                     // 0 - <12       12 - 17       18 - 74        75 - 99
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
@@ -115,7 +115,7 @@ namespace TordaTix
                 // Female branches mirror the male layout but switch from the childhood equation at
                 // 11 instead of 12. The adult and elderly cut-offs at 18 and 75 are the same as
                 // for males.
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     // 0 - 10        11 - 17      18 - 74         75 - 99
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
@@ -179,7 +179,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     // 0 - 11        12 - 17      18 - 74         75 - 99
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
@@ -225,7 +225,7 @@ namespace TordaTix
                         if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.5241;
                     }
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     // 0 - 10       11 - 17       18 - 74       75 - 99
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
@@ -287,7 +287,7 @@ namespace TordaTix
             //Miller  2005
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     // 0 - 11           12 - 24            25 - 69            70 - 99
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
@@ -326,7 +326,7 @@ namespace TordaTix
                         if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 2.078;
                     }
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     // 0 - 10        11 - 19       20 - 69         70 - 99
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
@@ -377,7 +377,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     // 0 - <12       12 - 24       25 - 69       70 - 99
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
@@ -414,7 +414,7 @@ namespace TordaTix
                         if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.6917;
                     }
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     // 0 - <11      11 - 19       20 - 69       70 - 99
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
@@ -471,7 +471,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     // 0 - 11       12 - 24       25 - 69         70 - 99
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
@@ -506,7 +506,7 @@ namespace TordaTix
                         if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.0825;
                     }
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     // 0 - 10        11 - 19      20 - 69        70 - 99
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
@@ -574,7 +574,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     // 0 - <12      12 - 17      18 - 74         75 - 99
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
@@ -616,7 +616,7 @@ namespace TordaTix
                         if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 6.1831;
                     }
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     // 0 - 10   11 - 17   18 - 74   75 - 99
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
@@ -670,7 +670,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     // 0 - <12      12 - 17      18 - 74        75 - 99
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
@@ -703,7 +703,7 @@ namespace TordaTix
                         if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.6384;
                     }
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     // 0 - 10    11 - 17    18 - 74    75 - 99
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
@@ -751,7 +751,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     // 0 - <12          12 - 24               25 - 69            70 - 99
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
@@ -786,7 +786,7 @@ namespace TordaTix
                         if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.575;
                     }
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     // 0 - <11      11 - 19        20 - 69         70 - 99
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
@@ -839,7 +839,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     // 0 - <12        12 - 24           25 - 69              70 - 99
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
@@ -870,7 +870,7 @@ namespace TordaTix
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     // 0 - 10    11 - 19    20 - 69   70 - 99
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
@@ -915,7 +915,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     // 0 - <12        12 - 24          25 - 69        70 - 99
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
@@ -952,7 +952,7 @@ namespace TordaTix
 
                     }
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     // 0 - 10        11 - 19           20 - 69           70 - 99            
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
@@ -1006,7 +1006,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     // 0 - <12         12 - 24             25 - 69          70 - 99
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
@@ -1040,7 +1040,7 @@ namespace TordaTix
                         if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.2915;
                     }
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     // 0 - 10            11 - 19          20 - 69           70 - 99
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
@@ -1095,7 +1095,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     // 0 - 11      12 - 17       18 - 74        75 - 99
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
@@ -1129,7 +1129,7 @@ namespace TordaTix
                         if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.6384;
                     }
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     // 0 - 10     11 - 17        18 - 74      75 - 99
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
@@ -1175,7 +1175,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     // 0 - 11        12 - 17        18 - 74       75 - 99
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
@@ -1208,7 +1208,7 @@ namespace TordaTix
                         if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.5241;
                     }
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     // 0 - 10            11 - 17           18 - 74         75 - 99  
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
@@ -1255,7 +1255,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     // 0 - <12        12 - 17        18 - 74       75 - 99
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
@@ -1289,7 +1289,7 @@ namespace TordaTix
                         if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 6.1831;
                     }
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     // 0 - 10              11 - 17             18 - 74           75 - 99                 
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
@@ -1338,7 +1338,7 @@ namespace TordaTix
             //Miller  2005
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     // 0 - 11         12  -24             25 - 69           70 - 99
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
@@ -1371,7 +1371,7 @@ namespace TordaTix
                         if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 2.078;
                     }
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     // 0 - 10              11 - 19               20 - 69              70 - 99
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
@@ -1419,7 +1419,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     // 0 - <12       12 - 17             18 - 74            75 - 99
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
@@ -1452,7 +1452,7 @@ namespace TordaTix
                         if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 6.1831;
                     }
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     // 0 - 10          11 - 17             18 - 74         75 - 99 
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
@@ -1501,7 +1501,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     // 0 - <12          12 - 24               25 - 69               70 - 99
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
@@ -1531,7 +1531,7 @@ namespace TordaTix
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     // 0 - <11              11 - 19              20 -69                70 - 99
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
@@ -1579,7 +1579,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     // 0 - 11       12 - 17         18 - 74        75 - 99
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
@@ -1610,7 +1610,7 @@ namespace TordaTix
                         if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.6384;
                     }
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     // 0 - 10         11 - 17          18 - 74        75 - 99
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
@@ -1656,7 +1656,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     // 0 - 11         12 - 17         18 - 74          75 - 99
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
@@ -1687,7 +1687,7 @@ namespace TordaTix
                         if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.6384;
                     }
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     // 0 - 10       11 - 17         18 - 74        75 - 99
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
@@ -1734,7 +1734,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     // 0 - 11        12 - 24          25 - 69             70 - 99
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
@@ -1764,7 +1764,7 @@ namespace TordaTix
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     //0 - 10                     11 - 19            20 - 69             70 - 99
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
@@ -1811,7 +1811,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     // 0 - 11         12 - 17          18 - 74       75 - 99
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
@@ -1844,7 +1844,7 @@ namespace TordaTix
                         if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.6384;
                     }
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     // 0 - 10            11 - 17            18 - 74              75 - 99
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
@@ -1892,7 +1892,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     // 0 - 11        12 - 24           25 - 69              70 - 99
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
@@ -1919,7 +1919,7 @@ namespace TordaTix
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     // 0 - 10         11 - 19         20 - 69           70 - 99
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
@@ -1962,7 +1962,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     // 0 - 11         12 - 24                25 - 69                70 - 99
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
@@ -1999,7 +1999,7 @@ namespace TordaTix
                         pParameter.zScoreValue = 0;
                     }
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     // 0 - <11       11 - 19               20 - 69           70 - 99
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
@@ -2043,7 +2043,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     // 0 - 11         12 - 24              25 - 69                70 - 99
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
@@ -2076,7 +2076,7 @@ namespace TordaTix
                         if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 2.078;
                     }
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     // 0 - 10             11 - 19              20 - 69                 70 - 99
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
@@ -2123,7 +2123,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     // 0 - 11         12 - 24                25 - 69               70 - 99
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
@@ -2154,7 +2154,7 @@ namespace TordaTix
                         if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 2.078;
                     }
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     // 0 - 10              11 - 19              20 - 69                70 - 99
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
@@ -2206,7 +2206,7 @@ namespace TordaTix
             // age outside them leaves MeasuredValue as it arrived before the clamping below.
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     if (PatientAge >= 12 && PatientAge < 25)
                     {
                         // Rearranges −6.1181 + 0.0519H + 0.0636A = FEV1 for A and rounds to a
@@ -2231,7 +2231,7 @@ namespace TordaTix
                         pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) + 6.5147 - 0.0665 * Patient.Height) / 0.0292, 0);
                     }
                     break;
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     if (PatientAge >= 11 && PatientAge < 20)
                     {
                         // Rearranges the girls' adolescent FEV1 line for A. A corrected FEV1 of

@@ -14,7 +14,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case Gender.male:
+                case GenderCode.Male:
                     if (PatientAge <= 6)
                     {
                         this.SecondaryPredictedProvider?.FVC(pParameter);
@@ -43,7 +43,7 @@ namespace TordaTix
                     }
 
                     break;
-                case Gender.female:
+                case GenderCode.Female:
                     if (PatientAge <= 6)
                     {
                         this.SecondaryPredictedProvider?.FVC(pParameter);
@@ -79,7 +79,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case Gender.male:
+                case GenderCode.Male:
                     if (PatientAge <= 6)
                     {
                         this.SecondaryPredictedProvider?.FEV1(pParameter);
@@ -108,7 +108,7 @@ namespace TordaTix
                     }
 
                     break;
-                case Gender.female:
+                case GenderCode.Female:
                     if (PatientAge <= 6)
                     {
                         this.SecondaryPredictedProvider?.FEV1(pParameter);
@@ -143,11 +143,11 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case Gender.male:
+                case GenderCode.Male:
                     this.SecondaryPredictedProvider?.PEF(pParameter);
 
                     break;
-                case Gender.female:
+                case GenderCode.Female:
                     this.SecondaryPredictedProvider?.PEF(pParameter);
                     break;
             }
@@ -156,10 +156,10 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case Gender.male:
+                case GenderCode.Male:
                     this.SecondaryPredictedProvider?.FEF75(pParameter);
                     break;
-                case Gender.female:
+                case GenderCode.Female:
                     this.SecondaryPredictedProvider?.FEF75(pParameter);
                     break;
             }
@@ -169,7 +169,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case Gender.male:
+                case GenderCode.Male:
                     if (PatientAge <= 17)
                     {
                         this.SecondaryPredictedProvider?.FEF2575(pParameter);
@@ -189,7 +189,7 @@ namespace TordaTix
                     }
 
                     break;
-                case Gender.female:
+                case GenderCode.Female:
                     if (PatientAge <= 17)
                     {
                         this.SecondaryPredictedProvider?.FEF2575(pParameter);
@@ -220,7 +220,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case Gender.male:
+                case GenderCode.Male:
                     if (PatientAge <= 6)
                     {
                         this.SecondaryPredictedProvider?.FEV1_FVC(pParameter);
@@ -248,7 +248,7 @@ namespace TordaTix
                     }
 
                     break;
-                case Gender.female:
+                case GenderCode.Female:
                     if (PatientAge <= 6)
                     {
                         this.SecondaryPredictedProvider?.FEV1_FVC(pParameter);
@@ -282,7 +282,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case Gender.male:
+                case GenderCode.Male:
                     if (PatientAge <= 6)
                     {
                         this.SecondaryPredictedProvider?.FEV6(pParameter);
@@ -311,7 +311,7 @@ namespace TordaTix
                     }
 
                     break;
-                case Gender.female:
+                case GenderCode.Female:
                     if (PatientAge <= 6)
                     {
                         this.SecondaryPredictedProvider?.FEV6(pParameter);
@@ -346,7 +346,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case Gender.male:
+                case GenderCode.Male:
                     if (PatientAge <= 6)
                     {
                         this.SecondaryPredictedProvider?.FEV3(pParameter);
@@ -375,7 +375,7 @@ namespace TordaTix
                     }
 
                     break;
-                case Gender.female:
+                case GenderCode.Female:
                     if (PatientAge <= 6)
                     {
                         this.SecondaryPredictedProvider?.FEV3(pParameter);
@@ -410,7 +410,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case Gender.male:
+                case GenderCode.Male:
                     if (PatientAge <= 6)
                     {
                         this.SecondaryPredictedProvider?.FEV1_FEV6(pParameter);
@@ -433,7 +433,7 @@ namespace TordaTix
                     }
 
                     break;
-                case Gender.female:
+                case GenderCode.Female:
                     if (PatientAge <= 6)
                     {
                         this.SecondaryPredictedProvider?.FEV1_FEV6(pParameter);
@@ -458,10 +458,10 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case Gender.male:
+                case GenderCode.Male:
                     this.SecondaryPredictedProvider?.FEF25(pParameter);
                     break;
-                case Gender.female:
+                case GenderCode.Female:
                     this.SecondaryPredictedProvider?.FEF25(pParameter);
                     break;
             }
@@ -470,7 +470,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case Gender.male:
+                case GenderCode.Male:
                     if (PatientAge <= 6)
                     {
                         this.SecondaryPredictedProvider?.FEF50(pParameter);
@@ -490,7 +490,7 @@ namespace TordaTix
                     }
 
                     break;
-                case Gender.female:
+                case GenderCode.Female:
                     if (PatientAge <= 6)
                     {
                         this.SecondaryPredictedProvider?.FEF50(pParameter);
@@ -517,7 +517,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case Gender.male:
+                case GenderCode.Male:
                     if (PatientAge <= 6)
                     {
                         this.SecondaryPredictedProvider?.FIVC(pParameter);
@@ -546,7 +546,7 @@ namespace TordaTix
                     }
 
                     break;
-                case Gender.female:
+                case GenderCode.Female:
                     if (PatientAge <= 6)
                     {
                         this.SecondaryPredictedProvider?.FIVC(pParameter);
@@ -581,7 +581,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case Gender.male:
+                case GenderCode.Male:
                     if (PatientAge <= 6)
                     {
                         this.SecondaryPredictedProvider?.FIV1(pParameter);
@@ -610,7 +610,7 @@ namespace TordaTix
                     }
 
                     break;
-                case Gender.female:
+                case GenderCode.Female:
                     if (PatientAge <= 6)
                     {
                         this.SecondaryPredictedProvider?.FIV1(pParameter);
@@ -645,7 +645,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case Gender.male:
+                case GenderCode.Male:
                     if (PatientAge <= 6)
                     {
                         this.SecondaryPredictedProvider?.FIV1_FIVC(pParameter);
@@ -673,7 +673,7 @@ namespace TordaTix
                     }
 
                     break;
-                case Gender.female:
+                case GenderCode.Female:
                     if (PatientAge <= 6)
                     {
                         this.SecondaryPredictedProvider?.FIV1_FIVC(pParameter);
@@ -706,10 +706,10 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case Gender.male:
+                case GenderCode.Male:
                     this.SecondaryPredictedProvider?.PIF(pParameter);
                     break;
-                case Gender.female:
+                case GenderCode.Female:
                     this.SecondaryPredictedProvider?.PIF(pParameter);
                     break;
             }
@@ -718,7 +718,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case Gender.male:
+                case GenderCode.Male:
                     if (PatientAge <= 6)
                     {
                         this.SecondaryPredictedProvider?.FEV1_VC(pParameter);
@@ -746,7 +746,7 @@ namespace TordaTix
                     }
 
                     break;
-                case Gender.female:
+                case GenderCode.Female:
                     if (PatientAge <= 6)
                     {
                         this.SecondaryPredictedProvider?.FEV1_VC(pParameter);
@@ -780,7 +780,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case Gender.male:
+                case GenderCode.Male:
                     if (PatientAge <= 6)
                     {
                         this.SecondaryPredictedProvider?.FEV3_FVC(pParameter);
@@ -799,7 +799,7 @@ namespace TordaTix
                     }
 
                     break;
-                case Gender.female:
+                case GenderCode.Female:
                     if (PatientAge <= 6)
                     {
                         this.SecondaryPredictedProvider?.FEV3_FVC(pParameter);
@@ -823,7 +823,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case Gender.male:
+                case GenderCode.Male:
                     if (PatientAge <= 6)
                     {
                         this.SecondaryPredictedProvider?.EVC(pParameter);
@@ -852,7 +852,7 @@ namespace TordaTix
                     }
 
                     break;
-                case Gender.female:
+                case GenderCode.Female:
                     if (PatientAge <= 6)
                     {
                         this.SecondaryPredictedProvider?.EVC(pParameter);
@@ -887,7 +887,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case Gender.male:
+                case GenderCode.Male:
                     if (PatientAge <= 6)
                     {
                         this.SecondaryPredictedProvider?.IVC(pParameter);
@@ -916,7 +916,7 @@ namespace TordaTix
                     }
 
                     break;
-                case Gender.female:
+                case GenderCode.Female:
                     if (PatientAge <= 6)
                     {
                         this.SecondaryPredictedProvider?.IVC(pParameter);
@@ -951,7 +951,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case Gender.male:
+                case GenderCode.Male:
                     if (PatientAge <= 11)
                     {
                         this.SecondaryPredictedProvider?.IC(pParameter);
@@ -966,7 +966,7 @@ namespace TordaTix
                     }
 
                     break;
-                case Gender.female:
+                case GenderCode.Female:
                     if (PatientAge <= 10)
                     {
                         this.SecondaryPredictedProvider?.IC(pParameter);
@@ -987,7 +987,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case Gender.male:
+                case GenderCode.Male:
                     if (PatientAge <= 6)
                     {
                         this.SecondaryPredictedProvider?.VC(pParameter);
@@ -1016,7 +1016,7 @@ namespace TordaTix
                     }
 
                     break;
-                case Gender.female:
+                case GenderCode.Female:
                     if (PatientAge <= 6)
                     {
                         this.SecondaryPredictedProvider?.VC(pParameter);
@@ -1051,10 +1051,10 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case Gender.male:
+                case GenderCode.Male:
                     this.SecondaryPredictedProvider?.ERV(pParameter);
                     break;
-                case Gender.female:
+                case GenderCode.Female:
                     this.SecondaryPredictedProvider?.ERV(pParameter);
                     break;
             }
@@ -1063,10 +1063,10 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case Gender.male:
+                case GenderCode.Male:
                     this.SecondaryPredictedProvider?.MVV(pParameter);
                     break;
-                case Gender.female:
+                case GenderCode.Female:
                     this.SecondaryPredictedProvider?.MVV(pParameter);
                     break;
             }
@@ -1076,10 +1076,10 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case Gender.male:
+                case GenderCode.Male:
                     this.SecondaryPredictedProvider?.PEF60(pParameter);
                     break;
-                case Gender.female:
+                case GenderCode.Female:
                     this.SecondaryPredictedProvider?.PEF60(pParameter);
                     break;
             }
@@ -1088,10 +1088,10 @@ namespace TordaTix
         {   
             switch (this.Patient.Gender)
             {
-                case Gender.male:
+                case GenderCode.Male:
                     this.SecondaryPredictedProvider?.PIF60(pParameter);
                     break;
-                case Gender.female:
+                case GenderCode.Female:
                     this.SecondaryPredictedProvider?.PIF60(pParameter);
                     
                     break;
@@ -1102,7 +1102,7 @@ namespace TordaTix
         {
             switch (this.Patient.Gender)
             {
-                case Gender.male:
+                case GenderCode.Male:
                     if (this.PatientAge >= 25 && this.PatientAge <= 80)
                     {
                         pParameter.MeasuredValue =
@@ -1113,7 +1113,7 @@ namespace TordaTix
                         this.SecondaryPredictedProvider?.ELA(pParameter, fev1MeasuredValue);
                     }
                     break;
-                case Gender.female:
+                case GenderCode.Female:
                     if (this.PatientAge >= 20 && this.PatientAge <= 80)
                     {
                         pParameter.MeasuredValue =

@@ -8,7 +8,7 @@ using BradeRio;
 internal class Japan : BasePredicted
 {
     public Japan(Patient patient, DateTime? predictedReferenceDate, BasePredicted secondaryPredictedProvider)
-        : base(patient,predictedReferenceDate, secondaryPredictedProvider, isWeightGainRequired: true)
+        : base(patient,predictedReferenceDate, secondaryPredictedProvider, shouldInitializeErsKnudson: true)
     {
     }
 
@@ -16,7 +16,7 @@ internal class Japan : BasePredicted
     {
         switch (Patient.Gender)
         {
-            case Enumerators.Gender.Male:
+            case GenderCode.Male:
                 if (PatientAge <= 18)
                 {
                     pParameter.PredictedValue = (2.108 - 0.1262 * PatientAge + 0.00819 * Math.Pow(PatientAge, 2.0) + 0.0 * (Patient.Height / 100.0) - 3.118 * (Patient.Height / 100.0) + 2.553 * Math.Pow(Patient.Height / 100.0, 2.0)); // ok
@@ -42,7 +42,7 @@ internal class Japan : BasePredicted
 
                 break;
 
-            case Enumerators.Gender.Female:
+            case GenderCode.Female:
 
                 if (PatientAge <= 18)
                 {
@@ -75,7 +75,7 @@ internal class Japan : BasePredicted
     {
         switch (Patient.Gender)
         {
-            case Enumerators.Gender.Male:
+            case GenderCode.Male:
                 if (PatientAge <= 18)
                 {
                     pParameter.PredictedValue = 3.347 - 0.1174 * PatientAge + 0.0079 * Math.Pow(PatientAge, 2.0) + 0.0 * (Patient.Height / 100.0) - 4.831 * (Patient.Height / 100.0) + 2.977 * Math.Pow(Patient.Height / 100.0, 2.0); // ok
@@ -101,7 +101,7 @@ internal class Japan : BasePredicted
 
                 break;
 
-            case Enumerators.Gender.Female:
+            case GenderCode.Female:
 
                 if (PatientAge <= 18)
                 {
@@ -134,7 +134,7 @@ internal class Japan : BasePredicted
     {
         switch (Patient.Gender)
         {
-            case Enumerators.Gender.Male:
+            case GenderCode.Male:
                 if (PatientAge <= 18)
                 {
                     pParameter.PredictedValue = 3.987 - 0.9408 * PatientAge + 0.01313 * Math.Pow(PatientAge, 2.0) + 0.5811 * PatientAge * (Patient.Height / 100.0) + 0.0 * (Patient.Height / 100.0) + 0.0 * Math.Pow(Patient.Height / 100.0, 2.0); // ok
@@ -162,7 +162,7 @@ internal class Japan : BasePredicted
 
                 break;
 
-            case Enumerators.Gender.Female:
+            case GenderCode.Female:
 
                 if (PatientAge <= 18)
                 {
@@ -197,7 +197,7 @@ internal class Japan : BasePredicted
     {
         switch (Patient.Gender)
         {
-            case Enumerators.Gender.Male:
+            case GenderCode.Male:
                 if (PatientAge <= 18)
                 {
                     pParameter.PredictedValue = 4.709 - 0.4459 * PatientAge - 0.0133 * Math.Pow(PatientAge, 2.0) + 0.5593 * PatientAge * (Patient.Height / 100.0) - 3.888 * (Patient.Height / 100.0) + 0.0 * Math.Pow(Patient.Height / 100.0, 2.0); // ok
@@ -223,7 +223,7 @@ internal class Japan : BasePredicted
 
                 break;
 
-            case Enumerators.Gender.Female:
+            case GenderCode.Female:
 
                 if (PatientAge <= 18)
                 {
@@ -256,7 +256,7 @@ internal class Japan : BasePredicted
     {
         switch (Patient.Gender)
         {
-            case Enumerators.Gender.Male:
+            case GenderCode.Male:
                 if (PatientAge <= 18)
                 {
                     pParameter.PredictedValue = 3.166 - 0.6008 * PatientAge + 0.0 * Math.Pow(PatientAge, 2.0) + 0.4744 * PatientAge * (Patient.Height / 100.0) - 0.957 * (Patient.Height / 100.0) + 0.0 * Math.Pow(Patient.Height / 100.0, 2.0); // ok
@@ -284,7 +284,7 @@ internal class Japan : BasePredicted
 
                 break;
 
-            case Enumerators.Gender.Female:
+            case GenderCode.Female:
 
                 if (PatientAge <= 18)
                 {
@@ -324,7 +324,7 @@ internal class Japan : BasePredicted
     {
         switch (Patient.Gender)
         {
-            case Enumerators.Gender.Male:
+            case GenderCode.Male:
                 if (PatientAge <= 18)
                 {
                     pParameter.PredictedValue = Math.Round(3.347 - 0.1174 * PatientAge + 0.0079 * Math.Pow(PatientAge, 2.0) + 0.0 * (Patient.Height / 100.0) - 4.831 * (Patient.Height / 100.0) + 2.977 * Math.Pow(Patient.Height / 100.0, 2.0), 2) * 100 /
@@ -346,7 +346,7 @@ internal class Japan : BasePredicted
 
                 break;
 
-            case Enumerators.Gender.Female:
+            case GenderCode.Female:
 
                 if (PatientAge <= 18)
                 {
@@ -375,7 +375,7 @@ internal class Japan : BasePredicted
     {
         switch (Patient.Gender)
         {
-            case Enumerators.Gender.Male:
+            case GenderCode.Male:
                 if (PatientAge <= 18)
                 {
                     pParameter.PredictedValue = 2.108 - 0.1262 * PatientAge + 0.00819 * Math.Pow(PatientAge, 2.0) + 0.0 * (Patient.Height / 100.0) - 3.118 * (Patient.Height / 100.0) + 2.553 * Math.Pow(Patient.Height / 100.0, 2.0); // ok
@@ -401,7 +401,7 @@ internal class Japan : BasePredicted
 
                 break;
 
-            case Enumerators.Gender.Female:
+            case GenderCode.Female:
 
                 if (PatientAge <= 18)
                 {
@@ -434,7 +434,7 @@ internal class Japan : BasePredicted
     {
         switch (Patient.Gender)
         {
-            case Enumerators.Gender.Male:
+            case GenderCode.Male:
                 if (PatientAge <= 18)
                 {
                     pParameter.PredictedValue = (2.108 - 0.1262 * PatientAge + 0.00819 * Math.Pow(PatientAge, 2.0) + 0.0 * (Patient.Height / 100.0) - 3.118 * (Patient.Height / 100.0) + 2.553 * Math.Pow(Patient.Height / 100.0, 2.0)) * 0.95; // ok
@@ -460,7 +460,7 @@ internal class Japan : BasePredicted
 
                 break;
 
-            case Enumerators.Gender.Female:
+            case GenderCode.Female:
 
                 if (PatientAge <= 18)
                 {
@@ -493,7 +493,7 @@ internal class Japan : BasePredicted
     {
         switch (Patient.Gender)
         {
-            case Enumerators.Gender.Male:
+            case GenderCode.Male:
                 if (PatientAge <= 11)
                 {
                     pParameter.PredictedValue = Math.Round(3.347 - 0.1174 * PatientAge + 0.0079 * Math.Pow(PatientAge, 2.0) + 0.0 * (Patient.Height / 100.0) - 4.831 * (Patient.Height / 100.0) + 2.977 * Math.Pow(Patient.Height / 100.0, 2.0), 2) * 100 /
@@ -515,7 +515,7 @@ internal class Japan : BasePredicted
 
                 break;
 
-            case Enumerators.Gender.Female:
+            case GenderCode.Female:
 
                 if (PatientAge <= 10)
                 {
@@ -544,7 +544,7 @@ internal class Japan : BasePredicted
     {
         switch (Patient.Gender)
         {
-            case Enumerators.Gender.Male:
+            case GenderCode.Male:
                 if (PatientAge <= 11)
                 {
                     pParameter.PredictedValue = -6.822 + 0.07811 * Patient.Height; // ok, from Japan
@@ -572,7 +572,7 @@ internal class Japan : BasePredicted
 
                 break;
 
-            case Enumerators.Gender.Female:
+            case GenderCode.Female:
 
                 if (PatientAge <= 18)
                 {
@@ -602,7 +602,7 @@ internal class Japan : BasePredicted
     {
         switch (Patient.Gender)
         {
-            case Enumerators.Gender.Male:
+            case GenderCode.Male:
                 if (PatientAge <= 18)
                 {
                     pParameter.PredictedValue = 2.043 - 0.4953 * PatientAge + 0.0 * Math.Pow(PatientAge, 2.0) + 0.4063 * PatientAge * (Patient.Height / 100.0) - 0.0 * (Patient.Height / 100.0) + 0.0 * Math.Pow(Patient.Height / 100.0, 2.0); // ok
@@ -628,7 +628,7 @@ internal class Japan : BasePredicted
 
                 break;
 
-            case Enumerators.Gender.Female:
+            case GenderCode.Female:
 
                 if (PatientAge <= 18)
                 {
@@ -661,7 +661,7 @@ internal class Japan : BasePredicted
     {
         switch (Patient.Gender)
         {
-            case Enumerators.Gender.Male:
+            case GenderCode.Male:
                 if (PatientAge <= 18)
                 {
                     pParameter.PredictedValue = 2.108 - 0.1262 * PatientAge + 0.00819 * Math.Pow(PatientAge, 2.0) + 0.0 * (Patient.Height / 100.0) - 3.118 * (Patient.Height / 100.0) + 2.553 * Math.Pow(Patient.Height / 100.0, 2.0); // ok
@@ -687,7 +687,7 @@ internal class Japan : BasePredicted
 
                 break;
 
-            case Enumerators.Gender.Female:
+            case GenderCode.Female:
 
                 if (PatientAge <= 18)
                 {
@@ -720,7 +720,7 @@ internal class Japan : BasePredicted
     {
         switch (Patient.Gender)
         {
-            case Enumerators.Gender.Male:
+            case GenderCode.Male:
                 if (PatientAge <= 18)
                 {
                     pParameter.PredictedValue = 3.347 - 0.1174 * PatientAge + 0.0079 * Math.Pow(PatientAge, 2.0) + 0.0 * (Patient.Height / 100.0) - 4.831 * (Patient.Height / 100.0) + 2.977 * Math.Pow(Patient.Height / 100.0, 2.0); // ok
@@ -746,7 +746,7 @@ internal class Japan : BasePredicted
 
                 break;
 
-            case Enumerators.Gender.Female:
+            case GenderCode.Female:
 
                 if (PatientAge <= 18)
                 {
@@ -779,7 +779,7 @@ internal class Japan : BasePredicted
     {
         switch (Patient.Gender)
         {
-            case Enumerators.Gender.Male:
+            case GenderCode.Male:
                 if (PatientAge <= 18)
                 {
                     pParameter.PredictedValue = Math.Round(3.347 - 0.1174 * PatientAge + 0.0079 * Math.Pow(PatientAge, 2.0) + 0.0 * (Patient.Height / 100.0) - 4.831 * (Patient.Height / 100.0) + 2.977 * Math.Pow(Patient.Height / 100.0, 2.0), 2) * 100 /
@@ -801,7 +801,7 @@ internal class Japan : BasePredicted
 
                 break;
 
-            case Enumerators.Gender.Female:
+            case GenderCode.Female:
 
                 if (PatientAge <= 18)
                 {
@@ -830,7 +830,7 @@ internal class Japan : BasePredicted
     {
         switch (Patient.Gender)
         {
-            case Enumerators.Gender.Male:
+            case GenderCode.Male:
                 if (PatientAge <= 18)
                 {
                     pParameter.PredictedValue = 3.987 - 0.9408 * PatientAge + 0.01313 * Math.Pow(PatientAge, 2.0) + 0.5811 * PatientAge * (Patient.Height / 100.0) + 0.0 * (Patient.Height / 100.0) + 0.0 * Math.Pow(Patient.Height / 100.0, 2.0); // ok
@@ -858,7 +858,7 @@ internal class Japan : BasePredicted
 
                 break;
 
-            case Enumerators.Gender.Female:
+            case GenderCode.Female:
 
                 if (PatientAge <= 18)
                 {
@@ -893,7 +893,7 @@ internal class Japan : BasePredicted
     {
         switch (Patient.Gender)
         {
-            case Enumerators.Gender.Male:
+            case GenderCode.Male:
                 if (PatientAge <= 18)
                 {
                     pParameter.PredictedValue = Math.Round(3.347 - 0.1174 * PatientAge + 0.0079 * Math.Pow(PatientAge, 2.0) + 0.0 * (Patient.Height / 100.0) - 4.831 * (Patient.Height / 100.0) + 2.977 * Math.Pow(Patient.Height / 100.0, 2.0), 2) * 100 /
@@ -915,7 +915,7 @@ internal class Japan : BasePredicted
 
                 break;
 
-            case Enumerators.Gender.Female:
+            case GenderCode.Female:
 
                 if (PatientAge <= 18)
                 {
@@ -944,7 +944,7 @@ internal class Japan : BasePredicted
     {
         switch (Patient.Gender)
         {
-            case Enumerators.Gender.Male:
+            case GenderCode.Male:
                 if (PatientAge <= 99)
                 {
                     pParameter.PredictedValue = 95d;
@@ -956,7 +956,7 @@ internal class Japan : BasePredicted
 
                 break;
 
-            case Enumerators.Gender.Female:
+            case GenderCode.Female:
 
                 if (PatientAge <= 99)
                 {
@@ -975,7 +975,7 @@ internal class Japan : BasePredicted
     {
         switch (Patient.Gender)
         {
-            case Enumerators.Gender.Male:
+            case GenderCode.Male:
                 if (PatientAge <= 18)
                 {
                     pParameter.PredictedValue = 2.108 - 0.1262 * PatientAge + 0.00819 * Math.Pow(PatientAge, 2.0) + 0.0 * (Patient.Height / 100.0) - 3.118 * (Patient.Height / 100.0) + 2.553 * Math.Pow(Patient.Height / 100.0, 2.0); // ok
@@ -1001,7 +1001,7 @@ internal class Japan : BasePredicted
 
                 break;
 
-            case Enumerators.Gender.Female:
+            case GenderCode.Female:
 
                 if (PatientAge <= 18)
                 {
@@ -1034,7 +1034,7 @@ internal class Japan : BasePredicted
     {
         switch (Patient.Gender)
         {
-            case Enumerators.Gender.Male:
+            case GenderCode.Male:
                 if (PatientAge <= 18)
                 {
                     pParameter.PredictedValue = 2.108 - 0.1262 * PatientAge + 0.00819 * Math.Pow(PatientAge, 2.0) + 0.0 * (Patient.Height / 100.0) - 3.118 * (Patient.Height / 100.0) + 2.553 * Math.Pow(Patient.Height / 100.0, 2.0); // ok
@@ -1060,7 +1060,7 @@ internal class Japan : BasePredicted
 
                 break;
 
-            case Enumerators.Gender.Female:
+            case GenderCode.Female:
 
                 if (PatientAge <= 18)
                 {
@@ -1093,12 +1093,12 @@ internal class Japan : BasePredicted
     {
         switch (Patient.Gender)
         {
-            case Enumerators.Gender.Male:
+            case GenderCode.Male:
                 SecondaryPredictedProvider?.IC(pParameter);
 
                 break;
 
-            case Enumerators.Gender.Female:
+            case GenderCode.Female:
 
                 SecondaryPredictedProvider?.IC(pParameter);
 
@@ -1110,7 +1110,7 @@ internal class Japan : BasePredicted
     {
         switch (Patient.Gender)
         {
-            case Enumerators.Gender.Male:
+            case GenderCode.Male:
                 if (PatientAge <= 18)
                 {
                     pParameter.PredictedValue = 2.108 - 0.1262 * PatientAge + 0.00819 * Math.Pow(PatientAge, 2.0) + 0.0 * (Patient.Height / 100.0) - 3.118 * (Patient.Height / 100.0) + 2.553 * Math.Pow(Patient.Height / 100.0, 2.0); // ok
@@ -1136,7 +1136,7 @@ internal class Japan : BasePredicted
 
                 break;
 
-            case Enumerators.Gender.Female:
+            case GenderCode.Female:
 
                 if (PatientAge <= 18)
                 {
@@ -1169,7 +1169,7 @@ internal class Japan : BasePredicted
     {
         switch (Patient.Gender)
         {
-            case Enumerators.Gender.Male:
+            case GenderCode.Male:
                 if (PatientAge is >= 19 and <= 99)
                 {
                     pParameter.PredictedValue = 0.140000 + 0.01028 * Patient.Height - 0.013 * PatientAge; // ok
@@ -1181,7 +1181,7 @@ internal class Japan : BasePredicted
 
                 break;
 
-            case Enumerators.Gender.Female:
+            case GenderCode.Female:
 
                 if (PatientAge is >= 19 and <= 99)
                 {
@@ -1204,13 +1204,13 @@ internal class Japan : BasePredicted
     {
         switch (Patient.Gender)
         {
-            case Enumerators.Gender.Male:
+            case GenderCode.Male:
 
                 SecondaryPredictedProvider?.MVV(pParameter);
 
                 break;
 
-            case Enumerators.Gender.Female:
+            case GenderCode.Female:
 
                 SecondaryPredictedProvider?.MVV(pParameter);
 
@@ -1222,7 +1222,7 @@ internal class Japan : BasePredicted
     {
         switch (Patient.Gender)
         {
-            case Enumerators.Gender.Male:
+            case GenderCode.Male:
                 if (PatientAge <= 18)
                 {
                     pParameter.PredictedValue = (3.987 - 0.9408 * PatientAge + 0.01313 * Math.Pow(PatientAge, 2.0) + 0.5811 * PatientAge * (Patient.Height / 100.0) + 0.0 * (Patient.Height / 100.0) + 0.0 * Math.Pow(Patient.Height / 100.0, 2.0)) * 60; // ok
@@ -1243,7 +1243,7 @@ internal class Japan : BasePredicted
 
                 break;
 
-            case Enumerators.Gender.Female:
+            case GenderCode.Female:
 
                 if (PatientAge <= 18)
                 {
@@ -1271,7 +1271,7 @@ internal class Japan : BasePredicted
     {
         switch (Patient.Gender)
         {
-            case Enumerators.Gender.Male:
+            case GenderCode.Male:
                 if (PatientAge <= 18)
                 {
                     pParameter.PredictedValue = (3.987 - 0.9408 * PatientAge + 0.01313 * Math.Pow(PatientAge, 2.0) + 0.5811 * PatientAge * (Patient.Height / 100.0) + 0.0 * (Patient.Height / 100.0) + 0.0 * Math.Pow(Patient.Height / 100.0, 2.0)) * 60; // ok
@@ -1292,7 +1292,7 @@ internal class Japan : BasePredicted
 
                 break;
 
-            case Enumerators.Gender.Female:
+            case GenderCode.Female:
 
                 if (PatientAge <= 18)
                 {
@@ -1320,7 +1320,7 @@ internal class Japan : BasePredicted
     {
         switch (Patient.Gender)
         {
-            case Enumerators.Gender.Male:
+            case GenderCode.Male:
                 if (PatientAge >= 25)
                 {
                     pParameter.MeasuredValue = Math.Round((-VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) + 0.036 * Patient.Height - 1.178) / 0.028);
@@ -1328,7 +1328,7 @@ internal class Japan : BasePredicted
 
                 break;
 
-            case Enumerators.Gender.Female:
+            case GenderCode.Female:
 
                 if (PatientAge >= 25)
                 {

@@ -47,7 +47,7 @@ namespace TordaTix
             // earlier patient.
             switch (Patient.Gender)
             {
-                case BradeRio.Enum.Gender.Male:
+                case GenderCode.Male:
                     // The four male bands are half-open ranges that meet without gaps: under 12,
                     // 12 to under 25, 25 to under 70, and 70 to 99 inclusive. At most one of these
                     // separate if statements runs for a given age. They are not chained with else,
@@ -137,7 +137,7 @@ namespace TordaTix
                     break;
                 // Female bands split at 11 and 20 instead of the male 12 and 25. The top band is
                 // the same 70 to 99 range.
-                case BradeRio.Enum.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
                         pParameter.PredictedValue = (-3.7486 + 0.043 * Patient.Height);
@@ -206,7 +206,7 @@ namespace TordaTix
             // stops matching the predicted FEV1.
             switch (Patient.Gender)
             {
-                case BradeRio.Enum.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
                         pParameter.PredictedValue = (-2.8142 + 0.0348 * Patient.Height);
@@ -259,7 +259,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case BradeRio.Enum.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
                         // Girls under 11: height 130 gives −2.7578 + 4.368 = 1.6102. The LLN
@@ -328,7 +328,7 @@ namespace TordaTix
             // PEF60 and PIF60 below reuse these regressions.
             switch (Patient.Gender)
             {
-                case BradeRio.Enum.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
                         // Height 140, age 10: −8.06 + 10.92 + 1.66 = 4.52. The LLN is 4.52 −
@@ -378,7 +378,7 @@ namespace TordaTix
                     break;
                 // Females likewise share one formula below 20 and another from 20 through 99, each
                 // repeated in two identical blocks.
-                case BradeRio.Enum.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
                         // Height 130, age 8: −3.916 + 6.37 + 1.256 = 3.71. The LLN is 3.71 −
@@ -438,7 +438,7 @@ namespace TordaTix
             // drops height entirely.
             switch (Patient.Gender)
             {
-                case BradeRio.Enum.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
                         // Height 140: −1.0149 + 2.394 = 1.3791. The LLN is 1.3791 − 0.8285865 ≈
@@ -488,7 +488,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case BradeRio.Enum.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
                         // Height 130: −0.1657 + 1.417 = 1.2513. The offset 0.8223355 = 1.645 ×
@@ -555,7 +555,7 @@ namespace TordaTix
             // from 25 to 99 share one, and the oldest female band depends on age alone.
             switch (Patient.Gender)
             {
-                case BradeRio.Enum.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
                         // Height 140: −2.3197 + 4.732 = 2.4123. The LLN is 2.4123 − 1.0302635 ≈
@@ -604,7 +604,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case BradeRio.Enum.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
                         // Height 130: −0.8119 + 2.86 = 2.0481. The offset 1.080436 = 1.645 ×
@@ -679,7 +679,7 @@ namespace TordaTix
             // in percentage points. FIV1_FIVC and FEV1_VC below repeat these coefficients.
             switch (Patient.Gender)
             {
-                case BradeRio.Enum.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
                         // Males under 25 share this formula in two identical blocks. Height 140,
@@ -728,7 +728,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case BradeRio.Enum.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
                         // The girls' ratio rises with age (+0.98022 per year) and falls steeply
@@ -793,7 +793,7 @@ namespace TordaTix
             // formulas as its denominator.
             switch (Patient.Gender)
             {
-                case BradeRio.Enum.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
                         // Height 140 gives the raw 2.3504, with the same 0.580685 = 1.645 × 0.353
@@ -840,7 +840,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case BradeRio.Enum.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
                         pParameter.PredictedValue = (-3.7486 + 0.043 * Patient.Height);
@@ -899,7 +899,7 @@ namespace TordaTix
             // divides these same expressions by the FVC regressions.
             switch (Patient.Gender)
             {
-                case BradeRio.Enum.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
                         // Height 140, age 10: 0.66 + 7.2758 − 5.531 = 2.4048. The LLN is 2.4048 −
@@ -945,7 +945,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case BradeRio.Enum.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
                         // Height 130, age 8: 0.688 + 4.29 − 3.417 = 1.561. The offset 0.83895 =
@@ -1009,7 +1009,7 @@ namespace TordaTix
             // prior values.
             switch (Patient.Gender)
             {
-                case BradeRio.Enum.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
                         // Math.Round with two digits uses the default midpoint-to-even rule.
@@ -1039,7 +1039,7 @@ namespace TordaTix
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     break;
-                case BradeRio.Enum.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
                         pParameter.PredictedValue = (((Math.Round((-2.7578 + 0.0336 * Patient.Height), 2)) * 100) / (Math.Round((-3.7486 + 0.043 * Patient.Height), 2)));
@@ -1081,7 +1081,7 @@ namespace TordaTix
             // prediction, so LlnValue and zScoreValue keep their prior values there.
             switch (Patient.Gender)
             {
-                case BradeRio.Enum.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
                         // Height 140: −6.822 + 10.9354 = 4.1134.
@@ -1123,7 +1123,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case BradeRio.Enum.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
                         // Girls under 20 share one formula across two identical blocks. Height
@@ -1186,7 +1186,7 @@ namespace TordaTix
             // age alone, and the oldest has a small height slope with a steep age decline.
             switch (Patient.Gender)
             {
-                case BradeRio.Enum.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
                         // Height 140: −2.5454 + 5.292 = 2.7466. The LLN is 2.7466 − 1.075501 ≈
@@ -1234,7 +1234,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case BradeRio.Enum.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
                         // Height is not used for girls under 11. Age 8 gives 0.7362 + 1.4768 =
@@ -1301,7 +1301,7 @@ namespace TordaTix
             // male bands the offset and divisor are 1.050168 and 0.6384.
             switch (Patient.Gender)
             {
-                case BradeRio.Enum.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
                         pParameter.PredictedValue = (-3.3756 + 0.0409 * Patient.Height);
@@ -1347,7 +1347,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case BradeRio.Enum.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
                         pParameter.PredictedValue = (-3.7486 + 0.043 * Patient.Height);
@@ -1406,7 +1406,7 @@ namespace TordaTix
             // patient.
             switch (Patient.Gender)
             {
-                case BradeRio.Enum.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
                         // Height 140 gives the raw 2.0578, as for FEV1.
@@ -1449,7 +1449,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case BradeRio.Enum.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
                         pParameter.PredictedValue = (-2.7578 + 0.0336 * Patient.Height);
@@ -1508,7 +1508,7 @@ namespace TordaTix
             // predictions.
             switch (Patient.Gender)
             {
-                case BradeRio.Enum.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
                         pParameter.PredictedValue = (102.96 - 0.0862 * Patient.Height - 0.108 * PatientAge);
@@ -1551,7 +1551,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case BradeRio.Enum.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
                         // Height 130, age 8 gives about 92.32 % before correction, the same as
@@ -1610,7 +1610,7 @@ namespace TordaTix
             // band.
             switch (Patient.Gender)
             {
-                case BradeRio.Enum.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
                         pParameter.PredictedValue = (-8.06 + 0.078 * Patient.Height + 0.166 * PatientAge);
@@ -1654,7 +1654,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case BradeRio.Enum.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
                         pParameter.PredictedValue = (-3.916 + 0.049 * Patient.Height + 0.157 * PatientAge);
@@ -1712,7 +1712,7 @@ namespace TordaTix
             // female adult offsets are written as 11.5946180, the same value as 11.594618.
             switch (Patient.Gender)
             {
-                case BradeRio.Enum.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
                         // Height 140, age 10 gives the raw 89.812 % with an LLN of about 79.17.
@@ -1755,7 +1755,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case BradeRio.Enum.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
                         pParameter.PredictedValue = (126.444 - 0.3228 * Patient.Height + 0.98022 * PatientAge);
@@ -1814,7 +1814,7 @@ namespace TordaTix
             // in FEV1_FEV6, and only PredictedValue is written.
             switch (Patient.Gender)
             {
-                case BradeRio.Enum.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
                         // Boys under 12 pair the shared under-25 FEV3 formula with the height-only
@@ -1840,7 +1840,7 @@ namespace TordaTix
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     break;
-                case BradeRio.Enum.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
                         pParameter.PredictedValue = ((0.086 * PatientAge + 0.033 * Patient.Height - 3.417) / (-3.7486 + 0.043 * Patient.Height)) * 100;
@@ -1877,7 +1877,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case BradeRio.Enum.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
                         // Height 140 gives the raw 2.3504 and an LLN of about 1.7697.
@@ -1920,7 +1920,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case BradeRio.Enum.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
                         pParameter.PredictedValue = (-3.7486 + 0.043 * Patient.Height);
@@ -1975,7 +1975,7 @@ namespace TordaTix
 
             switch (Patient.Gender)
             {
-                case BradeRio.Enum.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
                         pParameter.PredictedValue = (-3.3756 + 0.0409 * Patient.Height);
@@ -2019,7 +2019,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case BradeRio.Enum.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
                         pParameter.PredictedValue = (-3.7486 + 0.043 * Patient.Height);
@@ -2074,7 +2074,7 @@ namespace TordaTix
             // regression from ERV below. Males from 12 use IC regressions of their own.
             switch (Patient.Gender)
             {
-                case BradeRio.Enum.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
                         // The bracketed difference of height powers is term for term the boys' ERV
@@ -2102,7 +2102,7 @@ namespace TordaTix
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     break;
-                case BradeRio.Enum.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
                         // The added +1.373 − 0.01494 × height is the negation of the girls' ERV
@@ -2145,7 +2145,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case BradeRio.Enum.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
                         pParameter.PredictedValue = (-3.3756 + 0.0409 * Patient.Height);
@@ -2187,7 +2187,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case BradeRio.Enum.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
                         pParameter.PredictedValue = (-3.7486 + 0.043 * Patient.Height);
@@ -2241,7 +2241,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case BradeRio.Enum.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
                         // Uses two power terms of height instead of a straight line. Height 140:
@@ -2268,7 +2268,7 @@ namespace TordaTix
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     break;
-                case BradeRio.Enum.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
                         // Height 130: −1.373 + 1.9422 = 0.5692. A height below about 91.9 makes
@@ -2307,7 +2307,7 @@ namespace TordaTix
             // whatever they held before.
             switch (Patient.Gender)
             {
-                case BradeRio.Enum.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
                         // Height 140: 210 − 134 = 76. A height below about 89.3 makes the
@@ -2344,7 +2344,7 @@ namespace TordaTix
                         pParameter.zScoreValue = 0;
                     }
                     break;
-                case BradeRio.Enum.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
                         // Height 130: 195 − 134 = 61, the same formula as for boys.
@@ -2378,7 +2378,7 @@ namespace TordaTix
             // then the usual LLN and z-score steps with that band's constants.
             switch (Patient.Gender)
             {
-                case BradeRio.Enum.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
                         // Height 140, age 10: 4.52 × 60 = 271.2 before correction.
@@ -2422,7 +2422,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case BradeRio.Enum.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
                         pParameter.PredictedValue = ((-3.916 + 0.049 * Patient.Height + 0.157 * PatientAge) * 60);
@@ -2475,7 +2475,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case BradeRio.Enum.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 0 && PatientAge < 12)
                     {
                         pParameter.PredictedValue = ((-8.06 + 0.078 * Patient.Height + 0.166 * PatientAge) * 60);
@@ -2518,7 +2518,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case BradeRio.Enum.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 0 && PatientAge < 11)
                     {
                         pParameter.PredictedValue = ((-3.916 + 0.049 * Patient.Height + 0.157 * PatientAge) * 60);
@@ -2574,7 +2574,7 @@ namespace TordaTix
             // have no branch, so MeasuredValue is not recomputed for them.
             switch (Patient.Gender)
             {
-                case BradeRio.Enum.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 12 && PatientAge < 25)
                     {
                         // The age slope 0.0636 is positive, so the quotient is used as is, and
@@ -2597,7 +2597,7 @@ namespace TordaTix
                         pParameter.MeasuredValue = Math.Round(-((VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) + 6.5147 - 0.0665 * Patient.Height) / 0.0292), 0);
                     }
                     break;
-                case BradeRio.Enum.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 11 && PatientAge < 20)
                     {
                         // Height 160, age 15, FEV1 3.2: (3.2 + 3.7622 − 5.616) / 0.0694 ≈ 19.40,

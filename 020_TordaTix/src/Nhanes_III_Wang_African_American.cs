@@ -48,7 +48,7 @@ namespace TordaTix
             // exactly as it arrived, including values from an earlier call.
             switch (Patient.Gender)
             {
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
 
                     // The male bands are: under 6; 6 to 18 inclusive; above 18 and below 20; then
                     // everything else. The under-6 band and the 18–20 band share one
@@ -117,7 +117,7 @@ namespace TordaTix
 
                 // The female bands are under 6, 6 to 18 inclusive, and above 18. There is no
                 // separate 18–20 band, so the adult equation starts just past 18.
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
 
                     if (PatientAge < 6)
                     {
@@ -164,7 +164,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
 
                     if (PatientAge < 6)
                     {
@@ -210,7 +210,7 @@ namespace TordaTix
                     }
                     break;
 
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
 
                     if (PatientAge < 6)
                     {
@@ -256,7 +256,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     if (PatientAge < 20)
                     {
                         // Child male peak flow is quadratic in age. The age terms are identical in
@@ -282,7 +282,7 @@ namespace TordaTix
                     }
                     break;
 
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     // The test is strict < 18, so an 18-year-old female already gets the adult
                     // equation.
                     if (PatientAge < 18)
@@ -318,12 +318,12 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     {
                         SecondaryPredictedProvider?.FEF75(pParameter);
                         break;
                     }
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     {
                         SecondaryPredictedProvider?.FEF75(pParameter);
                         break;
@@ -340,7 +340,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     // Males under 8 and males strictly between 18 and 20 share the linear young
                     // equation below.
                     if (PatientAge < 8)
@@ -387,7 +387,7 @@ namespace TordaTix
                     }
                     break;
 
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     if (PatientAge < 8)
                     {
                         // Girls under 8 use a quadratic in age. Its height² gap, 0.00008572 −
@@ -439,7 +439,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     // The inclusive 6–18 test sends all other ages, including under-6 children, to
                     // the adult line in the else branch.
                     if (PatientAge >= 6 && PatientAge <= 18)
@@ -469,7 +469,7 @@ namespace TordaTix
                     }
                     break;
 
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 6 && PatientAge <= 18)
                     {
                         // Same percent scaling as the male branch, with female table coefficients.
@@ -504,7 +504,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     if (PatientAge < 6)
                     {
                         pParameter.PredictedValue = -0.5525 - 0.14107 * PatientAge + 0.007241 * Math.Pow(PatientAge, 2) + 0.00016429 * Math.Pow(Patient.Height, 2);
@@ -546,7 +546,7 @@ namespace TordaTix
                     }
                     break;
 
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     if (PatientAge < 6)
                     {
                         // Girls under 6: quadratic in age. The LLN swaps 0.00013497 for
@@ -589,7 +589,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     if (PatientAge < 6)
                     {
                         // The 0.95 scale is applied before the ethnic correction, so the
@@ -631,7 +631,7 @@ namespace TordaTix
                     }
                     break;
 
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     if (PatientAge < 6)
                     {
                         // Female FEV3 under 6 is the female FVC equation times 0.95, and its
@@ -673,7 +673,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 6 && PatientAge <= 18)
                     {
                         // The table result is multiplied by 100, so predicted and LLN are in
@@ -697,7 +697,7 @@ namespace TordaTix
                     }
                     break;
 
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 6 && PatientAge <= 18)
                     {
                         pParameter.PredictedValue = Math.Pow(2.718, Wang_table.ReadALFA(pParameter, Patient, PatientAge) + Wang_table.ReadBETA(pParameter, Patient, PatientAge) * Math.Log(Patient.Height / 100)) * 100;
@@ -729,12 +729,12 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     {
                         SecondaryPredictedProvider?.FEF25(pParameter);
                         break;
                     }
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     {
                         SecondaryPredictedProvider?.FEF25(pParameter);
                         break;
@@ -751,12 +751,12 @@ namespace TordaTix
 
             switch (Patient.Gender)
             {
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     {
                         SecondaryPredictedProvider?.FEF50(pParameter);
                         break;
                     }
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     {
                         SecondaryPredictedProvider?.FEF50(pParameter);
                         break;
@@ -771,7 +771,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
 
                     if (PatientAge < 6)
                     {
@@ -809,7 +809,7 @@ namespace TordaTix
                     }
                     break;
 
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
 
                     // Same female under-6 equation and 0.000027 divisor as FVC.
                     if (PatientAge < 6)
@@ -848,7 +848,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     if (PatientAge < 6)
                     {
                         pParameter.PredictedValue = -0.7048 - 0.05711 * PatientAge + 0.004316 * Math.Pow(PatientAge, 2) + 0.00013194 * Math.Pow(Patient.Height, 2);
@@ -885,7 +885,7 @@ namespace TordaTix
                     }
                     break;
 
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     if (PatientAge < 6)
                     {
                         // Same female under-6 equation and divisor as FEV1.
@@ -922,7 +922,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 6 && PatientAge <= 18)
                     {
                         pParameter.PredictedValue = Math.Pow(2.718, Wang_table.ReadALFA(pParameter, Patient, PatientAge) + Wang_table.ReadBETA(pParameter, Patient, PatientAge) * Math.Log(Patient.Height / 100)) * 100;
@@ -942,7 +942,7 @@ namespace TordaTix
                     }
                     break;
 
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 6 && PatientAge <= 18)
                     {
                         pParameter.PredictedValue = Math.Pow(2.718, Wang_table.ReadALFA(pParameter, Patient, PatientAge) + Wang_table.ReadBETA(pParameter, Patient, PatientAge) * Math.Log(Patient.Height / 100)) * 100;
@@ -970,7 +970,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     if (PatientAge < 20)
                     {
                         pParameter.PredictedValue = -0.2684 - 0.28016 * PatientAge + 0.018202 * Math.Pow(PatientAge, 2) + 0.00027333 * Math.Pow(Patient.Height, 2);
@@ -990,7 +990,7 @@ namespace TordaTix
                     }
                     break;
 
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     if (PatientAge < 18)
                     {
                         pParameter.PredictedValue = -1.2398 + 0.16375 * PatientAge + 0.00019746 * Math.Pow(Patient.Height, 2);
@@ -1019,7 +1019,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 6 && PatientAge <= 18)
                     {
                         // Child ratio in percent. The LLN offset 11.186 below is 1.645 × 6.8.
@@ -1039,7 +1039,7 @@ namespace TordaTix
                     }
                     break;
 
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 6 && PatientAge <= 18)
                     {
                         pParameter.PredictedValue = Math.Pow(2.718, Wang_table.ReadALFA(pParameter, Patient, PatientAge) + Wang_table.ReadBETA(pParameter, Patient, PatientAge) * Math.Log(Patient.Height / 100)) * 100;
@@ -1069,13 +1069,13 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     pParameter.PredictedValue = 95;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, this.Patient);
                     pParameter.LlnValue = 95;
                     break;
 
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     pParameter.PredictedValue = 95;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, this.Patient);
                     pParameter.LlnValue = 95;
@@ -1090,7 +1090,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
 
                     if (PatientAge < 6)
                     {
@@ -1128,7 +1128,7 @@ namespace TordaTix
                     }
                     break;
 
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
 
                     if (PatientAge < 6)
                     {
@@ -1167,7 +1167,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
 
                     if (PatientAge < 6)
                     {
@@ -1204,7 +1204,7 @@ namespace TordaTix
                     }
                     break;
 
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
 
                     if (PatientAge < 6)
                     {
@@ -1245,7 +1245,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
 
                     if (PatientAge < 6)
                     {
@@ -1284,7 +1284,7 @@ namespace TordaTix
                     }
                     break;
 
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
 
                     if (PatientAge < 6)
                     {
@@ -1325,7 +1325,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
 
                     if (PatientAge < 6)
                     {
@@ -1363,7 +1363,7 @@ namespace TordaTix
                     }
                     break;
 
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
 
                     if (PatientAge < 6)
                     {
@@ -1402,12 +1402,12 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     {
                         SecondaryPredictedProvider?.ERV(pParameter);
                         break;
                     }
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     {
                         SecondaryPredictedProvider?.ERV(pParameter);
                         break;
@@ -1423,12 +1423,12 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     {
                         SecondaryPredictedProvider?.MVV(pParameter);
                         break;
                     }
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     {
                         SecondaryPredictedProvider?.MVV(pParameter);
                         break;
@@ -1445,7 +1445,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     if (PatientAge < 20)
                     {
                         // The 60 multiplies the whole per-second expression, so predicted and LLN
@@ -1467,7 +1467,7 @@ namespace TordaTix
                     }
                     break;
 
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     if (PatientAge < 18)
                     {
                         // Girls under 18: the PEF equation times 60.
@@ -1497,7 +1497,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     if (PatientAge < 20)
                     {
                         pParameter.PredictedValue = (-0.2684 - 0.28016 * PatientAge + 0.018202 * Math.Pow(PatientAge, 2) + 0.00027333 * Math.Pow(Patient.Height, 2))*60;
@@ -1518,7 +1518,7 @@ namespace TordaTix
                     }
                     break;
 
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     if (PatientAge < 18)
                     {
                         pParameter.PredictedValue = (-1.2398 + 0.16375 * PatientAge + 0.00019746 * Math.Pow(Patient.Height, 2))*60;
@@ -1553,7 +1553,7 @@ namespace TordaTix
             // below still run.
             switch (Patient.Gender)
             {
-                case Patient.GenderType.Male:
+                case GenderCode.Male:
                     // Male: FEV1 = 0.3411 − 0.02309·age + 0.00013194·H², so age = (0.00013194·H² +
                     // 0.3411 − FEV1) / 0.02309. Example, 175 cm with corrected FEV1 3.0: (4.0407 +
                     // 0.3411 − 3.0) / 0.02309 ≈ 59.84, rounded to 60.
@@ -1565,7 +1565,7 @@ namespace TordaTix
                     }
                     break;
 
-                case Patient.GenderType.Female:
+                case GenderCode.Female:
                     // Female FEV1 is quadratic in age, so the quadratic formula is used with a =
                     // −0.000097, b = −0.01283 and c = 0.3433 + 0.00010846·H² − FEV1. The −4ac term
                     // becomes the + 0.000388·c inside the root, and 2a is the −0.000194 divisor.

@@ -43,7 +43,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
         // they were on entry.
         switch ((int)Patient.Gender)
         {
-            case (int)Gender.Male:
+            case (int)GenderCode.Male:
                 // The cast truncates toward zero, so an age of 5.9 still counts as 5 and stays in
                 // this band; 6.0 moves to the table band.
                 if ((int)PatientAge < 6)
@@ -151,7 +151,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
 
                 break;
 
-            case (int)Gender.Female:
+            case (int)GenderCode.Female:
                 // Female bands are under 6, 6 to 18 from the table, and 19 upward. Unlike the male
                 // case, the adult equation already covers age 19.
                 if ((int)PatientAge < 6)
@@ -225,7 +225,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
     {
         switch ((int)Patient.Gender)
         {
-            case (int)Gender.Male:
+            case (int)GenderCode.Male:
                 if ((int)PatientAge < 6)
                 {
                     // The age-19 band below repeats this polynomial. For age 5 and height 110:
@@ -310,7 +310,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
 
                 break;
 
-            case (int)Gender.Female:
+            case (int)GenderCode.Female:
                 // Female bands match the female FVC ones: under 6, 6 to 18, then 19 and over.
                 if ((int)PatientAge < 6)
                 {
@@ -380,7 +380,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
     {
         switch ((int)Patient.Gender)
         {
-            case (int)Gender.Male:
+            case (int)GenderCode.Male:
                 // Covers every male under 20, including the under-6 and 6-to-18 ranges that the
                 // volume parameters handle separately.
                 if ((int)PatientAge < 20)
@@ -426,7 +426,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
 
                 break;
 
-            case (int)Gender.Female:
+            case (int)GenderCode.Female:
                 // The female threshold is 18, so an 18-year-old woman already uses the adult
                 // equation, while a male stays on the younger one until 20.
                 if ((int)PatientAge < 18)
@@ -482,11 +482,11 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
     {
         switch ((int)Patient.Gender)
         {
-            case (int)Gender.Male:
+            case (int)GenderCode.Male:
                 SecondaryPredictedProvider?.FEF75(pParameter);
                 break;
 
-            case (int)Gender.Female:
+            case (int)GenderCode.Female:
                 SecondaryPredictedProvider?.FEF75(pParameter);
                 break;
         }
@@ -500,7 +500,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
     {
         switch ((int)Patient.Gender)
         {
-            case (int)Gender.Male:
+            case (int)GenderCode.Male:
                 // Children under 8, not under 6 as for the volumes, use the polynomial here, so a
                 // 7-year-old is predicted by formula rather than from the table.
                 if ((int)PatientAge < 8)
@@ -582,7 +582,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
 
                 break;
 
-            case (int)Gender.Female:
+            case (int)GenderCode.Female:
                 // The female young band runs to age 7, like the male one, but its polynomial has a
                 // squared age term.
                 if ((int)PatientAge < 8)
@@ -666,7 +666,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
     {
         switch ((int)Patient.Gender)
         {
-            case (int)Gender.Male:
+            case (int)GenderCode.Male:
 
                 // Only whole ages 6 to 18 use the table; every other age, including under 6 and
                 // 19, goes to the linear equation.
@@ -708,7 +708,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
 
                 break;
 
-            case (int)Gender.Female:
+            case (int)GenderCode.Female:
                 // The female table band uses an offset of 10.3635 and a divisor of 0.063, which is
                 // an effective divisor of 6.3 in percent.
                 if ((int)PatientAge >= 6 && (int)PatientAge <= 18)
@@ -752,7 +752,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
     {
         switch ((int)Patient.Gender)
         {
-            case (int)Gender.Male:
+            case (int)GenderCode.Male:
                 if ((int)PatientAge < 6)
                 {
                     // For age 5 and height 110: -0.3119 - 0.9306 + 0.24293 + 2.20075 ≈ 1.201
@@ -827,7 +827,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
 
                 break;
 
-            case (int)Gender.Female:
+            case (int)GenderCode.Female:
                 if ((int)PatientAge < 6)
                 {
                     // For age 5 and height 110: -1.1925 + 0.3272 + 1.74180 ≈ 0.876 before
@@ -890,7 +890,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
     {
         switch ((int)Patient.Gender)
         {
-            case (int)Gender.Male:
+            case (int)GenderCode.Male:
                 if ((int)PatientAge < 6)
                 {
                     // The 0.95 scaling is applied before the correction, so oldValue and the ratio
@@ -969,7 +969,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
 
                 break;
 
-            case (int)Gender.Female:
+            case (int)GenderCode.Female:
                 if ((int)PatientAge < 6)
                 {
                     pParameter.PredictedValue = (-1.2082 + 0.0591 * PatientAge + 0.00014815 *
@@ -1031,7 +1031,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
     {
         switch ((int)Patient.Gender)
         {
-            case (int)Gender.Male:
+            case (int)GenderCode.Male:
                 if ((int)PatientAge >= 6 && (int)PatientAge <= 18)
                 {
                     // The table fraction is scaled to percent before the correction, as in
@@ -1065,7 +1065,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
 
                 break;
 
-            case (int)Gender.Female:
+            case (int)GenderCode.Female:
                 if ((int)PatientAge >= 6 && (int)PatientAge <= 18)
                 {
                     pParameter.PredictedValue = Math.Pow(2.718, Wang_table.ReadALFA(pParameter, Patient, PatientAge) +
@@ -1105,11 +1105,11 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
     {
         switch ((int)Patient.Gender)
         {
-            case (int)Gender.Male:
+            case (int)GenderCode.Male:
                 SecondaryPredictedProvider?.FEF25(pParameter);
                 break;
 
-            case (int)Gender.Female:
+            case (int)GenderCode.Female:
                 SecondaryPredictedProvider?.FEF25(pParameter);
                 break;
         }
@@ -1123,11 +1123,11 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
     {
         switch ((int)Patient.Gender)
         {
-            case (int)Gender.Male:
+            case (int)GenderCode.Male:
                 SecondaryPredictedProvider?.FEF50(pParameter);
                 break;
 
-            case (int)Gender.Female:
+            case (int)GenderCode.Female:
                 SecondaryPredictedProvider?.FEF50(pParameter);
                 break;
         }
@@ -1142,7 +1142,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
     {
         switch ((int)Patient.Gender)
         {
-            case (int)Gender.Male:
+            case (int)GenderCode.Male:
                 // Same under-6 male band as FVC, including the full-age linear term and the
                 // whole-age square.
                 if ((int)PatientAge < 6)
@@ -1212,7 +1212,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
 
                 break;
 
-            case (int)Gender.Female:
+            case (int)GenderCode.Female:
                 // Female bands as for FVC: under 6, 6 to 18, then 19 upward.
                 if ((int)PatientAge < 6)
                 {
@@ -1273,7 +1273,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
     {
         switch ((int)Patient.Gender)
         {
-            case (int)Gender.Male:
+            case (int)GenderCode.Male:
                 if ((int)PatientAge < 6)
                 {
                     // Same as FEV1's under-6 male polynomial: age 5 and height 110 give ≈ 0.867
@@ -1342,7 +1342,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
 
                 break;
 
-            case (int)Gender.Female:
+            case (int)GenderCode.Female:
                 if ((int)PatientAge < 6)
                 {
                     pParameter.PredictedValue = -0.871 + 0.06537 * PatientAge + 0.00011496 *
@@ -1401,7 +1401,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
     {
         switch ((int)Patient.Gender)
         {
-            case (int)Gender.Male:
+            case (int)GenderCode.Male:
                 if ((int)PatientAge >= 6 && (int)PatientAge <= 18)
                 {
                     // The table fraction times 100 before the correction, keeping the stored value
@@ -1433,7 +1433,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
 
                 break;
 
-            case (int)Gender.Female:
+            case (int)GenderCode.Female:
                 if ((int)PatientAge >= 6 && (int)PatientAge <= 18)
                 {
                     pParameter.PredictedValue = Math.Pow(2.718, Wang_table.ReadALFA(pParameter, Patient, PatientAge) +
@@ -1473,7 +1473,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
     {
         switch ((int)Patient.Gender)
         {
-            case (int)Gender.Male:
+            case (int)GenderCode.Male:
                 // Every male under 20 uses this polynomial. For age 15 and height 170 it gives ≈
                 // 7.720, as for PEF.
                 if ((int)PatientAge < 20)
@@ -1512,7 +1512,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
 
                 break;
 
-            case (int)Gender.Female:
+            case (int)GenderCode.Female:
                 // As in PEF, an 18-year-old woman already takes the adult equation.
                 if ((int)PatientAge < 18)
                 {
@@ -1560,7 +1560,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
     {
         switch ((int)Patient.Gender)
         {
-            case (int)Gender.Male:
+            case (int)GenderCode.Male:
 
                 if ((int)PatientAge >= 6 && (int)PatientAge <= 18)
                 {
@@ -1591,7 +1591,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
 
                 break;
 
-            case (int)Gender.Female:
+            case (int)GenderCode.Female:
                 if ((int)PatientAge >= 6 && (int)PatientAge <= 18)
                 {
                     pParameter.PredictedValue = Math.Pow(2.718, Wang_table.ReadALFA(pParameter, Patient, PatientAge) +
@@ -1629,7 +1629,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
     {
         switch ((int)Patient.Gender)
         {
-            case (int)Gender.Male:
+            case (int)GenderCode.Male:
                 // The value has to be in PredictedValue before the correction runs, because the
                 // correction is handed the parameter, not the number.
                 pParameter.PredictedValue = 95;
@@ -1640,7 +1640,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                 pParameter.LlnValue = 95;
                 break;
 
-            case (int)Gender.Female:
+            case (int)GenderCode.Female:
                 pParameter.PredictedValue = 95;
                 pParameter.PredictedValue =
                     VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
@@ -1662,7 +1662,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
     {
         switch ((int)Patient.Gender)
         {
-            case (int)Gender.Male:
+            case (int)GenderCode.Male:
                 // For age 5 and height 110 this gives ≈ 1.23 before correction, as for FVC.
                 if ((int)PatientAge < 6)
                 {
@@ -1729,7 +1729,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
 
                 break;
 
-            case (int)Gender.Female:
+            case (int)GenderCode.Female:
                 if ((int)PatientAge < 6)
                 {
                     pParameter.PredictedValue = -1.2082 + 0.0591 * PatientAge + 0.00014815 *
@@ -1788,7 +1788,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
     {
         switch ((int)Patient.Gender)
         {
-            case (int)Gender.Male:
+            case (int)GenderCode.Male:
                 if ((int)PatientAge < 6)
                 {
                     pParameter.PredictedValue = -0.2584 - 0.20415 * PatientAge + 0.010133 *
@@ -1854,7 +1854,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
 
                 break;
 
-            case (int)Gender.Female:
+            case (int)GenderCode.Female:
                 if ((int)PatientAge < 6)
                 {
                     pParameter.PredictedValue = -1.2082 + 0.0591 * PatientAge + 0.00014815 *
@@ -1915,7 +1915,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
     {
         switch ((int)Patient.Gender)
         {
-            case (int)Gender.Male:
+            case (int)GenderCode.Male:
                 // Males under 6 take FVC's polynomial minus the difference of two height powers.
                 if ((int)PatientAge < 6)
                 {
@@ -1967,7 +1967,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
 
                 break;
 
-            case (int)Gender.Female:
+            case (int)GenderCode.Female:
                 // The female splits are under 6, 6 to 10, 11 to 18, then 19 upward.
                 if ((int)PatientAge < 6)
                 {
@@ -2017,7 +2017,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
     {
         switch ((int)Patient.Gender)
         {
-            case (int)Gender.Male:
+            case (int)GenderCode.Male:
                 // For age 5 and height 110 this gives ≈ 1.23 before correction, as for FVC.
                 if ((int)PatientAge < 6)
                 {
@@ -2084,7 +2084,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
 
                 break;
 
-            case (int)Gender.Female:
+            case (int)GenderCode.Female:
                 if ((int)PatientAge < 6)
                 {
                     pParameter.PredictedValue = -1.2082 + 0.0591 * PatientAge + 0.00014815 *
@@ -2143,11 +2143,11 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
     {
         switch ((int)Patient.Gender)
         {
-            case (int)Gender.Male:
+            case (int)GenderCode.Male:
                 SecondaryPredictedProvider?.ERV(pParameter);
                 break;
 
-            case (int)Gender.Female:
+            case (int)GenderCode.Female:
                 SecondaryPredictedProvider?.ERV(pParameter);
                 break;
         }
@@ -2161,11 +2161,11 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
     {
         switch ((int)Patient.Gender)
         {
-            case (int)Gender.Male:
+            case (int)GenderCode.Male:
                 SecondaryPredictedProvider?.MVV(pParameter);
                 break;
 
-            case (int)Gender.Female:
+            case (int)GenderCode.Female:
                 SecondaryPredictedProvider?.MVV(pParameter);
                 break;
         }
@@ -2180,7 +2180,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
     {
         switch ((int)Patient.Gender)
         {
-            case (int)Gender.Male:
+            case (int)GenderCode.Male:
                 if ((int)PatientAge < 20)
                 {
                     pParameter.PredictedValue = 0.5962 - 0.12357 * PatientAge + 0.013135 *
@@ -2221,7 +2221,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
 
                 break;
 
-            case (int)Gender.Female:
+            case (int)GenderCode.Female:
                 // The female threshold is 18, as in PEF.
                 if ((int)PatientAge < 18)
                 {
@@ -2271,7 +2271,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
     {
         switch ((int)Patient.Gender)
         {
-            case (int)Gender.Male:
+            case (int)GenderCode.Male:
                 // Males under 20 use this branch, including school ages, since there is no table
                 // band.
                 if ((int)PatientAge < 20)
@@ -2309,7 +2309,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
 
                 break;
 
-            case (int)Gender.Female:
+            case (int)GenderCode.Female:
                 // Females under 18 use this branch; the adult branch below starts at 18.
                 if ((int)PatientAge < 18)
                 {
@@ -2364,7 +2364,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
             // is -3.5 + 0.5536 + 4.3175 ≈ 1.3711, the root is √(0.00016978 + 0.00094333) ≈
             // 0.03336, and (0.01303 - 0.03336) / -0.000344 ≈ 59.1, rounded to 59. Adult FEV1 at
             // age 59 is indeed about 3.50.
-            case (int)Gender.Male:
+            case (int)GenderCode.Male:
                 // Below 25 no estimate is made, and MeasuredValue keeps whatever it held on entry.
                 // The clamps further down still apply to it if it is nonzero. The comparison uses
                 // the fractional age, so 24.9 does not qualify.
@@ -2386,7 +2386,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
 
                 break;
 
-            case (int)Gender.Female:
+            case (int)GenderCode.Female:
                 if (PatientAge >= 25)
                 {
                     // The female version uses a = 0.000194 (4a = 0.000776, 2a = 0.000388) and b =

@@ -42,7 +42,7 @@ namespace TordaTix
             // fields of pParameter as they were on entry.
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     // Bands use the age truncated to an int, so 5.9 still counts as under 6.
                     // Inside the formulas the linear age term uses the fractional PatientAge while
                     // the squared term uses the truncated age, so age 5.9 enters as 5.9 and as 25.
@@ -124,7 +124,7 @@ namespace TordaTix
                     break;
                 // Females have no separate age-19 band: every truncated age from 19 up falls
                 // through to the adult equation.
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge < 6)
                     {
                         // The female under-6 equation has only a linear age term. The limit on the
@@ -181,7 +181,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge < 6)
                     {
                         // The under-6 male equation keeps a positive age-squared term, as in FVC,
@@ -236,7 +236,7 @@ namespace TordaTix
                     }
 
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge < 6)
                     {
                         // Female under-6 FEV1. The prediction and limit differ only in the height
@@ -290,7 +290,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge < 20)
                     {
                         // One male equation covers every age under 20. Worked case, age 10 and
@@ -320,7 +320,7 @@ namespace TordaTix
                     }
 
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     // The female split is at 18, not 20: a truncated age of 18 already uses the
                     // adult equation below.
                     if ((int)PatientAge < 18)
@@ -363,10 +363,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.FEF75(pParameter);
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.FEF75(pParameter);
                     break;
             }
@@ -381,7 +381,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge < 8)
                     {
                         // The under-8 male prediction uses 0.0001447 for height squared, while the
@@ -436,7 +436,7 @@ namespace TordaTix
                     }
 
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge < 8)
                     {
                         // The female under-8 equation is quadratic in age. Its limit uses a much
@@ -499,7 +499,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge >= 6 && (int)PatientAge <= 18)
                     {
                         // The table value is a fraction, so it is multiplied by 100 to match the
@@ -531,7 +531,7 @@ namespace TordaTix
                     }
 
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge >= 6 && (int)PatientAge <= 18)
                     {
                         // Female table ratio, again scaled by 100 into percent.
@@ -571,7 +571,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge < 6)
                     {
                         // Identical to the FVC under-6 male lines, including the SD divisor.
@@ -621,7 +621,7 @@ namespace TordaTix
                     }
 
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge < 6)
                     {
                         // The female under-6 prediction uses FEV6 constants (−1.241, 0.07625,
@@ -673,7 +673,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge < 6)
                     {
                         // Worked case: the FVC example at age 5 and height 110 (1.089) gives 1.035
@@ -728,7 +728,7 @@ namespace TordaTix
                     }
 
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge < 6)
                     {
                         pParameter.PredictedValue = (-1.2507 + (0.07501 * PatientAge) + (0.00014246 * Math.Pow(Patient.Height, 2))) * 0.95;
@@ -775,7 +775,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge >= 6 && (int)PatientAge <= 18)
                     {
                         pParameter.PredictedValue = Math.Pow(2.718, Wang_table.ReadALFA(pParameter, Patient, PatientAge) + (Wang_table.ReadBETA(pParameter, Patient, PatientAge) * Math.Log(Patient.Height / 100.0))) * 100;
@@ -803,7 +803,7 @@ namespace TordaTix
                     }
 
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge >= 6 && (int)PatientAge <= 18)
                     {
                         pParameter.PredictedValue = Math.Pow(2.718, Wang_table.ReadALFA(pParameter, Patient, PatientAge) + (Wang_table.ReadBETA(pParameter, Patient, PatientAge) * Math.Log(Patient.Height / 100.0))) * 100;
@@ -842,10 +842,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.FEF25(pParameter);
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.FEF25(pParameter);
                     break;
             }
@@ -858,10 +858,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.FEF50(pParameter);
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.FEF50(pParameter);
                     break;
             }
@@ -875,7 +875,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge < 6)
                     {
                         pParameter.PredictedValue = -0.7571 - (0.0952 * PatientAge) + (0.006619 * Math.Pow((int)PatientAge, 2)) + (0.00017823 * Math.Pow(Patient.Height, 2));
@@ -918,7 +918,7 @@ namespace TordaTix
                     }
 
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge < 6)
                     {
                         pParameter.PredictedValue = -1.2507 + (0.07501 * PatientAge) + (0.00014246 * Math.Pow(Patient.Height, 2));
@@ -961,7 +961,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge < 6)
                     {
                         pParameter.PredictedValue = -0.8218 - (0.04248 * PatientAge) + (0.004291 * Math.Pow((int)PatientAge, 2)) + (0.00015104 * Math.Pow(Patient.Height, 2));
@@ -1006,7 +1006,7 @@ namespace TordaTix
                     }
 
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge < 6)
                     {
                         pParameter.PredictedValue = -0.9641 + (0.0649 * PatientAge) + (0.00012154 * Math.Pow(Patient.Height, 2));
@@ -1052,7 +1052,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge >= 6 && (int)PatientAge <= 18)
                     {
                         pParameter.PredictedValue = Math.Pow(2.718, Wang_table.ReadALFA(pParameter, Patient, PatientAge) + (Wang_table.ReadBETA(pParameter, Patient, PatientAge) * Math.Log(Patient.Height / 100.0))) * 100;
@@ -1075,7 +1075,7 @@ namespace TordaTix
                     }
 
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge >= 6 && (int)PatientAge <= 18)
                     {
                         pParameter.PredictedValue = Math.Pow(2.718, Wang_table.ReadALFA(pParameter, Patient, PatientAge) + (Wang_table.ReadBETA(pParameter, Patient, PatientAge) * Math.Log(Patient.Height / 100.0))) * 100;
@@ -1110,7 +1110,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge < 20)
                     {
                         pParameter.PredictedValue = -0.9537 - (0.19602 * PatientAge) + (0.014497 * Math.Pow((int)PatientAge, 2)) + (0.00030243 * Math.Pow(Patient.Height, 2));
@@ -1133,7 +1133,7 @@ namespace TordaTix
                     }
 
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge < 18)
                     {
                         pParameter.PredictedValue = -3.2549 + (0.47495 * PatientAge) - (0.013193 * Math.Pow((int)PatientAge, 2)) + (0.00022203 * Math.Pow(Patient.Height, 2));
@@ -1165,7 +1165,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge >= 6 && (int)PatientAge <= 18)
                     {
                         pParameter.PredictedValue = Math.Pow(2.718, Wang_table.ReadALFA(pParameter, Patient, PatientAge) + (Wang_table.ReadBETA(pParameter, Patient, PatientAge) * Math.Log(Patient.Height / 100.0))) * 100;
@@ -1188,7 +1188,7 @@ namespace TordaTix
                     }
 
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge >= 6 && (int)PatientAge <= 18)
                     {
                         pParameter.PredictedValue = Math.Pow(2.718, Wang_table.ReadALFA(pParameter, Patient, PatientAge) + (Wang_table.ReadBETA(pParameter, Patient, PatientAge) * Math.Log(Patient.Height / 100.0))) * 100;
@@ -1221,14 +1221,14 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     pParameter.PredictedValue = 95;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     // The limit stays at 95 even if the correction changed the prediction, and no
                     // z-score is computed, so zScoreValue keeps its prior value.
                     pParameter.LlnValue = 95;
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     pParameter.PredictedValue = 95;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = 95;
@@ -1243,7 +1243,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge < 6)
                     {
                         pParameter.PredictedValue = -0.7571 - (0.0952 * PatientAge) + (0.006619 * Math.Pow((int)PatientAge, 2)) + (0.00017823 * Math.Pow(Patient.Height, 2));
@@ -1286,7 +1286,7 @@ namespace TordaTix
                     }
 
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge < 6)
                     {
                         pParameter.PredictedValue = -1.2507 + (0.07501 * PatientAge) + (0.00014246 * Math.Pow(Patient.Height, 2));
@@ -1329,7 +1329,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge < 6)
                     {
                         pParameter.PredictedValue = -0.7571 - (0.0952 * PatientAge) + (0.006619 * Math.Pow((int)PatientAge, 2)) + (0.00017823 * Math.Pow(Patient.Height, 2));
@@ -1372,7 +1372,7 @@ namespace TordaTix
                     }
 
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge < 6)
                     {
                         pParameter.PredictedValue = -1.2507 + (0.07501 * PatientAge) + (0.00014246 * Math.Pow(Patient.Height, 2));
@@ -1417,7 +1417,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge < 6)
                     {
                         // The under-6 male base is the FVC polynomial minus (H^3.298 / 7974482 −
@@ -1458,7 +1458,7 @@ namespace TordaTix
                     }
 
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge < 6)
                     {
                         // Female under-6: the FVC equation plus 1.373 − 0.01494 × height. At
@@ -1499,7 +1499,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge < 6)
                     {
                         pParameter.PredictedValue = -0.7571 - (0.0952 * PatientAge) + (0.006619 * Math.Pow((int)PatientAge, 2)) + (0.00017823 * Math.Pow(Patient.Height, 2));
@@ -1542,7 +1542,7 @@ namespace TordaTix
                     }
 
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge < 6)
                     {
                         pParameter.PredictedValue = -1.2507 + (0.07501 * PatientAge) + (0.00014246 * Math.Pow(Patient.Height, 2));
@@ -1585,10 +1585,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.ERV(pParameter);
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.ERV(pParameter);
                     break;
             }
@@ -1601,10 +1601,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.MVV(pParameter);
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.MVV(pParameter);
                     break;
             }
@@ -1618,7 +1618,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge < 20)
                     {
                         // Worked case, male age 10 and height 140: the PEF value of 4.463 becomes
@@ -1645,7 +1645,7 @@ namespace TordaTix
                     }
 
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge < 18)
                     {
                         pParameter.PredictedValue = (-3.2549 + (0.47495 * PatientAge) - (0.013193 * Math.Pow((int)PatientAge, 2)) + (0.00022203 * Math.Pow(Patient.Height, 2))) * 60;
@@ -1681,7 +1681,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge < 20)
                     {
                         pParameter.PredictedValue = (-0.9537 - (0.19602 * PatientAge) + (0.014497 * Math.Pow((int)PatientAge, 2)) + (0.00030243 * Math.Pow(Patient.Height, 2))) * 60;
@@ -1706,7 +1706,7 @@ namespace TordaTix
                     }
 
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge < 18)
                     {
                         pParameter.PredictedValue = (-3.2549 + (0.47495 * PatientAge) - (0.013193 * Math.Pow((int)PatientAge, 2)) + (0.00022203 * Math.Pow(Patient.Height, 2))) * 60;
@@ -1742,7 +1742,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 25)
                     {
                         // Male: age = (0.00015104 × H² + 0.6306 − FEV1c) / 0.02928. Worked case,
@@ -1753,7 +1753,7 @@ namespace TordaTix
                     }
 
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 25)
                     {
                         // Female: takes the minus root of −0.000113·a² − 0.01178·a + (0.4529 +

@@ -33,11 +33,11 @@ namespace TordaTix
         /// </summary>
         internal override void FVC(ParameterSpiro pParameter)
         {
-            // Patient.Gender is cast to the Gender enum, and the switch has no default branch, so
+            // Patient.Gender is cast to the GenderCode enum, and the switch has no default branch, so
             // only the two listed sexes produce values.
-            switch ((Gender)Patient.Gender)
+            switch ((GenderCode)Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
 
                     // The first test uses the raw, untruncated age, while the later tests truncate
                     // it. An age of 5.9 therefore lands here, and an age of 18.7 truncates to 18
@@ -122,7 +122,7 @@ namespace TordaTix
 
                 // Females have no transition band, so any truncated age above ANOS18 goes straight
                 // to the adult equation.
-                case Gender.Female:
+                case GenderCode.Female:
 
                     if (PatientAge < (int)PredAgeEnum.ANOS6)
                     {
@@ -186,9 +186,9 @@ namespace TordaTix
         /// </summary>
         internal override void FEV1(ParameterSpiro pParameter)
         {
-            switch ((Gender)Patient.Gender)
+            switch ((GenderCode)Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     // The raw age decides this band, so 5.99 is still treated as below ANOS6.
                     if (PatientAge < (int)PredAgeEnum.ANOS6)
                     {
@@ -261,7 +261,7 @@ namespace TordaTix
 
                     break;
 
-                case Gender.Female:
+                case GenderCode.Female:
 
                     // Female FEV1 below ANOS6 has no age-squared term. At age 5 and height 110 it
                     // gives −0.871 + 0.3269 + 1.3910 ≈ 0.847.
@@ -318,9 +318,9 @@ namespace TordaTix
         /// </summary>
         internal override void PEF(ParameterSpiro pParameter)
         {
-            switch ((Gender)Patient.Gender)
+            switch ((GenderCode)Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     // One quadratic covers every male child and transition age below ANOS20.
                     if (PatientAge < (int)PredAgeEnum.ANOS20)
                     {
@@ -358,7 +358,7 @@ namespace TordaTix
 
                     break;
 
-                case Gender.Female:
+                case GenderCode.Female:
 
                     // Because the raw age is compared, a female aged 17.9 still uses the younger
                     // equation.
@@ -401,18 +401,18 @@ namespace TordaTix
         /// </summary>
         internal override void FEF75(ParameterSpiro pParameter)
         {
-            switch ((Gender)Patient.Gender)
+            switch ((GenderCode)Patient.Gender)
             {
                 // Both sexes hand pParameter to SecondaryPredictedProvider. When that provider is
                 // null, the null-conditional call does nothing and pParameter keeps its incoming
                 // values.
-                case Gender.Male:
+                case GenderCode.Male:
                     //N interpola valores para o parametro FEF 75, usar provedor secundario.
                     SecondaryPredictedProvider?.FEF75(pParameter);
 
                     break;
 
-                case Gender.Female:
+                case GenderCode.Female:
 
                     //N interpola valores para o parametro FEF 75, usar provedor secundario.
                     SecondaryPredictedProvider?.FEF75(pParameter);
@@ -427,9 +427,9 @@ namespace TordaTix
         /// </summary>
         internal override void FEF2575(ParameterSpiro pParameter)
         {
-            switch ((Gender)Patient.Gender)
+            switch ((GenderCode)Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
 
                     // The raw age is compared here, so an age of 7.9 stays in this band.
                     if (PatientAge < (int)PredAgeEnum.ANOS8)
@@ -498,7 +498,7 @@ namespace TordaTix
 
                     break;
 
-                case Gender.Female:
+                case GenderCode.Female:
                     
                     // Unlike the male branch, the female below-ANOS8 equation carries an
                     // age-squared term.
@@ -563,9 +563,9 @@ namespace TordaTix
         /// </summary>
         internal override void FEV1_FVC(ParameterSpiro pParameter)
         {
-            switch ((Gender)Patient.Gender)
+            switch ((GenderCode)Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
 
                     // This is the only band test, and it uses the truncated age, so ages below
                     // ANOS6 fall through to the linear equation in the else branch.
@@ -608,7 +608,7 @@ namespace TordaTix
 
                     break;
 
-                case Gender.Female:
+                case GenderCode.Female:
 
                     // The female bands match the male ones, with female constants.
                     if ((int)PatientAge >= (int)PredAgeEnum.ANOS6 && (int)PatientAge <= (int)PredAgeEnum.ANOS18)
@@ -652,9 +652,9 @@ namespace TordaTix
         /// </summary>
         internal override void FEV6(ParameterSpiro pParameter)
         {
-            switch ((Gender)Patient.Gender)
+            switch ((GenderCode)Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
 
                     // The raw age is compared here, so ages just under the ANOS6 bound stay in
                     // this band.
@@ -720,7 +720,7 @@ namespace TordaTix
 
                     break;
 
-                case Gender.Female:
+                case GenderCode.Female:
 
                     // The raw age is compared here, so ages just under the ANOS6 bound stay in
                     // this band.
@@ -782,9 +782,9 @@ namespace TordaTix
         /// </summary>
         internal override void FEV3(ParameterSpiro pParameter)
         {
-            switch ((Gender)Patient.Gender)
+            switch ((GenderCode)Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
 
                     // The raw age is compared here, so ages just under the ANOS6 bound stay in
                     // this band.
@@ -860,7 +860,7 @@ namespace TordaTix
 
                 // Female FEV3 uses the female FVC equations scaled by 0.95, without a transition
                 // band or ethnic correction.
-                case Gender.Female:
+                case GenderCode.Female:
 
                     if (PatientAge < (int)PredAgeEnum.ANOS6)
                     {
@@ -915,9 +915,9 @@ namespace TordaTix
         /// </summary>
         internal override void FEV1_FEV6(ParameterSpiro pParameter)
         {
-            switch ((Gender)Patient.Gender)
+            switch ((GenderCode)Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
 
                     // The band is tested on the truncated age, so ages below ANOS6 take the linear
                     // equation.
@@ -956,7 +956,7 @@ namespace TordaTix
 
                     break;
 
-                case Gender.Female:
+                case GenderCode.Female:
 
                     // The female ratio uses the same band test on the truncated age.
                     if ((int)PatientAge >= (int)PredAgeEnum.ANOS6 && (int)PatientAge <= (int)PredAgeEnum.ANOS18)
@@ -999,15 +999,15 @@ namespace TordaTix
         /// </summary>
         internal override void FEF25(ParameterSpiro pParameter)
         {
-            switch ((Gender)Patient.Gender)
+            switch ((GenderCode)Patient.Gender)
             {
                 // Both sex cases forward the same pParameter unchanged.
-                case Gender.Male:
+                case GenderCode.Male:
                     //N interpola valores para o parametro FEF25, usar provedor secundario.
                     SecondaryPredictedProvider?.FEF25(pParameter);
                     break;
 
-                case Gender.Female:
+                case GenderCode.Female:
 
                     //N interpola valores para o parametro FEF25, usar provedor secundario.
                     SecondaryPredictedProvider?.FEF25(pParameter);
@@ -1021,15 +1021,15 @@ namespace TordaTix
         /// </summary>
         internal override void FEF50(ParameterSpiro pParameter)
         {
-            switch ((Gender)Patient.Gender)
+            switch ((GenderCode)Patient.Gender)
             {
                 // Both sex cases forward the same pParameter unchanged.
-                case Gender.Male:
+                case GenderCode.Male:
                     //N interpola valores para o parametro FEF50, usar provedor secundario.
                     SecondaryPredictedProvider?.FEF50(pParameter);
                     break;
 
-                case Gender.Female:
+                case GenderCode.Female:
 
                     //N interpola valores para o parametro FEF50, usar provedor secundario.
                     SecondaryPredictedProvider?.FEF50(pParameter);
@@ -1043,9 +1043,9 @@ namespace TordaTix
         /// </summary>
         internal override void FIVC(ParameterSpiro pParameter)
         {
-            switch ((Gender)Patient.Gender)
+            switch ((GenderCode)Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
 
                     // The raw age is compared here, so ages just under the ANOS6 bound stay in
                     // this band.
@@ -1104,7 +1104,7 @@ namespace TordaTix
 
                     break;
 
-                case Gender.Female:
+                case GenderCode.Female:
 
                     // The raw age is compared here, so ages just under the ANOS6 bound stay in
                     // this band.
@@ -1160,9 +1160,9 @@ namespace TordaTix
         /// </summary>
         internal override void FIV1(ParameterSpiro pParameter)
         {
-            switch ((Gender)Patient.Gender)
+            switch ((GenderCode)Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
 
                     // The raw age is compared here, so ages just under the ANOS6 bound stay in
                     // this band.
@@ -1223,7 +1223,7 @@ namespace TordaTix
 
                     break;
 
-                case Gender.Female:
+                case GenderCode.Female:
 
                     // The raw age is compared here, so ages just under the ANOS6 bound stay in
                     // this band.
@@ -1276,9 +1276,9 @@ namespace TordaTix
         /// </summary>
         internal override void FIV1_FIVC(ParameterSpiro pParameter)
         {
-            switch ((Gender)Patient.Gender)
+            switch ((GenderCode)Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
 
                     if ((int)PatientAge >= (int)PredAgeEnum.ANOS6 && (int)PatientAge <= (int)PredAgeEnum.ANOS18)
                     {
@@ -1312,7 +1312,7 @@ namespace TordaTix
 
                     break;
 
-                case Gender.Female:
+                case GenderCode.Female:
 
                     if ((int)PatientAge >= (int)PredAgeEnum.ANOS6 && (int)PatientAge <= (int)PredAgeEnum.ANOS18)
                     {
@@ -1352,9 +1352,9 @@ namespace TordaTix
         /// </summary>
         internal override void PIF(ParameterSpiro pParameter)
         {
-            switch ((Gender)Patient.Gender)
+            switch ((GenderCode)Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
 
                     if (PatientAge < (int)PredAgeEnum.ANOS20)
                     {
@@ -1386,7 +1386,7 @@ namespace TordaTix
 
                     break;
 
-                case Gender.Female:
+                case GenderCode.Female:
 
                     if (PatientAge < (int)PredAgeEnum.ANOS18)
                     {
@@ -1425,9 +1425,9 @@ namespace TordaTix
         /// </summary>
         internal override void FEV1_VC(ParameterSpiro pParameter)
         {
-            switch ((Gender)Patient.Gender)
+            switch ((GenderCode)Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
 
                     // The band is tested on the truncated age, so children below ANOS6 fall to the
                     // line in age.
@@ -1462,7 +1462,7 @@ namespace TordaTix
 
                     break;
 
-                case Gender.Female:
+                case GenderCode.Female:
 
                     if ((int)PatientAge >= (int)PredAgeEnum.ANOS6 && (int)PatientAge <= (int)PredAgeEnum.ANOS18)
                     {
@@ -1504,9 +1504,9 @@ namespace TordaTix
         /// </summary>
         internal override void FEV3_FVC(ParameterSpiro pParameter)
         {
-            switch ((Gender)Patient.Gender)
+            switch ((GenderCode)Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
 
                     // The constant is stored first because the correction receives pParameter, and
                     // its return value replaces PredictedValue.
@@ -1519,7 +1519,7 @@ namespace TordaTix
 
                     break;
 
-                case Gender.Female:
+                case GenderCode.Female:
 
                     // The constant is stored first because the correction receives pParameter, and
                     // its return value replaces PredictedValue.
@@ -1539,9 +1539,9 @@ namespace TordaTix
         /// </summary>
         internal override void EVC(ParameterSpiro pParameter)
         {
-            switch ((Gender)Patient.Gender)
+            switch ((GenderCode)Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
 
                     // The raw age is compared here, so ages just under the ANOS6 bound stay in
                     // this band.
@@ -1601,7 +1601,7 @@ namespace TordaTix
 
                     break;
 
-                case Gender.Female:
+                case GenderCode.Female:
 
                     // The raw age is compared here, so ages just under the ANOS6 bound stay in
                     // this band.
@@ -1655,9 +1655,9 @@ namespace TordaTix
         /// </summary>
         internal override void IVC(ParameterSpiro pParameter)
         {
-            switch ((Gender)Patient.Gender)
+            switch ((GenderCode)Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
 
                     // The raw age is compared here, so ages just under the ANOS6 bound stay in
                     // this band.
@@ -1719,7 +1719,7 @@ namespace TordaTix
 
                     break;
 
-                case Gender.Female:
+                case GenderCode.Female:
 
                     // The raw age is compared here, so ages just under the ANOS6 bound stay in
                     // this band.
@@ -1772,9 +1772,9 @@ namespace TordaTix
         /// </summary>
         internal override void IC(ParameterSpiro pParameter)
         {
-            switch ((Gender)Patient.Gender)
+            switch ((GenderCode)Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
 
                     // The raw age is compared here, so ages just under the ANOS6 bound stay in
                     // this band.
@@ -1818,7 +1818,7 @@ namespace TordaTix
 
                     break;
 
-                case Gender.Female:
+                case GenderCode.Female:
 
                     // The raw age is compared here, so ages just under the ANOS6 bound stay in
                     // this band.
@@ -1857,9 +1857,9 @@ namespace TordaTix
         /// </summary>
         internal override void VC(ParameterSpiro pParameter)
         {
-            switch ((Gender)Patient.Gender)
+            switch ((GenderCode)Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
 
                     // The raw age is compared here, so ages just under the ANOS6 bound stay in
                     // this band.
@@ -1918,7 +1918,7 @@ namespace TordaTix
 
                     break;
 
-                case Gender.Female:
+                case GenderCode.Female:
 
                     // The raw age is compared here, so ages just under the ANOS6 bound stay in
                     // this band.
@@ -1971,15 +1971,15 @@ namespace TordaTix
         /// </summary>
         internal override void ERV(ParameterSpiro pParameter)
         {
-            switch ((Gender)Patient.Gender)
+            switch ((GenderCode)Patient.Gender)
             {
                 // Both sex cases forward the same pParameter unchanged.
-                case Gender.Male:
+                case GenderCode.Male:
                     //N interpola valores para o parametro ERV, usar provedor secundario.
                     SecondaryPredictedProvider?.ERV(pParameter);
                     break;
 
-                case Gender.Female:
+                case GenderCode.Female:
                     //N interpola valores para o parametro ERV, usar provedor secundario.
                     SecondaryPredictedProvider?.ERV(pParameter);
                     break;
@@ -1992,15 +1992,15 @@ namespace TordaTix
         /// </summary>
         internal override void MVV(ParameterSpiro pParameter)
         {
-            switch ((Gender)Patient.Gender)
+            switch ((GenderCode)Patient.Gender)
             {
                 // Both sex cases forward the same pParameter unchanged.
-                case Gender.Male:
+                case GenderCode.Male:
                     //N interpola valores para o parametro MVV, usar provedor secundario.
                     SecondaryPredictedProvider?.MVV(pParameter);
                     break;
 
-                case Gender.Female:
+                case GenderCode.Female:
                     //N interpola valores para o parametro MVV, usar provedor secundario.
                     SecondaryPredictedProvider?.MVV(pParameter);
                     break;
@@ -2014,9 +2014,9 @@ namespace TordaTix
         /// </summary>
         internal override void PEF60(ParameterSpiro pParameter)
         {
-            switch ((Gender)Patient.Gender)
+            switch ((GenderCode)Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
 
                     // The raw age is compared here, so ages just under the ANOS20 bound stay in
                     // this band.
@@ -2047,7 +2047,7 @@ namespace TordaTix
 
                     break;
 
-                case Gender.Female:
+                case GenderCode.Female:
 
                     // The raw age is compared here, so ages just under the ANOS18 bound stay in
                     // this band.
@@ -2085,9 +2085,9 @@ namespace TordaTix
         /// </summary>
         internal override void PIF60(ParameterSpiro pParameter)
         {
-            switch ((Gender)Patient.Gender)
+            switch ((GenderCode)Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
 
                     // The raw age is compared here, so ages just under the ANOS20 bound stay in
                     // this band.
@@ -2119,7 +2119,7 @@ namespace TordaTix
 
                     break;
 
-                case Gender.Female:
+                case GenderCode.Female:
 
                     // The raw age is compared here, so ages just under the ANOS18 bound stay in
                     // this band.
@@ -2163,10 +2163,10 @@ namespace TordaTix
         {
             //Lung age, applies only for >=25 years old
 
-            switch ((Gender)Patient.Gender)
+            switch ((GenderCode)Patient.Gender)
             {
                 // For males, the truncated age is compared with ANOS25.
-                case Gender.Male:
+                case GenderCode.Male:
 
                     // Below ANOS25, MeasuredValue is not recomputed and keeps the value it held on
                     // entry.
@@ -2184,7 +2184,7 @@ namespace TordaTix
                     break;
 
                 // The female case solves the adult female FEV1 equation in the same way.
-                case Gender.Female:
+                case GenderCode.Female:
 
                     // This test compares the raw age, unlike the male test, which truncates it.
                     if (PatientAge >= (int)PredAgeEnum.ANOS25)

@@ -12,6 +12,7 @@
  * read, so the only state written is the parameter object passed in.
  */
 using System;
+using BradeRio;
 
 namespace TordaTix
 {
@@ -47,7 +48,7 @@ namespace TordaTix
             // so adding a band means editing both cases.
             switch (Patient.Gender)
             {
-                case BradeRio.Gender.Male:
+                case GenderCode.Male:
                     // The else-if chain runs in rising upper limits, so each band in effect begins
                     // just above the previous limit: a boy aged 10 fails this test and is caught
                     // by the ≤14 branch.
@@ -134,7 +135,7 @@ namespace TordaTix
 
                 // Female bands are not the male ones: the young band stops at 19 and the adult
                 // band at 85.
-                case BradeRio.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 5)
                     {
                         SecondaryPredictedProvider?.FVC(pParameter);
@@ -209,7 +210,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case BradeRio.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 5)
                     {
                         SecondaryPredictedProvider?.FEV1(pParameter);
@@ -266,7 +267,7 @@ namespace TordaTix
                     }
                     break;
 
-                case BradeRio.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 5)
                     {
                         SecondaryPredictedProvider?.FEV1(pParameter);
@@ -332,7 +333,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case BradeRio.Gender.Male:
+                case GenderCode.Male:
                     // Unlike FVC and FEV1 there is no child band here, so the first test already
                     // sends all males up to 24 to the fallback.
                     if (PatientAge <= 24)
@@ -363,7 +364,7 @@ namespace TordaTix
                     }
                     break;
 
-                case BradeRio.Gender.Female:
+                case GenderCode.Female:
                     // Girls and women up to 19 are delegated.
                     if (PatientAge <= 19)
                     {
@@ -401,7 +402,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case BradeRio.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 24)
                     {
                         SecondaryPredictedProvider?.FEF75(pParameter);
@@ -427,7 +428,7 @@ namespace TordaTix
                     }
                     break;
 
-                case BradeRio.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 19)
                     {
                         SecondaryPredictedProvider?.FEF75(pParameter);
@@ -464,7 +465,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case BradeRio.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 5)
                     {
                         SecondaryPredictedProvider?.FEF2575(pParameter);
@@ -516,7 +517,7 @@ namespace TordaTix
                     }
                     break;
 
-                case BradeRio.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 5)
                     {
                         SecondaryPredictedProvider?.FEF2575(pParameter);
@@ -593,7 +594,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case BradeRio.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 5)
                     {
                         SecondaryPredictedProvider?.FEV1_FVC(pParameter);
@@ -650,7 +651,7 @@ namespace TordaTix
                     }
                     break;
 
-                case BradeRio.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 5)
                     {
                         SecondaryPredictedProvider?.FEV1_FVC(pParameter);
@@ -712,7 +713,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case BradeRio.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 5)
                     {
                         SecondaryPredictedProvider?.FEV6(pParameter);
@@ -761,7 +762,7 @@ namespace TordaTix
                     }
                     break;
 
-                case BradeRio.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 5)
                     {
                         SecondaryPredictedProvider?.FEV6(pParameter);
@@ -822,7 +823,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case BradeRio.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 5)
                     {
                         SecondaryPredictedProvider?.FEV3(pParameter);
@@ -884,7 +885,7 @@ namespace TordaTix
                     }
                     break;
 
-                case BradeRio.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 5)
                     {
                         SecondaryPredictedProvider?.FEV3(pParameter);
@@ -956,7 +957,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case BradeRio.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 5)
                     {
                         // Boys up to 5: ratio of two linear height-and-age fits that appear
@@ -996,7 +997,7 @@ namespace TordaTix
                     }
                     break;
 
-                case BradeRio.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 5)
                     {
                         // Girls up to 5 are delegated, unlike boys of the same age.
@@ -1042,11 +1043,11 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case BradeRio.Gender.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.FEF25(pParameter);
                     break;
 
-                case BradeRio.Gender.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.FEF25(pParameter);
                     break;
             }
@@ -1060,7 +1061,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case BradeRio.Gender.Male:
+                case GenderCode.Male:
                     if ((PatientAge >= 25 && PatientAge <= 86))
                     {
                         // Age-only power law for men. Age 40: 3.552 − 0.529·3.6889 ≈ 1.6006,
@@ -1083,7 +1084,7 @@ namespace TordaTix
                     // follows the switch.
                     return;
 
-                case BradeRio.Gender.Female:
+                case GenderCode.Female:
                     // The female range also runs to 86, one year beyond the female bands in most
                     // other methods.
                     if ((PatientAge >= 25 && PatientAge <= 86))
@@ -1117,7 +1118,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case BradeRio.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 5)
                     {
                         SecondaryPredictedProvider?.FIVC(pParameter);
@@ -1167,7 +1168,7 @@ namespace TordaTix
                     }
                     break;
 
-                case BradeRio.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 5)
                     {
                         SecondaryPredictedProvider?.FIVC(pParameter);
@@ -1225,7 +1226,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case BradeRio.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 5)
                     {
                         SecondaryPredictedProvider?.FIV1(pParameter);
@@ -1274,7 +1275,7 @@ namespace TordaTix
                     }
                     break;
 
-                case BradeRio.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 5)
                     {
                         SecondaryPredictedProvider?.FIV1(pParameter);
@@ -1332,7 +1333,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case BradeRio.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 5)
                     {
                         SecondaryPredictedProvider?.FIV1_FIVC(pParameter);
@@ -1381,7 +1382,7 @@ namespace TordaTix
                     }
                     break;
 
-                case BradeRio.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 5)
                     {
                         SecondaryPredictedProvider?.FIV1_FIVC(pParameter);
@@ -1440,7 +1441,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case BradeRio.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 24)
                     {
                         SecondaryPredictedProvider?.PIF(pParameter);
@@ -1464,7 +1465,7 @@ namespace TordaTix
                     }
                     break;
 
-                case BradeRio.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 19)
                     {
                         SecondaryPredictedProvider?.PIF(pParameter);
@@ -1498,7 +1499,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case BradeRio.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 5)
                     {
                         SecondaryPredictedProvider?.FEV1_VC(pParameter);
@@ -1547,7 +1548,7 @@ namespace TordaTix
                     }
                     break;
 
-                case BradeRio.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 5)
                     {
                         SecondaryPredictedProvider?.FEV1_VC(pParameter);
@@ -1606,7 +1607,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case BradeRio.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 5)
                     {
                         SecondaryPredictedProvider?.FEV3_FVC(pParameter);
@@ -1625,7 +1626,7 @@ namespace TordaTix
                     }
                     break;
 
-                case BradeRio.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 5)
                     {
                         SecondaryPredictedProvider?.FEV3_FVC(pParameter);
@@ -1652,7 +1653,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case BradeRio.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 5)
                     {
                         SecondaryPredictedProvider?.EVC(pParameter);
@@ -1701,7 +1702,7 @@ namespace TordaTix
                     }
                     break;
 
-                case BradeRio.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 5)
                     {
                         SecondaryPredictedProvider?.EVC(pParameter);
@@ -1759,7 +1760,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case BradeRio.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 5)
                     {
                         SecondaryPredictedProvider?.IVC(pParameter);
@@ -1810,7 +1811,7 @@ namespace TordaTix
                     }
                     break;
 
-                case BradeRio.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 5)
                     {
                         SecondaryPredictedProvider?.IVC(pParameter);
@@ -1870,7 +1871,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case BradeRio.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 5)
                     {
                         // Collects to a quadratic in height with no age or weight term: constants
@@ -1917,7 +1918,7 @@ namespace TordaTix
                     }
                     break;
 
-                case BradeRio.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 5)
                     {
                         SecondaryPredictedProvider?.IC(pParameter);
@@ -1968,7 +1969,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case BradeRio.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 5)
                     {
                         SecondaryPredictedProvider?.VC(pParameter);
@@ -2018,7 +2019,7 @@ namespace TordaTix
                     }
                     break;
 
-                case BradeRio.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 5)
                     {
                         SecondaryPredictedProvider?.VC(pParameter);
@@ -2077,11 +2078,11 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case BradeRio.Gender.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.ERV(pParameter);
                     break;
 
-                case BradeRio.Gender.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.ERV(pParameter);
                     break;
             }
@@ -2095,7 +2096,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case BradeRio.Gender.Male:
+                case GenderCode.Male:
                     if ((PatientAge >= 25 && PatientAge <= 86))
                     {
                         // Height 175, age 40: −164.6 − 42.4 + 376.25 = 169.25.
@@ -2117,7 +2118,7 @@ namespace TordaTix
                     }
                     break;
 
-                case BradeRio.Gender.Female:
+                case GenderCode.Female:
                     if ((PatientAge >= 25 && PatientAge <= 85))
                     {
                         // Height 165, age 40: 344.85 − 37.6 − 162.9 = 144.35, with an LLN of
@@ -2149,7 +2150,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case BradeRio.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 24)
                     {
                         SecondaryPredictedProvider?.PEF60(pParameter);
@@ -2174,7 +2175,7 @@ namespace TordaTix
                     }
                     break;
 
-                case BradeRio.Gender.Female:
+                case GenderCode.Female:
                     if (PatientAge <= 19)
                     {
                         SecondaryPredictedProvider?.PEF60(pParameter);
@@ -2208,7 +2209,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case BradeRio.Gender.Male:
+                case GenderCode.Male:
                     if (PatientAge <= 24)
                     {
                         SecondaryPredictedProvider?.PIF60(pParameter);
@@ -2232,7 +2233,7 @@ namespace TordaTix
                     }
                     break;
 
-                case BradeRio.Gender.Female:
+                case GenderCode.Female:
                     // The female fallback band reaches 24 here, so women aged 20–24 are delegated.
                     if (PatientAge <= 24)
                     {
@@ -2271,7 +2272,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case BradeRio.Gender.Male:
+                case GenderCode.Male:
                     if ((PatientAge >= 25 && PatientAge <= 86))
                     {
                         // Solving −0.789 + 0.0338·H − 0.0252·A = F for A gives (−F − 0.789 +
@@ -2289,7 +2290,7 @@ namespace TordaTix
                     }
                     break;
 
-                case BradeRio.Gender.Female:
+                case GenderCode.Female:
                     // The female range is narrower (20–69) than the female adult bands of the
                     // other methods, so women above 69 go to the secondary provider.
                     if ((PatientAge >= 20 && PatientAge <= 69))

@@ -14,7 +14,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.FVC(pParameter);
@@ -30,7 +30,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.FVC(pParameter);
@@ -54,7 +54,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.FEV1(pParameter);
@@ -70,7 +70,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.FEV1(pParameter);
@@ -94,7 +94,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.PEF(pParameter);
@@ -110,7 +110,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.PEF(pParameter);
@@ -133,11 +133,11 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.FEF75(pParameter);
 
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.FEF75(pParameter);
                     break;
             }
@@ -147,7 +147,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.FEF2575(pParameter);
@@ -163,7 +163,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.FEF2575(pParameter);
@@ -191,7 +191,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.FEV1_FVC(pParameter);
@@ -207,7 +207,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.FEV1_FVC(pParameter);
@@ -231,7 +231,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.FEV6(pParameter);
@@ -247,7 +247,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.FEV6(pParameter);
@@ -271,7 +271,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.FEV3(pParameter);
@@ -287,7 +287,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.FEV3(pParameter);
@@ -312,7 +312,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.FEV1_FEV6(pParameter);
@@ -328,7 +328,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.FEV1_FEV6(pParameter);
@@ -353,11 +353,11 @@ namespace TordaTix
 
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.FEF25(pParameter);
 
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.FEF25(pParameter);
                     break;
             }
@@ -367,10 +367,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.FEF50(pParameter);
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.FEF50(pParameter);
                     break;
             }
@@ -380,7 +380,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.FIVC(pParameter);
@@ -396,7 +396,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.FIVC(pParameter);
@@ -420,7 +420,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.FIV1(pParameter);
@@ -436,7 +436,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.FIV1(pParameter);
@@ -460,7 +460,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.FIV1_FIVC(pParameter);
@@ -476,7 +476,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.FIV1_FIVC(pParameter);
@@ -499,7 +499,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.PIF(pParameter);
@@ -515,7 +515,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.PIF(pParameter);
@@ -538,7 +538,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge <= 9)
                     {
                         SecondaryPredictedProvider?.FEV1_VC(pParameter);
@@ -554,7 +554,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge <= 9)
                     {
                         SecondaryPredictedProvider?.FEV1_VC(pParameter);
@@ -578,7 +578,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.FEV3_FVC(pParameter);
@@ -589,7 +589,7 @@ namespace TordaTix
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.FEV3_FVC(pParameter);
@@ -607,7 +607,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.EVC(pParameter);
@@ -623,7 +623,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.EVC(pParameter);
@@ -646,7 +646,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.IVC(pParameter);
@@ -662,7 +662,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.IVC(pParameter);
@@ -685,10 +685,10 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.IC(pParameter);
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.IC(pParameter);
                     break;
             }
@@ -698,7 +698,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.VC(pParameter);
@@ -714,7 +714,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.VC(pParameter);
@@ -737,11 +737,11 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.ERV(pParameter);
 
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.ERV(pParameter);
                     break;
             }
@@ -752,11 +752,11 @@ namespace TordaTix
 
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.MVV(pParameter);
 
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.MVV(pParameter);
                     break;
             }
@@ -766,7 +766,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.PEF60(pParameter);
@@ -782,7 +782,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.PEF60(pParameter);
@@ -805,7 +805,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.PIF60(pParameter);
@@ -821,7 +821,7 @@ namespace TordaTix
                         }
                     }
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.PIF60(pParameter);
@@ -844,7 +844,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.Male:
+                case GenderCode.Male:
                     if ((int)PatientAge >= 25 && (int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.ELA(pParameter, fev1MeasuredValue);
@@ -855,7 +855,7 @@ namespace TordaTix
                     }
 
                     break;
-                case Gender.Female:
+                case GenderCode.Female:
                     if ((int)PatientAge >= 20)
                     {
                         SecondaryPredictedProvider?.ELA(pParameter, fev1MeasuredValue);

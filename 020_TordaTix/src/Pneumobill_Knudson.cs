@@ -13,7 +13,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // Masculino
-                case Gender.Masculino:
+                case GenderCode.Male:
                     if (PatientAge <= 24)
                     {
                         pParameter.PredictedValue = Math.Pow(2.7183, ((2.7093 * Math.Log(Patient.Height)) - 12.6205));
@@ -31,7 +31,7 @@ namespace TordaTix
                     break;
 
                 // Feminino
-                case Gender.Feminino:
+                case GenderCode.Female:
                     if (PatientAge <= 19)
                     {
                         pParameter.PredictedValue = (0.02417 * Patient.Height + 0.0561 * PatientAge + 0.0100 * Patient.Weight - 2.2197);
@@ -55,7 +55,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // Masculino
-                case Gender.Masculino:
+                case GenderCode.Male:
                     if (PatientAge <= 24)
                     {
                         pParameter.PredictedValue = Math.Pow(2.7183, ((2.5431 * Math.Log(Patient.Height)) - 11.8832));
@@ -73,7 +73,7 @@ namespace TordaTix
                     break;
 
                 // Feminino
-                case Gender.Feminino:
+                case GenderCode.Female:
                     if (PatientAge <= 19)
                     {
                         pParameter.PredictedValue = (0.02336 * Patient.Height + 0.0499 * PatientAge + 0.0080 * Patient.Weight - 2.1240);
@@ -96,7 +96,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // Masculino
-                case Gender.Masculino:
+                case GenderCode.Male:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = (Patient.Height / 2.54 * 0.221945 - 7.0929);
@@ -114,7 +114,7 @@ namespace TordaTix
                     break;
 
                 // Feminino
-                case Gender.Feminino:
+                case GenderCode.Female:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = (Patient.Height / 2.54 * 0.221945 - 7.0929);
@@ -138,12 +138,12 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // Masculino
-                case Gender.Masculino:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.FEF75(pParameter);
                     break;
 
                 // Feminino
-                case Gender.Feminino:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.FEF75(pParameter);
                     break;
             }
@@ -154,7 +154,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // Masculino
-                case Gender.Masculino:
+                case GenderCode.Male:
                     if (PatientAge <= 24)
                     {
                         pParameter.PredictedValue = Math.Pow(2.7183, ((1.8309 * Math.Log(Patient.Height)) + (0.1667 * Math.Log(PatientAge)) - 8.5219));
@@ -172,7 +172,7 @@ namespace TordaTix
                     break;
 
                 // Feminino
-                case Gender.Feminino:
+                case GenderCode.Female:
                     if (PatientAge <= 19)
                     {
                         pParameter.PredictedValue = Math.Pow(2.7183, (2.0561 * Math.Log(Patient.Height)) + ((0.2791 * Math.Log(PatientAge))) - 9.9287);
@@ -201,7 +201,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // Masculino
-                case Gender.Masculino:
+                case GenderCode.Male:
                     if (PatientAge <= 24)
                     {
                         pParameter.PredictedValue = 93;
@@ -219,7 +219,7 @@ namespace TordaTix
                     break;
 
                 // Feminino
-                case Gender.Feminino:
+                case GenderCode.Female:
                     if (PatientAge <= 19)
                     {
                         pParameter.PredictedValue = 93;
@@ -243,7 +243,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // Masculino
-                case Gender.Masculino:
+                case GenderCode.Male:
                     if (PatientAge <= 24)
                     {
                         pParameter.PredictedValue = Math.Pow(2.7183, ((2.7093 * Math.Log(Patient.Height)) - 12.6205));
@@ -261,7 +261,7 @@ namespace TordaTix
                     break;
 
                 // Feminino
-                case Gender.Feminino:
+                case GenderCode.Female:
                     if (PatientAge <= 19)
                     {
                         pParameter.PredictedValue = (0.02417 * Patient.Height + 0.0561 * PatientAge + 0.0100 * Patient.Weight - 2.2197);
@@ -285,12 +285,12 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // Masculino
-                case Gender.Masculino:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.FEV3(pParameter);
                     break;
 
                 // Feminino
-                case Gender.Feminino:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.FEV3(pParameter);
                     break;
             }
@@ -301,7 +301,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // Masculino
-                case Gender.Masculino:
+                case GenderCode.Male:
                     if (PatientAge <= 24)
                     {
                         pParameter.PredictedValue = 93;
@@ -319,7 +319,7 @@ namespace TordaTix
                     break;
 
                 // Feminino
-                case Gender.Feminino:
+                case GenderCode.Female:
                     if (PatientAge <= 19)
                     {
                         pParameter.PredictedValue = 93;
@@ -343,12 +343,12 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // Masculino
-                case Gender.Masculino:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.FEF25(pParameter);
                     break;
 
                 // Feminino
-                case Gender.Feminino:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.FEF25(pParameter);
                     break;
             }
@@ -359,12 +359,12 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // Masculino
-                case Gender.Masculino:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.FEF50(pParameter);
                     break;
 
                 // Feminino
-                case Gender.Feminino:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.FEF50(pParameter);
                     break;
             }
@@ -375,7 +375,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // Masculino
-                case Gender.Masculino:
+                case GenderCode.Male:
                     if (PatientAge <= 24)
                     {
                         pParameter.PredictedValue = Math.Pow(2.7183, ((2.7093 * Math.Log(Patient.Height)) - 12.6205));
@@ -393,7 +393,7 @@ namespace TordaTix
                     break;
 
                 // Feminino
-                case Gender.Feminino:
+                case GenderCode.Female:
                     if (PatientAge <= 19)
                     {
                         pParameter.PredictedValue = (0.02417 * Patient.Height + 0.0561 * PatientAge + 0.0100 * Patient.Weight - 2.2197);
@@ -417,7 +417,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // Masculino
-                case Gender.Masculino:
+                case GenderCode.Male:
                     if (PatientAge <= 24)
                     {
                         pParameter.PredictedValue = Math.Pow(2.7183, ((2.5431 * Math.Log(Patient.Height)) - 11.8832));
@@ -435,7 +435,7 @@ namespace TordaTix
                     break;
 
                 // Feminino
-                case Gender.Feminino:
+                case GenderCode.Female:
                     if (PatientAge <= 19)
                     {
                         pParameter.PredictedValue = (0.02336 * Patient.Height + 0.0499 * PatientAge + 0.0080 * Patient.Weight - 2.1240);
@@ -459,7 +459,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // Masculino
-                case Gender.Masculino:
+                case GenderCode.Male:
                     if (PatientAge <= 24)
                     {
                         pParameter.PredictedValue = 93;
@@ -477,7 +477,7 @@ namespace TordaTix
                     break;
 
                 // Feminino
-                case Gender.Feminino:
+                case GenderCode.Female:
                     if (PatientAge <= 19)
                     {
                         pParameter.PredictedValue = 93;
@@ -499,7 +499,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // Masculino
-                case Gender.Masculino:
+                case GenderCode.Male:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = (Patient.Height / 2.54 * 0.221945 - 7.0929);
@@ -517,7 +517,7 @@ namespace TordaTix
                     break;
 
                 // Feminino
-                case Gender.Feminino:
+                case GenderCode.Female:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = (Patient.Height / 2.54 * 0.221945 - 7.0929);
@@ -541,7 +541,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // Masculino
-                case Gender.Masculino:
+                case GenderCode.Male:
                     if (PatientAge <= 24)
                     {
                         pParameter.PredictedValue = 93;
@@ -559,7 +559,7 @@ namespace TordaTix
                     break;
 
                 // Feminino
-                case Gender.Feminino:
+                case GenderCode.Female:
                     if (PatientAge <= 19)
                     {
                         pParameter.PredictedValue = 93;
@@ -583,7 +583,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // Masculino
-                case Gender.Masculino:
+                case GenderCode.Male:
                     if (PatientAge <= 24)
                     {
                         pParameter.PredictedValue = ((0.066 * PatientAge + 0.05197 * Patient.Height - 5.531) / Math.Pow(2.7183, ((2.7093 * Math.Log(Patient.Height)) - 12.6205))) * 100;
@@ -600,7 +600,7 @@ namespace TordaTix
                     break;
 
                 // Feminino
-                case Gender.Feminino:
+                case GenderCode.Female:
                     if (PatientAge <= 19)
                     {
                         pParameter.PredictedValue = ((0.08600 * PatientAge + 0.03300 * Patient.Height - 3.417) / (0.02417 * Patient.Height + 0.0561 * PatientAge + 0.0100 * Patient.Weight - 2.2197)) * 100;
@@ -623,7 +623,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // Masculino
-                case Gender.Masculino:
+                case GenderCode.Male:
                     if (PatientAge <= 24)
                     {
                         pParameter.PredictedValue = Math.Pow(2.7183, ((2.7093 * Math.Log(Patient.Height)) - 12.6205));
@@ -641,7 +641,7 @@ namespace TordaTix
                     break;
 
                 // Feminino
-                case Gender.Feminino:
+                case GenderCode.Female:
                     if (PatientAge <= 19)
                     {
                         pParameter.PredictedValue = (0.02417 * Patient.Height + 0.0561 * PatientAge + 0.0100 * Patient.Weight - 2.2197);
@@ -665,7 +665,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // Masculino
-                case Gender.Masculino:
+                case GenderCode.Male:
                     if (PatientAge <= 24)
                     {
                         pParameter.PredictedValue = Math.Pow(2.7183, ((2.7093 * Math.Log(Patient.Height)) - 12.6205));
@@ -683,7 +683,7 @@ namespace TordaTix
                     break;
 
                 // Feminino
-                case Gender.Feminino:
+                case GenderCode.Female:
                     if (PatientAge <= 19)
                     {
                         pParameter.PredictedValue = (0.02417 * Patient.Height + 0.0561 * PatientAge + 0.0100 * Patient.Weight - 2.2197);
@@ -707,7 +707,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // Masculino
-                case Gender.Masculino:
+                case GenderCode.Male:
                     if (PatientAge <= 11)
                     {
                         pParameter.PredictedValue = (Math.Pow(2.7183, (2.7093 * Math.Log(Patient.Height)) - 12.6205) - ((9.3716 - 0.14152 * Patient.Height + 0.000602 * Math.Pow(Patient.Height, 2) + 1.0519) - 0.0127 * Patient.Height));
@@ -731,7 +731,7 @@ namespace TordaTix
                     break;
 
                 // Feminino
-                case Gender.Feminino:
+                case GenderCode.Female:
                     if (PatientAge <= 19)
                     {
                         pParameter.PredictedValue = (0.02417 * Patient.Height + 0.0561 * PatientAge + 0.0100 * Patient.Weight - 2.2197 + 1.373 - 0.01494 * Patient.Height);
@@ -755,7 +755,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // Masculino
-                case Gender.Masculino:
+                case GenderCode.Male:
                     if (PatientAge <= 24)
                     {
                         pParameter.PredictedValue = Math.Pow(2.7183, (2.7093 * Math.Log(Patient.Height)) - 12.6205);
@@ -773,7 +773,7 @@ namespace TordaTix
                     break;
 
                 // Feminino
-                case Gender.Feminino:
+                case GenderCode.Female:
                     if (PatientAge <= 19)
                     {
                         pParameter.PredictedValue = (0.02417 * Patient.Height + 0.0561 * PatientAge + 0.0100 * Patient.Weight - 2.2197);
@@ -797,12 +797,12 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // Masculino
-                case Gender.Masculino:
+                case GenderCode.Male:
                     SecondaryPredictedProvider?.ERV(pParameter);
                     break;
 
                 // Feminino
-                case Gender.Feminino:
+                case GenderCode.Female:
                     SecondaryPredictedProvider?.ERV(pParameter);
                     break;
             }
@@ -813,7 +813,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // Masculino
-                case Gender.Masculino:
+                case GenderCode.Male:
                     if (PatientAge <= 24)
                     {
                         pParameter.PredictedValue = (3.241 * (Patient.Height / 2.54) - 99.507);
@@ -831,7 +831,7 @@ namespace TordaTix
                     break;
 
                 // Feminino
-                case Gender.Feminino:
+                case GenderCode.Female:
                     if (PatientAge <= 19)
                     {
                         pParameter.PredictedValue = (3.241 * (Patient.Height / 2.54) - 99.507);
@@ -855,7 +855,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // Masculino
-                case Gender.Masculino:
+                case GenderCode.Male:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = ((Patient.Height / 2.54 * 0.221945 - 7.093) * 60);
@@ -872,7 +872,7 @@ namespace TordaTix
                     break;
 
                 // Feminino
-                case Gender.Feminino:
+                case GenderCode.Female:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = ((Patient.Height / 2.54 * 0.221945 - 7.093) * 60);
@@ -896,7 +896,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // Masculino
-                case Gender.Masculino:
+                case GenderCode.Male:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = ((Patient.Height / 2.54 * 0.221945 - 7.093) * 60);
@@ -912,7 +912,7 @@ namespace TordaTix
                     break;
 
                 // Feminino
-                case Gender.Feminino:
+                case GenderCode.Female:
                     if (PatientAge <= 17)
                     {
                         pParameter.PredictedValue = ((Patient.Height / 2.54 * 0.221945 - 7.093) * 60);
@@ -934,7 +934,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 // Masculino
-                case Gender.Masculino:
+                case GenderCode.Male:
                     if (PatientAge >= 25 && PatientAge <= 69)
                     {
                         pParameter.MeasuredValue = Math.Round((-((VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) + 3.145) - (0.0473 * Patient.Height))) / 0.0281, 0);
@@ -944,7 +944,7 @@ namespace TordaTix
                     break;
 
                 // Feminino
-                case Gender.Feminino:
+                case GenderCode.Female:
                     if (PatientAge >= 20 && PatientAge <= 69)
                     {
                         pParameter.MeasuredValue = Math.Round((-((VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) - 0.0338 * Patient.Height) + 1.782)) / 0.0210, 0);

@@ -13,7 +13,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 25 && PatientAge <= 82)
                         {
@@ -28,7 +28,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.FVC(pParameter);
                         return;
                     }
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 20 && PatientAge <= 83)
                         {
@@ -50,7 +50,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 25 && PatientAge <= 82)
                         {
@@ -65,7 +65,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.FEV1(pParameter);
                         return;
                     }
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 20 && PatientAge <= 83)
                         {
@@ -87,7 +87,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 25 && PatientAge <= 82)
                         {
@@ -102,7 +102,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.PEF(pParameter);
                         return;
                     }
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 20 && PatientAge <= 83)
                         {
@@ -124,7 +124,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 25 && PatientAge <= 82)
                         {
@@ -139,7 +139,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.FEF75(pParameter);
                         return;
                     }
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 20 && PatientAge <= 83)
                         {
@@ -162,7 +162,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 25 && PatientAge <= 82)
                         {
@@ -177,7 +177,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.FEF2575(pParameter);
                         return;
                     }
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 20 && PatientAge <= 83)
                         {
@@ -204,7 +204,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 25 && PatientAge <= 82)
                         {
@@ -219,7 +219,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.FEV1_FVC(pParameter);
                         return;
                     }
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 20 && PatientAge <= 83)
                         {
@@ -241,7 +241,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 25 && PatientAge <= 82)
                         {
@@ -256,7 +256,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.FEV6(pParameter);
                         return;
                     }
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 20 && PatientAge <= 83)
                         {
@@ -278,7 +278,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 25 && PatientAge <= 82)
                         {
@@ -293,7 +293,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.FEV3(pParameter);
                         return;
                     }
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 20 && PatientAge <= 83)
                         {
@@ -315,7 +315,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 25 && PatientAge <= 82)
                         {
@@ -330,7 +330,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.FEV1_FEV6(pParameter);
                         return;
                     }
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 20 && PatientAge <= 83)
                         {
@@ -352,7 +352,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 0 && PatientAge < 12)
                         {
@@ -392,7 +392,7 @@ namespace TordaTix
                         break;
                     }
 
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 0 && PatientAge < 11)
                         {
@@ -443,7 +443,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 25 && PatientAge <= 82)
                         {
@@ -458,7 +458,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.FEF50(pParameter);
                         return;
                     }
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 20 && PatientAge <= 83)
                         {
@@ -481,7 +481,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 25 && PatientAge <= 82)
                         {
@@ -496,7 +496,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.FIVC(pParameter);
                         return;
                     }
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 20 && PatientAge <= 83)
                         {
@@ -518,7 +518,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 25 && PatientAge <= 82)
                         {
@@ -533,7 +533,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.FIV1(pParameter);
                         return;
                     }
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 20 && PatientAge <= 83)
                         {
@@ -555,7 +555,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 25 && PatientAge <= 82)
                         {
@@ -570,7 +570,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.FIV1_FIVC(pParameter);
                         return;
                     }
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 20 && PatientAge <= 83)
                         {
@@ -592,7 +592,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 25 && PatientAge <= 82)
                         {
@@ -607,7 +607,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.PIF(pParameter);
                         return;
                     }
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 25 && PatientAge <= 82)
                         {
@@ -629,7 +629,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 25 && PatientAge <= 82)
                         {
@@ -644,7 +644,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.FEV1_VC(pParameter);
                         return;
                     }
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 20 && PatientAge <= 83)
                         {
@@ -666,7 +666,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 25 && PatientAge <= 82)
                         {
@@ -677,7 +677,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.FEV3_FVC(pParameter);
                         return;
                     }
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 20 && PatientAge <= 83)
                         {
@@ -695,7 +695,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 25 && PatientAge <= 82)
                         {
@@ -710,7 +710,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.EVC(pParameter);
                         return;
                     }
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 20 && PatientAge <= 83)
                         {
@@ -732,7 +732,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 25 && PatientAge <= 82)
                         {
@@ -747,7 +747,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.IVC(pParameter);
                         return;
                     }
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 25 && PatientAge <= 82)
                         {
@@ -769,7 +769,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 0 && PatientAge < 12)
                         {
@@ -804,7 +804,7 @@ namespace TordaTix
                         break;
                     }
 
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 0 && PatientAge < 11)
                         {
@@ -846,7 +846,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 25 && PatientAge <= 82)
                         {
@@ -861,7 +861,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.VC(pParameter);
                         return;
                     }
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 20 && PatientAge <= 83)
                         {
@@ -883,7 +883,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 0 && PatientAge < 12)
                         {
@@ -917,7 +917,7 @@ namespace TordaTix
                         break;
                     }
 
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 0 && PatientAge < 11)
                         {
@@ -956,7 +956,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 0 && PatientAge < 12)
                         {
@@ -997,7 +997,7 @@ namespace TordaTix
                         break;
                     }
 
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 0 && PatientAge < 11)
                         {
@@ -1036,7 +1036,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 25 && PatientAge <= 82)
                         {
@@ -1053,7 +1053,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.PEF60(pParameter);
                         return;
                     }
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 20 && PatientAge <= 83)
                         {
@@ -1076,7 +1076,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 25 && PatientAge <= 82)
                         {
@@ -1093,7 +1093,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.PIF60(pParameter);
                         return;
                     }
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 20 && PatientAge <= 83)
                         {
@@ -1118,7 +1118,7 @@ namespace TordaTix
             /* pParameter =>  Get Best EVC with non-value in pParameter (MeasuredValue)*/
             switch (Patient.Gender)
             {
-                case Gender.MALE:
+                case GenderCode.Male:
                     {
                         if (PatientAge >= 12 && PatientAge < 25)
                         {
@@ -1137,7 +1137,7 @@ namespace TordaTix
 
                         break;
                     }
-                case Gender.FEMALE:
+                case GenderCode.Female:
                     {
                         if (PatientAge >= 11 && PatientAge < 20)
                         {

@@ -21,7 +21,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case EnumGender.Male:
+                case GenderCode.Male:
 
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
@@ -48,7 +48,7 @@ namespace TordaTix
                     }
 
                     break;
-                case EnumGender.Female:
+                case GenderCode.Female:
 
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
@@ -84,7 +84,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case EnumGender.Male:
+                case GenderCode.Male:
 
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
@@ -109,7 +109,7 @@ namespace TordaTix
                     }
 
                     break;
-                case EnumGender.Female:
+                case GenderCode.Female:
 
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
@@ -145,7 +145,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case EnumGender.Male:
+                case GenderCode.Male:
 
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
@@ -167,7 +167,7 @@ namespace TordaTix
                     }
 
                     break;
-                case EnumGender.Female:
+                case GenderCode.Female:
 
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
@@ -201,7 +201,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case EnumGender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
                         /*https://www.air.go.kr/download/ggs2016_lblfeftifpif.jsp (Table 2)*/
@@ -222,7 +222,7 @@ namespace TordaTix
                     }
 
                     break;
-                case EnumGender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 20 && PatientAge <= 69)
                     {
                         /*https://www.air.go.kr/download/ggs2016_lblfeftifpif.jsp (Table 2)*/
@@ -257,7 +257,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case EnumGender.Male:
+                case GenderCode.Male:
 
                     if (PatientAge >= 25 && PatientAge <= 69)
                     {
@@ -279,7 +279,7 @@ namespace TordaTix
                     }
 
                     break;
-                case EnumGender.Female:
+                case GenderCode.Female:
 
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
@@ -313,7 +313,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case EnumGender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
                         /*https://www.air.go.kr/download/ggs2016_lblfvc1.jsp (Table 2 + Table 1) 2018.11.05*/
@@ -336,7 +336,7 @@ namespace TordaTix
                     }
 
                     break;
-                case EnumGender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 20 && PatientAge <= 69)
                     {
                         /*https://www.air.go.kr/download/ggs2016_lblfvc1.jsp (Table 2 + Table 1) 2018.11.05*/
@@ -370,7 +370,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case EnumGender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 25 && PatientAge <= 69)
                     {
                         /*https://www.air.go.kr/download/ggs2016_lblfvc1.jsp (Table 2 + Table 1) 2018.11.05*/
@@ -386,7 +386,7 @@ namespace TordaTix
                     }
 
                     break;
-                case EnumGender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
                         /*https://www.air.go.kr/download/ggs2016_lblfvc1.jsp (Table 2 + Table 1) 2018.11.05*/
@@ -412,7 +412,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case EnumGender.Male:
+                case GenderCode.Male:
 
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
@@ -438,7 +438,7 @@ namespace TordaTix
                     }
 
                     break;
-                case EnumGender.Female:
+                case GenderCode.Female:
 
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
@@ -475,7 +475,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case EnumGender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
                         /*https://www.air.go.kr/download/ggs2016_lblvc1fev1fev6.jsp 2018.11.05*/
@@ -494,7 +494,7 @@ namespace TordaTix
                     }
 
                     break;
-                case EnumGender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
                         /*https://www.air.go.kr/download/ggs2016_lblvc1fev1fev6.jsp 2018.11.05*/
@@ -528,7 +528,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case EnumGender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
                         /*https://www.air.go.kr/download/ggs2016_lblfeftifpif.jsp (Table 2) 2018.11.05*/
@@ -549,7 +549,7 @@ namespace TordaTix
                     }
 
                     break;
-                case EnumGender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
                         /*https://www.air.go.kr/download/ggs2016_lblfeftifpif.jsp (Table 1) 2018.11.05*/
@@ -585,7 +585,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case EnumGender.Male:
+                case GenderCode.Male:
 
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
@@ -607,7 +607,7 @@ namespace TordaTix
                     }
 
                     break;
-                case EnumGender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
                         /*https://www.air.go.kr/download/ggs2016_lblfeftifpif.jsp (Table 1) 2018.11.05*/
@@ -638,7 +638,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case EnumGender.Male:
+                case GenderCode.Male:
 
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
@@ -665,7 +665,7 @@ namespace TordaTix
                     }
 
                     break;
-                case EnumGender.Female:
+                case GenderCode.Female:
 
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
@@ -700,7 +700,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case EnumGender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
                         /*https://www.air.go.kr/download/ggs2016_lblfvc1.jsp (Table 1) 2018.11.05*/
@@ -724,7 +724,7 @@ namespace TordaTix
                     }
 
                     break;
-                case EnumGender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 20 && PatientAge <= 69)
                     {
                         /*https://www.air.go.kr/download/ggs2016_lblfvc1.jsp (Table 1) 2018.11.05*/
@@ -758,7 +758,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case EnumGender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
                         /*https://www.air.go.kr/download/ggs2016_lblfvc1.jsp (Table 2 + Table 1) 2018.11.05*/
@@ -782,7 +782,7 @@ namespace TordaTix
                     }
 
                     break;
-                case EnumGender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
                         /*https://www.air.go.kr/download/ggs2016_lblfvc1.jsp (Table 2 + Table 1) 2018.11.05*/
@@ -816,7 +816,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case EnumGender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
                         // https://www.air.go.kr/download/ggs2016_lblfeftifpif.jsp (Table 1) 2018.11.05
@@ -839,7 +839,7 @@ namespace TordaTix
                     }
 
                     break;
-                case EnumGender.Female:
+                case GenderCode.Female:
 
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
@@ -872,7 +872,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case EnumGender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
                         /*https://www.air.go.kr/download/ggs2016_lblfvc1.jsp (Table 2 + Table 1) 2018.11.05*/
@@ -896,7 +896,7 @@ namespace TordaTix
                     }
 
                     break;
-                case EnumGender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
                         /*https://www.air.go.kr/download/ggs2016_lblfvc1.jsp (Table 2 + Table 1) 2018.11.05*/
@@ -934,7 +934,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case EnumGender.Male:
+                case GenderCode.Male:
 
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
@@ -947,7 +947,7 @@ namespace TordaTix
                     }
 
                     break;
-                case EnumGender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
                         pParameter.PredictedValue = 95;
@@ -969,7 +969,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case EnumGender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
                         /*https://www.air.go.kr/download/ggs2016_lblfvc1.jsp (Table 2) 2018.11.05*/
@@ -994,7 +994,7 @@ namespace TordaTix
                     }
 
                     break;
-                case EnumGender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
                         /*https://www.air.go.kr/download/ggs2016_lblfvc1.jsp (Table 2) 2018.11.05*/
@@ -1029,7 +1029,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case EnumGender.Male:
+                case GenderCode.Male:
 
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
@@ -1055,7 +1055,7 @@ namespace TordaTix
                     }
 
                     break;
-                case EnumGender.Female:
+                case GenderCode.Female:
 
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
@@ -1091,7 +1091,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case EnumGender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
                         /*https://www.air.go.kr/download/ggs2016_lblif3.jsp (Table 3) 2018.11.05*/
@@ -1109,7 +1109,7 @@ namespace TordaTix
                     }
 
                     break;
-                case EnumGender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 20 && PatientAge <= 69)
                     {
                         /*https://www.air.go.kr/download/ggs2016_lblif3.jsp (Table 3) 2018.11.05*/
@@ -1137,7 +1137,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case EnumGender.Male:
+                case GenderCode.Male:
 
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
@@ -1163,7 +1163,7 @@ namespace TordaTix
                     }
 
                     break;
-                case EnumGender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 20 && PatientAge <= 69)
                     {
                         /*https://www.air.go.kr/download/ggs2016_lblfvc1.jsp (Table 2) 2018.11.05*/
@@ -1198,7 +1198,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case EnumGender.Male:
+                case GenderCode.Male:
 
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
@@ -1214,7 +1214,7 @@ namespace TordaTix
                     }
 
                     break;
-                case EnumGender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
                         /*https://www.air.go.kr/download/ggs2016_lblif3.jsp (Table 3) 2018.11.05*/
@@ -1244,11 +1244,11 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case EnumGender.Male:
+                case GenderCode.Male:
 
                     base.SecondaryPredictedProvider?.MVV(pParameter);
                     break;
-                case EnumGender.Female:
+                case GenderCode.Female:
 
                     base.SecondaryPredictedProvider?.MVV(pParameter);
                     break;
@@ -1263,7 +1263,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case EnumGender.Male:
+                case GenderCode.Male:
 
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
@@ -1285,7 +1285,7 @@ namespace TordaTix
                     }
 
                     break;
-                case EnumGender.Female:
+                case GenderCode.Female:
 
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
@@ -1317,7 +1317,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case EnumGender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
                         // https://www.air.go.kr/download/ggs2016_lblfeftifpif.jsp (Table 1) 2018.11.05
@@ -1338,7 +1338,7 @@ namespace TordaTix
                     }
 
                     break;
-                case EnumGender.Female:
+                case GenderCode.Female:
 
                     if (PatientAge >= 18 && PatientAge <= 69)
                     {
@@ -1367,7 +1367,7 @@ namespace TordaTix
         {
             switch (Patient.Gender)
             {
-                case EnumGender.Male:
+                case GenderCode.Male:
                     if (PatientAge >= 25 && PatientAge <= 69)
                     {
                         pParameter.MeasuredValue = Math.Round(Math.Sqrt(-(VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) + (0.04578 * Patient.Height) - 3.4132) / (0.0002484)), 0);
@@ -1378,7 +1378,7 @@ namespace TordaTix
                     }
 
                     break;
-                case EnumGender.Female:
+                case GenderCode.Female:
                     if (PatientAge >= 25 && PatientAge <= 69)
                     {
                         pParameter.MeasuredValue = Math.Round(Math.Sqrt(-(VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) + (0.03558 * Patient.Height) - 2.4114) / (0.000192)), 0);

@@ -22,7 +22,7 @@ namespace TordaTix
                         return;
                     }
                     pParameter.PredictedValue = -2.601 + 0.122 * (int) PatientAge - 0.00046 * Math.Pow((int) PatientAge, 2) + 0.00023 * Math.Pow(Patient.Height, 2) - 0.00061 * (int) PatientAge * Patient.Height;
-                    pParameter.PredictedValue = this.VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection((Parameter) pParameter, this.Patient);
+                    pParameter.PredictedValue = this.VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, this.Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 0.71393;
                     if (pParameter.MeasuredValue > 0.0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.434;
@@ -34,7 +34,7 @@ namespace TordaTix
                         return;
                     }
                     pParameter.PredictedValue = -5.914 + 0.088 * (int) this.PatientAge - 0.0003 * Math.Pow((int) PatientAge, 2) + 0.056 * (double) Patient.Height - 0.0005 * (int) PatientAge * Patient.Height;
-                    pParameter.PredictedValue = this.VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection((Parameter) pParameter, Patient);
+                    pParameter.PredictedValue = this.VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 0.53298;
                     if (pParameter.MeasuredValue > 0.0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.324;
@@ -53,7 +53,7 @@ namespace TordaTix
                         return;
                     }
                     pParameter.PredictedValue = -7.697 + 0.123 * (int) PatientAge + 0.067 * (double) Patient.Height - 0.00034 * Math.Pow((int) PatientAge, 2) - 0.0007 * (int) PatientAge * Patient.Height;
-                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection((Parameter) pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 0.610295;
                     if (pParameter.MeasuredValue > 0.0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.371;
@@ -65,7 +65,7 @@ namespace TordaTix
                         return;
                     }
                     pParameter.PredictedValue = -10.603 + 0.085 * (int) PatientAge - 0.00019 * Math.Pow((int) PatientAge, 2) + 0.12 * (double) Patient.Height - 0.00022 * Math.Pow(Patient.Height, 2) - 0.00056 * (int) PatientAge * Patient.Height;
-                    pParameter.PredictedValue = this.VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection((Parameter) pParameter, Patient);
+                    pParameter.PredictedValue = this.VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 0.452375;
                     if (pParameter.MeasuredValue > 0.0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.275;
@@ -84,7 +84,7 @@ namespace TordaTix
                         return;
                     }
                     pParameter.PredictedValue = -16.859 + 0.307 * (int) PatientAge + 0.141 * (double) Patient.Height - 0.0018 * Math.Pow((int) PatientAge, 2) - 0.001 * (int) PatientAge * Patient.Height;
-                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection((Parameter) pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 2.538235;
                     if (pParameter.MeasuredValue > 0.0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.543;
@@ -96,7 +96,7 @@ namespace TordaTix
                         return;
                     }
                     pParameter.PredictedValue = -31.355 + 0.162 * (int) PatientAge - 0.00084 * Math.Pow((int) PatientAge, 2) + 0.391 * (double) Patient.Height - 0.00099 * Math.Pow(Patient.Height, 2) - 0.00072 * (int) PatientAge * Patient.Height;
-                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection((Parameter) pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 1.837465;
                     if (pParameter.MeasuredValue > 0.0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.117;
@@ -128,7 +128,7 @@ namespace TordaTix
                         return;
                     }
                     pParameter.PredictedValue = -19.049 + 0.201 * (int) PatientAge + 0.207 * (double) Patient.Height - 0.00042 * Math.Pow((int) PatientAge, 2) - 0.00039 * Math.Pow(Patient.Height, 2);
-                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection((Parameter) pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 1.45089;
                     if (pParameter.MeasuredValue > 0.0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.882;
@@ -140,7 +140,7 @@ namespace TordaTix
                         return;
                     }
                     pParameter.PredictedValue = -21.528 + 0.11 * (int) PatientAge - 0.00017 * Math.Pow((int) PatientAge, 2) + 0.272 * (double) Patient.Height - 0.0007 * Math.Pow(Patient.Height, 2) - 0.00082 * (int) PatientAge * Patient.Height;
-                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection((Parameter) pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 1.0922800000000001;
                     if (pParameter.MeasuredValue > 0.0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.664;
@@ -164,7 +164,7 @@ namespace TordaTix
                         return;
                     }
                     pParameter.PredictedValue = 19.362 + 0.49 * (int) PatientAge + 0.829 * (double) Patient.Height - 0.0023 * Math.Pow(Patient.Height, 2) - 0.0041 * (int) PatientAge * Patient.Height;
-                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection((Parameter) pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 8.82378;
                     if (pParameter.MeasuredValue > 0.0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 5.364;
@@ -176,7 +176,7 @@ namespace TordaTix
                         return;
                     }
                     pParameter.PredictedValue = 83.126 + 0.243 * (int) PatientAge + 0.002 * Math.Pow((int) PatientAge, 2) + 0.08 * (double) Patient.Height - 0.0036 * (int) PatientAge * Patient.Height;
-                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection((Parameter) pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 8.20197;
                     if (pParameter.MeasuredValue > 0.0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 4.986;
@@ -195,7 +195,7 @@ namespace TordaTix
                         return;
                     }
                     pParameter.PredictedValue = -2.601 + 0.122 * (int) PatientAge - 0.00046 * Math.Pow((int) PatientAge, 2) + 0.00023 * Math.Pow(Patient.Height, 2) - 0.00061 * (int) PatientAge * Patient.Height;
-                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection((Parameter) pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 0.71393;
                     if (pParameter.MeasuredValue > 0.0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.434;
@@ -207,7 +207,7 @@ namespace TordaTix
                         return;
                     }
                     pParameter.PredictedValue = -5.914 + 0.088 * (int) PatientAge - 0.0003 * Math.Pow((int) PatientAge, 2) + 0.056 * (double) Patient.Height - 0.0005 * (int) PatientAge * (double) Patient.Height;
-                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection((Parameter) pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 0.53298;
                     if (pParameter.MeasuredValue > 0.0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.324;
@@ -226,7 +226,7 @@ namespace TordaTix
                         return;
                     }
                     pParameter.PredictedValue = (-2.601 + 0.122 * (int) PatientAge - 0.00046 * Math.Pow((int) PatientAge, 2) + 0.00023 * Math.Pow(Patient.Height, 2) - 0.00061 * (int) PatientAge * (double) Patient.Height) * 0.95;
-                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection((Parameter) pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 0.9204597499999999;
                     if (pParameter.MeasuredValue > 0.0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) * 1.05 / 0.575;
@@ -238,7 +238,7 @@ namespace TordaTix
                         return;
                     }
                     pParameter.PredictedValue = (-5.914 + 0.088 * (int) PatientAge - 0.0003 * Math.Pow((int) PatientAge, 2) + 0.056 * (double) Patient.Height - 0.0005 * (int) PatientAge * Patient.Height) * 0.95;
-                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection((Parameter) pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 0.506331;
                     if (pParameter.MeasuredValue > 0.0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) * 1.05 / 0.324;
@@ -257,7 +257,7 @@ namespace TordaTix
                         return;
                     }
                     pParameter.PredictedValue = 19.362 + 0.49 * (int) PatientAge + 0.829 * (double) Patient.Height - 0.0023 * Math.Pow(Patient.Height, 2) - 0.0041 * (int) PatientAge * Patient.Height;
-                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection((Parameter) pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 8.82378;
                     if (pParameter.MeasuredValue > 0.0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 5.364;
@@ -269,7 +269,7 @@ namespace TordaTix
                         return;
                     }
                     pParameter.PredictedValue = 83.126 + 0.243 * (int) PatientAge + 0.002 * Math.Pow((int) PatientAge, 2) + 0.08 * (double) Patient.Height - 0.0036 * (int) PatientAge * Patient.Height;
-                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection((Parameter) pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 8.20197;
                     if (pParameter.MeasuredValue > 0.0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 4.986;
@@ -314,7 +314,7 @@ namespace TordaTix
                         return;
                     }
                     pParameter.PredictedValue = -2.601 + 0.122 * (int) PatientAge - 0.00046 * Math.Pow((int) PatientAge, 2) + 0.00023 * Math.Pow(Patient.Height, 2) - 0.00061 * (int) PatientAge * Patient.Height;
-                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection((Parameter) pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 0.71393;
                     if (pParameter.MeasuredValue > 0.0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.434;
@@ -326,7 +326,7 @@ namespace TordaTix
                         return;
                     }
                     pParameter.PredictedValue = -5.914 + 0.088 * (int) PatientAge - 0.0003 * Math.Pow((int) PatientAge, 2) + 0.056 * (double) Patient.Height - 0.0005 * (int) PatientAge * Patient.Height;
-                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection((Parameter) pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 0.53298;
                     if (pParameter.MeasuredValue > 0.0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.324;
@@ -345,7 +345,7 @@ namespace TordaTix
                         return;
                     }
                     pParameter.PredictedValue = -7.697 + 0.123 * (int) PatientAge + 0.067 * (double) Patient.Height - 0.00034 * Math.Pow((int) PatientAge, 2) - 0.0007 * (int) PatientAge * Patient.Height;
-                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection((Parameter) pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 0.610295;
                     if (pParameter.MeasuredValue > 0.0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.371;
@@ -357,7 +357,7 @@ namespace TordaTix
                         return;
                     }
                     pParameter.PredictedValue = -10.603 + 0.085 * (int) PatientAge - 0.00019 * Math.Pow((int) PatientAge, 2) + 0.12 * (double) Patient.Height - 0.00022 * Math.Pow(Patient.Height, 2) - 0.00056 * (int) PatientAge * Patient.Height;
-                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection((Parameter) pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 0.452375;
                     if (pParameter.MeasuredValue > 0.0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.275;
@@ -376,7 +376,7 @@ namespace TordaTix
                         return;
                     }
                     pParameter.PredictedValue = 19.362 + 0.49 * (int) PatientAge + 0.829 * (double) Patient.Height - 0.0023 * Math.Pow(Patient.Height, 2) - 0.0041 * (int) PatientAge * Patient.Height;
-                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection((Parameter) pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 8.82378;
                     if (pParameter.MeasuredValue > 0.0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 5.364;
@@ -388,7 +388,7 @@ namespace TordaTix
                         return;
                     }
                     pParameter.PredictedValue = 83.126 + 0.243 * (int) PatientAge + 0.002 * Math.Pow((int) PatientAge, 2) + 0.08 * (double) Patient.Height - 0.0036 * (int) PatientAge * Patient.Height;
-                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection((Parameter) pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 8.20197;
                     if (pParameter.MeasuredValue > 0.0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 4.986;
@@ -407,7 +407,7 @@ namespace TordaTix
                         return;
                     }
                     pParameter.PredictedValue = -16.859 + 0.307 * (int) PatientAge + 0.141 * (double) Patient.Height - 0.0018 * Math.Pow((int) PatientAge, 2) - 0.001 * (int) PatientAge * Patient.Height;
-                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection((Parameter) pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 2.538235;
                     if (pParameter.MeasuredValue > 0.0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.543;
@@ -419,7 +419,7 @@ namespace TordaTix
                         return;
                     }
                     pParameter.PredictedValue = -31.355 + 0.162 * (int) PatientAge - 0.00084 * Math.Pow((int) PatientAge, 2) + 0.391 * (double) Patient.Height - 0.00099 * Math.Pow(Patient.Height, 2) - 0.00072 * (int) PatientAge * Patient.Height;
-                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection((Parameter) pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 1.837465;
                     if (pParameter.MeasuredValue > 0.0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.117;
@@ -438,7 +438,7 @@ namespace TordaTix
                         return;
                     }
                     pParameter.PredictedValue = 19.362 + 0.49 * (int) PatientAge + 0.829 * (double) Patient.Height - 0.0023 * Math.Pow(Patient.Height, 2) - 0.0041 * (int) PatientAge * Patient.Height;
-                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection((Parameter) pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 8.82378;
                     if (pParameter.MeasuredValue > 0.0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 5.364;
@@ -450,7 +450,7 @@ namespace TordaTix
                         return;
                     }
                     pParameter.PredictedValue = 83.126 + 0.243 * (int) PatientAge + 0.002 * Math.Pow((int) PatientAge, 2) + 0.08 * (double) Patient.Height - 0.0036 * (int) PatientAge * Patient.Height;
-                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection((Parameter) pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 8.20197;
                     if (pParameter.MeasuredValue > 0.0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 4.986;
@@ -469,7 +469,7 @@ namespace TordaTix
                         return;
                     }
                     pParameter.PredictedValue = 95.0;
-                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection((Parameter) pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     break;
                 case 1:
                     if ((int) PatientAge <= 9)
@@ -478,7 +478,7 @@ namespace TordaTix
                         return;
                     }
                     pParameter.PredictedValue = 95.0;
-                    pParameter.PredictedValue = this.VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection((Parameter) pParameter, this.Patient);
+                    pParameter.PredictedValue = this.VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, this.Patient);
                     break;
             }
         }
@@ -494,7 +494,7 @@ namespace TordaTix
                         return;
                     }
                     pParameter.PredictedValue = -2.601 + 0.122 * (int) PatientAge - 0.00046 * Math.Pow((int) PatientAge, 2) + 0.00023 * Math.Pow(Patient.Height, 2) - 0.00061 * (int) PatientAge * Patient.Height;
-                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection((Parameter) pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 0.71393;
                     if (pParameter.MeasuredValue > 0.0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.434;
@@ -506,7 +506,7 @@ namespace TordaTix
                         return;
                     }
                     pParameter.PredictedValue = -5.914 + 0.088 * (int) PatientAge - 0.0003 * Math.Pow((int) PatientAge, 2) + 0.056 * (double) Patient.Height - 0.0005 * (int) PatientAge * Patient.Height;
-                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection((Parameter) pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 0.53298;
                     if (pParameter.MeasuredValue > 0.0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.324;
@@ -525,7 +525,7 @@ namespace TordaTix
                         return;
                     }
                     pParameter.PredictedValue = -2.601 + 0.122 * (int) PatientAge - 0.00046 * Math.Pow((int) PatientAge, 2) + 0.00023 * Math.Pow(Patient.Height, 2) - 0.00061 * (int) PatientAge * Patient.Height;
-                    pParameter.PredictedValue = this.VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection((Parameter) pParameter, this.Patient);
+                    pParameter.PredictedValue = this.VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, this.Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 0.71393;
                     if (pParameter.MeasuredValue > 0.0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.434;
@@ -537,7 +537,7 @@ namespace TordaTix
                         return;
                     }
                     pParameter.PredictedValue = -5.914 + 0.088 * (int) PatientAge - 0.0003 * Math.Pow((int) PatientAge, 2) + 0.056 * (double) Patient.Height - 0.0005 * (int) PatientAge * Patient.Height;
-                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection((Parameter) pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 0.53298;
                     if (pParameter.MeasuredValue > 0.0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.324;
@@ -569,7 +569,7 @@ namespace TordaTix
                         return;
                     }
                     pParameter.PredictedValue = -2.601 + 0.122 * (int) PatientAge - 0.00046 * Math.Pow((int) PatientAge, 2) + 0.00023 * Math.Pow(Patient.Height, 2) - 0.00061 * (int) PatientAge * Patient.Height;
-                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection((Parameter) pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 0.71393;
                     if (pParameter.MeasuredValue > 0.0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.434;
@@ -581,7 +581,7 @@ namespace TordaTix
                         return;
                     }
                     pParameter.PredictedValue = -5.914 + 0.088 * (int) PatientAge - 0.0003 * Math.Pow((int) PatientAge, 2) + 0.056 * (double) Patient.Height - 0.0005 * (int) PatientAge * Patient.Height;
-                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection((Parameter) pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 0.53298;
                     if (pParameter.MeasuredValue > 0.0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.324;
@@ -626,7 +626,7 @@ namespace TordaTix
                         return;
                     }
                     pParameter.PredictedValue = (-16.859 + 0.307 * (int) PatientAge + 0.141 * (double) Patient.Height - 0.0018 * Math.Pow((int) PatientAge, 2) - 0.001 * (int) PatientAge * Patient.Height) * 60.0;
-                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection((Parameter) pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 152.2941;
                     if (pParameter.MeasuredValue > 0.0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 92.58;
@@ -638,7 +638,7 @@ namespace TordaTix
                         return;
                     }
                     pParameter.PredictedValue = (-31.355 + 0.162 * (int) PatientAge - 0.00084 * Math.Pow((int) PatientAge, 2) + 0.391 * (double) Patient.Height - 0.00099 * Math.Pow(Patient.Height, 2) - 0.00072 * (int) PatientAge * Patient.Height) * 60.0;
-                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection((Parameter) pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 110.24789999999999;
                     if (pParameter.MeasuredValue > 0.0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 67.02;
@@ -657,7 +657,7 @@ namespace TordaTix
                         return;
                     }
                     pParameter.PredictedValue = (-16.859 + 0.307 * (int) PatientAge + 0.141 * (double) Patient.Height - 0.0018 * Math.Pow((int) PatientAge, 2) - 0.001 * (int) PatientAge * Patient.Height) * 60.0;
-                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection((Parameter) pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 152.2941;
                     if (pParameter.MeasuredValue > 0.0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 92.58;
@@ -669,7 +669,7 @@ namespace TordaTix
                         return;
                     }
                     pParameter.PredictedValue = (-31.355 + 0.162 * (int) PatientAge - 0.00084 * Math.Pow((int) PatientAge, 2) + 0.391 * (double) Patient.Height - 0.00099 * Math.Pow(Patient.Height, 2) - 0.00072 * (int) PatientAge * Patient.Height) * 60.0;
-                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection((Parameter) pParameter, Patient);
+                    pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 110.24789999999999;
                     if (pParameter.MeasuredValue > 0.0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 67.02;

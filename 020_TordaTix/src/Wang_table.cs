@@ -25,7 +25,7 @@ public static class Wang_table
                 parameter_Iterator == 25 ||
                 parameter_Iterator == 26)
             {
-                if (localpatient.Ethnicity == EthnicCode.AfroAmerican || localpatient.Ethnicity == EthnicCode.BlackSouthAfricanz)
+                if (localpatient.Ethnicity == EthnicCode.AfricanAmerican || localpatient.Ethnicity == EthnicCode.AfricanDescent)
                 {
                     switch (age_Iterator)
                     {
@@ -118,7 +118,7 @@ public static class Wang_table
             }
             else if (parameter_Iterator == 2 || parameter_Iterator == 18)
             {
-                if (localpatient.Ethnicity == EthnicCode.AfroAmerican || localpatient.Ethnicity == EthnicCode.BlackSouthAfricanz)
+                if (localpatient.Ethnicity == EthnicCode.AfricanAmerican || localpatient.Ethnicity == EthnicCode.AfricanDescent)
                 {
                     switch (age_Iterator)
                     {
@@ -211,7 +211,7 @@ public static class Wang_table
             }
             else if (parameter_Iterator == 5)
             {
-                if (localpatient.Ethnicity == EthnicCode.AfroAmerican || localpatient.Ethnicity == EthnicCode.BlackSouthAfricanz)
+                if (localpatient.Ethnicity == EthnicCode.AfricanAmerican || localpatient.Ethnicity == EthnicCode.AfricanDescent)
                 {
                     switch (age_Iterator)
                     {
@@ -307,7 +307,7 @@ public static class Wang_table
                      parameter_Iterator == 19 ||
                      parameter_Iterator == 21)
             {
-                if (localpatient.Ethnicity == EthnicCode.AfroAmerican || localpatient.Ethnicity == EthnicCode.BlackSouthAfricanz)
+                if (localpatient.Ethnicity == EthnicCode.AfricanAmerican || localpatient.Ethnicity == EthnicCode.AfricanDescent)
                 {
                     switch (age_Iterator)
                     {
@@ -412,7 +412,7 @@ public static class Wang_table
                 parameter_Iterator == 25 ||
                 parameter_Iterator == 26)
             {
-                if (localpatient.Ethnicity == EthnicCode.AfroAmerican || localpatient.Ethnicity == EthnicCode.BlackSouthAfricanz)
+                if (localpatient.Ethnicity == EthnicCode.AfricanAmerican || localpatient.Ethnicity == EthnicCode.AfricanDescent)
                 {
                     switch (age_Iterator)
                     {
@@ -505,7 +505,7 @@ public static class Wang_table
             }
             else if (parameter_Iterator == 2 || parameter_Iterator == 18)
             {
-                if (localpatient.Ethnicity == EthnicCode.AfroAmerican || localpatient.Ethnicity == EthnicCode.BlackSouthAfricanz)
+                if (localpatient.Ethnicity == EthnicCode.AfricanAmerican || localpatient.Ethnicity == EthnicCode.AfricanDescent)
                 {
                     switch (age_Iterator)
                     {
@@ -598,7 +598,7 @@ public static class Wang_table
             }
             else if (parameter_Iterator == 5)
             {
-                if (localpatient.Ethnicity == EthnicCode.AfroAmerican || localpatient.Ethnicity == EthnicCode.BlackSouthAfricanz)
+                if (localpatient.Ethnicity == EthnicCode.AfricanAmerican || localpatient.Ethnicity == EthnicCode.AfricanDescent)
                 {
                     switch (age_Iterator)
                     {
@@ -694,7 +694,7 @@ public static class Wang_table
                      parameter_Iterator == 19 ||
                      parameter_Iterator == 21)
             {
-                if (localpatient.Ethnicity == EthnicCode.AfroAmerican || localpatient.Ethnicity == EthnicCode.BlackSouthAfricanz)
+                if (localpatient.Ethnicity == EthnicCode.AfricanAmerican || localpatient.Ethnicity == EthnicCode.AfricanDescent)
                 {
                     switch (age_Iterator)
                     {
@@ -812,7 +812,7 @@ public static class Wang_table
                 parameter_Iterator == 25 ||
                 parameter_Iterator == 26)
             {
-                if (localpatient.Ethnicity == EthnicCode.AfroAmerican || localpatient.Ethnicity == EthnicCode.BlackSouthAfricanz)
+                if (localpatient.Ethnicity == EthnicCode.AfricanAmerican || localpatient.Ethnicity == EthnicCode.AfricanDescent)
                 {
                     switch (age_Iterator)
                     {
@@ -905,7 +905,7 @@ public static class Wang_table
             }
             else if (parameter_Iterator == 2 || parameter_Iterator == 18)
             {
-                if (localpatient.Ethnicity == EthnicCode.AfroAmerican || localpatient.Ethnicity == EthnicCode.BlackSouthAfricanz)
+                if (localpatient.Ethnicity == EthnicCode.AfricanAmerican || localpatient.Ethnicity == EthnicCode.AfricanDescent)
                 {
                     switch (age_Iterator)
                     {
@@ -998,7 +998,7 @@ public static class Wang_table
             }
             else if (parameter_Iterator == 5)
             {
-                if (localpatient.Ethnicity == EthnicCode.AfroAmerican || localpatient.Ethnicity == EthnicCode.BlackSouthAfricanz)
+                if (localpatient.Ethnicity == EthnicCode.AfricanAmerican || localpatient.Ethnicity == EthnicCode.AfricanDescent)
                 {
                     switch (age_Iterator)
                     {
@@ -1094,7 +1094,7 @@ public static class Wang_table
                      parameter_Iterator == 19 ||
                      parameter_Iterator == 21)
             {
-                if (localpatient.Ethnicity == EthnicCode.AfroAmerican || localpatient.Ethnicity == EthnicCode.BlackSouthAfricanz)
+                if (localpatient.Ethnicity == EthnicCode.AfricanAmerican || localpatient.Ethnicity == EthnicCode.AfricanDescent)
                 {
                     switch (age_Iterator)
                     {
@@ -1199,7 +1199,7 @@ public static class Wang_table
                 parameter_Iterator == 25 ||
                 parameter_Iterator == 26)
             {
-                if (localpatient.Ethnicity == EthnicCode.AfroAmerican || localpatient.Ethnicity == EthnicCode.BlackSouthAfricanz)
+                if (localpatient.Ethnicity == EthnicCode.AfricanAmerican || localpatient.Ethnicity == EthnicCode.AfricanDescent)
                 {
                     switch (age_Iterator)
                     {
@@ -1292,7 +1292,7 @@ public static class Wang_table
             }
             else if (parameter_Iterator == 2 || parameter_Iterator == 18)
             {
-                if (localpatient.Ethnicity == EthnicCode.AfroAmerican || localpatient.Ethnicity == EthnicCode.BlackSouthAfricanz)
+                if (localpatient.Ethnicity == EthnicCode.AfricanAmerican || localpatient.Ethnicity == EthnicCode.AfricanDescent)
                 {
                     switch (age_Iterator)
                     {
@@ -1385,7 +1385,7 @@ public static class Wang_table
             }
             else if (parameter_Iterator == 5)
             {
-                if (localpatient.Ethnicity == EthnicCode.AfroAmerican || localpatient.Ethnicity == EthnicCode.BlackSouthAfricanz)
+                if (localpatient.Ethnicity == EthnicCode.AfricanAmerican || localpatient.Ethnicity == EthnicCode.AfricanDescent)
                 {
                     switch (age_Iterator)
                     {
@@ -1481,7 +1481,7 @@ public static class Wang_table
                      parameter_Iterator == 19 ||
                      parameter_Iterator == 21)
             {
-                if (localpatient.Ethnicity == EthnicCode.AfroAmerican || localpatient.Ethnicity == EthnicCode.BlackSouthAfricanz)
+                if (localpatient.Ethnicity == EthnicCode.AfricanAmerican || localpatient.Ethnicity == EthnicCode.AfricanDescent)
                 {
                     switch (age_Iterator)
                     {

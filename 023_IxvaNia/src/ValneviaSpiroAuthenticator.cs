@@ -1,6 +1,7 @@
 using System.Net.Http.Json;
 using System.Text.Json;
 using IdentityModel.Client;
+using GaltaTia.Models;
 using GaltaTia.Models.Authentication;
 using IxvaNia.V1;
 
@@ -61,7 +62,7 @@ internal class ValneviaSpiroAuthenticator : OAuthAuthenticator<ValneviaSpiroOAut
                 AuthenticationResult.Failed.ToString());
         }
 
-        return GetExchangeResult(r.Json);
+        return GetExchangeResult(r.Json.Value);
     }
 
     public override Task<InteroperabilityResult<ValneviaSpiroOAuthToken>> RefreshToken(string refreshToken,

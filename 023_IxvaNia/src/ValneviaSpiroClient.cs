@@ -18,6 +18,10 @@ using IxvaNia.V2;
 using IxvaNia.V3.NET;
 using IxvaNia.V4.NET;
 using IxvaNia.V5.NET;
+using FeedbackResponse = IxvaNia.V1.NET.FeedbackResponse;
+using FirmwareRequest = IxvaNia.V1.NET.FirmwareRequest;
+using FirmwareResponse = IxvaNia.V1.NET.FirmwareResponse;
+using VersionResponse = IxvaNia.V1.NET.VersionResponse;
 
 namespace IxvaNia;
 

@@ -60,19 +60,19 @@ public class ValneviaSpiroTokenManagerV2
         if (tokenResponse.IsSuccessStatusCode)
         {
             var tokenResult =
-                await tokenResponse.Content.ReadFromJsonAsync<dynamic?>();
+                await tokenResponse.Content.ReadFromJsonAsync<JsonNode?>();
 
             Token = new AccessToken
             {
                 is_valid = true,
-                access_token = tokenResult.access_token,
-                refresh_token = tokenResult.refresh_token,
+                access_token = tokenResult?["access_token"]?.GetValue<string>(),
+                refresh_token = tokenResult?["refresh_token"]?.GetValue<string>(),
                 access_message = ""
             };
         }
         else
         {
-            JsonNode? tokenResult = await tokenResponse.Content.ReadFromJsonAsync<dynamic?>();
+            JsonNode? tokenResult = await tokenResponse.Content.ReadFromJsonAsync<JsonNode?>();
             Token.is_valid = false;
             Token.access_token = "";
             Token.refresh_token = "";

@@ -1,6 +1,3 @@
-using Microsoft.Win32.SafeHandles;
-using System.Runtime.InteropServices;
-using System.Security;
 
 namespace CyreMex
 {
@@ -33,7 +30,7 @@ namespace CyreMex
         /// Method that returns the actual Pid of an USB device.   
         /// </summary>
         /// <returns>0xFFFF if the devises has any issue or it isn't a valid device.</returns>
-        public ushort GetActualPid()
+        public virtual ushort GetActualPid()
         {
             return ActualPid;
         }
@@ -43,7 +40,7 @@ namespace CyreMex
         /// </summary>
         /// <param name="devPid"></param>
         /// <returns></returns>
-        public int GetSdaLen(ushort devPid)
+        public virtual int GetSdaLen(ushort devPid)
         {
             return valneviaDevice.GetSdaLen(devPid);
         }
@@ -52,7 +49,7 @@ namespace CyreMex
         /// Method that return the number of the connected devices
         /// </summary>
         /// <returns></returns>
-        public int GetConnectedUsbDeviceNumber()
+        public virtual int GetConnectedUsbDeviceNumber()
         {
             return privateDevicePahtNamesAndRevisions.Count;
         }
@@ -76,7 +73,7 @@ namespace CyreMex
         /// Method that sends a command to USB
         /// </summary>
         /// <param name="cmd">Command to send.</param>             
-        public bool SendCommand(byte cmd)
+        public virtual bool SendCommand(byte cmd)
         {
             AddDebugLog("SendCommand: " + cmd.ToString());
             byte[] data = [];
@@ -103,7 +100,7 @@ namespace CyreMex
         /// <param name="dataBuffer">A byte array for incomming data.</param>
         /// <param name="numData">The number of bytes to read.</param>
         /// <param name="Cmd">The command sent in the request.</param>
-        public bool GetCommand(ref byte[] dataBuffer, int numData, byte cmd)
+        public virtual bool GetCommand(ref byte[] dataBuffer, int numData, byte cmd)
         {
             AddDebugLog("GetCommand: " + BitConverter.ToString([cmd]).Replace("-", " "));
             byte[] bData = new byte[numData];
@@ -129,7 +126,7 @@ namespace CyreMex
         /// </summary>
         /// <param name="dataBuffer">A byte array that receives the data read from the device.</param>
         /// <param name="numBytes">The number of bytes to read.</param>
-        public bool ReadData(ref byte[] dataBuffer, uint numBytes)
+        public virtual bool ReadData(ref byte[] dataBuffer, uint numBytes)
         {
             uint bytesRead = 0;
             bool ok = valneviaDevice.BulkDataRead(numBytes, ref dataBuffer, ref bytesRead);
@@ -146,7 +143,7 @@ namespace CyreMex
         /// </summary>
         /// <param name="dataBuffer">A byte array that contains the data to be whitten to the device.</param>
         /// <param name="bytesToWrite">The number of bytes to be written to the data buffer.</param>
-        public bool WriteData(ref byte[] dataBuffer, uint bytesToWrite)
+        public virtual bool WriteData(ref byte[] dataBuffer, uint bytesToWrite)
         {
             AddDebugLog("WriteData: " + BitConverter.ToString(dataBuffer).Replace("-", " "));
             bool ok = valneviaDevice.BulkDataWrite(ref dataBuffer, bytesToWrite);
@@ -231,7 +228,7 @@ namespace CyreMex
         /// <summary>
         /// Method which starts searching for ValneVia USB devices. Returns true if the device has been found.
         /// </summary>
-        public bool FindMyDevice()
+        public virtual bool FindMyDevice()
         {
             string devPN = "";
             if (valneviaDeviceFound)

@@ -39,7 +39,7 @@ namespace BradeRio.Extension
             return GetPd20ValueFromTrials(session.GetUndeletedTrials<TrialSpiro>(), _20Fev1FallTestValue);
         }
 
-        public static double GetFev1FallSignedValue(double preFev1, double? step1Fev1, double actualFev1)
+        public static double GetFev1FallSignedValue(this double preFev1, double? step1Fev1, double actualFev1)
         {
             double fev1FallAbsoluteValue = GetFev1Fall(preFev1, step1Fev1, actualFev1);
             

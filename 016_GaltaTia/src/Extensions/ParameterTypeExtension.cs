@@ -11,11 +11,11 @@ namespace GaltaTia.Extensions
         {
             return parameterType switch
             {
-                ParameterType.PARAM_FVC => CodeableConceptDictionary.GetKey(nameof(ParameterType.PARAM_FVC).ToString().Replace("PARAM_", "TEST_TYPE_")),
-                ParameterType.PARAM_SVC => CodeableConceptDictionary.GetKey("TEST_TYPE_VC"),
-                ParameterType.PARAM_MVV => CodeableConceptDictionary.GetKey(nameof(ParameterType.PARAM_MVV).ToString().Replace("PARAM_", "TEST_TYPE_")),
-                ParameterType.PARAM_PULSE_OXIMETRY => CodeableConceptDictionary.GetKey(nameof(ParameterType.PARAM_PULSE_OXIMETRY).ToString().Replace("PARAM_", "TEST_TYPE_")),
-                ParameterType.PARAM_PATIENT_ANTHROPO_DATA => CodeableConceptDictionary.GetKey("PATIENT_MEDICAL_INFO"),
+                ParameterType.TestFvc => CodeableConceptDictionary.GetKey("TEST_TYPE_FVC"),
+                ParameterType.TestVc => CodeableConceptDictionary.GetKey("TEST_TYPE_VC"),
+                ParameterType.TestMvv => CodeableConceptDictionary.GetKey("TEST_TYPE_MVV"),
+                ParameterType.TestOxi => CodeableConceptDictionary.GetKey("TEST_TYPE_PULSE_OXIMETRY"),
+                ParameterType.Antropomethric => CodeableConceptDictionary.GetKey("PATIENT_MEDICAL_INFO"),
                 _ => throw new Exception("Unsupported parameter type: " + parameterType.ToString()),
             };
         }

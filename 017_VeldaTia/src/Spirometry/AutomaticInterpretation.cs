@@ -22,7 +22,7 @@ namespace VeldaTia.Spirometry
 
             foreach (Warning w in PREwarnings)
             {
-                if (Warning.DISCORDANCE_FEV1_LT_FEF2575 != w)
+                if (Warning.LowPreFEV2575 != w)
                 {
                     break;
                 }
@@ -33,28 +33,28 @@ namespace VeldaTia.Spirometry
 
             if (increment == 1)
             {
-                if (retBDResult != BronchoDilatationResult.None)
+                if (retBDResult != BronchoDilatationResult.NoSignificant)
                 {
                     if (deltaFEF2575 < 20)
                     {
-                        warningsResult.Add(Warning.CHANGE_BRONCHO);
+                        warningsResult.Add(Warning.HighChgFEV2575prePost);
                     }
                 }
                 else if (deltaFEF2575 >= 20)
                 {
-                    warningsResult.Add(Warning.CHANGE_BRONCHO);
+                    warningsResult.Add(Warning.HighChgFEV2575prePost);
                 }
             }
             else
             {
                 if (SevIndex(FEV1postPercPred, '1') < SevIndex(dFEF2575postPercPred, '2'))
                 {
-                    warningsResult.Add(Warning.DISCORDANCE_FEV1_LT_FEF2575_POST);
+                    warningsResult.Add(Warning.LowPostFEV2575);
                 }
 
-                if ((retBDResult == BronchoDilatationResult.None) && (deltaFEF2575 >= 20))
+                if ((retBDResult == BronchoDilatationResult.NoSignificant) && (deltaFEF2575 >= 20))
                 {
-                    warningsResult.Add(Warning.CHANGE_BRONCHO);
+                    warningsResult.Add(Warning.HighChgFEV2575prePost);
                 }
             }
 
@@ -85,11 +85,11 @@ namespace VeldaTia.Spirometry
 
             if (FEV1sevIndex < FEF2575sevIndex)
             {
-                warningsResult.Add(Warning.DISCORDANCE_FEV1_LT_FEF2575);
+                warningsResult.Add(Warning.LowPreFEV2575);
             }
             if (FEV1sevIndex < TiffeneauSevIndex)
             {
-                warningsResult.Add(Warning.DISCORDANCE_FEV1_LT_RATIO);
+                warningsResult.Add(Warning.LowFEV1perc);
             }
 
             return warningsResult;
@@ -99,27 +99,27 @@ namespace VeldaTia.Spirometry
         {
             if (p_FEV1percPred >= 70)
             {
-                return Interpretation.OBSTR_MILD;
+                return Interpretation.MildObstruction;
             }
             else if (p_FEV1percPred >= 60 && p_FEV1percPred < 70)
             {
-                return Interpretation.OBSTR_MODERATELY_MILD;
+                return Interpretation.ModerateObstruction;
             }
             else if (p_FEV1percPred >= 50 && p_FEV1percPred < 60)
             {
-                return Interpretation.OBSTR_MODERATE;
+                return Interpretation.ModeratelySevereObstruction;
             }
             else if (p_FEV1percPred >= 35 && p_FEV1percPred < 50)
             {
-                return Interpretation.OBSTR_MODERATELY_SEVERE;
+                return Interpretation.SevereObstruction;
             }
             else if (p_FEV1percPred < 35)
             {
-                return Interpretation.OBSTR_SEVERE;
+                return Interpretation.VerySevereObstruction;
             }
             else
             {
-                return Interpretation.NO_INTERPRETATION;
+                return Interpretation.NotAvailable;
             }
         }
 
@@ -127,27 +127,27 @@ namespace VeldaTia.Spirometry
         {
             if (dFEV1percPred >= 70 && dFEV1percPred < 80)
             {
-                return Interpretation.RESTR_MILD;
+                return Interpretation.MildRestriction;
             }
             else if (dFEV1percPred >= 60 && dFEV1percPred < 70)
             {
-                return Interpretation.RESTR_MODERATELY_MILD;
+                return Interpretation.ModerateRestriction;
             }
             else if (dFEV1percPred >= 50 && dFEV1percPred < 60)
             {
-                return Interpretation.RESTR_MODERATE;
+                return Interpretation.ModeratelySevereRestriction;
             }
             else if (dFEV1percPred >= 35 && dFEV1percPred < 50)
             {
-                return Interpretation.RESTR_MODERATELY_SEVERE;
+                return Interpretation.SevereRestriction;
             }
             else if (dFEV1percPred < 35)
             {
-                return Interpretation.RESTR_SEVERE;
+                return Interpretation.VerySevereRestriction;
             }
             else
             {
-                return Interpretation.NO_INTERPRETATION;
+                return Interpretation.NotAvailable;
             }
         }
 
@@ -230,12 +230,12 @@ namespace VeldaTia.Spirometry
             double deltaAbsFI = 0;
             double dPredicted = 0;
 
-            pre = session.GetBestSessionParameter(ParameterCode.FEV1, MeasureUnitCode.LITERS);
-            post = session.GetBestPostSessionParameter(ParameterCode.FEV1, MeasureUnitCode.LITERS);
-            dPredicted = session.GetPredictedParameter(ParameterCode.FEV1, MeasureUnitCode.LITERS);
+            pre = session.GetBestSessionParameter(ParameterCode.FEV1, MeasureUnitCode.L);
+            post = session.GetBestPostSessionParameter(ParameterCode.FEV1, MeasureUnitCode.L);
+            dPredicted = session.GetPredictedParameter(ParameterCode.FEV1, MeasureUnitCode.L);
 
-            fIPre = session.GetBestSessionParameter(ParameterCode.FVC, MeasureUnitCode.LITERS);
-            fIPost = session.GetBestPostSessionParameter(ParameterCode.FVC, MeasureUnitCode.LITERS);
+            fIPre = session.GetBestSessionParameter(ParameterCode.FVC, MeasureUnitCode.L);
+            fIPost = session.GetBestPostSessionParameter(ParameterCode.FVC, MeasureUnitCode.L);
 
             deltaAbs = 100 * ((post - pre) / pre);
             deltaAbsFI = 100 * ((fIPost - fIPre) / fIPre);
@@ -246,16 +246,16 @@ namespace VeldaTia.Spirometry
             {
                 if (post / dPredicted * 100 >= 80)
                 {
-                    return BronchoDilatationResult.NoPathological;
+                    return BronchoDilatationResult.Reversible;
                 }
                 else
                 {
-                    return BronchoDilatationResult.Pathological;
+                    return BronchoDilatationResult.NonReversible;
                 }
             }
             else
             {
-                return BronchoDilatationResult.None;
+                return BronchoDilatationResult.NoSignificant;
             }
         }
     }

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using BradeRio;
+using TordaTix.Extensions;
 using VeldaTia.Spirometry.Extensions;
 
 namespace VeldaTia.Spirometry

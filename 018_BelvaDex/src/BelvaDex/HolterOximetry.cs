@@ -214,79 +214,79 @@ namespace BelvaDex
             if (iCalculation_Err < 0)
             {
                 newOxiTrial.AddParameter(
-                    new ParameterOxi(ParameterCode.Oxi_AVG_DESAT_DURATION, 0.0)); // seconds
+                    new ParameterOxi(ParameterCode.OXI_SLEEP_AVGDESATLEN, 0.0)); // seconds
                 newOxiTrial.AddParameter(
-                    new ParameterOxi(ParameterCode.Oxi_DROPS_NUMBER, 0.0));
+                    new ParameterOxi(ParameterCode.OXI_SLEEP_AVGDROPS, 0.0));
                 newOxiTrial.AddParameter(
-                    new ParameterOxi(ParameterCode.Oxi_MAX_DESAT_DUR, 0.0)); // seconds
+                    new ParameterOxi(ParameterCode.OXI_SLEEP_MAXDESATLEN, 0.0)); // seconds
                 newOxiTrial.AddParameter(
-                    new ParameterOxi(ParameterCode.Oxi_MAX_DROPS, 0.0));
+                    new ParameterOxi(ParameterCode.OXI_SLEEP_MAXDROP, 0.0));
                 newOxiTrial.AddParameter(
-                    new ParameterOxi(ParameterCode.Oxi_MIN_SpO2, 0.0)); // percent
+                    new ParameterOxi(ParameterCode.OXI_SLEEP_MINSATUR, 0.0)); // percent
                 newOxiTrial.AddParameter(
-                    new ParameterOxi(ParameterCode.Oxi_NUM_OF_DESAT, 0.0));
+                    new ParameterOxi(ParameterCode.OXI_SLEEP_NUMDESAT, 0.0));
                 newOxiTrial.AddParameter(
-                    new ParameterOxi(ParameterCode.Oxi_AVG_MIN_SpO2, 0.0)); // percent
+                    new ParameterOxi(ParameterCode.OXI_SLEEP_DESAT_AVG, 0.0)); // percent
             }
             else
             {
                 newOxiTrial.AddParameter(
-                    new ParameterOxi(ParameterCode.Oxi_AVG_DESAT_DURATION, PAR_AVG_DES_LEN)); // seconds
+                    new ParameterOxi(ParameterCode.OXI_SLEEP_AVGDESATLEN, PAR_AVG_DES_LEN)); // seconds
                 newOxiTrial.AddParameter(
-                    new ParameterOxi(ParameterCode.Oxi_DROPS_NUMBER, PAR_AVG_DROPS));
+                    new ParameterOxi(ParameterCode.OXI_SLEEP_AVGDROPS, PAR_AVG_DROPS));
                 newOxiTrial.AddParameter(
-                    new ParameterOxi(ParameterCode.Oxi_MAX_DESAT_DUR, PAR_MAX_DES_LEN)); // seconds
+                    new ParameterOxi(ParameterCode.OXI_SLEEP_MAXDESATLEN, PAR_MAX_DES_LEN)); // seconds
                 newOxiTrial.AddParameter(
-                    new ParameterOxi(ParameterCode.Oxi_MAX_DROPS, PAR_MAX_DROP));
+                    new ParameterOxi(ParameterCode.OXI_SLEEP_MAXDROP, (double)PAR_MAX_DROP));
                 newOxiTrial.AddParameter(
-                    new ParameterOxi(ParameterCode.Oxi_MIN_SpO2, PAR_MIN_SATUR)); // percent
+                    new ParameterOxi(ParameterCode.OXI_SLEEP_MINSATUR, (double)PAR_MIN_SATUR)); // percent
                 newOxiTrial.AddParameter(
-                    new ParameterOxi(ParameterCode.Oxi_NUM_OF_DESAT, PAR_NUM_DESAT));
+                    new ParameterOxi(ParameterCode.OXI_SLEEP_NUMDESAT, (double)PAR_NUM_DESAT));
                 newOxiTrial.AddParameter(
-                    new ParameterOxi(ParameterCode.Oxi_AVG_MIN_SpO2, PAR_AVG_MIN)); // percent
+                    new ParameterOxi(ParameterCode.OXI_SLEEP_DESAT_AVG, PAR_AVG_MIN)); // percent
             }
 
             if (Get_NOD(OxiPointsBuffer, SpO2_TimeStep, 300.0, 180.0) < 0)
             {
                 newOxiTrial.AddParameter(
-                    new ParameterOxi(ParameterCode.Oxi_D4_EventDuration, 0.0)); // seconds
+                    new ParameterOxi(ParameterCode.OXI_SLEEP_NOD4DURATION, 0.0)); // seconds
                 newOxiTrial.AddParameter(
-                    new ParameterOxi(ParameterCode.Oxi_D4_NumberOfEvents, 0.0));
+                    new ParameterOxi(ParameterCode.OXI_SLEEP_NOD4EVENTS, 0.0));
                 newOxiTrial.AddParameter(
-                    new ParameterOxi(ParameterCode.Oxi_D4_TimePerc, 0.0)); // percent
+                    new ParameterOxi(ParameterCode.OXI_SLEEP_NOD4PERCENTOFTIME, 0.0)); // percent
                 newOxiTrial.AddParameter(
-                    new ParameterOxi(ParameterCode.Oxi_D3_EventDuration, 0.0)); // seconds
+                    new ParameterOxi(ParameterCode.OXI_SLEEP_NOD85DURATION, 0.0)); // seconds
                 newOxiTrial.AddParameter(
-                    new ParameterOxi(ParameterCode.Oxi_D3_NumberOfEvents, 0.0));
+                    new ParameterOxi(ParameterCode.OXI_SLEEP_NOD85EVENTS, 0.0));
                 newOxiTrial.AddParameter(
-                    new ParameterOxi(ParameterCode.Oxi_D3_TimePerc, 0.0)); // percent
+                    new ParameterOxi(ParameterCode.OXI_SLEEP_NOD85PERCENTOFTIME, 0.0)); // percent
                 newOxiTrial.AddParameter(
-                    new ParameterOxi(ParameterCode.Oxi_D2_EventDuration, 0.0)); // seconds
+                    new ParameterOxi(ParameterCode.OXI_SLEEP_NOD89DURATION, 0.0)); // seconds
                 newOxiTrial.AddParameter(
-                    new ParameterOxi(ParameterCode.Oxi_D2_NumberOfEvents, 0.0));
+                    new ParameterOxi(ParameterCode.OXI_SLEEP_NOD89EVENTS, 0.0));
                 newOxiTrial.AddParameter(
-                    new ParameterOxi(ParameterCode.Oxi_D2_TimePerc, 0.0)); // percent
+                    new ParameterOxi(ParameterCode.OXI_SLEEP_NOD89PERCENTOFTIME, 0.0)); // percent
             }
             else
             {
                 newOxiTrial.AddParameter(
-                    new ParameterOxi(ParameterCode.Oxi_D4_EventDuration, NOD4_Duration_sec)); // seconds
+                    new ParameterOxi(ParameterCode.OXI_SLEEP_NOD4DURATION, (double)NOD4_Duration_sec)); // seconds
                 newOxiTrial.AddParameter(
-                    new ParameterOxi(ParameterCode.Oxi_D4_NumberOfEvents, NOD4_Tot_Events));
+                    new ParameterOxi(ParameterCode.OXI_SLEEP_NOD4EVENTS, (double)NOD4_Tot_Events));
                 newOxiTrial.AddParameter(
-                    new ParameterOxi(ParameterCode.Oxi_D4_TimePerc, NOD4_PercTime)); // percent
+                    new ParameterOxi(ParameterCode.OXI_SLEEP_NOD4PERCENTOFTIME, NOD4_PercTime)); // percent
                 newOxiTrial.AddParameter(
-                    new ParameterOxi(ParameterCode.Oxi_D3_EventDuration, NOD85_Duration_sec)); // seconds
+                    new ParameterOxi(ParameterCode.OXI_SLEEP_NOD85DURATION, (double)NOD85_Duration_sec)); // seconds
                 newOxiTrial.AddParameter(
-                    new ParameterOxi(ParameterCode.Oxi_D3_NumberOfEvents, NOD85_Tot_Events));
+                    new ParameterOxi(ParameterCode.OXI_SLEEP_NOD85EVENTS, (double)NOD85_Tot_Events));
                 newOxiTrial.AddParameter(
-                    new ParameterOxi(ParameterCode.Oxi_D3_TimePerc, NOD85_PercTime)); // percent
+                    new ParameterOxi(ParameterCode.OXI_SLEEP_NOD85PERCENTOFTIME, NOD85_PercTime)); // percent
                 newOxiTrial.AddParameter(
-                    new ParameterOxi(ParameterCode.Oxi_D2_EventDuration, NOD89_Duration_sec)); // seconds
+                    new ParameterOxi(ParameterCode.OXI_SLEEP_NOD89DURATION, (double)NOD89_Duration_sec)); // seconds
                 newOxiTrial.AddParameter(
-                    new ParameterOxi(ParameterCode.Oxi_D2_NumberOfEvents, NOD89_Tot_Events));
+                    new ParameterOxi(ParameterCode.OXI_SLEEP_NOD89EVENTS, (double)NOD89_Tot_Events));
                 newOxiTrial.AddParameter(
-                    new ParameterOxi(ParameterCode.Oxi_D2_TimePerc, NOD89_PercTime)); // percent
+                    new ParameterOxi(ParameterCode.OXI_SLEEP_NOD89PERCENTOFTIME, NOD89_PercTime)); // percent
             }
 
             // Write desaturation buffer back to typed trial

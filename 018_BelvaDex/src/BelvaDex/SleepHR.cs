@@ -1,10 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using BradeRio;
 
 namespace BelvaDex
 {
-    public class SleepHR
+    public class SleepHr
     {
         #region GLOBAL VARS
 		long ind = 0;            // primary points array index
@@ -73,7 +74,7 @@ namespace BelvaDex
 		
 		// ********************
     	// Creator
-    	public SleepHR()
+    	public SleepHr()
         {
            
            if (HR_RESEARCH_TIMEOUT == 0)
@@ -106,7 +107,7 @@ namespace BelvaDex
     	/// </summary>
     	/// <param name="oximetryTrial"></param>
     	/// <returns></returns>
-    	public TrialOxi SleepHRAnalisys (TrialOxi oximetryTrial)
+    	public TrialOxi SleepHrAnalisys (TrialOxi oximetryTrial)
         {
 			var hrPoints = new short[oximetryTrial.CurvePoints.Count];
         	var ArtefactsPoints = new byte[hrPoints.Length];
@@ -115,8 +116,8 @@ namespace BelvaDex
         	byte[] arrSHR = new byte[hrPoints.Length];
             
             var counter = 0;
-        	
-        	foreach (var point in oximetryTrial.CurvePoints)
+            MarkArtifactsPoints(oximetryTrial);
+        	foreach (var point in oximetryTrial.CurvePoints.Cast<CurvePointOxi>())
             {
             	hrPoints[counter] = point.HeartRate;
                 counter++;
@@ -126,17 +127,34 @@ namespace BelvaDex
 			var oximetryAnalisysTrial = new TrialOxi();
 			if (iRes >= 0)
 			{
-                oximetryAnalisysTrial.AddParameter(new ParameterOxi(ParameterCode.RedDetectQual8, PAR_NUM_HRV));
-                oximetryAnalisysTrial.AddParameter(new ParameterOxi(ParameterCode.RedDetectQual9, PAR_HRV_INDEX));
+                oximetryAnalisysTrial.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_HR_VAR_NUM, (double)PAR_NUM_HRV));
+                oximetryAnalisysTrial.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_HR_INDEX, PAR_HRV_INDEX));
 			}
 			else
 			{
-                oximetryAnalisysTrial.AddParameter(new ParameterOxi(ParameterCode.RedDetectQual8, 0.0));
-                oximetryAnalisysTrial.AddParameter(new ParameterOxi(ParameterCode.RedDetectQual9, 0.0));			
+                oximetryAnalisysTrial.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_HR_VAR_NUM, 0.0));
+                oximetryAnalisysTrial.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_HR_INDEX, 0.0));			
 			}
             return oximetryAnalisysTrial;
         }
 		
+		void MarkArtifactsPoints(TrialOxi oximetryTrial)
+		{
+			var artifacts = oximetryTrial.Artifacts;
+			if (artifacts == null) return;
+			foreach (var artifact in artifacts)
+			{
+				var points = oximetryTrial.CurvePoints
+					.Cast<CurvePointOxi>()
+					.Where(p =>
+						p.TimeStamp >= artifact.StartTime &&
+						p.TimeStamp <= artifact.EndTime)
+					.ToList();
+				foreach (var point in points)
+					point.ArtefactPoint = 1;
+			}
+		}
+
 		/// <summary>
         /// Sleep HR variation algo
         /// </summary>
@@ -223,7 +241,7 @@ namespace BelvaDex
 						Timeout = HR_RESEARCH_TIMEOUT / HR_TimeStep;  //начинаем отсчет от найденной точки MIN1
 						Timeout = Math.Truncate(Timeout);
 						pEndTime = pFI_1pos + System.Convert.ToInt16(Timeout);		
-						if (pEndTime > HRPointsBuffer.Length)
+						if (pEndTime >= HRPointsBuffer.Length)
 						{
 							pEndTime = HRPointsBuffer.Length-1;
 						}

@@ -176,53 +176,53 @@ namespace BelvaDex
             TrialOxi oximetryTrialRet = new TrialOxi();
             if (ret < 0)
             {
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.pODI, (double)0));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.pODI_LEN, (double)0));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.pODI_DROPS, (double)0));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.pMAX_ODI_LEN, (double)0));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.pMAX_ODI_DROP, (double)0));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.pMIN_SAT, (double)0));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.pNUM_OXI_DES, (double)0));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_ODI, (double)0));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_AVGDESATLEN, (double)0));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_AVGDROPS, (double)0));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_MAXDESATLEN, (double)0));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_MAXDROP, (double)0));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_MINSATUR, (double)0));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NUMDESAT, (double)0));
 
             }
             else
             {
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.pODI, (double)PAR_ODI));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.pODI_LEN, (double)PAR_AVG_DES_LEN));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.pODI_DROPS, (double)PAR_AVG_DROPS));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.pMAX_ODI_LEN, (double)PAR_MAX_DES_LEN));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.pMAX_ODI_DROP, (double)PAR_MAX_DROP));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.pMIN_SAT, (double)PAR_MIN_SATUR));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.pNUM_OXI_DES, (double)PAR_NUM_DESAT));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_ODI, (double)PAR_ODI));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_AVGDESATLEN, (double)PAR_AVG_DES_LEN));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_AVGDROPS, (double)PAR_AVG_DROPS));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_MAXDESATLEN, (double)PAR_MAX_DES_LEN));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_MAXDROP, (double)PAR_MAX_DROP));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_MINSATUR, (double)PAR_MIN_SATUR));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NUMDESAT, (double)PAR_NUM_DESAT));
 
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.IworddiSupine, (double)PAR_ODI_SUPINE));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.IworddiNoSupine, (double)PAR_ODI_NON_SUPINE));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.MIN_RECORDED, (double)PAR_AVG_MIN));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_SUPINE_ODI, (double)PAR_ODI_SUPINE));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NON_SUPINE_ODI, (double)PAR_ODI_NON_SUPINE));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_DESAT_AVG, (double)PAR_AVG_MIN));
             }
 
             if (Get_NOD(SpO2_buffer, SpO2_TimeStep, 300, 180) < 0)
             {
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.NOD4_Duration, (double)0));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.NOD4_NumEvents, (double)0));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.NOD4_PercentTime, (double)0));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.NOD85_Duration, (double)0));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.NOD85_NumEvents, (double)0));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.NOD85_PercentTime, (double)0));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.NOD89_Duration, (double)0));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.NOD89_NumEvents, (double)0));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.NOD89_PercentTime, (double)0));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD4DURATION, (double)0));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD4EVENTS, (double)0));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD4PERCENTOFTIME, (double)0));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD85DURATION, (double)0));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD85EVENTS, (double)0));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD85PERCENTOFTIME, (double)0));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD89DURATION, (double)0));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD89EVENTS, (double)0));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD89PERCENTOFTIME, (double)0));
             }
             else
             {
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.NOD4_Duration, (double)NOD4_Duration_sec));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.NOD4_NumEvents, (double)NOD4_Tot_Events));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.NOD4_PercentTime, (double)NOD4_PercTime));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.NOD85_Duration, (double)NOD85_Duration_sec));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.NOD85_NumEvents, (double)NOD85_Tot_Events));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.NOD85_PercentTime, (double)NOD85_PercTime));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.NOD89_Duration, (double)NOD89_Duration_sec));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.NOD89_NumEvents, (double)NOD89_Tot_Events));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.NOD89_PercentTime, (double)NOD89_PercTime));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD4DURATION, (double)NOD4_Duration_sec));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD4EVENTS, (double)NOD4_Tot_Events));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD4PERCENTOFTIME, (double)NOD4_PercTime));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD85DURATION, (double)NOD85_Duration_sec));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD85EVENTS, (double)NOD85_Tot_Events));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD85PERCENTOFTIME, (double)NOD85_PercTime));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD89DURATION, (double)NOD89_Duration_sec));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD89EVENTS, (double)NOD89_Tot_Events));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD89PERCENTOFTIME, (double)NOD89_PercTime));
             }
             #endregion
 

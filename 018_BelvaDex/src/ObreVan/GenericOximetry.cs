@@ -59,7 +59,7 @@ namespace ObreVan
                 artefactsBuffer[i] = cp.ArtefactPoint;
                 steps[i] = cp.WalkStepIncrement;
 
-                if (cp.PhaseType == PhaseType.rest) pointsCount++;
+                if (cp.PhaseType == PhaseType.Baseline) pointsCount++;
                 i++;
             }
 
@@ -71,7 +71,7 @@ namespace ObreVan
             VmuIndex = GetVmuIndex(vmuPoints, oxiPointsBuffer, artefactsBuffer);
             // Steps
             Steps = GetSteps(steps);
-            if (oximetryTrial.TrialSubType == TrialSubTypeCode.step)
+            if (oximetryTrial.TrialSubType == TrialSubTypeCode.OxiSpot)
             {
                 AnalysisTime = (pointsCount - 1) * step;
             }
@@ -79,9 +79,9 @@ namespace ObreVan
             oximetryTrial.AnalysisTime = TimeSpan.FromSeconds(AnalysisTime);
             oximetryTrial.Duration = TimeSpan.FromSeconds((oxiPointsBuffer.Length - 1) * step);
 
-            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.BaselineSpO2, BaselineSpo2));
-            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.DeltaIndex, DeltaIndex));
-            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.Event90AbsoluteNumber, LowSpo2Events));
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.OXI_GENERIC_BASE, BaselineSpo2));
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.OXI_GENERIC_DELTAINDEX, DeltaIndex));
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.OXI_GENERIC_LOWSPO2EVENTS, (double)LowSpo2Events));
 
             void UpdateOrSetParameter(ParameterCode code, double value)
             {
@@ -91,29 +91,29 @@ namespace ObreVan
                     oximetryTrial.AddParameter(new ParameterOxi(code, value));
                 }
             }
-            UpdateOrSetParameter(ParameterCode.MeanSpO2, MeanSpo2);
+            UpdateOrSetParameter(ParameterCode.OXI_GENERIC_SPO2AVG, MeanSpo2);
 
-            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.MaximalSpO2, MaxSpo2));
-            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.MinimalSpO2, MinSpo2));
-            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.T5, T5));
-            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.T87, T87));
-            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.T88, T88));
-            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.T89, T89));
-            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.T90, T90));
-            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.BaselinePulseRate, BaselinePulseRate));
-            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.BradycardiaTimeSec, BradycardiaTimeSec));
-            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.BradycardiaEvents, BradycardiaEvents));
-            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.TachycardiaTimeSec, TachycardiaTimeSec));
-            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.TachycardiaEvents, TachycardiaEvents));
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.OXI_GENERIC_SPO2MAX, (double)MaxSpo2));
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.OXI_GENERIC_SPO2MIN, (double)MinSpo2));
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.OXI_GENERIC_T5, (double)T5));
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.OXI_GENERIC_T87, (double)T87));
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.OXI_GENERIC_T88, (double)T88));
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.OXI_GENERIC_T89, (double)T89));
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.OXI_GENERIC_T90, (double)T90));
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.OXI_GENERIC_BASEBPM, BaselinePulseRate));
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.OXI_GENERIC_BRADY_TIME_SECONDS, (double)BradycardiaTimeSec));
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.OXI_GENERIC_BRADYCARDIAEVENTS, (double)BradycardiaEvents));
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.OXI_GENERIC_TACHY_TIME_SECONDS, (double)TachycardiaTimeSec));
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.OXI_GENERIC_TACHYCARDIAEVENTS, (double)TachycardiaEvents));
 
-            UpdateOrSetParameter(ParameterCode.MeanPulseRate, MeanPulseRate);
+            UpdateOrSetParameter(ParameterCode.OXI_GENERIC_HRAVG, MeanPulseRate);
 
-            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.MaximalPulseRate, MaxPulseRate));
-            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.MinimalPulseRate, MinPulseRate));
-            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.T120, T120));
-            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.T40, T40));
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.OXI_GENERIC_HRMAX, (double)MaxPulseRate));
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.OXI_GENERIC_HRMIN, (double)MinPulseRate));
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.OXI_GENERIC_T120, (double)T120));
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.OXI_GENERIC_T40, (double)T40));
 
-            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.VMUIndex, VmuIndex));
+            oximetryTrial.AddParameter(new ParameterOxi(ParameterCode.OXI_GENERIC_VMU, VmuIndex));
 
             return oximetryTrial;
 

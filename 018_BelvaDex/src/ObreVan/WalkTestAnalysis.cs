@@ -140,106 +140,106 @@ public class WalkTestAnalysis
     {
         var trialOxiResult = new TrialOxi();
 
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.BaselineSpO2, _baselineSpO2));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.BaselineMaxSpO2, _baselineSpO2Max));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.BaselineMinSpO2, _baselineSpO2Min));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.BaselineMaxPulseR, _baselinePulseRMax));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.BaselineMinPulseR, _baselinePulseRMin));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.BaselinePulseRate, _baselinePulseR));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.BaselineT87, _baselineT87));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.BaselineT88, _baselineT88));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.BaselineT89, _baselineT89));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.BaselineT90, _baselineT90));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.BaselineT40, _baselineT40));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.BaselineT120, _baselineT120));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.BaselineDeltaIndex, _baselineDeltaIndex));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.BaselineBradycardiaEvents, _baselineBradycardiaEvents));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.BaselineTachycardiaEvents, _baselineTachycardiaEvents));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.BaselineBradycardiaTime, _baselineBradycardiaTime));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.BaselineTachycardiaTime, _baselineTachycardiaTime));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.BaselineT5, _baselineT5));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_BASELINE_SPO2AVG, _baselineSpO2));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_BASELINE_SPO2MAX, _baselineSpO2Max));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_BASELINE_SPO2MIN, _baselineSpO2Min));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_BASELINE_HRMAX, _baselinePulseRMax));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_BASELINE_HRMIN, _baselinePulseRMin));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_BASELINE_HRAVG, _baselinePulseR));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_BASELINE_T87, (double)_baselineT87));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_BASELINE_T88, (double)_baselineT88));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_BASELINE_T89, (double)_baselineT89));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_BASELINE_T90, (double)_baselineT90));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_BASELINE_T40, (double)_baselineT40));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_BASELINE_T120, (double)_baselineT120));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_BASELINE_DELTAINDEX, _baselineDeltaIndex));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_BASELINE_BRADYCARDIAEVENTS, (double)_baselineBradycardiaEvents));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_BASELINE_TACHYCARDIAEVENTS, (double)_baselineTachycardiaEvents));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_BASELINE_BRADY_TIME_SECONDS, (double)_baselineBradycardiaTime));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_BASELINE_TACHY_TIME_SECONDS, (double)_baselineTachycardiaTime));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_BASELINE_T5, (double)_baselineT5));
 
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.WalkSpO2, _walkSpO2));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.WalkMaxSpO2, _walkSpO2Max));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.WalkMinSpO2, _walkSpO2Min));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.WalkMaxPulseR, _walkPulseRMax));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.WalkMinPulseR, _walkPulseRMin));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.WalkPulseRate, _walkPulseR));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.WalkT87, _walkT87));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.WalkT88, _walkT88));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.WalkT89, _walkT89));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.WalkT90, _walkT90));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.WalkT40, _walkT40));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.WalkT120, _walkT120));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.WalkDeltaIndex, _walkDeltaIndex));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.WalkBradycardiaEvents, _walkBradycardiaEvents));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.WalkTachycardiaEvents, _walkTachycardiaEvents));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.WalkBradycardiaTime, _walkBradycardiaTime));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.WalkTachycardiaTime, _walkTachycardiaTime));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.WalkT5, _walkT5));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_WALK_SPO2AVG, _walkSpO2));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_WALK_SPO2MAX, _walkSpO2Max));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_WALK_SPO2MIN, _walkSpO2Min));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_WALK_HRMAX, _walkPulseRMax));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_WALK_HRMIN, _walkPulseRMin));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_WALK_HRAVG, _walkPulseR));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_WALK_T87, (double)_walkT87));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_WALK_T88, (double)_walkT88));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_WALK_T89, (double)_walkT89));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_WALK_T90, (double)_walkT90));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_WALK_T40, (double)_walkT40));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_WALK_T120, (double)_walkT120));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_WALK_DELTAINDEX, _walkDeltaIndex));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_WALK_BRADYCARDIAEVENTS, (double)_walkBradycardiaEvents));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_WALK_TACHYCARDIAEVENTS, (double)_walkTachycardiaEvents));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_WALK_BRADY_TIME_SECONDS, (double)_walkBradycardiaTime));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_WALK_TACHY_TIME_SECONDS, (double)_walkTachycardiaTime));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_WALK_T5, (double)_walkT5));
 
 
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.PostWalkSpO2, _postWalkSpO2));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.PostWalkMaxSpO2, _postWalkSpO2Max));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.PostWalkMinSpO2, _postWalkSpO2Min));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.PostWalkMaxPulseR, _postWalkPulseRMax));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.PostWalkMinPulseR, _postWalkPulseRMin));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.PostWalkRecoveryPulseRate, _postWalkPulseR));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.PostWalkT87, _postWalkT87));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.PostWalkT88, _postWalkT88));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.PostWalkT89, _postWalkT89));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.PostWalkT90, _postWalkT90));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.PostWalkT40, _postWalkT40));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.PostWalkT120, _postWalkT120));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.PostWalkDeltaIndex, _postWalkDeltaIndex));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.PostWalkBradycardiaEvents, _postWalkBradycardiaEvents));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.PostWalkTachycardiaEvents, _postWalkTachycardiaEvents));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.PostWalkBradycardiaTime, _postWalkBradycardiaTime));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.PostWalkTachycardiaTime, _postWalkTachycardiaTime));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.PostWalkT5, _postWalkT5));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_POSTWALK_SPO2AVG, _postWalkSpO2));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_POSTWALK_SPO2MAX, _postWalkSpO2Max));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_POSTWALK_SPO2MIN, _postWalkSpO2Min));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_POSTWALK_HRMAX, _postWalkPulseRMax));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_POSTWALK_HRMIN, _postWalkPulseRMin));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_POSTWALK_HRAVG, _postWalkPulseR));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_POSTWALK_T87, (double)_postWalkT87));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_POSTWALK_T88, (double)_postWalkT88));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_POSTWALK_T89, (double)_postWalkT89));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_POSTWALK_T90, (double)_postWalkT90));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_POSTWALK_T40, (double)_postWalkT40));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_POSTWALK_T120, (double)_postWalkT120));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_POSTWALK_DELTAINDEX, _postWalkDeltaIndex));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_POSTWALK_BRADYCARDIAEVENTS, (double)_postWalkBradycardiaEvents));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_POSTWALK_TACHYCARDIAEVENTS, (double)_postWalkTachycardiaEvents));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_POSTWALK_BRADY_TIME_SECONDS, (double)_postWalkBradycardiaTime));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_POSTWALK_TACHY_TIME_SECONDS, (double)_postWalkTachycardiaTime));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_POSTWALK_T5, (double)_postWalkT5));
 
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.BaselineTime, _baselineTime));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.WalkTime, _walkTime));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.PostWalkTime, _postWalkTime));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_BASELINE_TIME, _baselineTime));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_WALK_TIME, _walkTime));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_POSTWALK_TIME, _postWalkTime));
 
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.T2Pcnt, _t2Pcnt));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.T2Time, _t2TimeSec));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.T4Pcnt, _t4Pcnt));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.T4Time, _t4TimeSec));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_T2_PERCENT, _t2Pcnt));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_T2_TIMESEC, _t2TimeSec));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_T4_PERCENT, _t4Pcnt));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_T4_TIMESEC, _t4TimeSec));
 
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.PredictedWalkDistance, _predDistance));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.PredictedWalkDistanceLln, _predDistanceLln));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.AUCBaseline, _baselineAuc));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.O2Gap, _o2Gap));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.BaselineItemLow, _baselineItemLow));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.WalkItemLow, _walkItemLow));
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.PostWalkItemLow, _postWalkItemLow));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_DISTANCE_PREDICTED, _predDistance));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_DISTANCE_PREDICTED_LLN, _predDistanceLln));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_AUC, _baselineAuc));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_6WT_O2GAP, _o2Gap));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_BASELINE_LOWSPO2EVENTS, (double)_baselineItemLow));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_WALK_LOWSPO2EVENTS, (double)_walkItemLow));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_POSTWALK_LOWSPO2EVENTS, (double)_postWalkItemLow));
 
         if (_walkPhaseInitIndex != -1 && _walkPhaseEndIndex != -1)
         {
             var curvePointOxiFirstWalk = trialOxi.CurvePoints[_walkPhaseInitIndex] as CurvePointOxi;
             var curvePointOxiFirstWalkEnd = trialOxi.CurvePoints[_walkPhaseEndIndex] as CurvePointOxi;
 
-            trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.WalkInitSpO2, curvePointOxiFirstWalk!.SpO2));
-            trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.WalkEndSpO2, curvePointOxiFirstWalkEnd!.SpO2));
+            trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_WALK_SPO2_START, (double)curvePointOxiFirstWalk!.SpO2));
+            trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_WALK_SPO2_END, (double)curvePointOxiFirstWalkEnd!.SpO2));
 
-            trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.WalkInitPulseRate, curvePointOxiFirstWalk!.HeartRate));
-            trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.WalkEndPulseRate, curvePointOxiFirstWalkEnd!.HeartRate));
+            trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_WALK_BPM_START, (double)curvePointOxiFirstWalk!.HeartRate));
+            trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_WALK_BPM_END, (double)curvePointOxiFirstWalkEnd!.HeartRate));
         }
         else
         {
-            trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.WalkInitSpO2, 0));
-            trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.WalkEndSpO2, 0));
+            trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_WALK_SPO2_START, 0));
+            trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_WALK_SPO2_END, 0));
 
-            trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.WalkInitPulseRate, 0));
-            trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.WalkEndPulseRate, 0));
+            trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_WALK_BPM_START, 0));
+            trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_WALK_BPM_END, 0));
         }
 
         //Walking Steps
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.WalkingSteps, _walkingSteps));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_WALK_STEPS, (double)_walkingSteps));
 
         //Total steps
-        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.TotalSteps, _totalSteps));
+        trialOxiResult.AddParameter(new ParameterOxi(ParameterCode.OXI_GENERIC_STEPS, (double)_totalSteps));
 
         return trialOxiResult;
     }
@@ -265,7 +265,7 @@ public class WalkTestAnalysis
             }
             else
             {
-                if (curvePoint.PhaseType == PhaseType.WALK)
+                if (curvePoint.PhaseType == PhaseType.Walk)
                     _walkingSteps += (curvePoint.WalkStepIncrement & 0xF);
 
                 _totalSteps += (curvePoint.WalkStepIncrement & 0xF);
@@ -655,7 +655,7 @@ public class WalkTestAnalysis
 
         for (int i = 0; i < curvePointOxiList.Count; i++)
         {
-            if (curvePointOxiList[i].PhaseType == PhaseType.BASELINE)
+            if (curvePointOxiList[i].PhaseType == PhaseType.Baseline)
             {
                 if (BaselinePhaseInitIndex == -1)
                 {
@@ -665,7 +665,7 @@ public class WalkTestAnalysis
                 BaselinePhaseEndIndex = i;
             }
 
-            if (curvePointOxiList[i].PhaseType == PhaseType.WALK)
+            if (curvePointOxiList[i].PhaseType == PhaseType.Walk)
             {
                 if (_walkPhaseInitIndex == -1)
                 {
@@ -675,7 +675,7 @@ public class WalkTestAnalysis
                 _walkPhaseEndIndex = i;
             }
 
-            if (curvePointOxiList[i].PhaseType == PhaseType.RECOVERY)
+            if (curvePointOxiList[i].PhaseType == PhaseType.Recovery)
             {
                 if (RecoveryPhaseInitIndex == -1)
                 {
@@ -696,8 +696,8 @@ public class WalkTestAnalysis
         _walkPhaseInitIndex = -1;
         _walkPhaseEndIndex = -1;
 
-        var baselinePhase = trialOxi.Phases.FirstOrDefault(x => x.OxiPhase.PhaseType == PhaseType.BASELINE);
-        var recoveryPhase = trialOxi.Phases.FirstOrDefault(x => x.OxiPhase.PhaseType == PhaseType.RECOVERY);
+        var baselinePhase = trialOxi.Phases.FirstOrDefault(x => x.OxiPhase.PhaseType == PhaseType.Baseline);
+        var recoveryPhase = trialOxi.Phases.FirstOrDefault(x => x.OxiPhase.PhaseType == PhaseType.Recovery);
 
         var baselinePhaseStartTimestamp = baselinePhase?.StartTime;
         var baselinePhaseEndTimestamp = baselinePhase?.EndTime;
@@ -899,7 +899,7 @@ public class WalkTestAnalysis
         height = TruncateAndRound(height, 0);
         weight = TruncateAndRound(weight, 0);
 
-        if (dtAux == GenderCode.MALE)
+        if (dtAux == GenderCode.Male)
         {
             _predDistance = Truncate((757 * height - 502 * age - 176 * weight - 30900) / 100f, 0);
             _predDistanceLln = _predDistance - 153;
@@ -910,7 +910,7 @@ public class WalkTestAnalysis
             _predDistanceLln = _predDistance - 139;
         }
 
-        _predDistanceLln = Math.Round(MeasureUnitConverter.ConvertMeasureUnit(MeasureUnitCode.FOOT, _predDistanceLln, MeasureUnitCode.METRE), 0);
+        _predDistanceLln = Math.Round(MeasureUnitConverter.ConvertMeasureUnit(MeasureUnitCode.ft, _predDistanceLln, MeasureUnitCode.m), 0);
     }
 
     public void WalkTestPredictedDistanceMeters(Patient patient, DateTime sessionDate, int distance)
@@ -925,7 +925,7 @@ public class WalkTestAnalysis
         height = TruncateAndRound(height, 0);
         weight = TruncateAndRound(weight, 0);
 
-        if (dtAux == GenderCode.MALE)
+        if (dtAux == GenderCode.Male)
         {
             _predDistance = Truncate((757 * height - 502 * age - 176 * weight - 30900) / 100f, 0);
             _predDistanceLln = _predDistance - 153;
@@ -1124,7 +1124,7 @@ public class WalkTestAnalysis
     {
         double distance;
 
-        if (patient.Gender == GenderCode.FEMALE)
+        if (patient.Gender == GenderCode.Female)
             distance = (patient.Height * steps * 415) / 100000d;
         else
             distance = (patient.Height * steps * 413) / 100000d;

@@ -55,7 +55,7 @@ public static class ParameterExtension
         double? fev1MeasuredValue, DateTime? predictedReferenceDate,
         PredictedValuesProvider? secondaryPredictedProvider, params ParameterCode[] parameters)
     {
-        if (!fev1MeasuredValue.HasValue && parameters.Contains(ParameterCode.FEV1_ELA))
+        if (!fev1MeasuredValue.HasValue && parameters.Contains(ParameterCode.ELA))
         {
             throw new ArgumentException("FEV1 measured value can't be null when trying to calculate predicted ELA");
         }

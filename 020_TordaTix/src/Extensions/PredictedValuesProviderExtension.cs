@@ -1,5 +1,4 @@
 using BradeRio;
-using TordaTix.Base;
 
 namespace TordaTix.Extensions;
 
@@ -9,21 +8,21 @@ public static class PredictedValuesProviderExtension
     {
         var providerValue = provider switch
         {
-            PredictedValuesProvider.NhanesIIIWangCaucasian => patient.Ethnicity switch
+            PredictedValuesProvider.NHANESIII => patient.Ethnicity switch
             {
-                EthnicCode.NhanesIIIWangCaucasian => (int)PredictedValuesProvider.NhanesIIIWangCaucasian,
-                EthnicCode.NhanesIIIWangAfricanAmerican or EthnicCode.NhanesIIIWangAfroDescendant => (int)PredictedValuesProvider.NhanesIIIWangAfricanAmerican,
-                EthnicCode.NhanesIIIWangMexican => (int)PredictedValuesProvider.NhanesIIIWangMexicanAmerican,
-                EthnicCode.NhanesIIIWangIndian or EthnicCode.NhanesIIIWangAsian or EthnicCode.NhanesIIIWangOthers => (int)PredictedValuesProvider.NhanesIIIWangRaceNeutral,
-                _ => (int)PredictedValuesProvider.NhanesIIIWangOthers
+                EthnicCode.Caucasian => (int)PredictedValuesProvider.NHANESIII,
+                EthnicCode.AfricanAmerican or EthnicCode.AfricanDescent => (int)PredictedValuesProvider.NHANESIII_AfricanAmerican,
+                EthnicCode.MexicanAmerican => (int)PredictedValuesProvider.NHANESIII_MexicanAmerican,
+                EthnicCode.NorthEastAsian or EthnicCode.SouthEastAsian or EthnicCode.Others => (int)PredictedValuesProvider.NHANESIII_Asian,
+                _ => (int)PredictedValuesProvider.NHANESIII_Others
             },
-            PredictedValuesProvider.GLICaucasian => patient.Ethnicity switch
+            PredictedValuesProvider.GLI => patient.Ethnicity switch
             {
-                EthnicCode.NhanesIIIWangCaucasian => (int)PredictedValuesProvider.GLICaucasian,
-                EthnicCode.NhanesIIIWangAfricanAmerican or EthnicCode.NhanesIIIWangAfroDescendant => (int)PredictedValuesProvider.GLIAfricanDescendent,
-                EthnicCode.NhanesIIIWangIndian => (int)PredictedValuesProvider.GLINorthEastAssia,
-                EthnicCode.NhanesIIIWangAsian => (int)PredictedValuesProvider.GLISouthEastAsia,
-                _ => (int)PredictedValuesProvider.GLIOthers
+                EthnicCode.Caucasian => (int)PredictedValuesProvider.GLI,
+                EthnicCode.AfricanAmerican or EthnicCode.AfricanDescent => (int)PredictedValuesProvider.GLI_AfricanDescendent,
+                EthnicCode.NorthEastAsian => (int)PredictedValuesProvider.GLI_NorthEastAsia,
+                EthnicCode.SouthEastAsian => (int)PredictedValuesProvider.GLI_SouthEastAsia,
+                _ => (int)PredictedValuesProvider.GLI_Other
             },
             _ => (int)provider,
         };
@@ -37,50 +36,51 @@ public static class PredictedValuesProviderExtension
 
     internal static PredictedValuesProvider GetPredictedEnumElementFromProvider(this BasePredicted provider, PredictedValuesProvider currentPredictedValueProvider)
     {
-        PredictedValuesProvider predictedValuesProvider = PredictedValuesProvider.Knudson;
+        PredictedValuesProvider predictedValuesProvider = PredictedValuesProvider.Knudson_Knudson;
 
-        if (currentPredictedValueProvider == PredictedValuesProvider.NoPredictValues)
+        if (currentPredictedValueProvider == PredictedValuesProvider.UNKNOWN)
         {
             provider = null;
-            predictedValuesProvider = PredictedValuesProvider.NoPredictValues;
+            predictedValuesProvider = PredictedValuesProvider.UNKNOWN;
         }
 
-        if (currentPredictedValueProvider == PredictedValuesProvider.NhanesIIIWangRaceNeutral ||
-           (currentPredictedValueProvider == PredictedValuesProvider.NhanesIIIWangCaucasian &&
+        if (currentPredictedValueProvider == PredictedValuesProvider.NHANESIII_Asian ||
+           (currentPredictedValueProvider == PredictedValuesProvider.NHANESIII &&
             provider is Knudson))
         {
-            return PredictedValuesProvider.NhanesIIIWangRaceNeutral;
+            return PredictedValuesProvider.NHANESIII_Asian;
         }
 
-        if (provider is Knudson) predictedValuesProvider = PredictedValuesProvider.Knudson;
-        else if (provider is ERS_Knudson) predictedValuesProvider = PredictedValuesProvider.ERSKnudson;
-        else if (provider is Crapo_Knudson) predictedValuesProvider = PredictedValuesProvider.CrapoKnudson;
-        else if (provider is ERS_Zapletal) predictedValuesProvider = PredictedValuesProvider.ERS_Zapletal;
-        else if (provider is Barcellona_Zapletal) predictedValuesProvider = PredictedValuesProvider.BarcellonaZapletal;
-        else if (provider is Pneumobill_Knudson) predictedValuesProvider = PredictedValuesProvider.PneumobillKnudson;
-        else if (provider is Forche2001_Knudson) predictedValuesProvider = PredictedValuesProvider.Forche2001Knudson;
-        else if (provider is Hedenstrom_Solymar) predictedValuesProvider = PredictedValuesProvider.HedenstromSolymar;
-        else if (provider is Hong_Kong) predictedValuesProvider = PredictedValuesProvider.HongKong;
-        else if (provider is Nhanes_III_Wang_Caucasian) predictedValuesProvider = PredictedValuesProvider.NhanesIIIWangCaucasian;
-        else if (provider is Nhanes_III_Wang_African_American) predictedValuesProvider = PredictedValuesProvider.NhanesIIIWangAfricanAmerican;
-        else if (provider is Nhanes_III_Wang_Mexican_American) predictedValuesProvider = PredictedValuesProvider.NhanesIIIWangMexicanAmerican;
-        else if (provider is Nhanes_III_Wang_Others) predictedValuesProvider = PredictedValuesProvider.NhanesIIIWangOthers;
+        if (provider is Knudson) predictedValuesProvider = PredictedValuesProvider.Knudson_Knudson;
+        else if (provider is ERS_Knudson) predictedValuesProvider = PredictedValuesProvider.ERS_ECCS;
+        else if (provider is Crapo_Knudson) predictedValuesProvider = PredictedValuesProvider.CrapoBass;
+        else if (provider is ERS_Zapletal) predictedValuesProvider = PredictedValuesProvider.ERS_ECCS_Zapletal;
+        else if (provider is Barcellona_Zapletal) predictedValuesProvider = PredictedValuesProvider.Barcelona_Zapletal;
+        else if (provider is Pneumobill_Knudson) predictedValuesProvider = PredictedValuesProvider.Pneumobill;
+        else if (provider is Forche2001_Knudson) predictedValuesProvider = PredictedValuesProvider.Forche2001;
+        else if (provider is Hedenstrom_Solymar) predictedValuesProvider = PredictedValuesProvider.Hedenström_Solymar;
+        else if (provider is Hong_Kong) predictedValuesProvider = PredictedValuesProvider.HongKongThoracicSociety;
+        else if (provider is Nhanes_III_Wang_Caucasian) predictedValuesProvider = PredictedValuesProvider.NHANESIII;
+        else if (provider is Nhanes_III_Wang_African_American) predictedValuesProvider = PredictedValuesProvider.NHANESIII_AfricanAmerican;
+        else if (provider is Nhanes_III_Wang_Mexican_American) predictedValuesProvider = PredictedValuesProvider.NHANESIII_MexicanAmerican;
+        else if (provider is Nhanes_III_Wang_Others) predictedValuesProvider = PredictedValuesProvider.NHANESIII_Others;
         else if (provider is Pereira) predictedValuesProvider = PredictedValuesProvider.Pereira;
-        else if (provider is Japan) predictedValuesProvider = PredictedValuesProvider.Japan;
-        else if (provider is Ceca_1971) predictedValuesProvider = PredictedValuesProvider.Ceca;
-        else if (provider is GLI_Caucasian) predictedValuesProvider = PredictedValuesProvider.GLICaucasian;
-        else if (provider is GLI_African_Descendent) predictedValuesProvider = PredictedValuesProvider.GLIAfricanDescendent;
-        else if (provider is GLI_North_East_Asia) predictedValuesProvider = PredictedValuesProvider.GLINorthEastAssia;
-        else if (provider is GLI_South_East_Asia) predictedValuesProvider = PredictedValuesProvider.GLISouthEastAsia;
-        else if (provider is GLI_Other) predictedValuesProvider = PredictedValuesProvider.GLIOthers;
+        else if (provider is Japan) predictedValuesProvider = PredictedValuesProvider.JapanRespiratotySociety;
+        else if (provider is Ceca_1971) predictedValuesProvider = PredictedValuesProvider.CECA1971;
+        else if (provider is GLI_Caucasian) predictedValuesProvider = PredictedValuesProvider.GLI;
+        else if (provider is GLI_African_Descendent) predictedValuesProvider = PredictedValuesProvider.GLI_AfricanDescendent;
+        else if (provider is GLI_North_East_Asia) predictedValuesProvider = PredictedValuesProvider.GLI_NorthEastAsia;
+        else if (provider is GLI_South_East_Asia) predictedValuesProvider = PredictedValuesProvider.GLI_SouthEastAsia;
+        else if (provider is GLI_Other) predictedValuesProvider = PredictedValuesProvider.GLI_Other;
         else if (provider is South_Korean) predictedValuesProvider = PredictedValuesProvider.SouthKorean;
-        else if (provider is Chile_2014) predictedValuesProvider = PredictedValuesProvider.Chile;
+        else if (provider is Chile_2014) predictedValuesProvider = PredictedValuesProvider.Chile_2014;
         else if (provider is Thailand) predictedValuesProvider = PredictedValuesProvider.Thailand;
-        else if (provider is Perez_Padilla) predictedValuesProvider = PredictedValuesProvider.PerezPadilla;
-        else if (provider is Brazil_Children_White) predictedValuesProvider = PredictedValuesProvider.BrazilChildrenWhite;
-        else if (provider is Brazil_Children_Black) predictedValuesProvider = PredictedValuesProvider.BrazilChildrenBlack;
-        else if (provider is Prata_Brasil_Negros) predictedValuesProvider = PredictedValuesProvider.PrataBrasilNegros;
-        else if (provider is GLI_Race_Neutral) predictedValuesProvider = PredictedValuesProvider.GLIRaceNeutral;
+        else if (provider is Perez_Padilla) predictedValuesProvider = PredictedValuesProvider.Perez_Padilla;
+        else if (provider is Hispanic) predictedValuesProvider = PredictedValuesProvider.HCHS_SOL_Hispanic;
+        else if (provider is Brazil_Children_White) predictedValuesProvider = PredictedValuesProvider.Brazil_Children_White_Jones;
+        else if (provider is Brazil_Children_Black) predictedValuesProvider = PredictedValuesProvider.Brazil_Children_Black_Jones;
+        else if (provider is Prata_Brasil_Negros) predictedValuesProvider = PredictedValuesProvider.Prata_Brasil_Negros;
+        else if (provider is GLI_Race_Neutral) predictedValuesProvider = PredictedValuesProvider.GLI_Race_Neutral;
 
         return predictedValuesProvider;
     }
@@ -127,18 +127,19 @@ public static class PredictedValuesProviderExtension
     public static PredictedProviderStandard GetPredictedProviderStandard(this PredictedValuesProvider provider)
         => provider switch
         {
-            PredictedValuesProvider.NhanesIIIWangCaucasian or
-            PredictedValuesProvider.NhanesIIIWangAfricanAmerican or
-            PredictedValuesProvider.NhanesIIIWangMexicanAmerican or
-            PredictedValuesProvider.NhanesIIIWangOthers or
-            PredictedValuesProvider.NhanesIIIWangRaceNeutral => PredictedProviderStandard.NhanesIIIWang,
+            PredictedValuesProvider.NHANESIII or
+            PredictedValuesProvider.NHANESIII_AfricanAmerican or
+            PredictedValuesProvider.NHANESIII_MexicanAmerican or
+            PredictedValuesProvider.NHANESIII_Others or
+            PredictedValuesProvider.NHANESIII_Asian => PredictedProviderStandard.NHANESIII_Standard,
 
-            PredictedValuesProvider.GLICaucasian or
-            PredictedValuesProvider.GLIAfricanDescendent or
-            PredictedValuesProvider.GLINorthEastAssia or
-            PredictedValuesProvider.GLISouthEastAsia or
-            PredictedValuesProvider.GLIOthers => PredictedProviderStandard.GLI,
+            PredictedValuesProvider.GLI or
+            PredictedValuesProvider.GLI_AfricanDescendent or
+            PredictedValuesProvider.GLI_NorthEastAsia or
+            PredictedValuesProvider.GLI_SouthEastAsia or
+            PredictedValuesProvider.GLI_Other or
+            PredictedValuesProvider.GLI_Race_Neutral => PredictedProviderStandard.GLI_Standard,
 
-            _ => PredictedProviderStandard.Knudson
+            _ => PredictedProviderStandard.ERS_Standard
         };
 }

@@ -1,5 +1,4 @@
 using BradeRio;
-using TordaTix.Base;
 using NCalc;
 
 namespace TordaTix.Extensions;
@@ -67,7 +66,7 @@ public static class SessionSpiroExtension
         foreach (PrePostTrialCode preOrPostCode in Enum.GetValues(typeof(PrePostTrialCode)))
         {
             ParameterSpiro? elaParameterInBestValues =
-                preOrPostCode == PrePostTrialCode.PreSpirometry ?
+                preOrPostCode == PrePostTrialCode.Pre ?
                 session.SpirometryDetails.BestAndPredictedValues.FirstOrDefault(p => p.Code == ParameterCode.ELA) :
                 session.SpirometryDetails.BestPostValues.FirstOrDefault(p => p.Code == ParameterCode.ELA);
 
@@ -76,7 +75,7 @@ public static class SessionSpiroExtension
                 double bestEla = 0;
                 int currentBestOrder = 10000;
                 session.Trials.Cast<TrialSpiro>()
-                             .Where(t => t.TrialType == TrialTypeCode.approved && t.PrePostTrial == preOrPostCode)
+                             .Where(t => t.TrialType == TrialTypeCode.FVC && t.PrePostTrial == preOrPostCode)
                              .ToList()
                              .ForEach(t =>
                              {

@@ -5,7 +5,7 @@ namespace TordaTix.Utilities;
 public static class EthnicityUtilities
 {
     public static double GetEthnicGroupCorrection(EthnicCode ethnicCode) => new ATSEthnicCorrection()
-        .EthnicGroupCorrection(new ParameterSpiro {Code = ParameterCode.FVC_L, PredictedValue = 1},
+        .EthnicGroupCorrection(new ParameterSpiro {Code = ParameterCode.FVC, PredictedValue = 1},
             new Patient
             {
                 Ethnicity = ethnicCode

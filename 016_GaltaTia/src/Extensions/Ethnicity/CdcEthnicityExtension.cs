@@ -17,10 +17,10 @@ namespace GaltaTia.Extensions.Ethnicity
                     display = "White";
                     break;
 
-                case EthnicCode.Mongoloid:
-                case EthnicCode.Malagasy:
-                case EthnicCode.Hindu:
-                case EthnicCode.Peruvian:
+                case EthnicCode.Oriental:
+                case EthnicCode.NorthEastAsian:
+                case EthnicCode.SouthEastAsian:
+                case EthnicCode.Asian:
                     code = "2028-9";
                     display = "Asian";
                     break;
@@ -35,33 +35,33 @@ namespace GaltaTia.Extensions.Ethnicity
                     display = "Japanese";
                     break;
 
-                case EthnicCode.Malay:
+                case EthnicCode.Polynesian:
                     code = "2078-4";
                     display = "Polynesian";
                     break;
 
-                case EthnicCode.Lapp:
-                case EthnicCode.Ainu:
+                case EthnicCode.NorthIndian:
+                case EthnicCode.SouthIndian:
                     code = "2029-7";
                     display = "Asian Indian";
                     break;
 
-                case EthnicCode.Pakistani:
+                case EthnicCode.Pakistan:
                     code = "2044-6";
                     display = "Pakistani";
                     break;
 
-                case EthnicCode.Negrid:
+                case EthnicCode.AfricanDescent:
                     code = "2060-2";
                     display = "African";
                     break;
 
-                case EthnicCode.Congolais:
+                case EthnicCode.AfricanAmerican:
                     code = "2058-6";
                     display = "African American";
                     break;
 
-                case EthnicCode.Inca:
+                case EthnicCode.Aboriginal:
                     code = "1072-8";
                     display = "Mexican American Indian";
                     break;
@@ -71,7 +71,7 @@ namespace GaltaTia.Extensions.Ethnicity
                     display = "Spanish American Indian";
                     break;
 
-                case EthnicCode.Central_American:
+                case EthnicCode.CentralAmerican:
                     display = "Central American";
                     break;
 
@@ -83,23 +83,23 @@ namespace GaltaTia.Extensions.Ethnicity
                     display = "Domenican";
                     break;
 
-                case EthnicCode.Mexican_American:
+                case EthnicCode.MexicanAmerican:
                     display = "Mexican";
                     break;
 
-                case EthnicCode.Puerto_Rican:
+                case EthnicCode.PuertoRican:
                     display = "Puerto Rican";
                     break;
 
-                case EthnicCode.South_American:
+                case EthnicCode.SouthAmerican:
                     display = "South American";
                     break;
 
-                case EthnicCode.Other_or_Mixed:
+                case EthnicCode.Otherormixed:
                     display = "Other or mixed";
                     break;
 
-                case EthnicCode.Unknown:
+                case EthnicCode.NotSpecified:
                     break;
                 default:
                     break;
@@ -108,7 +108,7 @@ namespace GaltaTia.Extensions.Ethnicity
             return (code, display);
         }
 
-        public static EthnicCode GetEthnicCodeFromCdcCode(string code)
+        public static EthnicCode GetEthnicCodeFromCdcCode(this string code)
         {
             if (code != null)
             {
@@ -121,7 +121,7 @@ namespace GaltaTia.Extensions.Ethnicity
                 }  
             }
 
-            return EthnicCode.No_Info;
+            return EthnicCode.NotSpecified;
         }
 
     }

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
 using System.Text;
-using GaltaTia.Constants;
 
 namespace GaltaTia.Models.Authentication;
 
@@ -94,7 +93,7 @@ public class ServerAuthentication
                 return "Basic " + System.Convert.ToBase64String(plaintextAuthBytes);
             case AuthenticationMode.BEARER_TOKEN_OR_SMART_ON_FHIR:
                 return "Bearer " + Token;
-            case AuthenticationMode.UNSPECIFIED:
+            case AuthenticationMode.NONE:
             default:
                 return null;
         }

@@ -41,7 +41,7 @@ namespace GaltaTia.Models.Parameters
 
         public bool IsParameterTypeCorrect()
         {
-            return ParameterEnumExtension.GetParameterType(Code) == ParameterType.ANTHROPOMETRIC;
+            return ParameterEnumExtension.GetParameterType(Code) == ParameterType.Antropomethric;
         }
     }
 }

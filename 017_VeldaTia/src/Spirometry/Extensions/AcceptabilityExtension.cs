@@ -60,7 +60,7 @@ namespace VeldaTia.Spirometry.Extensions
         {
 
             // Jump to ATS 2019 VALNEVIA if device does not support ATS 2005 VALNEVIA anymore.
-            if (trialSpiro.Device?.AtsStandardSupported == AtsStandard.Ats2019)
+            if (trialSpiro.Device?.AtsStandardSupported == AtsStandard.ATS_2019)
             {
                 return GetAcceptabilityAts2019(trialSpiro, session);
             }
@@ -82,11 +82,11 @@ namespace VeldaTia.Spirometry.Extensions
             {
                 if (!isAcceptable && !isUsable)
                 {
-                    return AcceptabilityStatus.Unacceptable;
+                    return AcceptabilityStatus.NotAcceptable;
                 }
                 if (!isAcceptable && isUsable)
                 {
-                    return AcceptabilityStatus.NearlyAcceptableUsable;
+                    return AcceptabilityStatus.NotAcceptableAndUsable;
                 }
                 return AcceptabilityStatus.Acceptable;
             }
@@ -107,7 +107,7 @@ namespace VeldaTia.Spirometry.Extensions
                 isFvcAcceptable = false;
                 isFev1Usable = false;
                 isFvcUsable = false;
-                messages.Add(QualityMessage.Message3);
+                messages.Add(QualityMessage.AbruptEnd);
                 if (age < 7)
                 {
                     isFev075Acceptable = false;
@@ -119,19 +119,19 @@ namespace VeldaTia.Spirometry.Extensions
                 isFvcAcceptable = false;
                 isFev1Usable = false;
                 isFvcUsable = false;
-                messages.Add(QualityMessage.Message3);
+                messages.Add(QualityMessage.AbruptEnd);
             }
             if (BitUtility.IsBitZero(qualityIndex, ats2019_glottig_dopo_100))
             {
                 isFvcAcceptable = false;
-                messages.Add(QualityMessage.Message3);
+                messages.Add(QualityMessage.AbruptEnd);
             }
             if (age < 7 && BitUtility.IsBitZero(qualityIndex, ats2019_DROP50_075))
             {
                 isFev1Acceptable = false;
                 isFev1Usable = false;
 
-                messages.Add(QualityMessage.Message6);
+                messages.Add(QualityMessage.AvoidCoughing);
                 if (age < 7)
                 {
                     isFev075Acceptable = false;
@@ -144,7 +144,7 @@ namespace VeldaTia.Spirometry.Extensions
                 isFev1Acceptable = false;
                 isFev1Usable = false;
 
-                messages.Add(QualityMessage.Message6);
+                messages.Add(QualityMessage.AvoidCoughing);
             }
             if (BitUtility.IsBitZero(qualityIndex, ats2019_FET15) && BitUtility.IsBitZero(qualityIndex, ats2019_PLATEAU))
             {
@@ -157,19 +157,19 @@ namespace VeldaTia.Spirometry.Extensions
                         if (age < 7 && (deltaFev1 > 0.1 && ratioFev1 > 1.1) || age >= 7 && (deltaFev1 > 0.15))
                         {
                             isFvcAcceptable = false;
-                            messages.Add(QualityMessage.Message2);
+                            messages.Add(QualityMessage.BlowOutLonger);
                         }
                     }
                 }
                 else
                 {
                     isFvcAcceptable = false;
-                    messages.Add(QualityMessage.Message2);
+                    messages.Add(QualityMessage.BlowOutLonger);
                 }
             }
             if (BitUtility.IsBitZero(qualityIndex, ats2019_PEF_TIME))
             {
-                messages.Add(QualityMessage.Message1);
+                messages.Add(QualityMessage.BlowOutFaster);
             }
             if (BitUtility.IsBitZero(qualityIndex, ats2019_EXTRAP_VOL))
             {
@@ -177,25 +177,25 @@ namespace VeldaTia.Spirometry.Extensions
                 isFvcAcceptable = false;
                 isFev1Usable = false;
                 isFvcUsable = false;
-                messages.Add(QualityMessage.Message0);
+                messages.Add(QualityMessage.DontHesitate);
             }
             if (BitUtility.IsBitZero(qualityIndex, ats2019_ESITATION))
             {
-                messages.Add(QualityMessage.Message7);
+                messages.Add(QualityMessage.HesitationAtMaxVolume);
             }
             if (BitUtility.IsBitZero(qualityIndex, ats2019_INSP_SLOW))
             {
-                messages.Add(QualityMessage.Message8);
+                messages.Add(QualityMessage.SlowFilling);
             }
 
             if (BitUtility.IsBitZero(qualityIndex, ats2019_FIVC_90))
             {
-                messages.Add(QualityMessage.Message9);
+                messages.Add(QualityMessage.LowFinalInspiration);
             }
 
             if (BitUtility.IsBitZero(qualityIndex, ats2019_FIVC_100mL))
             {
-                messages.Add(QualityMessage.Message10);
+                messages.Add(QualityMessage.IncompleteInspirationPriorToFvc);
             }
             trial.Fev1Acceptability = getParameterStatusForAcceptability(isFev1Acceptable, isFev1Usable);
             trial.FvcAcceptability = getParameterStatusForAcceptability(isFvcAcceptable, isFvcUsable);
@@ -203,7 +203,7 @@ namespace VeldaTia.Spirometry.Extensions
 
             if (age >= 7)
             {
-                trial.Fev075Acceptability = AcceptabilityStatus.NotUsed;
+                trial.Fev075Acceptability = AcceptabilityStatus.NotApplicable;
                 if (trial.Fev1Acceptability == AcceptabilityStatus.Acceptable)
                 {
                     if (trial.FvcAcceptability == AcceptabilityStatus.Acceptable)
@@ -213,28 +213,28 @@ namespace VeldaTia.Spirometry.Extensions
                     }
                     else
                     {
-                        trial.TrialAcceptability = AcceptabilityStatus.NearlyAcceptableUsable;
+                        trial.TrialAcceptability = AcceptabilityStatus.NotAcceptableAndUsable;
                     }
                 }
-                else if (trial.Fev1Acceptability == AcceptabilityStatus.Unacceptable)
+                else if (trial.Fev1Acceptability == AcceptabilityStatus.NotAcceptable)
                 {
-                    if (trial.FvcAcceptability == AcceptabilityStatus.Unacceptable)
+                    if (trial.FvcAcceptability == AcceptabilityStatus.NotAcceptable)
                     {
-                        trial.TrialAcceptability = AcceptabilityStatus.Unacceptable;
+                        trial.TrialAcceptability = AcceptabilityStatus.NotAcceptable;
                     }
                     else
                     {
-                        trial.TrialAcceptability = AcceptabilityStatus.NearlyAcceptableUsable;
+                        trial.TrialAcceptability = AcceptabilityStatus.NotAcceptableAndUsable;
                     }
                 }
                 else
                 {
-                    trial.TrialAcceptability = AcceptabilityStatus.NearlyAcceptableUsable;
+                    trial.TrialAcceptability = AcceptabilityStatus.NotAcceptableAndUsable;
                 }
             }
             else 
             {
-                trial.Fev075Acceptability = isFev075Acceptable ? AcceptabilityStatus.Acceptable : AcceptabilityStatus.Unacceptable;
+                trial.Fev075Acceptability = isFev075Acceptable ? AcceptabilityStatus.Acceptable : AcceptabilityStatus.NotAcceptable;
                 if (trial.Fev075Acceptability == AcceptabilityStatus.Acceptable && trial.FvcAcceptability == AcceptabilityStatus.Acceptable)
                 {
                     trial.TrialAcceptability = AcceptabilityStatus.Acceptable;
@@ -242,19 +242,19 @@ namespace VeldaTia.Spirometry.Extensions
                 }
                 else
                 {
-                    if (trial.Fev075Acceptability == AcceptabilityStatus.Unacceptable && trial.FvcAcceptability == AcceptabilityStatus.Unacceptable)
+                    if (trial.Fev075Acceptability == AcceptabilityStatus.NotAcceptable && trial.FvcAcceptability == AcceptabilityStatus.NotAcceptable)
                     {
-                        trial.TrialAcceptability = AcceptabilityStatus.Unacceptable;
+                        trial.TrialAcceptability = AcceptabilityStatus.NotAcceptable;
                     }
                     else
                     {
-                        trial.TrialAcceptability = AcceptabilityStatus.NearlyAcceptableUsable;
+                        trial.TrialAcceptability = AcceptabilityStatus.NotAcceptableAndUsable;
                     }
                 }
             }
             if (messages.Count == 0)
             {
-                messages.Add(QualityMessage.Message4);
+                messages.Add(QualityMessage.GoodBlow);
             }
             var instructions = new HashSet<QualityInstruction>();
             foreach (QualityMessage m in messages)
@@ -275,19 +275,19 @@ namespace VeldaTia.Spirometry.Extensions
             if ((((qualityIndex & mm_VEXT) == 0) | ((qualityIndex & mm_PEFT) == 0)))
             {
                 trialSpiro.IsAcceptable = false;
-                messages.Add(QualityMessage.Message100);
+                messages.Add(QualityMessage.RepeatTestAndStartFaster);
             }
             if ((qualityIndex & mm_DROP50) == 0)
             {
                 trialSpiro.IsAcceptable = false;
-                messages.Add(QualityMessage.Message103);
+                messages.Add(QualityMessage.RepeatAvoidingCoughing);
             }
             if (age >= 14)
             {
                 if (((qualityIndex & mm_FET) == 0) & ((qualityIndex & mm_PLATEAU) == 0))
                 {
                     trialSpiro.IsAcceptable = false;
-                    messages.Add(QualityMessage.Message102);
+                    messages.Add(QualityMessage.ExhaleForALongerTime);
                 }
             }
             else
@@ -295,17 +295,17 @@ namespace VeldaTia.Spirometry.Extensions
                 if (((qualityIndex & mm_FET3) == 0) & ((qualityIndex & mm_PLATEAU) == 0))
                 {
                     trialSpiro.IsAcceptable = false;
-                    messages.Add(QualityMessage.Message102);
+                    messages.Add(QualityMessage.ExhaleForALongerTime);
                 }
             }
             if ((qualityIndex & mm_FLOW) == 0)
             {
                 trialSpiro.IsAcceptable = false;
-                messages.Add(QualityMessage.Message101);
+                messages.Add(QualityMessage.ExhaleAllAirInTheLungs);
             }
             if (messages.Count == 0)
             {
-                messages.Add(QualityMessage.Message4);
+                messages.Add(QualityMessage.GoodBlow);
             }
             trialSpiro.QualityMessages = messages.ToArray();
             SetAcceptabilityFromIsAcceptable(trialSpiro);
@@ -316,17 +316,17 @@ namespace VeldaTia.Spirometry.Extensions
             var instructions = new HashSet<QualityInstruction>();
             var messages = new HashSet<QualityMessage>();
             int qualityIndex = trial.QualityIndex;
-            trial.Fev1Acceptability = trial.FvcAcceptability = trial.Fev075Acceptability = AcceptabilityStatus.NotUsed;
-            if (trial.Device?.AtsStandardSupported >= AtsStandard.Ats2019
+            trial.Fev1Acceptability = trial.FvcAcceptability = trial.Fev075Acceptability = AcceptabilityStatus.NotApplicable;
+            if (trial.Device?.AtsStandardSupported >= AtsStandard.ATS_2019
                 && BitUtility.IsBitZero(qualityIndex, ats2019_FET_SVC)
                 && BitUtility.IsBitZero(qualityIndex, ats2019_PLATEAU_SVC)) // PEAK_CK
             {
-                messages.Add(QualityMessage.Message2);
-                trial.TrialAcceptability = AcceptabilityStatus.NearlyAcceptableUsable;
+                messages.Add(QualityMessage.BlowOutLonger);
+                trial.TrialAcceptability = AcceptabilityStatus.NotAcceptableAndUsable;
             }
             else
             {
-                messages.Add(QualityMessage.Message4);
+                messages.Add(QualityMessage.GoodBlow);
                 trial.TrialAcceptability = AcceptabilityStatus.Acceptable;
             }
             trial.IsAcceptable = trial.TrialAcceptability == AcceptabilityStatus.Acceptable;
@@ -341,7 +341,7 @@ namespace VeldaTia.Spirometry.Extensions
 
         private static void SetAcceptabilityFromIsAcceptable(TrialSpiro trial)
         {
-            AcceptabilityStatus status = trial.IsAcceptable ? AcceptabilityStatus.Acceptable : AcceptabilityStatus.Unacceptable;
+            AcceptabilityStatus status = trial.IsAcceptable ? AcceptabilityStatus.Acceptable : AcceptabilityStatus.NotAcceptable;
             trial.Fev075Acceptability = trial.Fev1Acceptability = trial.FvcAcceptability = trial.TrialAcceptability = status;
         }
 
@@ -353,40 +353,40 @@ namespace VeldaTia.Spirometry.Extensions
 
         private static QualityInstruction GetInstructionFromMessage(QualityMessage message)
         {
-            var instruction = QualityInstruction.NoChanges;
+            var instruction = QualityInstruction.None;
             switch (message)
             {
-                case QualityMessage.Message0:
-                case QualityMessage.Message1:
-                    instruction = QualityInstruction.BlastHarder;
+                case QualityMessage.DontHesitate:
+                case QualityMessage.BlowOutFaster:
+                    instruction = QualityInstruction.BlastOutImmediatelyWhenCompletelyFull;
                     break;
-                case QualityMessage.Message2:
-                    instruction = QualityInstruction.BreatheOutForLonger;
+                case QualityMessage.BlowOutLonger:
+                    instruction = QualityInstruction.KeepGoingUntilCompletelyEmpty;
                     break;
-                case QualityMessage.Message3:
-                    instruction = QualityInstruction.CloseLips;
+                case QualityMessage.AbruptEnd:
+                    instruction = QualityInstruction.RelaxButKeepPushing;
                     break;
-                case QualityMessage.Message4:
-                case QualityMessage.Message5:
-                    instruction = QualityInstruction.NoChanges;
+                case QualityMessage.GoodBlow:
+                case QualityMessage.DontStartTooEarly:
+                    instruction = QualityInstruction.None;
                     break;
-                case QualityMessage.Message6:
-                    instruction = QualityInstruction.BreatheOutFaster;
+                case QualityMessage.AvoidCoughing:
+                    instruction = QualityInstruction.DrinkWaterBeforeNextBlow;
                     break;
-                case QualityMessage.Message7:
-                    instruction = QualityInstruction.AvoidFluctuation;
+                case QualityMessage.HesitationAtMaxVolume:
+                    instruction = QualityInstruction.BlastOutWhenCompletelyFull;
                     break;
-                case QualityMessage.Message8:
-                    instruction = QualityInstruction.InhaleFaster;
+                case QualityMessage.SlowFilling:
+                    instruction = QualityInstruction.BreathInFasterBeforeBlastingOut;
                     break;
-                case QualityMessage.Message9:
-                    instruction = QualityInstruction.InhaleLonger;
+                case QualityMessage.LowFinalInspiration:
+                    instruction = QualityInstruction.BreathInBackToTheTopAfterEmptyingYourLungs;
                     break;
-                case QualityMessage.Message10:
-                    instruction = QualityInstruction.InhaleDeeper;
+                case QualityMessage.IncompleteInspirationPriorToFvc:
+                    instruction = QualityInstruction.FillLungsCompletelyBeforeBlastingOut;
                     break;
-                case QualityMessage.Message11:
-                    instruction = QualityInstruction.Repeat;
+                case QualityMessage.LowForcedExpirationVolume:
+                    instruction = QualityInstruction.TakeDeepestBreathPossibleAndKeepGoingUntilEmpty;
                     break;
             }
 

@@ -53,17 +53,17 @@ public static class BestTrialsExtension
             {
                 // Check if the type of the trial has to be considered in the best trial logic.
                 if (trial.PrePostTrial == PrePostTrialCode.Pre &&
-                    ((trial.TrialType == TrialTypeCode.Fvc && !forcedBestTrialConfiguration.IsFvcPreToBeConsidered()) ||
-                     (trial.TrialType == TrialTypeCode.Vc && !forcedBestTrialConfiguration.IsVcPreToBeConsidered()) ||
-                     (trial.TrialType == TrialTypeCode.Mvv && !forcedBestTrialConfiguration.IsMvvPreToBeConsidered())))
+                    ((trial.TrialType == TrialTypeCode.FVC && !forcedBestTrialConfiguration.IsFvcPreToBeConsidered()) ||
+                     (trial.TrialType == TrialTypeCode.VC && !forcedBestTrialConfiguration.IsVcPreToBeConsidered()) ||
+                     (trial.TrialType == TrialTypeCode.MVV && !forcedBestTrialConfiguration.IsMvvPreToBeConsidered())))
                 {
                     continue;
                 }
 
                 if (trial.PrePostTrial == PrePostTrialCode.Post &&
-                    ((trial.TrialType == TrialTypeCode.Fvc && !forcedBestTrialConfiguration.IsFvcPostToBeConsidered()) ||
-                     (trial.TrialType == TrialTypeCode.Vc && !forcedBestTrialConfiguration.IsVcPostToBeConsidered()) ||
-                     (trial.TrialType == TrialTypeCode.Mvv && !forcedBestTrialConfiguration.IsMvvPostToBeConsidered())))
+                    ((trial.TrialType == TrialTypeCode.FVC && !forcedBestTrialConfiguration.IsFvcPostToBeConsidered()) ||
+                     (trial.TrialType == TrialTypeCode.VC && !forcedBestTrialConfiguration.IsVcPostToBeConsidered()) ||
+                     (trial.TrialType == TrialTypeCode.MVV && !forcedBestTrialConfiguration.IsMvvPostToBeConsidered())))
                 {
                     continue;
                 }
@@ -88,32 +88,32 @@ public static class BestTrialsExtension
         {
             if (forcedBestTrialConfiguration.IsFvcPreToBeConsidered())
             {
-                session.SpirometryDetails.BestAndPredictedValues.Where(p => p.ParameterType == ParameterType.Fvc).ForEach(p => p.MeasuredValue = 0);
+                session.SpirometryDetails.BestAndPredictedValues.Where(p => p.ParameterType == ParameterType.TestFvc).ForEach(p => p.MeasuredValue = 0);
             }
 
             if (forcedBestTrialConfiguration.IsVcPreToBeConsidered())
             {
-                session.SpirometryDetails.BestAndPredictedValues.Where(p => p.ParameterType == ParameterType.Vc).ForEach(p => p.MeasuredValue = 0);
+                session.SpirometryDetails.BestAndPredictedValues.Where(p => p.ParameterType == ParameterType.TestVc).ForEach(p => p.MeasuredValue = 0);
             }
 
             if (forcedBestTrialConfiguration.IsMvvPreToBeConsidered())
             {
-                session.SpirometryDetails.BestAndPredictedValues.Where(p => p.ParameterType == ParameterType.Mvv).ForEach(p => p.MeasuredValue = 0);
+                session.SpirometryDetails.BestAndPredictedValues.Where(p => p.ParameterType == ParameterType.TestMvv).ForEach(p => p.MeasuredValue = 0);
             }
 
             if (forcedBestTrialConfiguration.IsFvcPostToBeConsidered())
             {
-                session.SpirometryDetails.BestPostValues.Where(p => p.ParameterType == ParameterType.Fvc).ForEach(p => p.MeasuredValue = 0);
+                session.SpirometryDetails.BestPostValues.Where(p => p.ParameterType == ParameterType.TestFvc).ForEach(p => p.MeasuredValue = 0);
             }
 
             if (forcedBestTrialConfiguration.IsVcPostToBeConsidered())
             {
-                session.SpirometryDetails.BestPostValues.Where(p => p.ParameterType == ParameterType.Vc).ForEach(p => p.MeasuredValue = 0);
+                session.SpirometryDetails.BestPostValues.Where(p => p.ParameterType == ParameterType.TestVc).ForEach(p => p.MeasuredValue = 0);
             }
 
             if (forcedBestTrialConfiguration.IsMvvPostToBeConsidered())
             {
-                session.SpirometryDetails.BestPostValues.Where(p => p.ParameterType == ParameterType.Mvv).ForEach(p => p.MeasuredValue = 0);
+                session.SpirometryDetails.BestPostValues.Where(p => p.ParameterType == ParameterType.TestMvv).ForEach(p => p.MeasuredValue = 0);
             }
         }
 
@@ -127,36 +127,36 @@ public static class BestTrialsExtension
             // Reset unforced best trial ids
             if (forcedBestTrialConfiguration.IsFvcPreToReset())
             {
-                spirometryTrials.Where(t => t.PrePostTrial == PrePostTrialCode.Pre && t.TrialType == TrialTypeCode.Fvc).ForEach(t => t.BestOrder = 0);
+                spirometryTrials.Where(t => t.PrePostTrial == PrePostTrialCode.Pre && t.TrialType == TrialTypeCode.FVC).ForEach(t => t.BestOrder = 0);
             }
 
             if (forcedBestTrialConfiguration.IsVcPreToReset())
             {
-                spirometryTrials.Where(t => t.PrePostTrial == PrePostTrialCode.Pre && t.TrialType == TrialTypeCode.Vc).ForEach(t => t.BestOrder = 0);
+                spirometryTrials.Where(t => t.PrePostTrial == PrePostTrialCode.Pre && t.TrialType == TrialTypeCode.VC).ForEach(t => t.BestOrder = 0);
             }
 
             if (forcedBestTrialConfiguration.IsMvvPreToReset())
             {
-                spirometryTrials.Where(t => t.PrePostTrial == PrePostTrialCode.Pre && t.TrialType == TrialTypeCode.Mvv).ForEach(t => t.BestOrder = 0);
+                spirometryTrials.Where(t => t.PrePostTrial == PrePostTrialCode.Pre && t.TrialType == TrialTypeCode.MVV).ForEach(t => t.BestOrder = 0);
             }
 
             if (forcedBestTrialConfiguration.IsFvcPostToReset())
             {
-                spirometryTrials.Where(t => t.PrePostTrial == PrePostTrialCode.Post && t.TrialType == TrialTypeCode.Fvc).ForEach(t => t.BestOrder = 0);
+                spirometryTrials.Where(t => t.PrePostTrial == PrePostTrialCode.Post && t.TrialType == TrialTypeCode.FVC).ForEach(t => t.BestOrder = 0);
             }
 
             if (forcedBestTrialConfiguration.IsVcPostToReset())
             {
-                spirometryTrials.Where(t => t.PrePostTrial == PrePostTrialCode.Post && t.TrialType == TrialTypeCode.Vc).ForEach(t => t.BestOrder = 0);
+                spirometryTrials.Where(t => t.PrePostTrial == PrePostTrialCode.Post && t.TrialType == TrialTypeCode.VC).ForEach(t => t.BestOrder = 0);
             }
 
             if (forcedBestTrialConfiguration.IsMvvPostToReset())
             {
-                spirometryTrials.Where(t => t.PrePostTrial == PrePostTrialCode.Post && t.TrialType == TrialTypeCode.Mvv).ForEach(t => t.BestOrder = 0);
+                spirometryTrials.Where(t => t.PrePostTrial == PrePostTrialCode.Post && t.TrialType == TrialTypeCode.MVV).ForEach(t => t.BestOrder = 0);
             }
         }
 
-        if (interpretationConfiguration.QualityControlGradeVersion == QualityControlGradeVersion.V2019)
+        if (interpretationConfiguration.QualityControlGradeVersion == QualityControlGradeVersion.ATS_2019)
         {
             SelectBest2019(session, spirometryTrials, forcedBestTrialConfiguration);
         }
@@ -179,41 +179,41 @@ public static class BestTrialsExtension
         // VC selection.
         if (forcedBestTrialConfiguration.IsVcPreToBeConsidered())
         {
-            var vcPreBtrials = spirometryTrials.FindAll(t => t.TrialType == TrialTypeCode.Vc && t.PrePostTrial == PrePostTrialCode.Pre);
+            var vcPreBtrials = spirometryTrials.FindAll(t => t.TrialType == TrialTypeCode.VC && t.PrePostTrial == PrePostTrialCode.Pre);
             session.AssignBestOrder(vcPreBtrials, forcedBestTrialConfiguration.GetVcPreId(), false, ParameterCode.VC);
         }
 
         if (forcedBestTrialConfiguration.IsVcPostToBeConsidered())
         {
-            var vcPostBtrials = spirometryTrials.FindAll(t => t.TrialType == TrialTypeCode.Vc && t.PrePostTrial == PrePostTrialCode.Post);
+            var vcPostBtrials = spirometryTrials.FindAll(t => t.TrialType == TrialTypeCode.VC && t.PrePostTrial == PrePostTrialCode.Post);
             session.AssignBestOrder(vcPostBtrials, forcedBestTrialConfiguration.GetVcPostId(), true, ParameterCode.VC);
         }
 
-        var loopedParameters = new[] { ParameterCode.Fvc, ParameterCode.FevT1, ParameterCode.FevT3 };
+        var loopedParameters = new[] { ParameterCode.FVC, ParameterCode.FEV1, ParameterCode.FEV3 };
 
         if (forcedBestTrialConfiguration.IsFvcPreToBeConsidered())
         {
-            var fvcPreOrFev1PreBtrials = spirometryTrials.FindAll(t => t.TrialType == TrialTypeCode.Fvc && t.PrePostTrial == PrePostTrialCode.Pre);
-            session.AssignBestOrder(fvcPreOrFev1PreBtrials, forcedBestTrialConfiguration.GetFvcPreId(), false, ParameterCode.Fvc, ParameterCode.FevT1, loopedParameters);
+            var fvcPreOrFev1PreBtrials = spirometryTrials.FindAll(t => t.TrialType == TrialTypeCode.FVC && t.PrePostTrial == PrePostTrialCode.Pre);
+            session.AssignBestOrder(fvcPreOrFev1PreBtrials, forcedBestTrialConfiguration.GetFvcPreId(), false, ParameterCode.FVC, ParameterCode.FEV1, loopedParameters);
         }
 
         if (forcedBestTrialConfiguration.IsFvcPostToBeConsidered())
         {
-            var fvcPostOrFev1PostBtrials = spirometryTrials.FindAll(t => t.TrialType == TrialTypeCode.Fvc && t.PrePostTrial == PrePostTrialCode.Post);
-            session.AssignBestOrder(fvcPostOrFev1PostBtrials, forcedBestTrialConfiguration.GetFvcPostId(), true, ParameterCode.FevT1, null, loopedParameters);
+            var fvcPostOrFev1PostBtrials = spirometryTrials.FindAll(t => t.TrialType == TrialTypeCode.FVC && t.PrePostTrial == PrePostTrialCode.Post);
+            session.AssignBestOrder(fvcPostOrFev1PostBtrials, forcedBestTrialConfiguration.GetFvcPostId(), true, ParameterCode.FEV1, null, loopedParameters);
         }
 
         // MVV selection.
         if (forcedBestTrialConfiguration.IsMvvPreToBeConsidered())
         {
-            var mvvPreBtrials = spirometryTrials.FindAll(t => t.TrialType == TrialTypeCode.Mvv && t.PrePostTrial == PrePostTrialCode.Pre);
-            session.AssignBestOrder(mvvPreBtrials, forcedBestTrialConfiguration.GetMvvPreId(), false, ParameterCode.Mvv);
+            var mvvPreBtrials = spirometryTrials.FindAll(t => t.TrialType == TrialTypeCode.MVV && t.PrePostTrial == PrePostTrialCode.Pre);
+            session.AssignBestOrder(mvvPreBtrials, forcedBestTrialConfiguration.GetMvvPreId(), false, ParameterCode.MVV);
         }
 
         if (forcedBestTrialConfiguration.IsMvvPostToBeConsidered())
         {
-            var mvvPostBtrials = spirometryTrials.FindAll(t => t.TrialType == TrialTypeCode.Mvv && t.PrePostTrial == PrePostTrialCode.Post);
-            session.AssignBestOrder(mvvPostBtrials, forcedBestTrialConfiguration.GetMvvPostId(), true, ParameterCode.Mvv);
+            var mvvPostBtrials = spirometryTrials.FindAll(t => t.TrialType == TrialTypeCode.MVV && t.PrePostTrial == PrePostTrialCode.Post);
+            session.AssignBestOrder(mvvPostBtrials, forcedBestTrialConfiguration.GetMvvPostId(), true, ParameterCode.MVV);
         }
     }
 
@@ -222,43 +222,43 @@ public static class BestTrialsExtension
         // VC selection.
         if (forcedBestTrialConfiguration.IsVcPreToBeConsidered())
         {
-            var vcPreBtrials = spirometryTrials.FindAll(t => t.TrialType == TrialTypeCode.Vc && t.PrePostTrial == PrePostTrialCode.Pre);
+            var vcPreBtrials = spirometryTrials.FindAll(t => t.TrialType == TrialTypeCode.VC && t.PrePostTrial == PrePostTrialCode.Pre);
             session.AssignBestOrder2019(vcPreBtrials, forcedBestTrialConfiguration.GetVcPreId(), false, ParameterCode.VC);
         }
 
         if (forcedBestTrialConfiguration.IsVcPostToBeConsidered())
         {
-            var vcPostBTrials = spirometryTrials.FindAll(t => t.TrialType == TrialTypeCode.Vc && t.PrePostTrial == PrePostTrialCode.Post);
+            var vcPostBTrials = spirometryTrials.FindAll(t => t.TrialType == TrialTypeCode.VC && t.PrePostTrial == PrePostTrialCode.Post);
             session.AssignBestOrder2019(vcPostBTrials, forcedBestTrialConfiguration.GetVcPostId(), true, ParameterCode.VC);
         }
 
-        var loopedParameters = new[] { ParameterCode.Fvc, ParameterCode.FevT1, ParameterCode.FevT3 };
-        var fvcFev1Trials = spirometryTrials.FindAll(t => t.TrialType == TrialTypeCode.Fvc);
+        var loopedParameters = new[] { ParameterCode.FVC, ParameterCode.FEV1, ParameterCode.FEV3 };
+        var fvcFev1Trials = spirometryTrials.FindAll(t => t.TrialType == TrialTypeCode.FVC);
 
         // FVC and FEV1 selection.
         if (forcedBestTrialConfiguration.IsFvcPreToBeConsidered())
         {
             var fvcFev1PreBTrials = fvcFev1Trials.FindAll(t => t.PrePostTrial == PrePostTrialCode.Pre);
-            session.AssignBestOrder2019(fvcFev1PreBTrials, forcedBestTrialConfiguration.GetFvcPreId(), false, ParameterCode.Fvc, ParameterCode.FevT1, loopedParameters);
+            session.AssignBestOrder2019(fvcFev1PreBTrials, forcedBestTrialConfiguration.GetFvcPreId(), false, ParameterCode.FVC, ParameterCode.FEV1, loopedParameters);
         }
 
         if (forcedBestTrialConfiguration.IsFvcPostToBeConsidered())
         {
             var fvcFev1PostBtrials = fvcFev1Trials.FindAll(t => t.PrePostTrial == PrePostTrialCode.Post);
-            session.AssignBestOrder2019(fvcFev1PostBtrials, forcedBestTrialConfiguration.GetFvcPostId(), true, ParameterCode.Fvc, ParameterCode.FevT1, loopedParameters);
+            session.AssignBestOrder2019(fvcFev1PostBtrials, forcedBestTrialConfiguration.GetFvcPostId(), true, ParameterCode.FVC, ParameterCode.FEV1, loopedParameters);
         }
 
         // MVV selection.
         if (forcedBestTrialConfiguration.IsMvvPreToBeConsidered())
         {
-            var mvvPreBtrials = spirometryTrials.FindAll(t => t.TrialType == TrialTypeCode.Mvv && t.PrePostTrial == PrePostTrialCode.Pre);
-            session.AssignBestOrder2019(mvvPreBtrials, forcedBestTrialConfiguration.GetMvvPreId(), false, ParameterCode.Mvv);
+            var mvvPreBtrials = spirometryTrials.FindAll(t => t.TrialType == TrialTypeCode.MVV && t.PrePostTrial == PrePostTrialCode.Pre);
+            session.AssignBestOrder2019(mvvPreBtrials, forcedBestTrialConfiguration.GetMvvPreId(), false, ParameterCode.MVV);
         }
 
         if (forcedBestTrialConfiguration.IsMvvPostToBeConsidered())
         {
-            var mvvPostBTrials = spirometryTrials.FindAll(t => t.TrialType == TrialTypeCode.Mvv && t.PrePostTrial == PrePostTrialCode.Post);
-            session.AssignBestOrder2019(mvvPostBTrials, forcedBestTrialConfiguration.GetMvvPostId(), true, ParameterCode.Mvv);
+            var mvvPostBTrials = spirometryTrials.FindAll(t => t.TrialType == TrialTypeCode.MVV && t.PrePostTrial == PrePostTrialCode.Post);
+            session.AssignBestOrder2019(mvvPostBTrials, forcedBestTrialConfiguration.GetMvvPostId(), true, ParameterCode.MVV);
         }
     }
 
@@ -272,7 +272,7 @@ public static class BestTrialsExtension
         if (spirometryTrials.Count < 2)
         {
             // Check acceptability.
-            if (BestSelectionCriteria == BestSelectionCriteria.BestAcceptable && !spirometryTrials[0].IsAcceptable)
+            if (BestSelectionCriteria == BestSelectionCriteria.OnlyAcceptable && !spirometryTrials[0].IsAcceptable)
             {
                 return;
             }
@@ -317,21 +317,21 @@ public static class BestTrialsExtension
             // Criterion to select "Best" one in every loop
             switch (BestSelectionCriteria)
             {
-                case BestSelectionCriteria.Sum:
+                case BestSelectionCriteria.AcceptableFirst:
                     spirometryTrials.OrderByDescending(t => t.IsAcceptable).ThenByDescending(t => t.Parameters.Find(p => p.Code == firstCode)?.MeasuredValue + (secondCode.HasValue ? t.Parameters.Find(p => p.Code == secondCode)?.MeasuredValue : 0)).ForEach(t =>
                     {
                         t.BestOrder = i;
                         i++;
                     });
                     break;
-                case BestSelectionCriteria.Worst:
+                case BestSelectionCriteria.AllTrials:
                     spirometryTrials.OrderByDescending(t => t.Parameters.Find(p => p.Code == firstCode)?.MeasuredValue + (secondCode.HasValue ? t.Parameters.Find(p => p.Code == secondCode)?.MeasuredValue : 0)).ForEach(t =>
                     {
                         t.BestOrder = i;
                         i++;
                     });
                     break;
-                case BestSelectionCriteria.BestAcceptable:
+                case BestSelectionCriteria.OnlyAcceptable:
                     spirometryTrials.FindAll(t => t.IsAcceptable).OrderByDescending(t => t.Parameters.Find(p => p.Code == firstCode)?.MeasuredValue + (secondCode.HasValue ? t.Parameters.Find(p => p.Code == secondCode)?.MeasuredValue : 0)).ForEach(t =>
                     {
                         t.BestOrder = i;
@@ -342,7 +342,7 @@ public static class BestTrialsExtension
 
             if (trialToAddAtBack == null)
             {
-                if (BestSelectionCriteria != BestSelectionCriteria.BestAcceptable)
+                if (BestSelectionCriteria != BestSelectionCriteria.OnlyAcceptable)
                 {
                     trialToAddAtBack = spirometryTrials.Single(t => t.BestOrder == 0);
                 }
@@ -373,17 +373,17 @@ public static class BestTrialsExtension
                 // Check acceptability.
                 switch (BestSelectionCriteria)
                 {
-                    case BestSelectionCriteria.Sum:
+                    case BestSelectionCriteria.AcceptableFirst:
                         if (spirometryTrials.Any(t => t.IsAcceptable))
                         {
                             spirometryTrials = spirometryTrials.FindAll(t => t.IsAcceptable);
                         }
                         break;
-                    case BestSelectionCriteria.BestAcceptable:
+                    case BestSelectionCriteria.OnlyAcceptable:
                         // Keep only acceptable trials.
                         spirometryTrials = spirometryTrials.FindAll(t => t.IsAcceptable);
                         break;
-                    case BestSelectionCriteria.Worst:
+                    case BestSelectionCriteria.AllTrials:
                         break;
                 }
 
@@ -417,7 +417,7 @@ public static class BestTrialsExtension
         if (spirometryTrials.Count < 2)
         {
             // Check acceptability.
-            if (BestSelectionCriteria == BestSelectionCriteria.BestAcceptable && !spirometryTrials[0].IsAcceptable)
+            if (BestSelectionCriteria == BestSelectionCriteria.OnlyAcceptable && !spirometryTrials[0].IsAcceptable)
             {
                 return;
             }
@@ -462,7 +462,7 @@ public static class BestTrialsExtension
 
             Predicate<TrialSpiro> isAcceptable = t => t.IsAcceptable;
             Func<TrialSpiro, bool> orderByCondition = t => t.IsAcceptable;
-            if (spirometryTrials[0].TrialType == TrialTypeCode.Fvc)
+            if (spirometryTrials[0].TrialType == TrialTypeCode.FVC)
             {
                 orderByCondition = t => t.FvcAcceptability == AcceptabilityStatus.Acceptable && t.Fev1Acceptability == AcceptabilityStatus.Acceptable;
                 isAcceptable = t => t.FvcAcceptability == AcceptabilityStatus.Acceptable && t.Fev1Acceptability == AcceptabilityStatus.Acceptable;
@@ -471,13 +471,13 @@ public static class BestTrialsExtension
             // Ordering trials by the selection criteria
             switch (BestSelectionCriteria)
             {
-                case BestSelectionCriteria.Sum:
+                case BestSelectionCriteria.AcceptableFirst:
                     trialsWithBestOrder = spirometryTrials.OrderByDescending(orderByCondition).ThenByDescending(t => t.Parameters.Find(p => p.Code == firstCode)?.MeasuredValue + (secondCode.HasValue ? t.Parameters.Find(p => p.Code == secondCode)?.MeasuredValue : 0)).ToList();
                     break;
-                case BestSelectionCriteria.Worst:
+                case BestSelectionCriteria.AllTrials:
                     trialsWithBestOrder = spirometryTrials.OrderByDescending(t => t.Parameters.Find(p => p.Code == firstCode)?.MeasuredValue + (secondCode.HasValue ? t.Parameters.Find(p => p.Code == secondCode)?.MeasuredValue : 0)).ToList();
                     break;
-                case BestSelectionCriteria.BestAcceptable:
+                case BestSelectionCriteria.OnlyAcceptable:
                     trialsWithBestOrder = spirometryTrials.FindAll(isAcceptable).OrderByDescending(t => t.Parameters.Find(p => p.Code == firstCode)?.MeasuredValue + (secondCode.HasValue ? t.Parameters.Find(p => p.Code == secondCode)?.MeasuredValue : 0)).ToList();
                     break;
             }
@@ -491,7 +491,7 @@ public static class BestTrialsExtension
             // Select best trial if it's not forced
             if (trialToAddAtBack == null)
             {
-                if (BestSelectionCriteria != BestSelectionCriteria.BestAcceptable)
+                if (BestSelectionCriteria != BestSelectionCriteria.OnlyAcceptable)
                 {
                     trialToAddAtBack = spirometryTrials.Single(t => t.BestOrder == 0);
                 }
@@ -521,7 +521,7 @@ public static class BestTrialsExtension
             if (parametersCode.Length > 0)
             {
                 // Check acceptability.
-                if (BestSelectionCriteria == BestSelectionCriteria.BestAcceptable)
+                if (BestSelectionCriteria == BestSelectionCriteria.OnlyAcceptable)
                 {
                     spirometryTrials = GetAcceptableTrials2019(spirometryTrials);
                 }
@@ -538,9 +538,9 @@ public static class BestTrialsExtension
                     var trialsByParameterCriteria = spirometryTrials;
                     switch (parameterCode)
                     {
-                        case ParameterCode.FevT1:
-                        case ParameterCode.FevT3:
-                        case ParameterCode.Fvc:
+                        case ParameterCode.FEV1:
+                        case ParameterCode.FEV3:
+                        case ParameterCode.FVC:
                             if (GetAcceptableTrialsByParameter2019(spirometryTrials, parameterCode).Count != 0)
                             {
                                 trialsByParameterCriteria = GetAcceptableTrialsByParameter2019(spirometryTrials, parameterCode);
@@ -553,7 +553,7 @@ public static class BestTrialsExtension
                 }
 
                 // Update FEV1/FVC
-                bestValues.Find(p => p.Code == ParameterCode.FevT1Fvc).MeasuredValue = Math.Round(bestValues.Find(p => p.Code == ParameterCode.FevT1).MeasuredValue / bestValues.Find(p => p.Code == ParameterCode.Fvc).MeasuredValue * 100, 2);
+                bestValues.Find(p => p.Code == ParameterCode.FEV1FVC).MeasuredValue = Math.Round(bestValues.Find(p => p.Code == ParameterCode.FEV1).MeasuredValue / bestValues.Find(p => p.Code == ParameterCode.FVC).MeasuredValue * 100, 2);
 
                 session.LoadFev1Vc(spirometryTrials, isPost);
                 session.LoadBevFvc(spirometryTrials, isPost);
@@ -576,8 +576,8 @@ public static class BestTrialsExtension
         }
 
         // FEV1/FVC = Fev1 / Fvc * 100
-        session.SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.FevT1Fvc).MeasuredValue = Math.Round(
-            session.SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.FevT1).MeasuredValue / session.SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.Fvc).MeasuredValue * 100, 2);
+        session.SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.FEV1FVC).MeasuredValue = Math.Round(
+            session.SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.FEV1).MeasuredValue / session.SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.FVC).MeasuredValue * 100, 2);
 
         session.LoadFev1Vc(spirometryTrials, false);
         session.LoadBevFvc(spirometryTrials, false);
@@ -598,8 +598,8 @@ public static class BestTrialsExtension
         }
 
         // FEV1/FVC = Fev1 / Fvc * 100
-        session.SpirometryDetails.BestPostValues.Find(p => p.Code == ParameterCode.FevT1Fvc).MeasuredValue = Math.Round(session.SpirometryDetails.BestPostValues.Find(p => p.Code == ParameterCode.FevT1).MeasuredValue /
-                                                                                                                        session.SpirometryDetails.BestPostValues.Find(p => p.Code == ParameterCode.Fvc).MeasuredValue * 100, 2);
+        session.SpirometryDetails.BestPostValues.Find(p => p.Code == ParameterCode.FEV1FVC).MeasuredValue = Math.Round(session.SpirometryDetails.BestPostValues.Find(p => p.Code == ParameterCode.FEV1).MeasuredValue /
+                                                                                                                        session.SpirometryDetails.BestPostValues.Find(p => p.Code == ParameterCode.FVC).MeasuredValue * 100, 2);
         session.LoadFev1Vc(spirometryTrials, true);
         session.LoadBevFvc(spirometryTrials, true);
     }
@@ -636,29 +636,29 @@ public static class BestTrialsExtension
 
     private static void LoadBevFvcPre(SessionSpiro session, List<TrialSpiro> spirometryTrials)
     {
-        var ft = session.SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.Bev);
+        var ft = session.SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.VEXT);
         if (ft != null)
         {
             var firstTrial = spirometryTrials.OrderBy(t => t.BestOrder).First();
-            if (firstTrial.Parameters.Find(p => p.Code == ParameterCode.Bev) != null)
+            if (firstTrial.Parameters.Find(p => p.Code == ParameterCode.VEXT) != null)
             {
                 // BEV/FVC = (BEV / 10) / FVC
                 // BEV/FVC = BEV / (FVC * 10)
-                var fvc = session.SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.Fvc);
+                var fvc = session.SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.FVC);
                 if (fvc != null)
                 {
                     // Avoid division by 0.
                     if (fvc.MeasuredValue != 0)
                     {
                         // BEV/FVC = BEV / FVC / 10.
-                        ParameterSpiro bev = new(ParameterCode.BevFvc, Math.Round(ft.MeasuredValue / fvc.MeasuredValue / 10, 2));
+                        ParameterSpiro bev = new(ParameterCode.VEXT_P, Math.Round(ft.MeasuredValue / fvc.MeasuredValue / 10, 2));
                         session.SpirometryDetails.AddBestAndPredictedValue((ParameterSpiro) bev.Clone());
                     }
                 }
             }
             else
             {
-                var bevFvc = session.SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.BevFvc);
+                var bevFvc = session.SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.VEXT_P);
                 if (bevFvc != null)
                 {
                     session.SpirometryDetails.BestAndPredictedValues.Remove(bevFvc);
@@ -672,28 +672,28 @@ public static class BestTrialsExtension
 
     private static void LoadBevFvcPost(SessionSpiro session, List<TrialSpiro> spirometryTrials)
     {
-        var ft = session.SpirometryDetails.BestPostValues.Find(p => p.Code == ParameterCode.Bev);
+        var ft = session.SpirometryDetails.BestPostValues.Find(p => p.Code == ParameterCode.VEXT);
         if (ft != null)
         {
             var firstTrial = spirometryTrials.OrderBy(t => t.BestOrder).First();
-            if (firstTrial.Parameters.Find(p => p.Code == ParameterCode.Bev) != null)
+            if (firstTrial.Parameters.Find(p => p.Code == ParameterCode.VEXT) != null)
             {
                 // BEV/FVC = (BEV / 10) / FVC
                 // BEV/FVC = BEV / (FVC * 10)
-                var fvc = session.SpirometryDetails.BestPostValues.Find(p => p.Code == ParameterCode.Fvc);
+                var fvc = session.SpirometryDetails.BestPostValues.Find(p => p.Code == ParameterCode.FVC);
                 if (fvc != null)
                 {
                     // Avoid division by 0.
                     if (fvc.MeasuredValue != 0)
                     {
-                        ParameterSpiro bev = new(ParameterCode.BevFvc, Math.Round(ft.MeasuredValue / fvc.MeasuredValue / 10, 2));
+                        ParameterSpiro bev = new(ParameterCode.VEXT_P, Math.Round(ft.MeasuredValue / fvc.MeasuredValue / 10, 2));
                         session.SpirometryDetails.AddBestPostValue((ParameterSpiro) bev.Clone());
                     }
                 }
             }
             else
             {
-                var bevFvc = session.SpirometryDetails.BestPostValues.Find(p => p.Code == ParameterCode.BevFvc);
+                var bevFvc = session.SpirometryDetails.BestPostValues.Find(p => p.Code == ParameterCode.VEXT_P);
                 if (bevFvc != null)
                 {
                     session.SpirometryDetails.BestPostValues.Remove(bevFvc);
@@ -709,18 +709,18 @@ public static class BestTrialsExtension
     {
         spirometryTrials.ForEach(t =>
         {
-            if (t.TrialType == TrialTypeCode.Fvc)
+            if (t.TrialType == TrialTypeCode.FVC)
             {
-                var ft = t.Parameters.Find(p => p.Code == ParameterCode.Bev);
+                var ft = t.Parameters.Find(p => p.Code == ParameterCode.VEXT);
 
-                var fvc = t.Parameters.Find(p => p.Code == ParameterCode.Fvc);
+                var fvc = t.Parameters.Find(p => p.Code == ParameterCode.FVC);
                 if (ft != null && fvc != null && fvc.MeasuredValue != 0)
                 {
                     var value = Math.Round(ft.MeasuredValue / fvc.MeasuredValue / 10, 2);
-                    var bevFvcValue = t.Parameters.Find(p => p.Code == ParameterCode.BevFvc);
+                    var bevFvcValue = t.Parameters.Find(p => p.Code == ParameterCode.VEXT_P);
                     if (bevFvcValue == null)
                     {
-                        t.AddParameter(new ParameterSpiro(ParameterCode.BevFvc, value));
+                        t.AddParameter(new ParameterSpiro(ParameterCode.VEXT_P, value));
                     }
                     else
                     {
@@ -750,18 +750,18 @@ public static class BestTrialsExtension
         {
             if (vc.MeasuredValue != 0)
             {
-                var fev1 = session.SpirometryDetails.BestAndPredictedValues.FirstOrDefault(p => p.Code == ParameterCode.FevT1);
+                var fev1 = session.SpirometryDetails.BestAndPredictedValues.FirstOrDefault(p => p.Code == ParameterCode.FEV1);
 
                 if (fev1 != null)
                 {
                     // FEV1/VC.
-                    ParameterSpiro fevT1Vc = new(ParameterCode.FevT1Vc, fev1.MeasuredValue / vc.MeasuredValue * 100);
+                    ParameterSpiro fevT1Vc = new(ParameterCode.FEV1VC, fev1.MeasuredValue / vc.MeasuredValue * 100);
                     session.SpirometryDetails.AddBestAndPredictedValue((ParameterSpiro) fevT1Vc.Clone());
                 }
             }
             else
             {
-                var fevT1Vc = session.SpirometryDetails.BestAndPredictedValues.FirstOrDefault(p => p.Code == ParameterCode.FevT1Vc);
+                var fevT1Vc = session.SpirometryDetails.BestAndPredictedValues.FirstOrDefault(p => p.Code == ParameterCode.FEV1VC);
                 if (fevT1Vc != null)
                 {
                     session.SpirometryDetails.BestAndPredictedValues.Remove(fevT1Vc);
@@ -780,17 +780,17 @@ public static class BestTrialsExtension
         {
             if (vc.MeasuredValue != 0)
             {
-                var fev1 = session.SpirometryDetails.BestPostValues.FirstOrDefault(p => p.Code == ParameterCode.FevT1);
+                var fev1 = session.SpirometryDetails.BestPostValues.FirstOrDefault(p => p.Code == ParameterCode.FEV1);
                 if (fev1 != null)
                 {
                     // FEV1/VC.
-                    ParameterSpiro fevT1Vc = new(ParameterCode.FevT1Vc, fev1.MeasuredValue / vc.MeasuredValue * 100);
+                    ParameterSpiro fevT1Vc = new(ParameterCode.FEV1VC, fev1.MeasuredValue / vc.MeasuredValue * 100);
                     session.SpirometryDetails.AddBestPostValue((ParameterSpiro) fevT1Vc.Clone());
                 }
             }
             else
             {
-                var fevT1Vc = session.SpirometryDetails.BestPostValues.FirstOrDefault(p => p.Code == ParameterCode.FevT1Vc);
+                var fevT1Vc = session.SpirometryDetails.BestPostValues.FirstOrDefault(p => p.Code == ParameterCode.FEV1VC);
                 if (fevT1Vc != null)
                 {
                     session.SpirometryDetails.BestPostValues.Remove(fevT1Vc);
@@ -806,9 +806,9 @@ public static class BestTrialsExtension
     {
         spirometryTrials.ForEach(t =>
         {
-            if (t.TrialType == TrialTypeCode.Fvc)
+            if (t.TrialType == TrialTypeCode.FVC)
             {
-                var fev1Vc = t.Parameters.FirstOrDefault(p => p.Code == ParameterCode.FevT1Vc);
+                var fev1Vc = t.Parameters.FirstOrDefault(p => p.Code == ParameterCode.FEV1VC);
                 if (fev1Vc != null && vcValue == 0)
                 {
                     t.Parameters.Remove(fev1Vc);
@@ -816,11 +816,11 @@ public static class BestTrialsExtension
                 else if (vcValue != 0)
                 {
                     // Get FEV1 for that trial.
-                    var fev1 = t.Parameters.FirstOrDefault(p => p.Code == ParameterCode.FevT1).MeasuredValue;
+                    var fev1 = t.Parameters.FirstOrDefault(p => p.Code == ParameterCode.FEV1).MeasuredValue;
                     var value = fev1 / vcValue * 100;
                     if (fev1Vc == null)
                     {
-                        t.AddParameter(new ParameterSpiro(ParameterCode.FevT1Vc, value));
+                        t.AddParameter(new ParameterSpiro(ParameterCode.FEV1VC, value));
                     }
                     else
                     {
@@ -835,10 +835,10 @@ public static class BestTrialsExtension
     {
         switch (parameterCode)
         {
-            case ParameterCode.Fvc:
+            case ParameterCode.FVC:
                 return GetFvcAcceptableTrials(spirometryTrials);
-            case ParameterCode.FevT1:
-            case ParameterCode.FevT3:
+            case ParameterCode.FEV1:
+            case ParameterCode.FEV3:
                 return GetFev1AcceptableTrials(spirometryTrials);
             default:
                 return spirometryTrials;

@@ -1,6 +1,4 @@
 using BradeRio;
-using TordaTix.Extensions.Gendron;
-using TordaTix.Extensions.Ats;
 
 namespace VeldaTia.Spirometry.Extensions
 {
@@ -11,7 +9,7 @@ namespace VeldaTia.Spirometry.Extensions
             switch (atsStandard)
             {
                 // Get BD analysis for Gendron and ATS 2021
-                case AtsStandard.Gendron or AtsStandard.Ats2021:
+                case AtsStandard.ATS_2019 or AtsStandard.ATS_2021:
                     session.SpirometryDetails.BronchoDilatationAnalysis = session.Ats2019And2021BronchodilatationAnalysis();
                     break;
                 // Get BD analysis for the other standards
@@ -21,7 +19,7 @@ namespace VeldaTia.Spirometry.Extensions
             }
 
             // Get interpretation for ATS 2021
-            if (atsStandard == AtsStandard.Ats2021)
+            if (atsStandard == AtsStandard.ATS_2021)
             {
                 return (SessionSpiro)session.GetAts2021PreInterpretation(session.SpirometryDetails.BestPostValues, false);
             }
@@ -95,34 +93,34 @@ namespace VeldaTia.Spirometry.Extensions
             }
 
             // Get PRE interpretation
-            session = (SessionSpiro)session.GetPreInterpretation(AtsStandard.Gendron);
+            session = (SessionSpiro)session.GetPreInterpretation(AtsStandard.ATS_2019);
 
             // Get PRE interpretation
             Interpretation interpretationPre = session.SpirometryDetails.InterpretationPre;
 
             // Critères pour interpréter le POST avec plus de précision
-            if (interpretationPre >= Interpretation.Stade2 && interpretationPre <= Interpretation.BorderlineObstructionRestriction)
+            if (interpretationPre >= Interpretation.ObstructionAndPossibleRestrictionMild && interpretationPre <= Interpretation.ObstructionAndPossibleRestrictionVerySevere)
             {
                 mustInterpretPre = mustInterpretPost = true;
             }
-            if (interpretationPre <= Interpretation.Stade1)
+            if (interpretationPre <= Interpretation.VerySevereObstruction)
             {
                 mustInterpretPre = true;
                 mustInterpretPost = false;
             }
-            if (interpretationPre <= Interpretation.AvecCriteresRestriction)
+            if (interpretationPre <= Interpretation.VerySevereRestriction)
             {
                 mustInterpretPre = false;
                 mustInterpretPost = true;
             }
-            if (interpretationPre == Interpretation.None)
+            if (interpretationPre == Interpretation.NormalSpirometry)
             {
                 mustInterpretPre = mustInterpretPost = false;
             }
 
 
             // Interprétation
-            if (mustInterpretPre == false && session.SpirometryDetails.BronchoDilatationAnalysis == BronchoDilatationResult.NoBd) // PAS DE BD
+            if (mustInterpretPre == false && session.SpirometryDetails.BronchoDilatationAnalysis == BronchoDilatationResult.NoSignificant) // PAS DE BD
             {
                 if (mustInterpretPost)
                 {
@@ -134,7 +132,7 @@ namespace VeldaTia.Spirometry.Extensions
                         }
                         else
                         {
-                            postAutomaticInterpretation = Interpretation.None;
+                            postAutomaticInterpretation = Interpretation.NormalSpirometry;
                         }
 
                     }
@@ -145,7 +143,7 @@ namespace VeldaTia.Spirometry.Extensions
                 }
                 else
                 {
-                    postAutomaticInterpretation = Interpretation.None;
+                    postAutomaticInterpretation = Interpretation.NormalSpirometry;
                 }
             }
             else // avec BD
@@ -188,7 +186,7 @@ namespace VeldaTia.Spirometry.Extensions
 
         public static BronchoDilatationResult Ats2019And2021BronchodilatationAnalysis(this SessionSpiro session)
         {
-            BronchoDilatationResult result = BronchoDilatationResult.NoBd;
+            BronchoDilatationResult result = BronchoDilatationResult.NoSignificant;
             double preFev1 = session.GetBestSessionParameter(ParameterCode.FEV1, MeasureUnitCode.L);
             double postFev1 = session.GetBestPostSessionParameter(ParameterCode.FEV1, MeasureUnitCode.L);
             double evf1Theo = session.GetPredictedParameter(ParameterCode.FEV1, MeasureUnitCode.L);
@@ -247,7 +245,7 @@ namespace VeldaTia.Spirometry.Extensions
             }
             else // db = 0
             {
-                return BronchoDilatationResult.NoBd;
+                return BronchoDilatationResult.NoSignificant;
             }
         }
 

@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
 using BradeRio;
-using TordaTix.Extensions.Gendron;
-using TordaTix.Extensions.Ats;
-using TordaTix;
-using TordaTix.Extensions.Spirometry;
 
 namespace VeldaTia.Spirometry.Extensions
 {
@@ -13,10 +9,10 @@ namespace VeldaTia.Spirometry.Extensions
         /// <summary>
         /// Interprète la session PRE et renseigne son interprétation.
         /// </summary>
-        public static Session GetPreInterpretation(this SessionSpiro session, AtsStandard atsStandard = AtsStandard.Gendron)
+        public static Session GetPreInterpretation(this SessionSpiro session, AtsStandard atsStandard = AtsStandard.ATS_2019)
         {
             // Get interpretation for ATS 2021
-            if (atsStandard == AtsStandard.Ats2021)
+            if (atsStandard == AtsStandard.ATS_2021)
             {
                 return session.GetAts2021PreInterpretation(session.SpirometryDetails.BestAndPredictedValues);
             }
@@ -36,7 +32,7 @@ namespace VeldaTia.Spirometry.Extensions
                 session.GetBestSessionParameter(ParameterCode.FVC, MeasureUnitCode.L) <= 0 ||
                 session.GetPredictedParameter(ParameterCode.FVC, MeasureUnitCode.L) <= 0)
             {
-                session.SpirometryDetails.InterpretationPre = Interpretation.NotInterpretable;
+                session.SpirometryDetails.InterpretationPre = Interpretation.NotAvailable;
                 return session;
             }
 
@@ -92,7 +88,7 @@ namespace VeldaTia.Spirometry.Extensions
                 else
                 {
                     session.AddWarnings(AutomaticInterpretation.DiscordanceAnalysisPRE(preCalcFev1, preFef2575P, preCalcFev1Fvc));
-                    session.SpirometryDetails.InterpretationPre = Interpretation.None;
+                    session.SpirometryDetails.InterpretationPre = Interpretation.NormalSpirometry;
                     return session;
                 }
             }
@@ -135,8 +131,8 @@ namespace VeldaTia.Spirometry.Extensions
                 if (fev1ZScore > -1.645)
                 {
                     interpretationResult = isFvcZScoreInfLimit90
-                        ? Interpretation.Ats2021NormalFev1Mixed
-                        : Interpretation.Ats2021NormalFev1Obstruction;
+                        ? Interpretation.PossibleObstructionAndPossibleRestriction
+                        : Interpretation.PossibleObstruction;
 
                     if (isPre)
                         session.SpirometryDetails.InterpretationPre = interpretationResult;
@@ -151,8 +147,8 @@ namespace VeldaTia.Spirometry.Extensions
                 {
 
                     interpretationResult = isFvcZScoreInfLimit90
-                        ? Interpretation.Ats2021MildMixed
-                        : Interpretation.Ats2021MildObstruction;
+                        ? Interpretation.MildLungFunctionImpairmentAndPossibleRestriction
+                        : Interpretation.MildLungFunctionImpairment;
 
                     if (isPre)
                         session.SpirometryDetails.InterpretationPre = interpretationResult;
@@ -167,8 +163,8 @@ namespace VeldaTia.Spirometry.Extensions
                 if (fev1ZScore > -4.100)
                 {
                     interpretationResult = isFvcZScoreInfLimit90
-                        ? Interpretation.Ats2021ModerateMixed
-                        : Interpretation.Ats2021ModerateObstruction;
+                        ? Interpretation.ModerateLungFunctionImpairmentAndPossibleRestriction
+                        : Interpretation.ModerateLungFunctionImpairment;
 
                     if (isPre)
                         session.SpirometryDetails.InterpretationPre = interpretationResult;
@@ -179,7 +175,7 @@ namespace VeldaTia.Spirometry.Extensions
                 }
 
                 // VEMS <= -4,1
-                interpretationResult = isFvcZScoreInfLimit90 ? Interpretation.Ats2021SevereMixed : Interpretation.Ats2021SevereObstruction;
+                interpretationResult = isFvcZScoreInfLimit90 ? Interpretation.SevereLungFunctionImpairmentAndPossibleRestriction : Interpretation.SevereLungFunctionImpairment;
 
                 if (isPre)
                     session.SpirometryDetails.InterpretationPre = interpretationResult;
@@ -193,17 +189,17 @@ namespace VeldaTia.Spirometry.Extensions
             if (fvcZScore < LIMIT_90_PERCENT_Z_SCORE)
             {
                 if (isPre)
-                    session.SpirometryDetails.InterpretationPre = Interpretation.Ats2021Restriction;
+                    session.SpirometryDetails.InterpretationPre = Interpretation.PossibleRestriction;
                 else
-                    session.SpirometryDetails.InterpretationPostBd = Interpretation.Ats2021Restriction;
+                    session.SpirometryDetails.InterpretationPostBd = Interpretation.PossibleRestriction;
 
                 return session;
             }
 
             if (isPre)
-                session.SpirometryDetails.InterpretationPre = Interpretation.None;
+                session.SpirometryDetails.InterpretationPre = Interpretation.NormalSpirometry;
             else
-                session.SpirometryDetails.InterpretationPostBd = Interpretation.None;
+                session.SpirometryDetails.InterpretationPostBd = Interpretation.NormalSpirometry;
 
             return session;
         }

@@ -13,9 +13,9 @@ namespace VeldaTia.Spirometry.Extensions
         {
             return qualityCGVersion switch
             {
-                QualityControlGradeVersion.ATS2017 => session.Set2017AtsQualityControlGradePRE(),
-                QualityControlGradeVersion.BTS2019 => session.Set2019AtsQualityControlGradePRE(),
-                QualityControlGradeVersion.ATS2021 => session.Set2021AtsQualityControlGradePRE(),
+                QualityControlGradeVersion.ATS_2017 => session.Set2017AtsQualityControlGradePRE(),
+                QualityControlGradeVersion.ATS_2019 => session.Set2019AtsQualityControlGradePRE(),
+                QualityControlGradeVersion.ATS_2021 => session.Set2021AtsQualityControlGradePRE(),
                 _ => session.Set2005AtsQualityControlGradePRE(),
             };
         }
@@ -24,20 +24,20 @@ namespace VeldaTia.Spirometry.Extensions
         {
             return qualityCGVersion switch
             {
-                QualityControlGradeVersion.ATS2017 => session.Set2017AtsQualityControlGradePOST(),
-                QualityControlGradeVersion.BTS2019 => session.Set2019AtsQualityControlGradePOST(),
-                QualityControlGradeVersion.ATS2021 => session.Set2021AtsQualityControlGradePOST(),
+                QualityControlGradeVersion.ATS_2017 => session.Set2017AtsQualityControlGradePOST(),
+                QualityControlGradeVersion.ATS_2019 => session.Set2019AtsQualityControlGradePOST(),
+                QualityControlGradeVersion.ATS_2021 => session.Set2021AtsQualityControlGradePOST(),
                 _ => session.Set2005AtsQualityControlGradePOST(),
             };
         }
 
         private static SessionSpiro Set2017AtsQualityControlGradePRE(this SessionSpiro session)
         {
-            session.SpirometryDetails.QualityControlGradeVersion = QualityControlGradeVersion.ATS2017;
+            session.SpirometryDetails.QualityControlGradeVersion = QualityControlGradeVersion.ATS_2017;
             bool hasLessThanSixYears = session.Patient.CalculateAge(session.DateAndTime) < 6;
-            var acceptableTrial = session.GetEnabledAndUndeletedTrials(TrialTypeCode.FvcManual)
+            var acceptableTrial = session.GetEnabledAndUndeletedTrials(TrialTypeCode.FVC)
                 .FindAll(t => t.IsAcceptable)
-                .FindAll(t => t.PrePostTrial == PrePostTrialCode.PreTrial);
+                .FindAll(t => t.PrePostTrial == PrePostTrialCode.Pre);
             var fvcListOrderedByFvcMeasuredValue = GetListOrderedByParameter(acceptableTrial, ParameterCode.FVC);
             var fev1ListOrderedByFEV1MeasuredValue = GetListOrderedByParameter(acceptableTrial, ParameterCode.FEV1);
             session.SpirometryDetails.FvcQualityControlGrade = GetParameterGrade(ParameterCode.FVC, fvcListOrderedByFvcMeasuredValue, hasLessThanSixYears);
@@ -47,11 +47,11 @@ namespace VeldaTia.Spirometry.Extensions
 
         private static SessionSpiro Set2017AtsQualityControlGradePOST(this SessionSpiro session)
         {
-            session.SpirometryDetails.QualityControlGradeVersion = QualityControlGradeVersion.ATS2017;
+            session.SpirometryDetails.QualityControlGradeVersion = QualityControlGradeVersion.ATS_2017;
             bool hasLessThanSixYears = session.Patient.CalculateAge(session.DateAndTime) < 6;
-            var acceptableTrial = session.GetEnabledAndUndeletedTrials(TrialTypeCode.FvcManual)
+            var acceptableTrial = session.GetEnabledAndUndeletedTrials(TrialTypeCode.FVC)
                 .FindAll(t => t.IsAcceptable)
-                .FindAll(t => t.PrePostTrial == PrePostTrialCode.PostTrial);
+                .FindAll(t => t.PrePostTrial == PrePostTrialCode.Post);
             var fvcListOrderedByFvcMeasuredValue = GetListOrderedByParameter(acceptableTrial, ParameterCode.FVC);
             var fev1ListOrderedByFEV1MeasuredValue = GetListOrderedByParameter(acceptableTrial, ParameterCode.FEV1);
             session.SpirometryDetails.FvcQualityControlGradePOST = GetParameterGrade(ParameterCode.FVC, fvcListOrderedByFvcMeasuredValue, hasLessThanSixYears);
@@ -61,12 +61,12 @@ namespace VeldaTia.Spirometry.Extensions
 
         private static SessionSpiro Set2019AtsQualityControlGradePRE(this SessionSpiro session)
         {
-            session.SpirometryDetails.QualityControlGradeVersion = QualityControlGradeVersion.BTS2019;
+            session.SpirometryDetails.QualityControlGradeVersion = QualityControlGradeVersion.ATS_2019;
             bool hasLessThanSixYears = session.Patient.CalculateAge(session.DateAndTime) <= 6;
-            var acceptableTrial = session.GetEnabledAndUndeletedTrials(TrialTypeCode.FvcManual)
-                .FindAll(t => t.PrePostTrial == PrePostTrialCode.PreTrial);
-            var acceptableFvcTrial = acceptableTrial.FindAll(t => t.FvcAcceptability is AcceptabilityStatus.Acceptable or AcceptabilityStatus.AcceptableWithErrorsButReproducible);
-            var acceptableFev1Trial = acceptableTrial.FindAll(t => t.Fev1Acceptability is AcceptabilityStatus.Acceptable or AcceptabilityStatus.AcceptableWithErrorsButReproducible);
+            var acceptableTrial = session.GetEnabledAndUndeletedTrials(TrialTypeCode.FVC)
+                .FindAll(t => t.PrePostTrial == PrePostTrialCode.Pre);
+            var acceptableFvcTrial = acceptableTrial.FindAll(t => t.FvcAcceptability is AcceptabilityStatus.Acceptable or AcceptabilityStatus.NotAcceptableAndUsable);
+            var acceptableFev1Trial = acceptableTrial.FindAll(t => t.Fev1Acceptability is AcceptabilityStatus.Acceptable or AcceptabilityStatus.NotAcceptableAndUsable);
             var orderdFvcTrials = GetListOrderedByParameter(acceptableFvcTrial, ParameterCode.FVC);
             var orderdFev1Trials = GetListOrderedByParameter(acceptableFev1Trial, ParameterCode.FEV1);
             session.SpirometryDetails.FvcQualityControlGrade = GetParameterGradeAts2019(ParameterCode.FVC, orderdFvcTrials, hasLessThanSixYears);
@@ -81,12 +81,12 @@ namespace VeldaTia.Spirometry.Extensions
 
         private static SessionSpiro Set2019AtsQualityControlGradePOST(this SessionSpiro session)
         {
-            session.SpirometryDetails.QualityControlGradeVersion = QualityControlGradeVersion.BTS2019;
+            session.SpirometryDetails.QualityControlGradeVersion = QualityControlGradeVersion.ATS_2019;
             bool hasLessThanSixYears = session.Patient.CalculateAge(session.DateAndTime) <= 6;
-            var acceptableTrial = session.GetEnabledAndUndeletedTrials(TrialTypeCode.FvcManual)
-                .FindAll(t => t.PrePostTrial == PrePostTrialCode.PostTrial);
-            var acceptableFvcTrial = acceptableTrial.FindAll(t => t.FvcAcceptability is AcceptabilityStatus.Acceptable or AcceptabilityStatus.AcceptableWithErrorsButReproducible);
-            var acceptableFev1Trial = acceptableTrial.FindAll(t => t.Fev1Acceptability is AcceptabilityStatus.Acceptable or AcceptabilityStatus.AcceptableWithErrorsButReproducible);
+            var acceptableTrial = session.GetEnabledAndUndeletedTrials(TrialTypeCode.FVC)
+                .FindAll(t => t.PrePostTrial == PrePostTrialCode.Post);
+            var acceptableFvcTrial = acceptableTrial.FindAll(t => t.FvcAcceptability is AcceptabilityStatus.Acceptable or AcceptabilityStatus.NotAcceptableAndUsable);
+            var acceptableFev1Trial = acceptableTrial.FindAll(t => t.Fev1Acceptability is AcceptabilityStatus.Acceptable or AcceptabilityStatus.NotAcceptableAndUsable);
             var orderdFvcTrials = GetListOrderedByParameter(acceptableFvcTrial, ParameterCode.FVC);
             var orderdFev1Trials = GetListOrderedByParameter(acceptableFev1Trial, ParameterCode.FEV1);
             session.SpirometryDetails.FvcQualityControlGradePOST = GetParameterGradeAts2019(ParameterCode.FVC, orderdFvcTrials, hasLessThanSixYears);
@@ -101,10 +101,10 @@ namespace VeldaTia.Spirometry.Extensions
 
         private static SessionSpiro Set2005AtsQualityControlGradePRE(this SessionSpiro session)
         {
-            session.SpirometryDetails.QualityControlGradeVersion = QualityControlGradeVersion.ATS2005;
-            var acceptableTrial = session.GetEnabledAndUndeletedTrials(TrialTypeCode.FvcManual)
+            session.SpirometryDetails.QualityControlGradeVersion = QualityControlGradeVersion.ATS_ERS_2005;
+            var acceptableTrial = session.GetEnabledAndUndeletedTrials(TrialTypeCode.FVC)
                 .FindAll(t => t.IsAcceptable)
-                .FindAll(t => t.PrePostTrial == PrePostTrialCode.PreTrial);
+                .FindAll(t => t.PrePostTrial == PrePostTrialCode.Pre);
             int numberOfTrials = acceptableTrial.Count;
 
             if (numberOfTrials == 0)
@@ -130,21 +130,21 @@ namespace VeldaTia.Spirometry.Extensions
             }
             else
             {
-                session.SpirometryDetails.ATS2005QualityControlGradePRE = QualityControlGradeCode.NotAttainableOnlyOnOneTrial;
+                session.SpirometryDetails.ATS2005QualityControlGradePRE = QualityControlGradeCode.UNKNOWN;
                 return session;
             }
 
             // Take the two highest values of FEF25-75
             // Subtract them
             double difference_2 = 1;
-            if (acceptableTrial.FindAll(t => t.Parameters.FindAll(p => p.Code == ParameterCode.FEF25_75).Count > 0).Count > 0)
+            if (acceptableTrial.FindAll(t => t.Parameters.FindAll(p => p.Code == ParameterCode.FEF2575).Count > 0).Count > 0)
             {
-                var fevc25_75ListOrderedByFevc25_75MeasuredValue = GetListOrderedByParameter(acceptableTrial, ParameterCode.FEF25_75);
+                var fevc25_75ListOrderedByFevc25_75MeasuredValue = GetListOrderedByParameter(acceptableTrial, ParameterCode.FEF2575);
                 if (fevc25_75ListOrderedByFevc25_75MeasuredValue.Count >= 2)
                 {
                     difference_2 =
-                        fevc25_75ListOrderedByFevc25_75MeasuredValue[0].Parameters.Find(p => p.Code == ParameterCode.FEF25_75).MeasuredValue -
-                        fevc25_75ListOrderedByFevc25_75MeasuredValue[1].Parameters.Find(p => p.Code == ParameterCode.FEF25_75).MeasuredValue;
+                        fevc25_75ListOrderedByFevc25_75MeasuredValue[0].Parameters.Find(p => p.Code == ParameterCode.FEF2575).MeasuredValue -
+                        fevc25_75ListOrderedByFevc25_75MeasuredValue[1].Parameters.Find(p => p.Code == ParameterCode.FEF2575).MeasuredValue;
                 }
             }
 
@@ -177,10 +177,10 @@ namespace VeldaTia.Spirometry.Extensions
 
         private static SessionSpiro Set2005AtsQualityControlGradePOST(this SessionSpiro session)
         {
-            session.SpirometryDetails.QualityControlGradeVersion = QualityControlGradeVersion.ATS2005;
-            var acceptableTrial = session.GetEnabledAndUndeletedTrials(TrialTypeCode.FvcManual)
+            session.SpirometryDetails.QualityControlGradeVersion = QualityControlGradeVersion.ATS_ERS_2005;
+            var acceptableTrial = session.GetEnabledAndUndeletedTrials(TrialTypeCode.FVC)
                 .FindAll(t => t.IsAcceptable)
-                .FindAll(t => t.PrePostTrial == PrePostTrialCode.PostTrial);
+                .FindAll(t => t.PrePostTrial == PrePostTrialCode.Post);
             int numberOfTrials = acceptableTrial.Count;
 
             if (numberOfTrials == 0)
@@ -206,7 +206,7 @@ namespace VeldaTia.Spirometry.Extensions
             }
             else
             {
-                session.SpirometryDetails.ATS2005QualityControlGradePOST = QualityControlGradeCode.NotAttainableOnlyOnOneTrial;
+                session.SpirometryDetails.ATS2005QualityControlGradePOST = QualityControlGradeCode.UNKNOWN;
                 return session;
             }
 

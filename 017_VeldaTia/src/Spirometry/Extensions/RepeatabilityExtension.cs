@@ -14,10 +14,10 @@ namespace VeldaTia.Spirometry.Extensions
 		/// </summary>
 		/// <param name="session">the session object</param>
 		/// <returns>session object</returns>
-		public static Session SetRepeatibility(this SessionSpiro session, QualityControlGradeVersion qualityCGVersion = QualityControlGradeVersion.ATS2019)
+		public static Session SetRepeatibility(this SessionSpiro session, QualityControlGradeVersion qualityCGVersion = QualityControlGradeVersion.ATS_2019)
 		{
-			SetRepeatibility(session, PrePostTrialCode.Predicted, qualityCGVersion);
-			SetRepeatibility(session, PrePostTrialCode.PostBronchodilator, qualityCGVersion);
+			SetRepeatibility(session, PrePostTrialCode.Pre, qualityCGVersion);
+			SetRepeatibility(session, PrePostTrialCode.Post, qualityCGVersion);
 			return session;
 		}
 
@@ -27,11 +27,11 @@ namespace VeldaTia.Spirometry.Extensions
 		/// <param name="session">the session object</param>
 		/// <param name="prePostTrialCode">Pre/Post trial code</param>
 		/// <returns>session object</returns>
-		public static Session SetRepeatibility(this SessionSpiro session, PrePostTrialCode prePostTrialCode, QualityControlGradeVersion qualityCGVersion = QualityControlGradeVersion.ATS2019)
+		public static Session SetRepeatibility(this SessionSpiro session, PrePostTrialCode prePostTrialCode, QualityControlGradeVersion qualityCGVersion = QualityControlGradeVersion.ATS_2019)
 		{
 			var spiroTrials = session.GetEnabledAndUndeletedTrials();
 
-			if (qualityCGVersion == QualityControlGradeVersion.ATS2019)
+			if (qualityCGVersion == QualityControlGradeVersion.ATS_2019)
 			{
 				session.SetFvcRepetabilityAts19(spiroTrials, prePostTrialCode);
 				session.SetVcRepeatabilityAts19(spiroTrials, prePostTrialCode);
@@ -58,7 +58,7 @@ namespace VeldaTia.Spirometry.Extensions
 			// Evaluation
 			var fev1ThresholdRepeatability = isPatientAdult ? 0.15 : 0.1;
 
-			List<TrialSpiro> graphTrials = spiroTrials.FindAll(t => t.PrePostTrial == preOrPost && t.TrialType == TrialTypeCode.FlowVolume);
+			List<TrialSpiro> graphTrials = spiroTrials.FindAll(t => t.PrePostTrial == preOrPost && t.TrialType == TrialTypeCode.FVC);
 
 			List<TrialSpiro> fev1ReviewedTrials = graphTrials.FindAll(t => t.Fev1Acceptability == AcceptabilityStatus.Acceptable).
 				OrderByDescending(t => t.Parameters.Find(p => p.Code == ParameterCode.FEV1).MeasuredValue).ToList();
@@ -71,7 +71,7 @@ namespace VeldaTia.Spirometry.Extensions
 				var fev1Range = best - second;
 				var fev1Repeatability = (fev1Range < fev1ThresholdRepeatability) || (!isPatientAdult && fev1Range < (0.1 * best));
 
-				if (preOrPost == PrePostTrialCode.Predicted)
+				if (preOrPost == PrePostTrialCode.Pre)
 					session.SpirometryDetails.Fev1PreRepeatability = fev1Repeatability;
 				else
 					session.SpirometryDetails.Fev1PostRepeatability = fev1Repeatability;
@@ -90,7 +90,7 @@ namespace VeldaTia.Spirometry.Extensions
 				var fvcRange = bestFvc - secondFvc;
 				var fvcRepeatability = (fvcRange < fvcThresholdRepeatability) || (!isPatientAdult && fvcRange < (0.1 * bestFvc));
 
-				if (preOrPost == PrePostTrialCode.Predicted)
+				if (preOrPost == PrePostTrialCode.Pre)
 					session.SpirometryDetails.FvcPreRepeatability = fvcRepeatability;
 				else
 					session.SpirometryDetails.FvcPostRepeatability = fvcRepeatability;
@@ -110,7 +110,7 @@ namespace VeldaTia.Spirometry.Extensions
 			// Evaluation
 			var thresholdRepeatability = isPatientAdult ? 0.15 : 0.1;
 
-			List<TrialSpiro> reviewedTrials = spiroTrials.FindAll(t => t.TrialType == TrialTypeCode.VolumeTime && t.PrePostTrial == preOrPost && t.IsAcceptable).
+			List<TrialSpiro> reviewedTrials = spiroTrials.FindAll(t => t.TrialType == TrialTypeCode.VC && t.PrePostTrial == preOrPost && t.IsAcceptable).
 				OrderByDescending(t => t.Parameters.Find(p => p.Code == ParameterCode.VC).MeasuredValue).ToList();
 
 			if (reviewedTrials.Count >= 3)
@@ -121,7 +121,7 @@ namespace VeldaTia.Spirometry.Extensions
 				var range = best - second;
 				var repeatability = (range < thresholdRepeatability) || (range < (0.1 * best));
 
-				if (preOrPost == PrePostTrialCode.Predicted)
+				if (preOrPost == PrePostTrialCode.Pre)
 					session.SpirometryDetails.VcPreRepeatability = repeatability;
 				else
 					session.SpirometryDetails.VcPostRepeatability = repeatability;
@@ -138,7 +138,7 @@ namespace VeldaTia.Spirometry.Extensions
 		{
 			// Filter.
 			List<TrialSpiro> filteredTrials = spiroTrials.FindAll(t => t.PrePostTrial == preOrPost &&
-			t.TrialType == TrialTypeCode.FlowVolume
+			t.TrialType == TrialTypeCode.FVC
 			 && t.Parameters.Any(p => p.Code == ParameterCode.FEV1) &&
 			t.Parameters.Any(p => p.Code == ParameterCode.FVC));
 
@@ -162,7 +162,7 @@ namespace VeldaTia.Spirometry.Extensions
 				var repeatability = bestFvcValue - secondFvcValue <= threshold;
 
 
-				if (preOrPost == PrePostTrialCode.Predicted)
+				if (preOrPost == PrePostTrialCode.Pre)
 					session.SpirometryDetails.FvcPreRepeatability = repeatability;
 				else
 					session.SpirometryDetails.FvcPostRepeatability = repeatability;
@@ -183,7 +183,7 @@ namespace VeldaTia.Spirometry.Extensions
 
 				var repeatability = bestFevValue - secondBestFevValue <= threshold;
 
-				if (preOrPost == PrePostTrialCode.Predicted)
+				if (preOrPost == PrePostTrialCode.Pre)
 					session.SpirometryDetails.Fev1PreRepeatability = repeatability;
 				else
 					session.SpirometryDetails.Fev1PostRepeatability = repeatability;
@@ -203,7 +203,7 @@ namespace VeldaTia.Spirometry.Extensions
 
 			List<TrialSpiro> vcSortedBasedOnParameter =
 				spiroTrials.FindAll(
-					t => t.TrialType == TrialTypeCode.VolumeTime && t.PrePostTrial == preOrPost &&
+					t => t.TrialType == TrialTypeCode.VC && t.PrePostTrial == preOrPost &&
 					t.Parameters.Any(p => p.Code == ParameterCode.VC)).
 				OrderByDescending(t => t.Parameters.Find(p => p.Code == ParameterCode.VC).MeasuredValue).ToList();
 
@@ -215,7 +215,7 @@ namespace VeldaTia.Spirometry.Extensions
 
 				var repeatability = bestVcValue - secondVcValue < threshold;
 
-				if (preOrPost == PrePostTrialCode.Predicted)
+				if (preOrPost == PrePostTrialCode.Pre)
 					session.SpirometryDetails.VcPreRepeatability = repeatability;
 				else
 					session.SpirometryDetails.VcPostRepeatability = repeatability;
@@ -234,7 +234,7 @@ namespace VeldaTia.Spirometry.Extensions
 
 			List<TrialSpiro> vcSortedBasedOnParameter = spiroTrials.FindAll(
 				t =>
-					t.TrialType == TrialTypeCode.FlowVolume && t.PrePostTrial == preOrPost &&
+					t.TrialType == TrialTypeCode.FVC && t.PrePostTrial == preOrPost &&
 					t.Parameters.Any(p => p.Code == ParameterCode.PEF)).OrderByDescending(
 						t => t.Parameters.Find(p => p.Code == ParameterCode.PEF).MeasuredValue).ToList();
 			// Evaluation
@@ -245,7 +245,7 @@ namespace VeldaTia.Spirometry.Extensions
 
 				var repeatability = bestVcValue - secondVcValue <= threshold;
 
-				if (preOrPost == PrePostTrialCode.Predicted)
+				if (preOrPost == PrePostTrialCode.Pre)
 					session.SpirometryDetails.PefPreRepeatability = repeatability;
 				else
 					session.SpirometryDetails.PefPostRepeatability = repeatability;

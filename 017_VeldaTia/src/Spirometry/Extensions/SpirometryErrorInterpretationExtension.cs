@@ -10,7 +10,7 @@ namespace VeldaTia.Spirometry.Extensions
 
         public static FVCPhysiopatologicalCondition GetSpirometryPhysiopatologicalCondition(this SessionSpiro session, AtsStandard atsStandard)
         {
-            if (atsStandard == AtsStandard.Ats_2021)
+            if (atsStandard == AtsStandard.ATS_2021)
             {
                 if (!session.IsPost())
                 {
@@ -33,12 +33,12 @@ namespace VeldaTia.Spirometry.Extensions
 
             if (preTrials.Count > 2)
             {
-                var firstTrialFvc = preTrials[0].GetParamaterMeasuredValue(ParameterCode.Fev1, MeasureUnitCode.L);
+                var firstTrialFvc = preTrials[0].GetParamaterMeasuredValue(ParameterCode.FEV1, MeasureUnitCode.L);
                 var twentyPercentOfFirstTrialFvc = firstTrialFvc * 0.8f;
                 var previousTrialFvc = firstTrialFvc;
                 foreach (var trial in preTrials)
                 {
-                    var trialFvc = trial.GetParamaterMeasuredValue(ParameterCode.Fev1, MeasureUnitCode.L);
+                    var trialFvc = trial.GetParamaterMeasuredValue(ParameterCode.FEV1, MeasureUnitCode.L);
                     if (trial.IsAcceptable)
                     {
                         allPreTrialsAcceptable = false;
@@ -63,7 +63,7 @@ namespace VeldaTia.Spirometry.Extensions
 
                     foreach (var trial in postTrials)
                     {
-                        var trialFvc = trial.GetParamaterMeasuredValue(ParameterCode.Fev1, MeasureUnitCode.L);
+                        var trialFvc = trial.GetParamaterMeasuredValue(ParameterCode.FEV1, MeasureUnitCode.L);
                         if (trial.IsAcceptable)
                         {
                             allPostTrialsAcceptable = false;
@@ -88,12 +88,12 @@ namespace VeldaTia.Spirometry.Extensions
 
                 if (allPreTrialsAcceptable && isDescendingSequenceAndBestPreExhaled)
                 {
-                    if (session.SpirometryDetails.BronchoDilatationAnalysis == BronchoDilatationResult.Positive)
+                    if (session.SpirometryDetails.BronchoDilatationAnalysis == BronchoDilatationResult.SignificantFev1Up)
                     {
                         return FVCPhysiopatologicalCondition.PreTestUnclearTestNotAcceptableHigherStandardBronchoContractionGradeMoreThanThreeMeetsMomentaryLimitation;
                     }
 
-                    if (session.SpirometryDetails.BronchoDilatationAnalysis == BronchoDilatationResult.Negative)
+                    if (session.SpirometryDetails.BronchoDilatationAnalysis == BronchoDilatationResult.NoSignificant)
                     {
                         return FVCPhysiopatologicalCondition.PreTestUnclearTestNotAcceptableHigherStandardBronchoContractionGradeLessThanThreeMeetsMomentaryLimitation;
                     }
@@ -127,12 +127,12 @@ namespace VeldaTia.Spirometry.Extensions
         {
             var session = trial.SessionSpiro;
             var maneuverErrors = new List<FvcManeuverError>();
-            var pef = trial.GetParamaterMeasuredValue(ParameterCode.Fvc, MeasureUnitCode.L);
-            var bestPef = session.SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.Fvc).MeasuredValue;
-            if (trial.GetParamaterMeasuredValue(ParameterCode.BackExtrapolationVolume, MeasureUnitCode.L) >= pef + (pef * 0.1) &&
+            var pef = trial.GetParamaterMeasuredValue(ParameterCode.FVC, MeasureUnitCode.L);
+            var bestPef = session.SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.FVC).MeasuredValue;
+            if (trial.GetParamaterMeasuredValue(ParameterCode.VEXT, MeasureUnitCode.L) >= pef + (pef * 0.1) &&
                 pef <= bestPef - (bestPef * 0.1))
             {
-                maneuverErrors.Add(FvcManeuverError.BackExtrapolatedVolume);
+                maneuverErrors.Add(FvcManeuverError.StartOfForcedExpirationNotQuickEnough);
             }
 
             if ((trial.QualityIndex & (1 << 7)) == 0)
@@ -142,14 +142,14 @@ namespace VeldaTia.Spirometry.Extensions
 
             if ((trial.QualityIndex & (1 << 6)) == 0)
             {
-                maneuverErrors.Add(FvcManeuverError.VariableInitialEffort);
+                maneuverErrors.Add(FvcManeuverError.ExpirationNotForcedEnough);
             }
 
-            var preTrials = session.Trials.FindAll(f => f.TrialType == TrialTypeCode.Normal);
+            var preTrials = session.Trials.FindAll(f => f.TrialType == TrialTypeCode.FVC);
             if (preTrials.Count >= 2)
             {
-                var bestFet = session.SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.Fet).MeasuredValue;
-                var fet = trial.GetParamaterMeasuredValue(ParameterCode.Fet, MeasureUnitCode.L);
+                var bestFet = session.SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.FET).MeasuredValue;
+                var fet = trial.GetParamaterMeasuredValue(ParameterCode.FET, MeasureUnitCode.L);
                 if (Math.Abs(bestFet - fet) > 0.67)
                 {
                     maneuverErrors.Add(FvcManeuverError.PefDifferenceFromBestValueGreaterThan67ms);
@@ -158,19 +158,19 @@ namespace VeldaTia.Spirometry.Extensions
 
             if ((trial.QualityIndex & (1 << 5)) == 0)
             {
-                maneuverErrors.Add(FvcManeuverError.MaximumStriationDeviation);
+                maneuverErrors.Add(FvcManeuverError.CoughDuringForcedExpiration);
             }
 
             if ((trial.QualityIndex & (1 << 3)) == 0)
             {
-                maneuverErrors.Add(FvcManeuverError.FevNotEndingOnHat);
+                maneuverErrors.Add(FvcManeuverError.ForcedExpirationNotProlongedEnough);
             }
 
             if (trial.PrePostTrial == PrePostTrialCode.Pre && session.GetPreFvcOrderByBest().Count > 1)
             {
                 if (session.SpirometryDetails.ATS2005QualityControlGradePRE == QualityControlGradeCode.D || session.SpirometryDetails.ATS2005QualityControlGradePRE == QualityControlGradeCode.F)
                 {
-                    maneuverErrors.Add(FvcManeuverError.NotSatisfiesTheRepeatabilityCriteria);
+                    maneuverErrors.Add(FvcManeuverError.UnacceptableRepeatabilityOfTheSpirometryTests);
                 }
 
             }
@@ -179,7 +179,7 @@ namespace VeldaTia.Spirometry.Extensions
             {
                 if (session.SpirometryDetails.ATS2005QualityControlGradePOST == QualityControlGradeCode.C || session.SpirometryDetails.ATS2005QualityControlGradePOST == QualityControlGradeCode.D || session.SpirometryDetails.ATS2005QualityControlGradePOST == QualityControlGradeCode.F)
                 {
-                    maneuverErrors.Add(FvcManeuverError.NotSatisfiesTheRepeatabilityCriteria);
+                    maneuverErrors.Add(FvcManeuverError.UnacceptableRepeatabilityOfTheSpirometryTests);
                 }
             }
 
@@ -190,7 +190,7 @@ namespace VeldaTia.Spirometry.Extensions
         {
             switch (reversibilityGrade)
             {
-                case BronchoDilatationResult.Positive:
+                case BronchoDilatationResult.SignificantFev1Up:
                     switch (interpretation)
                     {
                         case Interpretation.PostNormal:
@@ -204,12 +204,12 @@ namespace VeldaTia.Spirometry.Extensions
                         case Interpretation.PostObstructionVerySevere:
                             return FVCPhysiopatologicalCondition.PresenceOfBronchoconstrictionViaSpirometrywithAirwaysObstructionObstructionVerySevereDegree;
                         default:
-                            return FVCPhysiopatologicalCondition.None;
+                            return FVCPhysiopatologicalCondition.Unavaiable;
                     }
-                case BronchoDilatationResult.Negative:
+                case BronchoDilatationResult.NoSignificant:
                     switch (interpretation)
                     {
-                        case Interpretation.Normal:
+                        case Interpretation.NormalSpirometry:
                             return FVCPhysiopatologicalCondition.MixedDisorder;
                         case Interpretation.PostNormal:
                             return FVCPhysiopatologicalCondition.NormalSpirometricBehaviorNegativeBronchodilatation;
@@ -228,22 +228,22 @@ namespace VeldaTia.Spirometry.Extensions
                         case Interpretation.PostMixedDefectVeryMild:
                             return FVCPhysiopatologicalCondition.MixedDisorderNoBronchodilatation;
                         default:
-                            return FVCPhysiopatologicalCondition.None;
+                            return FVCPhysiopatologicalCondition.Unavaiable;
                     }
                 case BronchoDilatationResult.Nonevaluable:
                     switch (interpretation)
                     {
-                        case Interpretation.Normal:
+                        case Interpretation.NormalSpirometry:
                             return FVCPhysiopatologicalCondition.MixedDisorderNoBronchodilatation;
-                        case Interpretation.ObstructionVeryMild:
+                        case Interpretation.MildObstruction:
                             return FVCPhysiopatologicalCondition.AirwayObstructionVeryMildGradeNonevaluableBronchodilatation;
-                        case Interpretation.ObstructionMild:
+                        case Interpretation.ModerateObstruction:
                             return FVCPhysiopatologicalCondition.AirwayObstructionMildGradeNonevaluableBronchodilatation;
-                        case Interpretation.ObstructionModerate:
+                        case Interpretation.ModeratelySevereObstruction:
                             return FVCPhysiopatologicalCondition.AirwayObstructionModerateGradeNonevaluableBronchodilatation;
-                        case Interpretation.ObstructionSevere:
+                        case Interpretation.SevereObstruction:
                             return FVCPhysiopatologicalCondition.AirwayObstructionSevereGradeNonevaluableBronchodilatation;
-                        case Interpretation.ObstructionVerySevere:
+                        case Interpretation.VerySevereObstruction:
                             return FVCPhysiopatologicalCondition.AirwayObstructionVerySevereGradeNonevaluableBronchodilatation;
                         case Interpretation.PostNormal:
                             return FVCPhysiopatologicalCondition.NormalSpirometricBehaviorNoBronchodilatationDoidNotFulfillTestAcceptabilityCriteria;
@@ -262,29 +262,29 @@ namespace VeldaTia.Spirometry.Extensions
                         case Interpretation.PostMixedDefectVeryMild:
                             return FVCPhysiopatologicalCondition.MixedDisorder;
                         default:
-                            return FVCPhysiopatologicalCondition.None;
+                            return FVCPhysiopatologicalCondition.Unavaiable;
                     }
             }
 
-            return FVCPhysiopatologicalCondition.None;
+            return FVCPhysiopatologicalCondition.Unavaiable;
         }
 
         static FVCPhysiopatologicalCondition GetPhysiopatologicalConditionFromPreInterpretation(Interpretation interpretation)
         {
             switch (interpretation)
             {
-                case Interpretation.Normal:
-                    return FVCPhysiopatologicalCondition.None;
-                case Interpretation.ObstructionVeryMild:
-                    return FVCPhysiopatologicalCondition.AirwayObstructionVeryMildGrade;
-                case Interpretation.ObstructionMild:
-                    return FVCPhysiopatologicalCondition.AirwayObstructionMildGrade;
-                case Interpretation.ObstructionModerate:
-                    return FVCPhysiopatologicalCondition.AirwayObstructionModerateGrade;
-                case Interpretation.ObstructionSevere:
-                    return FVCPhysiopatologicalCondition.AirwayObstructionSevereGrade;
-                case Interpretation.ObstructionVerySevere:
-                    return FVCPhysiopatologicalCondition.AirwayObstructionVerySevereGrade;
+                case Interpretation.NormalSpirometry:
+                    return FVCPhysiopatologicalCondition.Unavaiable;
+                case Interpretation.MildObstruction:
+                    return FVCPhysiopatologicalCondition.PreMildObstruction;
+                case Interpretation.ModerateObstruction:
+                    return FVCPhysiopatologicalCondition.PreModerateObstruction;
+                case Interpretation.ModeratelySevereObstruction:
+                    return FVCPhysiopatologicalCondition.PreModeratelySevereObstruction;
+                case Interpretation.SevereObstruction:
+                    return FVCPhysiopatologicalCondition.PreSevereObstruction;
+                case Interpretation.VerySevereObstruction:
+                    return FVCPhysiopatologicalCondition.PreVerySevereObstruction;
                 case Interpretation.PostNormal:
                     return FVCPhysiopatologicalCondition.NormalSpirometricBehavior;
                 case Interpretation.PostObstructionMildToSevere:
@@ -300,9 +300,9 @@ namespace VeldaTia.Spirometry.Extensions
                 case Interpretation.PostMixedDefectSevere:
                 case Interpretation.PostMixedDefectVerySevere:
                 case Interpretation.PostMixedDefectVeryMild:
-                    return FVCPhysiopatologicalCondition.MixedDisorderMildToSevereGrade;
+                    return FVCPhysiopatologicalCondition.PreObstructionAndPossibleRestriction;
             }
-            return FVCPhysiopatologicalCondition.None;
+            return FVCPhysiopatologicalCondition.Unavaiable;
         }
 
         static FVCPhysiopatologicalCondition GetPhysiopatologicalConditionForAts2021(Interpretation interpretation)
@@ -329,7 +329,7 @@ namespace VeldaTia.Spirometry.Extensions
                     return FVCPhysiopatologicalCondition.NotInterpretable2021;
             }
 
-            return FVCPhysiopatologicalCondition.None;
+            return FVCPhysiopatologicalCondition.Unavaiable;
         }
     }
 }

@@ -7,9 +7,9 @@ namespace VeldaTia.Spirometry.Extensions
     public static class VariabilityExtension
     {
         // ATS standards 2005 & 2021
-        public static Session SetvariabilityPRE(this SessionSpiro session, QualityControlGradeVersion qualityCGVersion = QualityControlGradeVersion.Ats_2005, BestSelectionCriteria CriteriaToSelectBestTrial = BestSelectionCriteria.Bigger120msLevel)
+        public static Session SetvariabilityPRE(this SessionSpiro session, QualityControlGradeVersion qualityCGVersion = QualityControlGradeVersion.ATS_ERS_2005, BestSelectionCriteria CriteriaToSelectBestTrial = BestSelectionCriteria.AcceptableFirst)
         {
-            var trials = session.GetEnabledAndUndeletedTrials(TrialTypeCode.Normal).FindAll(t => t.PrePostTrial == PrePostTrialCode.Pre);
+            var trials = session.GetEnabledAndUndeletedTrials(TrialTypeCode.FVC).FindAll(t => t.PrePostTrial == PrePostTrialCode.Pre);
             if (trials == null || trials.Count <= 1)
             {
                 session.SpirometryDetails.VariabilityFev1 = -1;
@@ -27,18 +27,18 @@ namespace VeldaTia.Spirometry.Extensions
             double resultFev1;
             double resultFvc;
 
-            if (qualityCGVersion == QualityControlGradeVersion.Ats_2021)
+            if (qualityCGVersion == QualityControlGradeVersion.ATS_2021)
             {
                 fvcAcceptabilityStatus = t => t.FvcAcceptability == AcceptabilityStatus.Acceptable;
                 fev1AcceptabilityStatus = t => t.Fev1Acceptability == AcceptabilityStatus.Acceptable;
             }
 
             var firstSortedtrialsFev1 = trials.OrderByDescending(fev1AcceptabilityStatus)
-                                              .ThenByDescending(t => t.Parameters.Find(p => p.Code == ParameterCode.Fev1).MeasuredValue)
+                                              .ThenByDescending(t => t.Parameters.Find(p => p.Code == ParameterCode.FEV1).MeasuredValue)
                                               .ToList();
 
-            double fev1Max = firstSortedtrialsFev1[0].Parameters.Find(p => p.Code == ParameterCode.Fev1).MeasuredValue;
-            double fev1Min = firstSortedtrialsFev1[1].Parameters.Find(p => p.Code == ParameterCode.Fev1).MeasuredValue;
+            double fev1Max = firstSortedtrialsFev1[0].Parameters.Find(p => p.Code == ParameterCode.FEV1).MeasuredValue;
+            double fev1Min = firstSortedtrialsFev1[1].Parameters.Find(p => p.Code == ParameterCode.FEV1).MeasuredValue;
 
             //Fev1
             resultFev1 = fev1Max - fev1Min;
@@ -55,12 +55,12 @@ namespace VeldaTia.Spirometry.Extensions
             }
 
             var firstSortedtrialsFvc = trials.OrderByDescending(fvcAcceptabilityStatus)
-                                             .ThenByDescending(t => t.Parameters.Find(p => p.Code == ParameterCode.Fvc).MeasuredValue)
+                                             .ThenByDescending(t => t.Parameters.Find(p => p.Code == ParameterCode.FVC).MeasuredValue)
                                              .ToList();
 
             //FVC             
-            double fvcMax = firstSortedtrialsFvc[0].Parameters.Find(p => p.Code == ParameterCode.Fvc).MeasuredValue;
-            double fvcMin = firstSortedtrialsFvc[1].Parameters.Find(p => p.Code == ParameterCode.Fvc).MeasuredValue;
+            double fvcMax = firstSortedtrialsFvc[0].Parameters.Find(p => p.Code == ParameterCode.FVC).MeasuredValue;
+            double fvcMin = firstSortedtrialsFvc[1].Parameters.Find(p => p.Code == ParameterCode.FVC).MeasuredValue;
 
             resultFvc = fvcMax - fvcMin;
             session.SpirometryDetails.VariabilityFvc = Math.Round(resultFvc, 2);

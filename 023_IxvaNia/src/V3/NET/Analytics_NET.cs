@@ -1,5 +1,3 @@
-using V2 = IxvaNia.V2.NET;
-
 namespace IxvaNia.V3.NET;
 
 public class AnalyticsRequestV3 : V2.AnalyticsRequestV2

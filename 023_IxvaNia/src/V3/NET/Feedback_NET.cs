@@ -1,5 +1,4 @@
 using V1 = IxvaNia.V1.NET;
-using V2 = IxvaNia.V2.NET;
 
 namespace IxvaNia.V3.NET;
 

@@ -1,0 +1,216 @@
+using BelvaDex;
+using BradeRio;
+using Xunit;
+
+namespace DrataRa.Tests;
+
+public class BelvaDexTests
+{
+    static readonly DateTime T0 = new(2026, 3, 1, 22, 0, 0);
+
+    static TrialOxi Curve(IList<byte> spo2, short hr = 70, byte step = 1)
+    {
+        var trial = new TrialOxi { TrialType = TrialTypeCode.Oximetry, TimeStep_sec = step, DateAndTime = T0 };
+        trial.CurvePoints = spo2.Select((s, i) => (CurvePoint)new CurvePointOxi(T0.AddSeconds(i * step), s, hr)).ToList();
+        return trial;
+    }
+
+    static double Value(TrialOxi trial, ParameterCode code) => trial.Parameters.Single(p => p.Code == code).MeasuredValue;
+
+    // One hour at 96%, with dips 96 -> 88 (8 s down, 88 held 10 s, 8 s up) starting at the given seconds.
+    static List<byte> SleepCurve(params int[] dipStarts)
+    {
+        var spo2 = Enumerable.Repeat((byte)96, 3600).ToList();
+        foreach (var s in dipStarts)
+        {
+            for (int k = 0; k <= 8; k++) spo2[s + k] = (byte)(96 - k);
+            for (int k = 9; k <= 18; k++) spo2[s + k] = 88;
+            for (int k = 19; k <= 26; k++) spo2[s + k] = (byte)(88 + (k - 18));
+        }
+        return spo2;
+    }
+
+    [Fact]
+    public void SleepCurveWithFourDipsGivesFourEventsAnOdiOfFourAndT90()
+    {
+        var trial = Curve(SleepCurve(300, 1100, 1900, 2700));
+
+        var sleep = new SleepOximetry().SleepOximetryAnalisys(trial);
+        var generic = new ObreVan.GenericOximetry().GenericOximetryAnalysis(trial);
+
+        Assert.Equal(4, Value(sleep, ParameterCode.OXI_SLEEP_NUMDESAT));
+        Assert.Equal(4.0, Value(sleep, ParameterCode.OXI_SLEEP_ODI));            // 4 events in 3600 valid seconds
+        Assert.Equal(88, Value(sleep, ParameterCode.OXI_SLEEP_MINSATUR));
+        Assert.Equal(8, Value(sleep, ParameterCode.OXI_SLEEP_MAXDROP));          // 96 -> 88
+        Assert.Equal(26, Value(sleep, ParameterCode.OXI_SLEEP_AVGDESATLEN));     // from the 96 before the dip to the 96 after it
+        Assert.Equal(51, Value(generic, ParameterCode.OXI_GENERIC_T90));         // 13 points < 90 per dip: (52 - 1) s
+        Assert.Equal(1, trial.CurvePoints.Cast<CurvePointOxi>().ElementAt(300).DesaturationPoint);
+        Assert.Equal(0, trial.CurvePoints.Cast<CurvePointOxi>().ElementAt(200).DesaturationPoint);
+    }
+
+    [Fact]
+    public void DropsSmallerThanFourPercentAreNoDesaturations()
+    {
+        var spo2 = Enumerable.Repeat((byte)96, 3600).ToList();
+        for (int k = 0; k < 20; k++) spo2[500 + k] = 94;
+
+        var sleep = new SleepOximetry().SleepOximetryAnalisys(Curve(spo2));
+
+        Assert.Equal(0, Value(sleep, ParameterCode.OXI_SLEEP_NUMDESAT));
+        Assert.Equal(0, Value(sleep, ParameterCode.OXI_SLEEP_ODI));
+    }
+
+    [Fact]
+    public void SteadyHeartRateHasNoHeartRateVariations()
+    {
+        var hr = new SleepHr().SleepHrAnalisys(Curve(SleepCurve(300)));
+
+        Assert.Equal(0, Value(hr, ParameterCode.OXI_SLEEP_HR_VAR_NUM));
+        Assert.Equal(0, Value(hr, ParameterCode.OXI_SLEEP_HR_INDEX));
+    }
+
+    [Fact]
+    public void HeartRateRisesOfTenBeatsAreCountedPerHour()
+    {
+        var trial = Curve(Enumerable.Repeat((byte)96, 3600).ToList(), hr: 60);
+        var points = trial.CurvePoints.Cast<CurvePointOxi>().ToList();
+        foreach (var s in new[] { 600, 2000 })
+        {
+            // 60 -> 80 bpm in 10 s, 80 held 10 s, back to 60 in 10 s
+            for (int k = 0; k <= 30; k++) points[s + k].HeartRate = (short)(k <= 10 ? 60 + 2 * k : k <= 20 ? 80 : 80 - 2 * (k - 20));
+        }
+
+        var hr = new SleepHr().SleepHrAnalisys(trial);
+
+        Assert.Equal(2, Value(hr, ParameterCode.OXI_SLEEP_HR_VAR_NUM));
+        Assert.Equal(2, Value(hr, ParameterCode.OXI_SLEEP_HR_INDEX));   // 2 rises in 3600 s with a pulse
+    }
+
+    [Fact]
+    public void HolterRunCountsDesaturationsInWholePercent()
+    {
+        var holter = new HolterOximetry().HolterOximetryAnalisys(Curve(SleepCurve(600, 2000)));
+
+        Assert.Equal(2, Value(holter, ParameterCode.OXI_SLEEP_NUMDESAT));
+        Assert.Equal(88, Value(holter, ParameterCode.OXI_SLEEP_MINSATUR));
+        Assert.Equal(8, Value(holter, ParameterCode.OXI_SLEEP_MAXDROP));
+        Assert.Equal(26, Value(holter, ParameterCode.OXI_SLEEP_MAXDESATLEN));
+    }
+
+    static TrialOxi GenericCurve()
+    {
+        // 200 s at 97 %, then 100 s at 88 %, pulse 70
+        return Curve(Enumerable.Repeat((byte)97, 200).Concat(Enumerable.Repeat((byte)88, 100)).ToList());
+    }
+
+    [Fact]
+    public void GenericRunGivesMinMaxMeanBaselineAndTimesBelowThresholds()
+    {
+        var trial = new ObreVan.GenericOximetry().GenericOximetryAnalysis(GenericCurve());
+
+        Assert.Equal(88, Value(trial, ParameterCode.OXI_GENERIC_SPO2MIN));
+        Assert.Equal(97, Value(trial, ParameterCode.OXI_GENERIC_SPO2MAX));
+        Assert.Equal(94, Value(trial, ParameterCode.OXI_GENERIC_SPO2AVG));       // (200*97 + 100*88) / 300
+        Assert.Equal(97, Value(trial, ParameterCode.OXI_GENERIC_BASE));          // mean of the first 180 s
+        Assert.Equal(99, Value(trial, ParameterCode.OXI_GENERIC_T90));
+        Assert.Equal(0, Value(trial, ParameterCode.OXI_GENERIC_T88));
+        Assert.Equal(1, Value(trial, ParameterCode.OXI_GENERIC_LOWSPO2EVENTS));  // one stretch below 89 % longer than 20 s
+        Assert.Equal(9 / 24.0, Value(trial, ParameterCode.OXI_GENERIC_DELTAINDEX), 6);
+        Assert.Equal(70, Value(trial, ParameterCode.OXI_GENERIC_HRAVG));
+        Assert.Equal(TimeSpan.FromSeconds(299), trial.Duration);
+    }
+
+    [Fact]
+    public void GenericRunLeavesArtifactPointsOut()
+    {
+        var trial = GenericCurve();
+        trial.Artifacts = new List<TrialOxiArtifact> { new() { StartTime = T0.AddSeconds(200), EndTime = T0.AddSeconds(299) } };
+
+        new ObreVan.GenericOximetry().GenericOximetryAnalysis(trial);
+
+        Assert.Equal(97, Value(trial, ParameterCode.OXI_GENERIC_SPO2MIN));
+        Assert.Equal(0, Value(trial, ParameterCode.OXI_GENERIC_T90));
+    }
+
+    [Fact]
+    public void SpotRunTakesAnalysisTimeFromBaselinePoints()
+    {
+        var trial = GenericCurve();
+        trial.TrialSubType = TrialSubTypeCode.OxiSpot;
+        foreach (var p in trial.CurvePoints.Cast<CurvePointOxi>().Take(120)) p.PhaseType = PhaseType.Baseline;
+
+        new ObreVan.GenericOximetry().GenericOximetryAnalysis(trial);
+
+        Assert.Equal(TimeSpan.FromSeconds(119), trial.AnalysisTime);
+    }
+
+    [Fact]
+    public void EmptyCurveGivesZeroResults()
+    {
+        var generic = new ObreVan.GenericOximetry().GenericOximetryAnalysis(Curve(new List<byte>()));
+        var sleep = new SleepOximetry().SleepOximetryAnalisys(Curve(new List<byte>()));
+
+        Assert.Equal(0, Value(generic, ParameterCode.OXI_GENERIC_SPO2MIN));
+        Assert.Equal(0, Value(generic, ParameterCode.OXI_GENERIC_HRAVG));
+        Assert.Equal(0, Value(sleep, ParameterCode.OXI_SLEEP_ODI));
+        Assert.Equal(0, Value(sleep, ParameterCode.OXI_SLEEP_NOD89EVENTS));
+    }
+
+    static TrialOxi WalkCurve()
+    {
+        // baseline 0-59 s at 97 %, walk 60-89 s at 94 % and 90-119 s at 91 %, recovery 120-129 s at 93 % then 97 %
+        var spo2 = new List<byte>();
+        spo2.AddRange(Enumerable.Repeat((byte)97, 60));
+        spo2.AddRange(Enumerable.Repeat((byte)94, 30));
+        spo2.AddRange(Enumerable.Repeat((byte)91, 30));
+        spo2.AddRange(Enumerable.Repeat((byte)93, 10));
+        spo2.AddRange(Enumerable.Repeat((byte)97, 50));
+        var trial = Curve(spo2, hr: 80);
+        trial.TrialSubType = TrialSubTypeCode.Oxi6MWT;
+        trial.Phases = new List<TrialOxiPhase>
+        {
+            new() { StartTime = T0, EndTime = T0.AddSeconds(60), OxiPhase = new OxiPhase { PhaseType = PhaseType.Baseline } },
+            new() { StartTime = T0.AddSeconds(120), EndTime = T0.AddSeconds(180), OxiPhase = new OxiPhase { PhaseType = PhaseType.Recovery } },
+        };
+        return trial;
+    }
+
+    [Fact]
+    public void WalkTestGivesMinimumSpO2AndRecoveryTime()
+    {
+        var trial = WalkCurve();
+
+        var result = new ObreVan.WalkTestAnalysis().Get6MwtParams(trial, trial.TimeStep_sec, 175, 70);
+
+        Assert.Equal(97, Value(result, ParameterCode.OXI_6WT_BASELINE_SPO2AVG));
+        Assert.Equal(91, Value(result, ParameterCode.OXI_6WT_WALK_SPO2MIN));
+        Assert.Equal(92.5, Value(result, ParameterCode.OXI_6WT_WALK_SPO2AVG));
+        Assert.Equal(94, Value(result, ParameterCode.OXI_WALK_SPO2_START));
+        Assert.Equal(91, Value(result, ParameterCode.OXI_WALK_SPO2_END));
+        Assert.Equal(10, Value(result, ParameterCode.OXI_6WT_POSTWALK_TIME));    // first point >= 99 % of baseline is the 11th of recovery
+        Assert.Equal(59, Value(result, ParameterCode.OXI_6WT_T2_TIMESEC));       // all 60 walk points are 2 % below baseline
+        Assert.Equal(29, Value(result, ParameterCode.OXI_6WT_T4_TIMESEC));       // the 30 points at 91 % are 4 % below
+        Assert.Equal(59, Value(result, ParameterCode.OXI_6WT_WALK_TIME));
+    }
+
+    [Fact]
+    public void WalkTestWithoutRecoveryBackToBaselineMarksRecoveryTimeMissing()
+    {
+        var trial = WalkCurve();
+        foreach (var p in trial.CurvePoints.Cast<CurvePointOxi>().Skip(130)) p.SpO2 = 93;
+
+        var result = new ObreVan.WalkTestAnalysis().Get6MwtParams(trial, trial.TimeStep_sec, 175, 70);
+
+        Assert.Equal(-1, Value(result, ParameterCode.OXI_6WT_POSTWALK_TIME));
+    }
+
+    [Theory]
+    [InlineData(GenderCode.Male, 1000, 660.8)]    // 160 cm * 1000 steps * 413 / 100000
+    [InlineData(GenderCode.Female, 1000, 664)]    // 160 cm * 1000 steps * 415 / 100000
+    public void DistanceFromStepsDependsOnGenderAndHeight(GenderCode gender, int steps, double expected)
+    {
+        var patient = new Patient { Gender = gender, Height = 160 };
+
+        Assert.Equal(expected, ObreVan.WalkTestAnalysis.CalculateDistanceFromSteps(patient, steps), 6);
+    }
+}

@@ -1,0 +1,140 @@
+using BradeRio;
+using SymeTro;
+using Xunit;
+
+namespace DrataRa.Tests;
+
+public class SymeTroTests
+{
+    // Spirodoc family, protocol 0: words as the device's "BigEndian" (low byte first), archive header of 10 bytes,
+    // records chained by NEXTREC.
+    internal static DeviceInfo Spirobank() => new DeviceInfo
+    {
+        Protocol = 0, TypeId = DeviceType.Spirobank, Endianness = Endianness.BigEndian, SerialNumber = "A23-0001"
+    };
+
+    internal static void Word(byte[] b, int at, int value) { b[at] = (byte)value; b[at + 1] = (byte)(value >> 8); }
+
+    // One main FVC record at offset 10 (262 bytes + curves), then the FF FF FF FF end mark.
+    internal static byte[] BuildArchive(string lastName = "ROSSI", int fltest = 8)
+    {
+        const int rec = 10, recLen = 262 + 6;
+        var a = new byte[rec + recLen + 4];
+        Word(a, 0, rec + 3);                 // PUNTA_ARCHIVIO: first record = value - 3
+        Word(a, 6, 100);                     // step_FV_base_A
+        Word(a, 8, 200);                     // ampli_FLUSSO_A
+        Word(a, rec, recLen / 2);            // NEXTREC: words to the next record
+        Word(a, rec + 10, 22);               // temperature
+        Word(a, rec + 12, 15); Word(a, rec + 14, 3); Word(a, rec + 16, 2024);  // visit 15/03/2024
+        Word(a, rec + 18, 10); Word(a, rec + 20, 30); Word(a, rec + 22, 5);    // 10:30:05
+        Word(a, rec + 28, 77);               // gender M
+        Word(a, rec + 32, 1); Word(a, rec + 34, 2); Word(a, rec + 36, 1960);   // born 01/02/1960
+        Word(a, rec + 38, 175); Word(a, rec + 40, 80);
+        Word(a, rec + 44, 42);               // cod_ID
+        System.Text.Encoding.ASCII.GetBytes(lastName).CopyTo(a, rec + 68);
+        System.Text.Encoding.ASCII.GetBytes("MARIO").CopyTo(a, rec + 88);
+        Word(a, rec + 120, 1);               // unit format: values as written
+        Word(a, rec + 148, fltest);          // FLTEST
+        Word(a, rec + 152, 3);               // QUALITY
+        Word(a, rec + 156, 0x1234);          // first FVC parameter
+        Word(a, rec + 254, 1); Word(a, rec + 258, 1); Word(a, rec + 260, 1);   // NUMVT, NUMEXP, NUMINS
+        a[rec + 262] = 0x11; a[rec + 263] = 0x22; a[rec + 264] = 0x33; a[rec + 265] = 0x44; a[rec + 266] = 0x55; a[rec + 267] = 0x66;
+        a[^4] = a[^3] = a[^2] = a[^1] = 0xFF;
+        return a;
+    }
+
+    internal static ArchiveParsingCompleteArgs Parse(ParserBase parser, byte[] archive)
+    {
+        ArchiveParsingCompleteArgs result = null;
+        using var done = new ManualResetEventSlim();
+        parser.OnArchiveParsingComplete += (s, e) => { result = e; done.Set(); };
+        var previous = SynchronizationContext.Current;
+        SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+        try { parser.ParseArchive(archive); } finally { SynchronizationContext.SetSynchronizationContext(previous); }
+        Assert.True(done.Wait(10000));
+        return result;
+    }
+
+    [Fact]
+    public void ArchiveFile_IsReadBackIntoSessionsAndTrials()
+    {
+        var file = ValneviaFiles.createValneviaXfileFromArchive(BuildArchive(), new byte[30]);
+        var raw = ParserFile.GetRawArchiveFromValneviaXFile(file);
+
+        var e = Parse(new ParserFile(Spirobank()), raw);
+
+        var session = Assert.Single(e.Archive.Sessions);
+        Assert.Equal("ROSSI", session.Patient.LastName);
+        Assert.Equal(GenderCode.Male, session.Patient.Gender);
+        Assert.Equal(new DateTime(1960, 2, 1), session.Patient.DateOfBirth);
+        Assert.Equal("A23-0001_42", session.Patient.CodIdFromDevice);
+        var trial = Assert.IsType<TrialSpiro>(Assert.Single(session.Trials));
+        Assert.Equal(TrialTypeCode.FVC, trial.TrialType);
+        Assert.Equal(new DateTime(2024, 3, 15, 10, 30, 5), trial.DateAndTime);
+        Assert.Equal(3, trial.QualityIndex);
+        // compressed parameters: version 1, then code, 0, length, value as stored
+        Assert.Equal(new byte[] { 1, unchecked((byte)ParameterCode.TYPE), 0, 2, 0x34, 0x12 }, trial.ParametersCompressed.Take(6).ToArray());
+        // compressed curve: 30-byte header, then exp, ins and volume-time points (2 bytes each)
+        Assert.Equal(new byte[] { 0x11, 0x22, 0x33, 0x44, 0x55, 0x66 }, trial.CurvePointsCompressed.Skip(30).ToArray());
+    }
+
+    [Fact]
+    public void ArchiveWithoutRecords_CompletesEmpty()
+    {
+        var archive = new byte[16];
+        Word(archive, 0, 13);
+        archive[10] = archive[11] = archive[12] = archive[13] = 0xFF;
+
+        var e = Parse(new ParserFile(Spirobank()), archive);
+
+        Assert.Empty(e.Archive.Sessions);
+        Assert.Equal(0, e.NumOfRecords);
+    }
+
+    [Fact]
+    public void RealTimeFvc_IsParsedIntoATrial()
+    {
+        var b = new byte[120 + 6];
+        Word(b, 0, 23);                      // temperature
+        Word(b, 2, 500);                     // step_FV_base_A
+        Word(b, 4, 2000);                    // ampli_FLUSSO_A
+        Word(b, 6, 8);                       // FLTEST: FVC
+        Word(b, 10, 4);                      // QUALITY
+        Word(b, 14, 0x0456);                 // first FVC parameter
+        Word(b, 112, 1); Word(b, 116, 1); Word(b, 118, 1);
+        b[120] = 1; b[121] = 2; b[122] = 3; b[123] = 4; b[124] = 5; b[125] = 6;
+
+        var trial = new ParserUSB(Spirobank()).ParseRealTimeSpirometry(b, Array.Empty<byte>(), TestType.FVC);
+
+        Assert.Equal(TrialTypeCode.FVC, trial.TrialType);
+        Assert.Equal(23, trial.TempCelsius);
+        Assert.Equal(4, trial.QualityIndex);
+        Assert.Equal(new byte[] { 1, unchecked((byte)ParameterCode.TYPE), 0, 2, 0x56, 0x04 }, trial.ParametersCompressed.Take(6).ToArray());
+        // header: flow scale 2000/10000 L/s x 10000 = 2000, volume divisor 100 (not a Spirodoc-coded family), step 500
+        Assert.Equal(new byte[] { 0, 0, 0x07, 0xD0, 0, 100, 0x01, 0xF4 }, trial.CurvePointsCompressed.Take(8).ToArray());
+        Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6 }, trial.CurvePointsCompressed.Skip(30).ToArray());
+    }
+
+    [Fact]
+    public void ValneviaXFile_TooShort_IsRejected()
+    {
+        Assert.Null(ParserFile.GetRawArchiveFromValneviaXFile(new byte[10]));
+        Assert.Throws<DeviceUnknownException>(() => ParserFile.GetDeviceInfo(new byte[10]));
+    }
+
+    [Fact]
+    public void LegacyFileName_WithoutSerial_IsRejected()
+    {
+        Assert.Throws<BadValneviaFileNameException>(() => ParserFile.GetDeviceInfo("17"));
+        var device = ParserFile.GetDeviceInfo("16_Z0001_5.1");
+        Assert.Equal((DeviceType)16, device.TypeId);
+        Assert.Equal("Z0001", device.SerialNumber);
+    }
+
+    [Fact]
+    public void UnknownDevice_ParseArchive_Throws()
+    {
+        var parser = new ParserFile(new DeviceInfo { TypeId = DeviceType.UNKNOWN });
+        Assert.Throws<DeviceProtocolNotFoundException>(() => parser.ParseArchive(new byte[16]));
+    }
+}

@@ -1,0 +1,207 @@
+using BradeRio;
+using TordaTix.Extensions;
+using TordaTix.Utilities;
+using Xunit;
+
+namespace DrataRa.Tests;
+
+/// <summary>
+/// TordaTix predicted values. Expected numbers are worked out by hand from the equations and
+/// tables in 020_TordaTix (e = 2.7183 in the GLI files, 2.718 in the Wang files).
+/// </summary>
+public class TordaTixTests
+{
+    private static readonly DateTime Dob = new(1980, 1, 1);
+
+    // (date - birth).TotalDays / 365.25 gives whole years exactly for these offsets
+    private static DateTime AtAge(double years) => Dob.AddDays(years * 365.25);
+
+    private static Patient Man(double height, EthnicCode ethnic = EthnicCode.Caucasian) =>
+        new(Dob, GenderCode.Male, height, 75, ethnic);
+
+    private static ParameterSpiro Predict(PredictedValuesProvider provider, Patient patient, double age, ParameterCode code,
+        double measured = 0, PredictedValuesProvider? secondary = null)
+    {
+        var parameter = new ParameterSpiro(code) { MeasuredValue = measured };
+        parameter.GetPredictedValue(patient, provider, AtAge(age), secondary);
+        return parameter;
+    }
+
+    [Fact]
+    public void GliRaceNeutral_PredictsFev1FvcSetFromNeutralSplines()
+    {
+        // man, 175 cm, 40 years: neutral M/S splines of age 40 (Calculate_Xpline .2 and .4)
+        var values = Man(175).GetPredictedValues(PredictedValuesProvider.GLI_Race_Neutral, null, AtAge(40),
+            ParameterCode.FVC, ParameterCode.FEV1, ParameterCode.FEV1FVC);
+
+        Assert.Equal(4.698651, values[ParameterCode.FVC], 5);
+        Assert.Equal(3.83549, values[ParameterCode.FEV1], 5);
+        Assert.Equal(81.50247, values[ParameterCode.FEV1FVC], 4);
+    }
+
+    [Fact]
+    public void GliRaceNeutral_LlnAndZScore()
+    {
+        var fev1 = Predict(PredictedValuesProvider.GLI_Race_Neutral, Man(175), 40, ParameterCode.FEV1, measured: 3.5);
+        var ratio = Predict(PredictedValuesProvider.GLI_Race_Neutral, Man(175), 40, ParameterCode.FEV1FVC);
+
+        Assert.Equal(2.93886, fev1.LlnValue, 4);
+        Assert.Equal(-0.62700, fev1.zScoreValue, 4);
+        Assert.Equal(71.02147, ratio.LlnValue, 4);
+        Assert.Equal(0, ratio.zScoreValue); // no measured value, no z-score
+    }
+
+    [Fact]
+    public void Knudson_PredictsAdultFev1FvcSetWithLlnAndZScore()
+    {
+        var values = Man(175).GetPredictedValues(PredictedValuesProvider.Knudson_Knudson, null, AtAge(40),
+            ParameterCode.FVC, ParameterCode.FEV1, ParameterCode.FEV1FVC);
+        var fvc = Predict(PredictedValuesProvider.Knudson_Knudson, Man(175), 40, ParameterCode.FVC, measured: 4.16);
+
+        Assert.Equal(4.7962, values[ParameterCode.FVC], 6);     // -8.7818 + 0.0844 H - 0.0298 A
+        Assert.Equal(3.9548, values[ParameterCode.FEV1], 6);    // -6.5147 + 0.0665 H - 0.0292 A
+        Assert.Equal(82.7765, values[ParameterCode.FEV1FVC], 6); // 108.806 - 0.1201 H - 0.1253 A
+        Assert.Equal(3.7434, fvc.LlnValue, 6);
+        Assert.Equal(-0.99406, fvc.zScoreValue, 4);
+    }
+
+    [Fact]
+    public void NhanesWang_AfricanAmericanBoy_ReadsWangTable()
+    {
+        // NHANES III with an African American patient goes to the African American class; age 10 uses Wang alpha/beta
+        var values = Man(140, EthnicCode.AfricanAmerican).GetPredictedValues(PredictedValuesProvider.NHANESIII, null, AtAge(10),
+            ParameterCode.FVC, ParameterCode.FEV1, ParameterCode.FEV1FVC);
+        var fvc = Predict(PredictedValuesProvider.NHANESIII, Man(140, EthnicCode.AfricanAmerican), 10, ParameterCode.FVC);
+
+        Assert.Equal(2.02017, values[ParameterCode.FVC], 4);    // 2.718^(-0.110 + 2.417 ln 1.40)
+        Assert.Equal(1.74238, values[ParameterCode.FEV1], 4);   // 2.718^(-0.157 + 2.117 ln 1.40)
+        Assert.Equal(86.1625, values[ParameterCode.FEV1FVC], 3); // 2.718^(-0.047 - 0.303 ln 1.40) * 100
+        Assert.Equal(1.81882, fvc.LlnValue, 4);
+    }
+
+    [Theory]
+    [InlineData(2, 0.3054)]  // under 3: GLI hands over to the secondary (Knudson boy: -3.3756 + 0.0409 H)
+    [InlineData(97, 0.0)]    // 96 and over: secondary only, none given here
+    public void GliRaceNeutral_OutsideAgeRange_UsesSecondaryProvider(double age, double expected)
+    {
+        PredictedValuesProvider? secondary = age < 3 ? PredictedValuesProvider.Knudson_Knudson : null;
+        var fvc = Predict(PredictedValuesProvider.GLI_Race_Neutral, Man(90), age, ParameterCode.FVC, secondary: secondary);
+
+        Assert.Equal(expected, fvc.PredictedValue, 6);
+    }
+
+    [Fact]
+    public void Knudson_AgeOver99_GivesNoPrediction()
+    {
+        Assert.Equal(0, Predict(PredictedValuesProvider.Knudson_Knudson, Man(175), 100, ParameterCode.FVC).PredictedValue);
+    }
+
+    [Fact]
+    public void Ela_WithoutMeasuredFev1_Throws()
+    {
+        Assert.Throws<ArgumentException>(() =>
+            Man(175).GetPredictedValues(PredictedValuesProvider.Knudson_Knudson, ParameterCode.ELA));
+    }
+
+    [Theory]
+    [InlineData(EthnicCode.Caucasian, 1.0)]
+    [InlineData(EthnicCode.Japanese, 0.89)]
+    [InlineData(EthnicCode.KOREAN, 0.9)]
+    [InlineData(EthnicCode.SouthEastAsian, 0.87)]
+    [InlineData(EthnicCode.OTHER_HISPANIC, 0.85)]
+    [InlineData(EthnicCode.MULTIRACIAL, 0.88)]
+    public void EthnicGroupCorrection_FactorOnFvc(EthnicCode ethnic, double factor)
+    {
+        Assert.Equal(factor, EthnicityUtilities.GetEthnicGroupCorrection(ethnic), 6);
+    }
+
+    [Fact]
+    public void Knudson_JapanesePatient_VolumesCorrectedRatioNot()
+    {
+        var values = Man(175, EthnicCode.Japanese).GetPredictedValues(PredictedValuesProvider.Knudson_Knudson, null, AtAge(40),
+            ParameterCode.FVC, ParameterCode.FEV1, ParameterCode.FEV1FVC);
+
+        Assert.Equal(4.268618, values[ParameterCode.FVC], 6);
+        Assert.Equal(3.519772, values[ParameterCode.FEV1], 6);
+        Assert.Equal(82.7765, values[ParameterCode.FEV1FVC], 6);
+    }
+
+    [Theory]
+    [InlineData(PredictedValuesProvider.NHANESIII_Asian, PredictedProviderStandard.NHANESIII_Standard)]
+    [InlineData(PredictedValuesProvider.NHANESIII_MexicanAmerican, PredictedProviderStandard.NHANESIII_Standard)]
+    [InlineData(PredictedValuesProvider.GLI_SouthEastAsia, PredictedProviderStandard.GLI_Standard)]
+    [InlineData(PredictedValuesProvider.GLI_Race_Neutral, PredictedProviderStandard.GLI_Standard)]
+    [InlineData(PredictedValuesProvider.Knudson_Knudson, PredictedProviderStandard.ERS_Standard)]
+    [InlineData(PredictedValuesProvider.Chile_2014, PredictedProviderStandard.ERS_Standard)]
+    public void GetPredictedProviderStandard_GroupsStandards(PredictedValuesProvider provider, PredictedProviderStandard standard)
+    {
+        Assert.Equal(standard, provider.GetPredictedProviderStandard());
+    }
+
+    private static SessionSpiro Session(Patient patient, double age, params ParameterSpiro[] best)
+    {
+        var session = new SessionSpiro(patient, AtAge(age));
+        session.SpirometryDetails.BestAndPredictedValues = best.ToList();
+        session.SpirometryDetails.BestPostValues = new List<ParameterSpiro>();
+        return session;
+    }
+
+    public static TheoryData<PredictedValuesProvider> Standards()
+    {
+        var data = new TheoryData<PredictedValuesProvider>();
+        for (int i = 1; i <= 31; i++) data.Add((PredictedValuesProvider)i);
+        return data;
+    }
+
+    [Theory]
+    [MemberData(nameof(Standards))]
+    public void CalculateSessionPredicted_EveryStandardReachesItsClass(PredictedValuesProvider provider)
+    {
+        var session = Session(Man(175), 40, new ParameterSpiro(ParameterCode.FVC), new ParameterSpiro(ParameterCode.FEV1));
+
+        session.CalculateSessionPredicted(provider, null, false);
+
+        Assert.Equal(provider, session.SpirometryDetails.PrimaryPredictedProvider);
+    }
+
+    [Theory]
+    [InlineData(PredictedValuesProvider.GLI, EthnicCode.AfricanAmerican, PredictedValuesProvider.GLI_AfricanDescendent)]
+    [InlineData(PredictedValuesProvider.GLI, EthnicCode.NorthEastAsian, PredictedValuesProvider.GLI_NorthEastAsia)]
+    [InlineData(PredictedValuesProvider.GLI, EthnicCode.Hispanic, PredictedValuesProvider.GLI_Other)]
+    [InlineData(PredictedValuesProvider.NHANESIII, EthnicCode.MexicanAmerican, PredictedValuesProvider.NHANESIII_MexicanAmerican)]
+    [InlineData(PredictedValuesProvider.NHANESIII, EthnicCode.NotSpecified, PredictedValuesProvider.NHANESIII_Others)]
+    public void CalculateSessionPredicted_PicksEthnicTable(PredictedValuesProvider provider, EthnicCode ethnic, PredictedValuesProvider expected)
+    {
+        var session = Session(Man(175, ethnic), 40, new ParameterSpiro(ParameterCode.FEV1));
+
+        session.CalculateSessionPredicted(provider, PredictedValuesProvider.Knudson_Knudson, false);
+
+        Assert.Equal(expected, session.SpirometryDetails.PrimaryPredictedProvider);
+        Assert.Equal(PredictedValuesProvider.Knudson_Knudson, session.SpirometryDetails.SecondaryPredictedProvider);
+    }
+
+    [Fact]
+    public void CalculateSessionPredicted_FillsBestValues()
+    {
+        var fev1 = new ParameterSpiro(ParameterCode.FEV1) { MeasuredValue = 3.5 };
+        var session = Session(Man(175), 40, fev1);
+
+        session.CalculateSessionPredicted(PredictedValuesProvider.GLI_Race_Neutral, null, false);
+
+        Assert.Equal(3.83549, fev1.PredictedValue, 4);
+        Assert.Equal(-0.62700, fev1.zScoreValue, 4);
+    }
+
+    [Fact]
+    public void CalculateZScoreBest_EvaluatesFormulaOnMeasuredValue()
+    {
+        var withFormula = new ParameterSpiro(ParameterCode.FVC) { MeasuredValue = 3, zScoreFormula = "(MD - 4) / 0.5" };
+        var unmeasured = new ParameterSpiro(ParameterCode.FEV1) { zScoreFormula = "(MD - 4) / 0.5", zScoreValue = 7 };
+        var session = Session(Man(175), 40, withFormula, unmeasured);
+
+        session.CalculateZScoreBest();
+
+        Assert.Equal(-2, withFormula.zScoreValue, 6);
+        Assert.Equal(7, unmeasured.zScoreValue);
+    }
+}
