@@ -3,7 +3,7 @@ using ValsaTo.Models;
 using ValsaTo.Models.API;
 using ValsaTo.Services.API;
 using BradeRio;
-using ValneviaFhirShared.Interfaces;
+using ValneviaFHIRShared.Interfaces;
 using GaltaTia.Enums;
 using GaltaTia.Interfaces;
 using GaltaTia.Models;
@@ -26,7 +26,7 @@ public class AthenaHealthProvider : InteroperabilityProvider, IFhirProvider {
     internal string BaseUrl { get; set; }
     public string FhirServerUrl { get; set; }
 
-    public override ValneviaSupportedProvider ProviderType => ValneviaSupportedProvider.Athenahealth;
+    public override ValneviaSupportedProvider ProviderType => ValneviaSupportedProvider.ATHENA_HEALTH;
 
     protected override IPatientDemographicsGetter DemographicsGetter
         => new AthenaFhirPatientDemographicsGetter(FhirServerUrl, ServerAuthentication as AthenaServerAuthentication);

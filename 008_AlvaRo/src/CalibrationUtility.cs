@@ -11,7 +11,7 @@ namespace AlvaRo
             intValue = Math.Abs(intValue);
             for (var i = 0; i < calibrationTable.Count; i++)
             {
-                if (intValue >= calibrationTable[i].RangeLowLimit && value <= calibrationTable[i].RangeUpperLimit)
+                if (intValue >= calibrationTable[i].RangeLowLimit && intValue <= calibrationTable[i].RangeUpperLimit)
                 {
                     return i;
                 }

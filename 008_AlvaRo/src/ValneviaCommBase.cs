@@ -161,9 +161,10 @@ namespace AlvaRo
 
         #region archive
 
+        /// <summary>cod_ARC2 answers the 4-byte archive length without sending the archive.</summary>
         public bool DeviceHaveArchive()
         {
-            if (!Send(ValneviaCommand.cod_LAST)) return false;
+            if (!Send(ValneviaCommand.cod_ARC2)) return false;
             var length = ReadBytes(4);
             return length != null && length.Any(b => b != 0);
         }
@@ -399,24 +400,55 @@ namespace AlvaRo
 
         public double GetBtps() => _btps;
 
+        /// <summary>
+        /// Syringe calibration: the strokes the device reports (cod_EXP_VOL / cod_INS_VOL, volume in cL, after the
+        /// cod_FLU flows of the stroke) are sorted into the flow ranges by their peak flow. A range is done when it
+        /// holds maxNumOfManeuvers strokes each way; then the next range is asked for, and after the last one the
+        /// weighted volume errors give the results. The acquisition ends with cod_CALIBR and the results block.
+        /// </summary>
         public void StartCalibration(TurbineType turbine, int syringeVolumeL,
             Dictionary<CalibrationRange, double[]> rangeTresholdsLs,
             int volumeChgPercentTreshold, int maxNumOfManeuvers, float calibrationCheckErrrorTreshold,
             float calibrationCorrectionErrorTreshold, bool isAnStm32Device, bool isCalibrationCheck = false, bool isCalibration2 = false, float slowFlowWeight = 1, float mediumFlowWeight = 1, float fastFlowWeight = 1)
         {
             _stopWithoutResults = false;
+            if (!GetCurrentCalibrationErrors(out var former, isAnStm32Device))
+                former = new CalibrationError(0, 0, Endianness);
+            var info = new CalibrationInfo
+            {
+                SyringeVolumeCl = syringeVolumeL * 100,
+                RangeTresholds_L = rangeTresholdsLs,
+                MaxNumOfManeuvers = maxNumOfManeuvers,
+                VolumeChgTreshold = volumeChgPercentTreshold,
+                CheckErrorTreshold = calibrationCheckErrrorTreshold,
+                CorrectionErrorTreshold = calibrationCorrectionErrorTreshold,
+                Endianness = Endianness,
+                IsCalibration2 = isCalibration2,
+                FormerDeviceError = former
+            };
+            foreach (var range in rangeTresholdsLs.OrderBy(r => r.Key))
+            {
+                int low = (int)Math.Round(range.Value[0] * 100), high = (int)Math.Round(range.Value[1] * 100);
+                float weight = range.Key == CalibrationRange.Slow ? slowFlowWeight : range.Key == CalibrationRange.Medium ? mediumFlowWeight : fastFlowWeight;
+                info.CalibrationExpTable.Add(new ExpCalibrationManeuver(range.Key, low, high) { Weight = weight });
+                info.CalibrationInsTable.Add(new InspCalibrationManeuver(range.Key, low, high) { Weight = weight });
+            }
+
             if (!Send(ValneviaCommand.cod_RX_CALIBR, new[] { (byte)turbine }))
             {
                 OnError?.Invoke(this, new ErrorsArgs(new DeviceComunicationException()));
                 return;
             }
+            if (info.CalibrationExpTable.Count > 0)
+                OnCalibrationChangePhase?.Invoke(this, new CalibrationChangePhaseArgs { ComputedRange = info.CalibrationExpTable[0].Range, IsCalibrationStarting = true });
+
             _testCancellation = new CancellationTokenSource();
             var token = _testCancellation.Token;
             _testTask = Task.Run(() =>
             {
                 var curve = new List<byte>();
                 var packet = new byte[3];
-                float flow = 0;
+                float flow = 0, peakFlow = 0;
                 try
                 {
                     while (!token.IsCancellationRequested && Receive(packet, 3, ReadTimeoutMs))
@@ -430,6 +462,7 @@ namespace AlvaRo
                                 break;
                             case ValneviaCommand.cod_FLU:
                                 flow = value / 100f;
+                                peakFlow = Math.Max(peakFlow, Math.Abs(flow));
                                 break;
                             case ValneviaCommand.cod_VOL:
                                 curve.AddRange(packet.Skip(1));
@@ -438,13 +471,13 @@ namespace AlvaRo
                             case ValneviaCommand.cod_EXP_VOL:
                             case ValneviaCommand.cod_INS_VOL:
                                 var direction = packet[0] == (byte)ValneviaCommand.cod_EXP_VOL ? FlowDirection.Expiring : FlowDirection.Inspiring;
-                                bool outOfThreshold = Math.Abs(Math.Abs(value) - syringeVolumeL * 100) * 100 > volumeChgPercentTreshold * syringeVolumeL * 100;
-                                OnCalibrationVolumePacketReceived?.Invoke(this, new CalibrationVolumePacketArgs(value, direction, outOfThreshold));
+                                RegisterCalibrationStroke(info, direction, Math.Abs(value), peakFlow, isCalibrationCheck);
+                                peakFlow = 0;
                                 break;
                             case ValneviaCommand.cod_CALIBR:
                                 var results = ReadBlock();
                                 OnCalibrationRealTimeAcquisitionComplete?.Invoke(this, new CalibrationRealTimeCompleteArgs(results, curve.ToArray(),
-                                    TestEndMode.SavedByUser, rangeTresholdsLs, syringeVolumeL * 100, isCalibrationCheck));
+                                    _stopWithoutResults ? TestEndMode.AbortedByUser : TestEndMode.SavedByUser, rangeTresholdsLs, info.SyringeVolumeCl, isCalibrationCheck));
                                 return;
                             case ValneviaCommand.cod_CAN:
                                 OnCalibrationAborted?.Invoke(this, TestEndMode.AbortedByUser);
@@ -459,6 +492,88 @@ namespace AlvaRo
                     OnError?.Invoke(this, new ErrorsArgs(e));
                 }
             });
+        }
+
+        private void RegisterCalibrationStroke(CalibrationInfo info, FlowDirection direction, int volumeCl, float peakFlowLs, bool isCalibrationCheck)
+        {
+            var table = direction == FlowDirection.Expiring ? info.CalibrationExpTable : info.CalibrationInsTable;
+            if (table.Count == 0) return;
+            int index = CalibrationUtility.GetCalibrationRange(peakFlowLs, table);
+            var maneuver = table[index];
+
+            // a stroke farther from the syringe volume than the allowed change is not counted
+            bool outOfThreshold = Math.Abs(volumeCl - info.SyringeVolumeCl) * 100 > info.VolumeChgTreshold * info.SyringeVolumeCl;
+            OnCalibrationVolumePacketReceived?.Invoke(this, new CalibrationVolumePacketArgs(volumeCl, direction, outOfThreshold));
+            if (outOfThreshold)
+            {
+                OnCalibrationReachedRangeVolume?.Invoke(this, new CalibrationOnReachedRangeVolumeArgs
+                {
+                    FlowDirection = direction, Volume = volumeCl / 100f, Range = maneuver.Range,
+                    Error = CalibrationReachedVolumeError.NotEnoughReachedVolumeToChangePhase
+                });
+                return;
+            }
+            if (maneuver.TotalFlowPointsNumber >= info.MaxNumOfManeuvers) return;
+
+            int n = ++maneuver.TotalFlowPointsNumber;
+            maneuver.LastFlowPointsNumber = volumeCl;
+            maneuver.ReachedVolume = ((maneuver.ReachedVolume ?? 0) * (n - 1) + volumeCl / 100f) / n;
+            maneuver.Error = (maneuver.ReachedVolume.Value * 100 - info.SyringeVolumeCl) * 100f / info.SyringeVolumeCl;
+            OnUpdateNumberOfFlowsReceivedForRange?.Invoke(this, new CalibrationFlowsReceivedArgs(n, index, info.MaxNumOfManeuvers, direction));
+            if (n < info.MaxNumOfManeuvers) return;
+
+            OnCalibrationReachedRangeVolume?.Invoke(this, new CalibrationOnReachedRangeVolumeArgs
+            {
+                FlowDirection = direction, Volume = maneuver.ReachedVolume.Value, Range = maneuver.Range
+            });
+            var exp = info.CalibrationExpTable[index];
+            var ins = info.CalibrationInsTable[index];
+            if (exp.TotalFlowPointsNumber < info.MaxNumOfManeuvers || ins.TotalFlowPointsNumber < info.MaxNumOfManeuvers) return;
+
+            int next = info.CalibrationExpTable.FindIndex(m => m.TotalFlowPointsNumber < info.MaxNumOfManeuvers);
+            if (next < 0) next = info.CalibrationInsTable.FindIndex(m => m.TotalFlowPointsNumber < info.MaxNumOfManeuvers);
+            if (next >= 0)
+            {
+                OnCalibrationChangePhase?.Invoke(this, new CalibrationChangePhaseArgs
+                {
+                    ComputedRange = info.CalibrationExpTable[next].Range,
+                    ExhalationVolume = exp.ReachedVolume ?? 0,
+                    InspirationVolume = ins.ReachedVolume ?? 0
+                });
+                return;
+            }
+            OnCalibrationResults?.Invoke(this, GetCalibrationResults(info, isCalibrationCheck));
+        }
+
+        /// <summary>
+        /// Errors are the weighted means of the range errors (%); the new device error adds them to the former one.
+        /// Within the check threshold: pass; else a check fails (within the correction threshold: fail within range)
+        /// and a calibration corrects up to the correction threshold.
+        /// </summary>
+        private static CalibrationResultsArgs GetCalibrationResults(CalibrationInfo info, bool isCalibrationCheck)
+        {
+            static float WeightedError(List<CalibrationManeuver> table)
+            {
+                float weights = table.Sum(m => m.Weight);
+                return weights == 0 ? 0 : table.Sum(m => m.Error * m.Weight) / weights;
+            }
+            float expError = WeightedError(info.CalibrationExpTable), inspError = WeightedError(info.CalibrationInsTable);
+            var former = info.FormerDeviceError;
+            var resulting = new CalibrationError(former.GetErrorPercentage(FlowDirection.Expiring) + expError,
+                former.GetErrorPercentage(FlowDirection.Inspiring) + inspError, info.Endianness, former.CalibrationEnvironmentInfo);
+            float worst = Math.Max(Math.Abs(expError), Math.Abs(inspError));
+            CalibrationOutcome outcome;
+            if (worst <= info.CheckErrorTreshold) outcome = CalibrationOutcome.Pass;
+            else if (isCalibrationCheck) outcome = worst <= info.CorrectionErrorTreshold ? CalibrationOutcome.Fail_Within_Range : CalibrationOutcome.Fail;
+            else outcome = worst <= info.CorrectionErrorTreshold ? CalibrationOutcome.Corrected : CalibrationOutcome.Fail;
+
+            return new CalibrationResultsArgs(resulting, former,
+                info.CalibrationExpTable.ToDictionary(m => m.Range, m => (double)(m.ReachedVolume ?? 0)),
+                info.CalibrationInsTable.ToDictionary(m => m.Range, m => (double)(m.ReachedVolume ?? 0)))
+            {
+                Outcome = outcome,
+                IsCalibrationCheck = isCalibrationCheck
+            };
         }
 
         public void StopCalibration(bool withoutResults, bool resetDeviceCorrections, bool isAnStm32Device)

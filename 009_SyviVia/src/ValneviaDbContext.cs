@@ -176,12 +176,27 @@ namespace SyviVia
 
         public static string GetSqliteConnectionString(string? alternativePath = null)
         {
-            SqliteConnectionStringBuilder builder = new(string.IsNullOrWhiteSpace(alternativePath) ? "Data Source=" + DbFileNameAndPath : "Data Source=" + alternativePath)
+            // The file is encrypted by SQLite3 Multiple Ciphers, which needs the key before the first
+            // statement runs: the key goes in the file URI (a Password keyword is applied too late).
+            SqliteConnectionStringBuilder builder = new()
             {
-                Mode = SqliteOpenMode.ReadWriteCreate,
-                Password = GetEncryptedPwd()
+                DataSource = ToKeyedUri(string.IsNullOrWhiteSpace(alternativePath) ? DbFileNameAndPath : alternativePath, GetEncryptedPwd()),
+                Mode = SqliteOpenMode.ReadWriteCreate
             };
             return builder.ToString();
+        }
+
+        static string ToKeyedUri(string path, string key)
+        {
+            // A data source already in this form (an open connection's DataSource) gives its file back.
+            if (path.StartsWith("file:", StringComparison.OrdinalIgnoreCase))
+            {
+                path = Uri.UnescapeDataString(path.Substring(5).Split('?')[0]);
+                path = path.Length > 2 && path[0] == '/' && path[2] == ':' ? path.Substring(1) : path;
+            }
+            var segments = Path.GetFullPath(path).Replace('\\', '/').Split('/').Select(s => Uri.EscapeDataString(s).Replace("%3A", ":"));
+            string uriPath = string.Join("/", segments);
+            return "file:" + (uriPath.StartsWith('/') ? "" : "/") + uriPath + "?key=" + Uri.EscapeDataString(key);
         }
 
         static string GetEncryptedPwd()

@@ -143,7 +143,20 @@ namespace BradeRio
         PressureTemperatureHumidity = 31,
         FVC = 32,
         Spirometer = 33,
-        Synchrone = 34
+        Synchrone = 34,
+        // names the device layer (MidaVik) uses
+        None = 35,
+        SpiroWindowing = 36,
+        Spo2 = 37,
+        Spo2Stream = 38,
+        BluetoothPairing = 39,
+        RequestFwVersion = 40,
+        RequestFwVersion2 = 41,
+        IntermediateData = 42,
+        IntermediateData2 = 43,
+        WirelessAdjustment = 44,
+        WirelessEnabled = 45,
+        ExtendedFwVersion = 46
     }
 
     public enum DeviceFamily
@@ -336,7 +349,51 @@ namespace BradeRio
         EasyOneConnect = 4164,
         BabyBody = 4165,
         // named by the firmware update (AlvaRo)
-        SPIROLAB_BETA = 4166
+        SPIROLAB_BETA = 4166,
+        // names the device layer (MidaVik) uses
+        PC_10_STM32 = 4167,
+        minispir_esi = 4168,
+        minispir_plus = 4169,
+        spirobank_plus_in2 = 4170,
+        spirobank_lite = 4171,
+        spirolab_plus_esi = 4172,
+        spirolab_plus = 4173,
+        SpirolabPlusWithIndirectBluetooth = 4174,
+        spirobank_plus_V3 = 4175,
+        spirobank_lite_v3 = 4176,
+        spirodoc_plus_v3 = 4177,
+        minispirlight = 4178,
+        minispirlight_oxi = 4179,
+        minispir_usb_MBC = 4180,
+        minispirlight_MBC = 4181,
+        spirodoc = 4182,
+        spirotel = 4183,
+        minispir_sensormex = 4184,
+        minispir_wifi_new = 4185,
+        spirotel_wifi = 4186,
+        spirobank_smart_WIFI = 4187,
+        minispir_usb_without_upgrade = 4188,
+        spirodoc_plus = 4189,
+        spirolab_wifi = 4190,
+        spirolab_wifi_new = 4191,
+        spirotel_v3_usb = 4192,
+        spiroless = 4193,
+        spirolab_wifi_manetometer_up_down = 4194,
+        spirolab_wifi_dp_commands = 4195,
+        minispir_dp = 4196,
+        minispir_patient = 4197,
+        SpirolabWithIndirectBluetooth = 4198,
+        spirolab_BTLE = 4199,
+        minispir_MBC = 4200,
+        minispir_plus_V3_WIFI = 4201,
+        spirolab_MBC = 4202,
+        spirolab_wifi_MBC = 4203,
+        spirobank_smart_BTLE = 4204,
+        spirobank_smart_MBC = 4205,
+        spirobank_smart_basic = 4206,
+        // names the MileLix report code uses
+        SMARTONE = 5000,
+        Vmax229USB = 5001
     }
 
     public enum Endianness
@@ -396,7 +453,31 @@ namespace BradeRio
         OTHER_EAST_INDIAN = 48,
         INDIAN_PAKISTANI_BANGLADESHI = 49,
         PERTO_RICAN = 50,
-        CENTRAL_MEXICO = 51
+        CENTRAL_MEXICO = 51,
+        // ethnic groups of the exchange files (WXP) and the ATS export (ZalvaZa)
+        CaucasianOfMediterraneanOrigin = 60,
+        CaucasianOfNoEuropeanOrigin = 61,
+        Yakuts = 62,
+        Taiwanese = 63,
+        Filipino = 64,
+        Thai = 65,
+        NorthAmericanInDians = 66,
+        Maya = 67,
+        Pima = 68,
+        CapeVerde = 69,
+        Curacao = 70,
+        Turkey = 71,
+        NewGuinea = 72,
+        Comoros = 73,
+        Nepal = 74,
+        B2 = 75,
+        Xibo = 76,
+        Riksha = 77,
+        ASIAN_MIXED_ASIAN_OTHER_PREFERRED = 78,
+        CAUCASIAN_CARIBBEAN = 79,
+        CAUCASIAN_ASIAN = 80,
+        CAUCASIAN_MIDEAST = 81,
+        CAUCASIAN_NORTHAFRICAN = 82
     }
 
     public enum FVCPhysiopatologicalCondition

@@ -749,6 +749,9 @@ public enum ParameterCode
     CT95 = 331,
     FC_data = 332,
     FC_num = 333,
-    FC_analysis = 334
+    FC_analysis = 334,
+    // names the MileLix report code uses
+    ODIRegularity = 1000,
+    TotalDesaturationEventLength = 1001
 
 }

@@ -44,5 +44,23 @@ namespace BradeRio
         public double MeasuredValuePercPred => PredictedValue == 0
             ? 0
             : MeasuredValue / PredictedValue * 100;
+
+        /// <summary>
+        /// position of the measured value on the report pictogram: 0 at the LLN, 1 at the ULN (null without both limits)
+        /// </summary>
+        public double? GetPictogramValue() => UlnValue > LlnValue ? (MeasuredValue - LlnValue) / (UlnValue - LlnValue) : null;
+
+        /// <summary>
+        /// the value of the given kind, formatted and rounded as the measured value is
+        /// </summary>
+        public string GetStringForPresentation(ParameterSpiroValueType valueType) => GetStringForPresentation(valueType switch
+        {
+            ParameterSpiroValueType.PREDICTED => PredictedValue,
+            ParameterSpiroValueType.Z_SCORE => zScoreValue,
+            ParameterSpiroValueType.LLN => LlnValue,
+            ParameterSpiroValueType.ULN => UlnValue,
+            ParameterSpiroValueType.PERCENT_PREDICTED => MeasuredValuePercPred,
+            _ => MeasuredValue
+        });
     }
 }

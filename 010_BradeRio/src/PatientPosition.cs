@@ -6,5 +6,7 @@ public enum PatientPosition
 
         Standing = 1,
 
-        Sitting = 2
+        Sitting = 2,
+
+        Supine = 3
     }

@@ -51,5 +51,21 @@ public enum PredictedValuesProvider // BradeRio.dll
     PredictedOlder22ERS2001 = 42,
     PredictedArcoER5 = 43,
     PredictedOST2ERS2001BR = 44,
-    PredictedQuanjer2012ERS2019 = 45
+    PredictedQuanjer2012ERS2019 = 45,
+    // names the device layer (MidaVik) uses
+    GlobalInitiative_Iberian_ERS_1993_EGea = 46,
+    // names the ATS export (ZalvaZa) uses
+    GSL = 60,
+    Brazilian = 61,
+    IndianEastern = 62,
+    ArgentinianSAL = 63,
+    Boren = 64,
+    CSEC = 65,
+    Cappa2003 = 66,
+    GDLF = 67,
+    SpanishHirosaki = 68,
+    Morris = 69,
+    Rosenthal = 70,
+    NZSL = 71,
+    SOMMR = 72
 }

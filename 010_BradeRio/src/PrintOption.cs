@@ -8,5 +8,14 @@ public enum PrintOption   {
     ShowOnlyBestCurve,
     ShowPatientDemographics,
     ShowLastCalibrationDate,
-    ShowQuadrantMatrix
+    ShowQuadrantMatrix,
+    // options the MileLix report code reads
+    PRINT_ONLY_ARCHIVE_CURVES,
+    HEADER,
+    NAME,
+    MAJOR_PARAMETERS_SIMPLE,
+    TREND,
+    STAT_SUMMARY,
+    ESTIMATED_VALUES,
+    LLN_ULN
 }

@@ -26,6 +26,29 @@ public enum PrintType
 
     FVC_CRONOLOGY = 11,
 
-    SA_FVC_WINSPIROPRO_CLASSIC = 12
+    SA_FVC_WINSPIROPRO_CLASSIC = 12,
+
+    // print types the MileLix report code names
+    SpiroSmall = 100,
+    ATS_2019_REPEATABILITY = 101,
+    EXPORT_ONE_TAB_REPORT_A4 = 102,
+    PRINT_WITHOUT_SCORE_GRID = 103,
+    PDF_SIGNATURE = 104,
+    SPIROMETRY = 105,
+    APPEARANCE = 106,
+    SELECTED_SPIROMETRY = 107,
+    H_MINUTE_OXIMETRY = 108,
+    H_MINUTE_OXIMETRY_VM = 109,
+    LEAK_REPORT = 110,
+    BODOP_REPORT = 111,
+    OXIMETRY = 112,
+    OXIMETRY_TREND = 113,
+    ECGOxy = 114,
+    ULCARDStudy = 115,
+    USGAortaStudy = 116,
+    AbdominalAortaStudy = 117,
+    LungsReport = 118,
+    RestingWASensor = 119,
+    Oxy = 120
 
 }

@@ -177,4 +177,12 @@ public class SessionSpiro : Session
     {
         return GetTrialsOrderedByBest(trialType, prePost, includeDisabledTrials).FirstOrDefault();
     }
+
+    // best FVC trial and FVC pre trials by rank, as the exchange exporters (ZalvaZa) ask for them
+    public TrialSpiro GetBestTrial() => GetBestTrial(TrialTypeCode.FVC);
+
+    public List<TrialSpiro> GetTrialsOrderedByBest() => GetTrialsOrderedByBest(TrialTypeCode.FVC, PrePostTrialCode.Pre);
+
+    public List<TrialSpiro> GetTrialsOrderedByBest(TrialTypeCode trialType, PrePostTrialCode prePost)
+        => GetTrialsOrderedByBest(trialType, prePost, false);
 }

@@ -11,5 +11,7 @@ public enum TestType
     // names the device parsers (SymeTro) use
     SixMinuteWalk = 7,
     LastInvalid = 8,
-    Dms = 9
+    Dms = 9,
+    // names the device layer (MidaVik) uses
+    FIRMWARE_UPDATE = 10
 }

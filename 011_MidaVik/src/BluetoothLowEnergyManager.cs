@@ -222,7 +222,7 @@ namespace MidaVik
                     //Device Status
                     var status = ParserBluetooth.GetDeviceStatus(rawInfo, bleComm.GetDeviceName());
 
-                    _connectedDevice = new ValneviaDevice(CommunicationType.BluetoothLe)
+                    _connectedDevice = new ValneviaDevice(CommunicationType.BluetoothLowEnergy)
                                            {
                                                Info = info,
                                                Status = status,

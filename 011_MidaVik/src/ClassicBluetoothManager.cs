@@ -106,7 +106,7 @@ namespace MidaVik
             var info = ParserBase.GetDeviceInfo(rawInfo, 0);
             var status = ParserBase.GetDeviceStatus(rawInfo, 0);
 
-            _connectedDevice = new ValneviaDevice(CommunicationType.BluetoothClassic)
+            _connectedDevice = new ValneviaDevice(CommunicationType.ClassicBluetooth)
                                    {
                                        Info = info,
                                        Status = status,

@@ -77,10 +77,10 @@ namespace MidaVik
     {
         internal CalibrationResultArgs(CalibrationResultsArgs args)
         {
-            ExpirationCorrection_Perc = args.ResultingCorrection.GetErrorPercentage(FlowDirection.Expiration);
-            InspirationCorrection_Perc = args.ResultingCorrection.GetErrorPercentage(FlowDirection.Inspiration);
-            FormerDeviceExpirationCorrection = args.FormerDeviceCorrection.GetErrorPercentage(FlowDirection.Expiration);
-            FormerDeviceInspirationCorrection = args.FormerDeviceCorrection.GetErrorPercentage(FlowDirection.Inspiration);
+            ExpirationCorrection_Perc = args.ResultingCorrection.GetErrorPercentage(FlowDirection.Expiring);
+            InspirationCorrection_Perc = args.ResultingCorrection.GetErrorPercentage(FlowDirection.Inspiring);
+            FormerDeviceExpirationCorrection = args.FormerDeviceCorrection.GetErrorPercentage(FlowDirection.Expiring);
+            FormerDeviceInspirationCorrection = args.FormerDeviceCorrection.GetErrorPercentage(FlowDirection.Inspiring);
             Outcome = args.Outcome;
         }
 

@@ -123,19 +123,19 @@ namespace MidaVik
         public ValneviaDevice(CommunicationType communicationType)
         {
             CommunicationType = communicationType;
-            if (communicationType == CommunicationType.Usb)
+            if (communicationType == CommunicationType.USB)
             {
                 ValneviaComm = ValneviaCommUSB.GetInstance();
             }
-            else if (communicationType == CommunicationType.Bluetooth)
+            else if (communicationType == CommunicationType.BluetoothLowEnergy)
             {
                 ValneviaComm = ValneviaCommBLE.GetInstance();
             }
-            else if (communicationType == CommunicationType.ClassicBt)
+            else if (communicationType == CommunicationType.ClassicBluetooth)
             {
                 ValneviaComm = ValneviaCommClassicBt.GetInstance();
             }
-            RunningTest = TestType.None;
+            RunningTest = TestType.Undefined;
         }
 
         /// <summary>
@@ -292,7 +292,7 @@ namespace MidaVik
             {
                 UpdateFirmwareProgressDelegate updateProgressCb = (status, progress, exception, debugInfo) => context.Send((e) => OnFirmwareUpgradeProgress?.Invoke(this, new UpgradeFirmwareArgs(progress, status, exception, debugInfo)), null);
 
-                firmwareUpdateInstance.CheckUpdateFirmware(Info.SerialNumber, deviceStatus: deviceStatusFirmware, codProt: IsInBoot ? 0 : Info.CodProt, updateConfiguration.UpdateFile, updateProgressCb, updateConfiguration.UserStatus);
+                firmwareUpdateInstance.CheckUpdateFirmware(Info.SerialNumber, deviceStatusFirmware: deviceStatusFirmware, codProt: IsInBoot ? 0 : Info.CodProt, updateConfiguration.UpdateFile, updateProgressCb, updateConfiguration.UserStatus);
             });
         }
 
@@ -317,24 +317,24 @@ namespace MidaVik
         /// <param name="userStatus"> Manual upgrade if user check or user not check when upgrade.</param>
         /// <param name="updateConfiguration"> Firmware update configuration.</param>
         [Obsolete("Use FirmwareUpdateOnConnectedDevice with the configuration parameter of type FirmwareUpdateConfiguration")]
-        public void FirmwareUpdateOnConnectedDevice(byte[] tskBuffer, FwUpdateUserStatus userStatus = FwUpdateUserStatus.Checked, FirmwareUpdateConfiguration updateConfiguration = null)
+        public void FirmwareUpdateOnConnectedDevice(byte[] tskBuffer, FwUpdateUserStatus userStatus = FwUpdateUserStatus.INITIAL_VALUE, FirmwareUpdateConfiguration updateConfiguration = null)
         {
             if (ValneviaComm.GetNumberOfConnectedDevices() > 1)
             {
-                OnFirmwareUpgradeProgress?.Invoke(this, new UpgradeFirmwareArgs(0, UpgradeFirmwareStatus.Error, new DeviceFirmwareUpdateException(DeviceFirmwareUpdateException.TypeException.MultipleDevicesConnected), null));
+                OnFirmwareUpgradeProgress?.Invoke(this, new UpgradeFirmwareArgs(0, UpgradeFirmwareStatus.Error, new DeviceFirmwareUpdateException(DeviceFirmwareUpdateException.TypeException.MultipleConnectedDevices), null));
                 return;
             }
 
             FirmwareUpdateConfiguration _updateConfiguration = updateConfiguration ?? new FirmwareUpdateConfiguration(tskBuffer, userStatus);
             _updateConfiguration.SerialNumber = Info.SerialNumber;
 
-            OnFirmwareUpgradeProgress?.Invoke(this, new UpgradeFirmwareArgs(0, UpgradeFirmwareStatus.Start, null, null));
+            OnFirmwareUpgradeProgress?.Invoke(this, new UpgradeFirmwareArgs(0, UpgradeFirmwareStatus.Initializing, null, null));
 
             try
             {
                 if (Status.IsPinProtected)
                 {
-                    deviceStatusFirmware = FwUpdateDeviceStatus.IsLockedWithPIN;
+                    deviceStatusFirmware = FwUpdateDeviceStatus.PIN_PROTECTED;
                     StartCheckFirmwareUpdateOnConnectedDevice(_updateConfiguration);
                     return;
                 }
@@ -357,11 +357,11 @@ namespace MidaVik
                 //comprobamos que tiene archivos pendientes
                 var thereIsArchive = ValneviaComm.DeviceHaveArchive();
 
-                deviceStatusFirmware = thereIsArchive ? FwUpdateDeviceStatus.WithPendientArchive : FwUpdateDeviceStatus.WithoutArchive;
+                deviceStatusFirmware = thereIsArchive ? FwUpdateDeviceStatus.NOT_EMTPTY_ARCHIVE : FwUpdateDeviceStatus.EMPTY_ARCHIVE;
             }
             catch
             {
-                deviceStatusFirmware = FwUpdateDeviceStatus.NotEvaluated;
+                deviceStatusFirmware = FwUpdateDeviceStatus.NO_ARCHIVE_SIZE_RETURNED;
             }
 
             StartCheckFirmwareUpdateOnConnectedDevice(_updateConfiguration);
@@ -387,7 +387,7 @@ namespace MidaVik
 
             switch (CommunicationType)
             {
-                case CommunicationType.Usb:
+                case CommunicationType.USB:
                     ValneviaComm.OnFvcCurvePoint += OnFvcCurvePoint;
                     ValneviaComm.OnCalibrationBtps += OnCalibrationBtps;
                     ValneviaComm.OnCalibrationResults += OnCalibrationResults;
@@ -400,7 +400,7 @@ namespace MidaVik
                     ValneviaComm.OnCalibrationReachedRangeVolume += ValneviaCommCalibrationReachedRangeVolume;
                     ValneviaComm.StartCalibration(lastUsedTurbine, calibrationConfiguration.SyringeVolumeInLiters, calibrationConfiguration.CalibrationRangeThresholdsLitersPerSecond, calibrationConfiguration.VolumeChgPercentTreshold, calibrationConfiguration.MaxNumOfManeuvers, calibrationConfiguration.CalibrationCheckErrorTreshold, calibrationConfiguration.CalibrationCorrectionErrorTreshold, IsAnStm32Device(), isCalibrationCheck, calibrationConfiguration.IsCalibration2, slowFlowWeight, medFlowWeight, fastFlowWeight);
                     break;
-                case CommunicationType.Bluetooth:
+                case CommunicationType.BluetoothLowEnergy:
                     ValneviaComm.OnFvcCurvePoint += OnFvcCurvePoint;
                     ValneviaComm.OnCalibrationBtps += OnCalibrationBtps;
                     ValneviaComm.OnCalibrationResults += OnCalibrationResults;
@@ -500,8 +500,8 @@ namespace MidaVik
         {
             if (ValneviaComm.GetCurrentCalibrationErrors(out var calibrationError, IsAnStm32Device()))
             {
-                var expiratoryTemp = calibrationError.GetError(FlowDirection.Exhalation);
-                var inspiratoryTemp = calibrationError.GetError(FlowDirection.Inhalation);
+                var expiratoryTemp = calibrationError.GetError(FlowDirection.Expiring);
+                var inspiratoryTemp = calibrationError.GetError(FlowDirection.Inspiring);
                 var expiratoryError = expiratoryTemp == 0 ? 0 : (expiratoryTemp / 100f);
                 var inspiratoryError = inspiratoryTemp == 0 ? 0 : (inspiratoryTemp / 100f);
                 return (expiratoryError, inspiratoryError);
@@ -601,15 +601,15 @@ namespace MidaVik
             {
                 Calibration calibration = null;
 
-                if (CommunicationType == CommunicationType.Usb)
+                if (CommunicationType == CommunicationType.USB)
                 {
                     calibration = new ParserUSB(Info).ParseCalibration(args.Results,
                          args.CurvePoints,
                          args.CalibrationRangeTresholds,
-                         e.FormerDeviceCorrection.GetErrorPercentage(FlowDirection.Inhalation),
-                         e.FormerDeviceCorrection.GetErrorPercentage(FlowDirection.Exhalation),
-                         e.ResultingCorrection.GetErrorPercentage(FlowDirection.Inhalation),
-                         e.ResultingCorrection.GetErrorPercentage(FlowDirection.Exhalation),
+                         e.FormerDeviceCorrection.GetErrorPercentage(FlowDirection.Inspiring),
+                         e.FormerDeviceCorrection.GetErrorPercentage(FlowDirection.Expiring),
+                         e.ResultingCorrection.GetErrorPercentage(FlowDirection.Inspiring),
+                         e.ResultingCorrection.GetErrorPercentage(FlowDirection.Expiring),
                          args.SyringeVolume_cL);
                     calibration.Outcome = e.Outcome;
                     calibration.FastFvc_L = e.ExpirationVolumes[CalibrationRange.Fast];
@@ -627,15 +627,15 @@ namespace MidaVik
                         calibration.Humidity = e.FormerDeviceCorrection.CalibrationEnvironmentInfo.Humidity;
                     }
                 }
-                if (CommunicationType == CommunicationType.Bluetooth)
+                if (CommunicationType == CommunicationType.BluetoothLowEnergy)
                 {
                     calibration = new ParserBluetooth(Info).ParseCalibration(args.Results,
                              args.CurvePoints,
                              args.CalibrationRangeTresholds,
-                             e.FormerDeviceCorrection.GetErrorPercentage(FlowDirection.Inhalation),
-                             e.FormerDeviceCorrection.GetErrorPercentage(FlowDirection.Exhalation),
-                             e.ResultingCorrection.GetErrorPercentage(FlowDirection.Inhalation),
-                             e.ResultingCorrection.GetErrorPercentage(FlowDirection.Exhalation),
+                             e.FormerDeviceCorrection.GetErrorPercentage(FlowDirection.Inspiring),
+                             e.FormerDeviceCorrection.GetErrorPercentage(FlowDirection.Expiring),
+                             e.ResultingCorrection.GetErrorPercentage(FlowDirection.Inspiring),
+                             e.ResultingCorrection.GetErrorPercentage(FlowDirection.Expiring),
                              args.SyringeVolume_cL);
                     calibration.Outcome = e.Outcome;
                     calibration.FastFvc_L = e.ExpirationVolumes[CalibrationRange.Fast];
@@ -737,7 +737,7 @@ namespace MidaVik
             // Collection point will depend on the communication type used.
             switch (CommunicationType)
             {
-                case CommunicationType.Usb:
+                case CommunicationType.USB:
                     switch (testType)
                     {
                         // FVC
@@ -755,7 +755,7 @@ namespace MidaVik
                             }
                             catch (Exception)
                             {
-                                RunningTest = TestType.None;
+                                RunningTest = TestType.Undefined;
                                 throw;
                             }
                             break;
@@ -775,7 +775,7 @@ namespace MidaVik
                             }
                             catch (Exception)
                             {
-                                RunningTest = TestType.None;
+                                RunningTest = TestType.Undefined;
                                 throw;
                             }
                             break;
@@ -793,13 +793,13 @@ namespace MidaVik
                             }
                             catch (Exception)
                             {
-                                RunningTest = TestType.None;
+                                RunningTest = TestType.Undefined;
                                 throw;
                             }
                             break;
 
                         // OXYMETRY
-                        case TestType.OXI:
+                        case TestType.Oximetry:
                             try
                             {
                                 _lastOxyTime = new DateTime(1900, 1, 1, 0, 0, 0);
@@ -824,8 +824,8 @@ namespace MidaVik
                     }
                     break;
 
-                case CommunicationType.Bluetooth:
-                case CommunicationType.ClassicBt:
+                case CommunicationType.BluetoothLowEnergy:
+                case CommunicationType.ClassicBluetooth:
                     switch (testType)
                     {
                         case TestType.FVC:
@@ -842,7 +842,7 @@ namespace MidaVik
                             }
                             catch (Exception)
                             {
-                                RunningTest = TestType.None;
+                                RunningTest = TestType.Undefined;
                                 throw;
                             }
                             break;
@@ -860,7 +860,7 @@ namespace MidaVik
                             }
                             catch (Exception)
                             {
-                                RunningTest = TestType.None;
+                                RunningTest = TestType.Undefined;
                                 throw;
                             }
                             break;
@@ -876,11 +876,11 @@ namespace MidaVik
                             }
                             catch (Exception)
                             {
-                                RunningTest = TestType.None;
+                                RunningTest = TestType.Undefined;
                                 throw;
                             }
                             break;
-                        case TestType.OXI:
+                        case TestType.Oximetry:
                             try
                             {
 
@@ -931,7 +931,7 @@ namespace MidaVik
                 case TestType.MVV:
                     ValneviaComm.StopMvvTest(IsAnStm32Device(), false);
                     break;
-                case TestType.OXI:
+                case TestType.Oximetry:
                     ValneviaComm.StopOximetryTest(IsAnStm32Device(), false);
                     break;
                 default:
@@ -978,14 +978,14 @@ namespace MidaVik
                 case TestType.MVV:
                     ValneviaComm.StopMvvTest(IsAnStm32Device(), true);
                     break;
-                case TestType.OXI:
+                case TestType.Oximetry:
                     ValneviaComm.StopOximetryTest(IsAnStm32Device(), true);
                     break;
-                case TestType.CALIBRATION:
+                case TestType.Calibration:
                     break;
                 case TestType.FIRMWARE_UPDATE:
                     break;
-                case TestType.None:
+                case TestType.Undefined:
                     break;
                 default:
                     break;
@@ -995,15 +995,15 @@ namespace MidaVik
 
         private void OnTestComplete(object sender, TestCompleteArgs e)
         {
-            if (CommunicationType == CommunicationType.Usb || CommunicationType == CommunicationType.ClassicBt)
+            if (CommunicationType == CommunicationType.USB || CommunicationType == CommunicationType.ClassicBluetooth)
             {
-                ParserUSB parserDevice = CommunicationType == CommunicationType.Usb ? new ParserUSB(Info) : new ParserStandardBt(Info);
+                ParserUSB parserDevice = CommunicationType == CommunicationType.USB ? new ParserUSB(Info) : new ParserStandardBt(Info);
 
                 switch (e.RealTimeTestType)
                 {
-                    case TestType.CALIBRATION:
+                    case TestType.Calibration:
                     case TestType.FIRMWARE_UPDATE:
-                    case TestType.None:
+                    case TestType.Undefined:
                         break;
                     case TestType.FVC:
                         var trialFvc = parserDevice.ParseRealTimeSpirometry(e.Results, e.RealTimeCurve, e.RealTimeTestType);
@@ -1017,7 +1017,7 @@ namespace MidaVik
                         var trialMvv = parserDevice.ParseRealTimeSpirometry(e.Results, e.RealTimeCurve, e.RealTimeTestType);
                         OnMvvComplete?.Invoke(this, trialMvv);
                         break;
-                    case TestType.OXI:
+                    case TestType.Oximetry:
                         if (_lastOxyTime.Year > 1900)
                         {
                             int missingSecs = (int)Math.Round((DateTime.Now - _lastOxyTime).TotalSeconds);
@@ -1051,15 +1051,15 @@ namespace MidaVik
                         break;
                 }
             }
-            if (CommunicationType == CommunicationType.Bluetooth)
+            if (CommunicationType == CommunicationType.BluetoothLowEnergy)
             {
                 var parserBluetooth = new ParserBluetooth(Info);
 
                 switch (e.RealTimeTestType)
                 {
-                    case TestType.CALIBRATION:
+                    case TestType.Calibration:
                     case TestType.FIRMWARE_UPDATE:
-                    case TestType.None:
+                    case TestType.Undefined:
                         break;
                     case TestType.FVC:
                         var trialFvc = parserBluetooth.ParseRealTimeSpirometry(e.Results, e.RealTimeCurve, e.RealTimeTestType);
@@ -1073,7 +1073,7 @@ namespace MidaVik
                         var trialMvv = parserBluetooth.ParseRealTimeSpirometry(e.Results, e.RealTimeCurve, e.RealTimeTestType);
                         OnMvvComplete?.Invoke(this, trialMvv);
                         break;
-                    case TestType.OXI:
+                    case TestType.Oximetry:
                         if (_lastOxyTime.Year > 1900)
                         {
                             int missingSecs = (int)Math.Round((DateTime.Now - _lastOxyTime).TotalSeconds);
@@ -1287,12 +1287,12 @@ namespace MidaVik
 
             switch (CommunicationType)
             {
-                case CommunicationType.Usb:
-                case CommunicationType.ClassicBt:
+                case CommunicationType.USB:
+                case CommunicationType.ClassicBluetooth:
                     // If an interpretation is going to be performed, the interpretation will be counted as the 25 percent of the whole process.
                     if (interpretationConfiguration == null)
                     {
-                        currSettings = new ArchiveDownloadSettings(95, 5);
+                        currSettings = new ArchiveDownloadSettings(95, 5, 0);
                     }
                     else
                     {
@@ -1313,12 +1313,12 @@ namespace MidaVik
         {
             switch (CommunicationType)
             {
-                case CommunicationType.Usb:
+                case CommunicationType.USB:
                     {
                         CompleteHrBytesEventArgs hrByteValues = await ValneviaComm.GetHrPoints(IsAnStm32Device());
                         return GetHrPoints(hrByteValues);
                     }
-                case CommunicationType.Bluetooth:
+                case CommunicationType.BluetoothLowEnergy:
                     {
                         CompleteHrBytesEventArgs hrByteValues = await ValneviaComm.GetHrPoints(IsAnStm32Device());
                         return GetHrPoints(hrByteValues);
@@ -1365,15 +1365,15 @@ namespace MidaVik
 
             switch (CommunicationType)
             {
-                case CommunicationType.Usb:
-                case CommunicationType.ClassicBt:
+                case CommunicationType.USB:
+                case CommunicationType.ClassicBluetooth:
                     try
                     {
                         ValneviaComm.GetDeviceArchive();
                     }
                     catch (Exception ex)
                     {
-                        ex.ManageException();
+                        ValneviaExceptionHandler.ManageException(ex, true);
                     }
 
                     break;
@@ -1427,14 +1427,14 @@ namespace MidaVik
 
                     OnGetValneviaXFileComplete?.Invoke(this, new GetValneviaXFileCompleteArgs(ValneviaXFile, null));
                 }
-                else if (CommunicationType == CommunicationType.Usb)
+                else if (CommunicationType == CommunicationType.USB)
                 {
                     Parser = new ParserUSB(Info);
                     Parser.OnArchiveParsingComplete += OnArchiveParsingComplete;
                     Parser.OnArchiveParsingProgress += OnArchiveParsingProgress;
                     Parser.ParseArchive(e.Archive);
                 }
-                else if (CommunicationType == CommunicationType.ClassicBt)
+                else if (CommunicationType == CommunicationType.ClassicBluetooth)
                 {
                     Parser = new ParserStandardBt(Info);
 

@@ -15,7 +15,7 @@ public static class ValneviaDeviceExtensions
         var deviceInfo = valneviaDevice.Info;
         var deviceStatus = valneviaDevice.Status;
 
-        if (deviceInfo.TypeId == DeviceType.Unknown)
+        if (deviceInfo.TypeId == DeviceType.UNKNOWN)
             return false;
 
         if (capability != DeviceCapability.None && !valneviaDevice.IsCapabilitySupported(DeviceCapability.None))
@@ -272,7 +272,7 @@ public static class ValneviaDeviceExtensions
         }
 
         return device.Info.TypeId switch {
-            DeviceType.Unknown => "device-unknown",
+            DeviceType.UNKNOWN => "device-unknown",
             DeviceType.spirodoc => "spirodoc",
             DeviceType.spirotel => "spirotel",
             DeviceType.minispir_sensormex => "minispir",
@@ -322,7 +322,7 @@ public static class ValneviaDeviceExtensions
     /// <returns></returns>
     public static bool IsAllowedToManageTheTag(this ValneviaDevice device)
     {
-        if (device?.Info?.Family is DeviceFamily.Spirobank
+        if (device?.Info?.Family is DeviceFamily.SPIROBANK
             && device.Info.TypeId is not (DeviceType.SpirolabPlusWithIndirectBluetooth or DeviceType.spirobank_plus_V3 or DeviceType.spirobank_lite_v3 or DeviceType.spirodoc_plus_v3))
             return true;
 

@@ -20,6 +20,8 @@ namespace ZalvaZa
         ATS_SessionPatientDetailsNull,
         ATS_ParamaterMeasuredValueError,
         ATS_GenericFieldInvalidValue,
+        ATS_TrailMalformedSlowDataFilled,
+        ATS_TrailMalformedPredictedValues,
         CSV_patientIdNull,
         GDT_NotSessionSpiro,
         GDT_SpirometryDetailsIsNull,

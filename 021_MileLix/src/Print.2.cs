@@ -2,10 +2,8 @@ using System;
 using BradeRio;
 using System.Collections.Generic;
 using System.Linq;
-using BradeRio.OximetryHelper;
 using RenraLio;
 using BradeRio.Utilities;
-using JalbeRo.Enums;
 
 namespace MileLix
 {
@@ -20,7 +18,7 @@ namespace MileLix
         /// <param name="chartType">Chart Type Version to show in chart</param>
         private static void FillMvvSpiroData(ReportSpiro reportSpiro, SessionSpiro sessionSpiro, PrintConfiguration printConfiguration, ChartType chartType)
         {
-            var mvvTrials = sessionSpiro.GetEnabledAndUndeletedTrials(TrialTypeCode.MVV).FindAll(t => t.PrePostTrial == PrePostTrialCode.Null).OrderBy(t => t.BestOrder).ToList();
+            var mvvTrials = sessionSpiro.GetEnabledAndUndeletedTrials(TrialTypeCode.MVV).FindAll(t => t.PrePostTrial == PrePostTrialCode.Pre).OrderBy(t => t.BestOrder).ToList();
             if (mvvTrials.Count == 0 || mvvTrials[0]?.CurvePoints?.Count == 0)
                 throw new System.Exception("Cannot print MVV curve without at least one point.");
 
@@ -32,11 +30,11 @@ namespace MileLix
             {
                 var curvePost = sessionSpiro.GetEnabledAndUndeletedTrials(TrialTypeCode.MVV).ConvertAll(t => t).FindAll(t => t.PrePostTrial == PrePostTrialCode.Post).OrderBy(t => t.BestOrder).ElementAtOrDefault(0)?.CurvePoints;
 
-                reportSpiro.ChartVolumeTime = WinFormSpiroChartUtility.GetImage(chartType, mvvTrials[0].CurvePoints, curvePost);
+                reportSpiro.ChartVolumeTime = WinFormSpiroChartUtility.GetImage(chartType, mvvTrials[0].CurvePoints, curvePost, null, 0, 0, 0, 0, 0, 0, 0, 0, 0, true);
             }
             else
             {
-                if (printConfiguration.GetOptionValue(PrintOption.CALCULATED_PARAMETETRS_ONLY))
+                if (printConfiguration.GetOptionValue(PrintOption.ShowOnlyBestCurve))
                     reportSpiro.ChartVolumeTime = WinFormSpiroChartUtility.GetImage(chartType, mvvTrials[0].CurvePoints, null, null, 0, 0, 0, 0, 0, 0, 0, 0, 0, false);
                 else
                     reportSpiro.ChartVolumeTime = WinFormSpiroChartUtility.GetImage(chartType, mvvTrials[0].CurvePoints, mvvTrials.ElementAtOrDefault(1)?.CurvePoints, mvvTrials.ElementAtOrDefault(2)?.CurvePoints, 0, 0, 0, 0, 0, 0, 0, 0, 0, false);
@@ -57,16 +55,16 @@ namespace MileLix
         /// <param name="spiroTrialsPost">trials Post.</param>
         private static void FillSpiroData(ReportSpiro reportSpiro, SessionSpiro sessionSpiro, List<TrialSpiro> spiroTrials, PrintConfiguration printConfiguration, List<ParameterSpiro> bestPostParametersToPrint, List<TrialSpiro> spiroTrialsPost = null)
         {
-            reportSpiro.ShowInterpretation = printConfiguration.GetOptionValue(PrintOption.INTERPRETATION);
-            reportSpiro.ShowTestQualityGrade = printConfiguration.GetOptionValue(PrintOption.TEST_QUALITY_GRADE);
-            reportSpiro.ShowZscore = printConfiguration.GetOptionValue(PrintOption.Z_SCORE);
-            reportSpiro.ShowPatientEthnicity = printConfiguration.GetOptionValue(PrintOption.PATIENT_ETHNICITY);
-            reportSpiro.ShowLastCalibrationDate = printConfiguration.GetOptionValue(PrintOption.LAST_CALIBRATION_DATE);
+            reportSpiro.ShowInterpretation = printConfiguration.GetOptionValue(PrintOption.ShowInterpretation);
+            reportSpiro.ShowTestQualityGrade = printConfiguration.GetOptionValue(PrintOption.ShowTestQualityGrade);
+            reportSpiro.ShowZscore = printConfiguration.GetOptionValue(PrintOption.ShowZscore);
+            reportSpiro.ShowPatientEthnicity = printConfiguration.GetOptionValue(PrintOption.ShowPatientEthnicity);
+            reportSpiro.ShowLastCalibrationDate = printConfiguration.GetOptionValue(PrintOption.ShowLastCalibrationDate);
             reportSpiro.AccetableTrials = spiroTrials.Count(t => t.IsAcceptable).ToString();
             reportSpiro.Interpretation = sessionSpiro.SpirometryDetails.GetInterpretation();
 
             var trialType = spiroTrials.Select(t => t.TrialType).Distinct().Single();
-            var showOnlyBestCurve = printConfiguration.GetOptionValue(PrintOption.CALCULATED_PARAMETETRS_ONLY);
+            var showOnlyBestCurve = printConfiguration.GetOptionValue(PrintOption.ShowOnlyBestCurve);
             var allCurveConfig = IsAllCurvesConfig(trialType, showOnlyBestCurve, printConfiguration, spiroTrialsPost);
             reportSpiro.AllCurvesConfig = allCurveConfig;
             if (spiroTrials.First().Device != null)
@@ -153,7 +151,7 @@ namespace MileLix
             if (printConfiguration.ShowOnlyCalculatedParameters)
             {
                 // Filtrar parámetros presentes en la condición
-                var basicParameters = new List<ParameterCode>() { ParameterCode.FVC, ParameterCode.VC, ParameterCode.FEV1, ParameterCode.PEF, ParameterCode.MMEF, ParameterCode.FEV1_FVC_RATIO, ParameterCode.FET100, ParameterCode.FEV0_5, ParameterCode.FIVC };
+                var basicParameters = new List<ParameterCode>() { ParameterCode.FVC, ParameterCode.VC, ParameterCode.FEV1, ParameterCode.PEF, ParameterCode.FEF2575, ParameterCode.FEV1FVC, ParameterCode.FET, ParameterCode.FEV05, ParameterCode.FIVC };
                 trialParameters1 = trialParameters1.Where(p => basicParameters.Contains(p.Code)).ToList();
                 if (trialParameters2 != null)
                     trialParameters2 = trialParameters2.Where(p => basicParameters.Contains(p.Code)).ToList();
@@ -191,7 +189,7 @@ namespace MileLix
         /// <returns>True if some post tests pass the conditions</returns>
         private static bool IsAllCurvesConfig(TrialTypeCode trialType, bool showOnlyBestCurve, PrintConfiguration printConfiguration, List<TrialSpiro> spiroTrialsPost)
         {
-            if ((trialType == TrialTypeCode.Spirometry || trialType == TrialTypeCode.Postbronchodilator) && !showOnlyBestCurve)
+            if ((trialType == TrialTypeCode.FVC || trialType == TrialTypeCode.FVC) && !showOnlyBestCurve)
             {
                 var segmentedPrintTypeConditions = printConfiguration.PrintType == PrintType.EXPORT_ONE_TAB_REPORT_A4
                                                    || printConfiguration.PrintType == PrintType.PRINT_WITHOUT_SCORE_GRID;

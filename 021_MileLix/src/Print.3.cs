@@ -4,8 +4,6 @@ using BradeRio.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BradeRio.TrialHolterUtilities;
-using BradeRio.TrialHolterUtilities.PeakFilters;
 using TordaTix;
 
 namespace MileLix
@@ -16,7 +14,7 @@ namespace MileLix
         {
             for (var i = 0; i < bestAndPredictedValues.Count; i++)
             {
-                var isFvc = bestAndPredictedValues[i].Code == ParameterCode.FVC || bestAndPredictedValues[i].Code == ParameterCode.FVCBTPS;
+                var isFvc = bestAndPredictedValues[i].Code == ParameterCode.FVC || bestAndPredictedValues[i].Code == ParameterCode.FVC;
 
                 rows[i].ParameterName = bestAndPredictedValues[i].Name;
                 rows[i].PredictedValue = bestAndPredictedValues[i].PredictedValue == 0 ? "-" : Math.Round(bestAndPredictedValues[i].PredictedValue, 2).ToString("N2");
@@ -31,12 +29,12 @@ namespace MileLix
 
                 if (printConfiguration.PrintType == PrintType.SpiroSmall)
                 {
-                    if (bestAndPredictedValues[i].Code == ParameterCode.Pef ||
-                        bestAndPredictedValues[i].Code == ParameterCode.PefBTPS ||
-                        bestAndPredictedValues[i].Code == ParameterCode.FEF25_75 ||
-                        bestAndPredictedValues[i].Code == ParameterCode.FEF25_75BTPS ||
+                    if (bestAndPredictedValues[i].Code == ParameterCode.PEF ||
+                        bestAndPredictedValues[i].Code == ParameterCode.PEF ||
+                        bestAndPredictedValues[i].Code == ParameterCode.FEF2575 ||
+                        bestAndPredictedValues[i].Code == ParameterCode.FEF2575 ||
                         bestAndPredictedValues[i].Code == ParameterCode.FEF75 ||
-                        bestAndPredictedValues[i].Code == ParameterCode.FEF75BTPS)
+                        bestAndPredictedValues[i].Code == ParameterCode.FEF75)
                     {
                         rows[i].LLN = Math.Round(bestAndPredictedValues[i].LlnValue, 2) > 0 ? Math.Round(bestAndPredictedValues[i].LlnValue / 100, 2).ToString("N2") : "-";
                         rows[i].BestFromAllLoop = bestAndPredictedValues[i].MeasuredValue == 0 && !isFvc ? "-" : Math.Round(bestAndPredictedValues[i].MeasuredValue / 100, 2).ToString("N2");
@@ -78,12 +76,12 @@ namespace MileLix
 
                 if (isPost)
                 {
-                    var isSpirometrySmallPrint = printConfiguration.PrintType == PrintType.SpiroSmall && (bestAndPredictedValues[i].Code == ParameterCode.Pef ||
-                                                                                                          bestAndPredictedValues[i].Code == ParameterCode.PefBTPS ||
-                                                                                                          bestAndPredictedValues[i].Code == ParameterCode.FEF25_75 ||
-                                                                                                          bestAndPredictedValues[i].Code == ParameterCode.FEF25_75BTPS ||
+                    var isSpirometrySmallPrint = printConfiguration.PrintType == PrintType.SpiroSmall && (bestAndPredictedValues[i].Code == ParameterCode.PEF ||
+                                                                                                          bestAndPredictedValues[i].Code == ParameterCode.PEF ||
+                                                                                                          bestAndPredictedValues[i].Code == ParameterCode.FEF2575 ||
+                                                                                                          bestAndPredictedValues[i].Code == ParameterCode.FEF2575 ||
                                                                                                           bestAndPredictedValues[i].Code == ParameterCode.FEF75 ||
-                                                                                                          bestAndPredictedValues[i].Code == ParameterCode.FEF75BTPS);
+                                                                                                          bestAndPredictedValues[i].Code == ParameterCode.FEF75);
 
                     var maxPostIterations = Math.Min(listOfPostParameters.Count, 3);
                     for (var j = 0; j < maxPostIterations; j++)
@@ -126,7 +124,7 @@ namespace MileLix
                     }
                 }
 
-                if (bestAndPredictedValues[i].Code == ParameterCode.PAM)
+                if (bestAndPredictedValues[i].Code == ParameterCode.PEF_Lm)
                 {
                     rows[i].PredictedValue = bestAndPredictedValues[i].PredictedValue == 0 ? "-" : Math.Round(bestAndPredictedValues[i].PredictedValue, 0).ToString("N0");
                     rows[i].Pre1 = p1[i].MeasuredValue == 0 ? "-" : p1[i].MeasuredValue.ToString("N0");
@@ -168,7 +166,7 @@ namespace MileLix
         {
             for (var i = 0; i < bestAndPredictedValues.Count; i++)
             {
-                var isFvc = bestAndPredictedValues[i].Code == ParameterCode.FVC || bestAndPredictedValues[i].Code == ParameterCode.FVCBTPS;
+                var isFvc = bestAndPredictedValues[i].Code == ParameterCode.FVC || bestAndPredictedValues[i].Code == ParameterCode.FVC;
 
                 rows[i].ParameterName = bestAndPredictedValues[i].Name;
                 rows[i].PredictedValue = bestAndPredictedValues[i].PredictedValue == 0 ? "-" : Math.Round(bestAndPredictedValues[i].PredictedValue, 2).ToString("N2");
@@ -183,12 +181,12 @@ namespace MileLix
 
                 if (printConfiguration.PrintType == PrintType.SpiroSmall)
                 {
-                    if (bestAndPredictedValues[i].Code == ParameterCode.Pef ||
-                        bestAndPredictedValues[i].Code == ParameterCode.PefBTPS ||
-                        bestAndPredictedValues[i].Code == ParameterCode.FEF25_75 ||
-                        bestAndPredictedValues[i].Code == ParameterCode.FEF25_75BTPS ||
+                    if (bestAndPredictedValues[i].Code == ParameterCode.PEF ||
+                        bestAndPredictedValues[i].Code == ParameterCode.PEF ||
+                        bestAndPredictedValues[i].Code == ParameterCode.FEF2575 ||
+                        bestAndPredictedValues[i].Code == ParameterCode.FEF2575 ||
                         bestAndPredictedValues[i].Code == ParameterCode.FEF75 ||
-                        bestAndPredictedValues[i].Code == ParameterCode.FEF75BTPS)
+                        bestAndPredictedValues[i].Code == ParameterCode.FEF75)
                     {
                         rows[i].LLN = Math.Round(bestAndPredictedValues[i].LlnValue, 2) > 0 ? Math.Round(bestAndPredictedValues[i].LlnValue / 100, 2).ToString("N2") : "-";
                         rows[i].BestFromAllLoop = bestAndPredictedValues[i].MeasuredValue == 0 && !isFvc ? "-" : Math.Round(bestAndPredictedValues[i].MeasuredValue / 100, 2).ToString("N2");
@@ -232,12 +230,12 @@ namespace MileLix
                 {
                     if (printConfiguration.PrintType == PrintType.SpiroSmall)
                     {
-                        if (bestAndPredictedValues[i].Code == ParameterCode.Pef ||
-                            bestAndPredictedValues[i].Code == ParameterCode.PefBTPS ||
-                            bestAndPredictedValues[i].Code == ParameterCode.FEF25_75 ||
-                            bestAndPredictedValues[i].Code == ParameterCode.FEF25_75BTPS ||
+                        if (bestAndPredictedValues[i].Code == ParameterCode.PEF ||
+                            bestAndPredictedValues[i].Code == ParameterCode.PEF ||
+                            bestAndPredictedValues[i].Code == ParameterCode.FEF2575 ||
+                            bestAndPredictedValues[i].Code == ParameterCode.FEF2575 ||
                             bestAndPredictedValues[i].Code == ParameterCode.FEF75 ||
-                            bestAndPredictedValues[i].Code == ParameterCode.FEF75BTPS)
+                            bestAndPredictedValues[i].Code == ParameterCode.FEF75)
                         {
                             rows[i].Post = bestPostParametersToPrint[i].MeasuredValue == 0 && !isFvc ? "-" : Math.Round(bestPostParametersToPrint[i].MeasuredValue / 100, 2).ToString("N2");
                         }
@@ -268,7 +266,7 @@ namespace MileLix
                     rows[i].PostChg = " ";
                 }
 
-                if (bestAndPredictedValues[i].Code == ParameterCode.PAM)
+                if (bestAndPredictedValues[i].Code == ParameterCode.PEF_Lm)
                 {
                     rows[i].PredictedValue = bestAndPredictedValues[i].PredictedValue == 0 ? "-" : Math.Round(bestAndPredictedValues[i].PredictedValue, 0).ToString("N0");
                     rows[i].Pre1 = p1[i].MeasuredValue == 0 ? "-" : p1[i].MeasuredValue.ToString("N0");
@@ -281,7 +279,7 @@ namespace MileLix
                     {
                         rows[i].Pre3 = p3[i].MeasuredValue == 0 ? "-" : p3[i].MeasuredValue.ToString("N0");
                     }
-                    var bestPost = sessionSpiro.GetEnabledAndUndeletedTrials(TrialTypeCode.FVC).Where(t => t.PrePostTrial == PrePostTrialCode.A).SelectMany(t => t.Parameters).Where(p => p.Name == "APE").OrderBy(p => p.MeasuredValue).FirstOrDefault() as ParameterSpiro;
+                    var bestPost = sessionSpiro.GetEnabledAndUndeletedTrials(TrialTypeCode.FVC).Where(t => t.PrePostTrial == PrePostTrialCode.Post).SelectMany(t => t.Parameters).Where(p => p.Name == "APE").OrderBy(p => p.MeasuredValue).FirstOrDefault() as ParameterSpiro;
                     if (bestPost != null)
                     {
                         var value = bestPost.MeasuredValue;
@@ -307,13 +305,13 @@ namespace MileLix
         {
             switch (printConfiguration.PrintType)
             {
-                case PrintType.Oxi6MWT:
+                case PrintType.OXI_6MWT:
                     FillOxiData6MWT(report, session, printConfiguration);
                     break;
-                case PrintType.OxiSleep:
+                case PrintType.OXI_SLEEP:
                     FillOxiDataSleep(report, session, printConfiguration);
                     break;
-                case PrintType.OxiHolter:
+                case PrintType.OXI_HOLTER:
                     FillOxiDataHolter(report, session, printConfiguration);
                     break;
                 default:
@@ -327,7 +325,7 @@ namespace MileLix
             var trialOxi = (TrialOxi)session.Trials[0];
             var oxyReport = (ReportOxy)report;
 
-            oxyReport.ShowPatientEthnicity = printConfiguration.GetOptionValue(PrintOption.ShowEthnicity);
+            oxyReport.ShowPatientEthnicity = printConfiguration.GetOptionValue(PrintOption.ShowPatientEthnicity);
             oxyReport.ShowLastCalibrationDate = printConfiguration.GetOptionValue(PrintOption.ShowLastCalibrationDate);
 
             var sessionOxi = (SessionOxi)session;
@@ -364,21 +362,21 @@ namespace MileLix
             }
 
             //BPM <40
-            var t40pTimeBelowParameter = trialOxi.Parameters.Find(p => p.Code == ParameterCode.B40_percT);
+            var t40pTimeBelowParameter = trialOxi.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_T40);
             oxyReport.BpmT40 = t40pTimeBelowParameter != null ? Math.Round(t40pTimeBelowParameter.MeasuredValue, 1).ToString() : "-";
 
             //BPM <120
-            var t120pTimeBelowParameter = trialOxi.Parameters.Find(p => p.Code == ParameterCode.B120_percT);
+            var t120pTimeBelowParameter = trialOxi.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_T120);
             oxyReport.BpmT120 = t120pTimeBelowParameter != null ? Math.Round(t120pTimeBelowParameter.MeasuredValue, 1).ToString() : "-";
             //SpO2 <90
-            var t90pTimeBelowParameter = trialOxi.Parameters.Any(p => p.Code == ParameterCode.A90_percT);
-            oxyReport.SpO2T90perc = t90pTimeBelowParameter ? TrialOxiUtility.GetPercParameterValue(trialOxi, ParameterCode.A90_percT).ToString() : "-";
+            var t90pTimeBelowParameter = trialOxi.Parameters.Any(p => p.Code == ParameterCode.OXI_GENERIC_T90);
+            oxyReport.SpO2T90perc = t90pTimeBelowParameter ? TrialOxiUtility.GetPercParameterValue(trialOxi, ParameterCode.OXI_GENERIC_T90).ToString() : "-";
             //SpO2 <89
-            var t89pTimeBelowParameter = trialOxi.Parameters.Any(p => p.Code == ParameterCode.A89_percT);
-            oxyReport.SpO2T89perc = t89pTimeBelowParameter ? TrialOxiUtility.GetPercParameterValue(trialOxi, ParameterCode.A89_percT).ToString() : "-";
+            var t89pTimeBelowParameter = trialOxi.Parameters.Any(p => p.Code == ParameterCode.OXI_GENERIC_T89);
+            oxyReport.SpO2T89perc = t89pTimeBelowParameter ? TrialOxiUtility.GetPercParameterValue(trialOxi, ParameterCode.OXI_GENERIC_T89).ToString() : "-";
             //SpO2 <88
-            var t88pTimeBelowParameter = trialOxi.Parameters.Any(p => p.Code == ParameterCode.A88_percT);
-            oxyReport.SpO2T88perc = t88pTimeBelowParameter ? TrialOxiUtility.GetPercParameterValue(trialOxi, ParameterCode.A88_percT).ToString() : "-";
+            var t88pTimeBelowParameter = trialOxi.Parameters.Any(p => p.Code == ParameterCode.OXI_GENERIC_T88);
+            oxyReport.SpO2T88perc = t88pTimeBelowParameter ? TrialOxiUtility.GetPercParameterValue(trialOxi, ParameterCode.OXI_GENERIC_T88).ToString() : "-";
         }
     }
 }

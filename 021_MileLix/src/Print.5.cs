@@ -1,8 +1,6 @@
 using RenraLio;
 using BradeRio;
-using BradeRio.ManagersInterface;
 using BelvaDex;
-using SymeTro;
 using PdfSharp.Pdf;
 using System;
 using System.Linq;
@@ -16,8 +14,8 @@ namespace MileLix
 			TrialOxi trial = (TrialOxi)session.Trials[0];
 			ReportOxySleep rep = (ReportOxySleep)report;
 
-			rep.ShowPatientEthnicity = printConfiguration.GetOptionValue(PrintOption.PatientDetail_Ethnicity);
-			rep.ShowLastCalibrationDate = printConfiguration.GetOptionValue(PrintOption.OxiCurve_LastCalibration);
+			rep.ShowPatientEthnicity = printConfiguration.GetOptionValue(PrintOption.ShowPatientEthnicity);
+			rep.ShowLastCalibrationDate = printConfiguration.GetOptionValue(PrintOption.ShowLastCalibrationDate);
 
 			SessionOxi sessionOxi = (SessionOxi)session;
 
@@ -26,8 +24,8 @@ namespace MileLix
 				rep.ChartSpO2bpm = WinFormOxiChartUtilityV2.GetCombinedImage(sessionOxi.TrialOxi);
 			}
 
-			rep.ChartPosition = WinFormChartUtility.GetImage(ChartType.OxyPosition, session);
-			rep.ChartVmu = WinFormChartUtility.GetImage(ChartType.OxyVmu, session);
+			rep.ChartPosition = WinFormChartUtility.GetImage(ChartType.OXY_Position, session);
+			rep.ChartVmu = WinFormChartUtility.GetImage(ChartType.OXY_Vmu, session);
 
 			rep.TimeAnalized = trial.Duration.ToString();
 
@@ -57,51 +55,51 @@ namespace MileLix
 				rep.BpmMean = "--";
 			}
 
-			rep.BpmT40 = Math.Round(trial.Parameters.Find(p => p.Code == ParameterCode._sleep_cumulative_above_40_bpm).MeasuredValue,1).ToString();
-			rep.BpmT120 = Math.Round(trial.Parameters.Find(p => p.Code == ParameterCode._sleep_cumulative_above_120_bpm).MeasuredValue,1).ToString();
+			rep.BpmT40 = Math.Round(trial.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_T40).MeasuredValue,1).ToString();
+			rep.BpmT120 = Math.Round(trial.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_T120).MeasuredValue,1).ToString();
 
 			TrialOxi spo2ResultTrial = new SleepOximetry().SleepOximetryAnalisys(trial);
 
 			TrialOxi bpmResultTrial =  new SleepHr().SleepHrAnalisys(trial);
 
-			rep.Spo2Min = Math.Round(trial.Parameters.Find(p => p.Code == ParameterCode._sleep_spo2_min).MeasuredValue, 1).ToString();
-			rep.Spo2Max = Math.Round(trial.Parameters.Find(p => p.Code == ParameterCode._sleep_spo2_max).MeasuredValue, 1).ToString();
-			rep.Spo2T90Time = SecondsToDate((int)trial.Parameters.Find(p => p.Code == ParameterCode._sleep_cumulative_time_below_90).MeasuredValue);
-			rep.Spo2T90perc = Math.Round(trial.Parameters.Find(p => p.Code == ParameterCode._sleep_cumulative_time_below_90).MeasuredValue * 100 / trial.Duration.TotalSeconds, 1).ToString();
-			rep.Spo2T89Time = SecondsToDate((int)trial.Parameters.Find(p => p.Code == ParameterCode._sleep_cumulative_time_below_89).MeasuredValue);
-			rep.Spo2T89perc = Math.Round(trial.Parameters.Find(p => p.Code == ParameterCode._sleep_cumulative_time_below_89).MeasuredValue * 100 / trial.Duration.TotalSeconds, 1).ToString();
-			rep.Spo2T88Time = SecondsToDate((int)trial.Parameters.Find(p => p.Code == ParameterCode._sleep_cumulative_time_below_88).MeasuredValue);
-			rep.Spo2T88perc = Math.Round(trial.Parameters.Find(p => p.Code == ParameterCode._sleep_cumulative_time_below_88).MeasuredValue * 100 / trial.Duration.TotalSeconds, 1).ToString();
+			rep.Spo2Min = Math.Round(trial.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_SPO2MIN).MeasuredValue, 1).ToString();
+			rep.Spo2Max = Math.Round(trial.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_SPO2MAX).MeasuredValue, 1).ToString();
+			rep.Spo2T90Time = SecondsToDate((int)trial.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_T90).MeasuredValue);
+			rep.Spo2T90perc = Math.Round(trial.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_T90).MeasuredValue * 100 / trial.Duration.TotalSeconds, 1).ToString();
+			rep.Spo2T89Time = SecondsToDate((int)trial.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_T89).MeasuredValue);
+			rep.Spo2T89perc = Math.Round(trial.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_T89).MeasuredValue * 100 / trial.Duration.TotalSeconds, 1).ToString();
+			rep.Spo2T88Time = SecondsToDate((int)trial.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_T88).MeasuredValue);
+			rep.Spo2T88perc = Math.Round(trial.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_T88).MeasuredValue * 100 / trial.Duration.TotalSeconds, 1).ToString();
 			rep.Spo2T2Perc = "0";
 			rep.Spo2T4Perc = "0";
-			rep.BpmBase = Math.Round(trial.Parameters.Find(p => p.Code == ParameterCode._sleep_bpm_base).MeasuredValue,1).ToString();
-			rep.BpmMean = Math.Round(trial.Parameters.Find(p => p.Code == ParameterCode._sleep_bpm_mean).MeasuredValue,1).ToString();
-			rep.BpmMin = Math.Round(trial.Parameters.Find(p => p.Code == ParameterCode._sleep_bpm_min).MeasuredValue, 1).ToString();
-			rep.BpmMax = Math.Round(trial.Parameters.Find(p => p.Code == ParameterCode._sleep_bpm_max).MeasuredValue,1).ToString();
-			rep.BpmT40 = Math.Round(trial.Parameters.Find(p => p.Code == ParameterCode._sleep_cumulative_time_above_40_bpm).MeasuredValue * 100 / trial.Duration.TotalSeconds, 1).ToString();
-			rep.BpmT120 = Math.Round(trial.Parameters.Find(p => p.Code == ParameterCode._sleep_cumulative_time_above_120_bpm).MeasuredValue * 100 / trial.Duration.TotalSeconds, 1).ToString();
-			rep.BradycardiaPerc = Math.Round(trial.Parameters.Find(p => p.Code == ParameterCode._sleep_bpm_cumulative_time_below_45bpm).MeasuredValue, 1).ToString();
-			rep.TachycardiaPerc = Math.Round(trial.Parameters.Find(p => p.Code == ParameterCode._sleep_bpm_cumulative_time_above_110bpm).MeasuredValue, 1).ToString();
-			rep.TotalDesaturationEvents = Math.Round(spo2ResultTrial.Parameters.Find(p => p.Code == ParameterCode._sleep_odi).MeasuredValue, 1).ToString();
-			rep.Spo2odiIndex = Math.Round(spo2ResultTrial.Parameters.Find(p => p.Code == ParameterCode._sleep_odi_index).MeasuredValue, 1).ToString();
-			Parameter parameter = spo2ResultTrial.Parameters.Find(p => p.Code == ParameterCode._sleep_odi_supine);
+			rep.BpmBase = Math.Round(trial.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_BASEBPM).MeasuredValue,1).ToString();
+			rep.BpmMean = Math.Round(trial.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_HRAVG).MeasuredValue,1).ToString();
+			rep.BpmMin = Math.Round(trial.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_HRMIN).MeasuredValue, 1).ToString();
+			rep.BpmMax = Math.Round(trial.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_HRMAX).MeasuredValue,1).ToString();
+			rep.BpmT40 = Math.Round(trial.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_T40).MeasuredValue * 100 / trial.Duration.TotalSeconds, 1).ToString();
+			rep.BpmT120 = Math.Round(trial.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_T120).MeasuredValue * 100 / trial.Duration.TotalSeconds, 1).ToString();
+			rep.BradycardiaPerc = Math.Round(trial.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_BRADY_TIME_SECONDS).MeasuredValue, 1).ToString();
+			rep.TachycardiaPerc = Math.Round(trial.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_TACHY_TIME_SECONDS).MeasuredValue, 1).ToString();
+			rep.TotalDesaturationEvents = Math.Round(spo2ResultTrial.Parameters.Find(p => p.Code == ParameterCode.OXI_SLEEP_NUMDESAT).MeasuredValue, 1).ToString();
+			rep.Spo2odiIndex = Math.Round(spo2ResultTrial.Parameters.Find(p => p.Code == ParameterCode.OXI_SLEEP_ODI).MeasuredValue, 1).ToString();
+			Parameter parameter = spo2ResultTrial.Parameters.Find(p => p.Code == ParameterCode.OXI_SLEEP_SUPINE_ODI);
 			rep.Spo2odiSupine = GetParameterValueString(parameter);
 
-			parameter = spo2ResultTrial.Parameters.Find(p => p.Code == ParameterCode._sleep_odi_non_supine);
+			parameter = spo2ResultTrial.Parameters.Find(p => p.Code == ParameterCode.OXI_SLEEP_NON_SUPINE_ODI);
 			rep.Spo2odiNonSupine = GetParameterValueString(parameter);
-			rep.Spo2meanDesaturationDuration = Math.Round(spo2ResultTrial.Parameters.Find(p => p.Code == ParameterCode._sleep_mean_desaturation_duration).MeasuredValue, 1).ToString();
-			rep.DesaturationPeak = Math.Round(spo2ResultTrial.Parameters.Find(p => p.Code == ParameterCode._sleep_desaturation_peak).MeasuredValue, 1).ToString();
-			parameter = spo2ResultTrial.Parameters.Find(p => p.Code == ParameterCode._sleep_mean_desaturation);
+			rep.Spo2meanDesaturationDuration = Math.Round(spo2ResultTrial.Parameters.Find(p => p.Code == ParameterCode.OXI_SLEEP_AVGDESATLEN).MeasuredValue, 1).ToString();
+			rep.DesaturationPeak = Math.Round(spo2ResultTrial.Parameters.Find(p => p.Code == ParameterCode.OXI_SLEEP_MAXDROP).MeasuredValue, 1).ToString();
+			parameter = spo2ResultTrial.Parameters.Find(p => p.Code == ParameterCode.OXI_SLEEP_AVGDROPS);
 			rep.MeanDesaturation = GetParameterValueString(parameter);
-			rep.MaxDurationDesaturation = Math.Round(spo2ResultTrial.Parameters.Find(p => p.Code == ParameterCode._sleep_max_duration_desaturation).MeasuredValue, 1).ToString();
-			rep.Spo2nod89 = SecondsToDate((int)spo2ResultTrial.Parameters.Find(p => p.Code == ParameterCode._sleep_consolidated_event_time_below_89).MeasuredValue);
-			rep.Spo2nod90 = SecondsToDate((int)spo2ResultTrial.Parameters.Find(p => p.Code == ParameterCode._sleep_consolidated_event_time_below_90).MeasuredValue);
+			rep.MaxDurationDesaturation = Math.Round(spo2ResultTrial.Parameters.Find(p => p.Code == ParameterCode.OXI_SLEEP_MAXDESATLEN).MeasuredValue, 1).ToString();
+			rep.Spo2nod89 = SecondsToDate((int)spo2ResultTrial.Parameters.Find(p => p.Code == ParameterCode.OXI_SLEEP_NOD89DURATION).MeasuredValue);
+			rep.Spo2nod90 = SecondsToDate((int)spo2ResultTrial.Parameters.Find(p => p.Code == ParameterCode.OXI_SLEEP_NOD85DURATION).MeasuredValue);
 
-			rep.Spo2nod4 = SecondsToDate((int)spo2ResultTrial.Parameters.Find(p => p.Code == ParameterCode._sleep_desaturation_above_4).MeasuredValue);
+			rep.Spo2nod4 = SecondsToDate((int)spo2ResultTrial.Parameters.Find(p => p.Code == ParameterCode.OXI_SLEEP_NOD4DURATION).MeasuredValue);
 
-			rep.DeltaIndex = Math.Round(trial.Parameters.Find(p => p.Code == ParameterCode._sleep_delta_index).MeasuredValue, 1).ToString();
+			rep.DeltaIndex = Math.Round(trial.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_DELTAINDEX).MeasuredValue, 1).ToString();
 
-			rep.VariationIndexPulseRate = Math.Round(bpmResultTrial.Parameters.Find(p => p.Code == ParameterCode._sleep_var_bpm_r).MeasuredValue, 1).ToString();
+			rep.VariationIndexPulseRate = Math.Round(bpmResultTrial.Parameters.Find(p => p.Code == ParameterCode.OXI_SLEEP_HR_INDEX).MeasuredValue, 1).ToString();
 
 			string GetParameterValueString(Parameter parameter)
 			{

@@ -2,7 +2,6 @@ using BradeRio;
 using RenraLio;
 using SymeTro;
 using RenteVel;
-using PdfSharp.Drawing;
 using PdfSharp.Drawing.Layout;
 using PdfSharp.Pdf;
 using System;
@@ -26,22 +25,22 @@ namespace MileLix
             var trialOxi = (TrialOxi)session.Trials[0];
             var holterReport = (ReportOxyHolter)report;
             // Enable/Disable fields
-            holterReport.ShowPatientEthnicity = printConfiguration.GetOptionValue(PrintOption.PATIENT_ETHNICITY);
-            holterReport.ShowLastCalibrationDate = printConfiguration.GetOptionValue(PrintOption.LAST_CALIBRATION_DATE);
+            holterReport.ShowPatientEthnicity = printConfiguration.GetOptionValue(PrintOption.ShowPatientEthnicity);
+            holterReport.ShowLastCalibrationDate = printConfiguration.GetOptionValue(PrintOption.ShowLastCalibrationDate);
             var sessionOxi = session as SessionOxi;
             if (sessionOxi != null)
             {
                 holterReport.ChartSpO2BpmList = WinFormOxiChartUtilityV2.GetHolterCharts(sessionOxi.TrialOxi);
                 // Get chart images with CurvePoints divided by 3 hours sections
                 // Get Position chart image
-                holterReport.ChartPosition = new List<Stream> { WinFormChartUtility.GetImage(ChartType.POSITION, session) };
+                holterReport.ChartPosition = new List<Stream> { WinFormChartUtility.GetImage(ChartType.OXY_Position, session) };
                 // Get Vmu chart image
-                holterReport.ChartVmu = new List<Stream> { WinFormChartUtility.GetImage(ChartType.MVU, session) };
+                holterReport.ChartVmu = new List<Stream> { WinFormChartUtility.GetImage(ChartType.OXY_Vmu, session) };
                 List<List<CurvePoint>> sections = getHolterChartSections(sessionOxi);
                 // Get Position chart image
-                holterReport.ChartPosition.AddRange(WinFormChartUtility.GetHolterChartsImages(sections, ChartType.POSITION));
+                holterReport.ChartPosition.AddRange(WinFormChartUtility.GetHolterChartsImages(sections, ChartType.OXY_Position));
                 // Get Vmu chart image
-                holterReport.ChartVmu.AddRange(WinFormChartUtility.GetHolterChartsImages(sections, ChartType.MVU));
+                holterReport.ChartVmu.AddRange(WinFormChartUtility.GetHolterChartsImages(sections, ChartType.OXY_Vmu));
 
                 // Get timer Strings
                 List<KeyValuePair<string, string>> timersList = new List<KeyValuePair<string, string>> {new KeyValuePair<string, string>("","")};
@@ -85,87 +84,87 @@ namespace MileLix
                 holterReport.BpmMean = "--";
             }
             // Bpm T-40
-            holterReport.BpmT40 = Math.Round(trialOxi.Parameters.Find(p => p.Code == ParameterCode.Bpm_Avg_T40).MeasuredValue, 1).ToString();
+            holterReport.BpmT40 = Math.Round(trialOxi.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_T40).MeasuredValue, 1).ToString();
             // Bpm T-120
-            holterReport.BpmT120 = Math.Round(trialOxi.Parameters.Find(p => p.Code == ParameterCode.Bpm_Avg_T120).MeasuredValue, 1).ToString();
+            holterReport.BpmT120 = Math.Round(trialOxi.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_T120).MeasuredValue, 1).ToString();
             // Get new parameters 
             TrialOxi trialOximetry = new BelvaDex.SleepOximetry().SleepOximetryAnalisys(trialOxi);
             TrialOxi trialhr = new BelvaDex.SleepHr().SleepHrAnalisys(trialOxi);
             // SpO2 min
-            holterReport.Spo2Min = Math.Round(trialOxi.Parameters.Find(p => p.Code == ParameterCode.SpO2_min).MeasuredValue, 1).ToString();
+            holterReport.Spo2Min = Math.Round(trialOxi.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_SPO2MIN).MeasuredValue, 1).ToString();
             // SpO2 max
-            holterReport.Spo2Max = Math.Round(trialOxi.Parameters.Find(p => p.Code == ParameterCode.SpO2_max).MeasuredValue, 1).ToString();
+            holterReport.Spo2Max = Math.Round(trialOxi.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_SPO2MAX).MeasuredValue, 1).ToString();
             // SpO2 T-90 TIME
-            holterReport.Spo2T90Time = SecondsToDate((int)trialOxi.Parameters.Find(p => p.Code == ParameterCode.SpO2_Time_90).MeasuredValue);
+            holterReport.Spo2T90Time = SecondsToDate((int)trialOxi.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_T90).MeasuredValue);
             // SpO2 T-90 PERCENT
-            holterReport.Spo2T90perc = Math.Round((trialOxi.Parameters.Find(p => p.Code == ParameterCode.SpO2_Time_90).MeasuredValue * 100 / trialOxi.Duration.TotalSeconds), 1).ToString();
+            holterReport.Spo2T90perc = Math.Round((trialOxi.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_T90).MeasuredValue * 100 / trialOxi.Duration.TotalSeconds), 1).ToString();
             // SpO2 T-89 TIME
-            holterReport.Spo2T89Time = SecondsToDate((int)trialOxi.Parameters.Find(p => p.Code == ParameterCode.SpO2_Time_89).MeasuredValue);
+            holterReport.Spo2T89Time = SecondsToDate((int)trialOxi.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_T89).MeasuredValue);
             // SpO2 T-89 PERCENT
-            holterReport.Spo2T89perc = Math.Round((trialOxi.Parameters.Find(p => p.Code == ParameterCode.SpO2_Time_89).MeasuredValue * 100 / trialOxi.Duration.TotalSeconds), 1).ToString();
+            holterReport.Spo2T89perc = Math.Round((trialOxi.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_T89).MeasuredValue * 100 / trialOxi.Duration.TotalSeconds), 1).ToString();
             // SpO2 T-88 TIME
-            holterReport.Spo2T88Time = SecondsToDate((int)trialOxi.Parameters.Find(p => p.Code == ParameterCode.SpO2_99_88).MeasuredValue);
+            holterReport.Spo2T88Time = SecondsToDate((int)trialOxi.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_T88).MeasuredValue);
             // SpO2 T-88 PERCENT
-            holterReport.Spo2T88perc = Math.Round((trialOxi.Parameters.Find(p => p.Code == ParameterCode.SpO2_99_88).MeasuredValue * 100 / trialOxi.Duration.TotalSeconds), 1).ToString();
+            holterReport.Spo2T88perc = Math.Round((trialOxi.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_T88).MeasuredValue * 100 / trialOxi.Duration.TotalSeconds), 1).ToString();
             //SpO2 T-2/4 PERCENT
             holterReport.Spo2T2Perc = "0";
             holterReport.Spo2T4Perc = "0";
             // bpm base
-            holterReport.BpmBase = Math.Round(trialOxi.Parameters.Find(p => p.Code == ParameterCode.Bpm_Base).MeasuredValue, 1).ToString();
+            holterReport.BpmBase = Math.Round(trialOxi.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_BASEBPM).MeasuredValue, 1).ToString();
             // bpm AVG
-            holterReport.BpmMean = Math.Round(trialOxi.Parameters.Find(p => p.Code == ParameterCode.Bpm_average).MeasuredValue, 1).ToString();
+            holterReport.BpmMean = Math.Round(trialOxi.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_HRAVG).MeasuredValue, 1).ToString();
             // bpm Min
-            holterReport.BpmMin = Math.Round(trialOxi.Parameters.Find(p => p.Code == ParameterCode.Bpm_min).MeasuredValue, 1).ToString();
+            holterReport.BpmMin = Math.Round(trialOxi.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_HRMIN).MeasuredValue, 1).ToString();
             // bpm Max
-            holterReport.BpmMax = Math.Round(trialOxi.Parameters.Find(p => p.Code == ParameterCode.Bpm_max).MeasuredValue, 1).ToString();
+            holterReport.BpmMax = Math.Round(trialOxi.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_HRMAX).MeasuredValue, 1).ToString();
             // bpm T-40
-            holterReport.BpmT40 = Math.Round(trialOxi.Parameters.Find(p => p.Code == ParameterCode.Bpm_Time_40).MeasuredValue * 100 / trialOxi.Duration.TotalSeconds, 1).ToString();
+            holterReport.BpmT40 = Math.Round(trialOxi.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_T40).MeasuredValue * 100 / trialOxi.Duration.TotalSeconds, 1).ToString();
             // bpm T-120
-            holterReport.BpmT120 = Math.Round(trialOxi.Parameters.Find(p => p.Code == ParameterCode.Bpm_Time_120).MeasuredValue * 100 / trialOxi.Duration.TotalSeconds, 1).ToString();
+            holterReport.BpmT120 = Math.Round(trialOxi.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_T120).MeasuredValue * 100 / trialOxi.Duration.TotalSeconds, 1).ToString();
             // bpm Bradycardia%
-            holterReport.BradycardiaPerc = Math.Round(trialOxi.Parameters.Find(p => p.Code == ParameterCode.BradycardiaTime).MeasuredValue, 1).ToString();
+            holterReport.BradycardiaPerc = Math.Round(trialOxi.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_BRADY_TIME_SECONDS).MeasuredValue, 1).ToString();
             // bpm TachyCardia%
-            holterReport.TachycardiaPerc = Math.Round(trialOxi.Parameters.Find(p => p.Code == ParameterCode.TachycardiaTime).MeasuredValue, 1).ToString();
+            holterReport.TachycardiaPerc = Math.Round(trialOxi.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_TACHY_TIME_SECONDS).MeasuredValue, 1).ToString();
             //New Report Sections
             // Total desaturations
             holterReport.TotalDesaturationEvents = 
-                Math.Round(trialOximetry.Parameters.Find(p => p.Code == ParameterCode.Total_desaturation_number_EXTENDED).MeasuredValue,
+                Math.Round(trialOximetry.Parameters.Find(p => p.Code == ParameterCode.OXI_SLEEP_NUMDESAT).MeasuredValue,
                 1).ToString();
             // Spo2 mean duration
             holterReport.Spo2meanDesaturationDuration = 
-                Math.Round(trialOximetry.Parameters.Find(p => p.Code == ParameterCode.Desaturation_mean_duration_EXTENDED).MeasuredValue, 
+                Math.Round(trialOximetry.Parameters.Find(p => p.Code == ParameterCode.OXI_SLEEP_AVGDESATLEN).MeasuredValue, 
                 1).ToString();
             // Desaturation peak
             holterReport.DesaturationPeak = 
-                Math.Round(trialOximetry.Parameters.Find(p => p.Code == ParameterCode.Desaturation_peak_EXTENDED).MeasuredValue,
+                Math.Round(trialOximetry.Parameters.Find(p => p.Code == ParameterCode.OXI_SLEEP_MAXDROP).MeasuredValue,
                 1).ToString();
             // Mean desaturation 
-            Parameter p = trialOximetry.Parameters.Find(p => p.Code == ParameterCode.Desaturation_depth_mean);
+            Parameter p = trialOximetry.Parameters.Find(p => p.Code == ParameterCode.OXI_SLEEP_AVGDROPS);
             holterReport.MeanDesaturation = GetParameterValueString(p);
             // Max duration desaturation
             holterReport.MaxDurationDesaturation = 
-                Math.Round(trialOximetry.Parameters.Find(p => p.Code == ParameterCode.Max_desaturation_duration).MeasuredValue, 
+                Math.Round(trialOximetry.Parameters.Find(p => p.Code == ParameterCode.OXI_SLEEP_MAXDESATLEN).MeasuredValue, 
                 1).ToString();
             // SpO2 Time <89
             holterReport.Spo2nod89 = 
-                SecondsToDate((int)(trialOximetry.Parameters.Find(p => p.Code == ParameterCode.Time_under_89).MeasuredValue));
+                SecondsToDate((int)(trialOximetry.Parameters.Find(p => p.Code == ParameterCode.OXI_SLEEP_NOD89DURATION).MeasuredValue));
             // SpO2 Time <90
             holterReport.Spo2nod90 = 
-                SecondsToDate((int)(trialOximetry.Parameters.Find(p => p.Code == ParameterCode.Time_under_90).MeasuredValue));
+                SecondsToDate((int)(trialOximetry.Parameters.Find(p => p.Code == ParameterCode.OXI_SLEEP_NOD85DURATION).MeasuredValue));
             //  SpO2 Time <95
             holterReport.Spo2nod4 = 
-                SecondsToDate((int)(trialOximetry.Parameters.Find(p => p.Code == ParameterCode.Time_under_95).MeasuredValue));
+                SecondsToDate((int)(trialOximetry.Parameters.Find(p => p.Code == ParameterCode.OXI_SLEEP_NOD4DURATION).MeasuredValue));
             // Global desaturation index
             holterReport.DeltaIndex = 
-                Math.Round(trialOxi.Parameters.Find(p => p.Code == ParameterCode.GlobalDesaturationIndex).MeasuredValue, 
+                Math.Round(trialOxi.Parameters.Find(p => p.Code == ParameterCode.OXI_GENERIC_DELTAINDEX).MeasuredValue, 
                 1).ToString();
             //  Variation index HR
             holterReport.VariationIndexPulseRate = 
-                Math.Round(trialhr.Parameters.Find(p => p.Code == ParameterCode.Total_pulse_rate_variation_rate).MeasuredValue, 
+                Math.Round(trialhr.Parameters.Find(p => p.Code == ParameterCode.OXI_SLEEP_HR_INDEX).MeasuredValue, 
                 1).ToString();
             // Total HR Variations
             holterReport.TotalPulseRateVariations = 
-                Math.Round(trialhr.Parameters.Find(p => p.Code == ParameterCode.Total_pulse_rate_variations).MeasuredValue, 
+                Math.Round(trialhr.Parameters.Find(p => p.Code == ParameterCode.OXI_SLEEP_HR_VAR_NUM).MeasuredValue, 
                 1).ToString();
 
             // Local Method //
@@ -219,8 +218,8 @@ namespace MileLix
             report.SubHeader3 = printConfiguration.HeaderText3;
             report.ManufacturerLogo = printConfiguration.ManufacturerLogo;
             report.ReportPrintType = printConfiguration.PrintType;
-            report.IsOxyReport = printConfiguration.PrintType == PrintType.PDF_OXIMETRY_REPORT_O2 || printConfiguration.PrintType == PrintType.PDF_OXIMETRY_REPORT_SPIRO_O2
-                || printConfiguration.PrintType == PrintType.PDF_REPORT_OXYMETRY_SPIRO_O2_xHR_PLT || printConfiguration.PrintType == PrintType.PDF_REPORT_OXYMETRY_O2_PLT ? true : false;
+            report.IsOxyReport = printConfiguration.PrintType == PrintType.OXI_GENERIC || printConfiguration.PrintType == PrintType.OXI_SLEEP
+                || printConfiguration.PrintType == PrintType.OXI_6MWT || printConfiguration.PrintType == PrintType.OXI_HOLTER ? true : false;
             if (printConfiguration.PrintType != PrintType.PDF_SIGNATURE)
             {
                 Trial trial = session.Trials[0];
@@ -230,13 +229,13 @@ namespace MileLix
                 {
                     report.InstrumentUsed = trial.Device?.Name + " s/n " + trial.Device?.SerialNumber;
                 }
-                if (printConfiguration.PrintType == PrintType.PDF_SPIRO_REPORT ||
-                    printConfiguration.PrintType == PrintType.PDF_SPIRO_REPORT3 ||
-                    printConfiguration.PrintType == PrintType.PDF_SPIRO_REPORT2 ||
-                    printConfiguration.PrintType == PrintType.PDF_SPIRO_REPORT4 ||
-                    printConfiguration.PrintType == PrintType.PDF_REPORT_SPIRO_O2 ||
-                    printConfiguration.PrintType == PrintType.PDF_REPORT_SPIRO_BTPS ||
-                    printConfiguration.PrintType == PrintType.PDF_SPIRO_REPORT_PBFQ)
+                if (printConfiguration.PrintType == PrintType.FVC_ATS_STANDARD ||
+                    printConfiguration.PrintType == PrintType.FVC_NIOSH_OSHA_STAGGERED ||
+                    printConfiguration.PrintType == PrintType.FVC_WINSPIROPRO_CLASSIC ||
+                    printConfiguration.PrintType == PrintType.FVC_BRONCHO_CHALLENGE ||
+                    printConfiguration.PrintType == PrintType.FVC_SVC_ATS_STANDARD ||
+                    printConfiguration.PrintType == PrintType.FVC_CRONOLOGY ||
+                    printConfiguration.PrintType == PrintType.SA_FVC_WINSPIROPRO_CLASSIC)
                 {
                     if (session is SessionSpiro)
                     {
@@ -258,7 +257,7 @@ namespace MileLix
             // Technician
             report.TestConditions = session.TestConditions == null ? "" : session.TestConditions;
             string auxString = session.MedicalReport ?? string.Empty;
-            report.MedicalReport = session.Status == SessionStatus.Modified ? strings.ModifiedPatientSession + Environment.NewLine + auxString :
+            report.MedicalReport = session.Status == SessionStatus.RECALC_FOR_PATIENT_DATA_CHANGE ? strings.ModifiedPatientSession + Environment.NewLine + auxString :
                 auxString;
             if (!string.IsNullOrEmpty(printConfiguration.AdditionalReport))
             {
@@ -274,8 +273,8 @@ namespace MileLix
             report.TechnicianComment = session.TechnicianComment;
             report.SoftwareName = printConfiguration.SoftwareName;
             report.SoftwareVersion = printConfiguration.SoftwareVersion;
-            FillPatientData(report, session, printConfiguration.GetOptionValue(PrintOption.PATIENT_ETHNICITY),
-                printConfiguration.GetOptionValue(PrintOption.PATIENT_DEMOGRAPHICS), printConfiguration.IsUnitOfMeasureMetric);
+            FillPatientData(report, session, printConfiguration.GetOptionValue(PrintOption.ShowPatientEthnicity),
+                printConfiguration.GetOptionValue(PrintOption.ShowPatientDemographics), printConfiguration.IsUnitOfMeasureMetric);
         }
         private static void FillPatientData(ReportPatient report, Session session, bool ShowPatientEthnicity, bool ShowPatientDemographics, bool IsUnitOfMeasureMetric)
         {
@@ -290,7 +289,7 @@ namespace MileLix
             // Ethnic group
             report.PatientEthnicGroup = ShowPatientEthnicity ? patient.Ethnicity.ToCustomString() : "- - -";
             // Gender
-            report.PatientGender = patient.Gender == GenderCode.MALE ? strings.Male :
+            report.PatientGender = patient.Gender == GenderCode.Male ? strings.Male :
                 strings.Female;
             // Groups
             report.PatientGroup = string.Join(", ", patientDetails.GroupList);
@@ -304,7 +303,7 @@ namespace MileLix
             }
             else
             {
-                var heightInches = (int)Math.Round(MeasureUnitConverter.ConvertMeasureUnit(MeasureUnitCode.CENTIMETER, patientDetails.Height, MeasureUnitCode.INCH));
+                var heightInches = (int)Math.Round(MeasureUnitConverter.ConvertMeasureUnit(MeasureUnitCode.cm, patientDetails.Height, MeasureUnitCode.inch));
                 var heightFoots = (int)(heightInches / 12.0);
                 heightInches -= heightFoots * 12;
                 heightStr = heightFoots.ToString() + " / " + heightInches.ToString() + " ft/in";
@@ -332,7 +331,7 @@ namespace MileLix
             report.PatientSmoke = patientDetails.SmokingStatus.ToCustomString();
             // Weight
             report.PatientWeight = IsUnitOfMeasureMetric ? patientDetails.Weight.ToString() + " kg" :
-                Math.Round(MeasureUnitConverter.ConvertMeasureUnit(MeasureUnitCode.KILOGRAM, patientDetails.Weight, MeasureUnitCode.POUND), 1).ToString() + " lbs";
+                Math.Round(MeasureUnitConverter.ConvertMeasureUnit(MeasureUnitCode.kg, patientDetails.Weight, MeasureUnitCode.lb), 1).ToString() + " lbs";
 
         }
 

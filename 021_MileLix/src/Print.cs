@@ -1,17 +1,250 @@
 using RenraLio;
 using JalbeRo.Enums;
 using BradeRio;
-using PdfSharp.Drawing;
 using System;
 using System.Collections.Generic;
-using System.Drawing.Text;
 using System.Linq;
-using System.Text.Json;
+using System.Diagnostics;
+using PdfSharp.Pdf;
+using PdfSharp.Pdf.IO;
 
 namespace MileLix
 {
     public partial class Print
     {
+        // state of the archive-parsing handlers (OnArchiveParsingComplete, OnArchiveParsingCompleteBatch)
+        private bool lockTaken;
+        private List<Stream> streams;
+        private readonly Stopwatch sw = new Stopwatch();
+        private Patient _patient;
+        private string _conclusion;
+        private string _pdfHeader;
+        private string _doctorName;
+
+        public event EventHandler<CreatePdfFromArchiveCompleteArgs> OnCreatePdfFromArchiveComplete;
+
+        /// <summary>
+        /// Creates the PDF report of a session in the layout the configuration's print type names.
+        /// </summary>
+        public static Stream CreatePdfReportFromSession(Session session, PrintConfiguration printConfiguration)
+        {
+            var paperSize = printConfiguration.PaperSize;
+            var sessionSpiro = session as SessionSpiro;
+            ReportPatient report;
+            switch (printConfiguration.PrintType)
+            {
+                case PrintType.MVV_STANDARD:
+                    var mvvReport = new ReportSpiroMvv(paperSize, sessionSpiro);
+                    FillMvvSpiroData(mvvReport, sessionSpiro, printConfiguration, ChartType.MVV_VolumeTime);
+                    report = mvvReport;
+                    break;
+                case PrintType.VC_STANDARD:
+                    var vcReport = new ReportSpiroFvcAtsStandard(paperSize);
+                    FillVcSpiroData(vcReport, sessionSpiro, printConfiguration, ChartType.VC_VolumeTime);
+                    report = vcReport;
+                    break;
+                case PrintType.FVC_NIOSH_OSHA_STAGGERED:
+                    report = CreateFvcReport(new ReportSpiroFvcStaggered(paperSize), sessionSpiro, printConfiguration, ChartType.FVC_FlowVolumeStaggered, ChartType.FVC_VolumeTimeStaggered);
+                    break;
+                case PrintType.FVC_WINSPIROPRO_CLASSIC:
+                    report = CreateFvcReport(new ReportSpiroFvc(paperSize), sessionSpiro, printConfiguration, ChartType.FVC_FlowVolume, ChartType.FVC_VolumeTime);
+                    break;
+                case PrintType.SA_FVC_WINSPIROPRO_CLASSIC:
+                    report = CreateFvcReport(new ReportSpiroFvcSA(paperSize), sessionSpiro, printConfiguration, ChartType.FVC_FlowVolume, ChartType.FVC_VolumeTime);
+                    break;
+                case PrintType.FVC_CRONOLOGY:
+                    report = CreateFvcReport(new ReportSpiroFvcCronology(paperSize, sessionSpiro, printConfiguration.ParametersCodeToPrintOrdered), sessionSpiro, printConfiguration, ChartType.FVC_FlowVolume, ChartType.FVC_VolumeTime);
+                    break;
+                case PrintType.FVC_BRONCHO_CHALLENGE:
+                    var bcReport = new ReportSpiroFvcBronchoChallenge(paperSize) { ReportBronchoChallengeRows = new List<ReportBronchoChallengeRow>() };
+                    CreateFvcReport(bcReport, sessionSpiro, printConfiguration, ChartType.FVC_Broncho_Challenge_FlowVolume, ChartType.FVC_VolumeTime);
+                    bcReport.ChartFev1Fall = WinFormSpiroChartUtility.GetBronchoChallengeChartImage(sessionSpiro);
+                    report = bcReport;
+                    break;
+                case PrintType.FVC_ATS_STANDARD:
+                case PrintType.FVC_SVC_ATS_STANDARD:
+                    report = CreateFvcReport(new ReportSpiroFvcAtsStandard(paperSize), sessionSpiro, printConfiguration, ChartType.FVC_FlowVolumeAtsStandard, ChartType.FVC_VolumeTimeAtsStandard);
+                    break;
+                case PrintType.OXI_SLEEP:
+                    report = new ReportOxySleep(paperSize);
+                    FillOxiData(report, session, printConfiguration);
+                    break;
+                case PrintType.OXI_6MWT:
+                    report = new ReportOxy6MWT(paperSize);
+                    FillOxiData(report, session, printConfiguration);
+                    break;
+                case PrintType.OXI_HOLTER:
+                    report = new ReportOxyHolter(paperSize);
+                    FillOxiData(report, session, printConfiguration);
+                    break;
+                default:
+                    report = new ReportOxy(paperSize);
+                    FillOxiData(report, session, printConfiguration);
+                    break;
+            }
+
+            FillCommonData(report, session, printConfiguration);
+            var pdf = report.CreatePdf();
+            return printConfiguration.AddDefaultMetadata
+                ? SaveMetadataToPDFStream(pdf, new List<Dictionary<string, string>> { GetDefaultPDFMetadata(session) })
+                : pdf;
+        }
+
+        private static ReportSpiro CreateFvcReport(ReportSpiro report, SessionSpiro sessionSpiro, PrintConfiguration printConfiguration, ChartType flowVolume, ChartType volumeTime)
+        {
+            FillFvcSpiroData(report, sessionSpiro, printConfiguration, flowVolume, volumeTime);
+            return report;
+        }
+
+        /// <summary>
+        /// Creates one PDF holding the reports of all the sessions, each in its own configuration.
+        /// </summary>
+        public static Stream CreateSinglePdfReportFromSessions(List<Tuple<Session, PrintConfiguration>> configurations, Action<double> reportProgress = null)
+        {
+            var reports = new List<Stream>();
+            for (var i = 0; i < configurations.Count; i++)
+            {
+                reports.Add(CreatePdfReportFromSession(configurations[i].Item1, configurations[i].Item2));
+                reportProgress?.Invoke((i + 1) * 100.0 / configurations.Count);
+            }
+            return MergeDocumentStreams(reports);
+        }
+
+        public static Stream CreateSinglePdfReportFromSessions(Tuple<Session, PrintConfiguration> configuration) =>
+            CreatePdfReportFromSession(configuration.Item1, configuration.Item2);
+
+        /// <summary>
+        /// Creates the PDF report of a turbine calibration: flow/volume curves, conditions and the volume and flow errors.
+        /// </summary>
+        public static Stream CreateCalibrationReport(Calibration calibration, PaperSize paperSize, string softwareName, string softwareVersion, bool isRfidDevice)
+        {
+            var report = new ReportCalibration(paperSize)
+            {
+                SoftwareName = softwareName,
+                SoftwareVersion = softwareVersion,
+                IsRfidDevice = isRfidDevice,
+                InstrumentUsed = calibration.Device?.Name + " s/n " + calibration.Device?.SerialNumber,
+                CalibrationDateTime = calibration.DateAndTime.ToShortDateString() + " " + calibration.DateAndTime.ToShortTimeString(),
+                CalibrationOutcome = calibration.Outcome.ToString(),
+                CalibrationOutcomeColor = calibration.Outcome == CalibrationOutcome.Pass ? Report.Color.Green : calibration.Outcome == CalibrationOutcome.Fail ? Report.Color.Red : Report.Color.Orange,
+                SyringeVolume = calibration.SyringeVolume.ToString(),
+                BarometricPressure = calibration.BarometricPressureMmhg.ToString("N0"),
+                Temperature = calibration.TempCelsius + " °C / " + calibration.TempFahrenheit + " °F",
+                Humidity = calibration.Humidity + " %",
+                TurbineDescription = calibration.TurbineType.ToString(),
+                ExpirationError = calibration.ExpirationError.ToString("N2"),
+                InspirationError = calibration.InspirationError.ToString("N2"),
+                FastVolumeExp = calibration.FastFvc_L.ToString("N2"),
+                MediumVolumeExp = calibration.MediumFvc_L.ToString("N2"),
+                SlowVolumeExp = calibration.SlowFvc_L.ToString("N2"),
+                FastPefExp = (calibration.FastPef_Ls * 60).ToString("N0"),
+                MediumPefExp = (calibration.MediumPef_Ls * 60).ToString("N0"),
+                SlowPefExp = (calibration.SlowPef_Ls * 60).ToString("N0"),
+                FastVolumeInsp = calibration.FastFivc_L.ToString("N2"),
+                MediumVolumeInsp = calibration.MediumFivc_L.ToString("N2"),
+                SlowVolumeInsp = calibration.SlowFivc_L.ToString("N2"),
+                FastPefInsp = (calibration.FastPif_Ls * 60).ToString("N0"),
+                MediumPefInsp = (calibration.MediumPif_Ls * 60).ToString("N0"),
+                SlowPefInsp = (calibration.SlowPif_Ls * 60).ToString("N0"),
+                Signature = calibration.Technician
+            };
+            var curve = calibration.CurvePoints?.ToList();
+            if (curve is { Count: > 0 })
+                report.FvCurves = WinFormSpiroChartUtility.GetImage(ChartType.Calibration_FlowVolume, curve, null, null, 0, 0, 0, 0, 0, 0, 0, 0, 0);
+            return report.CreatePdf();
+        }
+
+        /// <summary>
+        /// Reports of the sessions of a parsed archive, each in the layout its kind of session takes.
+        /// </summary>
+        public static List<Stream> CreatePdfReportsFromSessions(List<Session> sessions, string conclusion, string pdfHeader, string doctorName)
+        {
+            var reports = new List<Stream>();
+            foreach (var session in sessions.Where(s => s.Trials.Count > 0))
+            {
+                session.MedicalReport = conclusion;
+                session.Doctor = doctorName;
+                var printConfiguration = new PrintConfiguration
+                {
+                    PrintType = session is SessionSpiro ? PrintType.FVC_ATS_STANDARD : PrintType.OXI_GENERIC,
+                    HeaderText1 = pdfHeader
+                };
+                reports.Add(CreatePdfReportFromSession(session, printConfiguration));
+            }
+            return reports;
+        }
+
+        /// <summary>
+        /// Appends the pages of the given PDF documents, in order, into one document.
+        /// </summary>
+        public static Stream MergeDocumentStreams(List<Stream> documents)
+        {
+            var merged = new PdfDocument();
+            foreach (var document in documents)
+            {
+                document.Position = 0;
+                using var input = PdfReader.Open(document, PdfDocumentOpenMode.Import);
+                foreach (var page in input.Pages)
+                    merged.AddPage(page);
+            }
+            var result = new MemoryStream();
+            merged.Save(result);
+            result.Position = 0;
+            return result;
+        }
+
+        /// <summary>
+        /// Patient and session values a report carries as PDF metadata: name, code, session date and the best values.
+        /// </summary>
+        public static Dictionary<string, string> GetDefaultPDFMetadata(Session session)
+        {
+            var metadata = new Dictionary<string, string>
+            {
+                ["PatientCode"] = session.Patient?.Code ?? "",
+                ["PatientFirstName"] = session.Patient?.FirstName ?? "",
+                ["PatientLastName"] = session.Patient?.LastName ?? "",
+                ["SessionDate"] = session.DateAndTime.ToString("s"),
+                ["SessionType"] = session.SessionType.ToString()
+            };
+            var parameters = session is SessionSpiro spiro
+                ? spiro.SpirometryDetails.BestAndPredictedValues.ConvertAll(p => (Parameter)p)
+                : session.Trials.FirstOrDefault()?.Parameters ?? new List<Parameter>();
+            foreach (var parameter in parameters)
+                metadata[parameter.Code.ToString()] = parameter.MeasuredValue.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture);
+            return metadata;
+        }
+
+        /// <summary>
+        /// Writes the metadata into the PDF's document information; with several sets, each key ends with the set's number.
+        /// </summary>
+        public static Stream SaveMetadataToPDFStream(Stream pdf, List<Dictionary<string, string>> metadata)
+        {
+            pdf.Position = 0;
+            using var document = PdfReader.Open(pdf, PdfDocumentOpenMode.Modify);
+            for (var i = 0; i < metadata.Count; i++)
+            {
+                foreach (var entry in metadata[i])
+                {
+                    var key = metadata.Count > 1 ? entry.Key + (i + 1) : entry.Key;
+                    document.Info.Elements.SetString("/" + key, entry.Value);
+                }
+            }
+            var result = new MemoryStream();
+            document.Save(result);
+            result.Position = 0;
+            return result;
+        }
+
+        /// <summary>
+        /// Parameters in the order the codes give; a code the list lacks gets an empty (zero) parameter, so that rows line up.
+        /// </summary>
+        private static List<Parameter> GetParameterToPrint(List<Parameter> parameters, ParameterCode[] codesOrdered)
+        {
+            return codesOrdered
+                .Select(code => parameters.Find(p => p.Code == code) ?? new ParameterSpiro(code, 0.0))
+                .ToList();
+        }
+
         private static void FillFvcSpiroData(ReportSpiro reportSpiro, SessionSpiro sessionSpiro, PrintConfiguration printConfiguration, ChartType FVchartType, ChartType VTchartType)
         {
             if (!sessionSpiro.SessionContainEsiTrials())
@@ -26,17 +259,17 @@ namespace MileLix
             {
                 printConfiguration.ParametersCodeToPrintOrdered =
                     printConfiguration.ParametersCodeToPrintOrdered
-                        .Where(p => p != ParameterCode.FEF025212LLN)
+                        .Where(p => p != ParameterCode.FEF0212)
                         .ToArray();
             }
             
             var preTrials = sessionSpiro.GetEnabledAndUndeletedTrials(TrialTypeCode.FVC)
-                .FindAll(t => t.PrePostTrial == PrePostTrialCode.PRETRIAL)
+                .FindAll(t => t.PrePostTrial == PrePostTrialCode.Pre)
                 .OrderBy(t => t.BestOrder)
                 .ToList();
 
             var postTrials = sessionSpiro.GetEnabledAndUndeletedTrials(TrialTypeCode.FVC)
-                .FindAll(t => t.PrePostTrial == PrePostTrialCode.POSTTRIAL)
+                .FindAll(t => t.PrePostTrial == PrePostTrialCode.Post)
                 .OrderBy(t => t.BestOrder)
                 .ToList();
 
@@ -85,12 +318,12 @@ namespace MileLix
             var printArchiveCurves = printConfiguration.GetOptionValue(PrintOption.PRINT_ONLY_ARCHIVE_CURVES);
             
             List<List<CurvePoint>> curvesF = (from sessionTrial in sessionSpiro.GetEnabledAndUndeletedTrials(TrialTypeCode.FVC).ConvertAll(t => t)
-                    .FindAll(t => t.PrePostTrial == PrePostTrialCode.PRETRIAL).OrderBy(t => t.BestOrder)
+                    .FindAll(t => t.PrePostTrial == PrePostTrialCode.Pre).OrderBy(t => t.BestOrder)
                     .Take(printArchiveCurves ? 1 : ATS_2019_MAX_CURVES)
                 select sessionTrial.CurvePoints).Where(cp => cp != null).ToList();
             
             List<List<CurvePoint>> curvesFPost = (from sessionTrial in sessionSpiro.GetEnabledAndUndeletedTrials(TrialTypeCode.FVC).ConvertAll(t => t)
-                    .FindAll(t => t.PrePostTrial == PrePostTrialCode.POSTTRIAL).OrderBy(t => t.BestOrder)
+                    .FindAll(t => t.PrePostTrial == PrePostTrialCode.Post).OrderBy(t => t.BestOrder)
                     .Take(printArchiveCurves ? 1 : ATS_2019_MAX_CURVES)
                 select sessionTrial.CurvePoints).Where(cp => cp != null).ToList();
             
@@ -100,8 +333,8 @@ namespace MileLix
                     curvesFPost,
                     perdVC, perdFEV1, perdFEV1pc, perdLLNVC, perdLLNFEV1, perdLLNFEV1PC, perdEF850, perdEF850Perc, perdFEF25212, 
                     true, printConfiguration.ShowPredictedArea, 
-                    outputFormat: ChartImageFileFormat.Png,
-                    predictedProvider: provider);
+                    chartImageFileFormat: ChartImageFileFormat.PNG,
+                    provider: provider);
 
             reportSpiro.ChartVolumeTime = WinFormSpiroChartUtility.
                 GetChartImage(VTchartType, 
@@ -127,7 +360,7 @@ namespace MileLix
                 reportSpiro.PictogramParam2PREvalue = param.GetPictogramValue() ?? -100;
                 reportSpiro.PictogramParam2Zscore = param.zScoreValue;
 
-                param = preParametersToPrint.Find(p => p.Code == ParameterCode.FEV1_FVC);
+                param = preParametersToPrint.Find(p => p.Code == ParameterCode.FEV1FVC);
                 reportSpiro.PictogramParam3Name = param.Name;
                 reportSpiro.PictogramParam3PREvalue = param.GetPictogramValue() ?? -100;
                 reportSpiro.PictogramParam3Zscore = param.zScoreValue;
@@ -143,28 +376,28 @@ namespace MileLix
                 reportSpiro.PictogramParam2POSTvalue = param.GetPictogramValue() ?? -100;
                 reportSpiro.PictogramParam2ZscorePost = param.zScoreValue;
 
-                param = postParametersToPrint.Find(p => p.Code == ParameterCode.FEV1_FVC);
+                param = postParametersToPrint.Find(p => p.Code == ParameterCode.FEV1FVC);
                 reportSpiro.PictogramParam3POSTvalue = param.GetPictogramValue() ?? -100;
                 reportSpiro.PictogramParam3ZscorePost = param.zScoreValue;
             }
 
             if (preTrials.Count > 0)
             {
-                FillSpiroData(reportSpiro, sessionSpiro, trials: preTrials,
+                FillSpiroData(reportSpiro, sessionSpiro, spiroTrials: preTrials,
                     printConfiguration: printConfiguration,
-                    postParameters: postParametersToPrint, postTrials: postTrials);
+                    bestPostParametersToPrint: postParametersToPrint, spiroTrialsPost: postTrials);
             }
         }
 
         private static void FillVcSpiroData(ReportSpiro reportSpiro, SessionSpiro sessionSpiro, PrintConfiguration printConfiguration, ChartType chartType)
         {
             var preTrials = sessionSpiro.GetEnabledAndUndeletedTrials(TrialTypeCode.VC)
-                .FindAll(t => t.PrePostTrial == PrePostTrialCode.PRETRIAL)
+                .FindAll(t => t.PrePostTrial == PrePostTrialCode.Pre)
                 .OrderBy(t => t.BestOrder)
                 .ToList();
 
             var postTrials = sessionSpiro.GetEnabledAndUndeletedTrials(TrialTypeCode.VC)
-                .FindAll(t => t.PrePostTrial == PrePostTrialCode.POSTTRIAL)
+                .FindAll(t => t.PrePostTrial == PrePostTrialCode.Post)
                 .OrderBy(t => t.BestOrder)
                 .ToList();
             
@@ -185,12 +418,12 @@ namespace MileLix
             var printArchiveCurves = printConfiguration.GetOptionValue(PrintOption.PRINT_ONLY_ARCHIVE_CURVES);
             
             List<List<CurvePoint>> curvesF = (from sessionTrial in sessionSpiro.GetEnabledAndUndeletedTrials(TrialTypeCode.VC).ConvertAll(t => t)
-                    .FindAll(t => t.PrePostTrial == PrePostTrialCode.PRETRIAL).OrderBy(t => t.BestOrder)
+                    .FindAll(t => t.PrePostTrial == PrePostTrialCode.Pre).OrderBy(t => t.BestOrder)
                     .Take(printArchiveCurves ? 1 : ATS_2019_MAX_CURVES)
                 select sessionTrial.CurvePoints).Where(cp => cp != null).ToList();
 
             List<List<CurvePoint>> curvesFPost = (from sessionTrial in sessionSpiro.GetEnabledAndUndeletedTrials(TrialTypeCode.VC).ConvertAll(t => t)
-                    .FindAll(t => t.PrePostTrial == PrePostTrialCode.POSTTRIAL).OrderBy(t => t.BestOrder)
+                    .FindAll(t => t.PrePostTrial == PrePostTrialCode.Post).OrderBy(t => t.BestOrder)
                     .Take(printArchiveCurves ? 1 : ATS_2019_MAX_CURVES)
                 select sessionTrial.CurvePoints).Where(cp => cp != null).ToList();
 
@@ -206,16 +439,16 @@ namespace MileLix
             reportSpiro.PreCurvesNumber = curvesF.Count();
             reportSpiro.PostCurvesNumber = curvesFPost.Count();
             
-            FillSpiroData(reportSpiro, sessionSpiro, trials: preTrials,
+            FillSpiroData(reportSpiro, sessionSpiro, spiroTrials: preTrials,
                 printConfiguration: printConfiguration,
-                postParameters: postParametersToPrint, postTrials: postTrials);
+                bestPostParametersToPrint: postParametersToPrint, spiroTrialsPost: postTrials);
         }
 
         private static ReportSpiro AddQuadrantMatrixIfJapanese(ReportSpiro reportSpiro, SessionSpiro sessionSpiro, PrintConfiguration printConfiguration)
         {
             var isJapaneseCulture = string.Equals(System.Globalization.CultureInfo.CurrentUICulture.Name, "ja-JP", StringComparison.OrdinalIgnoreCase);
             
-            if (isJapaneseCulture && printConfiguration.GetOptionValue(PrintOption.PRINT_VALIDITY_TABLE))
+            if (isJapaneseCulture && printConfiguration.GetOptionValue(PrintOption.ShowQuadrantMatrix))
             {
                 var preFvcTrials = sessionSpiro.GetUndeletedFVCTrials();
                 var preVcTrials = sessionSpiro.GetUndeletedVCTrials();

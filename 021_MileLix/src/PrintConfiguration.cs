@@ -44,19 +44,19 @@ namespace MileLix
                             {
                                 BradeRio.ParameterCode.ODIRegularity,
                                 BradeRio.ParameterCode.ODI,
-                                BradeRio.ParameterCode.AverageOximetrySaturation,
+                                BradeRio.ParameterCode.OXI_GENERIC_SPO2AVG,
                                 BradeRio.ParameterCode.TotalDesaturationEventLength,
                             };
                         case PrintType.H_MINUTE_OXIMETRY_VM:
                             return new[]
                             {
-                                      BradeRio.ParameterCode.ODI3,
+                                      BradeRio.ParameterCode.ODI,
                             };
 
                         default:
                             return new[]
                             {
-                                BradeRio.ParameterCode.SP20,
+                                BradeRio.ParameterCode.ESI,
                                 BradeRio.ParameterCode.FVC,
                                 BradeRio.ParameterCode.FEV1,
                                 BradeRio.ParameterCode.FEV1FVC,
@@ -86,12 +86,12 @@ namespace MileLix
                     case PrintType.H_MINUTE_OXIMETRY_VM:
                     case PrintType.LEAK_REPORT:
                     case PrintType.BODOP_REPORT:
-                        return SessionType.SPIROMETRY;
+                        return SessionType.Spirometry;
                     case PrintType.OXIMETRY:
                     case PrintType.OXIMETRY_TREND:
-                        return SessionType.OXIMETRY;
+                        return SessionType.Oximetry;
                     default:
-                        return SessionType.SPIROMETRY;
+                        return SessionType.Spirometry;
                 }
             }
         }
@@ -104,7 +104,7 @@ namespace MileLix
                 {
                     case PrintOption.HEADER:
                     case PrintOption.NAME:
-                    case PrintOption.DEMOGRAPHIC_DATA:
+                    case PrintOption.ShowPatientDemographics:
                     case PrintOption.MAJOR_PARAMETERS_SIMPLE:
                     case PrintOption.TREND:
                         return true;

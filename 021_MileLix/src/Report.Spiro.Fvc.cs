@@ -1,4 +1,3 @@
-using PdfSharp;
 using BradeRio;
 using RenteVel;
 using System;

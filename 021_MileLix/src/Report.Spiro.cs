@@ -1,5 +1,4 @@
 using BradeRio;
-using SymeTro;
 using TordaTix;
 using RenteVel;
 using PdfSharp;
@@ -140,7 +139,7 @@ namespace MileLix
         {
             string qcgstring = strings.QualityControlGrade + "        " + strings.PRE + ": ";
 
-            if (this.DeviceAtsStandard != AtsStandard.ERS)
+            if (this.DeviceAtsStandard != AtsStandard.StandardEur)
             {
                 qcgstring += (QualityControlGradePRE);
                 if (!QualityControlGradePOST.Equals("UNKNOWN"))

@@ -1,6 +1,5 @@
 using BradeRio;
 using RenteVel;
-using PdfSharp;
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
 
@@ -114,7 +113,7 @@ namespace MileLix
             y += 0.45;
             DrawLineHorizontal(1, y, 19.1);
             y += 0.15;
-            PutText(strings.AvgFlowEx + " " + MeasureUnitCode.L_Min.ToCustomString(), x, y, colWidth, 0.3, fontSmall9, alignLeft);
+            PutText(strings.AvgFlowEx + " " + MeasureUnitCode.Lmin.ToCustomString(), x, y, colWidth, 0.3, fontSmall9, alignLeft);
             PutText(FastPefExp, x + colWidth, y, colWidth, 0.3, fontSmall9, alignCenter);
             PutText(MediumPefExp, x + colWidth * 2, y, colWidth, 0.3, fontSmall9, alignCenter);
             PutText(SlowPefExp, x + colWidth * 3, y, colWidth, 0.3, fontSmall9, alignCenter);
@@ -129,7 +128,7 @@ namespace MileLix
             y += 0.45;
             DrawLineHorizontal(1, y, 19.1);
             y += 0.15;
-            PutText(strings.AvgFlowIn + " " + MeasureUnitCode.L_Min.ToCustomString(), x, y, colWidth, 0.3, fontSmall9, alignLeft);
+            PutText(strings.AvgFlowIn + " " + MeasureUnitCode.Lmin.ToCustomString(), x, y, colWidth, 0.3, fontSmall9, alignLeft);
             PutText(FastPefInsp, x + colWidth, y, colWidth, 0.3, fontSmall9, alignCenter);
             PutText(MediumPefInsp, x + colWidth * 2, y, colWidth, 0.3, fontSmall9, alignCenter);
             PutText(SlowPefInsp, x + colWidth * 3, y, colWidth, 0.3, fontSmall9, alignCenter);
@@ -141,7 +140,7 @@ namespace MileLix
             y += 0.8;
             DrawLineHorizontal(1, y, 9);
             y -= 0.8;
-            return FinalizePdfDocument(y);
+            return FinalizePdfDocument(y, 1);
         }
     }
 }

@@ -1,6 +1,5 @@
 using RenteVel;
 using PdfSharp.Drawing;
-using PdfSharp;
 using PdfSharp.Pdf;
 using BradeRio;
 
@@ -80,7 +79,7 @@ namespace MileLix
             PutText("T88 (<88%)", 1, posY, 2, 0.4, fontNormal10, alignLeft);
             PutText(SpO2T88perc + " %", 5, posY, 1.5, 0.4, fontNormalGray10, alignLeft);
 
-            return CreatePdfDocument(22.5);
+            return CreatePdfDocument(22.5, 1);
         }
 
         protected XFont GetFontColor(string dataType, string? dataValue)

@@ -1,5 +1,4 @@
 using RenteVel;
-using PdfSharp.Drawing;
 using PdfSharp;
 using PdfSharp.Pdf;
 using BradeRio;

@@ -1,4 +1,3 @@
-using BelvaDex;
 using System;
 using System.Text.Json;
 using System.Linq;

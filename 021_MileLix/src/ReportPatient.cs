@@ -22,7 +22,6 @@ using System.Linq.Expressions;
 
 using BradeRio;
 
-using RenteVel;
 
 namespace MileLix
 {
@@ -104,7 +103,7 @@ namespace MileLix
         protected void AddPage()
         {
             PdfPage page = Document.AddPage();
-            page.Size = paperSize == PaperSize.Normal ? PageSize.Letter : PageSize.A4;
+            page.Size = paperSize == PaperSize.Letter ? PageSize.Letter : PageSize.A4;
             pages.Add(page);
             gfx.Dispose();
             gfx = XGraphics.FromPdfPage(page);
@@ -188,14 +187,14 @@ namespace MileLix
             {
                 if (IsOxyReport)
                 {
-                    return paperSize == PaperSize.Normal ? 2.75 : 4.5;
+                    return paperSize == PaperSize.Letter ? 2.75 : 4.5;
                 }
                 switch (ReportPrintType)
                 {
                     case PrintType.ECGOxy:
                     case PrintType.ULCARDStudy:
                     case PrintType.USGAortaStudy:
-                        return paperSize == PaperSize.Normal ? 2.75 : 4.25;
+                        return paperSize == PaperSize.Letter ? 2.75 : 4.25;
                     default:
                         return 4.5;
                 }
@@ -207,14 +206,14 @@ namespace MileLix
             {
                 if (IsOxyReport)
                 {
-                    return paperSize == PaperSize.Normal ? 2.0 : 3.75;
+                    return paperSize == PaperSize.Letter ? 2.0 : 3.75;
                 }
                 switch (ReportPrintType)
                 {
                     case PrintType.ECGOxy:
                     case PrintType.ULCARDStudy:
                     case PrintType.USGAortaStudy:
-                        return paperSize == PaperSize.Normal ? 2.0 : 3.5;
+                        return paperSize == PaperSize.Letter ? 2.0 : 3.5;
                     default:
                         return 3.75;
                 }
@@ -373,7 +372,7 @@ namespace MileLix
             // outside the border. On A4, 11 lines add 1.2 cm and 8 lines add 0.4 cm. On Letter, 5
             // lines add 0.65 cm and 6 or more add 1.2 cm. Up to 7 lines on A4 and up to 3 on
             // Letter get no padding.
-            if (paperSize != PaperSize.Normal)
+            if (paperSize != PaperSize.Letter)
             {
                 if (maxLines > 7)
                 {

@@ -3,7 +3,6 @@ using RenteVel;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Report;
 
 namespace MileLix
 {

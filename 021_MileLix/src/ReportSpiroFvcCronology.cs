@@ -150,7 +150,7 @@ namespace MileLix
         private void PrintFooter(int currentPage)
         {
             // Valnevia footer logo
-            Bitmap bitmap = new Bitmap(Properties.Resources.ValneviaLogo);
+            Bitmap bitmap = new Bitmap(RenteVel.Properties.Resources.ValneviaLogo);
             Stream stream = new MemoryStream();
             bitmap.Save(stream, ImageFormat.Png);
 

@@ -13,31 +13,37 @@ public class SymeTroTests
         Protocol = 0, TypeId = DeviceType.Spirobank, Endianness = Endianness.BigEndian, SerialNumber = "A23-0001"
     };
 
-    internal static void Word(byte[] b, int at, int value) { b[at] = (byte)value; b[at + 1] = (byte)(value >> 8); }
+    internal static void Word(byte[] b, int at, int value, bool highFirst = false)
+    {
+        b[at + (highFirst ? 1 : 0)] = (byte)value;
+        b[at + (highFirst ? 0 : 1)] = (byte)(value >> 8);
+    }
 
     // One main FVC record at offset 10 (262 bytes + curves), then the FF FF FF FF end mark.
-    internal static byte[] BuildArchive(string lastName = "ROSSI", int fltest = 8)
+    // highByteFirst: the device's "LittleEndian" words.
+    internal static byte[] BuildArchive(string lastName = "ROSSI", int fltest = 8, bool highByteFirst = false)
     {
         const int rec = 10, recLen = 262 + 6;
         var a = new byte[rec + recLen + 4];
-        Word(a, 0, rec + 3);                 // PUNTA_ARCHIVIO: first record = value - 3
-        Word(a, 6, 100);                     // step_FV_base_A
-        Word(a, 8, 200);                     // ampli_FLUSSO_A
-        Word(a, rec, recLen / 2);            // NEXTREC: words to the next record
-        Word(a, rec + 10, 22);               // temperature
-        Word(a, rec + 12, 15); Word(a, rec + 14, 3); Word(a, rec + 16, 2024);  // visit 15/03/2024
-        Word(a, rec + 18, 10); Word(a, rec + 20, 30); Word(a, rec + 22, 5);    // 10:30:05
-        Word(a, rec + 28, 77);               // gender M
-        Word(a, rec + 32, 1); Word(a, rec + 34, 2); Word(a, rec + 36, 1960);   // born 01/02/1960
-        Word(a, rec + 38, 175); Word(a, rec + 40, 80);
-        Word(a, rec + 44, 42);               // cod_ID
+        void W(int at, int value) => Word(a, at, value, highByteFirst);
+        W(0, rec + 3);                 // PUNTA_ARCHIVIO: first record = value - 3
+        W(6, 100);                     // step_FV_base_A
+        W(8, 200);                     // ampli_FLUSSO_A
+        W(rec, recLen / 2);            // NEXTREC: words to the next record
+        W(rec + 10, 22);               // temperature
+        W(rec + 12, 15); W(rec + 14, 3); W(rec + 16, 2024);  // visit 15/03/2024
+        W(rec + 18, 10); W(rec + 20, 30); W(rec + 22, 5);    // 10:30:05
+        W(rec + 28, 77);               // gender M
+        W(rec + 32, 1); W(rec + 34, 2); W(rec + 36, 1960);   // born 01/02/1960
+        W(rec + 38, 175); W(rec + 40, 80);
+        W(rec + 44, 42);               // cod_ID
         System.Text.Encoding.ASCII.GetBytes(lastName).CopyTo(a, rec + 68);
         System.Text.Encoding.ASCII.GetBytes("MARIO").CopyTo(a, rec + 88);
-        Word(a, rec + 120, 1);               // unit format: values as written
-        Word(a, rec + 148, fltest);          // FLTEST
-        Word(a, rec + 152, 3);               // QUALITY
-        Word(a, rec + 156, 0x1234);          // first FVC parameter
-        Word(a, rec + 254, 1); Word(a, rec + 258, 1); Word(a, rec + 260, 1);   // NUMVT, NUMEXP, NUMINS
+        W(rec + 120, 1);               // unit format: values as written
+        W(rec + 148, fltest);          // FLTEST
+        W(rec + 152, 3);               // QUALITY
+        W(rec + 156, 0x1234);          // first FVC parameter
+        W(rec + 254, 1); W(rec + 258, 1); W(rec + 260, 1);   // NUMVT, NUMEXP, NUMINS
         a[rec + 262] = 0x11; a[rec + 263] = 0x22; a[rec + 264] = 0x33; a[rec + 265] = 0x44; a[rec + 266] = 0x55; a[rec + 267] = 0x66;
         a[^4] = a[^3] = a[^2] = a[^1] = 0xFF;
         return a;

@@ -18,12 +18,12 @@ internal class AthenaAuthenticator : OAuthAuthenticator<AthenaOAuthToken> {
     public override Task<bool> CheckEndpoints() => Task.FromResult(true);
 
     public async override Task<InteroperabilityResult<AthenaOAuthToken>> GetAuthToken() {
-        var authenticationParameter = new AthenaExchangeParameter(OAuthTokenExchangeType.AuthorizationCode, ServerUrl, ClientId);
+        var authenticationParameter = new AthenaExchangeParameter(OAuthTokenExchangeType.FIRST_AUTHORIZATION, ServerUrl, ClientId);
         return await GetToken(authenticationParameter);
     }
 
     public async override Task<InteroperabilityResult<AthenaOAuthToken>> RefreshToken(string refreshToken, string clientId) {
-        var authenticationParameter = new AthenaExchangeParameter(OAuthTokenExchangeType.RefreshToken, ServerUrl, ClientId);
+        var authenticationParameter = new AthenaExchangeParameter(OAuthTokenExchangeType.REFRESH_TOKEN, ServerUrl, ClientId);
         return await GetToken(authenticationParameter);
     }
 

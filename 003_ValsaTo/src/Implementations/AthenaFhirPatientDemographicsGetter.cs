@@ -2,7 +2,7 @@ using Hl7.Fhir.Model;
 using Hl7.Fhir.Rest;
 using ValsaTo.Models;
 using ObveLio.Implementations;
-using ValneviaFhirShared.Extension;
+using ValneviaFHIRShared.Extension;
 using GaltaTia.Models;
 using GaltaTia.Models.Patient;
 using GaltaTia.Models.SearchParam;

@@ -8,5 +8,5 @@ public class AthenaExchangeParameter : OAuthExchangeParameter {
      : base(exchangeType, tokenUrl, clientId) {
     }
 
-    protected override string GrantType => ExchangeType == OAuthTokenExchangeType.AuthorizationCode ? "client_credentials" : "refresh_token";
+    protected override string GrantType => ExchangeType == OAuthTokenExchangeType.FIRST_AUTHORIZATION ? "client_credentials" : "refresh_token";
 }

@@ -36,7 +36,7 @@ namespace RenraLio
                 ChartType.OXY_SpO2Bar or
                 ChartType.OXY_BpmBar or
                 ChartType.OXY_PlethysmographicCurve or
-                 ChartType.OXY_SleepDesatBar => BradeRio.TrialTypeCode.OXY,
+                 ChartType.OXY_SleepDesatBar => BradeRio.TrialTypeCode.Oximetry,
 
 
                 _ => throw new ArgumentException()

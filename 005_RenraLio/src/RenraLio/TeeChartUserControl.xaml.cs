@@ -6,20 +6,17 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using Steema.TeeChart;
 using Steema.TeeChart.WPF;
 using Steema.TeeChart.WPF.Drawing;
-using Steema.TeeChart.WPF.Export;
 using Steema.TeeChart.WPF.Styles;
 using Steema.TeeChart.WPF.Tools;
 using RenraLio.Interfaces;
 using RenraLio.Models.TeeChart;
 using RenraLio.Services;
-using RenraLio.Views;
-using JalbeRo;
+using JalbeRo.Services;
 using BradeRio;
-using BradeRio.Visual;
 using ValneviaUtilities.Visual;
+using Utils = Steema.TeeChart.WPF.Utils;
 
 namespace RenraLio
 {
@@ -35,6 +32,7 @@ namespace RenraLio
         public EventHandler CursorChange;
         public MouseEventHandler ChartMouseMove;
         public EventHandler<MouseEventArgs> Click;
+        public EventHandler<MouseEventArgs> ChartRightClick;
         public EventHandler<MouseEventArgs> ChartDoubleClick;
         public EventHandler<MouseWheelEventArgs> ChartMouseWheel;
         public EventHandler<Tuple<int, Tuple<double, double>>> OnResizeBand;
@@ -536,7 +534,7 @@ namespace RenraLio
             Chart.AutoRepaint = true;
         }
 
-        public void AddPoints(int lineType, IEnumerable<(double x, double y)> values)
+        public void AddPoints(int lineType, IEnumerable<(double X, double Y)> values)
         {
             Chart.AutoRepaint = false;
             foreach (var (x, y) in values)
@@ -957,6 +955,8 @@ namespace RenraLio
             _bands.Add(color);
             Chart.AutoRepaint = true;
         }
+        List<((int id, object seriesSender), double start, double end)> IChart.GetBands() => GetBands().ConvertAll(b => ((b.Item1.Item1, b.Item1.Item2), b.Item2, b.Item3));
+
         public List<Tuple<Tuple<int, object>, double, double>> GetBands()
         {
             var bands = new List<Tuple<Tuple<int, object>, double, double>>();
@@ -1260,7 +1260,7 @@ namespace RenraLio
             Chart.MouseWheel += MouseWheelChart;
         }
 
-        public (DateTime startDate, DateTime endDate, double step)? SetZoomAndGetIntervalDates(int zoomType, int timeStepSeconds)
+        public (DateTime FirstDate, DateTime LastDate, double ChartIncrement)? SetZoomAndGetIntervalDates(int zoomType, int timeStepSeconds)
         {
             Chart.AutoRepaint = true;
             var timeStep = 0d;
@@ -1323,7 +1323,7 @@ namespace RenraLio
             return 0;
         }
 
-        public (DateTime startDate, DateTime endDate)? SlideByOffset(int value)
+        public (DateTime FirstDate, DateTime LastDate)? SlideByOffset(int value)
         {
             if (value < 0)
             {
@@ -2747,7 +2747,7 @@ namespace RenraLio
 
         private void ChangeBandPhaseToRest_Click(object sender, RoutedEventArgs e)
         {
-            ChangeBandTag(_bandToBeRemove.Item1, _bandToBeRemove.Item2, Phase.StepRest);   
+            ChangeBandTag(_bandToBeRemove.Item1, _bandToBeRemove.Item2, Phase.Rest);   
         }
 
         private void ChangeBandPhaseToExercise_Click(object sender, RoutedEventArgs e)
@@ -2771,7 +2771,7 @@ namespace RenraLio
             Color newColor = Color.FromRgb(0, 250, 250);
             switch (phase)
             {
-                case Phase.StepRest:
+                case Phase.Rest:
                     newBandType = 10;
                     newColor = Color.FromRgb(0, 250, 250);
                     break;
@@ -3333,6 +3333,10 @@ namespace RenraLio
         {
             return _chartConfiguration.ShowPredictedArea;
         }
+
+        public void AddCustomHorizontalAxis((double min, double max) extremes) => AddCustomHorizontalAxis(Tuple.Create(extremes.min, extremes.max));
+
+        public void SetRightClick() => Chart.MouseRightButtonUp += (_, e) => ChartRightClick?.Invoke(this, e);
 
         public void AddCustomHorizontalAxis(Tuple<double, double> extremes)
         {

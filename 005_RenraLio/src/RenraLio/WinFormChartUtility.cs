@@ -31,7 +31,7 @@ namespace RenraLio
 
 			if (session is SessionSpiro spiroSession)
 			{
-				var testTrialType = spiroSession.GetEnabledAndUndeletedTrials().Where(t => t.PrePostTrial == PrePostTrialCode.POST).ToList();
+				var testTrialType = spiroSession.GetEnabledAndUndeletedTrials().Where(t => t.PrePostTrial == PrePostTrialCode.Post).ToList();
 				var withPost = testTrialType.Count > 0 ? true : false;
 				newChart = InitializeChart(withPost);
 				WinFormSpiroChartUtility.GetChart(newChart, chartType, spiroSession, testTrialType, usePredictedArea);

@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms.DataVisualization.Charting;
-using System.Windows.Media;
 using System.Drawing;
 
 using BradeRio;
-using ValneviaWpfUtilities;
 using JalbeRo.Properties;
 
 
@@ -126,7 +124,7 @@ namespace RenraLio
                     chart1.Series.Add(seriesPhaseRest);
 
                     int count0 = 0;
-                    PhaseType lastPhaseType = PhaseType.WHATEVER;
+                    PhaseType lastPhaseType = PhaseType.Noone;
                     foreach (CurvePointOxi cpo in curvePoints)
                     {
                         series1.Points.AddXY(cpo.TimeStamp, cpo.SpO2);
@@ -153,8 +151,8 @@ namespace RenraLio
                         }
 
 
-                        if (cpo.PhaseType == PhaseType.AWAKE || cpo.PhaseType == PhaseType.SLEEP
-                            || cpo.PhaseType == PhaseType.EXERCISE || cpo.PhaseType == PhaseType.REST)
+                        if (cpo.PhaseType == PhaseType.Awake || cpo.PhaseType == PhaseType.Sleep
+                            || cpo.PhaseType == PhaseType.Exercise || cpo.PhaseType == PhaseType.Baseline)
                         {
 
                             timeLastPhasePlotted = cpo.TimeStamp;
@@ -164,19 +162,19 @@ namespace RenraLio
                                 lastPhaseType = cpo.PhaseType;
                                 switch (cpo.PhaseType)
                                 {
-                                    case PhaseType.AWAKE:
+                                    case PhaseType.Awake:
                                         seriesPhaseAwake.Points.AddXY(cpo.TimeStamp, "60,100");
                                         break;
 
-                                    case PhaseType.EXERCISE:
+                                    case PhaseType.Exercise:
                                         seriesPhaseExercise.Points.AddXY(cpo.TimeStamp, "60,100");
                                         break;
 
-                                    case PhaseType.SLEEP:
+                                    case PhaseType.Sleep:
                                         seriesPhaseSleeping.Points.AddXY(cpo.TimeStamp, "60,100");
                                         break;
 
-                                    case PhaseType.REST:
+                                    case PhaseType.Baseline:
                                         seriesPhaseRest.Points.AddXY(cpo.TimeStamp, "60,100");
                                         break;
                                 }
@@ -187,7 +185,7 @@ namespace RenraLio
                                 addPhaseEndPoint(lastPhaseType, timeLastPhasePlotted, cpo, 
                                     seriesPhaseAwake, seriesPhaseExercise, seriesPhaseSleeping, seriesPhaseRest);
                                     startMin1 = false;
-                                    lastPhaseType = PhaseType.WHATEVER;
+                                    lastPhaseType = PhaseType.Noone;
                             }
                         }
                         else
@@ -197,7 +195,7 @@ namespace RenraLio
                                 addPhaseEndPoint(lastPhaseType, timeLastPhasePlotted, cpo, 
                                     seriesPhaseAwake, seriesPhaseExercise, seriesPhaseSleeping, seriesPhaseRest);
                                 startMin1 = false;
-                                lastPhaseType = PhaseType.WHATEVER;
+                                lastPhaseType = PhaseType.Noone;
                             }
                         }
 
@@ -626,12 +624,12 @@ namespace RenraLio
                         series2.Points.AddXY(cpo.TimeStamp, cpo.HeartRate);
                         if (cpo.HeartRate == 0) series2.Points[series2.Points.Count - 1].IsEmpty = true;
 
-                        if (cpo.PhaseType == PhaseType.MEASURING && !restStopFlag)
+                        if (cpo.PhaseType == PhaseType.Walk && !restStopFlag)
                         {
                             restStopFlag = true;
                             seriesPhaseRest1.Points.AddXY(curvePoints[count - 1].TimeStamp, 0, 100);
                         }
-                        if (cpo.PhaseType == PhaseType.RECOVER && !recoverStartFlag)
+                        if (cpo.PhaseType == PhaseType.Recovery && !recoverStartFlag)
                         {
                             recoverStartFlag = true;
                             seriesPhaseRecover1.Points.AddXY(curvePoints[count].TimeStamp, 0, 100);
@@ -682,28 +680,28 @@ namespace RenraLio
         {
             switch (lastPhaseType)
             {
-                case PhaseType.AWAKE:
+                case PhaseType.Awake:
                     seriesPhaseAwake.Points.AddXY(lastTimePhasePlotted, 
                         "60,100");
                     seriesPhaseAwake.Points.AddXY(cpo.TimeStamp, "60,100");
                     seriesPhaseAwake.Points[seriesPhaseAwake.Points.Count - 1].IsEmpty = true;
                     break;
 
-                case PhaseType.EXERCISE:
+                case PhaseType.Exercise:
                     seriesPhaseExercise.Points.AddXY(lastTimePhasePlotted, 
                         "60,100");
                     seriesPhaseExercise.Points.AddXY(cpo.TimeStamp, "60,100");
                     seriesPhaseExercise.Points[seriesPhaseExercise.Points.Count - 1].IsEmpty = true;
                     break;
 
-                case PhaseType.SLEEP:
+                case PhaseType.Sleep:
                     seriesPhaseSleeping.Points.AddXY(lastTimePhasePlotted, 
                         "60,100");
                     seriesPhaseSleeping.Points.AddXY(cpo.TimeStamp, "60,100");
                     seriesPhaseSleeping.Points[seriesPhaseSleeping.Points.Count - 1].IsEmpty = true;
                     break;
 
-                case PhaseType.REST:
+                case PhaseType.Baseline:
                     seriesPhaseRest.Points.AddXY(lastTimePhasePlotted, "60,100");
                     seriesPhaseRest.Points.AddXY(cpo.TimeStamp, "60,100");
                     seriesPhaseRest.Points[seriesPhaseRest.Points.Count - 1].IsEmpty = true;

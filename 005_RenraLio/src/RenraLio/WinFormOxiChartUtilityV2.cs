@@ -1,12 +1,10 @@
 using JalbeRo.Enums;
-using JalbeRo.Properties;
 using BradeRio;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms.DataVisualization.Charting;
-using System.Windows.Forms;
 using System.Linq;
 
 namespace RenraLio
@@ -258,7 +256,7 @@ namespace RenraLio
             int phaseIndex = 0;
             foreach (var phase in trialOxi.Phases)
             {
-                if (phase.OxiPhase.PhaseType == PhaseType.AnomalyPhase)
+                if (phase.OxiPhase.PhaseType == PhaseType.FakeUsedToUpgradePurpose)
                     continue;
 
                 string seriesName = $"Phase_{phaseIndex}";
@@ -451,7 +449,7 @@ namespace RenraLio
 
         private static string GetO2StepDescription(OxygenPhaseType phaseType, double amount)
         {
-            return phaseType == OxygenPhaseType.Continuous
+            return phaseType == OxygenPhaseType.Continuos
                 ? amount.ToString("F1") + " L/min"
                 : amount.ToString("0") + " Bolus";
         }

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms.DataVisualization.Charting;
-using JalbeRo;
 using JalbeRo.Enums;
 using BradeRio;
 using BradeRio.Extension;
@@ -44,7 +43,7 @@ public static class WinFormSpiroChartUtility
         bool withPost = false,
         bool usePredictedArea = false,
         ChartImageFileFormat chartImageFileFormat = ChartImageFileFormat.PNG,
-        PredictedValuesProvider provider = PredictedValuesProvider.ECCS93,
+        PredictedValuesProvider provider = PredictedValuesProvider.ERS_ECCS,
         Color? color = null
     )
     {
@@ -88,7 +87,7 @@ public static class WinFormSpiroChartUtility
         bool withPost = false,
         bool usePredictedArea = false,
         ChartImageFileFormat chartImageFileFormat = ChartImageFileFormat.PNG,
-        PredictedValuesProvider provider = PredictedValuesProvider.ECCS93,
+        PredictedValuesProvider provider = PredictedValuesProvider.ERS_ECCS,
         Color? color = null
     )
     {
@@ -126,63 +125,63 @@ public static class WinFormSpiroChartUtility
         var predFvc =
             sessionSpiro
                 .SpirometryDetails.BestAndPredictedValues.Find(p =>
-                    p.Code == ParameterCode.FVCBTPS
+                    p.Code == ParameterCode.FVC
                 )
                 ?.PredictedValue
             ?? 0;
         var predPef =
             sessionSpiro
                 .SpirometryDetails.BestAndPredictedValues.Find(p =>
-                    p.Code == ParameterCode.PEFR
+                    p.Code == ParameterCode.PEF
                 )
                 ?.PredictedValue
             ?? 0;
         var predFev1 =
             sessionSpiro
                 .SpirometryDetails.BestAndPredictedValues.Find(p =>
-                    p.Code == ParameterCode.FEV1BTPS
+                    p.Code == ParameterCode.FEV1
                 )
                 ?.PredictedValue
             ?? 0;
         var predFef25 =
             sessionSpiro
                 .SpirometryDetails.BestAndPredictedValues.Find(p =>
-                    p.Code == ParameterCode.FEF_25_IN_PRED
+                    p.Code == ParameterCode.FEF25
                 )
                 ?.PredictedValue
             ?? 0;
         var predFef75 =
             sessionSpiro
                 .SpirometryDetails.BestAndPredictedValues.Find(p =>
-                    p.Code == ParameterCode.FEF_75_IN_PRED
+                    p.Code == ParameterCode.FEF75
                 )
                 ?.PredictedValue
             ?? 0;
         var predFef50 =
             sessionSpiro
                 .SpirometryDetails.BestAndPredictedValues.Find(p =>
-                    p.Code == ParameterCode.FEF_50_IN_PRED
+                    p.Code == ParameterCode.FEF50
                 )
                 ?.PredictedValue
             ?? 0;
         var llnFvc =
             sessionSpiro
                 .SpirometryDetails.BestAndPredictedValues.Find(p =>
-                    p.Code == ParameterCode.FVCBTPS
+                    p.Code == ParameterCode.FVC
                 )
                 ?.LlnValue
             ?? 0;
         var llnPef =
             sessionSpiro
                 .SpirometryDetails.BestAndPredictedValues.Find(p =>
-                    p.Code == ParameterCode.PEFR
+                    p.Code == ParameterCode.PEF
                 )
                 ?.LlnValue
             ?? 0;
         var llnFev1 =
             sessionSpiro
                 .SpirometryDetails.BestAndPredictedValues.Find(p =>
-                    p.Code == ParameterCode.FEV1BTPS
+                    p.Code == ParameterCode.FEV1
                 )
                 ?.LlnValue
             ?? 0;
@@ -190,7 +189,7 @@ public static class WinFormSpiroChartUtility
         var preCurvesPoints = sessionSpiro
             .GetEnabledAndUndeletedTrials(trialTypeCode)
             .ConvertAll(t => t)
-            .FindAll(t => t.PrePostTrial == PrePostTrialCode.PRE)
+            .FindAll(t => t.PrePostTrial == PrePostTrialCode.Pre)
             .OrderBy(t => t.BestOrder)
             .Take(showOnlyBestCurve ? 1 : ATS_2019_MAX_CURVES)
             .Select(t => t.CurvePoints)
@@ -199,7 +198,7 @@ public static class WinFormSpiroChartUtility
         List<List<CurvePoint>> postCurvesPoints = sessionSpiro
             .GetEnabledAndUndeletedTrials(trialTypeCode)
             .ConvertAll(t => t)
-            .FindAll(t => t.PrePostTrial == PrePostTrialCode.POST)
+            .FindAll(t => t.PrePostTrial == PrePostTrialCode.Post)
             .OrderBy(t => t.BestOrder)
             .Take(showOnlyBestCurve ? 1 : ATS_2019_MAX_CURVES)
             .Select(t => t.CurvePoints)
@@ -317,7 +316,7 @@ public static class WinFormSpiroChartUtility
         var fef25Pre =
             sessionSpiro
                 .SpirometryDetails.BestAndPredictedValues.Find(p =>
-                    p.Code == ParameterCode.FVCBTPS
+                    p.Code == ParameterCode.FVC
                 )
                 ?.MeasuredValue ?? 0;
         var vcPre =
@@ -335,13 +334,13 @@ public static class WinFormSpiroChartUtility
         var fev1PrePercent =
             sessionSpiro
                 .SpirometryDetails.BestAndPredictedValues.Find(p =>
-                    p.Code == ParameterCode.FEV1_FVC
+                    p.Code == ParameterCode.FEV1FVC
                 )
                 ?.MeasuredValue ?? 0;
 
         var fef25Post =
             sessionSpiro.SpirometryDetails.BestPostValues?.Find(p =>
-                p.Code == ParameterCode.FVCBTPS
+                p.Code == ParameterCode.FVC
             )?.MeasuredValue ?? 0;
         var vcPost =
             sessionSpiro.SpirometryDetails.BestPostValues?.Find(p => p.Code == ParameterCode.VC)?.MeasuredValue
@@ -353,7 +352,7 @@ public static class WinFormSpiroChartUtility
 
         var fev1PostPercent =
             sessionSpiro.SpirometryDetails.BestPostValues?.Find(p =>
-                p.Code == ParameterCode.FEV1_FVC
+                p.Code == ParameterCode.FEV1FVC
             )?.MeasuredValue ?? 0;
 
         var existsFvcPre = fef25Pre != 0;
@@ -523,35 +522,35 @@ public static class WinFormSpiroChartUtility
     {
         var predFvc = sessionSpiro
             .SpirometryDetails.BestAndPredictedValues.Find(p =>
-                p.Code == ParameterCode.FVCBTPS
+                p.Code == ParameterCode.FVC
             )
             .PredictedValue;
         var predPef = sessionSpiro
-            .SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.PEFR)
+            .SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.PEF)
             .PredictedValue;
         var predFev1 = sessionSpiro
-            .SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.FEV1BTPS)
+            .SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.FEV1)
             .PredictedValue;
         var predFef25 =
             sessionSpiro.SpirometryDetails.BestAndPredictedValues.Find(p =>
-                p.Code == ParameterCode.FEF_25_IN_PRED
+                p.Code == ParameterCode.FEF25
             )?.PredictedValue ?? 0;
         var predFef75 =
             sessionSpiro.SpirometryDetails.BestAndPredictedValues.Find(p =>
-                p.Code == ParameterCode.FEF_75_IN_PRED
+                p.Code == ParameterCode.FEF75
             )?.PredictedValue ?? 0;
         var predFef50 =
             sessionSpiro.SpirometryDetails.BestAndPredictedValues.Find(p =>
-                p.Code == ParameterCode.FEF_50_IN_PRED
+                p.Code == ParameterCode.FEF50
             )?.PredictedValue ?? 0;
         var llnFvc = sessionSpiro
-            .SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.FVCBTPS)
+            .SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.FVC)
             .LlnValue;
         var llnPef = sessionSpiro
-            .SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.PEFR)
+            .SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.PEF)
             .LlnValue;
         var llnFev1 = sessionSpiro
-            .SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.FEV1BTPS)
+            .SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.FEV1)
             .LlnValue;
         var provider = sessionSpiro.SpirometryDetails.PrimaryPredictedProvider;
         if (postTrials.Count > 0)
@@ -707,8 +706,8 @@ public static class WinFormSpiroChartUtility
 
                     if (
                         (fef25Pred > 0 && fef50Pred > 0 && fef75Pred > 0)
-                        || providerStandard == PredictedProviderStandard.SERI_97
-                        || providerStandard == PredictedProviderStandard.GLI_2012
+                        || providerStandard == PredictedProviderStandard.ERS_Standard
+                        || providerStandard == PredictedProviderStandard.GLI_Standard
                     )
                     {
                         var pefLinePoint = pefPred * 0.06;
@@ -733,8 +732,8 @@ public static class WinFormSpiroChartUtility
                         };
 
                         if (
-                            providerStandard == PredictedProviderStandard.SERI_97
-                            || providerStandard == PredictedProviderStandard.GLI_2012
+                            providerStandard == PredictedProviderStandard.ERS_Standard
+                            || providerStandard == PredictedProviderStandard.GLI_Standard
                         )
                         {
                             yPoints[1] = (pefPred * 3) / 4.0;
@@ -1143,8 +1142,8 @@ public static class WinFormSpiroChartUtility
 
                     if (
                         (fef25Pred > 0 && fef50Pred > 0 && fef75Pred > 0)
-                        || providerStandard == PredictedProviderStandard.SERI_97
-                        || providerStandard == PredictedProviderStandard.GLI_2012
+                        || providerStandard == PredictedProviderStandard.ERS_Standard
+                        || providerStandard == PredictedProviderStandard.GLI_Standard
                     )
                     {
                         var pefLinePoint = pefPred * 0.06;
@@ -1169,8 +1168,8 @@ public static class WinFormSpiroChartUtility
                         };
 
                         if (
-                            providerStandard == PredictedProviderStandard.SERI_97
-                            || providerStandard == PredictedProviderStandard.GLI_2012
+                            providerStandard == PredictedProviderStandard.ERS_Standard
+                            || providerStandard == PredictedProviderStandard.GLI_Standard
                         )
                         {
                             yPoints[1] = (pefPred * 3) / 4.0;
@@ -1422,13 +1421,13 @@ public static class WinFormSpiroChartUtility
 
         var fevStart = preFvcs
             .FirstOrDefault()
-            .GetParamaterMeasuredValue(ParameterCode.FEV1BTPS);
+            .GetParamaterMeasuredValue(ParameterCode.FEV1);
         double? fev1PercentPost = null;
 
         // obtengo lista de test ordenados por dosis y fecha
         var worstTrials = sessionSpiro.GetTrialsOrderedByDateAsc(
             TrialTypeCode.FVC,
-            PrePostTrialCode.FVC_POST,
+            PrePostTrialCode.Post,
             false
         );
 
@@ -1441,7 +1440,7 @@ public static class WinFormSpiroChartUtility
         {
             // lleno el nuevo valor post
             fev1PercentPost = worstFvcPostStepOne.GetParamaterMeasuredValue(
-                ParameterCode.FEV1BTPS
+                ParameterCode.FEV1
             );
             var fev1FallStepOne = SessionExtensions.GetFev1FallSignedValue(
                 fevStart,
@@ -1466,7 +1465,7 @@ public static class WinFormSpiroChartUtility
             //obtengo fev PRE los otros trials, el post
             var fev1FallValue = fevStart.GetFev1FallSignedValue(
                 fev1PercentPost,
-                worstTrial.GetParamaterMeasuredValue(ParameterCode.FEV1BTPS)
+                worstTrial.GetParamaterMeasuredValue(ParameterCode.FEV1)
             );
             //busco el maximo y el minimo
             if (maximumCalculado == 0.0 && minimunCalculado == 0.0)
@@ -1613,7 +1612,7 @@ public static class WinFormSpiroChartUtility
         var trialType = chartType.GetTrialType();
         return session
             .GetEnabledAndUndeletedTrials(trialType)
-            .Where(t => t.PrePostTrial == PrePostTrialCode.PRE)
+            .Where(t => t.PrePostTrial == PrePostTrialCode.Pre)
             .OrderBy(t => t.BestOrder)
             .ElementAtOrDefault(trialIndex)
             ?.CurvePoints;

@@ -15,8 +15,8 @@ namespace SyviVia.AdditionalModels
 
         public virtual List<InteroperabilityConfiguration> InteroperabilityConfigurations { get; set; } = new List<InteroperabilityConfiguration>();
         public IEnumerable<IValneviaInteroperabilityConfiguration>? Configurations { get => InteroperabilityConfigurations; }
-        public IValneviaInteroperabilityConfiguration? PatientGetConfiguration { get => InteroperabilityConfigurations.FirstOrDefault(c => c.OperationTypes.Any(o => o == OperationType.PatientGet)); }
-        public IValneviaInteroperabilityConfiguration? TestResultSendConfiguration { get => InteroperabilityConfigurations.FirstOrDefault(c => c.OperationTypes.Any(o => o == OperationType.TestResultSend)); }
+        public IValneviaInteroperabilityConfiguration? PatientGetConfiguration { get => InteroperabilityConfigurations.FirstOrDefault(c => c.OperationTypes.Any(o => o == OperationType.GET_PATIENTS)); }
+        public IValneviaInteroperabilityConfiguration? TestResultSendConfiguration { get => InteroperabilityConfigurations.FirstOrDefault(c => c.OperationTypes.Any(o => o == OperationType.POST_TEST_RESULTS)); }
         #endregion
     }
 }

@@ -17,12 +17,12 @@ namespace SyviVia.Configuration
 
             builder.HasData(new[]
              {
-                new MeasureUnit() {Id = 1, Description = "micro-g", IsDefault = true,  MeasureUnitType = MeasureUnitType.DOSE, CreationDate = new DateTime(2024, 1, 1) },
+                new MeasureUnit() {Id = 1, Description = "micro-g", IsDefault = true,  MeasureUnitType = MeasureUnitType.Dosage, CreationDate = new DateTime(2024, 1, 1) },
                 new MeasureUnit() {Id = 2, Description = "mg", CreationDate = new DateTime(2024, 1, 1) },
                 new MeasureUnit() {Id = 3, Description = "mcl", CreationDate = new DateTime(2024, 1, 1) },
                 new MeasureUnit() {Id = 4, Description = "ml", CreationDate = new DateTime(2024, 1, 1) },
                 new MeasureUnit() {Id = 5, Description = "ml/min", CreationDate = new DateTime(2024, 1, 1) },
-                new MeasureUnit() {Id = 6, Description = "mg/ml", IsDefault = true, MeasureUnitType = MeasureUnitType.CONCENTRATION, CreationDate = new DateTime(2024, 1, 1) }
+                new MeasureUnit() {Id = 6, Description = "mg/ml", IsDefault = true, MeasureUnitType = MeasureUnitType.Concentration, CreationDate = new DateTime(2024, 1, 1) }
             });
         }
     }

@@ -194,7 +194,7 @@ namespace SyviVia.Enums
                 case SettingKey.FVC_NIOSH_OSHA_STAGGERED_Print_Selected:
                 case SettingKey.FVC_NIOSH_OSHA_STAGGERED_Print_Order:
                 case SettingKey.FVC_NIOSH_OSHA_Configuration:
-                    return PrintType.FVC_NIOSH_OSHA;
+                    return PrintType.FVC_NIOSH_OSHA_STAGGERED;
                 case SettingKey.FVC_WINSPIROPRO_CLASSIC_Print_Selected:
                 case SettingKey.FVC_WINSPIROPRO_CLASSIC_Print_Order:
                 case SettingKey.FVC_WINSPIROPRO_CLASSIC_Configuration:
@@ -214,7 +214,7 @@ namespace SyviVia.Enums
                 case SettingKey.FVC_CHRONOLOGY_Print_Selected:
                 case SettingKey.FVC_CHRONOLOGY_Print_Order:
                 case SettingKey.FVC_CHRONOLOGY_Configuration:
-                    return PrintType.FVC_CHRONOLOGY;
+                    return PrintType.FVC_CRONOLOGY;
                 case SettingKey.OXI_GENERIC_Print_Selected:
                 case SettingKey.OXI_GENERIC_Print_Order:
                 case SettingKey.OXI_GENERIC_Configuration:
@@ -240,20 +240,20 @@ namespace SyviVia.Enums
             switch (printType)
             {
                 case PrintType.FVC_ATS_STANDARD:
-                case PrintType.FVC_NIOSH_OSHA:
+                case PrintType.FVC_NIOSH_OSHA_STAGGERED:
                 case PrintType.FVC_WINSPIROPRO_CLASSIC:
-                case PrintType.FVC_CHRONOLOGY:
+                case PrintType.FVC_CRONOLOGY:
                 case PrintType.SA_FVC_WINSPIROPRO_CLASSIC:
-                    parametersOption = (from code in ParameterUtility.GetPublicParameters() where code.GetParameterType() == ParameterType.PV || code.GetParameterType() == ParameterType.PF select code).ToList();
+                    parametersOption = (from code in ParameterUtility.GetPublicParameters() where code.GetParameterType() == ParameterType.TestFvc || code.GetParameterType() == ParameterType.TestVc select code).ToList();
                     break;
                 case PrintType.VC_STANDARD:
-                    parametersOption = (from code in ParameterUtility.GetPublicParameters() where  code.GetParameterType() == ParameterType.PF select code).ToList();
+                    parametersOption = (from code in ParameterUtility.GetPublicParameters() where  code.GetParameterType() == ParameterType.TestVc select code).ToList();
                     break;
                 case PrintType.MVV_STANDARD:
-                    parametersOption = (from code in ParameterUtility.GetPublicParameters() where code.GetParameterType() == ParameterType.MVV_OPERATOR select code).ToList();
+                    parametersOption = (from code in ParameterUtility.GetPublicParameters() where code.GetParameterType() == ParameterType.TestMvv select code).ToList();
                     break;
                 default:
-                    parametersOption = (from code in ParameterUtility.GetPublicParameters() where   code.GetParameterType() == ParameterType.OXI select code).ToList();
+                    parametersOption = (from code in ParameterUtility.GetPublicParameters() where   code.GetParameterType() == ParameterType.TestOxi select code).ToList();
                     break;
             }
 

@@ -4,6 +4,7 @@ namespace SyviVia.Enums
 {
     public enum UserType
     {
+        User = 1,
         Admin = 2,
         Kinesiologist = 3
     }

@@ -53,22 +53,22 @@ namespace SyviVia.Extensions
 
             if (filters.IsFVCPre)
             {
-                expressionB1 = session => session.SessionType == SessionType.Test && session.Trials.Any(trial => trial.TrialType == TrialTypeCode.Spirometry && (trial as TrialSpiro).PrePostTrial == PrePostTrialCode.PreBronchodilator && trial.Deleted == false);
+                expressionB1 = session => session.SessionType == SessionType.Spirometry && session.Trials.Any(trial => trial.TrialType == TrialTypeCode.FVC && (trial as TrialSpiro).PrePostTrial == PrePostTrialCode.Pre && trial.Deleted == false);
                 populatedB = true;
             }
             if (filters.IsFVCPost)
             {
-                expressionB2 = session => session.SessionType == SessionType.Test && session.Trials.Any(trial => trial.TrialType == TrialTypeCode.Spirometry && (trial as TrialSpiro).PrePostTrial == PrePostTrialCode.Post && trial.Deleted == false);
+                expressionB2 = session => session.SessionType == SessionType.Spirometry && session.Trials.Any(trial => trial.TrialType == TrialTypeCode.FVC && (trial as TrialSpiro).PrePostTrial == PrePostTrialCode.Post && trial.Deleted == false);
                 populatedB = true;
             }
             if (filters.IsVCPre)
             {
-                expressionB3 = session => session.SessionType == SessionType.Test && session.Trials.Any(trial => trial.TrialType == TrialTypeCode.VitalCapacity && (trial as TrialSpiro).PrePostTrial == PrePostTrialCode.PreBronchodilator && trial.Deleted == false);
+                expressionB3 = session => session.SessionType == SessionType.Spirometry && session.Trials.Any(trial => trial.TrialType == TrialTypeCode.VC && (trial as TrialSpiro).PrePostTrial == PrePostTrialCode.Pre && trial.Deleted == false);
                 populatedB = true;
             }
             if (filters.IsVCPost)
             {
-                expressionB4 = session => session.SessionType == SessionType.Test && session.Trials.Any(trial => trial.TrialType == TrialTypeCode.VitalCapacity && (trial as TrialSpiro).PrePostTrial == PrePostTrialCode.Post && trial.Deleted == false);
+                expressionB4 = session => session.SessionType == SessionType.Spirometry && session.Trials.Any(trial => trial.TrialType == TrialTypeCode.VC && (trial as TrialSpiro).PrePostTrial == PrePostTrialCode.Post && trial.Deleted == false);
                 populatedB = true;
             }
             if (filters.IsOximetry)
@@ -119,22 +119,22 @@ namespace SyviVia.Extensions
             {
                 if (filters.IsFVCPre)
                 {
-                    queryList.Add(GetSpiroSessionsFromTrialQueryable(trials.OfType<TrialSpiro>(), TrialTypeCode.Spirometry, PrePostTrialCode.PreBronchodilator));
+                    queryList.Add(GetSpiroSessionsFromTrialQueryable(trials.OfType<TrialSpiro>(), TrialTypeCode.FVC, PrePostTrialCode.Pre));
                 }
 
                 if (filters.IsFVCPost)
                 {
-                    queryList.Add(GetSpiroSessionsFromTrialQueryable(trials.OfType<TrialSpiro>(), TrialTypeCode.Spirometry, PrePostTrialCode.Post));
+                    queryList.Add(GetSpiroSessionsFromTrialQueryable(trials.OfType<TrialSpiro>(), TrialTypeCode.FVC, PrePostTrialCode.Post));
                 }
 
                 if (filters.IsVCPre)
                 {
-                    queryList.Add(GetSpiroSessionsFromTrialQueryable(trials.OfType<TrialSpiro>(), TrialTypeCode.VitalCapacity, PrePostTrialCode.PreBronchodilator));
+                    queryList.Add(GetSpiroSessionsFromTrialQueryable(trials.OfType<TrialSpiro>(), TrialTypeCode.VC, PrePostTrialCode.Pre));
                 }
 
                 if (filters.IsVCPost)
                 {
-                    queryList.Add(GetSpiroSessionsFromTrialQueryable(trials.OfType<TrialSpiro>(), TrialTypeCode.VitalCapacity, PrePostTrialCode.Post));
+                    queryList.Add(GetSpiroSessionsFromTrialQueryable(trials.OfType<TrialSpiro>(), TrialTypeCode.VC, PrePostTrialCode.Post));
                 }
 
                 if (filters.IsOximetry)

@@ -71,7 +71,7 @@ namespace SyviVia.Implementations
 			return new SaveActionResult(entity.Id, rowsAffected);
 		}
 
-		protected void AddLogEntry<TEntity>(TEntity entity, LogSubCategory subCategory, LogAction? action) where TEntity : BaseModel
+		protected void AddLogEntry<TEntity>(TEntity entity, LogSubCategory subCategory, LogAction? action = null) where TEntity : BaseModel
 		{
 			AddLogEntry<TEntity>(entity, LogCategory.DATABASE, subCategory, action);
 		}
@@ -93,19 +93,19 @@ namespace SyviVia.Implementations
             }
 			catch (Exception ex)
 			{
-				ValneviaExceptionHandler.ManageException(ex);
+				ValneviaExceptionHandler.ManageException(ex, false);
 			}
 		}
 
-		protected void AddLogEntry<TEntity>(IEnumerable<TEntity> entities, LogSubCategory subCategory, LogAction? action) where TEntity : BaseModel
+		protected void AddLogEntry<TEntity>(IEnumerable<TEntity> entities, LogSubCategory subCategory, LogAction? action = null) where TEntity : BaseModel
 		{
 			try
 			{
-				logEntryRepository.AddMultipleLogEntry(entities, subCategory, action);
+				logEntryRepository.AddMultipleLogEntry(entities, subCategory, action, string.Empty);
             }
 			catch (Exception ex)
 			{
-				ValneviaExceptionHandler.ManageException(ex);
+				ValneviaExceptionHandler.ManageException(ex, false);
 			}
 		}
 

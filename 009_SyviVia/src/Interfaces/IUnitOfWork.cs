@@ -118,7 +118,7 @@ namespace SyviVia.Interfaces
         /// <typeparam name="T">The entity type that must be inherited from BaseModel</typeparam>
         /// <param name="entity">The entity instance</param>
         /// <returns></returns>
-        Task<SaveActionResult> SaveEntity<T>(T entity, bool writeLog, LogAction? category) where T : BaseModel;
+        Task<SaveActionResult> SaveEntity<T>(T entity, bool writeLog = true, LogAction? category = null) where T : BaseModel;
 
         /// <summary>
         /// Saves or Updates a list of entities using a transaction in order to allow rollback in case of error.
@@ -126,7 +126,7 @@ namespace SyviVia.Interfaces
         /// <typeparam name="T">Model type, such as Sessao, Tratamento, etc...</typeparam>
         /// <param name="models">Entities to save.</param>
         /// <returns></returns>
-        Task<SaveActionResult> SaveMultipleEntities<T>(IEnumerable<T> models, bool writeLog, LogAction? action) where T : BaseModel;
+        Task<SaveActionResult> SaveMultipleEntities<T>(IEnumerable<T> models, bool writeLog = true, LogAction? action = null) where T : BaseModel;
 
         /// <summary>
         /// Marks the selected entity is Soft Deleted (column 'IsDeleted" as true) in the Database

@@ -11,7 +11,7 @@ public static class PredictedUtility
     /// <param name="predicted">Name of the model.</param>
     /// <param name="dash">Add -.</param>
     /// <returns>A string ready to print containing n0_ model.</returns>
-    public static string ToStringPredicted(string predicted, bool dash = false)
+    public static string ToStringPredicted(this string predicted, bool dash = false)
     {
         // Minus between n_01 - and model
         string dashString = "";

@@ -31,14 +31,14 @@ namespace ObveLio.Implementations
             string patientId,
             DateTimeOffset? startingDate)
         {
-            return await GetParameters(patientId, startingDate, ParameterCode.MeasuredHeight);
+            return await GetParameters(patientId, startingDate, ParameterCode.PATIENT_HEIGHT);
         }
 
         public async Task<List<InteroperabilityResult<AnthropometricParameter>>> GetPatientMeasuredWeight(
             string patientId,
             DateTimeOffset? startingDate)
         {
-            return await GetParameters(patientId, startingDate, ParameterCode.MeasuredWeight);
+            return await GetParameters(patientId, startingDate, ParameterCode.PATIENT_WEIGHT);
         }
 
         private async Task<List<InteroperabilityResult<AnthropometricParameter>>> GetParameters(

@@ -3,7 +3,7 @@ using Hl7.Fhir.Rest;
 using ValneviaFHIRShared.Models.Clients;
 using ObveLio.Extensions.FhirModels;
 using ObveLio.Models;
-using ValneviaFhirShared.Extension;
+using ValneviaFHIRShared.Extension;
 using GaltaTia.Interfaces;
 using GaltaTia.Models;
 using GaltaTia.Models.Authentication;
@@ -13,6 +13,7 @@ using System.Collections.Generic;
 using System;
 using System.Net;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 
 namespace ObveLio.Implementations
 {

@@ -39,6 +39,39 @@ namespace ObveLio.Implementations
 
         }
 
+        public virtual async Task<InteroperabilityResult<int>> SendSessionResults(string filePath, string patientId)
+        {
+            var documentReference = new DocumentReference()
+            {
+                Status = DocumentReferenceStatus.Current,
+                Subject = new ResourceReference("Patient/" + patientId),
+                Date = DateTimeOffset.Now,
+                Content = new List<DocumentReference.ContentComponent>()
+                {
+                    new DocumentReference.ContentComponent()
+                    {
+                        Attachment = new Attachment()
+                        {
+                            ContentType = System.IO.Path.GetExtension(filePath).ToLowerInvariant() == ".pdf" ? "application/pdf" : "application/octet-stream",
+                            Title = System.IO.Path.GetFileName(filePath),
+                            Data = System.IO.File.ReadAllBytes(filePath)
+                        }
+                    }
+                }
+            };
+
+            try
+            {
+                var created = await FhirClient.CreateAsync(documentReference);
+                int.TryParse(created?.Id, out int documentId);
+                return new InteroperabilityResult<int>(documentId, System.Net.HttpStatusCode.Created);
+            }
+            catch (FhirOperationException fhirOperationException)
+            {
+                return new InteroperabilityResult<int>(0, fhirOperationException.Status);
+            }
+        }
+
         private IEnumerable<Observation> GetTrialsObservations(Session session)
         {
             foreach (var trial in session.Trials)

@@ -34,7 +34,7 @@ namespace ObveLio.Implementations
         {
             return new Observation()
             {
-                Status = Observation.ObservationStatus.Final,
+                Status = ObservationStatus.Final,
                 Code = codeableConcept.GetCodeableConcept(),
                 Subject = new ResourceReference("Patient/" + patientId),
                 Effective = new FhirDateTime(timestamp)
@@ -43,7 +43,7 @@ namespace ObveLio.Implementations
 
         protected override Observation CreateNewObservation(ValneviaCodeableConcept codeableConcept, string patientId, DateTimeOffset timestamp, string deviceId)
         {
-            Observation observation = new Observation();
+            Observation observation = CreateNewObservation(codeableConcept, patientId, timestamp);
             if (deviceId != null)
             {
                 observation.Device = new ResourceReference(deviceId);
@@ -53,7 +53,7 @@ namespace ObveLio.Implementations
 
         public override void SetObservationCategory(ValneviaCodeableConcept categoryCodeableConcept)
         {
-            Observation.Category = categoryCodeableConcept.GetCodeableConcept();
+            Observation.Category = new List<CodeableConcept>() { categoryCodeableConcept.GetCodeableConcept() };
         }
 
         public override void SetSpirometryReferenceRange(ValneviaCodeableConcept refRangeCodeableConcept, double llnValue, double predictedValue)
@@ -63,15 +63,15 @@ namespace ObveLio.Implementations
             {
                 new Observation.ReferenceRangeComponent()
                 {
-                    Low = new SimpleQuantity()
+                    Low = new Quantity()
                     {
                         Value = new decimal(llnValue)
                     },
-                    High = new SimpleQuantity()
+                    High = new Quantity()
                     {
                         Value = new decimal(uln)
                     },
-                    Meaning = refRangeCodeableConcept.GetCodeableConcept()
+                    Type = refRangeCodeableConcept.GetCodeableConcept()
                 }
             };
         }

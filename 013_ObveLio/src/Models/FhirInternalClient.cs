@@ -1,6 +1,6 @@
 using Hl7.Fhir.Rest;
 using GaltaTia.Models.Authentication;
-using System.Net;
+using System.Net.Http;
 using System.Text;
 
 namespace ObveLio.Models
@@ -8,24 +8,46 @@ namespace ObveLio.Models
     internal class FhirInternalClient : FhirClient
     {
         internal FhirInternalClient(string serverUrl, ServerAuthentication serverAuthentication) :
-            base(serverUrl, false)
+            this(serverUrl, serverAuthentication, new RequestHandler())
+        {
+        }
+
+        // the FHIR SDK 6 client sends through HttpClient: a message handler calls BeforeRequest and AfterResponse
+        private FhirInternalClient(string serverUrl, ServerAuthentication serverAuthentication, RequestHandler requestHandler) :
+            base(serverUrl, new FhirClientSettings { VerifyFhirVersion = false }, requestHandler)
         {
             ServerAuthentication = serverAuthentication;
+            requestHandler.Client = this;
         }
 
         internal ServerAuthentication ServerAuthentication { get; set; }
 
-        protected override void BeforeRequest(HttpWebRequest rawRequest, byte[] body)
+        protected virtual void BeforeRequest(HttpRequestMessage rawRequest)
         {
-            base.BeforeRequest(rawRequest, body);
             ServerAuthentication?.AddHeadersToRequest(rawRequest);
             rawRequest.Headers.Add("Prefer", "return=representation");
         }
 
-        protected override void AfterResponse(HttpWebResponse webResponse, byte[] body)
+        protected virtual async Task AfterResponse(HttpResponseMessage webResponse)
         {
-            Encoding.UTF8.GetString(body);
-            base.AfterResponse(webResponse, body);
+            Encoding.UTF8.GetString(await webResponse.Content.ReadAsByteArrayAsync());
+        }
+
+        private class RequestHandler : DelegatingHandler
+        {
+            internal RequestHandler() : base(new HttpClientHandler())
+            {
+            }
+
+            internal FhirInternalClient Client { get; set; }
+
+            protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+            {
+                Client.BeforeRequest(request);
+                var response = await base.SendAsync(request, cancellationToken);
+                await Client.AfterResponse(response);
+                return response;
+            }
         }
     }
 }

@@ -39,8 +39,8 @@ namespace ObveLio.Utility
             {
                 if (entry.Resource is Observation observation)
                 {
-                    DateTimeOffset observationDate = (observation.Effective as FhirDateTime).ToDateTimeOffset();
-                    Trial trial = session.Trials.FirstOrDefault(t => t.DateAndTime == observationDate.DateTime);
+                    DateTimeOffset observationDate = (observation.Effective as FhirDateTime).ToDateTimeOffset(TimeSpan.Zero);
+                    Trial trial = session.Trials.FirstOrDefault(t => t.DateAndTime == observationDate.LocalDateTime);
                     if (trial!=null)
                     {
                         foreach (Parameter parameter in trial.Parameters)
@@ -59,7 +59,7 @@ namespace ObveLio.Utility
                 {
                     yield return new InteroperabilityResult<Parameter>(
                         result: null,
-                        status: entry.Response.Status.ToHttpStatusCode());
+                        httpStatus: entry.Response.Status.ToHttpStatusCode());
                 }
             }
         }

@@ -98,7 +98,7 @@ namespace ZalvaZa.HL7
         }
         private bool TryGetSessionFromFields(List<string[]> fld, out Session session)
         {
-            session = new Session();
+            session = new SessionSpiro();
 
             if (fld.Count > 7)
             {
@@ -160,11 +160,11 @@ namespace ZalvaZa.HL7
                                             if (fld[j][3] == "RefValEquation") //RefValEquation
                                             {
                                                 string[] refeqArray = fld[j][5].Split('^');
-                                                spiroDetails.PrimaryPredictedProvider = PredictedValuesProvider.ECCS; //default conventional value in absence of correct string
+                                                spiroDetails.PrimaryPredictedProvider = PredictedValuesProvider.ERS_ECCS; //default conventional value in absence of correct string
 
                                                 if (refeqArray.Length > 1)
                                                 {
-                                                    spiroDetails.PrimaryPredictedProvider = Enum.TryParse<PredictedValuesProvider>(refeqArray[0], out PredictedValuesProvider PrimProvider) ? PrimProvider : PredictedValuesProvider.ECCS;
+                                                    spiroDetails.PrimaryPredictedProvider = Enum.TryParse<PredictedValuesProvider>(refeqArray[0], out PredictedValuesProvider PrimProvider) ? PrimProvider : PredictedValuesProvider.ERS_ECCS;
                                                 }
                                             }
                                             else
@@ -335,7 +335,7 @@ namespace ZalvaZa.HL7
                             DateAndTime = ConvertToDateTime(fld[7][7]),
                             Parameters = new List<Parameter>(),
                             TrialType = GetTrialTypeCode_FromString(fld[7][4]),
-                            TrialSubType = TrialSubTypeCode.Regular,
+                            TrialSubType = TrialSubTypeCode.OxiMonitor,
                             TimeStep_sec = Byte.Parse(fld[10][5]),
                             Duration = duration
                         };
@@ -348,7 +348,7 @@ namespace ZalvaZa.HL7
 
                         ParameterOxi paramOxi = new ParameterOxi()
                         {
-                            Code = ParameterCode.MinimumOxygenSaturation,
+                            Code = ParameterCode.OXI_GENERIC_SPO2MIN,
                             MeasuredValue = double.Parse(fld[11][5], CultureInfo.InvariantCulture)
                         };
 
@@ -356,7 +356,7 @@ namespace ZalvaZa.HL7
 
                         paramOxi = new ParameterOxi()
                         {
-                            Code = ParameterCode.MaximumOxygenSaturation,
+                            Code = ParameterCode.OXI_GENERIC_SPO2MAX,
                             MeasuredValue = double.Parse(fld[12][5], CultureInfo.InvariantCulture)
                         };
 
@@ -364,7 +364,7 @@ namespace ZalvaZa.HL7
 
                         paramOxi = new ParameterOxi()
                         {
-                            Code = ParameterCode.MeanOxygenSaturation,
+                            Code = ParameterCode.OXI_GENERIC_SPO2AVG,
                             MeasuredValue = double.Parse(fld[13][5], CultureInfo.InvariantCulture)
                         };
 
@@ -393,7 +393,7 @@ namespace ZalvaZa.HL7
 
                         paramOxi = new ParameterOxi()
                         {
-                            Code = ParameterCode.HeartRateMinimumPerMinute,
+                            Code = ParameterCode.OXI_GENERIC_HRMIN,
                             MeasuredValue = double.Parse(fld[15][5], CultureInfo.InvariantCulture)
                         };
 
@@ -401,7 +401,7 @@ namespace ZalvaZa.HL7
 
                         paramOxi = new ParameterOxi()
                         {
-                            Code = ParameterCode.HeartRateMaximumPerMinute,
+                            Code = ParameterCode.OXI_GENERIC_HRMAX,
                             MeasuredValue = double.Parse(fld[16][5], CultureInfo.InvariantCulture)
                         };
 
@@ -409,7 +409,7 @@ namespace ZalvaZa.HL7
 
                         paramOxi = new ParameterOxi()
                         {
-                            Code = ParameterCode.HeartRateMeanPerMinute,
+                            Code = ParameterCode.OXI_GENERIC_HRAVG,
                             MeasuredValue = double.Parse(fld[17][5], CultureInfo.InvariantCulture)
                         };
 
@@ -450,7 +450,7 @@ namespace ZalvaZa.HL7
             // HwrC ethnicity
             string sHwrC = fld[3][5];
             if (sHwrC == null || sHwrC.Count() == 0)
-                patient.Ethnicity = EthnicCode.white; //defaults to white
+                patient.Ethnicity = EthnicCode.Caucasian; //defaults to white
             else
                 patient.Ethnicity = (EthnicCode)int.Parse(fld[3][5][0].ToString());
 
@@ -462,24 +462,24 @@ namespace ZalvaZa.HL7
 
         private TrialTypeCode GetTrialTypeCode_FromString(string sCode)
         {
-            TrialTypeCode code = TrialTypeCode.FVCTrial;
+            TrialTypeCode code = TrialTypeCode.FVC;
 
             if (sCode.StartsWith("FVC"))
-                code = TrialTypeCode.FVCTrial;
+                code = TrialTypeCode.FVC;
             else if (sCode.StartsWith("SpirometryFVC"))
-                code = TrialTypeCode.FVCTrial;
+                code = TrialTypeCode.FVC;
             else if (sCode.StartsWith("MVV"))
-                code = TrialTypeCode.MVVTrial;
+                code = TrialTypeCode.MVV;
             else if (sCode.StartsWith("SpirometryMVV"))
-                code = TrialTypeCode.MVVTrial;
+                code = TrialTypeCode.MVV;
             else if (sCode.StartsWith("VC"))
-                code = TrialTypeCode.VCTrial;
+                code = TrialTypeCode.VC;
             else if (sCode.StartsWith("SpirometryVC"))
-                code = TrialTypeCode.VCTrial;
+                code = TrialTypeCode.VC;
             else if (sCode == "Oximetry")
-                code = TrialTypeCode.OxiTrial;
+                code = TrialTypeCode.Oximetry;
             else if (sCode == "Pulse oximetry")
-                code = TrialTypeCode.OxiTrial;
+                code = TrialTypeCode.Oximetry;
 
             return code;
         }
@@ -501,7 +501,7 @@ namespace ZalvaZa.HL7
             {
                 if (!Enum.TryParse<Interpretation>($"NotAvailable", out interpretation))
                 {
-                    interpretation = Interpretation.Normal; //default
+                    interpretation = Interpretation.NormalSpirometry; //default
                 }
             }
 
@@ -535,8 +535,8 @@ namespace ZalvaZa.HL7
             patient.CigarettesPerDay = 0;
             patient.SmokingEndDate = null;
             patient.SmokingBeginDate = null;
-            patient.SmokeType = SmokeType.Manufactured;
-            patient.SmokingStatus = SmokingStatus.NeverSmoker;
+            patient.SmokeType = SmokeType.Cigarette;
+            patient.SmokingStatus = SmokingStatus.Non_Smoker;
 
             // Parse smoking OBX segments
             for (int i = startIndex; i < fld.Count; i++)
@@ -626,18 +626,18 @@ namespace ZalvaZa.HL7
         private SmokingStatus ParseSmokingStatus(string value)
         {
             if (string.IsNullOrEmpty(value))
-                return SmokingStatus.NeverSmoker;
+                return SmokingStatus.Non_Smoker;
 
             string normalized = value.ToLowerInvariant();
 
             if (value.Contains("266919005") || normalized.Contains("never smoker") || normalized.Contains("non smoker"))
-                return SmokingStatus.NeverSmoker;
+                return SmokingStatus.Non_Smoker;
             if (value.Contains("8517006") || normalized.Contains("ex-smoker") || normalized.Contains("former"))
-                return SmokingStatus.ExSmoker;
+                return SmokingStatus.Former_Smoker;
             if (value.Contains("449868002") || normalized.Contains("smokes tobacco") || normalized.Contains("smoker"))
                 return SmokingStatus.Smoker;
 
-            return SmokingStatus.NeverSmoker;
+            return SmokingStatus.Non_Smoker;
         }
 
         private static DateTime ConvertToDateTime(string hl7DateString)

@@ -1,5 +1,4 @@
 using BradeRio;
-using ZalvaZa.Exceptions;
 using ZalvaZa.Properties;
 using System;
 using System.Collections.Generic;
@@ -257,7 +256,7 @@ public class ATSExporter : MellaLorer<string>
             field_num++;
 
             // Plateau achieved (Y or N)
-            var fk = tr.Parameters.FirstOrDefault(p => p.Code == ParameterCode.FEt);
+            var fk = tr.Parameters.FirstOrDefault(p => p.Code == ParameterCode.FET);
             var plateauAchieved = fk != null && fk.MeasuredValue > 6;
             record_buffer.Append(plateauAchieved ? "Y" : "N").Append(',');
             field_num++;
@@ -336,7 +335,7 @@ public class ATSExporter : MellaLorer<string>
         {
             Errors.Add(new MellaLoringException(null, $"Fields range error: 20 - {field_num - 1}", ex,
                 tr.Device == null
-                    ? ExportingExceptionCategory.ATS_TrailDeviceMissing
+                    ? ExportingExceptionCategory.ATS_TrialDeviceIsNull
                     : ExportingExceptionCategory.ATS_GenericFieldInvalidValue));
             field_num = !anonymousUser ? 23 : 22;
         }
@@ -415,7 +414,7 @@ public class ATSExporter : MellaLorer<string>
             var calibrationResult = string.Empty;
             if (tr.Device != null && tr.Device.Calibrations.Count > 0)
                 calibrationResult =
-                    tr.Device.Calibrations.LastOrDefault()?.Outcome == CalibrationOutcome.Ok ? "P" : "F";
+                    tr.Device.Calibrations.LastOrDefault()?.Outcome == CalibrationOutcome.Pass ? "P" : "F";
             record_buffer.Append(calibrationResult).Append(',');
             field_num++;
 
@@ -481,7 +480,7 @@ public class ATSExporter : MellaLorer<string>
         {
             Errors.Add(new MellaLoringException(null, $"Fields range error: 38 - {field_num - 1}", ex,
                 s.PatientDetails == null
-                    ? ExportingExceptionCategory.ATS_TrailInvalidMandatoryField
+                    ? ExportingExceptionCategory.ATS_SessionPatientDetailsNull
                     : ExportingExceptionCategory.ATS_GenericFieldInvalidValue));
             field_num = !anonymousUser ? 40 : 37;
         }
@@ -533,7 +532,7 @@ public class ATSExporter : MellaLorer<string>
             Errors.Add(new MellaLoringException(null, $"Fields range error: {field_num - 1}", ex,
                 s.PatientDetails != null
                     ? ExportingExceptionCategory.ATS_GenericFieldInvalidValue
-                    : ExportingExceptionCategory.ATS_TrailInvalidMandatoryField));
+                    : ExportingExceptionCategory.ATS_SessionPatientDetailsNull));
             field_num = !anonymousUser ? 46 : 43;
         }
 
@@ -557,36 +556,36 @@ public class ATSExporter : MellaLorer<string>
         try
         {
             // FVC
-            record_buffer.Append(tr.GetParamaterMeasuredValue(ParameterCode.FVC, MeasureUnitCode.Litres).ToString("F2", _mEAInvCult)).Append(',');
+            record_buffer.Append(tr.GetParamaterMeasuredValue(ParameterCode.FVC, MeasureUnitCode.L).ToString("F2", _mEAInvCult)).Append(',');
             field_num++;
             // Extrapolated volume
-            record_buffer.Append(tr.GetParamaterMeasuredValue(ParameterCode.EV, MeasureUnitCode.Litres).ToString("F2", _mEAInvCult)).Append(',');
+            record_buffer.Append(tr.GetParamaterMeasuredValue(ParameterCode.VEXT, MeasureUnitCode.L).ToString("F2", _mEAInvCult)).Append(',');
             field_num++;
             // FEV1
-            record_buffer.Append(tr.GetParamaterMeasuredValue(ParameterCode.FEV1, MeasureUnitCode.Litres).ToString("F2", _mEAInvCult)).Append(',');
+            record_buffer.Append(tr.GetParamaterMeasuredValue(ParameterCode.FEV1, MeasureUnitCode.L).ToString("F2", _mEAInvCult)).Append(',');
             field_num++;
             // FEV6
-            record_buffer.Append(tr.GetParamaterMeasuredValue(ParameterCode.FEV6, MeasureUnitCode.Litres).ToString("F2", _mEAInvCult)).Append(',');
+            record_buffer.Append(tr.GetParamaterMeasuredValue(ParameterCode.FEV6, MeasureUnitCode.L).ToString("F2", _mEAInvCult)).Append(',');
             field_num++;
             // PEF
-            record_buffer.Append(tr.GetParamaterMeasuredValue(ParameterCode.PEF, MeasureUnitCode.LitresSecond).ToString("F2", _mEAInvCult)).Append(',');
+            record_buffer.Append(tr.GetParamaterMeasuredValue(ParameterCode.PEF, MeasureUnitCode.Lsec).ToString("F2", _mEAInvCult)).Append(',');
             field_num++;
             // FEF25-75%
-            record_buffer.Append(tr.GetParamaterMeasuredValue(ParameterCode.FEF25_75, MeasureUnitCode.Litres).ToString("F2", _mEAInvCult)).Append(',');
+            record_buffer.Append(tr.GetParamaterMeasuredValue(ParameterCode.FEF2575, MeasureUnitCode.L).ToString("F2", _mEAInvCult)).Append(',');
             field_num++;
             // VC
             record_buffer
-                .Append(tr.GetParamaterMeasuredValue(ParameterCode.VC, MeasureUnitCode.Litres).ToString("F2", _mEAInvCult))
+                .Append(tr.GetParamaterMeasuredValue(ParameterCode.VC, MeasureUnitCode.L).ToString("F2", _mEAInvCult))
                 .Append(',');
             field_num++;
             // Forced expiratory time
             record_buffer
-                .Append(tr.GetParamaterMeasuredValue(ParameterCode.FEt, MeasureUnitCode.Seconds).ToString("F2", _mEAInvCult))
+                .Append(tr.GetParamaterMeasuredValue(ParameterCode.FET, MeasureUnitCode.sec).ToString("F2", _mEAInvCult))
                 .Append(',');
             field_num++;
             // Time to PEF
             record_buffer
-                .Append(tr.GetParamaterMeasuredValue(ParameterCode.PEFTime, MeasureUnitCode.Milliseconds).ToString("F2", _mEAInvCult))
+                .Append(tr.GetParamaterMeasuredValue(ParameterCode.PEFTIME, MeasureUnitCode.msec).ToString("F2", _mEAInvCult))
                 .Append(',');
             field_num++;
         }
@@ -594,7 +593,7 @@ public class ATSExporter : MellaLorer<string>
         {
             Errors.Add(new MellaLoringException(null, $"Fields range error: 47 - {field_num - 1}", ex,
                 !anonymousUser && field_num != 49 || anonymousUser && field_num != 46
-                    ? ExportingExceptionCategory.ATS_TrailInvalidParameterValue
+                    ? ExportingExceptionCategory.ATS_ParamaterMeasuredValueError
                     : ExportingExceptionCategory.ATS_GenericFieldInvalidValue));
             field_num = !anonymousUser ? 56 : 53;
         }
@@ -607,7 +606,7 @@ public class ATSExporter : MellaLorer<string>
                 if (pred_fvc_par != null)
                 {
                     var fvc_untit = pred_fvc_par.MeasureUnit;
-                    record_buffer.Append(MeasureUnitConverter.ConvertMeasureUnit(fvc_untit, pred_fvc_par.PredictedValue, MeasureUnitCode.Litres)
+                    record_buffer.Append(MeasureUnitConverter.ConvertMeasureUnit(fvc_untit, pred_fvc_par.PredictedValue, MeasureUnitCode.L)
                         .ToString("F2", _mEAInvCult)).Append(',');
                 }
                 else
@@ -622,7 +621,7 @@ public class ATSExporter : MellaLorer<string>
                 {
                     var fvc_untit = pred_fev1_par.MeasureUnit;
                     record_buffer.Append(MeasureUnitConverter
-                        .ConvertMeasureUnit(fvc_untit, pred_fev1_par.PredictedValue, MeasureUnitCode.Litres).ToString("F2", _mEAInvCult))
+                        .ConvertMeasureUnit(fvc_untit, pred_fev1_par.PredictedValue, MeasureUnitCode.L).ToString("F2", _mEAInvCult))
                         .Append(',');
                 }
                 else
@@ -637,7 +636,7 @@ public class ATSExporter : MellaLorer<string>
                 {
                     var fev6_unit = pred_fev6_par.MeasureUnit;
                     record_buffer.Append(MeasureUnitConverter
-                        .ConvertMeasureUnit(fev6_unit, pred_fev6_par.PredictedValue, MeasureUnitCode.Litres).ToString("F2", _mEAInvCult))
+                        .ConvertMeasureUnit(fev6_unit, pred_fev6_par.PredictedValue, MeasureUnitCode.L).ToString("F2", _mEAInvCult))
                         .Append(',');
                 }
                 else
@@ -647,7 +646,7 @@ public class ATSExporter : MellaLorer<string>
 
             // Predicted FEV1/FVC%
             {
-                var pred_fev1_fvc = s.SpirometryDetails.BestAndPredictedValues.Find(x => x.Code == ParameterCode.FEV1_FVC);
+                var pred_fev1_fvc = s.SpirometryDetails.BestAndPredictedValues.Find(x => x.Code == ParameterCode.FEV1FVC);
                 if (pred_fev1_fvc != null)
                     record_buffer.Append((pred_fev1_fvc.PredictedValue.ToString("F2", _mEAInvCult))).Append(',');
                 else
@@ -657,7 +656,7 @@ public class ATSExporter : MellaLorer<string>
 
             // Predicted FEV1/FEV6%
             {
-                var pred_fev1_fev6 = s.SpirometryDetails.BestAndPredictedValues.Find(x => x.Code == ParameterCode.FEV1_FEV6);
+                var pred_fev1_fev6 = s.SpirometryDetails.BestAndPredictedValues.Find(x => x.Code == ParameterCode.FEV1FEV6);
                 if (pred_fev1_fev6 != null)
                     record_buffer.Append((pred_fev1_fev6.PredictedValue.ToString("F2", _mEAInvCult))).Append(',');
                 else
@@ -762,32 +761,31 @@ public class ATSExporter : MellaLorer<string>
         switch (provider)
         {
             case PredictedValuesProvider.GSL:
-            case PredictedValuesProvider.ERS93:
-            case PredictedValuesProvider.NHANES3:
+            case PredictedValuesProvider.NHANESIII:
             case PredictedValuesProvider.GLI:
             case PredictedValuesProvider.Brazilian:
             case PredictedValuesProvider.IndianEastern:
-            case PredictedValuesProvider.Thai:
-            case PredictedValuesProvider.ECCS:
+            case PredictedValuesProvider.Thailand:
+            case PredictedValuesProvider.ERS_ECCS:
             case PredictedValuesProvider.ArgentinianSAL:
             case PredictedValuesProvider.Boren:
             case PredictedValuesProvider.CSEC:
             case PredictedValuesProvider.Cappa2003:
-            case PredictedValuesProvider.ECSC:
+            case PredictedValuesProvider.PredictedECSC2005:
             case PredictedValuesProvider.GDLF:
-            case PredictedValuesProvider.SpanishBarcelona:
+            case PredictedValuesProvider.Barcelona_Zapletal:
             case PredictedValuesProvider.SpanishHirosaki:
             case PredictedValuesProvider.Morris:
             case PredictedValuesProvider.Rosenthal:
             case PredictedValuesProvider.NZSL:
             case PredictedValuesProvider.SOMMR:
-            case PredictedValuesProvider.Knudson:
-            case PredictedValuesProvider.Crapo:
+            case PredictedValuesProvider.Knudson_Knudson:
+            case PredictedValuesProvider.CrapoBass:
                 switch (ethnicCode)
                 {
                     case EthnicCode.ASIAN_MIXED_ASIAN_OTHER_PREFERRED:
                         return 0.89;
-                    case EthnicCode.CAUCASIAN:
+                    case EthnicCode.Caucasian:
                         return 0.9;
                     case EthnicCode.CAUCASIAN_CARIBBEAN:
                         return 0.9;
@@ -797,9 +795,9 @@ public class ATSExporter : MellaLorer<string>
                         return 0.9;
                     case EthnicCode.CAUCASIAN_NORTHAFRICAN:
                         return 0.9;
-                    case EthnicCode.MIDEAST:
+                    case EthnicCode.MiddleEastern:
                         return 0.85;
-                    case EthnicCode.MIXED_RACE:
+                    case EthnicCode.MULTIRACIAL:
                         return 0.88;
                     default:
                         return 1;

@@ -1,21 +1,6 @@
 namespace ZalvaZa.Services
 {
     /// <summary>
-    /// Specifies the exporting error category.
-    /// </summary>
-    public enum ExportingExceptionCategory
-    {
-        None,
-        ATS_NotSessionSpiro,
-        ATS_NotTrialSpiro,
-        ATS_SpirometryDetailsIsNull,
-        ATS_TrialDeviceIsNull,
-        ATS_SessionPatientDetailsNull,
-        ATS_GenericFieldInvalidValue,
-        HL7_PatientDetailsIsNull
-    }
-
-    /// <summary>
     /// Represents errors that occur during <see cref="MellaLorer{TDestination}"/>
     /// classes instances execution.
     /// </summary>
@@ -36,6 +21,13 @@ namespace ZalvaZa.Services
                 ExportingExceptionCategory.ATS_SessionPatientDetailsNull => "ATS: unexpected session patient details value error.",
                 ExportingExceptionCategory.ATS_GenericFieldInvalidValue => "ATS: generic field invalid value error.",
                 ExportingExceptionCategory.HL7_PatientDetailsIsNull => "HL7: unexpected session patient details value error.",
+                ExportingExceptionCategory.ATS_NotParameterSpiro => "ATS: unexpected not spirometry parameter error.",
+                ExportingExceptionCategory.ATS_ParamaterMeasuredValueError => "ATS: parameter measured value error.",
+                ExportingExceptionCategory.ATS_TrailMalformedSlowDataFilled => "ATS: malformed trial data error.",
+                ExportingExceptionCategory.ATS_TrailMalformedPredictedValues => "ATS: malformed predicted values error.",
+                ExportingExceptionCategory.CSV_patientIdNull => "CSV: session without patient error.",
+                ExportingExceptionCategory.GDT_NotSessionSpiro => "GDT: unexpected not spirometry session error.",
+                ExportingExceptionCategory.GDT_SpirometryDetailsIsNull => "GDT: unexpected spirometry value set to null value error.",
                 _ => throw new NotImplementedException()
             };
 

@@ -7,7 +7,7 @@ using BradeRio;
 
 namespace ZalvaZa.Services;
 
-public class ValneviaOmronExporter(string csvFileName) : MellaLorer<FileInfo>
+public partial class ValneviaOmronExporter(string csvFileName) : MellaLorer<FileInfo>
 {
     private readonly string _csvFileName = csvFileName;
 
@@ -19,7 +19,7 @@ public class ValneviaOmronExporter(string csvFileName) : MellaLorer<FileInfo>
     public override FileInfo ExportSessions(List<BradeRio.Session> sessions, bool anonymousUser = false)
     {
         using (var writer = new StreamWriter(_csvFileName))
-        using (var csv = new CsvWriter(writer, CultureInfo.InvariantCulture, false))
+        using (var csv = CsvWriter.Create(writer, new CsvWriterOptions { FormatProvider = CultureInfo.InvariantCulture }, false))
         {
             writer.NewLine = Environment.NewLine;
 
@@ -28,15 +28,15 @@ public class ValneviaOmronExporter(string csvFileName) : MellaLorer<FileInfo>
             foreach (var s in sessions.Cast<SessionSpiro>())
             {
                 // Add up to 3 PRE-BD FVCs
-                var pre_bd_fvcs = s.GetTrialsOrderedByBest(TrialTypeCode.Full, PrePostTrialCode.Pre).Take(3);
+                var pre_bd_fvcs = s.GetTrialsOrderedByBest(TrialTypeCode.FVC, PrePostTrialCode.Pre).Take(3);
                 records.AddRange(pre_bd_fvcs.Select(t => new TrialRecord(t, s, false)));
 
                 // Add up to 3 PRE-BD VCs
-                var pre_bd_vcs = s.GetTrialsOrderedByBest(TrialTypeCode.SVC, PrePostTrialCode.Pre).Take(3);
+                var pre_bd_vcs = s.GetTrialsOrderedByBest(TrialTypeCode.VC, PrePostTrialCode.Pre).Take(3);
                 records.AddRange(pre_bd_vcs.Select(t => new TrialRecord(t, s, false)));
 
                 // Add up to 3 POST-BD FVCs
-                var post_bd_fvcs = s.GetTrialsOrderedByBest(TrialTypeCode.Full, PrePostTrialCode.Post).Take(3);
+                var post_bd_fvcs = s.GetTrialsOrderedByBest(TrialTypeCode.FVC, PrePostTrialCode.Post).Take(3);
                 records.AddRange(post_bd_fvcs.Select(t => new TrialRecord(t, s, true)));
             }
 
@@ -46,11 +46,15 @@ public class ValneviaOmronExporter(string csvFileName) : MellaLorer<FileInfo>
         }
     }
 
-    public class TrialRecord
+    [CsvRecord]
+    public partial class TrialRecord
     {
         private readonly TrialSpiro _trial;
         private readonly Patient _patient;
         private readonly SpirometryDetails _spirometryDetails;
+
+        // for the CsvHelper record generator, which maps the parameterless constructor
+        internal TrialRecord() { }
 
         internal TrialRecord(TrialSpiro trial, SessionSpiro session, bool isPost)
         {
@@ -62,14 +66,14 @@ public class ValneviaOmronExporter(string csvFileName) : MellaLorer<FileInfo>
             DateTime = trial.DateAndTime.ToString(CultureInfo.InvariantCulture);
 
             PredictedSource = _spirometryDetails.PrimaryPredictedProvider.ToString();
-            TrialType = trial.TrialType == TrialTypeCode.Full ? "FVC" : "VC";
+            TrialType = trial.TrialType == TrialTypeCode.FVC ? "FVC" : "VC";
             PrePostTrial = isPost ? PrePostTrialCode.Post.ToString() : PrePostTrialCode.Pre.ToString();
 
             (string fvcMeasured, string fvcPredicted) = GetParameter(ParameterCode.FVC);
             MeasuredFvc = fvcMeasured;
             PredictedFvc = fvcPredicted;
 
-            var (evolMeasured, _) = GetParameter(ParameterCode.EVol);
+            var (evolMeasured, _) = GetParameter(ParameterCode.VEXT);
             MeasuredEVol = evolMeasured;
 
             (string fev1Measured, string fev1Predicted) = GetParameter(ParameterCode.FEV1);
@@ -102,7 +106,7 @@ public class ValneviaOmronExporter(string csvFileName) : MellaLorer<FileInfo>
             string measured = trialParam?.GetStringForPresentation() ?? string.Empty;
 
             var predictedParam = _spirometryDetails.BestAndPredictedValues.SingleOrDefault(p => p.Code == parameterCode);
-            string predicted = predictedParam?.GetStringForPresentation(ParameterSpiroValueType.Predicted) ?? string.Empty;
+            string predicted = predictedParam?.GetStringForPresentation(ParameterSpiroValueType.PREDICTED) ?? string.Empty;
 
             return (measured, predicted);
         }

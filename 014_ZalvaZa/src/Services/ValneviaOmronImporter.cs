@@ -1,20 +1,19 @@
 #nullable disable
 
 using System.Globalization;
-using CsvHelper;
 using BradeRio;
-using BradeRio.Helpers;
-using BelvaDex;
-using SymeTro;
-using SymeTro.MadgwickFilter;
-using SymeTro.Zip;
-using SyreRo;
-using Newtonsoft.Json;
 
 namespace ZalvaZa.Services;
 
 public class ValneviaOmronImporter(FileInfo source) : ZalvaZaer<FileInfo>(source)
 {
+    // The Omron file holds one patient's data and no tests
+    public override IEnumerable<Session> ConvertToSessions(out int sessionCountFromSource)
+    {
+        sessionCountFromSource = 0;
+        return new List<Session>();
+    }
+
     public override IEnumerable<Patient> ConvertToPatients(out int patientCountFromSource)
     {
         string inputData = Path.GetFileNameWithoutExtension(Source.FullName);

@@ -1,14 +1,5 @@
 #nullable disable
 
-using BradeRio;
-using BradeRio.Helpers;
-using BelvaDex;
-using SymeTro;
-using SymeTro.MadgwickFilter;
-using SymeTro.Zip;
-using SyreRo;
-using Newtonsoft.Json;
-
 namespace ZalvaZa.Services;
 
 public class WXPDataFiles

@@ -14,6 +14,9 @@ namespace ZalvaZa.Services
         private string crlf = "\r\n";
         #endregion
         #region PUBLIC METHODS
+        public override List<WXPDataFiles> ExportPatients(List<Patient> patients)
+            => ExportSessions(patients.SelectMany(p => p.Sessions).ToList());
+
         public override List<WXPDataFiles> ExportSessions(List<Session> sessions, bool anonymousUser = false)
         {
             List<WXPDataFiles> returnValue = new List<WXPDataFiles>();
@@ -47,7 +50,7 @@ namespace ZalvaZa.Services
                                 break;
                         }
                     }
-                    List<TrialSpiro> lst = spiro.GetTrialsOrderedByBest(BradeRio.TrialTypeCode.Normal, BradeRio.PrePostTrialCode.POST).Take(1).ToList();
+                    List<TrialSpiro> lst = spiro.GetTrialsOrderedByBest(BradeRio.TrialTypeCode.FVC, BradeRio.PrePostTrialCode.Post).Take(1).ToList();
                     if (lst.Count == 1)
                     {
                         wxpFile.ResultsPostBd = GetTrialPostWxpString(lst[0], trialPreSelected);
@@ -115,7 +118,7 @@ namespace ZalvaZa.Services
                 par_per = double.IsNaN(par.MeasuredValuePercPred) ? "0" : Math.Round(par.MeasuredValuePercPred, 2).ToString();
                 txt += "SESSIONBESTFPEF" + tab + par_um + tab + par_att + tab + par_pre + tab + par_per + crlf;
             }
-            par = this.GetParameter(BradeRio.ParameterCode.FEV1FVCRatio, tsBest);
+            par = this.GetParameter(BradeRio.ParameterCode.FEV1FVC, tsBest);
             if (par != null)
             {
                 par.PredictedValue = GetPredictedValueFromSpirometryDetails(s.SpirometryDetails, par.Code);
@@ -131,8 +134,8 @@ namespace ZalvaZa.Services
             string score = Enum.GetName(typeof(QualityControlGradeCode), s.SpirometryDetails.ATS2005QualityControlGradePRE);
             txt += "QUALITYGRADE" + tab + score + crlf;
 
-            string scoreNew = Enum.GetName(typeof(QualityControlGradeCode), QualityControlGradeCode.Missing);
-            if (s.SpirometryDetails.QualityControlGradeVersion == BradeRio.QualityControlGradeVersion.V2019)
+            string scoreNew = Enum.GetName(typeof(QualityControlGradeCode), QualityControlGradeCode.UNKNOWN);
+            if (s.SpirometryDetails.QualityControlGradeVersion == BradeRio.QualityControlGradeVersion.ATS_2019)
             {
                 scoreNew = "FVC " + Enum.GetName(typeof(QualityControlGradeCode), s.SpirometryDetails.FvcQualityControlGrade);
                 scoreNew += ", FEV1 " + Enum.GetName(typeof(QualityControlGradeCode), s.SpirometryDetails.Fev1QualityControlGrade);
@@ -158,7 +161,7 @@ namespace ZalvaZa.Services
             string txt = "";
             txt += "SESSIONDATE" + tab + this.sesDate + crlf;
             txt += "SESSIONTIME" + tab + this.sesTime + crlf;
-            if (ts.TypeOfPost == PostTrialCode.Normal)
+            if (ts.TypeOfPost == PostTrialCode.PostBronchodilator)
             {
                 foreach (ParameterSpiro p in ts.Parameters)
                 {
@@ -232,9 +235,9 @@ namespace ZalvaZa.Services
             txt += "INTERPRETATION" + rowSeparator + interpretazione + riga;
             // get the grade score
             string gradePre = "UNKNOWN";
-            if (s.SpirometryDetails.QualityControlGradeVersion != BradeRio.QualityControlGradeVersion.V2019)
+            if (s.SpirometryDetails.QualityControlGradeVersion != BradeRio.QualityControlGradeVersion.ATS_2019)
             {
-                if (s.SpirometryDetails.ATS2005QualityControlGradePOST == QualityControlGradeCode.Missing)
+                if (s.SpirometryDetails.ATS2005QualityControlGradePOST == QualityControlGradeCode.UNKNOWN)
                 {
                     gradePre = s.SpirometryDetails.ATS2005QualityControlGradePRE.ToCustomString();
                 }
@@ -246,9 +249,9 @@ namespace ZalvaZa.Services
             txt += "QUALITY GRADE" + rowSeparator + gradePre + riga;
 
             string gradeNew = "UNKNOWN";
-            if (s.SpirometryDetails.QualityControlGradeVersion == BradeRio.QualityControlGradeVersion.V2019)
+            if (s.SpirometryDetails.QualityControlGradeVersion == BradeRio.QualityControlGradeVersion.ATS_2019)
             {
-                if (s.SpirometryDetails.Fev1QualityControlGradePOST == QualityControlGradeCode.Missing)
+                if (s.SpirometryDetails.Fev1QualityControlGradePOST == QualityControlGradeCode.UNKNOWN)
                 {
                     gradeNew = "FVC " + Enum.GetName(typeof(QualityControlGradeCode), s.SpirometryDetails.FvcQualityControlGrade);
                     gradeNew += ", FEV1 " + Enum.GetName(typeof(QualityControlGradeCode), s.SpirometryDetails.Fev1QualityControlGrade);
@@ -262,7 +265,7 @@ namespace ZalvaZa.Services
             txt += "QUALITYGRADEATS2019" + rowSeparator + gradeNew + riga;
 
             // retrieve comments
-            TrialSpiro ts = s.GetBestTrial(TrialTypeCode.Normal, PrePostTrialCode.POST);
+            TrialSpiro ts = s.GetBestTrial(TrialTypeCode.FVC, PrePostTrialCode.Post);
             if (ts == null)
                 ts = s.GetBestTrial();
             if (ts == null)
@@ -298,45 +301,45 @@ namespace ZalvaZa.Services
                 hr_time = t.Duration.Hours.ToString("00") + ":" + t.Duration.Minutes.ToString("00") + ":" + t.Duration.Seconds.ToString("00");
                 txt += "RECTIME" + tab + "hhmmss" + tab + hr_time + crlf;
 
-                par = this.GetParameter(BradeRio.ParameterCode.SpO2Min, t);
+                par = this.GetParameter(BradeRio.ParameterCode.OXI_GENERIC_SPO2MIN, t);
                 txt += "SPO2-MIN" + tab + "%" + tab + Math.Round(par.MeasuredValue, 1).ToString() + crlf;
 
-                par = this.GetParameter(BradeRio.ParameterCode.SpO2Avg, t);
+                par = this.GetParameter(BradeRio.ParameterCode.OXI_GENERIC_SPO2AVG, t);
                 txt += "SPO2-AVG" + tab + "%" + tab + Math.Round(par.MeasuredValue, 1).ToString() + crlf;
 
-                par = this.GetParameter(BradeRio.ParameterCode.SpO2Max, t);
+                par = this.GetParameter(BradeRio.ParameterCode.OXI_GENERIC_SPO2MAX, t);
                 txt += "SPO2-MAX" + tab + "%" + tab + Math.Round(par.MeasuredValue, 1).ToString() + crlf;
 
-                par = this.GetParameter(BradeRio.ParameterCode.BPMMin, t);
+                par = this.GetParameter(BradeRio.ParameterCode.OXI_GENERIC_HRMIN, t);
                 txt += "BPM-MIN" + tab + "BPM" + tab + Math.Round(par.MeasuredValue, 1).ToString() + crlf;
 
-                par = this.GetParameter(BradeRio.ParameterCode.BPMAvg, t);
+                par = this.GetParameter(BradeRio.ParameterCode.OXI_GENERIC_HRAVG, t);
                 txt += "BPM-AVG" + tab + "BPM" + tab + Math.Round(par.MeasuredValue, 1).ToString() + crlf;
 
-                par = this.GetParameter(BradeRio.ParameterCode.BPMMax, t);
+                par = this.GetParameter(BradeRio.ParameterCode.OXI_GENERIC_HRMAX, t);
                 txt += "BPM-MAX" + tab + "BPM" + tab + Math.Round(par.MeasuredValue, 1).ToString() + crlf;
 
-                par = this.GetParameter(BradeRio.ParameterCode.SpO2T90, t);
+                par = this.GetParameter(BradeRio.ParameterCode.OXI_GENERIC_T90, t);
                 TimeSpan ts = new TimeSpan((long)(par.MeasuredValue * 10000000));
                 hr_time = ts.Hours.ToString("00") + ":" + ts.Minutes.ToString("00") + ":" + ts.Seconds.ToString("00");
                 txt += "T90-TIME" + tab + "hhmmss" + tab + hr_time + crlf;
 
-                par = this.GetParameter(BradeRio.ParameterCode.SpO2T89, t);
+                par = this.GetParameter(BradeRio.ParameterCode.OXI_GENERIC_T89, t);
                 ts = new TimeSpan((long)(par.MeasuredValue * 10000000));
                 hr_time = ts.Hours.ToString("00") + ":" + ts.Minutes.ToString("00") + ":" + ts.Seconds.ToString("00");
                 txt += "T89-TIME" + tab + "hhmmss" + tab + hr_time + crlf;
 
-                par = this.GetParameter(BradeRio.ParameterCode.SpO2T40, t);
+                par = this.GetParameter(BradeRio.ParameterCode.OXI_GENERIC_T40, t);
                 ts = new TimeSpan((long)(par.MeasuredValue * 10000000));
                 hr_time = ts.Hours.ToString("00") + ":" + ts.Minutes.ToString("00") + ":" + ts.Seconds.ToString("00");
                 txt += "T40-TIME" + tab + "hhmmss" + tab + hr_time + crlf;
 
-                par = this.GetParameter(BradeRio.ParameterCode.SpO2T120, t);
+                par = this.GetParameter(BradeRio.ParameterCode.OXI_GENERIC_T120, t);
                 ts = new TimeSpan((long)(par.MeasuredValue * 10000000));
                 hr_time = ts.Hours.ToString("00") + ":" + ts.Minutes.ToString("00") + ":" + ts.Seconds.ToString("00");
                 txt += "T120-TIME" + tab + "hhmmss" + tab + hr_time + crlf;
 
-                par = this.GetParameter(BradeRio.ParameterCode.DeltaIndex, t);
+                par = this.GetParameter(BradeRio.ParameterCode.OXI_GENERIC_DELTAINDEX, t);
                 par_att = Math.Round(par.MeasuredValue).ToString();
                 txt += "DeltaIndex" + tab + "Index" + tab + par_att;
             }
@@ -381,13 +384,13 @@ namespace ZalvaZa.Services
         {
             switch (muc)
             {
-                case MeasureUnitCode.Liter: return "L";
-                case MeasureUnitCode.Perc: return "%";
-                case MeasureUnitCode.Litersec: return "L/s";
-                case MeasureUnitCode.Sec: return "s";
-                case MeasureUnitCode.Literperminute: return "L/m";
+                case MeasureUnitCode.L: return "L";
+                case MeasureUnitCode.Percent: return "%";
+                case MeasureUnitCode.Lsec: return "L/s";
+                case MeasureUnitCode.sec: return "s";
+                case MeasureUnitCode.Lmin: return "L/m";
                 case MeasureUnitCode.Years: return "Years";
-                case MeasureUnitCode.Milliliter: return "mL";
+                case MeasureUnitCode.mL: return "mL";
                 default: return Enum.GetName(typeof(MeasureUnitCode), muc);
             }
         }

@@ -169,13 +169,13 @@ public class WxpImporter
             "2" => EthnicCode.CaucasianOfNoEuropeanOrigin, // Caucasico no europeo
             "3" => EthnicCode.Yakuts, // Yacuto
             "4" => EthnicCode.Japanese, // Japones
-            "5" => EthnicCode.EthnicChinese, // Chino
+            "5" => EthnicCode.Chinese, // Chino
             "6" => EthnicCode.Taiwanese, // Taiwanés
             "7" => EthnicCode.Hawaiian, // Hawaiano
             "8" => EthnicCode.Filipino, // Filipino
             "9" => EthnicCode.Thai, // Tailandes
             "10" => EthnicCode.NorthAmericanInDians, // Indio americano
-            "11" => EthnicCode.BlackAmerica, // Negroide americano
+            "11" => EthnicCode.AfricanAmerican, // Negroide americano
             "12" => EthnicCode.Maya, // Maya
             "13" => EthnicCode.Pima, // Piman
             "14" => EthnicCode.CapeVerde, // Capeverdiano
@@ -188,8 +188,8 @@ public class WxpImporter
             "21" => EthnicCode.B2, // B2
             "22" => EthnicCode.Xibo, // Xibo
             "23" => EthnicCode.Riksha, // Riksha
-            "24" => EthnicCode.OtherEthnicity, // Other
-            _ => EthnicCode.NoDefinedEthnicity
+            "24" => EthnicCode.Others, // Other
+            _ => EthnicCode.NotSpecified
             // NoDefinedEthnicity
         };
     }
@@ -198,10 +198,10 @@ public class WxpImporter
     {
         return smoker switch
         {
-            "0" => SmokingStatus.NotDefined, // no smoker
-            "1" => SmokingStatus.ExSmoker, // ex fumador
+            "0" => SmokingStatus.Non_Smoker, // no smoker
+            "1" => SmokingStatus.Former_Smoker, // ex fumador
             "2" => SmokingStatus.Smoker, // fumador continuo
-            _ => SmokingStatus.NotDefined
+            _ => SmokingStatus.Non_Smoker
         };
     }
     #endregion

@@ -41,6 +41,11 @@ namespace ZalvaZa.Services
         private readonly ParameterCode[] _notPrintableParameters;
         private readonly List<ParameterCode> _parameterCodes;
 
+        public CsvExporter(List<ParameterCode> parameterCodes)
+        {
+            _parameterCodes = parameterCodes;
+        }
+
         public override string ExportPatients(List<Patient> patients)
         {
             var msg = new StringBuilder();
@@ -126,19 +131,19 @@ namespace ZalvaZa.Services
             msg.Append(FormatString(filled ? sess.Patient.Weight.ToString(CultureInfo.InvariantCulture) : string.Empty));
             msg.Append(FormatString(DateTimeFormat(trial.DateAndTime)));
             msg.Append(FormatString(filled ? sess.Patient.SmokingStatus.ToString() : string.Empty));
-            msg.Append(FormatString(filled ? (sess.Patient.SmokingStatus == SmokingStatus.FormerSmoker ? "yes" : "no") : string.Empty));
+            msg.Append(FormatString(filled ? (sess.Patient.SmokingStatus == SmokingStatus.Former_Smoker ? "yes" : "no") : string.Empty));
             msg.Append(FormatString(filled ? sess.Patient.SmokerYears.ToString() : string.Empty));
             msg.Append(FormatString(filled ? sess.Patient.CigarettesPerDay.ToString() : string.Empty));
 
             string reproducibility, predictedType;
             if (sess is SessionSpiro sessSpiro &&
                 sessSpiro.SpirometryDetails != null &&
-                trial.TrialType != TrialTypeCode.Acquisition)
+                trial.TrialType != TrialTypeCode.MVV)
             {
                 var speciroDetails = sessSpiro.SpirometryDetails;
                 if (sessSpiro.IsPost(trial.TrialType))
                 {
-                    if (trial.TrialType == TrialTypeCode.Spirometry)
+                    if (trial.TrialType == TrialTypeCode.FVC)
                     {
                         reproducibility = string.Format("FVC:{0}-FEV1:{1}-PEF:{2}",
                                                         ConvertNullableBoolToYesNoString(speciroDetails.FvcPostRepeatability),
@@ -155,7 +160,7 @@ namespace ZalvaZa.Services
                 }
                 else
                 {
-                    if (trial.TrialType == TrialTypeCode.Spirometry)
+                    if (trial.TrialType == TrialTypeCode.FVC)
                     {
                         reproducibility = string.Format("FVC:{0}-FEV1:{1}-PEF:{2}",
                                                         ConvertNullableBoolToYesNoString(speciroDetails.FvcPreRepeatability),
@@ -196,7 +201,7 @@ namespace ZalvaZa.Services
                 ? (sess as SessionSpiro)?.GetBestTrial(trial.TrialType) == (trial as TrialSpiro) ? "X" : string.Empty
                 : string.Empty));
 
-            if (trial.TrialSubType == TrialSubTypeCode.TrialSubTypeWalkTest)//MED-36
+            if (trial.TrialSubType == TrialSubTypeCode.Oxi6MWT)//MED-36
             {
                 WalkTestAnalysis walkTestAnalysis = new();
                 TrialOxi trialOximertyWalkTest = walkTestAnalysis.Get6MwtParams((TrialOxi)trial, (trial as TrialOxi).TimeStep_sec, trial.Session.Patient.Height, trial.Session.Patient.Weight);
@@ -209,9 +214,9 @@ namespace ZalvaZa.Services
                 {
                     bool match = true;
 
-                    if (trial.TrialSubType == TrialSubTypeCode.TrialSubTypeWalkTest)
+                    if (trial.TrialSubType == TrialSubTypeCode.Oxi6MWT)
                     {
-                        match = ParameterEnumExtension.GetOxiParameterType(parameter.Code) == TrialSubTypeCode.TrialSubTypeWalkTest;
+                        match = ParameterEnumExtension.GetOxiParameterType(parameter.Code) == TrialSubTypeCode.Oxi6MWT;
                     }
 
                     if (match)

@@ -4,6 +4,7 @@ using BradeRio;
 using System.Threading;
 using ZalvaZa.Services;
 using System.IO;
+using SymeTro.Utility;
 
 namespace ZalvaZa.Xml
 {

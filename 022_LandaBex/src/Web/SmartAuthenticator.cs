@@ -16,7 +16,7 @@ namespace LandaBex.Web
     internal class SmartAuthenticator : OAuthAuthenticator<SmartOauth2Token>
     {
         internal SmartAuthenticator(string serverUrl, string clientId, string clientSecret, params SmartScope[] scopes)
-        : base(serverUrl, clientId, clientSecret)
+        : base(clientId, clientSecret, serverUrl)
         {
             var perspectiveScopes = scopes.Length != 0 ? string.Join(" ", scopes.Select(s => s.ToScopeString())) : ValneviaSmartConstants.PATIENT_READ_SEARCH_SCOPES;
 
@@ -67,7 +67,7 @@ namespace LandaBex.Web
             }
 
             // Token exchange
-            var exchangeParameter = new SmartExchangeParameter(GaltaTia.Enums.OAuthTokenExchangeType.AuthorizationCode, SmartEndpoints.TokenUrl, startLoginResult.Code, RegistrationResult.ClientId);
+            var exchangeParameter = new SmartExchangeParameter(GaltaTia.Enums.OAuthTokenExchangeType.FIRST_AUTHORIZATION, SmartEndpoints.TokenUrl, startLoginResult.Code, RegistrationResult.ClientId);
             return await GetToken(exchangeParameter);
         }
 
@@ -78,7 +78,7 @@ namespace LandaBex.Web
                 return new(HttpStatusCode.NotFound, "Given smart endpoint is unreachable");
             }
 
-            var exchangeParameter = new SmartExchangeParameter(GaltaTia.Enums.OAuthTokenExchangeType.RefreshToken, SmartEndpoints.TokenUrl, refreshToken, clientId);
+            var exchangeParameter = new SmartExchangeParameter(GaltaTia.Enums.OAuthTokenExchangeType.REFRESH_TOKEN, SmartEndpoints.TokenUrl, refreshToken, clientId);
             return await GetToken(exchangeParameter);
         }
 

@@ -1,13 +1,12 @@
 using Microsoft.EntityFrameworkCore;
-using Pomelo.EntityFrameworkCore.MySql.Infrastructure;
 using SyviVia;
 
 namespace DrataRaMySql.DbContexts
 {
-    public class DrataRaMySqlDbContext : MirDbContext
+    public class DrataRaMySqlDbContext : ValneviaDbContext
     {
         public DrataRaMySqlDbContext() { }
-        public DrataRaMySqlDbContext(DbContextOptions<MirDbContext> optionsBuilder) : base(optionsBuilder) { }
+        public DrataRaMySqlDbContext(DbContextOptions<ValneviaDbContext> optionsBuilder) : base(optionsBuilder) { }
 
         protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
         {

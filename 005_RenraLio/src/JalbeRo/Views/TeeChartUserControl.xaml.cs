@@ -1147,7 +1147,7 @@ namespace JalbeRo.Views
             Chart.MouseRightButtonUp += RightClickChart;
         }
 
-        public (DateTime First, DateTime Last, double ChartIncrement)? SetZoomAndGetIntervalDates(int zoomType,
+        public (DateTime FirstDate, DateTime LastDate, double ChartIncrement)? SetZoomAndGetIntervalDates(int zoomType,
             int timeStepSeconds)
         {
             if (Series.Count == 0)
@@ -1210,7 +1210,7 @@ namespace JalbeRo.Views
             return 0;
         }
 
-        public (DateTime First, DateTime Last)? SlideByOffset(int value)
+        public (DateTime FirstDate, DateTime LastDate)? SlideByOffset(int value)
         {
             if (value >= 0)
             {
@@ -1320,7 +1320,7 @@ namespace JalbeRo.Views
             Chart.AutoRepaint = false;
         }
 
-        public (double Min, double Max) GetAxisMinMax(ChartAxis axis)
+        public (double min, double max) GetAxisMinMax(ChartAxis axis)
         {
             switch (axis)
             {
@@ -2320,22 +2320,22 @@ namespace JalbeRo.Views
 
         private void ChangeBandPhaseToRest_Click(object sender, RoutedEventArgs e)
         {
-            ChangeBandTag(_bandToBeRemove.Item1, _bandToBeRemove.Item2, PhaseType.RestingZone);
+            ChangeBandTag(_bandToBeRemove.Item1, _bandToBeRemove.Item2, PhaseType.Baseline);
         }
 
         private void ChangeBandPhaseToExercise_Click(object sender, RoutedEventArgs e)
         {
-            ChangeBandTag(_bandToBeRemove.Item1, _bandToBeRemove.Item2, PhaseType.ExerciseZone);
+            ChangeBandTag(_bandToBeRemove.Item1, _bandToBeRemove.Item2, PhaseType.Exercise);
         }
 
         private void ChangeBandPhaseToAwake_Click(object sender, RoutedEventArgs e)
         {
-            ChangeBandTag(_bandToBeRemove.Item1, _bandToBeRemove.Item2, PhaseType.AwakeZone);
+            ChangeBandTag(_bandToBeRemove.Item1, _bandToBeRemove.Item2, PhaseType.Awake);
         }
 
         private void ChangeBandPhaseToSleep_Click(object sender, RoutedEventArgs e)
         {
-            ChangeBandTag(_bandToBeRemove.Item1, _bandToBeRemove.Item2, PhaseType.SleepZone);
+            ChangeBandTag(_bandToBeRemove.Item1, _bandToBeRemove.Item2, PhaseType.Sleep);
         }
 
         private void ChangeBandTag(int tag, int entity, PhaseType phaseType)
@@ -2344,25 +2344,25 @@ namespace JalbeRo.Views
             Color color = Color.FromRgb(0, 250, 250);
             switch (phaseType)
             {
-                case PhaseType.RestingZone:
+                case PhaseType.Baseline:
                 {
                     newTag = RestingTag;
                     color = Color.FromRgb(0, 250, 250);
                     break;
                 }
-                case PhaseType.ExerciseZone:
+                case PhaseType.Exercise:
                 {
                     newTag = ExerciseTag;
                     color = Color.FromRgb(250, 170, 50);
                     break;
                 }
-                case PhaseType.AwakeZone:
+                case PhaseType.Awake:
                 {
                     newTag = AwakeTag;
                     color = Color.FromRgb(50, 255, 0);
                     break;
                 }
-                case PhaseType.SleepZone:
+                case PhaseType.Sleep:
                 {
                     newTag = SleepTag;
                     color = Color.FromRgb(255, 0, 0);
@@ -2932,7 +2932,7 @@ namespace JalbeRo.Views
             return _chartConfiguration.ShowPredictedArea;
         }
 
-        public void AddCustomHorizontalAxis((double Min, double Max) extremes)
+        public void AddCustomHorizontalAxis((double min, double max) extremes)
         {
             Chart.Axes.Custom.Add(new Axis());
             Chart.Axes.Custom[0].AxisPen.Width = 1.5;
@@ -2940,7 +2940,7 @@ namespace JalbeRo.Views
             Chart.Axes.Custom[0].AxisPen.Visible = true;
             Chart.Axes.Custom[0].Horizontal = true;
             Chart.Axes.Custom[0].RelativePosition =
-                ((-extremes.Min) / (extremes.Max - extremes.Min)) * 100;
+                ((-extremes.min) / (extremes.max - extremes.min)) * 100;
         }
 
         public void AddCustomHorizontalAxisAt(Tuple<double, double> extremes, double yPosition)

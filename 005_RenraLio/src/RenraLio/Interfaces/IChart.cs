@@ -271,14 +271,14 @@ namespace RenraLio.Interfaces
     /// <param name="zoomType"></param>
     /// <param name="timeStepSeconds"></param>
     /// <returns></returns>
-    (DateTime start, DateTime end, double duration)? SetZoomAndGetIntervalDates(int zoomType, int timeStepSeconds);
+    (DateTime FirstDate, DateTime LastDate, double ChartIncrement)? SetZoomAndGetIntervalDates(int zoomType, int timeStepSeconds);
 
     /// <summary>
     /// SlideByOffset
     /// </summary>
     /// <param name="value"></param>
     /// <returns></returns>
-    (DateTime start, DateTime end)? SlideByOffset(int value);
+    (DateTime FirstDate, DateTime LastDate)? SlideByOffset(int value);
 
     /// <summary>
     /// ShowInfo

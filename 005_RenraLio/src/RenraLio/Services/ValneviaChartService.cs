@@ -85,20 +85,20 @@ namespace RenraLio.Services
 
             switch (_chartType.GetTrialType())
             {
-                case TrialTypeCode.ForcedVitalCapacity:
+                case TrialTypeCode.FVC:
                     if (_chartType != ChartType.FVC_FlowVolume_PREOnly
-                        && (sessionSpiro.IsPost(TrialTypeCode.ForcedVitalCapacity) || sessionSpiro.IsBronchoChall(TrialTypeCode.ForcedVitalCapacity)))
+                        && (sessionSpiro.IsPost(TrialTypeCode.FVC) || sessionSpiro.IsBronchoChall(TrialTypeCode.FVC)))
                     {
                         orderedTrials = sessionSpiro.GetPreFvcOrderByBest(true);
                         var pre = orderedTrials.ElementAtOrDefault(0);
                         if (pre is not null)
                             trials.Add(pre);
 
-                        List<TrialSpiro> ordered = sessionSpiro.IsBronchoChall(TrialTypeCode.ForcedVitalCapacity)
-                            ? sessionSpiro.GetTrialsOrderedByDateAsc(TrialTypeCode.ForcedVitalCapacity, PrePostTrialCode.BroncoChallenge, false)
-                            : sessionSpiro.GetTrialsOrderedByDateAsc(TrialTypeCode.ForcedVitalCapacity, PrePostTrialCode.Post, false);
+                        List<TrialSpiro> ordered = sessionSpiro.IsBronchoChall(TrialTypeCode.FVC)
+                            ? sessionSpiro.GetTrialsOrderedByDateAsc(TrialTypeCode.FVC, PrePostTrialCode.BRCH, false)
+                            : sessionSpiro.GetTrialsOrderedByDateAsc(TrialTypeCode.FVC, PrePostTrialCode.Post, false);
 
-                        if (sessionSpiro.IsBronchoChall(TrialTypeCode.ForcedVitalCapacity))
+                        if (sessionSpiro.IsBronchoChall(TrialTypeCode.FVC))
                         {
                             var postFvcTrialsOrderedByBest = sessionSpiro.GetPostFvcOrderByBest(false);
                             if (postFvcTrialsOrderedByBest is not null && postFvcTrialsOrderedByBest.Any())
@@ -114,15 +114,15 @@ namespace RenraLio.Services
                     }
                     else
                     {
-                        orderedTrials = sessionSpiro.GetTrialsOrderedByDateAsc(TrialTypeCode.ForcedVitalCapacity, PrePostTrialCode.Pre, false);
+                        orderedTrials = sessionSpiro.GetTrialsOrderedByDateAsc(TrialTypeCode.FVC, PrePostTrialCode.Pre, false);
                         foreach (var ordered in orderedTrials)
                         {
                             trials.Add(ordered);
                         }
                     }
                     break;
-                case TrialTypeCode.SlowVitalCapacity:
-                case TrialTypeCode.MaximumVoluntaryVentilation:
+                case TrialTypeCode.VC:
+                case TrialTypeCode.MVV:
                     {
                         var type = _chartType.GetTrialType();
                         orderedTrials = sessionSpiro.GetTrialsOrderedByBest(type, PrePostTrialCode.Pre, true);
@@ -197,7 +197,7 @@ namespace RenraLio.Services
                             var provider = sessionSpiro.SpirometryDetails.PrimaryPredictedProvider;
                             var providerStandard = provider.GetPredictedProviderStandard();
                             if ((fef25Predicted > 0 && fef50Predicted > 0 && fef75Predicted > 0)
-                                || providerStandard == PredictedProviderStandard.Y2012 || providerStandard == PredictedProviderStandard.Y1983)  // Y2012 and Y1983 derive the Y data points from the predicted PEF
+                                || providerStandard == PredictedProviderStandard.GLI_Standard || providerStandard == PredictedProviderStandard.ERS_Standard)  // Y2012 and Y1983 derive the Y data points from the predicted PEF
                             {
                                 double pef = pefPredicted * 0.06;
                                 if (pef < 0) pef = 0;
@@ -205,7 +205,7 @@ namespace RenraLio.Services
                                 double[] predXValues = [pef, fvcPredicted / 4, fvcPredicted / 2, fvcPredicted * 3 / 4, fvcPredicted];
                                 double[] predYValues = [pefPredicted, fef25Predicted, fef50Predicted, fef75Predicted, 0];
 
-                                if (providerStandard == PredictedProviderStandard.Y2012 || providerStandard == PredictedProviderStandard.Y1983)
+                                if (providerStandard == PredictedProviderStandard.GLI_Standard || providerStandard == PredictedProviderStandard.ERS_Standard)
                                 {
                                     predYValues[1] = pefPredicted * 3 / 4; // predFef25 = predPef * 3 / 4
                                     predYValues[2] = pefPredicted / 2; // predFef50 = predPef / 2
@@ -300,7 +300,7 @@ namespace RenraLio.Services
 
                             if (_chartType != ChartType.FVC_FlowVolumeStaggered)
                             {
-                                var parameterVext = trial.Parameters.SingleOrDefault(p => p.Code == ParameterCode.Vext);
+                                var parameterVext = trial.Parameters.SingleOrDefault(p => p.Code == ParameterCode.VEXT);
 
                                 points = CurvePointsUtility.ShiftVolumeTimeCurveBasedOnExtrapolatedVolume(points, parameterVext, out var startingIndex);
                                 start = points.ElementAt(startingIndex);
@@ -330,13 +330,13 @@ namespace RenraLio.Services
                     {
                         if (!trials.Any())
                         {
-                            Chart.AddSeries(0, seriesType: (int)ChartSeriesType.Line, false, 0, 0);
+                            Chart.AddSeries(0, axes: (int)ChartSeriesType.Line, false, 0, 0);
                         }
 
                         for (int i = 0; i < trials.Count; i++)
                         {
                             var trial = trials[i];
-                            Chart.AddSeries(i, seriesType: (int)ChartSeriesType.Line, false, trial.Id, 0);
+                            Chart.AddSeries(i, axes: (int)ChartSeriesType.Line, false, trial.Id, 0);
                             SetLineColor(i, i + SeriesPredictedArea, trials[i]);
 
                             var points = trial.CurvePoints;
@@ -409,7 +409,7 @@ namespace RenraLio.Services
             var fev1PreTest = thePreTrial.GetParamaterMeasuredValue(ParameterCode.FEV1);
             double? preFev1PreBcAgent = null;
 
-            var preFev1Post = sessionSpiro.GetTrialsOrderedByDateAsc(TrialTypeCode.ForcedVitalCapacity, PrePostTrialCode.BroncoChallenge, false);
+            var preFev1Post = sessionSpiro.GetTrialsOrderedByDateAsc(TrialTypeCode.FVC, PrePostTrialCode.BRCH, false);
             var postPreBcAgent = preFev1Post.FirstOrDefault(t => t.BcAgentDosage == 0);
             double magicNum = 0;
 

@@ -15,6 +15,7 @@ using SyviVia.Interfaces.Repositories;
 using SyviVia.Model;
 
 using BradeRio;
+using BradeRio.Models.Base;
 
 using System.Linq.Expressions;
 
@@ -28,7 +29,7 @@ namespace SyviVia.Implementations.UnitOfWork
                                              IUnitOfWork
     {
 
-        public EntityFrameworkUnitOfWork(MirDbContext dbContext,
+        public EntityFrameworkUnitOfWork(ValneviaDbContext dbContext,
                                          ILogEntryRepository logEntryRepository)
             : base(dbContext, logEntryRepository)
         {
@@ -43,6 +44,21 @@ namespace SyviVia.Implementations.UnitOfWork
             where T : BaseModel
         {
             return Task.Run(() => GetByIdInternal<T>(id));
+        }
+
+
+        /// <summary>
+        /// Finds the interoperable model (patient, session, ...) that an outside system knows by this
+        /// id; a model with no such id resolves to null.
+        /// </summary>
+        public Task<T> GetById<T>(string interoperabilityId)
+            where T : BaseModel
+        {
+            if (!typeof(BaseInteroperableModel).IsAssignableFrom(typeof(T)))
+            {
+                return Task.FromResult<T>(null);
+            }
+            return Set<T>().FirstOrDefaultAsync(x => EF.Property<string>(x, nameof(BaseInteroperableModel.InteroperabilityId)) == interoperabilityId);
         }
 
 
@@ -121,14 +137,14 @@ namespace SyviVia.Implementations.UnitOfWork
         /// An Id of 0 decides between insert and update; action is only forwarded to the audit
         /// entry and may be null.
         /// </summary>
-        public Task<SaveActionResult> SaveEntity<T>(T entity, bool writeLog, LogAction? action)
+        public Task<SaveActionResult> SaveEntity<T>(T entity, bool writeLog = true, LogAction? action = null)
             where T : BaseModel
         {
             return Task.Run(() => SaveEntityInternal(entity, writeLog, action));
         }
 
 
-        public Task<SaveActionResult> SaveMultipleEntities<T>(IEnumerable<T> models, bool writeLog, LogAction? action)
+        public Task<SaveActionResult> SaveMultipleEntities<T>(IEnumerable<T> models, bool writeLog = true, LogAction? action = null)
             where T : BaseModel
         {
             return Task.Run(() => SaveMultipleEntitiesInternal(models, writeLog, action));
@@ -184,7 +200,7 @@ namespace SyviVia.Implementations.UnitOfWork
         /// </summary>
         public void ChangeDatabasePath(string newPath)
         {
-            dbContext = MirDependencyInjector.Instance.ResolveDbContext(newPath);
+            dbContext = ValneviaDependencyInjector.Instance.ResolveDbContext(newPath);
             logEntryRepository.DatabasePath = newPath;
         }
 

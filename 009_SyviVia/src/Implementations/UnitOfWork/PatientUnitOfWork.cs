@@ -16,12 +16,8 @@ using SyviVia.Enums;
 using Microsoft.EntityFrameworkCore;
 using SyviVia.Interfaces.UnitOfWork;
 using SyviVia.Interfaces.Repositories;
-using SyviVia.Interfaces.Repositories.PatientRepository;
 using SyviVia.Extensions;
-using SyviVia.Tools;
 using SyviVia.Model;
-using SyviVia.Implementations.Repositories;
-using SyviVia.Enums.Symptoms;
 using BradeRio;
 
 namespace SyviVia.Implementations.UnitOfWork
@@ -194,7 +190,7 @@ namespace SyviVia.Implementations.UnitOfWork
     /// </summary>
     public SaveActionResult ClearAllGroupRelations(int patientId, bool writeLog = true, bool SaveOnDb = true)
     {
-      Set<PatientGroup>().Where(item => item.Patient.Id == patientId).ForEach(item =>
+      Set<PatientGroup>().Where(item => item.Patient.Id == patientId).ToList().ForEach(item =>
       {
         Set<PatientGroup>().Remove(item);
       });
@@ -216,7 +212,7 @@ namespace SyviVia.Implementations.UnitOfWork
     /// </summary>
     public SaveActionResult ClearAllRiskFactorRelations(int patientId, bool writeLog = true, bool SaveOnDb = true)
     {
-      Set<PatientRiskFactor>().Where(item => item.Patient.Id == patientId).ForEach(item =>
+      Set<PatientRiskFactor>().Where(item => item.Patient.Id == patientId).ToList().ForEach(item =>
       {
         Set<PatientRiskFactor>().Remove(item);
       });
@@ -234,7 +230,7 @@ namespace SyviVia.Implementations.UnitOfWork
     /// </summary>
     public SaveActionResult ClearAllSymptomRelations(int patientId, bool writeLog = true, bool SaveOnDb = true)
     {
-      Set<PatientSymptom>().Where(item => item.Patient.Id == patientId).ForEach(item =>
+      Set<PatientSymptom>().Where(item => item.Patient.Id == patientId).ToList().ForEach(item =>
       {
         Set<PatientSymptom>().Remove(item);
       });

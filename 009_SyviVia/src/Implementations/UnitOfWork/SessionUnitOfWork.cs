@@ -8,8 +8,8 @@
  * and their trials.
  */
 using Microsoft.EntityFrameworkCore;
+using SyviVia.Interfaces;
 using SyviVia.Enums;
-using SyviVia.Interfaces.GenericRepository;
 using SyviVia.Interfaces.Repositories;
 using SyviVia.Interfaces.UnitOfWork;
 using SyviVia.Extensions;
@@ -23,7 +23,7 @@ namespace SyviVia.Implementations.UnitOfWork
     /// <summary>
     /// The session unit
     /// </summary>
-    public class SessionUnitOfWork : EntityFrameworkUnitOfWork, ISessionUnitOfWork
+    public class SessionUnitOfWork : EntityFrameworkUnitOfWork, ISessionUnitOfWork, ILoggingUnitOfWork
     {
 
         /// <summary>

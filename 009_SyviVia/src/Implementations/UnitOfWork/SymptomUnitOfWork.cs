@@ -4,7 +4,6 @@
  * row by Id with FindSymptom and change only that tracked entity, never the object passed in.
  */
 using SyviVia.Enums;
-using SyviVia.Interfaces.GenericRepository;
 using SyviVia.Interfaces.Repositories;
 using SyviVia.Interfaces.UnitOfWork;
 using SyviVia.Model;

@@ -2,6 +2,7 @@
  * Pages through undeleted trials and supplies the text and values that go with a trial's audit log
  * entry. The Generate methods only read the model passed in and never touch the database.
  */
+using SyviVia.Interfaces;
 using SyviVia.Interfaces.Repositories;
 using SyviVia.Interfaces.UnitOfWork;
 using BradeRio;
@@ -13,7 +14,7 @@ namespace SyviVia.Implementations.UnitOfWork
     /// <summary>
     /// The trial unit
     /// </summary>
-    public class TrialUnitOfWork : EntityFrameworkUnitOfWork, ITrialUnitOfWork
+    public class TrialUnitOfWork : EntityFrameworkUnitOfWork, ITrialUnitOfWork, ILoggingUnitOfWork
     {
         /// <summary>
         /// Initializes a new instance of the <see cref="TrialUnitOfWork"/> class.

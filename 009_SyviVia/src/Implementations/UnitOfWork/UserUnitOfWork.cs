@@ -1,5 +1,6 @@
 using System.Linq.Expressions;
 using Microsoft.EntityFrameworkCore;
+using SyviVia.Interfaces;
 using SyviVia.AdditionalModels;
 using SyviVia.Enums;
 using SyviVia.Interfaces.Repositories;
@@ -9,7 +10,7 @@ using ValneviaSecurity;
 
 namespace SyviVia.Implementations.UnitOfWork
 {
-    public class UserUnitOfWork : EntityFrameworkUnitOfWork, IUserUnitOfWork
+    public class UserUnitOfWork : EntityFrameworkUnitOfWork, IUserUnitOfWork, ILoggingUnitOfWork
     {
         public UserUnitOfWork(ValneviaDbContext dbContext, ILogEntryRepository logEntryRepository) : base(dbContext, logEntryRepository)
         {

@@ -23,9 +23,9 @@ public class BcAgentUnitOfWork : EntityFrameworkUnitOfWork, IBcAgentUnitOfWork
     public async Task<int?> GetLastUsedBcAgentIdAsync()
     {
         // Sorting ascending by DateAndTime and taking the last match gives the newest
-        // PreComparison trial, or null when there is none.
+        // bronchial challenge trial, or null when there is none.
         var trial = await this.Set<TrialSpiro>().OrderBy(t => t.DateAndTime)
-            .LastOrDefaultAsync(ts => ts.PrePostTrial == PrePostTrial.PreComparison);
+            .LastOrDefaultAsync(ts => ts.PrePostTrial == PrePostTrialCode.BRCH);
 
         return trial?.BcAgent?.Id;
     }

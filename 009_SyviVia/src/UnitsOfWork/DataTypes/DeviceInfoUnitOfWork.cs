@@ -28,7 +28,7 @@ public class DeviceInfoUnitOfWork : EntityFrameworkUnitOfWork, IDeviceInfoUnitOf
     {
         // Runs FindSameDevice synchronously and wraps its result in a completed task.
         return Task.FromResult(
-            this.GetUndeleted<DeviceInfo>().FindSameDevice(typeId, serialNumber,
+            DeviceInfoUtility.FindSameDevice(this.GetUndeleted<DeviceInfo>(), typeId, serialNumber,
                 firmwareVersion));
     }
 

@@ -31,14 +31,14 @@ public class MeasureUnitUnitOfWork : EntityFrameworkUnitOfWork, IMeasureUnitUnit
         // Returns null when no unit of this type is flagged as default; SingleOrDefault throws if
         // two are.
         return (await this.dbContext.MeasureUnits.AsNoTracking()
-            .SingleOrDefaultAsync(u => u.IsDefault && u.MeasureUnitType == MeasureUnitType.ConcentrationPercentage))
+            .SingleOrDefaultAsync(u => u.IsDefault && u.MeasureUnitType == MeasureUnitType.Concentration))
             ?.Id;
     }
 
     public async Task<int?> GetDosageDefaultId()
     {
         return (await this.dbContext.MeasureUnits.AsNoTracking()
-            .SingleOrDefaultAsync(u => u.IsDefault && u.MeasureUnitType == MeasureUnitType.MilligramsKilogram))?.Id;
+            .SingleOrDefaultAsync(u => u.IsDefault && u.MeasureUnitType == MeasureUnitType.Dosage))?.Id;
     }
 
     #endregion

@@ -1,5 +1,5 @@
 /*
- * Finds the post step id of the newest PostComparison trial, or null when there is none.
+ * Finds the post step id of the newest post (bronchodilator) trial, or null when there is none.
  */
 using Microsoft.EntityFrameworkCore;
 using SyviVia.Implementations.UnitOfWork;
@@ -21,6 +21,6 @@ public class PostStepUnitOfWork : EntityFrameworkUnitOfWork, IPostStepUnitOfWork
         // Task.Run moves the synchronous query onto a thread-pool thread; sorting ascending by
         // DateAndTime makes the last match the newest.
         return Task.Run(() => this.Set<TrialSpiro>().OrderBy(t => t.DateAndTime)
-            .LastOrDefault(ts => ts.PrePostTrial == PrePostTrial.PostComparison)?.PostStepId);
+            .LastOrDefault(ts => ts.PrePostTrial == PrePostTrialCode.Post)?.PostStepId);
     }
 }

@@ -16,7 +16,7 @@ internal static class ObservationExtension
         var quantity = observation.Value as Quantity;
         var effective = observation.Effective as FhirDateTime;
         var measurementUnit = GetMeasureUnitCode(quantity?.Unit);
-        var timeOfMeasurement = effective!.ToDateTime()!.Value;
+        var timeOfMeasurement = effective!.ToDateTimeOffset(TimeSpan.Zero).LocalDateTime;
         var observationValue = quantity is null ? 0 : quantity.Value!.Value;
 
         return measurementUnit is null ?

@@ -3,6 +3,7 @@ using BradeRio;
 using ValneviaFHIRShared.Enums;
 using GaltaTia.Extensions.Ethnicity;
 using GaltaTia.Models.Patient;
+using Patient = Hl7.Fhir.Model.Patient;
 
 namespace ObveLio.Extensions.FhirModels;
 
@@ -11,7 +12,7 @@ internal static class PatientExtension
     internal static ValneviaPatient GetValneviaPatient(this Patient patient)
     {
         var valneviaPatient = new ValneviaPatient(patient.Id!);
-        var dateOfBirth = patient.BirthDateElement.ToDateTimeOffset()!.Value;
+        var dateOfBirth = patient.BirthDateElement.ToDateTimeOffset();
         valneviaPatient.DateOfBirth = new DateTime(dateOfBirth.Year, dateOfBirth.Month, dateOfBirth.Day);
 
         foreach (var contactPoint in patient.Telecom)
@@ -33,7 +34,7 @@ internal static class PatientExtension
         foreach (var humanName in patient.Name)
         {
             valneviaPatient.FirstName = string.Join(" ", humanName.Given);
-            valneviaPatient.LastName = string.Join(" ", humanName.Family);
+            valneviaPatient.LastName = humanName.Family;
         }
 
         foreach (var address in patient.Address)

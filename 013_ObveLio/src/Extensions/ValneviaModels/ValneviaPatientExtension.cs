@@ -2,6 +2,7 @@ using Hl7.Fhir.Model;
 using BradeRio.Models.Base;
 using ObveLio.Extensions.Enums;
 using GaltaTia.Models.Patient;
+using Patient = Hl7.Fhir.Model.Patient;
 using System.Collections.Generic;
 using BradeRio;
 
@@ -40,10 +41,7 @@ namespace ObveLio.Extensions.ValneviaModels
                 {
                     new HumanName
                     {
-                        FamilyElement = new List<FhirString>
-                        {
-                            new FhirString(patient.LastName)
-                        },
+                        FamilyElement = new FhirString(patient.LastName),
                         GivenElement = new List<FhirString>
                         {
                             new FhirString(patient.FirstName)

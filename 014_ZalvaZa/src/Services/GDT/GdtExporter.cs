@@ -18,9 +18,9 @@ public class GdtExporter : MellaLorer<string>
         new GdtParameter {ValneviaParameterCode = ParameterCode.MVV, GdtParameterCode = "MVV"},
         new GdtParameter {ValneviaParameterCode = ParameterCode.VC, GdtParameterCode = "VC"},
         new GdtParameter {ValneviaParameterCode = ParameterCode.FVC, GdtParameterCode = "FVC"},
-        new GdtParameter {ValneviaParameterCode = ParameterCode.FEY1, GdtParameterCode = "FEV1"},
-        new GdtParameter {ValneviaParameterCode = ParameterCode.FEY1_FVC, GdtParameterCode = "FEV1/VC"},
-        new GdtParameter {ValneviaParameterCode = ParameterCode.FEY1_PERCENT, GdtParameterCode = "FEV1%"},
+        new GdtParameter {ValneviaParameterCode = ParameterCode.FEV1, GdtParameterCode = "FEV1"},
+        new GdtParameter {ValneviaParameterCode = ParameterCode.FEV1VC, GdtParameterCode = "FEV1/VC"},
+        new GdtParameter {ValneviaParameterCode = ParameterCode.FEV1FVC, GdtParameterCode = "FEV1%"},
         new GdtParameter {ValneviaParameterCode = ParameterCode.PEF, GdtParameterCode = "PEF"},
         new GdtParameter {ValneviaParameterCode = ParameterCode.FEF2575, GdtParameterCode = "FEF2575"},
         new GdtParameter {ValneviaParameterCode = ParameterCode.ELA, GdtParameterCode = "ELA"},
@@ -70,14 +70,14 @@ public class GdtExporter : MellaLorer<string>
 
         // TRIALS (BEST)
         var atsTrials = exportConfiguration.IsPost
-            ? session.GetTrialsOrderedByBest(TrialTypeCode.ATS, PrePostTrialCode.POST, true)
-            : session.GetTrialsOrderedByBest(TrialTypeCode.ATS, PrePostTrialCode.PRE, true);
+            ? session.GetTrialsOrderedByBest(TrialTypeCode.FVC, PrePostTrialCode.Post, true)
+            : session.GetTrialsOrderedByBest(TrialTypeCode.FVC, PrePostTrialCode.Pre, true);
         var eccsTrials = exportConfiguration.IsPost
-            ? session.GetTrialsOrderedByBest(TrialTypeCode.ECCS, PrePostTrialCode.POST, true)
-            : session.GetTrialsOrderedByBest(TrialTypeCode.ECCS, PrePostTrialCode.PRE, true);
+            ? session.GetTrialsOrderedByBest(TrialTypeCode.VC, PrePostTrialCode.Post, true)
+            : session.GetTrialsOrderedByBest(TrialTypeCode.VC, PrePostTrialCode.Pre, true);
         var otherTrials = exportConfiguration.IsPost
-            ? session.GetTrialsOrderedByBest(TrialTypeCode.OTHERS, PrePostTrialCode.POST, true)
-            : session.GetTrialsOrderedByBest(TrialTypeCode.OTHERS, PrePostTrialCode.PRE, true);
+            ? session.GetTrialsOrderedByBest(TrialTypeCode.MVV, PrePostTrialCode.Post, true)
+            : session.GetTrialsOrderedByBest(TrialTypeCode.MVV, PrePostTrialCode.Pre, true);
         
         // If the TestBD has no POST trials, do not generate the GDT file.
         // Use case: a VALNEVIA TestBD transferred to a health insurance workstation does not have a postbd trial
@@ -111,8 +111,8 @@ public class GdtExporter : MellaLorer<string>
             // Date of birth ddMMyyyy
             gdt.AppendLine($"0173103{patient.DateOfBirth:ddMMyyyy}");
 
-        // Gender
-        gdt.AppendLine(FormatField("3110", $"{patient.Gender}"));
+        // Gender: 1 male, 2 female (as GDTImporter reads field 3110)
+        gdt.AppendLine(FormatField("3110", patient.Gender == GenderCode.Male ? "1" : "2"));
 
         var height = Math.Round(patient.Height).ToString(_cultureFormat);
         gdt.AppendLine(FormatField("3622", $"{height}")); // Height in  cms

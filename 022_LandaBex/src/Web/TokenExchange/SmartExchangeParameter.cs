@@ -14,14 +14,14 @@ namespace LandaBex.Web.TokenExchange
             CodeToExchange = codeToExchange;
         }
 
-        protected override string GrantType => ExchangeType == OAuthTokenExchangeType.AuthorizationCode ? ValneviaSmartConstants.AUTHORIZATION_CODE_GRANT_TYPE : ValneviaSmartConstants.REFRESH_TOKEN_GRANT_TYPE;
+        protected override string GrantType => ExchangeType == OAuthTokenExchangeType.FIRST_AUTHORIZATION ? ValneviaSmartConstants.AUTHORIZATION_CODE_GRANT_TYPE : ValneviaSmartConstants.REFRESH_TOKEN_GRANT_TYPE;
         internal string CodeToExchange { get; }
 
         public override NameValueCollection GetPostRequestBody()
         {
             var postParameters = base.GetPostRequestBody();
 
-            if (ExchangeType == OAuthTokenExchangeType.AuthorizationCode)
+            if (ExchangeType == OAuthTokenExchangeType.FIRST_AUTHORIZATION)
             {
                 // code will be only used once, on a later request
                 postParameters.Add("code", CodeToExchange);

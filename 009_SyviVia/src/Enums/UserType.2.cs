@@ -1,8 +1,0 @@
-namespace SyviVia.Enums
-{
-    public enum UserType
-    {
-        Admin = 0,
-        User = 1
-    }
-}

@@ -1,0 +1,8 @@
+using System;
+
+namespace SyviVia.Interfaces
+{
+    public interface IBaseUnitOfWork : IDisposable
+    {
+    }
+}

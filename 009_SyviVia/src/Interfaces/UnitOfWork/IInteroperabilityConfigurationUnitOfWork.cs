@@ -1,0 +1,6 @@
+namespace SyviVia.Interfaces.UnitOfWork
+{
+    public interface IInteroperabilityConfigurationUnitOfWork : IUnitOfWork
+    {
+    }
+}

@@ -1,0 +1,24 @@
+using Microsoft.EntityFrameworkCore;
+using SyviVia;
+
+namespace PelnoRia.DbContexts
+{
+    /// <summary>
+    /// The local (SQLite) database of the single-PC version; its migrations are in this assembly.
+    /// </summary>
+    public class PelnoRiaDbContext : ValneviaDbContext
+    {
+        public PelnoRiaDbContext() { }
+        public PelnoRiaDbContext(string databasePath) : base(databasePath) { }
+        public PelnoRiaDbContext(DbContextOptions<ValneviaDbContext> options) : base(options) { }
+
+        protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
+        {
+            base.OnConfiguring(optionsBuilder);
+            if (!optionsBuilder.IsConfigured)
+            {
+                optionsBuilder.UseSqlite(GetSqliteConnectionString());
+            }
+        }
+    }
+}

@@ -1,0 +1,163 @@
+using BradeRio;
+using MileLix;
+using PdfSharp.Pdf;
+using PdfSharp.Pdf.IO;
+using Xunit;
+
+namespace DrataRa.Tests;
+
+/// <summary>A fact that runs on Windows only: the reports draw their charts and logo through System.Drawing (GDI+).</summary>
+public sealed class WindowsFactAttribute : FactAttribute
+{
+    public WindowsFactAttribute() { if (!OperatingSystem.IsWindows()) Skip = "System.Drawing (GDI+) runs on Windows only"; }
+}
+
+public sealed class WindowsTheoryAttribute : TheoryAttribute
+{
+    public WindowsTheoryAttribute() { if (!OperatingSystem.IsWindows()) Skip = "System.Drawing (GDI+) runs on Windows only"; }
+}
+
+public class MileLixTests
+{
+    private static readonly DateTime T0 = new(2024, 3, 5, 10, 0, 0);
+
+    private static Patient Jane() => new() { FirstName = "Jane", LastName = "Rossi", Code = "P-17", DateOfBirth = new DateTime(1970, 5, 1), Gender = GenderCode.Female };
+
+    // three FVC trials (best first) and best values with predicted, LLN and ULN
+    private static SessionSpiro SpiroSession()
+    {
+        var session = new SessionSpiro(Jane(), T0) { PatientDetails = new PatientDetails { Height = 165, Weight = 60, Position = PatientPosition.Sitting } };
+        for (var i = 0; i < 3; i++)
+        {
+            var f = 1 - 0.02 * i;
+            session.AddTrial(new TrialSpiro
+            {
+                TrialType = TrialTypeCode.FVC, PrePostTrial = PrePostTrialCode.Pre, BestOrder = i + 1, IsAcceptable = true, DateAndTime = T0.AddMinutes(i),
+                Parameters = new List<Parameter> { new ParameterSpiro(ParameterCode.FVC, 3.5 * f), new ParameterSpiro(ParameterCode.FEV1, 2.8 * f), new ParameterSpiro(ParameterCode.FEV1FVC, 80.0), new ParameterSpiro(ParameterCode.PEF, 7.0 * f) },
+                CurvePoints = Enumerable.Range(0, 60).Select(k => (CurvePoint)new CurvePointSpiro(7 * f * Math.Exp(-k / 12.0), 3.5 * f * (1 - Math.Exp(-k / 12.0)), T0.AddMilliseconds(k * 100))).ToList()
+            });
+        }
+        foreach (var (code, best, pred) in new[] { (ParameterCode.FVC, 3.5, 3.4), (ParameterCode.FEV1, 2.8, 2.9), (ParameterCode.FEV1FVC, 80.0, 82.0), (ParameterCode.PEF, 7.0, 6.8) })
+            session.SpirometryDetails.AddBestAndPredictedValue(new ParameterSpiro(code, best) { PredictedValue = pred, LlnValue = pred * 0.8, UlnValue = pred * 1.2 });
+        return session;
+    }
+
+    // one hour of oximetry at 96% / 70 bpm with one dip to 88%, analysed as the program does on import
+    private static SessionOxi OxiSession()
+    {
+        var trial = new TrialOxi { TrialType = TrialTypeCode.Oximetry, TimeStep_sec = 1, DateAndTime = T0, Distance = 450 };
+        trial.CurvePoints = Enumerable.Range(0, 3600).Select(s => (CurvePoint)new CurvePointOxi(T0.AddSeconds(s), (byte)(s is >= 600 and < 620 ? 88 : 96), 70)
+            { PhaseType = s < 120 ? PhaseType.Baseline : s < 480 ? PhaseType.Walk : PhaseType.Recovery }).ToList();
+        new ObreVan.GenericOximetry().GenericOximetryAnalysis(trial);
+        var session = new SessionOxi(Jane(), T0) { PatientDetails = new PatientDetails { Height = 165, Weight = 60 } };
+        session.AddTrial(trial);
+        return session;
+    }
+
+    private static PrintConfiguration Config(PrintType printType) =>
+        new() { PrintType = printType, PaperSize = PaperSize.A4, SoftwareName = "DrataRa", SoftwareVersion = "1.0", AddDefaultMetadata = true };
+
+    private static PdfDocument Open(Stream pdf) => PdfReader.Open(pdf, PdfDocumentOpenMode.Import);
+
+    private static Stream BlankPdf(int pages)
+    {
+        var document = new PdfDocument();
+        for (var i = 0; i < pages; i++) document.AddPage();
+        var stream = new MemoryStream();
+        document.Save(stream);
+        return stream;
+    }
+
+    [WindowsTheory]
+    [InlineData(PrintType.FVC_ATS_STANDARD)]
+    [InlineData(PrintType.FVC_SVC_ATS_STANDARD)]
+    [InlineData(PrintType.FVC_NIOSH_OSHA_STAGGERED)]
+    [InlineData(PrintType.FVC_WINSPIROPRO_CLASSIC)]
+    [InlineData(PrintType.SA_FVC_WINSPIROPRO_CLASSIC)]
+    [InlineData(PrintType.FVC_CRONOLOGY)]
+    public void SpirometryLayoutMakesAPdfWithPatientAndValue(PrintType printType)
+    {
+        using var document = Open(Print.CreatePdfReportFromSession(SpiroSession(), Config(printType)));
+
+        Assert.True(document.PageCount >= 1);
+        Assert.Equal("Rossi", document.Info.Elements.GetString("/PatientLastName"));
+        Assert.Equal("3.5", document.Info.Elements.GetString("/FVC"));
+    }
+
+    [WindowsTheory]
+    [InlineData(PrintType.OXI_SLEEP)]
+    [InlineData(PrintType.OXI_6MWT)]
+    [InlineData(PrintType.OXI_HOLTER)]
+    public void OximetryReportMakesAPdfWithPatientAndValue(PrintType printType)
+    {
+        using var document = Open(Print.CreatePdfReportFromSession(OxiSession(), Config(printType)));
+
+        Assert.True(document.PageCount >= 1);
+        Assert.Equal("Jane", document.Info.Elements.GetString("/PatientFirstName"));
+        Assert.Equal("88", document.Info.Elements.GetString("/OXI_GENERIC_SPO2MIN"));
+    }
+
+    [Fact]
+    public void MvvReportOfASessionWithoutMvvTrialsIsRefused()
+    {
+        var error = Assert.Throws<Exception>(() => Print.CreatePdfReportFromSession(SpiroSession(), Config(PrintType.MVV_STANDARD)));
+        Assert.Equal("Cannot print MVV curve without at least one point.", error.Message);
+    }
+
+    [Fact]
+    public void ExportMergesReportsAndWritesEachSessionsMetadata()
+    {
+        var merged = Print.MergeDocumentStreams(new List<Stream> { BlankPdf(2), BlankPdf(1) });
+        var spiro = SpiroSession();
+        var withMetadata = Print.SaveMetadataToPDFStream(merged, new List<Dictionary<string, string>> { Print.GetDefaultPDFMetadata(spiro), new() { ["PatientLastName"] = "Doe" } });
+
+        using var document = Open(withMetadata);
+        Assert.Equal(3, document.PageCount);
+        Assert.Equal("Rossi", document.Info.Elements.GetString("/PatientLastName1"));
+        Assert.Equal("2.8", document.Info.Elements.GetString("/FEV11"));
+        Assert.Equal("Doe", document.Info.Elements.GetString("/PatientLastName2"));
+    }
+
+    [Fact]
+    public void DefaultMetadataHoldsPatientAndBestValues()
+    {
+        var metadata = Print.GetDefaultPDFMetadata(SpiroSession());
+
+        Assert.Equal("P-17", metadata["PatientCode"]);
+        Assert.Equal("2024-03-05T10:00:00", metadata["SessionDate"]);
+        Assert.Equal("Spirometry", metadata["SessionType"]);
+        Assert.Equal("80", metadata["FEV1FVC"]);
+    }
+
+    [Theory]
+    [InlineData(PrintOption.HEADER, null, true)]
+    [InlineData(PrintOption.LLN_ULN, null, true)]
+    [InlineData(PrintOption.ShowPatientDemographics, null, true)]
+    [InlineData(PrintOption.ShowInterpretation, null, false)]
+    [InlineData(PrintOption.ShowInterpretation, true, true)]
+    [InlineData(PrintOption.HEADER, false, false)]
+    public void PrintOptionIsTheSetValueElseItsDefault(PrintOption option, bool? set, bool expected)
+    {
+        var configuration = new PrintConfiguration();
+        if (set.HasValue) configuration.PrintOptionDictionary[option] = set.Value;
+
+        Assert.Equal(expected, configuration.GetOptionValue(option));
+    }
+
+    [Theory]
+    [InlineData(PrintType.OXIMETRY, SessionType.Oximetry)]
+    [InlineData(PrintType.OXIMETRY_TREND, SessionType.Oximetry)]
+    [InlineData(PrintType.H_MINUTE_OXIMETRY, SessionType.Spirometry)]
+    [InlineData(PrintType.OXI_SLEEP, SessionType.Spirometry)]
+    public void PrintTypeGivesItsSessionType(PrintType printType, SessionType expected) =>
+        Assert.Equal(expected, new PrintConfiguration { PrintType = printType }.SessionType);
+
+    [Fact]
+    public void ParametersToPrintDefaultByPrintTypeUnlessSet()
+    {
+        Assert.Equal(new[] { ParameterCode.ESI, ParameterCode.FVC, ParameterCode.FEV1, ParameterCode.FEV1FVC, ParameterCode.PEF, ParameterCode.FEF2575 },
+            new PrintConfiguration { PrintType = PrintType.FVC_ATS_STANDARD }.ParametersCodeToPrintOrdered);
+        Assert.Equal(new[] { ParameterCode.ODI }, new PrintConfiguration { PrintType = PrintType.H_MINUTE_OXIMETRY_VM }.ParametersCodeToPrintOrdered);
+        Assert.Equal(new[] { ParameterCode.VC }, new PrintConfiguration { PrintType = PrintType.H_MINUTE_OXIMETRY, ParametersCodeToPrintOrdered = new[] { ParameterCode.VC } }.ParametersCodeToPrintOrdered);
+    }
+}
