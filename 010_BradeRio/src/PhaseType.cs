@@ -2,6 +2,8 @@ namespace BradeRio;
 
 public enum PhaseType {
     Noone = 0,
+    // no phase read yet (the upgrade of old oximetry tests starts from it)
+    Unknown = -1,
     Baseline = 1,
     Walk = 2,
     Recovery = 3,

@@ -3,6 +3,8 @@ namespace BradeRio;
 // NOTE! Is is used in DB!
 public enum TrialTypeCode
 {
+    // no trial type given (a default argument)
+    NOT_DEFINE = -1,
     FVC = 0,
     VC = 1,
     MVV = 2,

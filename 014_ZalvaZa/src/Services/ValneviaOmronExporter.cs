@@ -53,7 +53,7 @@ public partial class ValneviaOmronExporter(string csvFileName) : MellaLorer<File
         private readonly Patient _patient;
         private readonly SpirometryDetails _spirometryDetails;
 
-        // for the CsvHelper record generator, which maps the parameterless constructor
+        // the CsvHelper record generator maps the parameterless constructor and the settable properties
         internal TrialRecord() { }
 
         internal TrialRecord(TrialSpiro trial, SessionSpiro session, bool isPost)
@@ -111,26 +111,26 @@ public partial class ValneviaOmronExporter(string csvFileName) : MellaLorer<File
             return (measured, predicted);
         }
 
-        public string Protocol => "1";
-        public string PatientCode { get; }
-        public string DateTime { get; }
-        public string TrialType { get; }
-        public string PrePostTrial { get; }
-        public string PredictedSource { get; }
-        public string QualityControlGrade { get; }
-        public string AutomaticInterpretation { get; }
-        public string MeasuredFvc { get; }
-        public string PredictedFvc { get; }
-        public string MeasuredEVol { get; }
-        public string MeasuredFev1 { get; }
-        public string PredictedFev1 { get; }
-        public string MeasuredFev6 { get; }
-        public string PredictedFev6 { get; }
-        public string MeasuredPef { get; }
-        public string PredictedPef { get; }
-        public string MeasuredFef2575 { get; }
-        public string PredictedFef2575 { get; }
-        public string MeasuredVc { get; }
-        public string PredictedVc { get; }
+        public string Protocol { get; internal set; } = "1";
+        public string PatientCode { get; internal set; }
+        public string DateTime { get; internal set; }
+        public string TrialType { get; internal set; }
+        public string PrePostTrial { get; internal set; }
+        public string PredictedSource { get; internal set; }
+        public string QualityControlGrade { get; internal set; }
+        public string AutomaticInterpretation { get; internal set; }
+        public string MeasuredFvc { get; internal set; }
+        public string PredictedFvc { get; internal set; }
+        public string MeasuredEVol { get; internal set; }
+        public string MeasuredFev1 { get; internal set; }
+        public string PredictedFev1 { get; internal set; }
+        public string MeasuredFev6 { get; internal set; }
+        public string PredictedFev6 { get; internal set; }
+        public string MeasuredPef { get; internal set; }
+        public string PredictedPef { get; internal set; }
+        public string MeasuredFef2575 { get; internal set; }
+        public string PredictedFef2575 { get; internal set; }
+        public string MeasuredVc { get; internal set; }
+        public string PredictedVc { get; internal set; }
     }
 }
