@@ -101,7 +101,9 @@ namespace BradeRio
         USB,
         ClassicBluetooth,
         BluetoothLowEnergy,
-        FromFile
+        FromFile,
+        // named by the calibration screens (DrataRa)
+        Wifi, InferentialScale
     }
 
     public enum CurveCompressionType : byte
@@ -156,7 +158,9 @@ namespace BradeRio
         IntermediateData2 = 43,
         WirelessAdjustment = 44,
         WirelessEnabled = 45,
-        ExtendedFwVersion = 46
+        ExtendedFwVersion = 46,
+        // named by the calibration screens (DrataRa)
+        FreeSpaceMeasurement = 47
     }
 
     public enum DeviceFamily
@@ -184,7 +188,9 @@ namespace BradeRio
         Consumer = 261,
         TroncoDiBase = 262,
         SpirobankII = 263,
-        EasyOne = 264
+        EasyOne = 264,
+        // names the calibration screens (DrataRa) use
+        MIRSPIRO_FAMILY = 265, SpiroPalm = 266, TURBINE = 267
     }
 
     public enum DeviceType
@@ -393,7 +399,12 @@ namespace BradeRio
         spirobank_smart_basic = 4206,
         // names the MileLix report code uses
         SMARTONE = 5000,
-        Vmax229USB = 5001
+        Vmax229USB = 5001,
+        // names the calibration screens (DrataRa) use
+        MIRSPIRO = 5100, SPIROTOUCH = 5101, SPIROTECH = 5102, SPIROTECH_RFID = 5103, EASYONE_RFID = 5104, SPIROTECH_WIRELESS = 5105,
+        VALNEVIA_SPIROTOUCH_WIRELESS = 5106, VALNEVIA_SPIROMODUS = 5107, VALNEVIA_SPIROPRO = 5108, VALNEVIA_SPIROPRO_USB = 5109,
+        VALNEVIA_SPIROTOUCH_WIRELESS_GREEN = 5110, VALNEVIA_SPIROMODUS_TRIO = 5111, VALNEVIA_SPIROMODUS_RFID = 5112,
+        VALNEVIA_SPIROTEST_WIRELESS_XS = 5113, VALNEVIA_SPIROTOUCH_WIRELESS_GREEN_XS = 5114, VALNEVIA_SPIROPRO_ADAPTED_PNEUMOTACH_XS = 5115
     }
 
     public enum Endianness
@@ -477,7 +488,9 @@ namespace BradeRio
         CAUCASIAN_CARIBBEAN = 79,
         CAUCASIAN_ASIAN = 80,
         CAUCASIAN_MIDEAST = 81,
-        CAUCASIAN_NORTHAFRICAN = 82
+        CAUCASIAN_NORTHAFRICAN = 82,
+        // GLI 2021 race-neutral group of the ethnic group lists (DrataRa)
+        RaceNeutral = 83,
     }
 
     public enum FVCPhysiopatologicalCondition
@@ -719,7 +732,8 @@ namespace BradeRio
         yd = 35,
         m = 36,
         msec = 38,
-        mlSec = 39
+        mlSec = 39,
+        mmHg = 40
     }
 
     public enum MeasureUnitType

@@ -752,6 +752,11 @@ public enum ParameterCode
     FC_analysis = 334,
     // names the MileLix report code uses
     ODIRegularity = 1000,
-    TotalDesaturationEventLength = 1001
+    TotalDesaturationEventLength = 1001,
+    // codes DrataRa's parameter formatting names
+    MOTERR = 1002,
+    MEE_FEES = 1003,
+    // the oximetry print customizer's custom parameter (DrataRa)
+    OXI_CUSTOM = 1004
 
 }

@@ -41,6 +41,11 @@ public class Patient : BaseInteroperableModel
     public string Company { get; set; }
     public string StudyID { get; set; }
     public string AdditionalNotes { get; set; }
+    /// <summary>
+    /// session id the EMR (Dortario) gave with the patient; not stored
+    /// </summary>
+    [System.ComponentModel.DataAnnotations.Schema.NotMapped]
+    public string EMRSessionId { get; set; }
     public DateTime? NextSessionScheduledAt { get; set; }
     public OriginType OriginType { get; set; }
     public bool IsFakePatient { get; set; }

@@ -67,5 +67,7 @@ public enum PredictedValuesProvider // BradeRio.dll
     Morris = 69,
     Rosenthal = 70,
     NZSL = 71,
-    SOMMR = 72
+    SOMMR = 72,
+    // providers the settings screen hides from its lists
+    CalcInterpret = 73, Choi = 74, Chang_N2 = 75, Chang_N3 = 76, Chang_N4 = 77, Erhardt_1994 = 78, NHANES3_Teculescu_2010 = 79, GLI_Pills = 80
 }

@@ -17,5 +17,7 @@ public enum PrintOption   {
     TREND,
     STAT_SUMMARY,
     ESTIMATED_VALUES,
-    LLN_ULN
+    LLN_ULN,
+    // shown only with a right-to-left (Japanese) culture
+    RightToLeft
 }

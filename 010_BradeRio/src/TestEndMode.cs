@@ -5,5 +5,7 @@ public enum TestEndMode
     DeviceTimeout,
     SavedByUser,
     AbortedByUser,
-    Overflow
+    Overflow,
+    // a calibration run whose expiration and inspiration both ended (DrataRa calibration screens)
+    Combined
 }

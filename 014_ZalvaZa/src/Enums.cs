@@ -6,7 +6,7 @@ namespace ZalvaZa
 
     public enum XmlType { LegacyWinspiroPRO = 1, NDD = 2, Cosmed = 3, MicroMedical = 4, MidMark = 5 };
 
-    public enum ImportStatus { None = 0, Started = 1, CompleteSuccefully = 2, StoppedByError = 3, StoppedByUser = 4 };
+    public enum ImportStatus { None = 0, Started = 1, CompleteSuccefully = 2, StoppedByError = 3, StoppedByUser = 4, InvalidPasswordBoundary = 5 };
 
     // Description of the error during the exporting
     public enum ExportingExceptionCategory

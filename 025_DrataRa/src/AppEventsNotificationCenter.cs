@@ -23,5 +23,5 @@ public static class AppEventsNotificationCenter <TEvent> where TEvent : struct, 
 	public static void SubscribeToEvent(TEvent appEvent, IApplicationEventResponder<TEvent> responder) => EventDictionary[appEvent].Add(responder);
 	public static void UnsubscribeToEvent(TEvent appEvent, IApplicationEventResponder<TEvent> responder) => EventDictionary[appEvent].Remove(responder);
 
-	public static void NotifyEventChanged(TEvent appEvent, object parameter) => EventDictionary[appEvent].ForEach(r => r.OnEventChanged(appEvent, parameter));
+	public static void NotifyEventChanged(TEvent appEvent, object obj = null) => EventDictionary[appEvent].ForEach(r => r.OnEventChanged(appEvent, obj));
 }

@@ -9,6 +9,8 @@ public class SimpleCommand : ICommand
 
     public SimpleCommand(Action execute) => _execute = execute ?? throw new ArgumentNullException(nameof(execute));
 
+    public SimpleCommand(Func<Task> execute) : this(() => { _ = execute(); }) { }
+
     public event EventHandler CanExecuteChanged { add { } remove { } }
 
     public bool CanExecute(object parameter) => true;

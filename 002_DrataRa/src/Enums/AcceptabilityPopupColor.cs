@@ -4,6 +4,10 @@ public enum AcceptabilityPopupColor
 {
     RED,// don't change order of items
     ORANGE,
-    GREEN
-    
+    GREEN,
+
+    // other names of the values above
+    Green = GREEN,
+    Red = RED,
+    Yellow = ORANGE
 }

@@ -66,6 +66,9 @@ namespace DrataRa.Enums
         RightMenuFvc,
         RightMenuMvv,
         RightMenuOxi,
-        RightMenuSvc
+        RightMenuSvc,
+
+        // further values the code names
+        HamburgerValneviaAssistance
     }
 }

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
-using DrataRa.Helpers.Resources;
 
 namespace DrataRa.Enums
 {
@@ -36,108 +35,97 @@ namespace DrataRa.Enums
         }
 
 
+        //Print options (PrintOptionService)
+        public static SyviVia.Enums.SettingKey GetConfigurationSettingKey(this ParameterTableEnum parameterTableEnum) => parameterTableEnum switch
+        {
+            ParameterTableEnum.PRINT_FVC_ATS_STANDARD => SyviVia.Enums.SettingKey.FVC_ATS_STANDARD_Configuration,
+            ParameterTableEnum.PRINT_FVC_NIOSH_OSHA_STAGGERED => SyviVia.Enums.SettingKey.FVC_NIOSH_OSHA_Configuration,
+            ParameterTableEnum.PRINT_FVC_WINSPIROPRO_CLASSIC => SyviVia.Enums.SettingKey.FVC_WINSPIROPRO_CLASSIC_Configuration,
+            ParameterTableEnum.PRINT_VC_STANDARD => SyviVia.Enums.SettingKey.VC_STANDARD_Configuration,
+            ParameterTableEnum.PRINT_OXI_GENERIC => SyviVia.Enums.SettingKey.OXI_GENERIC_Configuration,
+            ParameterTableEnum.PRINT_OXI_SLEEP => SyviVia.Enums.SettingKey.OXI_SLEEP_Configuration,
+            ParameterTableEnum.PRINT_OXI_6MWT => SyviVia.Enums.SettingKey.OXI_6MWT_Configuration,
+            ParameterTableEnum.PRINT_OXI_HOLTER => SyviVia.Enums.SettingKey.OXI_HOLTER_Configuration,
+            ParameterTableEnum.PRINT_MVV_STANDARD => SyviVia.Enums.SettingKey.MVV_STANDARD_Configuration,
+            ParameterTableEnum.PRINT_FVC_CRONOLOGY => SyviVia.Enums.SettingKey.FVC_CHRONOLOGY_Configuration,
+            ParameterTableEnum.PRINT_SA_FVC_WINSPIROPRO_CLASSIC => SyviVia.Enums.SettingKey.SA_FVC_WINSPIROPRO_CLASSIC_Configuration,
+            _ => throw new ArgumentOutOfRangeException(nameof(parameterTableEnum), parameterTableEnum, "No print configuration for this table")
+        };
+
         private static SyviVia.Enums.SettingKey[] GetSettingKey(this ParameterTableEnum parameterTableEnum)
         {
             switch (parameterTableEnum)
             {
+                case ParameterTableEnum.PRINT_FVC_ATS_STANDARD:
+                    return new SyviVia.Enums.SettingKey[] {
+                        SyviVia.Enums.SettingKey.FVC_ATS_STANDARD_Print_Order,
+                        SyviVia.Enums.SettingKey.FVC_ATS_STANDARD_Print_Selected
+                    };
+                case ParameterTableEnum.PRINT_FVC_NIOSH_OSHA_STAGGERED:
+                    return new SyviVia.Enums.SettingKey[] {
+                        SyviVia.Enums.SettingKey.FVC_NIOSH_OSHA_STAGGERED_Print_Order,
+                        SyviVia.Enums.SettingKey.FVC_NIOSH_OSHA_STAGGERED_Print_Selected
+                    };
+                case ParameterTableEnum.PRINT_FVC_WINSPIROPRO_CLASSIC:
+                    return new SyviVia.Enums.SettingKey[] {
+                        SyviVia.Enums.SettingKey.FVC_WINSPIROPRO_CLASSIC_Print_Order,
+                        SyviVia.Enums.SettingKey.FVC_WINSPIROPRO_CLASSIC_Print_Selected
+                    };
+                case ParameterTableEnum.PRINT_VC_STANDARD:
+                    return new SyviVia.Enums.SettingKey[] {
+                        SyviVia.Enums.SettingKey.VC_STANDARD_Print_Order,
+                        SyviVia.Enums.SettingKey.VC_STANDARD_Print_Selected
+                    };
+                case ParameterTableEnum.PRINT_OXI_GENERIC:
+                    return new SyviVia.Enums.SettingKey[] {
+                        SyviVia.Enums.SettingKey.OXI_GENERIC_Print_Order,
+                        SyviVia.Enums.SettingKey.OXI_GENERIC_Print_Selected
+                    };
+                case ParameterTableEnum.PRINT_OXI_SLEEP:
+                    return new SyviVia.Enums.SettingKey[] {
+                        SyviVia.Enums.SettingKey.OXI_SLEEP_Print_Order,
+                        SyviVia.Enums.SettingKey.OXI_SLEEP_Print_Selected
+                    };
+                case ParameterTableEnum.PRINT_OXI_HOLTER:
+                    return new SyviVia.Enums.SettingKey[] {
+                        SyviVia.Enums.SettingKey.OXI_HOLTER_Print_Order,
+                        SyviVia.Enums.SettingKey.OXI_HOLTER_Print_Selected
+                    };
+                case ParameterTableEnum.PRINT_MVV_STANDARD:
+                    return new SyviVia.Enums.SettingKey[] {
+                        SyviVia.Enums.SettingKey.MVV_STANDARD_Print_Order,
+                        SyviVia.Enums.SettingKey.MVV_STANDARD_Print_Selected
+                    };
+                case ParameterTableEnum.PRINT_FVC_CRONOLOGY:
+                    return new SyviVia.Enums.SettingKey[] {
+                        SyviVia.Enums.SettingKey.FVC_CHRONOLOGY_Print_Order,
+                        SyviVia.Enums.SettingKey.FVC_CHRONOLOGY_Print_Selected
+                    };
+                case ParameterTableEnum.PRINT_SA_FVC_WINSPIROPRO_CLASSIC:
+                    return new SyviVia.Enums.SettingKey[] {
+                        SyviVia.Enums.SettingKey.SA_FVC_WINSPIROPRO_CLASSIC_Print_Order,
+                        SyviVia.Enums.SettingKey.SA_FVC_WINSPIROPRO_CLASSIC_Print_Selected
+                    };
                 case ParameterTableEnum.Table1:
                     return new SyviVia.Enums.SettingKey[] {
-                        SyviVia.Enums.SettingKey.ListOrderTableFunctional,
-                        SyviVia.Enums.SettingKey.ListSelectionTableFunctional,
-                        SyviVia.Enums.SettingKey.ViewLlnTable1,
-                        SyviVia.Enums.SettingKey.ViewZScoreTable1
+                        SyviVia.Enums.SettingKey.ParametersFVC_Order,
+                        SyviVia.Enums.SettingKey.ParametersFVC_Selected,
+                        SyviVia.Enums.SettingKey.ParametersFVC_ViewLLN,
+                        SyviVia.Enums.SettingKey.ParametersFVC_ViewZScore
                     };
                 case ParameterTableEnum.Table2:
                     return new SyviVia.Enums.SettingKey[] {
-                        SyviVia.Enums.SettingKey.ListOrderTableBeforeAfter,
-                        SyviVia.Enums.SettingKey.ListSelectionTableBeforeAfter,
-                        SyviVia.Enums.SettingKey.ViewLlnTable2,
-                        SyviVia.Enums.SettingKey.ViewZScoreTable2
+                        SyviVia.Enums.SettingKey.ParametersVC_Order,
+                        SyviVia.Enums.SettingKey.ParametersVC_Selected,
+                        SyviVia.Enums.SettingKey.ParametersVC_ViewLLN,
+                        SyviVia.Enums.SettingKey.ParametersVC_ViewZScore
                     };
                 case ParameterTableEnum.Table3:
                     return new SyviVia.Enums.SettingKey[] {
-                        SyviVia.Enums.SettingKey.ListOrderTableUlnGraph,
-                        SyviVia.Enums.SettingKey.ListSelectionTableUlnGraph,
-                        SyviVia.Enums.SettingKey.ViewLlnTable3,
-                        SyviVia.Enums.SettingKey.ViewZScoreTable3
-                    };
-                case ParameterTableEnum.AmsAdolescents:
-                    return new SyviVia.Enums.SettingKey[] {
-                        SyviVia.Enums.SettingKey.SelectedOrderParameterCustomPrintFvc,
-                        SyviVia.Enums.SettingKey.SelectedParameterCustomPrintFvc,
-                        SyviVia.Enums.SettingKey.ParameterLlnInfoCustomPrintFvc
-                    };
-                case ParameterTableEnum.SpirometrySummary:
-                    return new SyviVia.Enums.SettingKey[] {
-                        SyviVia.Enums.SettingKey.SelectedOrderParameterSpirometrySummary,
-                        SyviVia.Enums.SettingKey.SelectedParameterSpirometrySummary,
-                        SyviVia.Enums.SettingKey.ParameterLlnInfoSpirometrySummary
-                    };
-                case ParameterTableEnum.CustomPrintFvc:
-                    return new SyviVia.Enums.SettingKey[] {
-                        SyviVia.Enums.SettingKey.SelectedOrderParameterCustomPrintFvc,
-                        SyviVia.Enums.SettingKey.SelectedParameterCustomPrintFvc,
-                        SyviVia.Enums.SettingKey.ParameterLlnInfoCustomPrintFvc
-                    };
-                case ParameterTableEnum.CustomPrintSvc:
-                    return new SyviVia.Enums.SettingKey[] {
-                        SyviVia.Enums.SettingKey.SelectedOrderParameterCustomPrintSvc,
-                        SyviVia.Enums.SettingKey.SelectedParameterCustomPrintSvc,
-                        SyviVia.Enums.SettingKey.ParameterLlnInfoCustomPrintSvc
-                    };
-                case ParameterTableEnum.CustomPrintMvv:
-                    return new SyviVia.Enums.SettingKey[] {
-                        SyviVia.Enums.SettingKey.SelectedOrderParameterCustomPrintMvv,
-                        SyviVia.Enums.SettingKey.SelectedParameterCustomPrintMvv,
-                        SyviVia.Enums.SettingKey.ParameterLlnInfoCustomPrintMvv
-                    };
-                case ParameterTableEnum.PrintOverlay:
-                    return new SyviVia.Enums.SettingKey[] {
-                        SyviVia.Enums.SettingKey.SelectedOrderParameterCustomPrintFvc,
-                        SyviVia.Enums.SettingKey.SelectedParameterCustomPrintFvc,
-                        SyviVia.Enums.SettingKey.ParameterLlnInfoCustomPrintFvc
-                    };
-                case ParameterTableEnum.CustomPrintFas:
-                    return new SyviVia.Enums.SettingKey[] {
-                        SyviVia.Enums.SettingKey.SelectedOrderParameterCustomPrintFas,
-                        SyviVia.Enums.SettingKey.SelectedParameterCustomPrintFas,
-                        SyviVia.Enums.SettingKey.ParameterLlnInfoCustomPrintFas
-                    };
-                case ParameterTableEnum.CustomPrintFasProlonged:
-                    return new SyviVia.Enums.SettingKey[] {
-                        SyviVia.Enums.SettingKey.SelectedOrderParameterCustomPrintFasProlonged,
-                        SyviVia.Enums.SettingKey.SelectedParameterCustomPrintFasProlonged,
-                        SyviVia.Enums.SettingKey.ParameterLlnInfoCustomPrintFasProlonged
-                    };
-                case ParameterTableEnum.CustomPrintOxygen:
-                    return new SyviVia.Enums.SettingKey[] {
-                        SyviVia.Enums.SettingKey.SelectedOrderParameterCustomPrintOxygen,
-                        SyviVia.Enums.SettingKey.SelectedParameterCustomPrintOxygen,
-                        SyviVia.Enums.SettingKey.ParameterLlnInfoCustomPrintOxygen
-                    };
-                case ParameterTableEnum.CustomPrintSleep:
-                    return new SyviVia.Enums.SettingKey[] {
-                        SyviVia.Enums.SettingKey.SelectedOrderParameterCustomPrintOxygen,
-                        SyviVia.Enums.SettingKey.SelectedParameterCustomPrintOxygen,
-                        SyviVia.Enums.SettingKey.ParameterLlnInfoCustomPrintSleep
-                    };
-                case ParameterTableEnum.CustomPrintHolter:
-                    return new SyviVia.Enums.SettingKey[] {
-                        SyviVia.Enums.SettingKey.SelectedOrderParameterCustomPrintHolter,
-                        SyviVia.Enums.SettingKey.SelectedParameterCustomPrintHolter,
-                        SyviVia.Enums.SettingKey.ParameterLlnInfoCustomPrintHolter
-                    };
-                case ParameterTableEnum.CustomPrintArterialBlood:
-                    return new SyviVia.Enums.SettingKey[] {
-                        SyviVia.Enums.SettingKey.SelectedOrderParameterCustomPrintArterialBlood,
-                        SyviVia.Enums.SettingKey.SelectedParameterCustomPrintArterialBlood,
-                        SyviVia.Enums.SettingKey.ParameterLlnInfoCustomPrintArterialBlood
-                    };
-                case ParameterTableEnum.CustomPrintSpirometryList:
-                    return new SyviVia.Enums.SettingKey[] {
-                        SyviVia.Enums.SettingKey.SelectedOrderParameterCustomPrintSpirometryList,
-                        SyviVia.Enums.SettingKey.SelectedParameterCustomPrintSpirometryList,
-                        SyviVia.Enums.SettingKey.ParameterLlnInfoCustomPrintSpirometryList
+                        SyviVia.Enums.SettingKey.ParametersMVV_Order,
+                        SyviVia.Enums.SettingKey.ParametersMVV_Selected,
+                        SyviVia.Enums.SettingKey.ParametersMVV_ViewLLN,
+                        SyviVia.Enums.SettingKey.ParametersMVV_ViewZScore
                     };
                 default:
                     return new SyviVia.Enums.SettingKey[] { };
@@ -156,32 +144,32 @@ namespace DrataRa.Enums
         {
             switch (parameterTableEnum)
             {
-                case ParameterTableEnum.CustomPrintFvc:
-                    return BradeRio.PrintType.Fvc;
-                case ParameterTableEnum.CustomPrintSvc:
-                    return BradeRio.PrintType.Svc;
-                case ParameterTableEnum.CustomPrintMvv:
-                    return BradeRio.PrintType.Mvv;
-                case ParameterTableEnum.CustomPrintFas:
-                    return BradeRio.PrintType.Fas;
-                case ParameterTableEnum.CustomPrintFasProlonged:
-                    return BradeRio.PrintType.FasProlonged;
-                case ParameterTableEnum.CustomPrintOxygen:
-                    return BradeRio.PrintType.Oximetry6Min;
-                case ParameterTableEnum.CustomPrintArterialBlood:
-                    return BradeRio.PrintType.ArterialBlood;
-                case ParameterTableEnum.CustomPrintSleep:
-                    return BradeRio.PrintType.Sleep;
-                case ParameterTableEnum.CustomPrintHolter:
-                    return BradeRio.PrintType.Holter;
-                case ParameterTableEnum.PrintOverlay:
-                    return BradeRio.PrintType.Overlay;
-                case ParameterTableEnum.CustomPrintSpirometryList:
-                    return BradeRio.PrintType.SpirometryList;
-                case ParameterTableEnum.AmsAdolescents:
-                    return BradeRio.PrintType.AmsAdolescents;
-                case ParameterTableEnum.SpirometrySummary:
-                    return BradeRio.PrintType.SpirometrySummary;
+                case ParameterTableEnum.PRINT_FVC_ATS_STANDARD:
+                    return BradeRio.PrintType.FVC_ATS_STANDARD;
+                case ParameterTableEnum.PRINT_FVC_BRONCHO_CHALLENGE:
+                    return BradeRio.PrintType.FVC_BRONCHO_CHALLENGE;
+                case ParameterTableEnum.PRINT_FVC_NIOSH_OSHA_STAGGERED:
+                    return BradeRio.PrintType.FVC_NIOSH_OSHA_STAGGERED;
+                case ParameterTableEnum.PRINT_FVC_WINSPIROPRO_CLASSIC:
+                    return BradeRio.PrintType.FVC_WINSPIROPRO_CLASSIC;
+                case ParameterTableEnum.PRINT_VC_STANDARD:
+                    return BradeRio.PrintType.VC_STANDARD;
+                case ParameterTableEnum.PRINT_OXI_GENERIC:
+                    return BradeRio.PrintType.OXI_GENERIC;
+                case ParameterTableEnum.PRINT_OXI_SLEEP:
+                    return BradeRio.PrintType.OXI_SLEEP;
+                case ParameterTableEnum.PRINT_OXI_6MWT:
+                    return BradeRio.PrintType.OXI_6MWT;
+                case ParameterTableEnum.PRINT_OXI_HOLTER:
+                    return BradeRio.PrintType.OXI_HOLTER;
+                case ParameterTableEnum.PRINT_FVC_SVC_ATS_STANDARD:
+                    return BradeRio.PrintType.FVC_SVC_ATS_STANDARD;
+                case ParameterTableEnum.PRINT_MVV_STANDARD:
+                    return BradeRio.PrintType.MVV_STANDARD;
+                case ParameterTableEnum.PRINT_FVC_CRONOLOGY:
+                    return BradeRio.PrintType.FVC_CRONOLOGY;
+                case ParameterTableEnum.PRINT_SA_FVC_WINSPIROPRO_CLASSIC:
+                    return BradeRio.PrintType.SA_FVC_WINSPIROPRO_CLASSIC;
                 default:
                     return null;
             }

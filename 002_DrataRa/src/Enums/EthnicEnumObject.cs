@@ -20,7 +20,7 @@ public class EthnicEnumObject : EnumObject<EthnicCode>
 
         EthnicCode[] highlightedEthnicCodes = primaryPredicted switch
             {
-                PredictedValuesProvider.NHANES => _nhanesHighlighted,
+                PredictedValuesProvider.NHANESIII => _nhanesHighlighted,
                 PredictedValuesProvider.GLI => _gliHighlighted,
                 _ => _othersHighlighted
             };
@@ -37,24 +37,24 @@ public class EthnicEnumObject : EnumObject<EthnicCode>
     private static readonly EthnicCode[] _nhanesHighlighted = new[]
     {
         EthnicCode.MexicanAmerican,
-        EthnicCode.NonHispanicWhite,
-        EthnicCode.NonHispanicBlack,
-        EthnicCode.MexicanAmericanMexicoBorder,
+        EthnicCode.Caucasian,
+        EthnicCode.AfricanAmerican,
+        EthnicCode.US_MEXICAN,
     };
     
     private static readonly EthnicCode[] _gliHighlighted= new[]
     {
         EthnicCode.Caucasian,
-        EthnicCode.Latin,
-        EthnicCode.MiddleEastterner,
-        EthnicCode.Singaporean
+        EthnicCode.LatinAmerican,
+        EthnicCode.MiddleEastern,
+        EthnicCode.SouthEastAsian
     };
     
     private static readonly EthnicCode[] _othersHighlighted= new[]
     {
         EthnicCode.Caucasian,
-        EthnicCode.Black,
-        EthnicCode.Mestizo,
+        EthnicCode.AfricanDescent,
+        EthnicCode.Otherormixed,
         EthnicCode.Chinese
     };
 }

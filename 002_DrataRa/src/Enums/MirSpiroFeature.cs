@@ -1,6 +1,6 @@
 namespace DrataRa.Enums
 {
-    internal enum MirSpiroFeature
+    internal enum ValneviaSpiroFeature
     {
         None = 0,
         ArtiQ01 = 1,

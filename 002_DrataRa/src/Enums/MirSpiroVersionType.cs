@@ -1,6 +1,6 @@
 namespace DrataRa.Enums
 {
-    internal enum MirSpiroVersionType
+    internal enum ValneviaSpiroVersionType
     {
         Gold,
         Platinum

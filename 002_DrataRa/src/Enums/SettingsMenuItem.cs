@@ -14,6 +14,9 @@ namespace DrataRa.Enums
         IMPORTDB,
         CLOUD_SERVICES,
         DATABASE,
-        INTEROPERABILITY
+        INTEROPERABILITY,
+
+        // further values the code names
+        Equipment
     }
 }

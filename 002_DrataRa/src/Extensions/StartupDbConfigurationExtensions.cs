@@ -112,7 +112,7 @@ namespace DrataRa.Extensions
 
         private static bool IsPlatinumVersion(StartupDbContext dbContext)
         {
-            var versionSetting = dbContext.GlobalSettings.FirstOrDefault(s => s.SettingKey == SettingKey.SpiroAppVersion);
+            var versionSetting = dbContext.GlobalSettings.FirstOrDefault(s => s.SettingKey == SettingKey.ValneviaSpiroVersionAndFeatures);
             if (versionSetting == null)
             {
                 return false;
@@ -123,7 +123,7 @@ namespace DrataRa.Extensions
 
         private static bool IsNotExpiredVersion(StartupDbContext dbContext)
         {
-            var expiryDateSetting = dbContext.GlobalSettings.FirstOrDefault(s => s.SettingKey == SettingKey.AppExpiryDate);
+            var expiryDateSetting = dbContext.GlobalSettings.FirstOrDefault(s => s.SettingKey == SettingKey.PlatinumExpirationDate);
             if (expiryDateSetting == null)
             {
                 return false;
@@ -134,7 +134,7 @@ namespace DrataRa.Extensions
 
         private static bool IsValidProgramId(StartupDbContext dbContext)
         {
-            var programIdSetting = dbContext.GlobalSettings.FirstOrDefault(s => s.SettingKey == SettingKey.ProgramId);
+            var programIdSetting = dbContext.GlobalSettings.FirstOrDefault(s => s.SettingKey == SettingKey.Program_Id_For_Activation);
             if (programIdSetting == null)
             {
                 return false;

@@ -80,6 +80,27 @@ using DrataRa.Views.Calibration2;
 using DrataRaMySql.DbContexts;
 using PelnoRia.BackupRestoreUtils;
 using PelnoRia.DbContexts;
+using SymeTro.Utility;
+using CalibrationUnitOfWork = DrataRa.Services.UnitsOfWork.CalibrationUnitOfWork;
+using DeviceInfoUnitOfWork = DrataRa.Services.UnitsOfWork.DeviceInfoUnitOfWork;
+using GlobalSettingUnitOfWork = DrataRa.Services.UnitsOfWork.GlobalSettingUnitOfWork;
+using GroupUnitOfWork = DrataRa.Services.UnitsOfWork.GroupUnitOfWork;
+using ICalibrationUnitOfWork = DrataRa.Interfaces.UnitsOfWork.ICalibrationUnitOfWork;
+using IDeviceInfoUnitOfWork = DrataRa.Services.UnitsOfWork.IDeviceInfoUnitOfWork;
+using IGlobalSettingUnitOfWork = DrataRa.Services.UnitsOfWork.IGlobalSettingUnitOfWork;
+using IGroupUnitOfWork = DrataRa.Interfaces.UnitsOfWork.IGroupUnitOfWork;
+using IPatientUnitOfWork = DrataRa.Interfaces.UnitsOfWork.IPatientUnitOfWork;
+using IPostStepUnitOfWork = DrataRa.Services.UnitsOfWork.IPostStepUnitOfWork;
+using IRiskFactorsUnitOfWork = DrataRa.Interfaces.UnitsOfWork.IRiskFactorsUnitOfWork;
+using ISessionUnitOfWork = DrataRa.Interfaces.UnitsOfWork.ISessionUnitOfWork;
+using ISymptomUnitOfWork = DrataRa.Interfaces.UnitsOfWork.ISymptomUnitOfWork;
+using IUserUnitOfWork = DrataRa.Services.UnitsOfWork.IUserUnitOfWork;
+using PatientUnitOfWork = DrataRa.Services.UnitsOfWork.PatientUnitOfWork;
+using PostStepUnitOfWork = DrataRa.Services.UnitsOfWork.PostStepUnitOfWork;
+using RiskFactorsUnitOfWork = DrataRa.Services.UnitsOfWork.RiskFactorsUnitOfWork;
+using SessionUnitOfWork = DrataRa.Services.UnitsOfWork.SessionUnitOfWork;
+using SymptomUnitOfWork = DrataRa.Services.UnitsOfWork.SymptomUnitOfWork;
+using UserUnitOfWork = DrataRa.Services.UnitsOfWork.UserUnitOfWork;
 
 namespace DrataRa.Extensions
 {
@@ -272,7 +293,7 @@ namespace DrataRa.Extensions
             services.AddSingleton<ISecondOpinionService, SecondOpinionService>();
             services.AddSingleton<IArtiQ01Service, ArtiQ01Service>();
             services.AddSingleton<IOmnidocService, OmnidocService>();
-            services.AddSingleton<CustomizationService>();
+            services.AddSingleton(CustomizationService.Instance);
             services.AddSingleton<ProgramActivationService>();
 
             services.AddTransient<SpirometryTestNavigationService>();
@@ -351,7 +372,7 @@ namespace DrataRa.Extensions
         {
             if (!force)
             {
-                var setting = await dbContext.GlobalSettings.FirstOrDefaultAsync(s => s.SettingKey == SettingKey.LavinetOxiTestUpgrade);
+                var setting = await dbContext.GlobalSettings.FirstOrDefaultAsync(s => s.SettingKey == SettingKey.OximetryTestUpdated);
                 if(setting?.Value == "1")
                     return;
             }
@@ -361,7 +382,7 @@ namespace DrataRa.Extensions
                                               .ThenInclude(s => s.Patient) 
                                               .Where(t => t.Deleted == false && t.Session.Deleted == false)
                                               .ToListAsync())
-                             .Where(t => t.CurvePoints.Cast<CurvePointOxi>().Any(cp => cp.PhaseType != PhaseType.NotDefined || cp.ArtefactPoint == 1 || cp.Oxygen != 0))
+                             .Where(t => t.CurvePoints.Cast<CurvePointOxi>().Any(cp => cp.PhaseType != PhaseType.Noone || cp.ArtefactPoint == 1 || cp.Oxygen != 0))
                              .ToList();
             
             foreach (var oxiTrial in targetExams)
@@ -373,7 +394,7 @@ namespace DrataRa.Extensions
                 dbContext.Update(oxiTrial);
             }
             
-            var setting2 = new GlobalSetting { SettingKey = SettingKey.LavinetOxiTestUpgrade, Value = "1" };
+            var setting2 = new GlobalSetting { SettingKey = SettingKey.OximetryTestUpdated, Value = "1" };
             dbContext.Update(setting2);
             await dbContext.SaveChangesAsync();
         }
@@ -384,7 +405,7 @@ namespace DrataRa.Extensions
             DateTime? startOxigenPhase = null;
             DateTime? endOxigenPhase = null;
             var targetOxigen = 0f;
-            var oxyPhaseType = OxygenPhaseType.Constant;
+            var oxyPhaseType = OxygenPhaseType.Continuos;
             oxiTrial.O2Steps.Clear();
             
             foreach (var p in oxiTrial.CurvePoints.Cast<CurvePointOxi>())
@@ -439,10 +460,10 @@ namespace DrataRa.Extensions
                 
                 target = target > 10 ? target / 10 : target;
                 
-                return (target, OxygenPhaseType.Increment);
+                return (target, OxygenPhaseType.Pulse);
             }
             
-            return (oxiValue / 10.0f, OxygenPhaseType.Constant);
+            return (oxiValue / 10.0f, OxygenPhaseType.Continuos);
         }
 
         private static Task UpgradeArtifacts(TrialOxi oxiTrial)
@@ -499,7 +520,7 @@ namespace DrataRa.Extensions
             
             foreach (var p in oxiTrial.CurvePoints.Cast<CurvePointOxi>())
             {
-                if (p.PhaseType != type && p.PhaseType != PhaseType.NotDefined)
+                if (p.PhaseType != type && p.PhaseType != PhaseType.Noone)
                 {
                     if (startPhase == null)
                     {
@@ -523,7 +544,7 @@ namespace DrataRa.Extensions
                     endPhase = null;
                     type = PhaseType.Unknown;
                 }
-                else if(p.PhaseType != PhaseType.NotDefined && type != PhaseType.Unknown)
+                else if(p.PhaseType != PhaseType.Noone && type != PhaseType.Unknown)
                 {
                     startPhase ??= p.TimeStamp;
                     endPhase = p.TimeStamp;
@@ -545,17 +566,17 @@ namespace DrataRa.Extensions
                 oxiTrial.Phases.Add(trialOxiPhase);
             }
 
-            if (oxiTrial.TrialSubType == TrialSubTypeCode.SixMinuteWalkTest)
+            if (oxiTrial.TrialSubType == TrialSubTypeCode.Oxi6MWT)
             {
                 await CheckFor3PhasesAsync(oxiTrial, dbContext);
             }
             
-            oxiTrial.CurvePoints.Cast<CurvePointOxi>().ForEach(p => p.PhaseType = PhaseType.NotDefined);
+            oxiTrial.CurvePoints.Cast<CurvePointOxi>().ForEach(p => p.PhaseType = PhaseType.Noone);
         }
 
         private static async Task CheckFor3PhasesAsync(TrialOxi trialOxi, ValneviaDbContext dbContext)
         {
-            var baselinePhase = trialOxi.Phases.FirstOrDefault(p => p.OxiPhase.PhaseType.GetValueOrDefault() == PhaseType.Rest);
+            var baselinePhase = trialOxi.Phases.FirstOrDefault(p => p.OxiPhase.PhaseType.GetValueOrDefault() == PhaseType.Baseline);
             var walkPhase = trialOxi.Phases.FirstOrDefault(p => p.OxiPhase.PhaseType.GetValueOrDefault() == PhaseType.Exercise);
             var recoveryPhase = trialOxi.Phases.FirstOrDefault(p => p.OxiPhase.PhaseType.GetValueOrDefault() == PhaseType.Recovery);
 
@@ -565,7 +586,7 @@ namespace DrataRa.Extensions
             {
                 //Create new Baseline, Walk and Recovery phases based on the curve points timestamp
                 var oneThirdDuration = (trialOxi.CurvePoints[^1].TimeStamp - trialOxi.CurvePoints[0].TimeStamp) / 3.0;
-                baselinePhase = await CreateNewOxiPhaseFor6Mwt(PhaseType.Rest, trialOxi.CurvePoints[0].TimeStamp, trialOxi.CurvePoints[0].TimeStamp + oneThirdDuration, dbContext);
+                baselinePhase = await CreateNewOxiPhaseFor6Mwt(PhaseType.Baseline, trialOxi.CurvePoints[0].TimeStamp, trialOxi.CurvePoints[0].TimeStamp + oneThirdDuration, dbContext);
                 walkPhase = await CreateNewOxiPhaseFor6Mwt(PhaseType.Exercise, baselinePhase.EndTime.AddMilliseconds(1), baselinePhase.EndTime + oneThirdDuration, dbContext);
                 recoveryPhase = await CreateNewOxiPhaseFor6Mwt(PhaseType.Recovery, walkPhase.EndTime.AddMilliseconds(1), trialOxi.CurvePoints[^1].TimeStamp, dbContext);
             }
@@ -579,14 +600,14 @@ namespace DrataRa.Extensions
             
             if (baselinePhase == null && walkPhase != null && recoveryPhase == null)
             {
-                baselinePhase = await CreateNewOxiPhaseFor6Mwt(PhaseType.Rest, trialOxi.CurvePoints[0].TimeStamp, walkPhase.StartTime.AddMilliseconds(-1), dbContext);
+                baselinePhase = await CreateNewOxiPhaseFor6Mwt(PhaseType.Baseline, trialOxi.CurvePoints[0].TimeStamp, walkPhase.StartTime.AddMilliseconds(-1), dbContext);
                 recoveryPhase = await CreateNewOxiPhaseFor6Mwt(PhaseType.Recovery, walkPhase.EndTime.AddMilliseconds(1), trialOxi.CurvePoints[^1].TimeStamp, dbContext);
             }
 
             if (baselinePhase == null && walkPhase == null && recoveryPhase != null)
             {
                 var halvedDuration = (recoveryPhase.StartTime - trialOxi.CurvePoints[0].TimeStamp) / 2.0;
-                baselinePhase = await CreateNewOxiPhaseFor6Mwt(PhaseType.Rest, trialOxi.CurvePoints[0].TimeStamp, trialOxi.CurvePoints[0].TimeStamp + halvedDuration, dbContext);
+                baselinePhase = await CreateNewOxiPhaseFor6Mwt(PhaseType.Baseline, trialOxi.CurvePoints[0].TimeStamp, trialOxi.CurvePoints[0].TimeStamp + halvedDuration, dbContext);
                 walkPhase = await CreateNewOxiPhaseFor6Mwt(PhaseType.Exercise, baselinePhase.EndTime.AddMilliseconds(1), recoveryPhase.StartTime.AddMilliseconds(-1), dbContext);
             }
             
@@ -602,7 +623,7 @@ namespace DrataRa.Extensions
             
             if (baselinePhase == null && walkPhase != null && recoveryPhase != null)
             {
-                baselinePhase = await CreateNewOxiPhaseFor6Mwt(PhaseType.Rest, trialOxi.CurvePoints[0].TimeStamp, walkPhase.StartTime.AddMilliseconds(-1), dbContext);
+                baselinePhase = await CreateNewOxiPhaseFor6Mwt(PhaseType.Baseline, trialOxi.CurvePoints[0].TimeStamp, walkPhase.StartTime.AddMilliseconds(-1), dbContext);
             }
             
             trialOxi.Phases.Clear();
@@ -613,7 +634,7 @@ namespace DrataRa.Extensions
 
         private static async Task<TrialOxiPhase> CreateNewOxiPhaseFor6Mwt(PhaseType phaseType, DateTime startTime, DateTime endTime, ValneviaDbContext dbContext)
         {
-            var oxiPhase = await GetSpecificPhaseAsync(phaseType, dbContext, TrialSubTypeCode.SixMinuteWalkTest);
+            var oxiPhase = await GetSpecificPhaseAsync(phaseType, dbContext, TrialSubTypeCode.Oxi6MWT);
             
             return new TrialOxiPhase
             {
@@ -625,7 +646,7 @@ namespace DrataRa.Extensions
         
         private static async Task<OxiPhase> GetSpecificPhaseAsync(PhaseType phaseType, ValneviaDbContext dbContext, TrialSubTypeCode trialType)
         {
-            if (phaseType == PhaseType.Rest && trialType != TrialSubTypeCode.SixMinuteWalkTest)
+            if (phaseType == PhaseType.Baseline && trialType != TrialSubTypeCode.Oxi6MWT)
             {
                 var restPhase = await dbContext.Set<OxiPhase>().FirstOrDefaultAsync(p => p.Description.ToLower() == "rest");
                 return restPhase;
@@ -706,7 +727,7 @@ namespace DrataRa.Extensions
                             
                                     appConfig = new AppConfiguration
                                     {
-                                         InteroperabilityStandard = InteroperabilityStandard.DesertDigitalStethoscope,
+                                         InteroperabilityStandard = InteroperabilityStandard.DDS_VALNEVIA,
                                          IsSinglePatientMode = ddsConfiguration.AppConfigurationItem.IsSinglePatientMode,
                                          CanNavigateMainMenu = ddsConfiguration.AppConfigurationItem.CanNavigateMainMenu,
                                          CanPerformRealTimeTests = ddsConfiguration.AppConfigurationItem.CanPerformRealTimeTests,
@@ -722,25 +743,25 @@ namespace DrataRa.Extensions
                     {
                         case "/X":
                         case "/V":
-                            var xProtocolMode = appArgument == "/X" ? XProtocolMode.SingleFile : XProtocolMode.MultipleFiles;
+                            var xProtocolMode = appArgument == "/X" ? XProtocolMode.PERFORM_TESTS : XProtocolMode.READ_SESSION;
                             var exchangeFolder = ValneviaFilePaths.ValneviaSpiroInteroperabilityMainAppDataFolder;
                             services.AddSingleton<ISinglePatientUnitOfWork>(_ => new XChangeProtocolUnitOfWork(exchangeFolder, xProtocolMode, dbContext, logEntryRepository));
 
                             appConfig = new AppConfiguration
                             {
-                                InteroperabilityStandard = InteroperabilityStandard.XChanneInterface,
+                                InteroperabilityStandard = InteroperabilityStandard.XChangeProtocol,
                                 IsSinglePatientMode = true,
-                                CanNavigateMainMenu = xProtocolMode == XProtocolMode.SingleFile,
-                                CanPerformRealTimeTests = xProtocolMode == XProtocolMode.SingleFile,
-                                CanNavigateToAnotherSession = xProtocolMode == XProtocolMode.SingleFile
+                                CanNavigateMainMenu = xProtocolMode == XProtocolMode.PERFORM_TESTS,
+                                CanPerformRealTimeTests = xProtocolMode == XProtocolMode.PERFORM_TESTS,
+                                CanNavigateToAnotherSession = xProtocolMode == XProtocolMode.PERFORM_TESTS
                             };
                             break;
                         case "/RFI":
-                            services.AddSingleton<ISinglePatientUnitOfWork>(_ => new RfiUnitOfWork(XProtocolMode.SingleFile, dbContext, logEntryRepository));
+                            services.AddSingleton<ISinglePatientUnitOfWork>(_ => new RfiUnitOfWork(XProtocolMode.PERFORM_TESTS, dbContext, logEntryRepository));
                             
                             appConfig = new AppConfiguration
                             {
-                                InteroperabilityStandard = InteroperabilityStandard.RFI,
+                                InteroperabilityStandard = InteroperabilityStandard.RfiProtocol,
                                 IsSinglePatientMode = true,
                                 CanNavigateMainMenu = true,
                                 CanPerformRealTimeTests = true,
@@ -749,7 +770,7 @@ namespace DrataRa.Extensions
                             break;
                         case "/CNAMTS":
                             var cnamExchangeFolder = ValneviaFilePaths.ValneviaSpiroInteroperabilityMainAppDataFolder;
-                            services.AddSingleton<ISinglePatientUnitOfWork>(_ => new CnamUnitOfWork(cnamExchangeFolder, XProtocolMode.SingleFile, dbContext, logEntryRepository));
+                            services.AddSingleton<ISinglePatientUnitOfWork>(_ => new CnamUnitOfWork(cnamExchangeFolder, XProtocolMode.PERFORM_TESTS, dbContext, logEntryRepository));
 
                             appConfig = new AppConfiguration
                             {
@@ -783,14 +804,14 @@ namespace DrataRa.Extensions
                 }
             }
 
-            var interoperabilityConnectionType = dbContext.GlobalSettings.FirstOrDefault(s => !s.Deleted && s.SettingKey == SettingKey.InteroperabilityConnectionType);
+            var interoperabilityConnectionType = dbContext.GlobalSettings.FirstOrDefault(s => !s.Deleted && s.SettingKey == SettingKey.Interoperability_Connection_Id);
             if (interoperabilityConnectionType != null)
             {
                 var interoperabilityConnectionTypeId = int.Parse(interoperabilityConnectionType.Value);
                 var interoperabilityConnection = dbContext.InteroperabilityConnections.Find(interoperabilityConnectionTypeId);
                 if (interoperabilityConnection != null)
                 {
-                    if (interoperabilityConnection.Provider is ValneviaSupportedProvider.dFlow && interoperabilityConnection.InteroperabilityConfigurations.Any())
+                    if (interoperabilityConnection.Provider is ValneviaSupportedProvider.VALNEVIA_HL7 && interoperabilityConnection.InteroperabilityConfigurations.Any())
                     {
                         var setAsSinglePatientMode = true;
                         var canSendResultsViaInteroperability = false;
@@ -802,7 +823,7 @@ namespace DrataRa.Extensions
                         var endpointUsername = configuration.EndpointUsername;
                         var endpointPassword = configuration.EndpointPassword;
 
-                        var hl7Standard = HL7Standard.hl7_2_5_1;
+                        var hl7Standard = HL7Standard.Hl7Version251;
 
                         var hL7PatientParser = services.BuildServiceProvider().GetRequiredService<IHL7PatientParser>();
                         
@@ -821,13 +842,13 @@ namespace DrataRa.Extensions
 
                         switch (interoperabilityStandard)
                         {
-                            case InteroperabilityStandard.Hl7WebServices:
+                            case InteroperabilityStandard.VALNEVIA_HL7_WebService:
                                 var hl7WebApiService = services.BuildServiceProvider().GetRequiredService<IHL7WebApiService>();
                                 services.AddSingleton<ISinglePatientUnitOfWork>(_ => new ValneviaHL7WebServicePatientUnitOfWork(endpointUrlOrFileSystemPath, hl7WebApiService, hL7PatientParser, dbContext, logEntryRepository, endpointUsername, endpointPassword));
 
                                 break;
 
-                            case InteroperabilityStandard.Hl7FileSystem:
+                            case InteroperabilityStandard.VALNEVIA_HL7_FileSystem:
                                 setAsSinglePatientMode = false;
                                 canSendResultsViaInteroperability = true;
                                 var hL7FileService = services.BuildServiceProvider().GetRequiredService<IHL7FileService>();
@@ -851,7 +872,7 @@ namespace DrataRa.Extensions
                         appConfig = new AppConfiguration
                         {
                              InteroperabilityStandard = interoperabilityStandard,
-                             InteroperabilityProvider = ValneviaSupportedProvider.dFlow,
+                             InteroperabilityProvider = ValneviaSupportedProvider.VALNEVIA_HL7,
                              IsSinglePatientMode = setAsSinglePatientMode,
                              CanNavigateMainMenu = true,
                              CanPerformRealTimeTests = true,
@@ -859,7 +880,7 @@ namespace DrataRa.Extensions
                              CanSendResultsViaInteroperability = canSendResultsViaInteroperability
                         };
                     }
-                    else if (interoperabilityConnection?.Provider is ValneviaSupportedProvider.MC or ValneviaSupportedProvider.DOT)
+                    else if (interoperabilityConnection?.Provider is ValneviaSupportedProvider.DDS)
                     {
                         if (interoperabilityConnection.InteroperabilityConfigurations.Count > 0)
                         {
@@ -935,7 +956,7 @@ namespace DrataRa.Extensions
 
                 if (dbContext.Database.IsSqlite())
                 {
-                    if (dbContext.GlobalSettings.Any(s => s.SettingKey == SettingKey.Sw1xInstallationDate))
+                    if (dbContext.GlobalSettings.Any(s => s.SettingKey == SettingKey.Wants_To_Go_From_1x_To_2x))
                     {
                         ValneviaLogger.WriteDebugLog($"-- -- Date not null");
 
@@ -984,12 +1005,12 @@ namespace DrataRa.Extensions
 
         private static async Task SeedSettingKeysIfNotExist(ValneviaDbContext dbContext, int superUserId)
         {
-            var key = await dbContext.GlobalSettings.FirstOrDefaultAsync(s => s.SettingKey == SettingKey.PublicPatientEvaluationWebApiConfiguration);
+            var key = await dbContext.GlobalSettings.FirstOrDefaultAsync(s => s.SettingKey == SettingKey.WebApi_Config);
             if(key != null) return;
 
             key = new GlobalSetting
             {
-                SettingKey = SettingKey.PublicPatientEvaluationWebApiConfiguration,
+                SettingKey = SettingKey.WebApi_Config,
                 Value = WebApiConfigCode,
                 CreationDate = DateTime.Now,
                 UserId = superUserId,
@@ -1057,7 +1078,7 @@ namespace DrataRa.Extensions
                 LastEditorId = 0,
                 CreatorId = 1,
                 RemoverId = 0,
-                UserType = UserType.Researcher,
+                UserType = UserType.Admin,
                 IsSuperUser = true
             };
             dbContext.Add(user);

@@ -81,7 +81,7 @@ namespace DrataRa.Helpers
                     using (var context = DrataRaDependencyInjector.Instance.Resolve<IAppContextFactory>().GetLocalDbContext())
                     {
                         //PLEASE ALSO NOTE: GlobalSettings are used because it is without userId
-                        string? settingLanguage = context.GlobalSettings.AsNoTracking().FirstOrDefault(s => s.SettingKey == SettingKey.Language)?.Value;
+                        string? settingLanguage = context.GlobalSettings.AsNoTracking().FirstOrDefault(s => s.SettingKey == SettingKey.ApplicationLanguage)?.Value;
                         if (settingLanguage is not null)
                         {
                             ValneviaLogger.WriteDebugLog($"{UserHelper.SelectedUserID} - Language: {settingLanguage}");
@@ -161,7 +161,7 @@ namespace DrataRa.Helpers
             return CurrentChosenLanguage.Name.Equals("ja-JP", StringComparison.OrdinalIgnoreCase);
         }
 
-        public static bool IsMetric => UserService.Instance.GetBooleanSetting(SettingKey.IsMetric, false);
+        public static bool IsMetric => UserService.Instance.GetBooleanSetting(SettingKey.IsUnitOfMeasureMetric, false);
 
         public static bool IsImperial => !IsMetric;
 

@@ -7,29 +7,31 @@ namespace DrataRa.Helpers
     public static class MeasurementUnitConverter
     {
         private const double _inchFeetConversionRate = 12.0;
+        // MeasureUnitConverter converts volumes, flows and weights only
+        private const double _centimetersPerInch = 2.54;
 
         public static double KgtoPound(double pKg)
         {
-            return Math.Round(MeasureUnitConverter.ConvertMeasureUnit(MeasureUnitCode.Kg, pKg, MeasureUnitCode.Pound), 1);
+            return Math.Round(MeasureUnitConverter.ConvertMeasureUnit(MeasureUnitCode.kg, pKg, MeasureUnitCode.lb), 1);
         }
 
         public static double PoundtoKg(double pPound)
         {
-            return MeasureUnitConverter.ConvertMeasureUnit(MeasureUnitCode.Pound, pPound, MeasureUnitCode.Kg);
+            return MeasureUnitConverter.ConvertMeasureUnit(MeasureUnitCode.lb, pPound, MeasureUnitCode.kg);
         }
 
         //Length
         public static double ImperialToMetric_Length(int feet, int inches)
         {
-            double valueFeet = MeasureUnitConverter.ConvertMeasureUnit(MeasureUnitCode.Feet, feet, MeasureUnitCode.Centimeters);
-            double valueInch = MeasureUnitConverter.ConvertMeasureUnit(MeasureUnitCode.Inches, inches, MeasureUnitCode.Centimeters);
+            double valueFeet = feet * _inchFeetConversionRate * _centimetersPerInch;
+            double valueInch = inches * _centimetersPerInch;
 
             return valueFeet + valueInch;
         }
 
         public static int[] MetricToImperial_Length(double centimeters)
         {
-            double totalInch = Math.Round(MeasureUnitConverter.ConvertMeasureUnit(MeasureUnitCode.Centimeters, centimeters, MeasureUnitCode.Inches), 0);
+            double totalInch = Math.Round(centimeters / _centimetersPerInch, 0);
             int feet = (int)(totalInch / _inchFeetConversionRate);
             int inch = (int)(totalInch - (feet * _inchFeetConversionRate));
 

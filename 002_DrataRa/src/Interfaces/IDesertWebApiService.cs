@@ -6,7 +6,7 @@ namespace DrataRa.Interfaces;
 
 public interface IDesertWebApiService
 {
-    Task<bool> CheckMirSpiroWebApiAvailability();
+    Task<bool> CheckValneviaSpiroWebApiAvailability();
     
     Task<ActivationResponse> RequestLicenseActivation(string userEmail, string programIdAct, string licenseCode, string lang);
 

@@ -75,7 +75,7 @@ namespace DrataRa.Services
         {
             int? seconds = (advertisementUserType == AdvertisementUserType.Platinum) ? 10 : (int?)null;
             var wantsToShowPlatinumWindow = ShowAdvertisement(advertisementUserType, seconds ?? 0, advertisementType: AdvertisementType.WithFile);
-            SettingService.UpdateSettingAsync(atStartUp ? SettingKey.PlatinumAdvertisementAtStartUpDate : SettingKey.PlatinumAdvertisementAtCloseDate, true, DateTime.Now);
+            SettingService.UpdateSettingAsync(atStartUp ? SettingKey.LastAdvertisementDateStartup : SettingKey.LastAdvertisementDateOnClose, true, DateTime.Now);
 
             if (wantsToShowPlatinumWindow)
                 VersionUtility.ShowPlatinumActivationWindow();
@@ -95,7 +95,7 @@ namespace DrataRa.Services
             if (!remainingDaysToBeAdvertised.Contains(daysLeft))
                 return false; // Only advertises if it has 30, 22, 15, 8 or 1 days left
 
-            SettingKey settingKey = atStartUp ? SettingKey.PlatinumAdvertisementAtStartUpDate : SettingKey.PlatinumAdvertisementAtCloseDate;
+            SettingKey settingKey = atStartUp ? SettingKey.LastAdvertisementDateStartup : SettingKey.LastAdvertisementDateOnClose;
             if (GlobalSettingService.Instance.IsSettingDefaultValue(settingKey))
                 return true; // Hasn't been shown this day yet
 

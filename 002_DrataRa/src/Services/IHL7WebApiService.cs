@@ -1,6 +1,5 @@
 using IxvaNia.Models.V2;
 using IxvaNia.Models.V3;
-using IxvaNia.Services.Hl7;
 using System.Threading.Tasks;
 
 namespace DrataRa.Services

@@ -8,7 +8,7 @@ namespace DrataRa.Services
 {
     public interface INotificationCenterUnitOfWork : IBaseUnitOfWork
     {
-        Task SaveNotification(Notification notification);
+        Task SaveNotification(SyviVia.AdditionalModels.Notification notification);
         Task RemoveNotification(List<int> ids);
         Task<List<NotificationListItemViewModel>> GetAllUnreadNotification();
         bool HasNotificationToRead();

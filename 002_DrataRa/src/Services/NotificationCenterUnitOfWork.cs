@@ -13,24 +13,24 @@ namespace DrataRa.Services
 
         }
 
-        public async Task SaveNotification(Notification notification)
+        public async Task SaveNotification(SyviVia.AdditionalModels.Notification notification)
         {
             await SaveEntity(notification);
         }
 
         public async Task RemoveNotification(List<int> ids)
         {
-            await SoftDelete<Notification>(ids);
+            await SoftDelete<SyviVia.AdditionalModels.Notification>(ids);
         }
 
         public async Task<List<NotificationListItemViewModel>> GetAllUnreadNotification()
         {
-            return (await GetUndeleted<Notification>().OrderByDescending(n => n.CreationDate).ToListAsync()).Select(n => new NotificationListItemViewModel(n)).ToList();
+            return (await GetUndeleted<SyviVia.AdditionalModels.Notification>().OrderByDescending(n => n.CreationDate).ToListAsync()).Select(n => new NotificationListItemViewModel(n)).ToList();
         }
 
         public bool HasNotificationToRead()
         {
-            return Set<Notification>().Any(n => n.Deleted == false);
+            return Set<SyviVia.AdditionalModels.Notification>().Any(n => n.Deleted == false);
         }
     }
 }

@@ -47,11 +47,11 @@ public class ParameterMappingProfile : Profile
         int roundDigits = 0;
         switch (measureUnit)
         {
-            case MeasureUnitCode.LITERS:
-            case MeasureUnitCode.LITER_TO_SECOND:
-            case MeasureUnitCode.MILLILITER_PER_MILLISECOND:
-            case MeasureUnitCode.LITER_TO_MINUTE:
-            case MeasureUnitCode.MILLIMETERS_OF_MERCURY:
+            case MeasureUnitCode.L:
+            case MeasureUnitCode.Lsec:
+            case MeasureUnitCode.mlSec:
+            case MeasureUnitCode.Lmin:
+            case MeasureUnitCode.mmHg:
                 format = "{0:0.00}";
                 roundDigits = 2;
                 if (code == ParameterCode.MOTERR)

@@ -1,4 +1,3 @@
-using ValneviaWpfUtilities.Misc;
 using System;
 using System.Windows;
 using DrataRa.Enums;

@@ -20,7 +20,7 @@ namespace DrataRa.Services
                 .ForMember(d => d.birthDate, s => s.MapFrom(p => MeasurementUnitConverter.DateTimeToCarbonTimeStamp(p.DateOfBirth)))
                 .ForMember(d => d.gender,
                     s => s.MapFrom(p =>
-                        p.Gender == Gender.Male ? PneumotelGender.Male : PneumotelGender.Female))
+                        p.Gender == GenderCode.Male ? (int)PneumotelGender.Male : (int)PneumotelGender.Female))
                 .ForMember(d => d.ethnicGroup, s => s.MapFrom(p => p.Ethnicity));
 
             #endregion Patient
@@ -44,31 +44,31 @@ namespace DrataRa.Services
                 ;
 
             CreateMap<SpirometryDetails, Predictedvalues>()
-                .ForMember(d => d.FVC, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Fvc)))
-                .ForMember(d => d.FEV1, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Fev1)))
-                .ForMember(d => d.FEV1FVC, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Fev1Fvc)))
-                .ForMember(d => d.PEF, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Pef)))
-                .ForMember(d => d.ELA, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Ela)))
-                .ForMember(d => d.FEF2575, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Fef2575)))
-                .ForMember(d => d.FET, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Fet)))
-                .ForMember(d => d.FIVC, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Fivc)))
-                .ForMember(d => d.FEV1VC, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Fev1Vc)))
-                .ForMember(d => d.FEV6, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Fev6)))
-                .ForMember(d => d.FEV1FEV6, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Fev1Fev6)))
-                .ForMember(d => d.FEV3, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Fev3)))
-                .ForMember(d => d.FEV3FVC, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Fev3Fvc)))
-                .ForMember(d => d.FEF25, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Fef25)))
-                .ForMember(d => d.FEF50, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Fef50)))
-                .ForMember(d => d.FEF75, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Fef75)))
-                .ForMember(d => d.PIF, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Pif)))
-                .ForMember(d => d.FIV1, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Fiv1)))
-                .ForMember(d => d.FIV1FIVC, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Fiv1Fivc)))
-                .ForMember(d => d.VC, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Vc)))
-                .ForMember(d => d.EVC, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Evc)))
-                .ForMember(d => d.IVC, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Ivc)))
-                .ForMember(d => d.IC, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Ic)))
-                .ForMember(d => d.ERV, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Erv)))
-                .ForMember(d => d.MVV, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Mvv)))
+                .ForMember(d => d.FVC, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.FVC)))
+                .ForMember(d => d.FEV1, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.FEV1)))
+                .ForMember(d => d.FEV1FVC, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.FEV1FVC)))
+                .ForMember(d => d.PEF, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.PEF)))
+                .ForMember(d => d.ELA, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.ELA)))
+                .ForMember(d => d.FEF2575, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.FEF2575)))
+                .ForMember(d => d.FET, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.FET)))
+                .ForMember(d => d.FIVC, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.FIVC)))
+                .ForMember(d => d.FEV1VC, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.FEV1VC)))
+                .ForMember(d => d.FEV6, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.FEV6)))
+                .ForMember(d => d.FEV1FEV6, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.FEV1FEV6)))
+                .ForMember(d => d.FEV3, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.FEV3)))
+                .ForMember(d => d.FEV3FVC, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.FEV3FVC)))
+                .ForMember(d => d.FEF25, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.FEF25)))
+                .ForMember(d => d.FEF50, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.FEF50)))
+                .ForMember(d => d.FEF75, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.FEF75)))
+                .ForMember(d => d.PIF, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.PIF)))
+                .ForMember(d => d.FIV1, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.FIV1)))
+                .ForMember(d => d.FIV1FIVC, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.FIV1FIVC)))
+                .ForMember(d => d.VC, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.VC)))
+                .ForMember(d => d.EVC, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.EVC)))
+                .ForMember(d => d.IVC, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.IVC)))
+                .ForMember(d => d.IC, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.IC)))
+                .ForMember(d => d.ERV, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.ERV)))
+                .ForMember(d => d.MVV, s => s.MapFrom(spirometryDetails => GetPredictedValue(spirometryDetails.BestAndPredictedValues, ParameterCode.MVV)))
                 ;
 
             CreateMap<SpirometryDetails, BestValues>()
@@ -77,31 +77,31 @@ namespace DrataRa.Services
                 ;
 
             CreateMap<List<ParameterSpiro>, ParametersObject>()
-                .ForMember(d => d.FVC, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.Fvc)))
-                .ForMember(d => d.FEV1, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.Fev1)))
-                .ForMember(d => d.FEV1FVC, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.Fev1Fvc)))
-                .ForMember(d => d.PEF, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.Pef)))
-                .ForMember(d => d.ELA, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.Ela)))
-                .ForMember(d => d.FEF2575, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.Fef2575)))
-                .ForMember(d => d.FET, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.Fet)))
-                .ForMember(d => d.FIVC, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.Fivc)))
-                .ForMember(d => d.FEV1VC, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.Fev1Vc)))
-                .ForMember(d => d.FEV6, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.Fev6)))
-                .ForMember(d => d.FEV1FEV6, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.Fev1Fev6)))
-                .ForMember(d => d.FEV3, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.Fev3)))
-                .ForMember(d => d.FEV3FVC, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.Fev3Fvc)))
-                .ForMember(d => d.FEF25, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.Fef25)))
-                .ForMember(d => d.FEF50, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.Fef50)))
-                .ForMember(d => d.FEF75, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.Fef75)))
-                .ForMember(d => d.PIF, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.Pif)))
-                .ForMember(d => d.FIV1, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.Fiv1)))
-                .ForMember(d => d.FIV1FIVC, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.Fiv1Fivc)))
-                .ForMember(d => d.VC, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.Vc)))
-                .ForMember(d => d.EVC, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.Evc)))
-                .ForMember(d => d.IVC, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.Ivc)))
-                .ForMember(d => d.IC, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.Ic)))
-                .ForMember(d => d.ERV, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.Erv)))
-                .ForMember(d => d.MVV, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.Mvv)))
+                .ForMember(d => d.FVC, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.FVC)))
+                .ForMember(d => d.FEV1, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.FEV1)))
+                .ForMember(d => d.FEV1FVC, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.FEV1FVC)))
+                .ForMember(d => d.PEF, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.PEF)))
+                .ForMember(d => d.ELA, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.ELA)))
+                .ForMember(d => d.FEF2575, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.FEF2575)))
+                .ForMember(d => d.FET, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.FET)))
+                .ForMember(d => d.FIVC, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.FIVC)))
+                .ForMember(d => d.FEV1VC, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.FEV1VC)))
+                .ForMember(d => d.FEV6, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.FEV6)))
+                .ForMember(d => d.FEV1FEV6, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.FEV1FEV6)))
+                .ForMember(d => d.FEV3, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.FEV3)))
+                .ForMember(d => d.FEV3FVC, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.FEV3FVC)))
+                .ForMember(d => d.FEF25, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.FEF25)))
+                .ForMember(d => d.FEF50, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.FEF50)))
+                .ForMember(d => d.FEF75, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.FEF75)))
+                .ForMember(d => d.PIF, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.PIF)))
+                .ForMember(d => d.FIV1, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.FIV1)))
+                .ForMember(d => d.FIV1FIVC, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.FIV1FIVC)))
+                .ForMember(d => d.VC, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.VC)))
+                .ForMember(d => d.EVC, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.EVC)))
+                .ForMember(d => d.IVC, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.IVC)))
+                .ForMember(d => d.IC, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.IC)))
+                .ForMember(d => d.ERV, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.ERV)))
+                .ForMember(d => d.MVV, s => s.MapFrom(parameterList => GetBestValue(parameterList, ParameterCode.MVV)))
                 ;
 
             CreateMap<SpirometryDetails, Variability>()
@@ -110,31 +110,31 @@ namespace DrataRa.Services
                 ;
 
             CreateMap<SpirometryDetails, Zscore>()
-                .ForMember(d => d.FVC, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Fvc)))
-                .ForMember(d => d.FEV1, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Fev1)))
-                .ForMember(d => d.FEV1FVC, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Fev1Fvc)))
-                .ForMember(d => d.PEF, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Pef)))
-                .ForMember(d => d.ELA, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Ela)))
-                .ForMember(d => d.FEF2575, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Fef2575)))
-                .ForMember(d => d.FET, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Fet)))
-                .ForMember(d => d.FIVC, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Fivc)))
-                .ForMember(d => d.FEV1VC, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Fev1Vc)))
-                .ForMember(d => d.FEV6, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Fev6)))
-                .ForMember(d => d.FEV1FEV6, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Fev1Fev6)))
-                .ForMember(d => d.FEV3, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Fev3)))
-                .ForMember(d => d.FEV3FVC, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Fev3Fvc)))
-                .ForMember(d => d.FEF25, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Fef25)))
-                .ForMember(d => d.FEF50, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Fef50)))
-                .ForMember(d => d.FEF75, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Fef75)))
-                .ForMember(d => d.PIF, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Pif)))
-                .ForMember(d => d.FIV1, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Fiv1)))
-                .ForMember(d => d.FIV1FIVC, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Fiv1Fivc)))
-                .ForMember(d => d.VC, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Vc)))
-                .ForMember(d => d.EVC, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Evc)))
-                .ForMember(d => d.IVC, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Ivc)))
-                .ForMember(d => d.IC, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Ic)))
-                .ForMember(d => d.ERV, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Erv)))
-                .ForMember(d => d.MVV, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.Mvv)))
+                .ForMember(d => d.FVC, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.FVC)))
+                .ForMember(d => d.FEV1, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.FEV1)))
+                .ForMember(d => d.FEV1FVC, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.FEV1FVC)))
+                .ForMember(d => d.PEF, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.PEF)))
+                .ForMember(d => d.ELA, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.ELA)))
+                .ForMember(d => d.FEF2575, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.FEF2575)))
+                .ForMember(d => d.FET, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.FET)))
+                .ForMember(d => d.FIVC, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.FIVC)))
+                .ForMember(d => d.FEV1VC, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.FEV1VC)))
+                .ForMember(d => d.FEV6, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.FEV6)))
+                .ForMember(d => d.FEV1FEV6, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.FEV1FEV6)))
+                .ForMember(d => d.FEV3, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.FEV3)))
+                .ForMember(d => d.FEV3FVC, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.FEV3FVC)))
+                .ForMember(d => d.FEF25, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.FEF25)))
+                .ForMember(d => d.FEF50, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.FEF50)))
+                .ForMember(d => d.FEF75, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.FEF75)))
+                .ForMember(d => d.PIF, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.PIF)))
+                .ForMember(d => d.FIV1, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.FIV1)))
+                .ForMember(d => d.FIV1FIVC, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.FIV1FIVC)))
+                .ForMember(d => d.VC, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.VC)))
+                .ForMember(d => d.EVC, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.EVC)))
+                .ForMember(d => d.IVC, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.IVC)))
+                .ForMember(d => d.IC, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.IC)))
+                .ForMember(d => d.ERV, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.ERV)))
+                .ForMember(d => d.MVV, s => s.MapFrom(spirometryDetails => GetZscoreValue(spirometryDetails.BestAndPredictedValues, ParameterCode.MVV)))
                 ;
 
             CreateMap<SpirometryDetails, InterpretationDto>()
@@ -159,31 +159,31 @@ namespace DrataRa.Services
                 ;
 
             CreateMap<List<Parameter>, ValuesDto>()
-                .ForMember(d => d.FVC, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.Fvc)))
-                .ForMember(d => d.FEV1, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.Fev1)))
-                .ForMember(d => d.FEV1FVC, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.Fev1Fvc)))
-                .ForMember(d => d.PEF, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.Pef)))
-                .ForMember(d => d.ELA, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.Ela)))
-                .ForMember(d => d.FEF2575, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.Fef2575)))
-                .ForMember(d => d.FET, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.Fet)))
-                .ForMember(d => d.FIVC, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.Fivc)))
-                .ForMember(d => d.FEV1VC, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.Fev1Vc)))
-                .ForMember(d => d.FEV6, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.Fev6)))
-                .ForMember(d => d.FEV1FEV6, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.Fev1Fev6)))
-                .ForMember(d => d.FEV3, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.Fev3)))
-                .ForMember(d => d.FEV3FVC, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.Fev3Fvc)))
-                .ForMember(d => d.FEF25, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.Fef25)))
-                .ForMember(d => d.FEF50, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.Fef50)))
-                .ForMember(d => d.FEF75, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.Fef75)))
-                .ForMember(d => d.PIF, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.Pif)))
-                .ForMember(d => d.FIV1, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.Fiv1)))
-                .ForMember(d => d.FIV1FIVC, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.Fiv1Fivc)))
-                .ForMember(d => d.VC, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.Vc)))
-                .ForMember(d => d.EVC, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.Evc)))
-                .ForMember(d => d.IVC, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.Ivc)))
-                .ForMember(d => d.IC, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.Ic)))
-                .ForMember(d => d.ERV, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.Erv)))
-                .ForMember(d => d.MVV, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.Mvv)))
+                .ForMember(d => d.FVC, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.FVC)))
+                .ForMember(d => d.FEV1, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.FEV1)))
+                .ForMember(d => d.FEV1FVC, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.FEV1FVC)))
+                .ForMember(d => d.PEF, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.PEF)))
+                .ForMember(d => d.ELA, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.ELA)))
+                .ForMember(d => d.FEF2575, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.FEF2575)))
+                .ForMember(d => d.FET, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.FET)))
+                .ForMember(d => d.FIVC, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.FIVC)))
+                .ForMember(d => d.FEV1VC, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.FEV1VC)))
+                .ForMember(d => d.FEV6, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.FEV6)))
+                .ForMember(d => d.FEV1FEV6, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.FEV1FEV6)))
+                .ForMember(d => d.FEV3, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.FEV3)))
+                .ForMember(d => d.FEV3FVC, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.FEV3FVC)))
+                .ForMember(d => d.FEF25, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.FEF25)))
+                .ForMember(d => d.FEF50, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.FEF50)))
+                .ForMember(d => d.FEF75, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.FEF75)))
+                .ForMember(d => d.PIF, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.PIF)))
+                .ForMember(d => d.FIV1, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.FIV1)))
+                .ForMember(d => d.FIV1FIVC, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.FIV1FIVC)))
+                .ForMember(d => d.VC, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.VC)))
+                .ForMember(d => d.EVC, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.EVC)))
+                .ForMember(d => d.IVC, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.IVC)))
+                .ForMember(d => d.IC, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.IC)))
+                .ForMember(d => d.ERV, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.ERV)))
+                .ForMember(d => d.MVV, s => s.MapFrom(parameterList => GetMeasuredValue(parameterList, ParameterCode.MVV)))
                 ;
 
             CreateMap<TrialSpiro, QualityreportDto>()
@@ -217,7 +217,7 @@ namespace DrataRa.Services
                 return Array.Empty<PointDto>();
             }
 
-            var parameter = trialSpiro.Parameters.SingleOrDefault(p => p.Code == ParameterCode.ExtrapolatedVolume);
+            var parameter = trialSpiro.Parameters.SingleOrDefault(p => p.Code == ParameterCode.VEXT);
             volumeTimeCurve = CurvePointsUtility.ShiftVolumeTimeCurveBasedOnExtrapolatedVolume(volumeTimeCurve, parameter, out _);
             return volumeTimeCurve.Select(p => new PointDto(p.Volume_L, MeasurementUnitConverter.DateTimeToCarbonTimeStamp(p.TimeStamp))).ToArray();
         }
@@ -249,7 +249,7 @@ namespace DrataRa.Services
         {
             QualityGrade qcg;
 
-            if (spirometryDetails.QualityControlGradeVersion == QualityControlGradeVersion.ATS2019)
+            if (spirometryDetails.QualityControlGradeVersion == QualityControlGradeVersion.ATS_2019)
             {
                 qcg = new QualityGrade((int)spirometryDetails.QualityControlGradeVersion)
                 {
@@ -285,9 +285,9 @@ namespace DrataRa.Services
 
             return trial.TrialType switch
             {
-                TrialTypeCode.Fvc => "fvc" + GetPrePost(),
-                TrialTypeCode.Vc => "vc" + GetPrePost(),
-                TrialTypeCode.Mvv => "mvv" + GetPrePost(),
+                TrialTypeCode.FVC => "fvc" + GetPrePost(),
+                TrialTypeCode.VC => "vc" + GetPrePost(),
+                TrialTypeCode.MVV => "mvv" + GetPrePost(),
                 _ => string.Empty
             };
         }

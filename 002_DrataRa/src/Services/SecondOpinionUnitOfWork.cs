@@ -1,8 +1,8 @@
+using SyviVia.Enums;
 using SyviVia;
 using SyviVia.AdditionalModels;
 using SyviVia.Interfaces.Repositories;
 using DrataRa.Interfaces.UnitsOfWork;
-using ValneviaWpfUtilities.Misc;
 using Microsoft.EntityFrameworkCore;
 
 namespace DrataRa.Services
@@ -16,40 +16,40 @@ namespace DrataRa.Services
 
 		public async Task<DateTime> GetLastNotTreatedSecondOpinionStatusTransitionTime()
 		{
-            if (!await Set<SecondOpinion>().AsNoTracking().AnyAsync(so => so.Status != SecondOpinionStatus.FromExternalSource))
+            if (!await Set<SyviVia.AdditionalModels.SecondOpinion>().AsNoTracking().AnyAsync(so => so.Status != SecondOpinionRequestStatus.FromExternalSource))
                 return DateTime.Now;
 
-            return await Set<SecondOpinion>().AsNoTracking().Where(so => so.Status != SecondOpinionStatus.FromExternalSource).MinAsync(so => so.LastStateTransitionDate);
+            return await Set<SyviVia.AdditionalModels.SecondOpinion>().AsNoTracking().Where(so => so.Status != SecondOpinionRequestStatus.FromExternalSource).MinAsync(so => so.LastStateTransitionDate);
         }
 
-        public SecondOpinion GetSecondOpinionBySessionId(int sessionId)
+        public SyviVia.AdditionalModels.SecondOpinion GetSecondOpinionBySessionId(int sessionId)
         {
-            return Set<SecondOpinion>().SingleOrDefault(so => so.SessionId == sessionId);
+            return Set<SyviVia.AdditionalModels.SecondOpinion>().SingleOrDefault(so => so.SessionId == sessionId);
         }
 
-        public Task<SecondOpinion> GetSecondOpinionBySessionIdAsync(int sessionId)
+        public Task<SyviVia.AdditionalModels.SecondOpinion> GetSecondOpinionBySessionIdAsync(int sessionId)
         {
-            return Set<SecondOpinion>().SingleOrDefaultAsync(so => so.SessionId == sessionId);
+            return Set<SyviVia.AdditionalModels.SecondOpinion>().SingleOrDefaultAsync(so => so.SessionId == sessionId);
 		}
 
-		public Task<SecondOpinion> GetSecondOpinionByRequestId(int requestId)
+		public Task<SyviVia.AdditionalModels.SecondOpinion> GetSecondOpinionByRequestId(int requestId)
 		{ 
-            return Set<SecondOpinion>().SingleOrDefaultAsync(so => so.RequestId == requestId);
+            return Set<SyviVia.AdditionalModels.SecondOpinion>().SingleOrDefaultAsync(so => so.RequestId == requestId);
         }
 
-        public async Task SaveSecondOpinion(SecondOpinion secondOpinion)
+        public async Task SaveSecondOpinion(SyviVia.AdditionalModels.SecondOpinion secondOpinion)
 		{
 			await SaveEntity(secondOpinion);
 		}
 
 		public Task<int> CountSecondOpinionAsync(HashSet<int> set)
 		{
-			return Set<SecondOpinion>().CountAsync(so => set.Contains(so.SessionId));
+			return Set<SyviVia.AdditionalModels.SecondOpinion>().CountAsync(so => set.Contains(so.SessionId));
 		}
 
         public int CountSecondOpinion(HashSet<int> set)
         {
-            return Set<SecondOpinion>().Count(so => set.Contains(so.SessionId));
+            return Set<SyviVia.AdditionalModels.SecondOpinion>().Count(so => set.Contains(so.SessionId));
         }
 	}
 }

@@ -13,11 +13,11 @@ internal class SessionMappingProfile : Profile
             ForMember(d => d.IsBronchoChall, 
                 s => s.MapFrom((src, dest) => 
                     src.GetEnabledAndUndeletedTrials(dest.TrialType).
-                        Any(y => y.PrePostTrial == BradeRio.PrePostTrialCode.BronchoChall))).
+                        Any(y => y.PrePostTrial == BradeRio.PrePostTrialCode.BRCH))).
             ForMember(d => d.IsPost,
                 s => s.MapFrom((src, dest) => 
                     !src.GetEnabledAndUndeletedTrials(dest.TrialType).
-                            Any(y => y.PrePostTrial == BradeRio.PrePostTrialCode.BronchoChall) &&
+                            Any(y => y.PrePostTrial == BradeRio.PrePostTrialCode.BRCH) &&
                     src.GetEnabledAndUndeletedTrials(dest.TrialType).
                         Any(y => y.PrePostTrial == BradeRio.PrePostTrialCode.Post))).
             ForMember(d => d.TrialModels,
@@ -54,7 +54,7 @@ internal class SessionMappingProfile : Profile
                 s => s.MapFrom((src, dest) =>
                    src.GetUndeletedTrials<BradeRio.TrialSpiro>().
                    Where(t => t.TrialType == dest.TrialType).
-                   Where(t => t.PrePostTrial == BradeRio.PrePostTrialCode.BronchoChall).
+                   Where(t => t.PrePostTrial == BradeRio.PrePostTrialCode.BRCH).
                    Count()));
 
     }

@@ -19,12 +19,12 @@ namespace DrataRa.Services
             CreateMap<TrialSpiro, TrialColumnViewModel> ()
                 .IncludeBase<Trial, TrialColumnViewModel> ()
                 .ForMember (d => d.IsBronchoChall, s => s.MapFrom (x =>
-                    x.PrePostTrial == PrePostSpiroStatus.POST ? true : false))
+                    x.PrePostTrial == PrePostTrialCode.Post ? true : false))
                 .ForMember (d => d.IsPost, s => s.MapFrom (x =>
-                    x.PrePostTrial == PrePostSpiroStatus.PRE ? true : false))
+                    x.PrePostTrial == PrePostTrialCode.Pre ? true : false))
                 .ForMember (d => d.AcceptabilityTooltip, s => s.MapFrom (x => x.AcceptabilityTooltip))
                 .ForMember (d => d.DeviceAtsStandard, s => s.MapFrom (trial => trial.Device != null
-                    ? trial.Device.AtsStandardSupported : AtsStandard.NONE))
+                    ? trial.Device.AtsStandardSupported : AtsStandard.Unknown))
                 .AfterMap ((src, dest) => dest.SetAcceptabilityVisibility ())
                 .AfterMap ((src, dest) => dest.IsEmptyStarVisible = false)
                 .AfterMap ((src, dest) => dest.IsSelected = false)

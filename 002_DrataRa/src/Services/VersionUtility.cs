@@ -65,20 +65,20 @@ namespace DrataRa.Services
                 if (_valneviaSpiroVersionType != null)
                     return (ValneviaSpiroVersionType)_valneviaSpiroVersionType;
 
-                var ver = SettingService.GetString(SettingKey.ExternalConfiguration_ValneviaVersion);
+                var ver = SettingService.GetString(SettingKey.ValneviaSpiroVersionAndFeatures);
 
                 var versionCode = string.IsNullOrWhiteSpace(ver) ? GoldVersionCode : ver.Split(';')[0];
 
                 if (versionCode.Equals(GoldVersionCode))
                     _valneviaSpiroVersionType = ValneviaSpiroVersionType.Gold;
-                else if (ProgramIDutility.IsProgramIdGeneratedFromCurrentCpu(SettingService.GetString(SettingKey.ActivatedProgram_DeviceSerialNumber)))
+                else if (ProgramIDutility.IsProgramIdGeneratedFromCurrentCpu(SettingService.GetString(SettingKey.Program_Id_For_Activation)))
                     _valneviaSpiroVersionType = ValneviaSpiroVersionType.Platinum;
                 else
                 {
                     _valneviaSpiroVersionType = ValneviaSpiroVersionType.Gold;
-                    SettingService.ResetSettingToDefault(SettingKey.ExternalConfiguration_ValneviaVersion);
+                    SettingService.ResetSettingToDefault(SettingKey.ValneviaSpiroVersionAndFeatures);
                     var DisableSpiroCode = ProgramIDutility.GenerateProgramID(ProgramIDutility.ProgramID_Type.Activation);
-                    SettingService.UpdateSetting(SettingKey.ActivatedProgram_DeviceSerialNumber, true, DisableSpiroCode);
+                    SettingService.UpdateSetting(SettingKey.Program_Id_For_Activation, true, DisableSpiroCode);
                 }
 
                 return (ValneviaSpiroVersionType)_valneviaSpiroVersionType;
@@ -94,7 +94,7 @@ namespace DrataRa.Services
                 if (!IsPlatinumVersion && !IsNetVersion)
                     return -1;
 
-                var date = GlobalSettingService.Instance.GetDateTimeSetting(SettingKey.ActivatedProgram_VersionActivationDeadline);
+                var date = GlobalSettingService.Instance.GetDateTimeSetting(SettingKey.PlatinumExpirationDate);
                 TimeSpan daysLeft = date.Date - DateTime.Now.Date;
 
                 return daysLeft.TotalDays;
@@ -224,7 +224,7 @@ namespace DrataRa.Services
 
             if (saveInDb)
             {
-                var ver = SettingService.GetString(SettingKey.ExternalConfiguration_ValneviaVersion);
+                var ver = SettingService.GetString(SettingKey.ValneviaSpiroVersionAndFeatures);
 
                 var newVersionValue = string.Empty;
 
@@ -236,7 +236,7 @@ namespace DrataRa.Services
                     newVersionValue = ver.Replace(oldValues, newSpiroVersion.ToCustomString());
                 }
 
-                SettingService.UpdateSetting(SettingKey.ExternalConfiguration_ValneviaVersion, true, newVersionValue);
+                SettingService.UpdateSetting(SettingKey.ValneviaSpiroVersionAndFeatures, true, newVersionValue);
             }
 
             AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.AppearanceBannerChanged, null);
@@ -249,7 +249,7 @@ namespace DrataRa.Services
         {
             if (_isOfflineVersion == null)
             {
-                bool offline = SettingService.GetBoolean(SettingKey.ExternalConfiguration_OfflineEnabled);
+                bool offline = SettingService.GetBoolean(SettingKey.ValneviaSpiroOfflineVersion);
                 _isOfflineVersion = offline;
                 return offline;
             }
@@ -262,7 +262,7 @@ namespace DrataRa.Services
         /// <param name="isOffline"> specifies if true </param>
         public static void SetOfflineVersion(bool isOffline = true)
         {
-            SettingService.UpdateSetting(SettingKey.ExternalConfiguration_OfflineEnabled, true, isOffline);
+            SettingService.UpdateSetting(SettingKey.ValneviaSpiroOfflineVersion, true, isOffline);
             _isOfflineVersion = isOffline;
             AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.AppearanceBannerChanged, null);
         }
@@ -414,7 +414,7 @@ namespace DrataRa.Services
             // there is no need to check if version does not require it
             if (IsPlatinumVersion)
             {
-                var deadline = GlobalSettingService.Instance.GetDateTimeSetting(SettingKey.ActivatedProgram_VersionActivationDeadline);
+                var deadline = GlobalSettingService.Instance.GetDateTimeSetting(SettingKey.PlatinumExpirationDate);
                 var today = DateTime.Now;
 
                 if (today > deadline)
@@ -435,7 +435,7 @@ namespace DrataRa.Services
                 if (date >= today)
                 {
                     SetVersion(ValneviaSpiroVersionType.Platinum);
-                    SettingService.UpdateSetting(SettingKey.ActivatedProgram_VersionActivationDeadline, true, expirationDate.Value);
+                    SettingService.UpdateSetting(SettingKey.PlatinumExpirationDate, true, expirationDate.Value);
                 }
             }
 
@@ -508,7 +508,7 @@ namespace DrataRa.Services
 
         public static void ReturnToGoldVersion()
         {
-            SettingService.ResetSettingToDefault(SettingKey.ActivatedProgram_VersionActivationDeadline);
+            SettingService.ResetSettingToDefault(SettingKey.PlatinumExpirationDate);
 
             // change back to Gold
             SetVersion(ValneviaSpiroVersionType.Gold);
@@ -602,7 +602,7 @@ namespace DrataRa.Services
 
         private static ProtocolSpecificProvider GetCurrentSpecificProvider()
         {
-            return SettingService.GetSingle<ProtocolSpecificProvider>(SettingKey.CustomCallBack_SpecificProvider);
+            return SettingService.GetSingle<ProtocolSpecificProvider>(SettingKey.Specific_Provider_Set);
         }
 
         private static ReportManufacturerLogo GetCurrentPrintoutLogo()

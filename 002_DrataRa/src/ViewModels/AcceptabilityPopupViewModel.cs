@@ -6,7 +6,6 @@ using System.Windows.Input;
 using DrataRa.Enums;
 using DrataRa.Interfaces.Views;
 using DrataRa.Properties;
-using DrataRa.ViewModels;
 
 namespace DrataRa.ViewModels
 {
@@ -28,7 +27,7 @@ namespace DrataRa.ViewModels
         #region Public methods
         public void InitializeValues(AtsStandard? atsStandard, AcceptabilityStatus? trialAcceptability, AcceptabilityStatus? fvcAcceptability, AcceptabilityStatus? fev1Acceptability, QualityMessage[] qualityMessages, QualityInstruction[] qualityInstructions, TrialTypeCode trialTypeCode)
         {
-            if (atsStandard == null || atsStandard == AtsStandard.UndefinedStandard || atsStandard == AtsStandard.ATS2005)
+            if (atsStandard == null || atsStandard == AtsStandard.Unknown || atsStandard == AtsStandard.ATS_2015)
             {
                 (var trialText, var trialColor) = GetAts2015TrialAcceptability(trialAcceptability);
                 TrialAcceptabilityText = trialText;
@@ -41,7 +40,7 @@ namespace DrataRa.ViewModels
                     ListItems.Add(listItem);
                 }
             }
-            else if (atsStandard == AtsStandard.ATS2019)
+            else if (atsStandard == AtsStandard.ATS_2019)
             {
                 var isFvcTrial = trialTypeCode == TrialTypeCode.FVC;
                 (var trialText, var trialColor) = isFvcTrial
@@ -126,9 +125,9 @@ namespace DrataRa.ViewModels
                 return (AppResources3.TrialAcceptabilityUnknown, AcceptabilityPopupColor.RED);
             switch (trialAcceptability.Value)
             {
-                case AcceptabilityStatus.NOT_YET_DEFINED:
+                case AcceptabilityStatus.NotApplicable:
                     return (AppResources3.TrialAcceptabilityUnknown, AcceptabilityPopupColor.RED);
-                case AcceptabilityStatus.ACCEPTABLE:
+                case AcceptabilityStatus.Acceptable:
                     return (AppResources3.TrialAcceptabilityAcceptable, AcceptabilityPopupColor.GREEN);
                 default:
                     return (AppResources3.TrialAcceptabilityNotAcceptable, AcceptabilityPopupColor.RED);
@@ -137,13 +136,13 @@ namespace DrataRa.ViewModels
 
         private (string, AcceptabilityPopupColor) GetAts2019TrialAcceptability(AcceptabilityStatus? fvcAcceptability, AcceptabilityStatus? fev1Acceptability)
         {
-            if (fvcAcceptability == AcceptabilityStatus.NOT_YET_DEFINED || fev1Acceptability == AcceptabilityStatus.NOT_YET_DEFINED
+            if (fvcAcceptability == AcceptabilityStatus.NotApplicable || fev1Acceptability == AcceptabilityStatus.NotApplicable
                 || fvcAcceptability == null || fev1Acceptability == null)
                 return (AppResources3.TrialAcceptabilityUnknown, AcceptabilityPopupColor.RED);
-            if (fvcAcceptability == AcceptabilityStatus.ACCEPTABLE && fev1Acceptability == AcceptabilityStatus.ACCEPTABLE)
+            if (fvcAcceptability == AcceptabilityStatus.Acceptable && fev1Acceptability == AcceptabilityStatus.Acceptable)
                 return (AppResources3.TrialAcceptabilityAcceptable, AcceptabilityPopupColor.GREEN);
-            if (fvcAcceptability == AcceptabilityStatus.ACCEPTABLE_WITH_WARNING_NOT_TO_BE_USED_FOR_INTERPRETATION || fvcAcceptability == AcceptabilityStatus.NOT_ACCEPTABLE
-                || fev1Acceptability == AcceptabilityStatus.ACCEPTABLE_WITH_WARNING_NOT_TO_BE_USED_FOR_INTERPRETATION || fev1Acceptability == AcceptabilityStatus.NOT_ACCEPTABLE)
+            if (fvcAcceptability == AcceptabilityStatus.NotAcceptableAndNotUsable || fvcAcceptability == AcceptabilityStatus.NotAcceptable
+                || fev1Acceptability == AcceptabilityStatus.NotAcceptableAndNotUsable || fev1Acceptability == AcceptabilityStatus.NotAcceptable)
                 return (AppResources3.TrialAcceptabilityNotAcceptable, AcceptabilityPopupColor.RED);
             else
                 return (AppResources3.TrialAcceptabilityUsable, AcceptabilityPopupColor.ORANGE);
@@ -155,12 +154,12 @@ namespace DrataRa.ViewModels
             {
                 switch (acceptabilityStatus.Value)
                 {
-                    case AcceptabilityStatus.ACCEPTABLE:
+                    case AcceptabilityStatus.Acceptable:
                         return (AppResources3.ParameterAcceptabilityAcceptable, AcceptabilityPopupColor.GREEN);
-                    case AcceptabilityStatus.ACCEPTABLE_WITH_WARNING_NOT_TO_BE_USED_FOR_INTERPRETATION:
-                    case AcceptabilityStatus.NOT_ACCEPTABLE:
+                    case AcceptabilityStatus.NotAcceptableAndNotUsable:
+                    case AcceptabilityStatus.NotAcceptable:
                         return (AppResources3.ParameterAcceptabilityNotAcceptable, AcceptabilityPopupColor.RED);
-                    case AcceptabilityStatus.ACCEPTABLE_WARNING:
+                    case AcceptabilityStatus.NotAcceptableAndUsable:
                         return (AppResources3.ParameterAcceptabilityUsable, AcceptabilityPopupColor.ORANGE);
                 }
             }

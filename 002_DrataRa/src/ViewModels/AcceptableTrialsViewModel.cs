@@ -11,7 +11,7 @@ public class AcceptableTrialsViewModel
         if (session == null) return;
 
         var fvcTrials = session.GetUndeletedFVCTrials().ToList();
-        var preFVC = fvcTrials.Where(t => t.PrePostTrial == PrePostTrialCode.PreTest);
+        var preFVC = fvcTrials.Where(t => t.PrePostTrial == PrePostTrialCode.Pre);
         var postFVC = fvcTrials.Where(t => t.PrePostTrial == PrePostTrialCode.Post);
         AcceptableTrialsCountPre = preFVC.Where(t => t.TrialAcceptability == AcceptabilityStatus.Acceptable).Count();
         AcceptableTrialsCountPost = postFVC.Where(t => t.TrialAcceptability == AcceptabilityStatus.Acceptable).Count();

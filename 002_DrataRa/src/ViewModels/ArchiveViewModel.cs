@@ -42,12 +42,12 @@ public class ArchiveViewModel : DesertViewModel
     public bool IsAllPatientChecked
     {
         get => isAllPatientChecked ?? (isAllPatientChecked = UserService.Instance.GetBooleanSetting(
-            SyviVia.Enums.SettingKey.SHOW_ALL_PATIENTS_STUDIES, false)).Value;
+            SyviVia.Enums.SettingKey.ShowAllPatientsInPatientList, false)).Value;
         set
         {
             AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.PatientListManualPatientFilterChanged, true);
             ChangeProperty(ref isAllPatientChecked, value);
-            SettingService.UpdateSetting(SyviVia.Enums.SettingKey.SHOW_ALL_PATIENTS_STUDIES, false, value);
+            SettingService.UpdateSetting(SyviVia.Enums.SettingKey.ShowAllPatientsInPatientList, false, value);
             UpdatePatientList(value);
         }
     }

@@ -3,7 +3,6 @@ using DrataRa.Services;
 using DrataRa.Enums;
 using DrataRa.Helpers.Services;
 using SyviVia.Enums;
-using DrataRa.IIntegrations.Models;
 
 namespace DrataRa.ViewModels;
 
@@ -25,7 +24,7 @@ public class ArtiQConsentViewModel : DesertViewModel
     {
         if (IsChecked)
         {
-            SettingService.UpdateSetting(SettingKey.ArtiQSendSessionConsentPopupChecked, true, true);
+            SettingService.UpdateSetting(SettingKey.ArtiQDoNotShowAgainInfo, true, true);
         }
         
         SendMessageToContinueWithSendingSession();
@@ -33,12 +32,12 @@ public class ArtiQConsentViewModel : DesertViewModel
 
     public void CheckIfHasToShowThePopup()
     {
-        if (SessionType == ArtiQSendingSessionType.None)
+        if (SessionType == ArtiQSendingSessionType.NotDefined)
         {
             throw new NotImplementedException("Session type is not defined");
         }
         
-        var checkBoxChecked = SettingService.GetBoolean(SettingKey.ArtiQSendSessionConsentPopupChecked);
+        var checkBoxChecked = SettingService.GetBoolean(SettingKey.ArtiQDoNotShowAgainInfo);
         if (checkBoxChecked)
         {
             SendMessageToContinueWithSendingSession();

@@ -2,8 +2,8 @@ using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using System.Collections.Generic;
 using System.Linq;
-using BradeRio;
 using DrataRa.Interfaces.ViewModel;
+using SymeTro.Utility;
 
 namespace DrataRa.ViewModels
 {

@@ -22,9 +22,9 @@ namespace DrataRa.ViewModels
         private readonly List<ParameterCode> basicParameters = new()
         {
             ParameterCode.FVC, ParameterCode.FEV1, ParameterCode.PEF,
-            ParameterCode.FEV1oFVC, ParameterCode.FEF2575, ParameterCode.FEV075,
-            ParameterCode.FEV1oFVClt, ParameterCode.FEF25,
-            ParameterCode.EVExpiratoryVolume
+            ParameterCode.FEV1FVC, ParameterCode.FEF2575, ParameterCode.FEV075,
+            ParameterCode.FEV1FVC_LLN, ParameterCode.FEF25,
+            ParameterCode.VEXT
         };
 
         public BaseParametersCustomizerViewModel(TrialTypeCode trialType, Session session)
@@ -142,7 +142,7 @@ namespace DrataRa.ViewModels
             HashSet<ParameterCode> allParameters = SpirometryParametersItems.Select(p => p.ParameterCode).ToHashSet();
             
 
-            if (SessionSpiro != null && TrialType == TrialTypeCode.SpirometryTrial)
+            if (SessionSpiro != null && TrialType == TrialTypeCode.FVC)
             {
                 EnsureParameterCompatibility(selectedParameters, allParameters);
             }
@@ -198,10 +198,10 @@ namespace DrataRa.ViewModels
             IEnumerable<ParameterCode> selectedParameterCodes = SettingService.GetMulti<ParameterCode>(SelectedSettingKey, forceDefault);
             IEnumerable<ParameterCode> parameterOrder;
 
-            if ((OrderSettingKey == SyviVia.Enums.SettingKey.ParameterOrderFlowVolumeLoop ||
-                OrderSettingKey == SyviVia.Enums.SettingKey.ParameterOrderResultLimits ||
-                OrderSettingKey == SyviVia.Enums.SettingKey.ParameterOrderExpiratoryResult ||
-                OrderSettingKey == SyviVia.Enums.SettingKey.ParameterOrderInspiratoryResult) &&
+            if ((OrderSettingKey == SyviVia.Enums.SettingKey.ParametersFVC_Order ||
+                OrderSettingKey == SyviVia.Enums.SettingKey.FVC_ATS_STANDARD_Print_Order ||
+                OrderSettingKey == SyviVia.Enums.SettingKey.FVC_NIOSH_OSHA_STAGGERED_Print_Order ||
+                OrderSettingKey == SyviVia.Enums.SettingKey.FVC_WINSPIROPRO_CLASSIC_Print_Order) &&
                 Services.Customization.CustomizationService.Instance.MustBeHidden(CustomizationItem.ResultsFvcOnlyCalculated))
             {
                 parameterOrder = basicParameters;
@@ -211,12 +211,12 @@ namespace DrataRa.ViewModels
                 parameterOrder = SettingService.GetMulti<ParameterCode>(OrderSettingKey, forceDefault);
             }
 
-            if (SessionSpiro != null && TrialType == TrialTypeCode.SpirometryTrial)
+            if (SessionSpiro != null && TrialType == TrialTypeCode.FVC)
             {
                 List<ParameterCode> parameters = parameterOrder.ToList();
 
-                UpdateParameterInList(parameters, ParameterCode.EsiTrial, SessionSpiro.SessionContainEsiTrials());
-                UpdateParameterInList(parameters, ParameterCode.Fef0212Trial, SessionSpiro.SessionContainFef0212Trials());
+                UpdateParameterInList(parameters, ParameterCode.ESI, SessionSpiro.SessionContainEsiTrials());
+                UpdateParameterInList(parameters, ParameterCode.FEF0212, SessionSpiro.SessionContainFef0212Trials());
 
                 parameterOrder = parameters;
             }
@@ -256,16 +256,16 @@ namespace DrataRa.ViewModels
         {
             if (SessionSpiro.SessionContainEsiTrials())
             {
-                SettingService.AddParameterInLists(ParameterCode.Fef0212Trial, selectedParameters, allParameters);
+                SettingService.AddParameterInLists(ParameterCode.FEF0212, selectedParameters, allParameters);
             }
             else if (SessionSpiro.SessionContainFef0212Trials())
             {
-                SettingService.AddParameterInLists(ParameterCode.EsiTrial, selectedParameters, allParameters);
+                SettingService.AddParameterInLists(ParameterCode.ESI, selectedParameters, allParameters);
             }
             else
             {
-                SettingService.AddParameterInLists(ParameterCode.EsiTrial, selectedParameters, allParameters);
-                SettingService.AddParameterInLists(ParameterCode.Fef0212Trial, selectedParameters, allParameters);
+                SettingService.AddParameterInLists(ParameterCode.ESI, selectedParameters, allParameters);
+                SettingService.AddParameterInLists(ParameterCode.FEF0212, selectedParameters, allParameters);
             }
         }
 

@@ -45,7 +45,7 @@ public abstract class BaseSpirometryResultsViewModel : DesertViewModel<SessionSp
         {
             IsBronchoChallButtonHidden = true; //test for svc mvv. Every session has svc and mvv enabled. Need for only fvc.
         }
-        IsBroncoChallSession = session.GetEnabledAndUndeletedTrials().Any(t => t.PrePostTrial == PrePostTrialCode.PreBc);
+        IsBroncoChallSession = session.GetEnabledAndUndeletedTrials().Any(t => t.PrePostTrial == PrePostTrialCode.BRCH);
         IsPostSession = session.GetEnabledAndUndeletedTrials().Any(t => t.PrePostTrial == PrePostTrialCode.Post) && !IsBroncoChallSession;
         IsPreSession = !IsPostSession && !IsBroncoChallSession;
         TableButtonsEnabled = session.Id != 0 && session.GetUndeletedTrials().Any(t => t.TrialType == trialType);
@@ -153,7 +153,7 @@ public abstract class BaseSpirometryResultsViewModel : DesertViewModel<SessionSp
         {
             if (!_isBestChecked.HasValue)
             {
-                _isBestChecked = UserService.Instance.GetBooleanSetting(SettingKey.FvcResultTableBest);
+                _isBestChecked = UserService.Instance.GetBooleanSetting(SettingKey.Show_Best_Values);
             }
 
             return _isBestChecked.Value;
@@ -163,7 +163,7 @@ public abstract class BaseSpirometryResultsViewModel : DesertViewModel<SessionSp
             if (IsLoading) return;
             StartLoadingSpinner();
             ChangeProperty(ref _isBestChecked, value);
-            SettingService.UpdateSetting(SettingKey.FvcResultTableBest, false, value);
+            SettingService.UpdateSetting(SettingKey.Show_Best_Values, false, value);
             UpdateResultsTable(false);
         }
     }
@@ -176,7 +176,7 @@ public abstract class BaseSpirometryResultsViewModel : DesertViewModel<SessionSp
         {
             if (!_isAcceptabilityChecked.HasValue)
             {
-                _isAcceptabilityChecked = UserService.Instance.GetBooleanSetting(SettingKey.ShowReplicabilityAndAcceptability);
+                _isAcceptabilityChecked = UserService.Instance.GetBooleanSetting(SettingKey.Show_Trial_Acceptability);
             }
 
             return _isAcceptabilityChecked.Value;
@@ -186,7 +186,7 @@ public abstract class BaseSpirometryResultsViewModel : DesertViewModel<SessionSp
             if (IsLoading) return;
             StartLoadingSpinner();
             ChangeProperty(ref _isAcceptabilityChecked, value);
-            SettingService.UpdateSetting(SettingKey.ShowReplicabilityAndAcceptability, false, value);
+            SettingService.UpdateSetting(SettingKey.Show_Trial_Acceptability, false, value);
             UpdateResultsTable(false);
         }
     }
@@ -199,7 +199,7 @@ public abstract class BaseSpirometryResultsViewModel : DesertViewModel<SessionSp
         {
             if (!_isPreTrialsChecked.HasValue)
             {
-                _isPreTrialsChecked = UserService.Instance.GetBooleanSetting(SettingKey.FvcResultTablePre);
+                _isPreTrialsChecked = UserService.Instance.GetBooleanSetting(SettingKey.Show_Pre_Trials);
             }
 
             return _isPreTrialsChecked.Value;
@@ -209,7 +209,7 @@ public abstract class BaseSpirometryResultsViewModel : DesertViewModel<SessionSp
             if (IsLoading) return;
             StartLoadingSpinner();
             ChangeProperty(ref _isPreTrialsChecked, value);
-            SettingService.UpdateSetting(SettingKey.FvcResultTablePre, false, value);
+            SettingService.UpdateSetting(SettingKey.Show_Pre_Trials, false, value);
             UpdateResultsTable(false);
         }
     }
@@ -324,7 +324,7 @@ public abstract class BaseSpirometryResultsViewModel : DesertViewModel<SessionSp
         return trialType switch
         {
             TrialTypeCode.FVC => new FvcTableViewModel(Model),
-            TrialTypeCode.SVC => new SvcTableViewModel(Model),
+            TrialTypeCode.VC => new SvcTableViewModel(Model),
             TrialTypeCode.MVV => new MvvTableViewModel(Model),
             _ => throw new ArgumentException("Only spirometry trial types are allowed")
         };

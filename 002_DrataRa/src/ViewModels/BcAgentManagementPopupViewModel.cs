@@ -4,7 +4,6 @@ using SyviVia.Interfaces.UnitOfWork;
 using SyviVia.Model;
 using BradeRio;
 using DrataRa.Enums;
-using DrataRa.Properties;
 using DrataRa.Services;
 using DrataRa.Views;
 using System.Threading.Tasks;
@@ -14,6 +13,7 @@ using AppResources = DrataRa.Properties.AppResources;
 using AppResources4 = DrataRa.Properties.AppResources4;
 using System.Collections.Generic;
 using AppResources1 = DrataRa.Properties.AppResources1;
+using SymeTro.Utility;
 
 namespace DrataRa.ViewModels
 {
@@ -153,7 +153,7 @@ namespace DrataRa.ViewModels
         }
 
         public string CreationConfirmMessageText =>
-            EditType == EditType.Creation
+            EditType == EditType.New
                 ? AppResources4.CreateNewBcAgent
                 : AppResources4.ConfirmBcAgentEdit;
 
@@ -214,7 +214,7 @@ namespace DrataRa.ViewModels
                 return;
             }
 
-            EditType = EditType.Deletion;
+            EditType = EditType.Delete;
             NewAddItem = SelectedItem?.Description;
             FinalizePopupOpening();
             IsDeletionPopupVisible = true;
@@ -226,7 +226,7 @@ namespace DrataRa.ViewModels
                 return;
             }
 
-            EditType = EditType.Renaming;
+            EditType = EditType.Edit;
             NewAddItem = SelectedItem?.Description;
             FinalizePopupOpening();
             IsCreationPopupVisible = true;
@@ -274,7 +274,7 @@ namespace DrataRa.ViewModels
                 return false;
 
             using var unitOfWork = DrataRaDependencyInjector.Instance.Resolve<IBcAgentUnitOfWork>();
-            bool result = (await unitOfWork.SoftDelete(SelectedItem.Model as BcAgent)).IsSuccessful;
+            bool result = (await unitOfWork.SoftDelete(SelectedItem.Model as BcAgent, true)).IsSuccessful;
             if (result)
             {
                 ObjectList?.Remove(SelectedItem);
@@ -300,9 +300,9 @@ namespace DrataRa.ViewModels
             {
                 closingCondition = EditType switch
                 {
-                    EditType.Creation => await OpenRisksPopup(),
-                    EditType.Renaming => await UpdateItem(),
-                    EditType.Deletion => await DeleteSelectedItem(),
+                    EditType.New => await OpenRisksPopup(),
+                    EditType.Edit => await UpdateItem(),
+                    EditType.Delete => await DeleteSelectedItem(),
                     _ => throw new NotImplementedException()
                 };
             }
@@ -321,7 +321,7 @@ namespace DrataRa.ViewModels
 
         void OpenCreationPopup()
         {
-            EditType = EditType.Creation;
+            EditType = EditType.New;
             NewAddItem = "";
             IsCreationPopupVisible = true;
             FinalizePopupOpening();

@@ -1,18 +1,14 @@
 using SyviVia.Enums;
-using IxvaNia;
 using IxvaNia.V1;
 using System;
 using System.Diagnostics;
 using System.IO;
 using System.Threading.Tasks;
-using System.Windows;
 using System.Windows.Forms;
 using DrataRa.Enums;
 using DrataRa.Helper.Utilities;
-using DrataRa.Helpers;
 using DrataRa.Helpers.GlobalVariables;
 using DrataRa.Helpers.Services;
-using DrataRa.Models;
 using DrataRa.Properties;
 using DrataRa.Services;
 using DrataRa.Views;
@@ -81,11 +77,11 @@ namespace DrataRa.ViewModels
                 ChangeProperty(ref _doNotShowAnyMore, value);
                 if (value)
                 {
-                    SettingService.UpdateSetting(SettingKey.DO_NOT_SHOW_UPDATE_POPUP_ANY_MORE, true, 0);
+                    SettingService.UpdateSetting(SettingKey.Search_for_Update_at_Startup, true, 0);
                 }
                 else
                 {
-                    SettingService.UpdateSetting(SettingKey.DO_NOT_SHOW_UPDATE_POPUP_ANY_MORE, false, 1);
+                    SettingService.UpdateSetting(SettingKey.Search_for_Update_at_Startup, false, 1);
                 }
                 AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.RemoveUpdatePopUp, false);
             }

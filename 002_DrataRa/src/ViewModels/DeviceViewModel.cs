@@ -4,12 +4,10 @@ using System.Windows;
 using AlvaRo;
 using BradeRio;
 using MidaVik;
-using MidaVik.Shared;
 using DrataRa.Enums;
 using DrataRa.Interfaces.Services;
 using DrataRa.Properties;
 using DrataRa.Services;
-using DrataRa.ViewModels;
 using DrataRa.ViewModels.Device.Bluetooth;
 using DrataRa.Views;
 using C = CalveRix.Models;
@@ -131,11 +129,11 @@ internal class DeviceViewModel : DesertViewModel
                 break;
             case DesertEvent.BLE_BOARD_SELECTED:
                 DeviceDiscovered((parameter as BLEDeviceAdvertisement).Id,
-                    (parameter as BLEDeviceAdvertisement).Name, CommunicationType.BLE);
+                    (parameter as BLEDeviceAdvertisement).Name, CommunicationType.BluetoothLowEnergy);
                 break;
             case DesertEvent.BT_DEVICE_SELECTED:
                 DeviceDiscovered((parameter as C.BluetoothDeviceInfo).Address,
-                    (parameter as C.BluetoothDeviceInfo).Name, CommunicationType.Spp);
+                    (parameter as C.BluetoothDeviceInfo).Name, CommunicationType.ClassicBluetooth);
                 break;
             case DesertEvent.BLE_DISCOVER_COMPLETE:
             case DesertEvent.BT_DEVICE_DISCOVER_COMPLETE:
@@ -175,7 +173,7 @@ internal class DeviceViewModel : DesertViewModel
         IsLoading = true;
         TitleSelectBleDevices = AppResources2.SearchForDevice;
         MainUserControlViewModel.Instance.StartBluetoothDiscovery();
-        PopupUtility.ShowNewPopup(new SelectBTDeviceUserControl { DataContext = this },
+        PopupUtility.ShowNewPopup(new SearchBTUserControl { DataContext = this },
             PopupType.CENTER_WINDOW);
     }
 
@@ -184,7 +182,7 @@ internal class DeviceViewModel : DesertViewModel
         MainUserControlViewModel.Instance.StopBluetoothDiscovery();
         IsLoading = false;
         PopupUtility.ClosePopup();
-        PopupUtility.ShowNewPopup(new SelectBTDeviceUserControl { DataContext = this },
+        PopupUtility.ShowNewPopup(new SearchBTUserControl { DataContext = this },
             PopupType.CENTER_WINDOW);
     }
 
@@ -197,9 +195,9 @@ internal class DeviceViewModel : DesertViewModel
 
     private static bool IsBluetoothDevice()
     {
-        return MainUserControlViewModel.Instance.ConnectedDevice != null && (MainUserControlViewModel.Instance.ConnectedDevice.CommunicationType == CommunicationType.BLE
+        return MainUserControlViewModel.Instance.ConnectedDevice != null && (MainUserControlViewModel.Instance.ConnectedDevice.CommunicationType == CommunicationType.BluetoothLowEnergy
                                                     || MainUserControlViewModel.Instance.ConnectedDevice.CommunicationType ==
-                                                    CommunicationType.Spp);
+                                                    CommunicationType.ClassicBluetooth);
     }
 
     private void ConnectBluetoothDevice(BluetoothDeviceItemModel device)
@@ -217,7 +215,7 @@ internal class DeviceViewModel : DesertViewModel
         }
 
         DeviceName = MainUserControlViewModel.Instance.ConnectedDevice.Info.Name;
-        CanSearchBluetoothDevice = MainUserControlViewModel.Instance.ConnectedDevice?.CommunicationType is not (CommunicationType.Spp or CommunicationType.BLE);
+        CanSearchBluetoothDevice = MainUserControlViewModel.Instance.ConnectedDevice?.CommunicationType is not (CommunicationType.ClassicBluetooth or CommunicationType.BluetoothLowEnergy);
         PopupUtility.ClosePopup();
     }
 

@@ -5,16 +5,13 @@ using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Threading.Tasks;
 
-using DrataRa.Dependencies;
 using DrataRa.Enums;
-using DrataRa.Model;
 using DrataRa.Helpers.Services;
 using DrataRa.Interfaces.Views;
 using DrataRa.Properties;
 using DrataRa.Services;
 
 using System.Windows.Forms;
-using static DrataRa.Enums.DesertEvent;
 
 namespace DrataRa.ViewModels
 {
@@ -268,7 +265,7 @@ namespace DrataRa.ViewModels
 
                 _isDownloading = true;
 
-                AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DownLoadingManualChange, _isDownloading);
+                AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.MANUAL_DOWNLOAD, _isDownloading);
 
                 var result = await DrataRaWebApiService.Instance.DownloadResourceById(dialogWindow.FileName, manual.Key);
 
@@ -283,7 +280,7 @@ namespace DrataRa.ViewModels
 
                 _isDownloading = false;
 
-                AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DownLoadingManualChange, _isDownloading);
+                AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.MANUAL_DOWNLOAD, _isDownloading);
             }
         }
 
@@ -292,7 +289,7 @@ namespace DrataRa.ViewModels
         /// </summary>
         private void ClosePopup()
         {
-            PopupUtility.AvoidOtherPopups();
+            PopupUtility.AvoidOtherPopups(false);
             PopupUtility.ClosePopup();
         }
 

@@ -1,7 +1,5 @@
 using Microsoft.EntityFrameworkCore;
-using SyviVia;
 using BradeRio;
-using ZalvaZa.Services;
 using ValneviaUtilities;
 using System;
 using System.Collections.Generic;
@@ -12,6 +10,7 @@ using DrataRa.Models.EventArgs;
 using DrataRa.Services.DbAppContextFactory.Interface;
 using DrataRa.Services.UnitsOfWork;
 using DrataRa.Views;
+using SymeTro.Utility;
 
 namespace DrataRa.ViewModels
 {
@@ -704,7 +703,7 @@ namespace DrataRa.ViewModels
             if (e.ExportingPhases.Count > 0)
             {
                 var currentTime = DateTime.Now;
-                SeltaVel.ValneviaLogger.WriteDebugLog();
+                SeltaVel.ValneviaLogger.WriteDebugLog("");
                 SeltaVel.ValneviaLogger.WriteDebugLog("START EXPORTING TUNING: " + currentTime.ToShortDateString() + " " + currentTime.ToShortTimeString());
                 SeltaVel.ValneviaLogger.WriteDebugLog("-----------------------------------------------");
                 SeltaVel.ValneviaLogger.WriteDebugLog("General Tuning");
@@ -724,14 +723,14 @@ namespace DrataRa.ViewModels
                     SeltaVel.ValneviaLogger.WriteDebugLog("-----------------------------------------------");
                 });
                 SeltaVel.ValneviaLogger.WriteDebugLog("END EXPORTING TUNING: " + currentTime.ToShortDateString() + " " + currentTime.ToShortTimeString());
-                SeltaVel.ValneviaLogger.WriteDebugLog();
+                SeltaVel.ValneviaLogger.WriteDebugLog("");
             }
         }
 
         private void LogErrors(ExportProcessEndEventArgs e)
         {
             var currentTime = DateTime.Now;
-            SeltaVel.ValneviaLogger.WriteDebugLog();
+            SeltaVel.ValneviaLogger.WriteDebugLog("");
             SeltaVel.ValneviaLogger.WriteDebugLog("START EXPORTING WARNINGS REPORT: " + currentTime.ToShortDateString() + " " + currentTime.ToShortTimeString());
             e.Errors.ForEach(meEx => 
             { 
@@ -743,7 +742,7 @@ namespace DrataRa.ViewModels
                 SeltaVel.ValneviaLogger.WriteDebugLog("-----------------------------------------------");
             });
             SeltaVel.ValneviaLogger.WriteDebugLog("END EXPORTING WARNINGS REPORT: " + currentTime.ToShortDateString() + " " + currentTime.ToShortTimeString());
-            SeltaVel.ValneviaLogger.WriteDebugLog();
+            SeltaVel.ValneviaLogger.WriteDebugLog("");
             _warningErrorsIntercepted = true;
         }
 

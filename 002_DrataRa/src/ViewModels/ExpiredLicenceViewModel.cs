@@ -7,7 +7,6 @@ using DrataRa.Helpers.Services;
 using DrataRa.Helpers.Utilities;
 using DrataRa.Properties;
 using DrataRa.Services;
-using DrataRa.Interfaces.Views;
 using DrataRa.Services.Proxy;
 using DrataRa.Services.Proxy.Dtos;
 using DrataRa.Enums;
@@ -26,8 +25,8 @@ public class ExpiredLicenceViewModel : DesertViewModel
     private string _proxyUserName;
     private string _proxyUserPassword;
     private string _leftButtonText = AppResources4.ProxySettings;
-    private ProxyConfiguration _proxyConfiguration = !string.IsNullOrEmpty(SettingService.GetString(SettingKey.PROXY_SETTINGS, false)) ?
-                                                        Newtonsoft.Json.JsonConvert.DeserializeObject<ProxyConfiguration>(SettingService.GetString(SettingKey.PROXY_SETTINGS, false)) :
+    private ProxyConfiguration _proxyConfiguration = !string.IsNullOrEmpty(SettingService.GetString(SettingKey.Proxy_Settings, false)) ?
+                                                        Newtonsoft.Json.JsonConvert.DeserializeObject<ProxyConfiguration>(SettingService.GetString(SettingKey.Proxy_Settings, false)) :
                                                         new();
     private bool _formActive = true;
     #region Ctor
@@ -193,7 +192,7 @@ public class ExpiredLicenceViewModel : DesertViewModel
         }
 
         var serializedProxyConfiguration = JsonConvert.SerializeObject(ProxyConfiguration);
-        SettingService.UpdateSetting(SettingKey.PROXY_SETTINGS, true, serializedProxyConfiguration);
+        SettingService.UpdateSetting(SettingKey.Proxy_Settings, true, serializedProxyConfiguration);
 
         var hasNetworkAndWebConnection = await DrataRaWebApiService.Instance.GetHealthCheckAsync();
 

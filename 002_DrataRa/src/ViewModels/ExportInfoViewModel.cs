@@ -8,12 +8,10 @@ using System.Linq;
 using DrataRa.Enums;
 using DrataRa.Helper.Services;
 using DrataRa.Helper.Utilities;
-using DrataRa.Helpers;
-using DrataRa.Helpers.Model;
 using DrataRa.Helpers.Services;
 using DrataRa.Services;
 using DrataRa.Services.PDF;
-using DrataRa.Window;
+using SymeTro.Utility;
 
 namespace DrataRa.ViewModels;
 
@@ -315,7 +313,7 @@ public class ExportInfoViewModel : BaseViewModel
                         IsFvcChecked = true;
                         param = FvcParameterList;
                     break;
-                    case TrialTypeCode.SVC:
+                    case TrialTypeCode.VC:
                         IsSvcChecked = true;
                         param = SvcParameterList;
                     break;
@@ -336,7 +334,7 @@ public class ExportInfoViewModel : BaseViewModel
                         case TrialTypeCode.FVC:
                             FVC_SelectionText = _deselectAll;
                         break;
-                        case TrialTypeCode.SVC:
+                        case TrialTypeCode.VC:
                             SVC_SelectionText = _deselectAll;
                         break;
                         case TrialTypeCode.MVV:
@@ -353,7 +351,7 @@ public class ExportInfoViewModel : BaseViewModel
                         case TrialTypeCode.FVC:
                             FVC_SelectionText = _selectAll;
                             break;
-                        case TrialTypeCode.SVC:
+                        case TrialTypeCode.VC:
                             SVC_SelectionText = _selectAll;
                             break;
                         case TrialTypeCode.MVV:
@@ -387,7 +385,7 @@ public class ExportInfoViewModel : BaseViewModel
                         NotifyPropertyChanged("FvcParameterList");
                         break;
                     }
-                case TrialTypeCode.SVC:
+                case TrialTypeCode.VC:
                     {
                         SvcParameterList.ForEach(x => x.IsSelected = trialTypeCode.Item2);
                         NotifyPropertyChanged("SvcParameterList");
@@ -400,7 +398,7 @@ public class ExportInfoViewModel : BaseViewModel
                         NotifyPropertyChanged("MvvParameterList");
                         break;
                     }
-                case TrialTypeCode.OXI:
+                case TrialTypeCode.Oximetry:
                     {
                         IsOxiExporting = trialTypeCode.Item2;
                         break;
@@ -418,10 +416,10 @@ public class ExportInfoViewModel : BaseViewModel
         var mandatoryFvcParameters = GetMandatoryParameters(ExportPdfFvcPrintTypeSelected!.EnumElement);
         UpdateParameterList(FvcParameterList, mandatoryFvcParameters, trialTypeCode, TrialTypeCode.FVC);
 
-        var mandatorySvcParameters = PrintType.SpiroSlowVC.GetMandatoryParametersCode();
-        UpdateParameterList(SvcParameterList, mandatorySvcParameters, trialTypeCode, TrialTypeCode.SVC);
+        var mandatorySvcParameters = PrintType.VC_STANDARD.GetMandatoryParametersCode();
+        UpdateParameterList(SvcParameterList, mandatorySvcParameters, trialTypeCode, TrialTypeCode.VC);
 
-        var mandatoryMvvParameters = PrintType.SpiroMVVPortrait.GetMandatoryParametersCode();
+        var mandatoryMvvParameters = PrintType.MVV_STANDARD.GetMandatoryParametersCode();
         UpdateParameterList(MvvParameterList, mandatoryMvvParameters, trialTypeCode, TrialTypeCode.MVV);
     }
 
@@ -429,9 +427,9 @@ public class ExportInfoViewModel : BaseViewModel
     {
         return printType switch
         {
-            PrintType.SpiroT1SummaryInterListaPortrait => PrintType.SpiroT1SummaryInterListaPortrait.GetMandatoryParametersCode(),
-            PrintType.SpiroT1SummaryFegatoInterListaPortrait => PrintType.SpiroT1SummaryFegatoInterListaPortrait.GetMandatoryParametersCode(),
-            _ => PrintType.SpiroSlowVCPortraitFull.GetMandatoryParametersCode()
+            PrintType.FVC_NIOSH_OSHA_STAGGERED => PrintType.FVC_NIOSH_OSHA_STAGGERED.GetMandatoryParametersCode(),
+            PrintType.FVC_WINSPIROPRO_CLASSIC => PrintType.FVC_WINSPIROPRO_CLASSIC.GetMandatoryParametersCode(),
+            _ => PrintType.FVC_ATS_STANDARD.GetMandatoryParametersCode()
         };
     }
 
@@ -485,9 +483,9 @@ public class ExportInfoViewModel : BaseViewModel
         try
         {
             FilterSessions(exportPdfDTO.Sessions, exportPdfDTO.IsFvcChecked, TrialTypeCode.FVC);
-            FilterSessions(exportPdfDTO.Sessions, exportPdfDTO.IsSvcChecked, TrialTypeCode.SVC);
+            FilterSessions(exportPdfDTO.Sessions, exportPdfDTO.IsSvcChecked, TrialTypeCode.VC);
             FilterSessions(exportPdfDTO.Sessions, exportPdfDTO.IsMvvChecked, TrialTypeCode.MVV);
-            FilterSessions(exportPdfDTO.Sessions, exportPdfDTO.IsOxiExporting, TrialTypeCode.OXI);
+            FilterSessions(exportPdfDTO.Sessions, exportPdfDTO.IsOxiExporting, TrialTypeCode.Oximetry);
 
             List<Tuple<Session, MileLix.PrintConfiguration>> configurations = exportPdfDTO.Sessions
                 .Select(session => new Tuple<Session, MileLix.PrintConfiguration>(session, CreatePrintConfiguration(session, exportPdfDTO.ExportPdfFvcPrintTypeSelected, exportPdfDTO.ParametersListFVC, exportPdfDTO.ParametersListSVC, exportPdfDTO.ParametersListMVV)))
@@ -516,15 +514,15 @@ public class ExportInfoViewModel : BaseViewModel
     private PrintConfiguration? CreatePrintConfiguration(Session session, BradeRio.PrintType exportPdfFvcPrintTypeSelected, List<ParameterCode> parametersListFVC, List<ParameterCode> parametersListSVC, List<ParameterCode> parametersListMVV)
     {
         MileLix.PrintConfiguration? printConfiguration = null;
-        if (session.Trials.Any() && session.SessionType == SessionType.Spiro)
+        if (session.Trials.Any() && session.SessionType == SessionType.Spirometry)
         {
             var spiroSession = session as SessionSpiro;
             var trialType = session.Trials.FirstOrDefault()?.TrialType;
             var printService = trialType switch
             {
-                TrialTypeCode.FVC => new PrintOptionService(spiroSession?.IsBronchoChall(TrialTypeCode.FVC) == true ? PrintType.OxiSpiro2A4PortraitBronco : exportPdfFvcPrintTypeSelected),
-                TrialTypeCode.SVC => new PrintOptionService(PrintType.SpiroSlowVC),
-                TrialTypeCode.MVV => new PrintOptionService(PrintType.SpiroMVVPortrait),
+                TrialTypeCode.FVC => new PrintOptionService(spiroSession?.IsBronchoChall(TrialTypeCode.FVC) == true ? PrintType.FVC_BRONCHO_CHALLENGE : exportPdfFvcPrintTypeSelected),
+                TrialTypeCode.VC => new PrintOptionService(PrintType.VC_STANDARD),
+                TrialTypeCode.MVV => new PrintOptionService(PrintType.MVV_STANDARD),
                 _ => null
             };
 
@@ -532,21 +530,21 @@ public class ExportInfoViewModel : BaseViewModel
             printConfiguration!.ParametersCodeToPrintOrdered = trialType switch
             {
                 TrialTypeCode.FVC => spiroSession?.IsBronchoChall(TrialTypeCode.FVC) == true
-                    ? PrintUtility.GetArrayOfOrderedSelectedParameters(PrintType.OxiSpiro2A4PortraitBronco.GetParameterTableEnum()!.Value).ToArray()
+                    ? PrintUtility.GetArrayOfOrderedSelectedParameters(PrintType.FVC_BRONCHO_CHALLENGE.GetParameterTableEnum()!.Value).ToArray()
                     : parametersListFVC.ToArray(),
-                TrialTypeCode.SVC => parametersListSVC.ToArray(),
+                TrialTypeCode.VC => parametersListSVC.ToArray(),
                 TrialTypeCode.MVV => parametersListMVV.ToArray(),
                 _ => Array.Empty<ParameterCode>()
             };
         }
-        else if (session.SessionType == SessionType.Oxi)
+        else if (session.SessionType == SessionType.Oximetry)
         {
             var printService = session.Trials.FirstOrDefault()?.TrialSubType switch
             {
-                TrialSubTypeCode.Ossimetria3 => new PrintOptionService(PrintType.Oxi3),
-                TrialSubTypeCode.OXIMETRIA_4 => new PrintOptionService(PrintType.Oxi4),
-                TrialSubTypeCode.Autopsia => new PrintOptionService(PrintType.OxiAutopsyReport),
-                _ => new PrintOptionService(PrintType.Oxi2)
+                TrialSubTypeCode.OxiSleep => new PrintOptionService(PrintType.OXI_SLEEP),
+                TrialSubTypeCode.Oxi6MWT => new PrintOptionService(PrintType.OXI_6MWT),
+                TrialSubTypeCode.OxiHolter => new PrintOptionService(PrintType.OXI_HOLTER),
+                _ => new PrintOptionService(PrintType.OXI_GENERIC)
             };
             printConfiguration = printService?.GetPrintConfiguration();
         }
@@ -556,9 +554,9 @@ public class ExportInfoViewModel : BaseViewModel
 
     private Stream? GetCompanyLogoStream()
     {
-        if (!DrataRa.Helpers.Services.SettingService.HasDefaultValue(SyviVia.Enums.SettingKey.IMAGE_LOGO))
+        if (!DrataRa.Helpers.Services.SettingService.HasDefaultValue(SyviVia.Enums.SettingKey.Print_Company_Logo))
         {
-            var imageBytes = GlobalSettingService.Instance.GetByteArraySetting(SyviVia.Enums.SettingKey.IMAGE_LOGO);
+            var imageBytes = GlobalSettingService.Instance.GetByteArraySetting(SyviVia.Enums.SettingKey.Print_Company_Logo);
             if (imageBytes != null && imageBytes.Length > 0)
             {
                 return new MemoryStream(imageBytes);
@@ -569,23 +567,23 @@ public class ExportInfoViewModel : BaseViewModel
     
     private void UpdatePrintConfigurations(List<Tuple<Session, MileLix.PrintConfiguration>> configurations, Stream? logoStream)
     {
-        var showPredictedArea = DrataRa.Helpers.Services.SettingService.GetBoolean(SyviVia.Enums.SettingKey.SHOW_PREDICTED_REGION_IN_FVC_REPORT);
-        var addDefaultMetadata = DrataRa.Helpers.Services.SettingService.GetBoolean(SyviVia.Enums.SettingKey.DEFAULT_METADATA);
+        var showPredictedArea = DrataRa.Helpers.Services.SettingService.GetBoolean(SyviVia.Enums.SettingKey.Use_Predicted_Area);
+        var addDefaultMetadata = DrataRa.Helpers.Services.SettingService.GetBoolean(SyviVia.Enums.SettingKey.Print_Add_Metadata_To_PDF);
         var manufacturerLogo = VersionUtility.CurrentPrintoutLogo;
 
         foreach (var (_, printConfiguration) in configurations)
         {
-            printConfiguration.PaperSize = DrataRa.Helpers.Services.SettingService.GetSingle<PaperSize>(SyviVia.Enums.SettingKey.REPORT_PAPER_SIZE);
-            printConfiguration.IsUnitOfMeasureMetric = DrataRa.Helpers.Services.SettingService.GetBoolean(SyviVia.Enums.SettingKey.IS_UNIT_OF_MEASURE_METRIC);
-            printConfiguration.SoftwareName = VersionUtility.ValneviaSpiroName;
+            printConfiguration.PaperSize = DrataRa.Helpers.Services.SettingService.GetSingle<PaperSize>(SyviVia.Enums.SettingKey.Print_Paper_Size);
+            printConfiguration.IsUnitOfMeasureMetric = DrataRa.Helpers.Services.SettingService.GetBoolean(SyviVia.Enums.SettingKey.IsUnitOfMeasureMetric);
+            printConfiguration.SoftwareName = "VALNEVIA Spiro";
             printConfiguration.SoftwareVersion = VersionUtility.ProductVersionNumber();
             printConfiguration.CompanyLogo = logoStream;
             printConfiguration.ShowPredictedArea = showPredictedArea;
             printConfiguration.AddDefaultMetadata = addDefaultMetadata;
-            printConfiguration.LogoStretch = DrataRa.Helpers.Services.SettingService.GetBoolean(SyviVia.Enums.SettingKey.ZOOM_LOGO);
-            printConfiguration.HeaderText1 = DrataRa.Helpers.Services.SettingService.GetString(SyviVia.Enums.SettingKey.HEADER_TEXT_1);
-            printConfiguration.HeaderText2 = DrataRa.Helpers.Services.SettingService.GetString(SyviVia.Enums.SettingKey.HEADER_TEXT_2);
-            printConfiguration.HeaderText3 = DrataRa.Helpers.Services.SettingService.GetString(SyviVia.Enums.SettingKey.HEADER_TEXT_3);
+            printConfiguration.LogoStretch = DrataRa.Helpers.Services.SettingService.GetBoolean(SyviVia.Enums.SettingKey.PrintLogoStretch);
+            printConfiguration.HeaderText1 = DrataRa.Helpers.Services.SettingService.GetString(SyviVia.Enums.SettingKey.DEFAULT_PRINTOUT_HEADER_1);
+            printConfiguration.HeaderText2 = DrataRa.Helpers.Services.SettingService.GetString(SyviVia.Enums.SettingKey.DEFAULT_PRINTOUT_HEADER_2);
+            printConfiguration.HeaderText3 = DrataRa.Helpers.Services.SettingService.GetString(SyviVia.Enums.SettingKey.DEFAULT_PRINTOUT_HEADER_3);
             printConfiguration.ShowOnlyCalculatedParameters = Services.Customization.CustomizationService.Instance.MustBeHidden(Enums.CustomizationItem.ResultsFvcOnlyCalculated);
             printConfiguration.ManufacturerLogo = manufacturerLogo;
         }

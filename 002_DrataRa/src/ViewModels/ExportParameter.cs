@@ -1,5 +1,4 @@
 using BradeRio;
-using ValneviaUtilities.ViewModels;
 
 namespace DrataRa.ViewModels;
 

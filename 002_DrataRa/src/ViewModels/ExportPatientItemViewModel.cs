@@ -1,7 +1,6 @@
 using ValneviaUtilities.ViewModels;
 using System.Collections.Generic;
 using System.Linq;
-using BradeRio;
 
 namespace DrataRa.ViewModels
 {

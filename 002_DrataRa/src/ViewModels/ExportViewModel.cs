@@ -7,16 +7,9 @@
  * patients step going forward, FilterSessions narrows AllSessions into ExportingSessions and their
  * trials are counted. Dispose clears the popup's exporting items and releases the unit of work.
  */
-using AutoMapper;
-using ClosedXML.Excel;
-using SyviVia.Implementations;
 using BradeRio;
-using ZalvaZa;
-using VeldaTia;
-using DrataRa.Models;
 using DrataRa.Models.EventArgs;
 using DrataRa.Services.UnitsOfWork;
-using DrataRa.WpfUtilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -280,9 +273,9 @@ namespace DrataRa.ViewModels
         {
             // Each list is rebuilt from the full set of codes for its measurement type, so earlier
             // selection state in these lists is replaced.
-            Info.FvcParameterList = new ObservableCollection<ExportParameter>(GetParameters(ParameterType.FVC));
-            Info.SvcParameterList = new ObservableCollection<ExportParameter>(GetParameters(ParameterType.SVC));
-            Info.MvvParameterList = new ObservableCollection<ExportParameter>(GetParameters(ParameterType.MVV));
+            Info.FvcParameterList = new ObservableCollection<ExportParameter>(GetParameters(ParameterType.TestFvc));
+            Info.SvcParameterList = new ObservableCollection<ExportParameter>(GetParameters(ParameterType.TestVc));
+            Info.MvvParameterList = new ObservableCollection<ExportParameter>(GetParameters(ParameterType.TestMvv));
         }
 
         /// <summary>
@@ -428,7 +421,7 @@ namespace DrataRa.ViewModels
             // Sessions with no trials
             sessions = sessions.Where(s => s.Trials != null && s.Trials.Count > 0).ToList();
             // Select spiro sessions
-            sessions = sessions.Where(s => s.SessionType == SessionType.Spirometry || (s as SessionSpiro)?.SpiroTrials?.Any(t => t.PrePostTrial == PrePostTrialCode.PrePostTrial) == true).ToList();
+            sessions = sessions.Where(s => s.SessionType == SessionType.Spirometry || (s as SessionSpiro)?.SpiroTrials?.Any(t => t.PrePostTrial == PrePostTrialCode.Pre) == true).ToList();
             return sessions;
         }
 
@@ -458,7 +451,7 @@ namespace DrataRa.ViewModels
                         {
                            // For PDF output the export parameters are checked whenever this step
                            // is left, going forward or back.
-                           Info.CheckPdfExportParameters();
+                           Info.CheckPdfExportParameters(false);
                         }
                         CurrentStep = next ? (skipStep ? WizardStep.Final : WizardStep.Parameters) : WizardStep.FileFormat;
                         CurrentTitleStep = next ? (skipStep ? ExportResources.FinalStep_Title : ExportResources.ParametersStep_Title) : ExportResources.PatientsAndTestsStep_Title;

@@ -1,7 +1,6 @@
 using ValneviaUtilities.ViewModels;
 using DrataRa.Enums;
 using DrataRa.Services;
-using static DrataRa.Enums.DesertEvent;
 
 namespace DrataRa.ViewModels
 {
@@ -23,7 +22,7 @@ namespace DrataRa.ViewModels
         public SimpleCommand ConfirmCommand => new SimpleCommand(() =>
         {
             PopupUtility.ClosePopup();
-            AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(FirmwarePasswordUpdateChange, PasswordText.Trim());
+            AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.FIRMWARE_PASSWORD_INSERTED, PasswordText.Trim());
         });
 
         public static SimpleCommand CancelCommand => new SimpleCommand(() => PopupUtility.ClosePopup());

@@ -1,4 +1,3 @@
-using AlvaRo;
 using BradeRio;
 using MidaVik;
 using DrataRa.Properties;
@@ -10,7 +9,7 @@ namespace DrataRa.ViewModels
         public FvcRealTimeTestViewModel()
         {
             SubscribeToDeviceEvents();
-            RealTimeTestName = string.Format(AppResources.SpirometryRealtimeTestName, ParameterCode.FVC_BTPS.ToCustomString());
+            RealTimeTestName = string.Format(AppResources.SpirometryRealtimeTestName, ParameterCode.FVC.ToCustomString());
         }
 
         internal override void UnsubscribeFromEvents()

@@ -12,7 +12,7 @@ public class FvcResultsViewModel : BaseSpirometryResultsViewModel
 
     public bool IsUsePredictedAreaChecked
     {
-        get => isUsePredictedAreaChecked.HasValue ? isUsePredictedAreaChecked.Value : (bool)(isUsePredictedAreaChecked = UserService.Instance.GetBooleanSetting(SyviVia.Enums.SettingKey.UsePredictedAreaForFvcPercentPredictedCalculation, false));
+        get => isUsePredictedAreaChecked.HasValue ? isUsePredictedAreaChecked.Value : (bool)(isUsePredictedAreaChecked = UserService.Instance.GetBooleanSetting(SyviVia.Enums.SettingKey.Use_Predicted_Area, false));
         set
         {
             if (IsLoading)
@@ -40,7 +40,7 @@ public class FvcResultsViewModel : BaseSpirometryResultsViewModel
         AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.ChartDataUpdateStateChanged, true);
 
         // Save new setting value on database
-        await SettingService.UpdateSettingAsyncTask(SyviVia.Enums.SettingKey.UsePredictedAreaForFvcPercentPredictedCalculation, false, settingValue);
+        await SettingService.UpdateSettingAsyncTask(SyviVia.Enums.SettingKey.Use_Predicted_Area, false, settingValue);
 
         // Wait to ensure that database saving is complete
         await Task.Delay(200);

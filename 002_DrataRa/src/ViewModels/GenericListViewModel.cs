@@ -8,6 +8,7 @@ using System.Windows;
 using System.Windows.Input;
 using DrataRa.Enums;
 using DrataRa.Properties;
+using SymeTro.Utility;
 
 namespace DrataRa.ViewModels {
     public class GenericListViewModel : DesertViewModel {
@@ -213,7 +214,7 @@ namespace DrataRa.ViewModels {
                 return;
             }
 
-            this.EditType = EditType.RENAME;
+            this.EditType = EditType.Edit;
 
             switch (this.ViewType) {
                 case ViewTypes.Groups:
@@ -307,15 +308,15 @@ namespace DrataRa.ViewModels {
 
             if (this._windowsDepth == 1) {
                 switch (this.EditType) {
-                    case EditType.Save: {
+                    case EditType.New: {
                         success = this.SaveNewItem();
                         break;
                     }
-                    case EditType.RENAME: {
+                    case EditType.Edit: {
                         success = this.UpdateItem();
                         break;
                     }
-                    case EditType.DELETE: {
+                    case EditType.Delete: {
                         success = this.DeleteSelectedItem();
                         break;
                     }
@@ -330,7 +331,7 @@ namespace DrataRa.ViewModels {
         }
 
         private void OpenCreationPopup() {
-            this.EditType = EditType.Save;
+            this.EditType = EditType.New;
 
             switch (this.ViewType) {
                 case ViewTypes.Groups:

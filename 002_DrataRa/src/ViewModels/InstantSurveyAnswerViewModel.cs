@@ -2,7 +2,6 @@
  * Wraps one survey choice for a selectable list: it keeps the choice's text and its id as a string
  * code, and raises an event with that code when the answer becomes selected.
  */
-using VeldaTia.Services;
 using IxvaNia.V3;
 using System;
 

@@ -27,7 +27,7 @@ namespace DrataRa.ViewModels
         /// The stored setting holds the inverse of the property, so it is negated on read here and
         /// negated again on write in the setter; both sides must change together.
         /// </summary>
-        private bool _doNotAskAgain = !SettingService.GetBoolean(SettingKey.ImportWSPOR_DONT_ASK_AGAIN);
+        private bool _doNotAskAgain = !SettingService.GetBoolean(SettingKey.Ask_For_WinspiroPro_Legacy_Database_Import);
         private bool _isValneviaStartupImport;
         private IDatabase _selectedDatabase;
         /// <summary>
@@ -45,7 +45,7 @@ namespace DrataRa.ViewModels
             set
             {
                 ChangeProperty(ref _doNotAskAgain, value);
-                SettingService.UpdateSettingAsync(SettingKey.ImportWSPOR_DONT_ASK_AGAIN, true,
+                SettingService.UpdateSettingAsync(SettingKey.Ask_For_WinspiroPro_Legacy_Database_Import, true,
                     !value);
             }
         }
@@ -126,7 +126,7 @@ namespace DrataRa.ViewModels
             // Reached on a thread pool thread, since the base runs it through Task.Run; the
             // pending row is removed in the background and this method does not wait for it.
             DeletePendingImport(WinspiroDbTagName);
-            SettingService.UpdateSettingAsync(SettingKey.ImportWSPOR_DONT_ASK_AGAIN, false, false);
+            SettingService.UpdateSettingAsync(SettingKey.Ask_For_WinspiroPro_Legacy_Database_Import, false, false);
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using SyviVia.Enums;
 using BradeRio;
-using ValneviaWpfUtilities.Controls;
 using DrataRa.Enums;
 using DrataRa.Helpers.Services;
 using DrataRa.Interfaces.Models;
@@ -10,7 +9,6 @@ using DrataRa.Interfaces.Views;
 using DrataRa.Services;
 using DrataRa.Services.Customization;
 using DrataRa.Views;
-using DrataRa.Views.Assistance;
 using DrataRa.Views.Calibration2;
 
 namespace DrataRa.ViewModels
@@ -207,7 +205,7 @@ namespace DrataRa.ViewModels
                 MainMenuItem.ARCHIVE => ArchiveUserControl.Instance,
                 MainMenuItem.WORKLIST => DrataRaDependencyInjector.Instance.Resolve<WorkListMainUserControl>(),
                 MainMenuItem.FVC_TEST => new SpirometryUserControl(TrialTypeCode.FVC, 0, false, false, false),
-                MainMenuItem.SVC_TEST => new SpirometryUserControl(TrialTypeCode.SVC, 0, false, false, false),
+                MainMenuItem.SVC_TEST => new SpirometryUserControl(TrialTypeCode.VC, 0, false, false, false),
                 MainMenuItem.MVV_TEST => new SpirometryUserControl(TrialTypeCode.MVV, 0, false, false, false),
                 MainMenuItem.OXI_TEST => DrataRaDependencyInjector.Instance.Resolve<OximetryUserControl>(),
                 MainMenuItem.DEVICE => DrataRaDependencyInjector.Instance.Resolve<DeviceUserControl>(),
@@ -329,7 +327,7 @@ namespace DrataRa.ViewModels
                 case System.Windows.Input.Key.F12:
                 {
                     var context = MainWindow.Instance.ValneviaMainContextMenu;
-                    context.ChangeAccountBorder.Visibility = SettingService.GetBoolean(SettingKey.AllowMultiUser, false) ? Visibility.Visible : Visibility.Collapsed;
+                    context.ChangeAccountBorder.Visibility = SettingService.GetBoolean(SettingKey.Is_Password_Protected_Mode_Active, false) ? Visibility.Visible : Visibility.Collapsed;
                     context.ShowMenu();
                     break;
                 }

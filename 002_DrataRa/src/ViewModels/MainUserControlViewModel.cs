@@ -1,7 +1,6 @@
 using AlvaRo;
 using BradeRio;
 using MidaVik;
-using ValneviaWpfUtilities;
 using System;
 using System.Threading.Tasks;
 using System.Windows;
@@ -33,8 +32,8 @@ namespace DrataRa.ViewModels
 
         private bool _isClassicBtScanning;
         private bool _isBleScanning;
-        private CommunicationType CommunicationType { get; set; } = CommunicationType.Usb;
-        private readonly Settings _settings = Settings.Default;
+        private CommunicationType CommunicationType { get; set; } = CommunicationType.USB;
+        private readonly Properties.Settings _settings = Properties.Settings.Default;
         public MainUserControlViewModel(IAppConfiguration appConfiguration) : base(DesertEvent.ViewLoading, DesertEvent.AppConfigurationUpdated)
         {
             Instance = this;
@@ -79,9 +78,9 @@ namespace DrataRa.ViewModels
             {
                 device = CommunicationType switch
                 {
-                    CommunicationType.BleOrUsb => BleManager.GetDeviceConnected(),
-                    CommunicationType.Bt => ClassicBtManager.GetDeviceConnected(),
-                    CommunicationType.Usb => UsbManager.GetInstance().GetDeviceConnected(),
+                    CommunicationType.BluetoothLowEnergy => BleManager.GetDeviceConnected(),
+                    CommunicationType.ClassicBluetooth => ClassicBtManager.GetDeviceConnected(),
+                    CommunicationType.USB => UsbManager.GetInstance().GetDeviceConnected(),
                     _ => null
                 };
 
@@ -89,7 +88,7 @@ namespace DrataRa.ViewModels
             }
             catch (DeviceFirmwareVersionNotSatisfiedException e)
             {
-                if (CommunicationType is CommunicationType.Bt)
+                if (CommunicationType is CommunicationType.ClassicBluetooth)
                 {
                     ValneviaMessageBox.Instance.ShowErrorMessage(string.Format(AppResources4.BluetoothFirmwareVersionMinNotSatisfied, e.Version));
                     ClassicBtManager.Disconnect();
@@ -100,7 +99,7 @@ namespace DrataRa.ViewModels
             }
             catch (DeviceNotSupportedException)
             {
-                if (CommunicationType is CommunicationType.Bt)
+                if (CommunicationType is CommunicationType.ClassicBluetooth)
                 {
                     ValneviaMessageBox.Instance.ShowErrorMessage(AppResources4.BluetoothClassicDeviceNotSupported);
                     ClassicBtManager.Disconnect();
@@ -136,10 +135,10 @@ namespace DrataRa.ViewModels
         {
             switch (ConnectedDevice?.CommunicationType)
             {
-                case CommunicationType.Bt:
+                case CommunicationType.ClassicBluetooth:
                     ClassicBtManager.Disconnect();
                     break;
-                case CommunicationType.BleOrUsb:
+                case CommunicationType.BluetoothLowEnergy:
                     BleManager.Disconnect();
                     break;
             }
@@ -150,15 +149,15 @@ namespace DrataRa.ViewModels
             #region Usb Device
             if (sender is UsbManager)
             {
-                CommunicationType = CommunicationType.Usb;
+                CommunicationType = CommunicationType.USB;
 
                 if (ConnectedDevice != null)
                 {
                     switch (ConnectedDevice.CommunicationType)
                     {
                         // If a Bluetooth device is already connected, it is disconnected and the Usb device is connected again after a delay
-                        case CommunicationType.Bt:
-                        case CommunicationType.BleOrUsb:
+                        case CommunicationType.ClassicBluetooth:
+                        case CommunicationType.BluetoothLowEnergy:
                             DisconnectConnectedDevice();
                             ValneviaMessageBox.Instance.ShowInfoMessage(AppResources4.UsbDeviceConnectedBtHasBeenDisconnected);
                             Task.Run(() =>
@@ -171,7 +170,7 @@ namespace DrataRa.ViewModels
                             });
                             break;
                         // If a Usb device is already connected, we switch to the new one and display a warning message
-                        case CommunicationType.Usb:
+                        case CommunicationType.USB:
                             ValneviaMessageBox.Instance.ShowWarningMessage(AppResources4.UsbDeviceConnectedAndSwitchedToNewOne);
                             ConnectedDevice = null;
                             break;
@@ -182,7 +181,7 @@ namespace DrataRa.ViewModels
             #region Bluetooth Low Energy Device
             else if (sender is ValneviaCommBLE valneviaCommBle)
             {
-                CommunicationType = CommunicationType.BleOrUsb;
+                CommunicationType = CommunicationType.BluetoothLowEnergy;
                 _settings.BluetoothDeviceAddress = valneviaCommBle.Address;
                 _settings.CommunicationTypeDefault = "BLE";
                 _settings.Save();
@@ -191,7 +190,7 @@ namespace DrataRa.ViewModels
             #region Bluetooth Classic Device
             else if (sender is CalveRix.Services.ClassicBluetoothService)
             {
-                CommunicationType = CommunicationType.Bt;
+                CommunicationType = CommunicationType.ClassicBluetooth;
             }
             #endregion Bluetooth Classic Device
 
@@ -199,7 +198,7 @@ namespace DrataRa.ViewModels
             var isMachineAllowedToBeControlled = true;
 
             // If device is not in Boot Mode and TypeId Property is "Machine"
-            if (device?.IsInBoot == false && device.Info.TypeId == DeviceType.Machine)
+            if (device?.IsInBoot == false && device.Info.TypeId == DeviceType.UNKNOWN)
             {
                 isMachineAllowedToBeControlled = false;
 
@@ -222,7 +221,7 @@ namespace DrataRa.ViewModels
         {
             ConnectedDevice = null;
             IsDeviceConnected = false;
-            CommunicationType = CommunicationType.None;
+            CommunicationType = CommunicationType.UNKNOWN;
             DeviceConnectionErrorType = null;
             _settings.BluetoothDeviceAddress = null;
             _settings.CommunicationTypeDefault = null;
@@ -280,7 +279,7 @@ namespace DrataRa.ViewModels
         public void ConnectBluetoothDevice(BluetoothDeviceItemModel device)
         {
             StopBluetoothDiscovery();
-            if (device.CommunicationType == CommunicationType.Bt)
+            if (device.CommunicationType == CommunicationType.ClassicBluetooth)
             {
                 ClassicBtManager.Connect(device.Address);
             }

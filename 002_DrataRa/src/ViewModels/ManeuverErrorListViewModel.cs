@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using BradeRio;
-using ValneviaUtilities.ViewModels;
 using DrataRa.Enums;
 using DrataRa.Properties;
 using DrataRa.Services;
-using DrataRa.Utility;
-using DrataRa.Utils;
 
 namespace DrataRa.ViewModels;
 

@@ -1,15 +1,12 @@
 using System.Collections.ObjectModel;
 using System.Windows;
-using System.Windows.Input;
-using SyviVia.Interfaces.UnitOfWork;
-using SyviVia.Model;
 using BradeRio;
 using DrataRa.Enums;
 using DrataRa.Properties;
 using DrataRa.Services;
-using DrataRa.Services.UnitsOfWork;
-using DrataRa.ViewModels.SpirometryExams.Results.Elements.Parameters;
 using DrataRa.Views;
+using SymeTro.Utility;
+using IPostStepUnitOfWork = DrataRa.Services.UnitsOfWork.IPostStepUnitOfWork;
 
 namespace DrataRa.ViewModels
 {
@@ -168,7 +165,7 @@ namespace DrataRa.ViewModels
         }
         private void RenameItemPopup()
         {
-            EditType = EditType.Update;
+            EditType = EditType.Edit;
             NewAddItem = SelectedItem.Description;
             FinalizePopupOpening();
             IsCreationPopupVisible = true;
@@ -202,7 +199,7 @@ namespace DrataRa.ViewModels
 
         private async Task<bool> DeleteSelectedItem()
         {
-            var result = (await unitOfWork.SoftDelete(SelectedItem.Model as PostStep));
+            var result = (await unitOfWork.SoftDelete(SelectedItem.Model as PostStep, true));
             bool worked = result.IsSuccessful;
             if (worked)
             {
@@ -260,7 +257,7 @@ namespace DrataRa.ViewModels
                 result = EditType switch
                 {
                     EditType.New => await SaveNewItem(),
-                    EditType.Update => await UpdateItem(),
+                    EditType.Edit => await UpdateItem(),
                     EditType.Delete => await DeleteSelectedItem(),
                     _ => throw new InvalidOperationException()
                 };

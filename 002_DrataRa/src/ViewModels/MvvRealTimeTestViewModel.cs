@@ -9,7 +9,7 @@ namespace DrataRa.ViewModels
         public MvvRealTimeTestViewModel()
         {
             SubscribeToDeviceEvents();
-            RealTimeTestName = string.Format(AppResources.SpirometryRealtimeTestName, ParameterCode.MVV_L_MIN.ToCustomString());
+            RealTimeTestName = string.Format(AppResources.SpirometryRealtimeTestName, ParameterCode.MVV.ToCustomString());
         }
 
         internal override void UnsubscribeFromEvents()

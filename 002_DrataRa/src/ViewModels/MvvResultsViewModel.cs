@@ -1,5 +1,4 @@
 using BradeRio;
-using ValneviaUtilities;
 using DrataRa.Enums;
 
 namespace DrataRa.ViewModels;

@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
-using SyviVia.AdditionalModels;
 using SyviVia.Enums;
 using IxvaNia.V5;
 using ValneviaUtilities;
@@ -137,22 +136,22 @@ public class NotificationCenterViewModel : DesertViewModel
 			}
 			break;
 		case DesertEvent.SOFTWARE_UPDATES_DOWNLOADED:
-			await CreateAndAddNotification(NotificationType.SOFTWARE_UPDATE_DOWNLOAD_COMPLETED);
+			await CreateAndAddNotification(NotificationType.SoftwareUpdateAlreadyDownloaded);
 			break;
 		case DesertEvent.NEW_SOFTWARE_UPDATES:
-			await CreateAndAddNotification(NotificationType.SOFTWARE_UPDATE_AVAILABLE);
+			await CreateAndAddNotification(NotificationType.SoftwareUpdateReadyToBeDownloaded);
 			break;
 		case DesertEvent.SOFTWARE_UPDATES_NOT_ENOUGH_SPACE:
-			await CreateAndAddNotification(NotificationType.SOFTWARE_UPDATE_NOT_ENOUGH_SPACE);
+			await CreateAndAddNotification(NotificationType.SoftwareUpdateNoDiskSpaceAvailable);
 			break;
 		case DesertEvent.SOFTWARE_UPDATE_DOWNLOADING_ERROR:
-			await CreateAndAddNotification(NotificationType.SOFTWARE_UPDATE_DOWNLOADING_ERROR);
+			await CreateAndAddNotification(NotificationType.SoftwareUpdateDownloadFailed);
 			break;
 		case DesertEvent.NEW_FTP_MANUAL_AVAILABLE:
-			await CreateAndAddNotification(NotificationType.FTP_MANUAL, parameter);
+			await CreateAndAddNotification(NotificationType.ManualAvailableForDownload, parameter);
 			break;
 		case DesertEvent.NEW_FTP_FIRMWARE_AVAILABLE:
-			await CreateAndAddNotification(NotificationType.FTP_FIRMWARE, parameter);
+			await CreateAndAddNotification(NotificationType.FirmwareAvailableForDownload, parameter);
 			break;
 		}
 	}
@@ -247,20 +246,20 @@ public class NotificationCenterViewModel : DesertViewModel
 		int linkedObjectId = 0;
 		LinkedObjectType linkedObjectType = notificationType.GetLinkedObjectType();
 		NotificationFamily notificationFamily = notificationType.GetNotificationFamily();
-		string title = ((notificationFamily == NotificationFamily.SECOND_OPINION) ? AppResources3.SOTeleexpertise : ((notificationFamily == NotificationFamily.FTP) ? AppResources4.NewFileAvailable : AppResources3.VALNEVIASpiroUpdate));
+		string title = ((notificationFamily == NotificationFamily.SecondOpinion) ? AppResources3.SOTeleexpertise : ((notificationFamily == NotificationFamily.ManualsAndFirmwares) ? AppResources4.NewFileAvailable : AppResources3.VALNEVIASpiroUpdate));
 		string description = string.Empty;
-		if (notificationFamily == NotificationFamily.SOFTWARE_UPDATES)
+		if (notificationFamily == NotificationFamily.SoftwareUpdate)
 		{
 			description = notificationType switch
 			{
-				NotificationType.SOFTWARE_UPDATE_DOWNLOAD_COMPLETED => AppResources2.UpdateDownloadCompleted, 
-				NotificationType.SOFTWARE_UPDATE_AVAILABLE => AppResources2.NewWebUpdatesAreAvailable, 
-				NotificationType.SOFTWARE_UPDATE_NOT_ENOUGH_SPACE => AppResources2.NoEnoughSpaceToDownloadUpdates, 
-				NotificationType.SOFTWARE_UPDATE_DOWNLOADING_ERROR => AppResources2.UpdateDownloadingError, 
+				NotificationType.SoftwareUpdateAlreadyDownloaded => AppResources2.UpdateDownloadCompleted, 
+				NotificationType.SoftwareUpdateReadyToBeDownloaded => AppResources2.NewWebUpdatesAreAvailable, 
+				NotificationType.SoftwareUpdateNoDiskSpaceAvailable => AppResources2.NoEnoughSpaceToDownloadUpdates, 
+				NotificationType.SoftwareUpdateDownloadFailed => AppResources2.UpdateDownloadingError, 
 				_ => string.Empty, 
 			};
 		}
-		else if (notificationFamily == NotificationFamily.SECOND_OPINION)
+		else if (notificationFamily == NotificationFamily.SecondOpinion)
 		{
 			if (linkedObject is SyviVia.AdditionalModels.SecondOpinion secondOpinion)
 			{
@@ -269,12 +268,12 @@ public class NotificationCenterViewModel : DesertViewModel
 				linkedObjectId = secondOpinion.Id;
 			}
 		}
-		else if (notificationFamily == NotificationFamily.FTP && linkedObject is NotificationsResponse notificationsResponse)
+		else if (notificationFamily == NotificationFamily.ManualsAndFirmwares && linkedObject is NotificationsResponse notificationsResponse)
 		{
 			description = notificationType switch
 			{
-				NotificationType.FTP_MANUAL => string.Format(AppResources4.NewManualAvailable, notificationsResponse.Args["text"]), 
-				NotificationType.FTP_FIRMWARE => string.Format(AppResources4.NewFirmwareAvailable, notificationsResponse.Args["text"]), 
+				NotificationType.ManualAvailableForDownload => string.Format(AppResources4.NewManualAvailable, notificationsResponse.Args["text"]), 
+				NotificationType.FirmwareAvailableForDownload => string.Format(AppResources4.NewFirmwareAvailable, notificationsResponse.Args["text"]), 
 				_ => string.Empty, 
 			};
 			linkedObjectId = notificationsResponse.Object;
@@ -303,7 +302,7 @@ public class NotificationCenterViewModel : DesertViewModel
 
 	private void StartNotificationDaemonThread()
 	{
-		new Thread(async delegate
+		new Thread(async delegate ()
 		{
 			Thread.Sleep(10000);
 			int notificationUpdatePeriod = 5000;
@@ -401,9 +400,9 @@ public class NotificationCenterViewModel : DesertViewModel
 	{
 		return notificationType switch
 		{
-			NotificationType.SOFTWARE_UPDATE_DOWNLOAD_COMPLETED => SoftwareUpdateNotificationAction, 
-			NotificationType.SOFTWARE_UPDATE_AVAILABLE => SoftwareUpdateAvailableForDownloadAction, 
-			NotificationType.SECOND_OPINION_FINISHED => SecondOpinionOpenRelativeSession, 
+			NotificationType.SoftwareUpdateAlreadyDownloaded => SoftwareUpdateNotificationAction, 
+			NotificationType.SoftwareUpdateReadyToBeDownloaded => SoftwareUpdateAvailableForDownloadAction, 
+			NotificationType.SecondOpinionAvailable => SecondOpinionOpenRelativeSession, 
 			_ => null, 
 		};
 	}
@@ -452,12 +451,12 @@ public class NotificationCenterViewModel : DesertViewModel
 				savedSecondOpinion.SecondOpinionText = soRequest.Diagnostic;
 				savedSecondOpinion.LastStateTransitionDate = DateTime.Now;
 				await secondOpinionUnitOfWork.SaveSecondOpinion(savedSecondOpinion);
-				NotificationListItemViewModel notificationListItemViewModel = Notifications.FirstOrDefault((NotificationListItemViewModel n) => n.Model.LinkedObjectId == savedSecondOpinion.Id && n.Model.LinkedObjectType == LinkedObjectType.SECOND_OPINION);
+				NotificationListItemViewModel notificationListItemViewModel = Notifications.FirstOrDefault((NotificationListItemViewModel n) => n.Model.LinkedObjectId == savedSecondOpinion.Id && n.Model.LinkedObjectType == LinkedObjectType.SecondOpinion);
 				if (notificationListItemViewModel != null)
 				{
 					RemoveNotification(notificationListItemViewModel, removeFromList: true);
 				}
-				NotificationType notificationType = ((savedSecondOpinion.Status != SecondOpinionRequestStatus.OPERATOR_COMPLETED) ? NotificationType.SECOND_OPINION_FAILED : NotificationType.SECOND_OPINION_FINISHED);
+				NotificationType notificationType = ((savedSecondOpinion.Status != SecondOpinionRequestStatus.Treated) ? NotificationType.SecondOpinionStateTransition : NotificationType.SecondOpinionAvailable);
 				await CreateAndAddNotification(notificationType, savedSecondOpinion);
 			}
 		}

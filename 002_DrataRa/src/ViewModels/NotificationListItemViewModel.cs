@@ -1,7 +1,5 @@
 using System;
 using SyviVia.Enums;
-using BradeRio;
-using ValneviaUtilities;
 using DrataRa.Enums;
 using DrataRa.Properties;
 
@@ -65,8 +63,8 @@ public class NotificationListItemViewModel : DesertViewModel<SyviVia.AdditionalM
 		{
 			return base.Model.NotificationType switch
 			{
-				NotificationType.SOFTWARE_UPDATE_DOWNLOAD_COMPLETED => AppResources3.Install, 
-				NotificationType.SOFTWARE_UPDATE_AVAILABLE => AppResources3.Verify, 
+				NotificationType.SoftwareUpdateAlreadyDownloaded => AppResources3.Install, 
+				NotificationType.SoftwareUpdateReadyToBeDownloaded => AppResources3.Verify, 
 				_ => AppResources3.Display, 
 			};
 		}

@@ -1,6 +1,8 @@
 using System;
 using DrataRa.Services;
 using DrataRa.Services.Omnidoc.Interfaces;
+using BradeRio;
+using DrataRa.Enums;
 namespace DrataRa.ViewModels
 {
     public class OmnidocConsentViewModel : DesertViewModel
@@ -57,7 +59,7 @@ namespace DrataRa.ViewModels
                SendingOmnidocRequest = true;
                var successfulRequest = _omnidocService == null ? null : await _omnidocService.SendSessionAsync(_model.Patient, _model);
                SendingOmnidocRequest = false;
-               AppEventsNotificationCenter.NotifyEventChanged(Enums.DesertEvent.OmnidocSendSessionWebApiResponse, successfulRequest);
+               AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(Enums.DesertEvent.OmnidocSendSessionWebApiResponse, successfulRequest);
             });
     }
 }

@@ -4,9 +4,6 @@ using System;
 using System.Linq;
 using System.Windows.Markup;
 using System.Windows.Media;
-using DrataRa.Extensions.QuickExtensions;
-using DrataRa.Extensions.Wpf;
-using DrataRa.Helper;
 using DrataRa.Helpers;
 using DrataRa.Properties;
 using DrataRa.Services;
@@ -28,7 +25,7 @@ namespace DrataRa.ViewModels
         public Brush RepeatabilityPostHintBackgroundBrush => GetReadonlyTextBoxBackground(string.IsNullOrEmpty(RepeatabilityPost));
         public string RepeatabilityPreHint => AppResources1.Repeatability + " PRE";
         public string RepeatabilityPostHint => AppResources1.Repeatability + " POST";
-        public bool IsRepeatabilityPostVisible => Model.GetUndeletedTrials().Cast<TrialSpiro>().Any(t => t.PrePostTrial == PrePostTrialCode.post);
+        public bool IsRepeatabilityPostVisible => Model.GetUndeletedTrials().Cast<TrialSpiro>().Any(t => t.PrePostTrial == PrePostTrialCode.Post);
 
         public string Technician
         {
@@ -121,7 +118,7 @@ namespace DrataRa.ViewModels
             var position = session.PatientDetails.Position;
             IsStandingChecked = position == PatientPosition.Standing;
             IsSittingChecked = position == PatientPosition.Sitting;
-            IsNotSpecifiedChecked = position == PatientPosition.NotSpecified;
+            IsNotSpecifiedChecked = position == PatientPosition.Not_Specified;
             NotifyPropertyChanged(nameof(CalibrationHintBackgroundBrush));
             NotifyPropertyChanged(nameof(RepeatabilityPreHintBackgroundBrush));
             NotifyPropertyChanged(nameof(RepeatabilityPostHintBackgroundBrush));
@@ -154,7 +151,7 @@ namespace DrataRa.ViewModels
                 }
                 if (IsNotSpecifiedChecked)
                 {
-                    Model.PatientDetails.Position = PatientPosition.NotSpecified;
+                    Model.PatientDetails.Position = PatientPosition.Not_Specified;
                 }
                 SpirometryUnitOfWorkInstanceManager.Instance.SaveEntity(Model);
             }

@@ -1,9 +1,7 @@
 namespace DrataRa.ViewModels
 {
-    using System.Windows;
     using System.Windows.Media;
 
-    using DrataRa.Properties;
     using DrataRa.Services;
     using DrataRa.Views;
 

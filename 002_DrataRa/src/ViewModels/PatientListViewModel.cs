@@ -147,9 +147,9 @@ namespace DrataRa.ViewModels
                                 {
                                     objectsToPrint.Add(lastSessionPatient);
 
-                                    if (!trials.Any(t => t is TrialSpiro {PrePostTrial: PrePostTrialCode.PREDICTED}))
+                                    if (!trials.Any(t => t is TrialSpiro {PrePostTrial: PrePostTrialCode.Post}))
                                     {
-                                        isPrintTypeVisible |= trials.Any(t => t is TrialSpiro {TrialType: TrialTypeCode.MANUAL_RELAXED});
+                                        isPrintTypeVisible |= trials.Any(t => t is TrialSpiro {TrialType: TrialTypeCode.FVC});
                                     }
                                 }
                                 else

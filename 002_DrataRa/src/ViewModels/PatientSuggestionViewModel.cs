@@ -1,5 +1,5 @@
 using System.Globalization;
-using DrataRa.Enums;
+using BradeRio;
 
 namespace DrataRa.ViewModels;
 

@@ -11,7 +11,6 @@ using DrataRa.Interfaces.Services;
 using DrataRa.Interfaces.Views;
 using DrataRa.Properties;
 using DrataRa.Services;
-using DrataRa.Interfaces.Models;
 using DrataRa.Enums;
 using SeltaVel;
 using System.Threading.Tasks;
@@ -76,7 +75,7 @@ internal class PlatinumEnablingViewModel : DesertViewModel
             return;
         }
 
-        var platinumInputAttempts = _settingService.GetString(SettingKey.PLATINUM_INPUT_ATTEMPTS);
+        var platinumInputAttempts = _settingService.GetString(SettingKey.PlatinumEditionLicenseInputAttemptsDateTime);
         var platinumInputAttemptsToSave = new List<DateTime>();
 
         if (!string.IsNullOrWhiteSpace(platinumInputAttempts))
@@ -121,7 +120,7 @@ internal class PlatinumEnablingViewModel : DesertViewModel
             }
         }
 
-        programId = SettingService.GetString(SettingKey.PROGRAM_ID);
+        programId = SettingService.GetString(SettingKey.Program_Id_For_Activation);
 
         ValneviaLogger.WriteDebugLog("-------------------------------");
         ValneviaLogger.WriteDebugLog("PLATINUM ACTIVATION PROCESS");
@@ -173,7 +172,7 @@ internal class PlatinumEnablingViewModel : DesertViewModel
 
         if (result.PlatinumResult != PlatinumResult.PlatinumActivated)
         {
-            await _settingService.UpdateSettingAsyncTask(SettingKey.PLATINUM_INPUT_ATTEMPTS, true,
+            await _settingService.UpdateSettingAsyncTask(SettingKey.PlatinumEditionLicenseInputAttemptsDateTime, true,
                 platinumInputAttemptsToSave.ToArray());
         }
 
@@ -189,7 +188,7 @@ internal class PlatinumEnablingViewModel : DesertViewModel
             return false;
         }
 
-        await _settingService.UpdateSettingAsyncTask(SettingKey.PLATINUM_SERIAL_NUMBER, true, PlatinumLicenseNumber);
+        await _settingService.UpdateSettingAsyncTask(SettingKey.PlatinumEditionLicenseCode, true, PlatinumLicenseNumber);
         return true;
     }
 
@@ -201,7 +200,7 @@ internal class PlatinumEnablingViewModel : DesertViewModel
     private void ShowActivationMessage(PlatinumResponse response)
     {
         VersionUtility.SetVersion(ValneviaSpiroVersionType.Platinum, true);
-        SettingService.UpdateSetting(SettingKey.PLATINUM_EXPIRATION_DATE, true, response.ExpiresAt);
+        SettingService.UpdateSetting(SettingKey.PlatinumExpirationDate, true, response.ExpiresAt);
         BannerViewModel.CurrentInstance?.UpdateBanner(true);
 
         string extraMessage;

@@ -1,5 +1,4 @@
 using System.Windows;
-using DrataRa.Helpers.Services;
 using DrataRa.Services;
 
 namespace DrataRa.ViewModels;

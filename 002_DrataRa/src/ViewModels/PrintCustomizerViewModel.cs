@@ -91,7 +91,7 @@ namespace DrataRa.ViewModels
             PrintConfiguration settings = printOptionsService.GetPrintConfiguration();
             printOptionsService.SavePrintSettingsIntoDb();
 
-            settings.PaperSize = SettingService.GetSingle<PaperSize>(SyviVia.Enums.SettingKey.PaperSize);
+            settings.PaperSize = SettingService.GetSingle<PaperSize>(SyviVia.Enums.SettingKey.Print_Paper_Size);
         }
 
         #region ProtectedMethods       

@@ -15,5 +15,5 @@ public class PrintFvcAtsStandardCustomizerViewModel : PrintCustomizerViewModel
     /// <summary>
     /// Constant, whatever trial type is passed to the constructor.
     /// </summary>
-    public override ParameterTableEnum ParameterTableEnum => ParameterTableEnum.FVCAtsStandard;
+    public override ParameterTableEnum ParameterTableEnum => ParameterTableEnum.PRINT_FVC_ATS_STANDARD;
 }

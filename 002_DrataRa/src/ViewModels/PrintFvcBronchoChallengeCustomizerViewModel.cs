@@ -1,14 +1,9 @@
 /*
- * Selects the BronchialProvocationInLast24Hours table for printing and hides the customisable
+ * Selects the PRINT_FVC_BRONCHO_CHALLENGE table for printing and hides the customisable
  * parameters list; the constructor forwards its arguments unchanged.
  */
-using DocumentFormat.OpenXml.Wordprocessing;
 using BradeRio;
-using System.Windows.Controls;
-using System.Windows;
 using DrataRa.Enums;
-using DrataRa.SqliteExtensions;
-using System.Printing;
 
 
 namespace DrataRa.ViewModels
@@ -22,7 +17,7 @@ namespace DrataRa.ViewModels
         /// <summary>
         /// Fixed value, whatever trial type or session was passed to the constructor.
         /// </summary>
-        public override ParameterTableEnum ParameterTableEnum { get { return ParameterTableEnum.BronchialProvocationInLast24Hours; } }
+        public override ParameterTableEnum ParameterTableEnum { get { return ParameterTableEnum.PRINT_FVC_BRONCHO_CHALLENGE; } }
 
         /// <summary>
         /// Always false, so the list never shows on this screen.

@@ -1,14 +1,9 @@
 /*
- * Picks the FvcCronologyByMaxFeedLocal table for the printed report and leaves construction and
+ * Picks the PRINT_FVC_CRONOLOGY table for the printed report and leaves construction and
  * all other behaviour to PrintCustomizerViewModel.
  */
-using DocumentFormat.OpenXml.Wordprocessing;
 using BradeRio;
-using System.Windows.Controls;
-using System.Windows;
 using DrataRa.Enums;
-using DrataRa.SqliteExtensions;
-using System.Printing;
 
 
 namespace DrataRa.ViewModels
@@ -23,6 +18,6 @@ namespace DrataRa.ViewModels
         /// Constant for every instance; this class does not override list visibility, so the base
         /// class value applies.
         /// </summary>
-        public override ParameterTableEnum ParameterTableEnum { get { return ParameterTableEnum.FvcCronologyByMaxFeedLocal; } }
+        public override ParameterTableEnum ParameterTableEnum { get { return ParameterTableEnum.PRINT_FVC_CRONOLOGY; } }
     }
 }

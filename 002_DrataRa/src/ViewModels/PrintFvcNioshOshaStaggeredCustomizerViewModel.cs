@@ -16,5 +16,5 @@ public class PrintFvcNioshOshaStaggeredCustomizerViewModel : PrintCustomizerView
     /// <summary>
     /// This override is the only behaviour the subclass adds.
     /// </summary>
-    public override ParameterTableEnum ParameterTableEnum => ParameterTableEnum.FVCNioshOsha;
+    public override ParameterTableEnum ParameterTableEnum => ParameterTableEnum.PRINT_FVC_NIOSH_OSHA_STAGGERED;
 }

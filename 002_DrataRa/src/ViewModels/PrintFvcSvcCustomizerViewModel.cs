@@ -1,14 +1,9 @@
 /*
- * Chooses the FvcSvcByInDayMax table for the printed report and otherwise inherits everything from
+ * Chooses the PRINT_FVC_SVC_ATS_STANDARD table for the printed report and otherwise inherits everything from
  * PrintCustomizerViewModel.
  */
-using DocumentFormat.OpenXml.Wordprocessing;
 using BradeRio;
-using System.Windows.Controls;
-using System.Windows;
 using DrataRa.Enums;
-using DrataRa.SqliteExtensions;
-using System.Printing;
 
 
 namespace DrataRa.ViewModels
@@ -22,6 +17,6 @@ namespace DrataRa.ViewModels
         /// <summary>
         /// Fixed regardless of the constructor input; list visibility is left to the base class.
         /// </summary>
-        public override ParameterTableEnum ParameterTableEnum { get { return ParameterTableEnum.FvcSvcByInDayMax; } }
+        public override ParameterTableEnum ParameterTableEnum { get { return ParameterTableEnum.PRINT_FVC_SVC_ATS_STANDARD; } }
     }
 }

@@ -15,5 +15,5 @@ public class PrintFvcWinSpiroProClassicCustomizerViewModel : PrintCustomizerView
     /// <summary>
     /// Returns the same value on every read, independent of the constructor arguments.
     /// </summary>
-    public override ParameterTableEnum ParameterTableEnum => ParameterTableEnum.FVCWinSpiroProClassic;
+    public override ParameterTableEnum ParameterTableEnum => ParameterTableEnum.PRINT_FVC_WINSPIROPRO_CLASSIC;
 }

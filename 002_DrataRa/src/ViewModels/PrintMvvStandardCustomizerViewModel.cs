@@ -1,14 +1,9 @@
 /*
- * Sets the printed table to MvvByMaxLocal; construction and all other behaviour are inherited from
+ * Sets the printed table to PRINT_MVV_STANDARD; construction and all other behaviour are inherited from
  * PrintCustomizerViewModel.
  */
-using DocumentFormat.OpenXml.Wordprocessing;
 using BradeRio;
-using System.Windows.Controls;
-using System.Windows;
 using DrataRa.Enums;
-using DrataRa.SqliteExtensions;
-using System.Printing;
 
 
 namespace DrataRa.ViewModels
@@ -23,6 +18,6 @@ namespace DrataRa.ViewModels
         /// Does not vary with trialType or session, and the customisable list keeps the base class
         /// visibility.
         /// </summary>
-        public override ParameterTableEnum ParameterTableEnum { get { return ParameterTableEnum.MvvByMaxLocal; } }
+        public override ParameterTableEnum ParameterTableEnum { get { return ParameterTableEnum.PRINT_MVV_STANDARD; } }
     }
 }

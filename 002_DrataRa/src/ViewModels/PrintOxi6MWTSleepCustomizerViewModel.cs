@@ -1,14 +1,9 @@
 /*
- * Selects the Oxi6MWTSleep table for printing and hides the customisable parameters list; all
+ * Selects the PRINT_OXI_6MWT table for printing and hides the customisable parameters list; all
  * other behaviour comes from PrintCustomizerViewModel.
  */
-using DocumentFormat.OpenXml.Wordprocessing;
 using BradeRio;
-using System.Windows.Controls;
-using System.Windows;
 using DrataRa.Enums;
-using DrataRa.SqliteExtensions;
-using System.Printing;
 
 
 namespace DrataRa.ViewModels
@@ -22,7 +17,7 @@ namespace DrataRa.ViewModels
         /// <summary>
         /// Same value for every instance, independent of the trialType argument.
         /// </summary>
-        public override ParameterTableEnum ParameterTableEnum { get { return ParameterTableEnum.Oxi6MWTSleep; } }
+        public override ParameterTableEnum ParameterTableEnum { get { return ParameterTableEnum.PRINT_OXI_6MWT; } }
 
         /// <summary>
         /// Constant false, so the list stays hidden for every session.

@@ -1,14 +1,9 @@
 /*
- * Fixes the report table to OxiGeneric and forces the customisable parameters list hidden; the
+ * Fixes the report table to PRINT_OXI_GENERIC and forces the customisable parameters list hidden; the
  * constructor only forwards its arguments to the base class.
  */
-using DocumentFormat.OpenXml.Wordprocessing;
 using BradeRio;
-using System.Windows.Controls;
-using System.Windows;
 using DrataRa.Enums;
-using DrataRa.SqliteExtensions;
-using System.Printing;
 
 
 namespace DrataRa.ViewModels
@@ -19,7 +14,7 @@ namespace DrataRa.ViewModels
         {
         }
 
-        public override ParameterTableEnum ParameterTableEnum { get { return ParameterTableEnum.OxiGeneric; } }
+        public override ParameterTableEnum ParameterTableEnum { get { return ParameterTableEnum.PRINT_OXI_GENERIC; } }
 
         /// <summary>
         /// Always false, whatever trial type or session was passed in.

@@ -1,14 +1,9 @@
 /*
- * Reports the OxiHolter table and returns false for list visibility; both overrides ignore the
+ * Reports the PRINT_OXI_HOLTER table and returns false for list visibility; both overrides ignore the
  * constructor input.
  */
-using DocumentFormat.OpenXml.Wordprocessing;
 using BradeRio;
-using System.Windows.Controls;
-using System.Windows;
 using DrataRa.Enums;
-using DrataRa.SqliteExtensions;
-using System.Printing;
 
 
 namespace DrataRa.ViewModels
@@ -22,7 +17,7 @@ namespace DrataRa.ViewModels
         {
         }
 
-        public override ParameterTableEnum ParameterTableEnum { get { return ParameterTableEnum.OxiHolter; } }
+        public override ParameterTableEnum ParameterTableEnum { get { return ParameterTableEnum.PRINT_OXI_HOLTER; } }
 
         public override bool IsCustomizableParametersListVisible { get { return false; } }
     }

@@ -1,14 +1,9 @@
 /*
- * Pins the printed table to OxiSleep and keeps the customisable parameters list hidden, passing
+ * Pins the printed table to PRINT_OXI_SLEEP and keeps the customisable parameters list hidden, passing
  * the constructor arguments straight to PrintCustomizerViewModel.
  */
-using DocumentFormat.OpenXml.Wordprocessing;
 using BradeRio;
-using System.Windows.Controls;
-using System.Windows;
 using DrataRa.Enums;
-using DrataRa.SqliteExtensions;
-using System.Printing;
 
 
 namespace DrataRa.ViewModels
@@ -19,7 +14,7 @@ namespace DrataRa.ViewModels
         {
         }
 
-        public override ParameterTableEnum ParameterTableEnum { get { return ParameterTableEnum.OxiSleep; } }
+        public override ParameterTableEnum ParameterTableEnum { get { return ParameterTableEnum.PRINT_OXI_SLEEP; } }
 
         /// <summary>
         /// Constant false, so neither the trial type nor the session passed in can make the list

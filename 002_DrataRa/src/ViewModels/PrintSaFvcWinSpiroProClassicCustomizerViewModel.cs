@@ -1,5 +1,5 @@
 /*
- * Has the same shape as the classic customizer but pins the SaFVCWinspiroProClassic table instead.
+ * Has the same shape as the classic customizer but pins the PRINT_SA_FVC_WINSPIROPRO_CLASSIC table instead.
  */
 using BradeRio;
 using DrataRa.Enums;
@@ -15,5 +15,5 @@ public class PrintSaFvcWinSpiroProClassicCustomizerViewModel : PrintCustomizerVi
     {
     }
 
-    public override ParameterTableEnum ParameterTableEnum => ParameterTableEnum.SaFVCWinspiroProClassic;
+    public override ParameterTableEnum ParameterTableEnum => ParameterTableEnum.PRINT_SA_FVC_WINSPIROPRO_CLASSIC;
 }

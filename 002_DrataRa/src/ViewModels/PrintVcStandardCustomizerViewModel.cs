@@ -1,14 +1,9 @@
 /*
- * Fixes the report table to VcByDailyMeanLocal and inherits everything else unchanged from
+ * Fixes the report table to PRINT_VC_STANDARD and inherits everything else unchanged from
  * PrintCustomizerViewModel.
  */
-using DocumentFormat.OpenXml.Wordprocessing;
 using BradeRio;
-using System.Windows.Controls;
-using System.Windows;
 using DrataRa.Enums;
-using DrataRa.SqliteExtensions;
-using System.Printing;
 
 
 namespace DrataRa.ViewModels
@@ -23,6 +18,6 @@ namespace DrataRa.ViewModels
         /// Ignores the trial type and session given to the constructor; the visibility of the
         /// customisable list stays as the base class decides.
         /// </summary>
-        public override ParameterTableEnum ParameterTableEnum { get { return ParameterTableEnum.VcByDailyMeanLocal; } }
+        public override ParameterTableEnum ParameterTableEnum { get { return ParameterTableEnum.PRINT_VC_STANDARD; } }
     }
 }

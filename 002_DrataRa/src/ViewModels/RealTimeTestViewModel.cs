@@ -1,6 +1,5 @@
 using MidaVik;
 
-using DrataRa.Services;
 
 namespace DrataRa.ViewModels
 {

@@ -1,3 +1,4 @@
+using SymeTro.Utility;
 namespace DrataRa.ViewModels
 {
     using System;
@@ -162,11 +163,11 @@ namespace DrataRa.ViewModels
 
                 await Task.Delay(500);
 
-                patientIds.ForEach(id => AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.LoadRecoveredPatientTrials, id));
+                patientIds.ForEach(id => AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.UpdatePatientViewModel, id));
 
                 await Task.Delay(500);
 
-                sessionIds.ForEach(id => AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.UpdateSession, new TrialManipulationArgs { SessionId = id }));
+                sessionIds.ForEach(id => AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.TestListTrialApproved, new TrialManipulationArgs { SessionId = id }));
             }
             catch (Exception e)
             {

@@ -1,20 +1,13 @@
 using System;
 using System.Threading.Tasks;
 using System.Windows;
-using CalveRix.Repository;
-using CalveRix.Validation;
 using AlvaRo;
 using BradeRio;
 using MidaVik;
-using MidaVik.Managers;
-using MidaVik.Validation;
-using MidaVik.Validation.Results;
 using ValneviaUtilities.ViewModels;
 using DrataRa.Properties;
 using DrataRa.Services;
-using DrataRa.Services.Interface;
 using DrataRa.Services.RFIDTurbine;
-using DrataRa.TSP;
 using DrataRa.Views;
 
 namespace DrataRa.ViewModels
@@ -62,7 +55,7 @@ namespace DrataRa.ViewModels
                 Week = turbineInfo.GetProductionMonth().ToString() ?? "-";
                 Flow = turbineInfo.Flow.ToString();
                 Delta = turbineInfo.Delta.ToString();
-                NbTestsText = turbineInfo.TurbineType == TurbineType.DISPOSABLE
+                NbTestsText = turbineInfo.TurbineType == TurbineType.Disposable
                     ? AppResources4.RFIDTurbineRemainingTests.Replace("{0}", string.Empty)
                     : AppResources4.RFIDTurbineTestsDone;
 
@@ -83,7 +76,7 @@ namespace DrataRa.ViewModels
 
         private void CopyToClipboard()
         {
-            var text = TurbineType == TurbineType.DISPOSABLE ? "Disposable" : "Reusable";
+            var text = TurbineType == TurbineType.Disposable ? "Disposable" : "Reusable";
 
             var textToCopy =
                 $"\r\nTURBINE INFO:\r\nType: {text}\r\nProd Lot: {ProductionLot}\r\nSerial number: {SerialNumber}\r\n{NbTestsText}: {TestNumber}\r\nExpiration factor: {ExpiratoryFactor}\r\nInspiration factor: {InspirationFactor}\r\nDelta: {Delta}\r\nFlow: {Flow}\r\n\r\nby ValneviaSpiro ver. {VersionUtility.ProductVersionComplete(false, true)}";

@@ -1,7 +1,7 @@
 using System;
-using DrataRa.Helper;
 using DrataRa.Services;
 using DrataRa.Services.SecondOpinion;
+using GlobalVariables = DrataRa.Helper.GlobalVariables;
 
 
 namespace DrataRa.ViewModels

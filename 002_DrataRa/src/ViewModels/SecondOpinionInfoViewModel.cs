@@ -1,8 +1,7 @@
-using SyviVia.Enums;
 using System.Net.Http;
-using DrataRa.Helper;
 using DrataRa.Services;
 using DrataRa.Services.SecondOpinion;
+using GlobalVariables = DrataRa.Helper.GlobalVariables;
 
 
 namespace DrataRa.ViewModels
@@ -13,7 +12,7 @@ namespace DrataRa.ViewModels
         public SecondOpinionInfoViewModel(ISecondOpinionService secondOpinionService)
         {
             _secondOpinionService = secondOpinionService;
-            if (GlobalVariables.SecondOpinionVariables.SoAvailable == SecondOpinionModulesInformation.NotExpired)
+            if (GlobalVariables.SecondOpinionVariables.SoAvailable == DrataRa.Services.Activation.AvailableLicensesResponse.OK)
             {
                 IsAvailable = true;
             }

@@ -1,17 +1,14 @@
 using BradeRio;
 using SyviVia.AdditionalModels;
-using SyviVia.Interfaces;
 using System;
 using System.Threading.Tasks;
 using SyviVia.Enums;
-using Newtonsoft.Json.Linq;
 using DrataRa.Enums;
 using DrataRa.Interfaces.Services;
 using DrataRa.Interfaces.Views;
 using DrataRa.Services;
 using DrataRa.Services.SecondOpinion;
-using DrataRa.Helper;
-using DrataRa.Views;
+using GlobalVariables = DrataRa.Helper.GlobalVariables;
 
 namespace DrataRa.ViewModels
 {
@@ -78,16 +75,16 @@ namespace DrataRa.ViewModels
         {
             SendingSecondOpinion = true;
             var response = await _secondOpinionService.SendSessionById(_model.Id);
-            SecondOpinionSendSessionResponse result = response.response;
-            GlobalVariables.SecondOpinionVariables.SoConnectionStatus = response.status;
-            if (GlobalVariables.SecondOpinionVariables.SoConnectionStatus != SecondOpinionConnectionStatus.Success)
+            SecondOpinionSendSessionResponse result = response.secondOpinionRequest;
+            GlobalVariables.SecondOpinionVariables.SoConnectionStatus = response.secondOpinionConnection;
+            if (GlobalVariables.SecondOpinionVariables.SoConnectionStatus != SecondOpinionConnectionStatus.ConnectionOK)
             {
                 switch (GlobalVariables.SecondOpinionVariables.SoConnectionStatus)
                 {
-                    case SecondOpinionConnectionStatus.InternalError:
+                    case SecondOpinionConnectionStatus.InternalAPIError:
                         _valneviaMessageBox.ShowWarningMessage(DrataRa.Properties.AppResources3.InternalApiError);
                         break;
-                    case SecondOpinionConnectionStatus.Unexpected:
+                    case SecondOpinionConnectionStatus.CommunicationAPIError:
                         _valneviaMessageBox.ShowWarningMessage(DrataRa.Properties.AppResources3.ComunicationError);
                         break;
                     case SecondOpinionConnectionStatus.NoInternetConnection:
@@ -103,7 +100,7 @@ namespace DrataRa.ViewModels
                 SecondOpinion secondOpinion = new(_model.Id, pdID);
                 await _secondOpinionUnitOfWork.SaveSecondOpinion(secondOpinion);
                 ManageOutcome(DrataRa.Properties.AppResources3.SORequestSuccess, OutcomeType.SUCCESS);
-                AppEventsNotificationCenter.NotifyEventChanged(DesertEvent.SecondOpinionSent, _model.Id);
+                AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.SecondOpinionSent, _model.Id);
             }
             else
             {

@@ -1,12 +1,6 @@
 using SyviVia.AdditionalModels;
 using SyviVia.Enums;
-using BradeRio;
-using DrataRa.Enums;
-using DrataRa.Helper;
-using DrataRa.Interfaces.Services;
-using DrataRa.Interfaces.Views;
 using DrataRa.Services;
-using DrataRa.Services.SecondOpinion;
 
 
 namespace DrataRa.ViewModels
@@ -66,20 +60,18 @@ namespace DrataRa.ViewModels
         {
             switch (SecondOpinion.Status)
             {
-                case SecondOpinionRequestStatus.Queued:
-                case SecondOpinionRequestStatus.Sent:
+                case SecondOpinionRequestStatus.Pending:
+                case SecondOpinionRequestStatus.Listed:
                     SoStatus = DrataRa.Properties.AppResources3.SOSentRequest;
                     SoStatusBadge = DrataRa.Properties.AppResources3.SOPendingBadge;
                     SoStatusInfo = DrataRa.Properties.AppResources3.SOSentMessage;
                     break;
-                case SecondOpinionRequestStatus.InDiscuss:
-                case SecondOpinionRequestStatus.Transcribed:
-                case SecondOpinionRequestStatus.Validated:
+                case SecondOpinionRequestStatus.Assigned:
                     SoStatus = DrataRa.Properties.AppResources3.SORequestReceived;
                     SoStatusBadge = DrataRa.Properties.AppResources3.SOReceivedBadge;
                     SoStatusInfo = DrataRa.Properties.AppResources3.SORequestReceivedInfo;
                     break;
-                case SecondOpinionRequestStatus.Done:
+                case SecondOpinionRequestStatus.Treated:
                     SoStatus = DrataRa.Properties.AppResources3.SORequestCompleted;
                     SoStatusBadge = DrataRa.Properties.AppResources3.SOCompletedBadge;
                     SoStatusInfo = DrataRa.Properties.AppResources3.SoRequestCompletedInfo;

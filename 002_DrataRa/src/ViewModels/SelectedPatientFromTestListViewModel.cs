@@ -1,7 +1,5 @@
-using DrataRa.Compatibility;
 using DrataRa.Enums;
 using DrataRa.Helper;
-using DrataRa.Helper.Utilities;
 using DrataRa.Helpers;
 using DrataRa.Interfaces.UnitsOfWork;
 using DrataRa.Interfaces.Views;
@@ -9,6 +7,7 @@ using DrataRa.Models.Archive;
 using DrataRa.Models.EventArgs;
 using DrataRa.Properties;
 using DrataRa.Services;
+using BradeRio;
 
 namespace DrataRa.ViewModels;
 
@@ -92,11 +91,11 @@ public class SelectedPatientFromTestListViewModel : DesertViewModel
 
         switch (session.SessionType)
         {
-            case SessionType.SPIROMETRY:
+            case SessionType.Spirometry:
                 ShowSpirometryView = true;
                 InitializeParametersTables(session);
                 break;
-            case SessionType.OXIMETRY:
+            case SessionType.Oximetry:
                 ShowSpirometryView = false;
                 break;
         }
@@ -127,7 +126,7 @@ public class SelectedPatientFromTestListViewModel : DesertViewModel
         SmokingStatus smokingStatus = patient.SmokingStatus;
         SmokingStatus = smokingStatus.ToCustomString();
 
-        if (smokingStatus is DrataRa.Enums.SmokingStatus.SMOKER or DrataRa.Enums.SmokingStatus.FORMER_SMOKER)
+        if (smokingStatus is BradeRio.SmokingStatus.Smoker or BradeRio.SmokingStatus.Former_Smoker)
         {
             SmokingStatus += " PA " + (patient.PacketYears.HasValue ? patient.PacketYears.ToString() : PatientService.PackYearToStr(patient.CigarettesPerDay, patient.SmokerYears, patient.SmokerMonths));
         }
@@ -166,7 +165,7 @@ public class SelectedPatientFromTestListViewModel : DesertViewModel
         SmokingStatus smokingStatus = patientDetails.SmokingStatus;
         SmokingStatus = smokingStatus.ToCustomString();
 
-        if (smokingStatus is DrataRa.Enums.SmokingStatus.SMOKER or DrataRa.Enums.SmokingStatus.FORMER_SMOKER)
+        if (smokingStatus is BradeRio.SmokingStatus.Smoker or BradeRio.SmokingStatus.Former_Smoker)
         {
             SmokingStatus += " PA " + (patientDetails.PacketYears.HasValue ? patientDetails.PacketYears.ToString() : PatientService.PackYearToStr(patientDetails.CigarettesPerDay, patientDetails.SmokerYears, patientDetails.SmokerMonths));
         }
@@ -190,18 +189,18 @@ public class SelectedPatientFromTestListViewModel : DesertViewModel
                         IsVcTableVisible = false;
                         IsMvvTableVisible = false;
 
-                        if (trial.PrePostTrial == PrePostTrialCode.POST)
+                        if (trial.PrePostTrial == PrePostTrialCode.Post)
                         {
                             IsFvcTablePre = false;
                         }
                     }
                     break;
-                    case TrialTypeCode.SVC:
+                    case TrialTypeCode.VC:
                         IsVcTableVisible = true;
                         IsFvcTableVisible = false;
                         IsMvvTableVisible = false;
 
-                        if (trial.PrePostTrial == PrePostTrialCode.POST)
+                        if (trial.PrePostTrial == PrePostTrialCode.Post)
                         {
                             IsVcTablePre = false;
                         }
@@ -211,7 +210,7 @@ public class SelectedPatientFromTestListViewModel : DesertViewModel
                         IsVcTableVisible = false;
                         IsFvcTableVisible = false;
 
-                        if (trial.PrePostTrial == PrePostTrialCode.POST)
+                        if (trial.PrePostTrial == PrePostTrialCode.Post)
                         {
                             IsMvvTablePre = false;
                         }
@@ -225,7 +224,7 @@ public class SelectedPatientFromTestListViewModel : DesertViewModel
                 SpirometryDetails spirometryDetails = await unitOfWork.GetSpirometryDetailsAsync(sessionSpiro.Id);
                 if (IsFvcTableVisible)
                 {
-                    IEnumerable<SelectedPatientParameterRow> rows = GenerateParameterRows(spirometryDetails, ParameterCode.FVC, ParameterCode.FEV1, ParameterCode.TFF_FVC, ParameterCode.FEV1_FVC);
+                    IEnumerable<SelectedPatientParameterRow> rows = GenerateParameterRows(spirometryDetails, ParameterCode.FVC, ParameterCode.FEV1, ParameterCode.FEV1VC, ParameterCode.FEV1FVC);
                     FvcParameterRows.AddRange(rows);
                 }
                 if (IsVcTableVisible)
@@ -298,7 +297,7 @@ public class SelectedPatientFromTestListViewModel : DesertViewModel
             _session!.MedicalReport = Notes;
         }
 
-        if (appEvent is DesertEvent.CHANGED_CONDITIONS)
+        if (appEvent is DesertEvent.CONDITIONS_CHANGED)
         {
             string previousNotes = Conditions;
             Conditions = ((ConditionsChangedEventArgs)parameter!).Conditions!;

@@ -13,16 +13,16 @@ namespace DrataRa.ViewModels
 		public SelectedSpirometryResultDetailsViewModel(SessionSpiro session, TrialTypeCode trialType)
             : base(session, true)
         {
-			IsNotesEnabled = Session.GetUndeletedTrials().Any();
+			IsNotesEnabled = session.GetUndeletedTrials().Any();
 
-            AppEventsNotificationCenter.SubscribeToEvent(DesertEvent.ReportSaved, this);
-			AppEventsNotificationCenter.SubscribeToEvent(DesertEvent.SOInterpretationSaved, this);
+            AppEventsNotificationCenter<DesertEvent>.SubscribeToEvent(DesertEvent.ReportSaved, this);
+			AppEventsNotificationCenter<DesertEvent>.SubscribeToEvent(DesertEvent.SOInterpretationSaved, this);
         }
 
 		internal void UnsubscribeFromEvents()
 		{
-            AppEventsNotificationCenter.UnsubscribeToEvent(DesertEvent.ReportSaved, this);
-            AppEventsNotificationCenter.UnsubscribeToEvent(DesertEvent.SOInterpretationSaved, this);
+            AppEventsNotificationCenter<DesertEvent>.UnsubscribeToEvent(DesertEvent.ReportSaved, this);
+            AppEventsNotificationCenter<DesertEvent>.UnsubscribeToEvent(DesertEvent.SOInterpretationSaved, this);
         }
         public bool IsNotesEnabled
 		{

@@ -2,9 +2,6 @@ using BradeRio;
 using ValneviaUtilities.ViewModels;
 using DrataRa.Enums;
 using DrataRa.Services;
-using DrataRa.UserControls;
-using DrataRa.Utility;
-using DrataRa.Utils;
 
 namespace DrataRa.ViewModels;
 

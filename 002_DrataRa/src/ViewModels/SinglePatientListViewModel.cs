@@ -1,4 +1,3 @@
-using BradeRio;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using DrataRa.Enums;

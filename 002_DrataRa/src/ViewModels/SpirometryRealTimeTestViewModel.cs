@@ -6,7 +6,6 @@ using DrataRa.Enums;
 using DrataRa.Helper.Utilities;
 using DrataRa.Helpers.Services;
 using DrataRa.Properties;
-using DrataRa.ViewModels;
 
 namespace DrataRa.ViewModels
 {
@@ -288,7 +287,7 @@ namespace DrataRa.ViewModels
             }
             else
             {
-                TurbineType = _turbineType ?? SettingService.GetSingle<TurbineType>(SettingKey.TurbineTypeInUse, false);
+                TurbineType = _turbineType ?? SettingService.GetSingle<TurbineType>(SettingKey.Selected_Turbine, false);
                 _turbineType = TurbineType;
                 IsRFIDTurbine = false;
                 TurbineRFIDmessage = string.Empty;
@@ -300,7 +299,7 @@ namespace DrataRa.ViewModels
             if(string.IsNullOrEmpty(rfidData.SerialNumber)) return AppResources4.RFIDTurbineUndetected;
             if (Device.IsAllowedToManageTheTag() == false) return string.Empty;
 
-            if (rfidData.TurbineType == TurbineType.ReusableTurbine) {
+            if (rfidData.TurbineType == TurbineType.Reusable) {
                 if (rfidData.TestNumber != 0) {
                     return string.Format(AppResources4.RFIDTurbineRemainingTests, rfidData.TestNumber);
                 } else {
@@ -320,12 +319,12 @@ namespace DrataRa.ViewModels
         {
             switch (e.Indicator)
             {
-                case PlateauOrFet15Indicator.PlateauReached:
+                case PlateauOrFet15Indicator.PLATEAU:
                     {
                         FeedbackText = AppResources.PlateauReached;
                         break;
                     }
-                case PlateauOrFet15Indicator.Fet15Reached:
+                case PlateauOrFet15Indicator.FET15:
                     {
                         FeedbackText = AppResources.Fet15Reached;
                         break;

@@ -71,23 +71,23 @@ namespace DrataRa.ViewModels
             Date = date.ToTrialFormat();
             TrialType = trialType switch
             {
-                TrialTypeCode.Fvc => ParameterEnumExtension.ToCustomString(ParameterCode.FVC),
-                TrialTypeCode.Svc => BradeRio.Properties.resParameters.SVC,
-                TrialTypeCode.Mvv => ParameterEnumExtension.ToCustomString(ParameterCode.MVV),
+                TrialTypeCode.FVC => ParameterEnumExtension.ToCustomString(ParameterCode.FVC),
+                TrialTypeCode.VC => BradeRio.Properties.resParameters.SVC,
+                TrialTypeCode.MVV => ParameterEnumExtension.ToCustomString(ParameterCode.MVV),
                 _ => throw new ArgumentException("Only spirometry trial types are allowed!"),
             };
 
             switch (prePostTrialCode)
             {
-                case PrePostTrialCode.post:
+                case PrePostTrialCode.Post:
                     IsPost = true;
                     IsBronchoChall = false;
                     break;
-                case PrePostTrialCode.pre:
+                case PrePostTrialCode.Pre:
                     IsPost = false;
                     IsBronchoChall = false;
                     break;
-                case PrePostTrialCode.bronchial_challenge_test:
+                case PrePostTrialCode.BRCH:
                     IsBronchoChall = true;
                     IsPost = false;
                     break;

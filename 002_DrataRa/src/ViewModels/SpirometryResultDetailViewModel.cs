@@ -1,5 +1,3 @@
-using AutoMapper;
-using AutoMapper.Configuration;
 using SyviVia.AdditionalModels;
 using SyviVia.Enums;
 using BradeRio;
@@ -20,7 +18,6 @@ using DrataRa.Interfaces.Views;
 using DrataRa.Properties;
 using DrataRa.Services;
 using DrataRa.Services.Activation;
-using DrataRa.Services.ArtiQ01;
 using DrataRa.Services.ArtiQ01.Interfaces;
 using DrataRa.Services.ArtiQ01.Responses;
 using DrataRa.Services.Omnidoc.Interfaces;
@@ -28,6 +25,7 @@ using DrataRa.ViewModels.Prints;
 using DrataRa.Views;
 using DrataRa.Views.SpirometryExams.Results.Elements;
 using System.Collections.ObjectModel;
+using System.IO;
 using System.Diagnostics;
 using System.Globalization;
 using System.Runtime.CompilerServices;
@@ -135,10 +133,10 @@ namespace DrataRa.ViewModels
                         SOStatusBadge = so.Status switch
                         {
                             SecondOpinionRequestStatus.Pending => AppResources3.SOPendingBadge,
-                            SecondOpinionRequestStatus.Received or SecondOpinionRequestStatus.Processing or SecondOpinionRequestStatus.Resend => AppResources3.SOReceivedBadge,
-                            SecondOpinionRequestStatus.Completed => AppResources3.SOCompletedBadge,
-                            SecondOpinionRequestStatus.Error or SecondOpinionRequestStatus.Cancelled => AppResources3.SOCanceledBadge,
-                            SecondOpinionRequestStatus.SysErrored => AppResources3.SOPendingBadge,
+                            SecondOpinionRequestStatus.Listed or SecondOpinionRequestStatus.Assigned => AppResources3.SOReceivedBadge,
+                            SecondOpinionRequestStatus.Treated => AppResources3.SOCompletedBadge,
+                            SecondOpinionRequestStatus.Refused or SecondOpinionRequestStatus.Canceled => AppResources3.SOCanceledBadge,
+                            SecondOpinionRequestStatus.Stale => AppResources3.SOPendingBadge,
                             _ => throw new SwitchExpressionException(so.Status)
                         };
                     }
@@ -187,7 +185,7 @@ namespace DrataRa.ViewModels
         /// <summary>
         /// Gets <c>Boolean</c> value that determines if the selected session is a Bronco Challenge session.
         /// </summary>
-        public bool IsBroncoChallSession => ResultSession.GetEnabledAndUndeletedTrials().Any(t => t.PrePostTrial == PrePostTrialCode.BC);
+        public bool IsBroncoChallSession => ResultSession.GetEnabledAndUndeletedTrials().Any(t => t.PrePostTrial == PrePostTrialCode.BRCH);
 
         /// <summary>
         /// Gets <c>Boolean</c> value that determines if the ComboBox to select another session must be able to be manipulated by the user.
@@ -354,12 +352,12 @@ namespace DrataRa.ViewModels
         /// <summary>
         /// Gets or sets <c>Boolean</c> value that determines if the panel with acceptable and otal counts for PRE trials is visible.
         /// </summary>
-        public bool AcceptableCountsVisiblePre => TotalTrialsCountPre != 0 && TrialType != TrialTypeCode.OXIMETRY;
+        public bool AcceptableCountsVisiblePre => TotalTrialsCountPre != 0 && TrialType != TrialTypeCode.Oximetry;
 
         /// <summary>
         /// Gets or sets <c>Boolean</c> value that determines if the panel with acceptable and otal counts for POST trials is visible.
         /// </summary>
-        public bool AcceptableCountsVisiblePost => TotalTrialsCountPost != 0 && TrialType != TrialTypeCode.OXIMETRY;
+        public bool AcceptableCountsVisiblePost => TotalTrialsCountPost != 0 && TrialType != TrialTypeCode.Oximetry;
 
         /// <summary>
         /// Get or sets <c>Boolean</c> value that determines if the panel with PRE or POST counts for acceptable and total trials is visible.
@@ -369,7 +367,7 @@ namespace DrataRa.ViewModels
         /// <summary>
         /// Gets or sets <c>Boolean</c> value that determines if the tutor description button is visible
         /// </summary>
-        public bool IsTutorVisible => !IsAnAts2021SessionInterpretation() && _trialType == TrialTypeCode.FVC && Model.PhysiopatologicalCondition != PhysiopatologicalCondition.Nornal;
+        public bool IsTutorVisible => !IsAnAts2021SessionInterpretation() && _trialType == TrialTypeCode.FVC && Model.PhysiopatologicalCondition != FVCPhysiopatologicalCondition.Unavaiable;
 
         /// <summary>
         /// Gets or sets <c>Boolean</c> value that determines if the aplication is running in PLATINUM version
@@ -625,7 +623,7 @@ namespace DrataRa.ViewModels
 
         public SimpleCommand ArtiQQualityPdfCommand => new(() =>
         {
-            string fileName = _artiQ01Service.GetArtiQFileNameByFileType(ResultSession.Id, ArtiQ01RequestType.QcgPre);
+            string fileName = _artiQ01Service.GetArtiQFileNameByFileType(ResultSession.Id, ArtiQ01RequestType.QualityPre);
             if (File.Exists(fileName))
                 ShowPdfFile(fileName);
             else
@@ -765,7 +763,7 @@ namespace DrataRa.ViewModels
             var lasTrialTested = session
                                     .GetEnabledAndUndeletedTrials()
                                     .MaxBy(t => t.DateAndTime);
-            if (lasTrialTested?.PrePostTrial == PrePostTrialCode.POST) showWarningMessages = false;
+            if (lasTrialTested?.PrePostTrial == PrePostTrialCode.Post) showWarningMessages = false;
 
             if (showWarningMessages && IsFirstLimitVariationReached(session))
             {
@@ -774,7 +772,7 @@ namespace DrataRa.ViewModels
 
             var bestBcTest = session
                                 .GetEnabledAndUndeletedTrials()
-                                .Where(t => t.PrePostTrial == PrePostTrialCode.BC)
+                                .Where(t => t.PrePostTrial == PrePostTrialCode.BRCH)
                                 .MaxBy(t => t.DateAndTime);
 
             if (bestBcTest?.BcAgent?.IsMethacoline != true)
@@ -787,12 +785,12 @@ namespace DrataRa.ViewModels
             Pd20AlertDescription = "-";
             var bcStepsCount = session
                 .GetEnabledAndUndeletedTrials()
-                .Count(t => t.PrePostTrial == PrePostTrialCode.BC);
+                .Count(t => t.PrePostTrial == PrePostTrialCode.BRCH);
             SetStepAndBcAgentDataText(bestBcTest, bcStepsCount);
 
             var bestPreTest = session
                                  .GetEnabledAndUndeletedTrials()
-                                 .Where(t => t.PrePostTrial == PrePostTrialCode.PRE)
+                                 .Where(t => t.PrePostTrial == PrePostTrialCode.Pre)
                                  .MinBy(t => t.BestOrder);
 
             if (bestPreTest == null) return;
@@ -834,7 +832,7 @@ namespace DrataRa.ViewModels
 
         private bool IsBroncoChallengeSession(SessionSpiro session) => session
                                                                         .GetEnabledAndUndeletedTrials()
-                                                                        .Any(t => t.PrePostTrial == PrePostTrialCode.BC);
+                                                                        .Any(t => t.PrePostTrial == PrePostTrialCode.BRCH);
 
         private void SetStepAndBcAgentDataText(TrialSpiro trial, int testsPerformed)
         {
@@ -855,7 +853,7 @@ namespace DrataRa.ViewModels
         {
             var bcTrials = session
                 .GetEnabledAndUndeletedTrials()
-                .Where(t => t.PrePostTrial == PrePostTrialCode.BC)
+                .Where(t => t.PrePostTrial == PrePostTrialCode.BRCH)
                 .OrderByDescending(t => t.DateAndTime)
                 .ToArray();
 
@@ -873,14 +871,14 @@ namespace DrataRa.ViewModels
         {
             var bcTrials = session
                 .GetEnabledAndUndeletedTrials()
-                .Where(t => t.PrePostTrial == PrePostTrialCode.BC)
+                .Where(t => t.PrePostTrial == PrePostTrialCode.BRCH)
                 .ToList();
 
             if (bcTrials.Count == 0) return false;
 
             var preFev1 = session
                 .GetEnabledAndUndeletedTrials()
-                .Where(t => t.PrePostTrial == PrePostTrialCode.PRE)
+                .Where(t => t.PrePostTrial == PrePostTrialCode.Pre)
                 .OrderBy(t => t.BestOrder)
                 .Select(t => t.Parameters.Single(p => p.Code == ParameterCode.FEV1).MeasuredValue)
                 .FirstOrDefault();
@@ -895,7 +893,7 @@ namespace DrataRa.ViewModels
         private bool IsFirstLimitVariationReached(SessionSpiro session)
         {
             var enabledTrials = session.GetEnabledAndUndeletedTrials();
-            if (enabledTrials.Count(t => t.PrePostTrial == PrePostTrialCode.BC) > 1) return false;
+            if (enabledTrials.Count(t => t.PrePostTrial == PrePostTrialCode.BRCH) > 1) return false;
             var predFev1 = session.SpirometryDetails
                 .BestAndPredictedValues
                 .Find(p => p.Code == ParameterCode.FVC)
@@ -903,7 +901,7 @@ namespace DrataRa.ViewModels
                 .PredictedValue ?? 0;
 
             return enabledTrials
-                        .Where(t => t.PrePostTrial == PrePostTrialCode.BC && t.BcAgentDosage == 0)
+                        .Where(t => t.PrePostTrial == PrePostTrialCode.BRCH && t.BcAgentDosage == 0)
                         .Select(t => t.Parameters.Single(p => p.Code == ParameterCode.FEV1).MeasuredValue)
                         .FirstOrDefault() * 100 / predFev1 < 100 + FIRST_BC_TEST_MAX_VARIATION;
         }
@@ -918,7 +916,7 @@ namespace DrataRa.ViewModels
 
             if (pc20 == null || pd20 == null) return;
 
-            IsBcProvocationAlarm = pc20.Value.IsProvocationValuesUnderLimit(pd20.Value);
+            IsBcProvocationAlarm = SessionExtensions.IsProvocationValuesUnderLimit(pc20.Value, pd20.Value);
             BcPanelBackgroundColor = IsBcProvocationAlarm ? ResourcesUtility.FirstRedBrush : ResourcesUtility.DarkGreenAcceptabilityBrush;
         }
 
@@ -950,7 +948,7 @@ namespace DrataRa.ViewModels
             {
                 var pdfBytes = Convert.FromBase64String(pdf);
 
-                ArtiQ01RequestType artiQFileType = isPostSession ? ArtiQ01RequestType.QcgPost : ArtiQ01RequestType.QcgPre;
+                ArtiQ01RequestType artiQFileType = isPostSession ? ArtiQ01RequestType.QualityPost : ArtiQ01RequestType.QualityPre;
                 var fileName = _artiQ01Service.GetArtiQFileNameByFileType(ResultSession.Id, artiQFileType);
                 await File.WriteAllBytesAsync(fileName, pdfBytes);
                 return (fileName, artiQResponse.JsonResponse, null);
@@ -1033,13 +1031,13 @@ namespace DrataRa.ViewModels
         {
             if (!VersionUtility.IsArtiqEnabled) return;
 
-            if (!ResultSession.Trials.Cast<TrialSpiro>().Any(t => t.PrePostTrial == PrePostTrialCode.POST && (t.Deleted || t.Disabled)))
+            if (!ResultSession.Trials.Cast<TrialSpiro>().Any(t => t.PrePostTrial == PrePostTrialCode.Post && (t.Deleted || t.Disabled)))
                 return;
-            if (ResultSession.Trials.Cast<TrialSpiro>().Any(t => t.PrePostTrial == PrePostTrialCode.POST && !t.Deleted && !t.Disabled))
+            if (ResultSession.Trials.Cast<TrialSpiro>().Any(t => t.PrePostTrial == PrePostTrialCode.Post && !t.Deleted && !t.Disabled))
                 return;
 
             var artiQService = DrataRaDependencyInjector.Instance.Resolve<IArtiQ01Service>();
-            var artiqInterpretationFileName = artiQService.GetArtiQFileNameByFileType(ResultSession.Id, ArtiQ01RequestType.QcgPost);
+            var artiqInterpretationFileName = artiQService.GetArtiQFileNameByFileType(ResultSession.Id, ArtiQ01RequestType.QualityPost);
             var fileToDelete = Path.Combine(artiQService.GetArtiqFolderName(), artiqInterpretationFileName);
             if (File.Exists(fileToDelete))
                 File.Delete(fileToDelete);
@@ -1131,12 +1129,12 @@ namespace DrataRa.ViewModels
         {
             AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.SpirometryProcessStarted, true);
 
-            string fullFileName = _artiQ01Service.GetArtiQFileNameByFileType(ResultSession.Id, ArtiQ01RequestType.CompleteSession);
+            string fullFileName = _artiQ01Service.GetArtiQFileNameByFileType(ResultSession.Id, ArtiQ01RequestType.AllAnalyses);
             try
             {
 
-                string qualityPreFileName = _artiQ01Service.GetArtiQFileNameByFileType(ResultSession.Id, ArtiQ01RequestType.QcgPre);
-                string qualityPostFileName = _artiQ01Service.GetArtiQFileNameByFileType(ResultSession.Id, ArtiQ01RequestType.QcgPost);
+                string qualityPreFileName = _artiQ01Service.GetArtiQFileNameByFileType(ResultSession.Id, ArtiQ01RequestType.QualityPre);
+                string qualityPostFileName = _artiQ01Service.GetArtiQFileNameByFileType(ResultSession.Id, ArtiQ01RequestType.QualityPost);
                 string interpretationFileName = _artiQ01Service.GetArtiQFileNameByFileType(ResultSession.Id, ArtiQ01RequestType.Interpretation);
 
                 if (File.Exists(qualityPreFileName))
@@ -1152,7 +1150,7 @@ namespace DrataRa.ViewModels
 
                 string preQcgJsonResponse = artiQPreResult.jsonResponse;
                 string postQcgJsonResponse = null;
-                var areTherePostTrials = ResultSession.GetEnabledAndUndeletedTrials().Any(t => t.PrePostTrial == PrePostTrialCode.POST);
+                var areTherePostTrials = ResultSession.GetEnabledAndUndeletedTrials().Any(t => t.PrePostTrial == PrePostTrialCode.Post);
                 if (File.Exists(qualityPostFileName))
                     File.Delete(qualityPostFileName);
                 if (areTherePostTrials)
@@ -1201,7 +1199,7 @@ namespace DrataRa.ViewModels
                     var sessionPdfStream = await PrintUtility.GeneratePdfStream(ResultSession);
                     fileStreams.Add(sessionPdfStream);
 
-                    await using var joinedStream = Print.MergeDocumentStreams(fileStreams.ToArray());
+                    await using var joinedStream = Print.MergeDocumentStreams(fileStreams.ToList());
                     await using var fileStream = File.Create(fullFileName);
                     joinedStream.CopyTo(fileStream);
                     fileStream?.Close();
@@ -1234,7 +1232,7 @@ namespace DrataRa.ViewModels
 
         private bool HasValidHrPoints(bool isForPost)
         {
-            var trialType = isForPost ? PrePostTrialCode.POST : PrePostTrialCode.PRE;
+            var trialType = isForPost ? PrePostTrialCode.Post : PrePostTrialCode.Pre;
             return ResultSession.GetUndeletedFVCTrials()
                 .Where(t => t.PrePostTrial == trialType)
                 .All(t => t.HrCurvePointsCompressed != null);
@@ -1251,7 +1249,7 @@ namespace DrataRa.ViewModels
             }
 
             if (!_results.Any(r => r.Model.Id == Model.Id))
-                _results.Insert(0, new SpirometryResultDetailListElementViewModel(Model, _trialType, PrePostTrialCode.PRE));
+                _results.Insert(0, new SpirometryResultDetailListElementViewModel(Model, _trialType, PrePostTrialCode.Pre));
 
             NotifyPropertyChanged(nameof(Results));
             _currentResult = _results.Single(r => r.Model.Id == Model.Id);
@@ -1288,7 +1286,7 @@ namespace DrataRa.ViewModels
                 return;
             if (_trialType != TrialTypeCode.FVC)
                 return;
-            if (SettingService.GetSingle<AtsStandard>(SyviVia.Enums.SettingKey.AtsStandard, false) != AtsStandard.Ats2005)
+            if (SettingService.GetSingle<AtsStandard>(SyviVia.Enums.SettingKey.AtsStandard, false) != AtsStandard.ATS_2015)
                 return;
             SpirometryDetails sd = _currentResult.Model.SpirometryDetails;
             if (_currentResult.Model.IsPost(TrialTypeCode.FVC))
@@ -1312,7 +1310,7 @@ namespace DrataRa.ViewModels
             }
             else
             {
-                if (string.IsNullOrEmpty(GlobalSettingService.Instance.GetStringSetting(SyviVia.Enums.SettingKey.UserEmail, false)))
+                if (string.IsNullOrEmpty(GlobalSettingService.Instance.GetStringSetting(SyviVia.Enums.SettingKey.Spirometry_User_Email, false)))
                 {
                     _outcomeService.ShowFailure(AppResources3.ActivateVALNEVIASpiro, AppResources3.EmailRequired1 + Environment.NewLine + AppResources3.EmailRequired2);
                 }
@@ -1320,9 +1318,9 @@ namespace DrataRa.ViewModels
                 {
                     var soConnectionStatus = SecondOpinionVariables.SoConnectionStatus;
                     var soAvailable = SecondOpinionVariables.SoAvailable;
-                    if ((soConnectionStatus != SecondOpinionConnectionStatus.Online) || (soAvailable != AvailableLicensesResponse.OK))
+                    if ((soConnectionStatus != SecondOpinionConnectionStatus.ConnectionOK) || (soAvailable != AvailableLicensesResponse.OK))
                         await SecondOpinionVariables.CheckSecondOpinionAccountStatus().ConfigureAwait(true);
-                    if (soConnectionStatus == SecondOpinionConnectionStatus.Online)
+                    if (soConnectionStatus == SecondOpinionConnectionStatus.ConnectionOK)
                     {
                         switch (soAvailable)
                         {
@@ -1355,15 +1353,15 @@ namespace DrataRa.ViewModels
                     {
                         switch (soConnectionStatus)
                         {
-                            case SecondOpinionConnectionStatus.ApiError:
+                            case SecondOpinionConnectionStatus.InternalAPIError:
                                 _valneviaMessageBox.ShowWarningMessage(AppResources3.InternalApiError);
                                 break;
 
-                            case SecondOpinionConnectionStatus.CommunicationError:
+                            case SecondOpinionConnectionStatus.CommunicationAPIError:
                                 _valneviaMessageBox.ShowWarningMessage(AppResources3.ComunicationError);
                                 break;
 
-                            case SecondOpinionConnectionStatus.LocalOnly:
+                            case SecondOpinionConnectionStatus.NoInternetConnection:
                                 _valneviaMessageBox.ShowWarningMessage(AppResources3.NoInternetConnection);
                                 break;
                         }
@@ -1398,15 +1396,9 @@ namespace DrataRa.ViewModels
         {
             return Model.SpirometryDetails.InterpretationPre switch
             {
-                Interpretation.NormalObstructionSevere or
-                Interpretation.NormalRestrictionSevere or
-                Interpretation.NormalMixedSevere or
-                Interpretation.NormalObstructionModerate or
-                Interpretation.NormalRestrictionModerate or
-                Interpretation.NormalMixedModerate or
-                Interpretation.NormalObstructionModerateToSevere or
-                Interpretation.NormalRestrictionModerateToSevere or
-                Interpretation.NormalMixedModerateToSevere => true,
+                Interpretation.ObstructivePattern2021 or
+                Interpretation.RestrictivePattern2021 or
+                Interpretation.MixedPattern2021 => true,
                 _ => false,
             };
         }

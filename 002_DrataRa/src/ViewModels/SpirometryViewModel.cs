@@ -2,38 +2,30 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using System.Windows.Controls;
 using System.Windows.Media;
-using ValneviaData.Extension;
 using BradeRio;
 using BradeRio.Extension;
-using BradeRio.Extension.AggregateSpiro;
 using MileLix;
 using ValneviaWpfUtilities;
 using DrataRa.Enums;
-using DrataRa.Extensions;
-using DrataRa.Interfaces.Models.Peripherals;
-using DrataRa.Interfaces.Models.Printers;
-using DrataRa.Interfaces.Models.Services;
 using DrataRa.Interfaces.UnitsOfWork;
 using DrataRa.Interfaces.Views;
-using DrataRa.Models.Valnevia.Printers;
 using DrataRa.Models.Services.DDS;
-using DrataRa.Peripherals;
 using DrataRa.Properties;
 using DrataRa.Services;
 using DrataRa.Services.UnitsOfWork;
 using DrataRa.Services.UnitsOfWork.SinglePatient;
 using DrataRa.ViewModels.Elements;
 using DrataRa.ViewModels.Prints;
-using DrataRa.ViewModels.SpirometryExams.Results;
 using DrataRa.ViewModels.SpirometryExams.Results.Elements.Parameters;
-using SyviVia.Enums;
 using SyviVia.Interfaces.UnitOfWork;
 using GaltaTia.Enums;
 using DrataRa.Interfaces.Models;
-using DrataRa.Web.Api.Client.Models;
 using DrataRa.Views;
+using SymeTro.Utility;
+using SyviVia.Model;
+using IPostStepUnitOfWork = DrataRa.Services.UnitsOfWork.IPostStepUnitOfWork;
+using IPatientUnitOfWork = DrataRa.Interfaces.UnitsOfWork.IPatientUnitOfWork;
 
 namespace DrataRa.ViewModels
 {
@@ -92,9 +84,9 @@ namespace DrataRa.ViewModels
 
             bool anyTrialOfType = enabledAndUndeletedTrials.Any();
 
-            bool hasPostTrials = enabledAndUndeletedTrials.Any(trial => trial.PrePostTrial == PrePostTrialCode.POST);
-            bool hasPreTrials = enabledAndUndeletedTrials.Any(trial => trial.PrePostTrial == PrePostTrialCode.PRE);
-            bool hasBronchoChallTrials = enabledAndUndeletedTrials.Any(trial => trial.PrePostTrial == PrePostTrialCode.BRONCHO_CHALL);
+            bool hasPostTrials = enabledAndUndeletedTrials.Any(trial => trial.PrePostTrial == PrePostTrialCode.Post);
+            bool hasPreTrials = enabledAndUndeletedTrials.Any(trial => trial.PrePostTrial == PrePostTrialCode.Pre);
+            bool hasBronchoChallTrials = enabledAndUndeletedTrials.Any(trial => trial.PrePostTrial == PrePostTrialCode.BRCH);
 
             Info = Model.Id == 0 ? new PatientInfoViewModel(Model.Patient) : new PatientInfoViewModel(Model.Patient, Model.PatientDetails, Model.DateAndTime);
 
@@ -103,7 +95,7 @@ namespace DrataRa.ViewModels
             var resultsViewModel = trialType switch
             {
                 TrialTypeCode.FVC => new FvcResultsViewModel(session),
-                TrialTypeCode.SVC => new SvcResultsViewModel(session) as BaseSpirometryResultsViewModel,
+                TrialTypeCode.VC => new SvcResultsViewModel(session) as BaseSpirometryResultsViewModel,
                 TrialTypeCode.MVV => new MvvResultsViewModel(session),
                 _ => throw new ArgumentException("Only spirometry trial types are allowed")
             };
@@ -112,13 +104,13 @@ namespace DrataRa.ViewModels
             var realTimeViewModel = trialType switch
             {
                 TrialTypeCode.FVC => new FvcRealTimeTestViewModel(),
-                TrialTypeCode.SVC => new SvcRealTimeTestViewModel() as SpirometryRealTimeTestViewModel,
+                TrialTypeCode.VC => new SvcRealTimeTestViewModel() as SpirometryRealTimeTestViewModel,
                 TrialTypeCode.MVV => new MvvRealTimeTestViewModel(),
                 _ => throw new ArgumentException("Only spirometry trial types are allowed")
             };
             RealTimeViewModel = realTimeViewModel;
 
-            IsBroncoChallSession = session.GetEnabledAndUndeletedTrials().Any(t => t.PrePostTrial == PrePostTrialCode.BRONCHO_CHALL);
+            IsBroncoChallSession = session.GetEnabledAndUndeletedTrials().Any(t => t.PrePostTrial == PrePostTrialCode.BRCH);
 
             if (IsBroncoChallSession)
             {
@@ -127,7 +119,7 @@ namespace DrataRa.ViewModels
             }
             else
             {
-                IsPostSession = session.GetEnabledAndUndeletedTrials().Any(t => t.PrePostTrial == PrePostTrialCode.POST);
+                IsPostSession = session.GetEnabledAndUndeletedTrials().Any(t => t.PrePostTrial == PrePostTrialCode.Post);
                 IsPreSession = !IsPostSession && !IsBroncoChallSession;
             }
             ResultsViewModel.HasBcTrials = hasBronchoChallTrials;
@@ -139,10 +131,10 @@ namespace DrataRa.ViewModels
             var trials = session.GetUndeletedTrials<TrialSpiro>();
             var trialsOfType = trials.Where(t => t.TrialType == trialType).ToList();
             
-            AcceptableTrialsCountPre = trialsOfType.Count(t => t.TrialAcceptability == AcceptabilityStatus.ACCEPTABLE && t.PrePostTrial == PrePostTrialCode.PRE);
-            TotalTrialsCountPre = trialsOfType.Count(t => t.PrePostTrial == PrePostTrialCode.PRE);
-            AcceptableTrialsCountPost = trialsOfType.Count(t => t.TrialAcceptability == AcceptabilityStatus.ACCEPTABLE && t.PrePostTrial == PrePostTrialCode.POST);
-            TotalTrialsCountPost = trialsOfType.Count(t => t.PrePostTrial == PrePostTrialCode.POST);
+            AcceptableTrialsCountPre = trialsOfType.Count(t => t.TrialAcceptability == AcceptabilityStatus.Acceptable && t.PrePostTrial == PrePostTrialCode.Pre);
+            TotalTrialsCountPre = trialsOfType.Count(t => t.PrePostTrial == PrePostTrialCode.Pre);
+            AcceptableTrialsCountPost = trialsOfType.Count(t => t.TrialAcceptability == AcceptabilityStatus.Acceptable && t.PrePostTrial == PrePostTrialCode.Post);
+            TotalTrialsCountPost = trialsOfType.Count(t => t.PrePostTrial == PrePostTrialCode.Post);
 
             await SetBronchoDilatorInfo(trials);
             SetBcAgentInfo(trials);
@@ -372,12 +364,12 @@ namespace DrataRa.ViewModels
                 IsPrintTypeVisible = true
             };
 
-            if (_trialTypeCode is TrialTypeCode.SVC or TrialTypeCode.MVV || IsBroncoChallSession)
+            if (_trialTypeCode is TrialTypeCode.VC or TrialTypeCode.MVV || IsBroncoChallSession)
             {
                 session.IsPrintTypeVisible = false;
                 if (IsBroncoChallSession == false)
                     session.PrintConfiguration = new PrintConfiguration()
-                        {PrintType = _trialTypeCode == TrialTypeCode.SVC ? PrintType.SVC : PrintType.MVV};
+                        {PrintType = _trialTypeCode == TrialTypeCode.VC ? PrintType.VC_STANDARD : PrintType.MVV_STANDARD};
 
             }
 
@@ -414,9 +406,9 @@ namespace DrataRa.ViewModels
                     var enabledAndUndeletedTrials = Model.GetEnabledAndUndeletedTrials(_trialTypeCode).ToArray();
                     var anyTrialOfType = enabledAndUndeletedTrials.Any();
 
-                    var anyPreTrial = enabledAndUndeletedTrials.Any(trial => trial.PrePostTrial == PrePostTrialCode.PRE);
-                    var anyPostTrial = enabledAndUndeletedTrials.Any(trial => trial.PrePostTrial == PrePostTrialCode.POST);
-                    var anyBChallTrial = enabledAndUndeletedTrials.Any(trial => trial.PrePostTrial == PrePostTrialCode.BRONCHO_CHALL);
+                    var anyPreTrial = enabledAndUndeletedTrials.Any(trial => trial.PrePostTrial == PrePostTrialCode.Pre);
+                    var anyPostTrial = enabledAndUndeletedTrials.Any(trial => trial.PrePostTrial == PrePostTrialCode.Post);
+                    var anyBChallTrial = enabledAndUndeletedTrials.Any(trial => trial.PrePostTrial == PrePostTrialCode.BRCH);
 
                     EnableOrDisableTrialTypeButtons(anyTrialOfType, anyBChallTrial, sameDay, anyPostTrial, Model);
 
@@ -442,7 +434,7 @@ namespace DrataRa.ViewModels
                     SelectedBcAgentParam bcAgentParams = parameter as SelectedBcAgentParam;
                     if(bcAgentParams != null)
                     {
-                        int stepCount = Model.GetEnabledAndUndeletedTrials().Count(t => t.PrePostTrial == PrePostTrialCode.BRONCHO_CHALL);
+                        int stepCount = Model.GetEnabledAndUndeletedTrials().Count(t => t.PrePostTrial == PrePostTrialCode.BRCH);
 
                         int? concentrationMeasureUnitId = bcAgentParams.AlreadyConcentrationMeasureUnitId;
                         int? dosageMeasureUnitId = bcAgentParams.AlreadyDosageMeasureUnitId;
@@ -470,7 +462,7 @@ namespace DrataRa.ViewModels
                     break;
 
                 case DesertEvent.RESULT_HAS_BEEN_REMOVED:
-                    if(!((bool)parameter) && Model.GetUndeletedTrials().Cast<TrialSpiro>().Count(t => t.TrialType == _trialTypeCode && t.PrePostTrial == PrePostTrialCode.POST) == 0)
+                    if(!((bool)parameter) && Model.GetUndeletedTrials().Cast<TrialSpiro>().Count(t => t.TrialType == _trialTypeCode && t.PrePostTrial == PrePostTrialCode.Post) == 0)
                     {
                         PostStepId = null;
                         BronchodilatorDescription = string.Empty;
@@ -629,7 +621,7 @@ namespace DrataRa.ViewModels
         {
             if (session.Trials.Any(trial => trial.TrialType == TrialTypeCode.FVC))
             {
-                var numberOfAcceptableTrial = session.Trials.Count(trial => trial is TrialSpiro { TrialAcceptability: AcceptabilityStatus.ACCEPTABLE });
+                var numberOfAcceptableTrial = session.Trials.Count(trial => trial is TrialSpiro { TrialAcceptability: AcceptabilityStatus.Acceptable });
 
                 if (numberOfAcceptableTrial >= AcceptableTrialThreshold)
                 {
@@ -681,7 +673,7 @@ namespace DrataRa.ViewModels
 
             IEnumerable<TrialSpiro> trials = Model.GetUndeletedTrials()
                 .Cast<TrialSpiro>()
-                .Where(t => t.PrePostTrial == PrePostTrialCode.POST);
+                .Where(t => t.PrePostTrial == PrePostTrialCode.Post);
 
             TrialSpiro[] trialsArray = trials as TrialSpiro[] ?? trials.ToArray();
             trialsArray.ForEach(t => t.PostStepId = PostStepId);
@@ -727,7 +719,7 @@ namespace DrataRa.ViewModels
 
         private async Task SetBronchoDilatorInfo(IEnumerable<TrialSpiro> trials)
         {
-            TrialSpiro? trialWithPostStepId = trials.FirstOrDefault(t => t.PrePostTrial == PrePostTrialCode.POST && t.PostStepId.HasValue);
+            TrialSpiro? trialWithPostStepId = trials.FirstOrDefault(t => t.PrePostTrial == PrePostTrialCode.Post && t.PostStepId.HasValue);
 
             if (trialWithPostStepId?.PostStepId is null)
             {
@@ -745,7 +737,7 @@ namespace DrataRa.ViewModels
 
         private void SetBcAgentInfo(IEnumerable<TrialSpiro> trials)
         {
-            TrialSpiro bcChallTrial = trials.FirstOrDefault(t => t.PrePostTrial == PrePostTrialCode.BRONCHO_CHALL);
+            TrialSpiro bcChallTrial = trials.FirstOrDefault(t => t.PrePostTrial == PrePostTrialCode.BRCH);
 
             if (bcChallTrial is null)
             {

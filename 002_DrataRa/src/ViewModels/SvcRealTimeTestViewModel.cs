@@ -1,8 +1,6 @@
-using AlvaRo;
 using BradeRio.Properties;
 using MidaVik;
 using DrataRa.Properties;
-using DrataRa.ViewModels;
 
 namespace DrataRa.ViewModels
 {

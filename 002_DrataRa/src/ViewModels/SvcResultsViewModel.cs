@@ -4,7 +4,7 @@ namespace DrataRa.ViewModels;
 
 public class SvcResultsViewModel : BaseSpirometryResultsViewModel
 {
-    public SvcResultsViewModel(SessionSpiro session) : base(session, TrialTypeCode.SVC)
+    public SvcResultsViewModel(SessionSpiro session) : base(session, TrialTypeCode.VC)
     {
 
     }

@@ -9,6 +9,6 @@ namespace DrataRa.ViewModels
         {
         }
 
-        public override TrialTypeCode TrialType => TrialTypeCode.SVC;
+        public override TrialTypeCode TrialType => TrialTypeCode.VC;
     }
 }

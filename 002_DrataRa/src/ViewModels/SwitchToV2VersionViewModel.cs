@@ -1,10 +1,7 @@
-using IxvaNia.Models.V5;
 using ValneviaUtilities;
 using System.Threading.Tasks;
 using System.Windows;
 using DrataRa.Helpers.Services;
-using DrataRa.Interfaces.Models;
-using DrataRa.Models;
 using DrataRa.Properties;
 using DrataRa.Services;
 
@@ -72,7 +69,7 @@ namespace DrataRa.ViewModels
 
         private async Task CloseApplication()
         {
-            PopupUtility.ClosePopup(closeSecondScreen: false);
+            PopupUtility.ClosePopup();
             await ApplicationNotificationCenter.ApplicationClosingAsync();
             ApplicationNotificationCenter.ApplicationClosing();
             Application.Current.Shutdown();

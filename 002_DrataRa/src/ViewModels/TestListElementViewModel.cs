@@ -1,9 +1,10 @@
-using System.Windows;
 using DrataRa.Enums;
 using DrataRa.Helper.Utilities;
 using DrataRa.Services;
 using DrataRa.ViewModels.PatientList;
 using DrataRa.Views;
+using BradeRio;
+using SymeTro.Utility;
 
 namespace DrataRa.ViewModels;
 
@@ -63,7 +64,7 @@ public class TestListElementViewModel : DesertViewModel<Session>
                 case TrialTypeCode.FVC:
                     FvcCode = HandleTrialPrePost(trialSpiro, FvcCode);
                     break;
-                case TrialTypeCode.SVC:
+                case TrialTypeCode.VC:
                     VcCode = HandleTrialPrePost(trialSpiro, VcCode);
                     break;
                 case TrialTypeCode.MVV:
@@ -79,22 +80,22 @@ public class TestListElementViewModel : DesertViewModel<Session>
 
     private static PrePostTrialCode HandleTrialPrePost(TrialSpiro trialSpiro, PrePostTrialCode? currentPrePostCode)
     {
-        if (currentPrePostCode == PrePostTrialCode.POST_PRE)
+        if (currentPrePostCode == PrePostTrialCode.BRCH)
         {
-            return PrePostTrialCode.POST_PRE;
+            return PrePostTrialCode.BRCH;
         }
 
-        if (trialSpiro.PrePostTrial == PrePostTrialCode.POST || currentPrePostCode == PrePostTrialCode.POST)
+        if (trialSpiro.PrePostTrial == PrePostTrialCode.Post || currentPrePostCode == PrePostTrialCode.Post)
         {
-            return PrePostTrialCode.POST;
+            return PrePostTrialCode.Post;
         }
 
-        if (trialSpiro.PrePostTrial == PrePostTrialCode.POST_PRE || currentPrePostCode == PrePostTrialCode.POST_PRE)
+        if (trialSpiro.PrePostTrial == PrePostTrialCode.BRCH || currentPrePostCode == PrePostTrialCode.BRCH)
         {
-            return PrePostTrialCode.POST_PRE;
+            return PrePostTrialCode.BRCH;
         }
 
-        return PrePostTrialCode.PRE;
+        return PrePostTrialCode.Pre;
     }
 
     private void OpenTrial(object obj)

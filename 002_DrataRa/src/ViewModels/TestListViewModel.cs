@@ -1,16 +1,11 @@
-using AutoMapper;
 using BradeRio;
 using SeltaVel;
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
-using System.Windows;
-using System.Windows.Controls;
 using DrataRa.Enums;
-using DrataRa.Events;
 using DrataRa.Interfaces.UnitsOfWork;
 using DrataRa.Models;
 using DrataRa.Models.EventArgs;
@@ -18,6 +13,7 @@ using DrataRa.Properties;
 using DrataRa.Services;
 using DrataRa.ViewModels.Prints;
 using DrataRa.Views;
+using SymeTro.Utility;
 
 namespace DrataRa.ViewModels
 {
@@ -288,7 +284,7 @@ namespace DrataRa.ViewModels
             }
             catch (Exception ex)
             {
-                ValneviaExceptionHandler.ManageException(ex);
+                ValneviaExceptionHandler.ManageException(ex, true);
             }
 
             NotifyPropertyChanged(nameof(Tests));
@@ -562,14 +558,14 @@ namespace DrataRa.ViewModels
                 var trials = session.GetUndeletedTrials();
                 if (trials.Any())
                 {
-                    if (session.SessionType == SessionType.Oxi || session.SessionType == SessionType.Spirometry && trials.Any(t => t.TrialType == TrialTypeCode.FVC && ((TrialSpiro)t).PrePostTrial == PrePostTrialCode.PreTrial))
+                    if (session.SessionType == SessionType.Oximetry || session.SessionType == SessionType.Spirometry && trials.Any(t => t.TrialType == TrialTypeCode.FVC && ((TrialSpiro)t).PrePostTrial == PrePostTrialCode.Pre))
                     {
-                        Session sessionTmp = session.SessionType == SessionType.Oxi ? GetTemporarySessionOxi(session) : GetTemporarySession(session);
+                        Session sessionTmp = session.SessionType == SessionType.Oximetry ? GetTemporarySessionOxi(session) : GetTemporarySession(session);
 
                         if (sessionTmp != null)
                             itemsToPrint.Add(sessionTmp);
                     }
-                    else if (trials.Any(t => t.TrialType == TrialTypeCode.SVC && ((TrialSpiro)t).PrePostTrial == PrePostTrialCode.PreTrial))
+                    else if (trials.Any(t => t.TrialType == TrialTypeCode.VC && ((TrialSpiro)t).PrePostTrial == PrePostTrialCode.Pre))
                     {
                         var sessionTmp = GetTemporarySession(session);
                         
@@ -581,11 +577,11 @@ namespace DrataRa.ViewModels
                         itemsToPrint.Add(sessionTmp);
                         trials = sessionTmp.GetUndeletedTrials();
                     }
-                    else if (trials.Any(t => t.TrialType == TrialTypeCode.BronchoChallenge && ((TrialSpiro)t).PrePostTrial == PrePostTrialCode.PreTrial))
+                    else if (trials.Any(t => t.TrialType == TrialTypeCode.MVV && ((TrialSpiro)t).PrePostTrial == PrePostTrialCode.Pre))
                     {
                         var sessionTmp = GetTemporarySession(session);
 
-                        sessionTmp.Trials.Where(t => t.TrialType == TrialTypeCode.FVC || t.TrialType == TrialTypeCode.SVC).ForEach(t =>
+                        sessionTmp.Trials.Where(t => t.TrialType == TrialTypeCode.FVC || t.TrialType == TrialTypeCode.VC).ForEach(t =>
                         {
                             t.Deleted = true;
                         });
@@ -594,9 +590,9 @@ namespace DrataRa.ViewModels
                         trials = sessionTmp.GetUndeletedTrials();
                     }
 
-                    if (!trials.Any(t => t is TrialSpiro spiro && spiro.PrePostTrial == PrePostTrialCode.PostTrial))
+                    if (!trials.Any(t => t is TrialSpiro spiro && spiro.PrePostTrial == PrePostTrialCode.Post))
                     {
-                        preCommentEnabled |= trials.Any(t => t is TrialSpiro spiro && t.TrialType == TrialTypeCode.FVC && spiro.PrePostTrial == PrePostTrialCode.PreTrial);
+                        preCommentEnabled |= trials.Any(t => t is TrialSpiro spiro && t.TrialType == TrialTypeCode.FVC && spiro.PrePostTrial == PrePostTrialCode.Pre);
                     }
 
                 }

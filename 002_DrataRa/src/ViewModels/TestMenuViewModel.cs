@@ -2,7 +2,6 @@ using BradeRio;
 using System;
 using System.Threading.Tasks;
 using DrataRa.Enums;
-using DrataRa.Helpers;
 using DrataRa.Interfaces.Models;
 using DrataRa.Services;
 using DrataRa.Services.Customization;
@@ -85,9 +84,9 @@ namespace DrataRa.ViewModels
             CurrentSelectedItem = trialTypeCode switch
             {
                 TrialTypeCode.FVC => MainMenuItem.FVC_TEST,
-                TrialTypeCode.SVC => MainMenuItem.SVC_TEST,
+                TrialTypeCode.VC => MainMenuItem.SVC_TEST,
                 TrialTypeCode.MVV => MainMenuItem.MVV_TEST,
-                TrialTypeCode.Pulseoximeter => MainMenuItem.OXI_TEST,
+                TrialTypeCode.Oximetry => MainMenuItem.OXI_TEST,
                 _ => throw new ArgumentOutOfRangeException(nameof(trialTypeCode)),
             };
         }
@@ -175,7 +174,7 @@ namespace DrataRa.ViewModels
             DesertUserControl view = mainMenuItem switch
             {
                 MainMenuItem.FVC_TEST => new SpirometryUserControl(BradeRio.TrialTypeCode.FVC, 0, false, false, false),
-                MainMenuItem.SVC_TEST => new SpirometryUserControl(BradeRio.TrialTypeCode.SVC, 0, false, false, false),
+                MainMenuItem.SVC_TEST => new SpirometryUserControl(BradeRio.TrialTypeCode.VC, 0, false, false, false),
                 MainMenuItem.MVV_TEST => new SpirometryUserControl(BradeRio.TrialTypeCode.MVV, 0, false, false, false),
                 MainMenuItem.OXI_TEST => new OximetryUserControl(new OxiResultsUserControl(0, true)),
                 _ => null

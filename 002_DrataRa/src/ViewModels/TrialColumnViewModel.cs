@@ -1,5 +1,4 @@
 using BradeRio;
-using BradeRio.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -97,7 +96,7 @@ namespace DrataRa.ViewModels
 
         internal void SetAcceptabilityVisibility()
         {
-            var isVisiblityAsWarning = UserService.Instance.GetBooleanSetting(SyviVia.Enums.SettingKey.TRIAL_ACCEPTABILITY_ICONS_WARNING, false);
+            var isVisiblityAsWarning = UserService.Instance.GetBooleanSetting(SyviVia.Enums.SettingKey.Show_Trial_Acceptability, false);
             if (isVisiblityAsWarning)
             {
                 IsClockVisible = false;
@@ -277,7 +276,7 @@ namespace DrataRa.ViewModels
 
         private void DeleteTrial(object obj)
         {
-            var firstPrePostTrial = TableViewModel.TrialModels.Where(t => !t.Disabled && t.PrePostTrial == PrePostTrialCode.FirstPrePost);
+            var firstPrePostTrial = TableViewModel.TrialModels.Where(t => !t.Disabled && t.PrePostTrial == PrePostTrialCode.Post);
             if (TableViewModel.IsPost && firstPrePostTrial.Count() == 1 && firstPrePostTrial.Contains(this))
             {
                 ValneviaMessageBox.Instance.ShowErrorMessage(UserMessage.DELETE_FIRST_PRE_POST);
@@ -293,7 +292,7 @@ namespace DrataRa.ViewModels
                         var result = await SpirometryUnitOfWork.SoftDelete<TrialSpiro>(Id);
                         if (!result.IsSuccessful)
                             return;
-                        if (TrialType == TrialTypeCode.SVC)
+                        if (TrialType == TrialTypeCode.VC)
                         {
                             await TableHelper.ReloadAndCalculateBest(SessionId, null, false, false);
                         }

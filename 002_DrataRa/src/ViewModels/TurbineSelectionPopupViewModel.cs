@@ -1,10 +1,7 @@
 using DrataRa.Helpers.Services;
 using DrataRa.Services;
 using DrataRa.Enums;
-using System.Windows.Controls;
 using SyviVia.Enums;
-using System.Windows.Threading;
-using DrataRa.Properties;
 
 namespace DrataRa.ViewModels
 {
@@ -43,7 +40,7 @@ namespace DrataRa.ViewModels
             {
                 return new SimpleCommand(() =>
                 {
-                    SettingService.UpdateSetting(SettingKey.TEST_NO_TURBINE, true, TestTurbine != null ? !TestTurbine : null);
+                    SettingService.UpdateSetting(SettingKey.Selected_Turbine, true, TestTurbine != null ? !TestTurbine : null);
                     PopupUtility.ClosePopup();
                     AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.ADD_SESSION_SHOW_TURBINE_COMPATIBILITY, null);
                     AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.RESET_LINEAR_GRAPH, true);

@@ -7,13 +7,13 @@
  */
 using System.Diagnostics;
 using SyviVia.Enums;
-using ValneviaUtilities;
 using DrataRa.Helpers.Services;
 using DrataRa.Interfaces.Views;
 using DrataRa.Properties;
 using DrataRa.Services;
 using DrataRa.Views;
 using static ValneviaUtilities.InstalledProgramUtility;
+using DrataRa.Enums;
 
 namespace DrataRa.ViewModels
 {
@@ -23,7 +23,7 @@ namespace DrataRa.ViewModels
 
         private readonly string _productCode;
 
-        private bool _doNotAskAgain = !SettingService.GetBoolean(SettingKey.UNINSTALL_MIRSPIRO1X_DONT_ASK_AGAIN);
+        private bool _doNotAskAgain = !SettingService.GetBoolean(SettingKey.Ask_For_MIRSPIRO_DELETION);
 
         /// <summary>
         ///     Initializes a new instance of the UninstalValneviaSpiro1xQuestionViewModel class.
@@ -41,7 +41,7 @@ namespace DrataRa.ViewModels
             set
             {
                 ChangeProperty(ref _doNotAskAgain, value);
-                SettingService.UpdateSettingAsync(SettingKey.UNINSTALL_MIRSPIRO1X_DONT_ASK_AGAIN, true,
+                SettingService.UpdateSettingAsync(SettingKey.Ask_For_MIRSPIRO_DELETION, true,
                     !value);
             }
         }

@@ -12,34 +12,20 @@ using DrataRa.Properties;
 using DrataRa.Services;
 using DrataRa.Services.Customization;
 using DrataRa.Views;
-using DrataRa.Views.Assistance;
-using DrataRa.Views.MainMenu;
-using DrataRa.Views.UserAgreement;
-using DrataRa.Views.UserManagement;
-using DrataRa.Views.ViewModels;
 using DrataRa.ViewModels.Backup;
 using DrataRa.ViewModels.Login;
 using AboutUserControl = DrataRa.Views.AboutUserControl;
 using System.Threading.Tasks;
-using BradeRio;
-using System.Windows.Controls;
 using DrataRa.Helper.Utilities;
-using DrataRa.Helpers.Bindables;
-using DrataRa.Helpers.Constants;
 using DrataRa.Helper.GlobalVariables;
-using DrataRa.Models;
-using DrataRa.Views.ArtiqV2;
-using DrataRa.Views.Feedback;
 using DrataRa.Views.Interoperability;
-using DrataRa.Views.Qr.ColoredQRs;
-using DrataRa.Views.Qr.DownloadQR;
 using Input = System.Windows.Input;
 using GaltaTia.Enums;
 using System.Diagnostics;
-using IxvaNia.Models.V5;
-using DrataRa.Extensions;
 using PelnoRia.DbContexts;
 using PelnoRia.Models;
+using DrataRa.Views.UserAgreement;
+using DrataRa.Views.Feedback;
 
 namespace DrataRa.ViewModels
 {
@@ -181,7 +167,7 @@ namespace DrataRa.ViewModels
 
     #region Admin management
 
-    public bool IsAdmin => UserService.Instance.User.UserType == UserType.ADMIN || UserService.Instance.User.IsSuperUser;
+    public bool IsAdmin => UserService.Instance.User.UserType == UserType.Admin || UserService.Instance.User.IsSuperUser;
 
     #endregion
 
@@ -195,7 +181,7 @@ namespace DrataRa.ViewModels
     {
       CloseMenu?.Invoke();
 
-      if (SettingService.GetBoolean(SettingKey.PASSWORD_PROTECTION, false))
+      if (SettingService.GetBoolean(SettingKey.Is_Password_Protected_Mode_Active, false))
       {
         LoginWindowsManager.ManageUserLogin();
         AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.LEFT_MENU_ITEM_SELECTED, MainMenuItem.ARCHIVE);
@@ -205,7 +191,7 @@ namespace DrataRa.ViewModels
       {
         if (ValneviaMessageBox.Instance.AskForConfirmationDialog(AppResources.NoPasswordProtectionDoYouWantActivate, AppResources.Activate))
         {
-          SettingService.UpdateSetting(SettingKey.PASSWORD_PROTECTION, true, true);
+          SettingService.UpdateSetting(SettingKey.Is_Password_Protected_Mode_Active, true, true);
           LoginWindowsManager.ManageUserLogin();
           AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.LEFT_MENU_ITEM_SELECTED, MainMenuItem.ARCHIVE);
         }
@@ -224,17 +210,17 @@ namespace DrataRa.ViewModels
     private void Interoperability()
     {
       CloseMenu?.Invoke();
-      var connectionId = SettingService.GetSingleInteger(SettingKey.INTEROPERABILITY_DEFAULT_CONNECTION_ID);
+      var connectionId = SettingService.GetSingleInteger(SettingKey.Interoperability_Connection_Id);
       if (connectionId > 0)
       {
         var context = DrataRaDependencyInjector.Instance.Resolve<ValneviaDbContext>();
         var connection = context.InteroperabilityConnections.Find(connectionId);
-        if (connection.Provider == ValneviaSupportedProvider.EHR && connection.CreationDate.Year > 2019)
+        if (connection.Provider == ValneviaSupportedProvider.VALNEVIA_HL7 && connection.CreationDate.Year > 2019)
         {
           PopupUtility.PushPopup(new CustomInteroperabilityUserControl(connectionId), PopupType.GENERAL_POPUP);
           return;
         }
-        if (connection.Provider == ValneviaSupportedProvider.QR)
+        if (connection.Provider == ValneviaSupportedProvider.ATHENA_HEALTH)
         {
           PopupUtility.PushPopup(new EHRConnectionUserControl(connectionId), PopupType.GENERAL_POPUP);
           return;
@@ -244,7 +230,7 @@ namespace DrataRa.ViewModels
           PopupUtility.PushPopup(new DDSConnectionUserControl(connectionId), PopupType.GENERAL_POPUP);
           return;
         }
-        if (connection.Provider == ValneviaSupportedProvider.EHR2)
+        if (connection.Provider == ValneviaSupportedProvider.DORTARIO)
         {
           PopupUtility.PushPopup(new DortarioConnectionUserControl(connectionId), PopupType.GENERAL_POPUP);
           return;
@@ -365,7 +351,7 @@ namespace DrataRa.ViewModels
 
     private async Task OpenMyValnevia()
     {
-      var response = await DrataRaWebApiService.Instance.GetOneTimeTokenToOpenMyVALNEVIA();
+      var response = await DrataRaWebApiService.Instance.GetOneTimeTokenToOpenMyVALNEVIA(OneTimeTokenType.OpenMyVALNEVIA);
 
       if (response != null && !string.IsNullOrEmpty(response.Url))
       {
@@ -613,7 +599,7 @@ namespace DrataRa.ViewModels
         Application.Current.MainWindow.Opacity = 0.5;
         if (userAgreementWindow.ShowDialog() == true && SetValneviaSpiroNetVersionInDb(!VersionUtility.IsNetVersion))
         {
-          SettingService.UpdateSetting(SettingKey.WAS_NET_VERSION_WARNING_SHOWN, true, DateTime.Now);
+          SettingService.UpdateSetting(SettingKey.NetVersionAcceptingDate, true, DateTime.Now);
           await ApplicationUtility.Restart();
           return;
         }

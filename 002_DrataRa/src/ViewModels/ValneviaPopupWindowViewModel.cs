@@ -1,5 +1,4 @@
 using DrataRa.Properties;
-using DrataRa.Views.ViewModels;
 
 namespace DrataRa.ViewModels
 {

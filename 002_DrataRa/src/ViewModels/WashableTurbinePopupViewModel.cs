@@ -1,9 +1,4 @@
-using System.Windows;
-using DrataRa.Utility;
-using DrataRa.Views;
 using DrataRa.Services;
-using DrataRa.Utility.Commands;
-using DrataRa.Properties.Languages;
 
 namespace DrataRa.ViewModels
 {

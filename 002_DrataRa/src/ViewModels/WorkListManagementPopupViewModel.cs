@@ -1,23 +1,18 @@
-using SyviVia.Enums;
 using SyviVia.Interfaces;
 using SyviVia.Interfaces.UnitOfWork;
 using BradeRio;
-using ValneviaUtilities.Interfaces;
-using ValneviaUtilities.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
-using System.Windows.Input;
 using DrataRa.Enums;
-using DrataRa.Helpers.Extensions;
 using DrataRa.Properties;
 using DrataRa.Services;
-using DrataRa.Utility;
-using DrataRa.Utils;
 using DrataRa.Views;
+using SymeTro.Utility;
+using SyviVia.Model;
 
 namespace DrataRa.ViewModels;
 
@@ -238,7 +233,7 @@ public class WorkListManagementPopupViewModel : DesertViewModel
         }
 
         using IBcAgentUnitOfWork unitOfWork = DrataRaDependencyInjector.Instance.Resolve<IBcAgentUnitOfWork>();
-        SaveActionResult queryResult = await unitOfWork.SoftDelete(SelectedItem.Model as PostStep);
+        SaveActionResult queryResult = await unitOfWork.SoftDelete(SelectedItem.Model as PostStep, true);
         bool success = queryResult.IsSuccessful;
         if (success)
         {
@@ -278,7 +273,7 @@ public class WorkListManagementPopupViewModel : DesertViewModel
         Worklist worklist = new Worklist
         {
             Name = NewAddItem,
-            Origin = WorklistOrigin.AppGenerated,
+            Origin = WorklistOrigin.CREATED_BY_USER,
         };
 
         using IUnitOfWork unitOfWork = DrataRaDependencyInjector.Instance.Resolve<IUnitOfWork>();

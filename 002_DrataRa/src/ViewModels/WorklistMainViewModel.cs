@@ -4,44 +4,25 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using ClosedXML.Excel;
-using AlvaRo.Devices.Models;
-using SyviVia.ApplicationBase;
-using SyviVia.GlobalEntities.Extension;
-using SyviVia.Interfaces;
 using SyviVia.Model;
 using BradeRio;
 using BradeRio.Extension;
-using BradeRio.Standards;
-using BradeRio.Tests;
 using MidaVik;
-using GaltaTia;
 using SymeTro.Models;
 using SymeTro.Utility;
-using IxvaNia.Controllers;
-using IxvaNia.Models;
-using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Forms;
-using DrataRa.Dependency;
-using DrataRa.Dependency.Interfaces;
 using DrataRa.Enums;
 using DrataRa.Extensions;
 using DrataRa.Helper;
 using DrataRa.Helper.Utilities;
-using DrataRa.Interfaces;
 using DrataRa.Interfaces.UnitsOfWork;
 using DrataRa.Interfaces.Views;
 using DrataRa.Models;
 using DrataRa.Services;
-using DrataRa.Util;
-using DrataRa.ViewModels.ArchivedTests;
 using DrataRa.ViewModels.PatientList;
 using DrataRa.Views;
 using DrataRa.Properties;
-using DrataRa.Helper.Enum;
-using BradeRio.Models;
 using SymeTro;
-using DrataRa.Services.Threading;
 
 namespace DrataRa.ViewModels;
 
@@ -70,7 +51,7 @@ public class WorklistMainViewModel : DesertViewModel
     private readonly PatientSearchConfiguration _searchArguments = new()
     {
         IsAscendingOrder = true,
-        OrderBy = PatientSearchConfiguration.OrderType.NAME_AND_SURNAME
+        OrderBy = PatientSearchConfiguration.OrderType.BY_NAME
     };
 
     private bool _isSearching;
@@ -235,12 +216,12 @@ public class WorklistMainViewModel : DesertViewModel
                 AddSelectedPatientToWorklistAsync((int)parameter);
                 break;
             case DesertEvent.ORDERING_BY_ASC:
-                _searchArguments.OrderBy = PatientSearchConfiguration.OrderType.NAME_AND_SURNAME;
+                _searchArguments.OrderBy = PatientSearchConfiguration.OrderType.BY_NAME;
                 _searchArguments.IsAscendingOrder = (bool)parameter;
                 LoadWorkLists();
                 break;
             case DesertEvent.ORDERING_BY_DESC:
-                _searchArguments.OrderBy = PatientSearchConfiguration.OrderType.SURNAME_AND_NAME;
+                _searchArguments.OrderBy = PatientSearchConfiguration.OrderType.BY_NAME;
                 _searchArguments.IsAscendingOrder = (bool)parameter;
                 LoadWorkLists();
                 break;
@@ -277,7 +258,7 @@ public class WorklistMainViewModel : DesertViewModel
                  workListToSave = new Worklist
                 {
                     Name = WorklistUpsertNameValue,
-                    Origin = WorklistOrigin.MANUAL
+                    Origin = WorklistOrigin.CREATED_BY_USER
                 };
             }
             else
@@ -363,9 +344,9 @@ public class WorklistMainViewModel : DesertViewModel
     {
         switch (workListOrigin)
         {
-            case WorklistOrigin.MANUAL:
+            case WorklistOrigin.CREATED_BY_USER:
                 return AppResources4.CreatedByUser;
-            case WorklistOrigin.EMR:
+            case WorklistOrigin.IMPORTED_FROM_EMR:
                 return AppResources4.ImportedFromEMR;
             default:
                 return string.Empty;
@@ -454,7 +435,7 @@ public class WorklistMainViewModel : DesertViewModel
         SelectedPatientUtility.CurrentSelectedPatient = patientTests.Patient;
         SelectedPatientUtility.CurrentSelectedSession = patientTests;
 
-        var lastTrialOfLastSession = patientTests.SessionType == SessionType.SPIRO ? TrialTypeCode.NA : TrialTypeCode.FVC;
+        var lastTrialOfLastSession = patientTests.SessionType == SessionType.Spirometry ? TrialTypeCode.NOT_DEFINE : TrialTypeCode.FVC;
 
         AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.CHANGED_MAIN_MENU, MainMenuItem.ARCHIVE);
         SessionLoadUtility.LoadSessionDetailsScreen(patientTests, lastTrialOfLastSession);
@@ -670,8 +651,8 @@ public class WorklistMainViewModel : DesertViewModel
                 Gender = p.GenderCode,
                 Ethnicity = p.Ethnicity
             }).ToList(),
-            PredictedValuesProvider.BPP_PROVIDER_R23,
-            TordaTix.Extensions.PredictedValuesProviderExtension.GetPredictedProviderStandard(PredictedValuesProvider.GLI_PROVIDER_2012)
+            PredictedValuesProvider.GLI_Race_Neutral,
+            TordaTix.Extensions.PredictedValuesProviderExtension.GetPredictedProviderStandard(PredictedValuesProvider.GLI)
             );
 
         ParserBase.ConvertPatientsToWorkingListArea(configuration);

@@ -20,7 +20,6 @@ using ValneviaUtilities;
 using DrataRa.Enums;
 using DrataRa.Extensions;
 using DrataRa.Helper.Utilities;
-using DrataRa.Properties;
 using DrataRa.Services;
 using DrataRa.Services.DbAppContextFactory.Interface;
 using DrataRa.Views;
@@ -155,17 +154,17 @@ namespace DrataRa.ViewModels
                     break;
                 // A read error closes the queue without setting DbReadingCompleted, so after the
                 // queued packets are saved the loop reports failure.
-                case ImportStatus.PacketReadError:
+                case ImportStatus.StoppedByError:
                     DataPackets.CompleteAdding();
                     break;
-                case ImportStatus.SuccessFul:
+                case ImportStatus.CompleteSuccefully:
                     // The flag is set before CompleteAdding so the consumer already sees it when
                     // its loop ends.
                     DbReadingCompleted = true;
                     DataPackets.CompleteAdding();
                     UpdateOximetryTrialToNewVersion();
                     break;
-                case ImportStatus.OperationStopped:
+                case ImportStatus.StoppedByUser:
                     TokenSource.Cancel();
                     break;
                 case ImportStatus.None:
@@ -180,8 +179,7 @@ namespace DrataRa.ViewModels
             // does not wait for it.
             Application.Current.Dispatcher.BeginInvoke(async () =>
             {
-                await DrataRaDependencyInjector.Instance.Resolve<IAppContextFactory>().GetAppContext()
-                    .UpgradeOximetryTestToNewVersion(true);
+                await StartupExtensions.UpgradeOximetryTestToNewVersion(DrataRaDependencyInjector.Instance.Resolve<IAppContextFactory>().GetAppContext(), true);
             });
         }
 
@@ -240,7 +238,7 @@ namespace DrataRa.ViewModels
                 {
                     // Other errors are reported and the loop moves on to the next packet, so one
                     // failed packet neither stops the import nor advances the progress bar.
-                    exception.ManageException();
+                    ValneviaExceptionHandler.ManageException(exception, true);
                 }
             }
 
@@ -283,7 +281,7 @@ namespace DrataRa.ViewModels
             // throws here, before anything is saved.
             var startPacket = Convert.ToInt32($"{currPacket.StartPacketId}");
 
-            var config = DeviceAndInterpretationUtility.GetInterpretationConfiguration();
+            var config = DeviceAndInterpretationUtility.GetInterpretationConfiguration(false, AtsStandard.ATS_2015);
 
             // Interpretation runs on the whole packet before it is saved.
             await new VeldaTiaService(currPacket.ArchivePacket, null, null, config)
@@ -296,7 +294,7 @@ namespace DrataRa.ViewModels
                 // Only a positive result from SaveArchive counts as saved and lets a subclass
                 // record the resume point. Memory cleanup and progress run either way, unless the
                 // save throws.
-                if (await dbArchiveWorkerService.SaveArchive(currPacket.ArchivePacket, OriginType.WinSpiroPro) > 0)
+                if (await dbArchiveWorkerService.SaveArchive(currPacket.ArchivePacket, OriginType.ImportedFromLegacyWinspiroPro) > 0)
                 {
                     OnPacketCorrectlySaved(currPacket);
                 }

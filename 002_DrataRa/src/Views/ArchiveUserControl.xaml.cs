@@ -1,5 +1,6 @@
 using DrataRa.ViewModels;
 using DrataRa.Enums;
+using DrataRa.Services;
 using System.Windows;
 using System.Threading.Tasks;
 

@@ -3,11 +3,11 @@ using ValneviaUtilities.Visual;
 using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Media;
-using ValneviaUtilities;
 using System.Windows;
 using System.Windows.Input;
 using DrataRa.Interfaces.Views;
 using DrataRa.ViewModels;
+using SymeTro.Utility;
 
 namespace DrataRa.Views
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
-using DrataRa.Enums.Generic;
 
 namespace DrataRa.Views;
 

@@ -14,11 +14,8 @@ using DrataRa.Properties;
 using DrataRa.Services;
 using DrataRa.ViewModels;
 using DrataRa.ViewModels.Device;
-using BradeRio.Messages.Requests;
-using BradeRio.Messages;
 using BradeRio;
 using MidaVik;
-using DrataRa.ViewModels.Helpers;
 using DrataRa.Popups;
 
 namespace DrataRa.Views

@@ -4,7 +4,6 @@ using System.Windows.Input;
 using DrataRa.ViewModels.Device;
 using BradeRio;
 using DrataRa.Enums;
-using BradeRio.DbModels;
 using DrataRa.ViewModels;
 using DrataRa.Services;
 using DrataRa.Properties;

@@ -5,8 +5,6 @@ using DrataRa.Properties;
 using DrataRa.Services;
 using DrataRa.ViewModels;
 using DrataRa.ViewModels.Device;
-using CalveRix.Pdf;
-using BradeRio.Messages;
 using BradeRio;
 using MidaVik;
 

@@ -2,17 +2,15 @@ using RenraLio.Models.TeeChart;
 using JalbeRo.Views;
 using BradeRio;
 using VeldaTia;
-using ValneviaUtilities;
 using ValneviaUtilities.Visual;
-using ValneviaWpfUtilities;
 using Steema.TeeChart.WPF;
+using Grid = System.Windows.Controls.Grid;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using DrataRa.Models.DataGrid;
 using DrataRa.ViewModels;
 
 namespace DrataRa.Views
@@ -26,14 +24,14 @@ namespace DrataRa.Views
         private readonly Dictionary<int, ColorWrapper> colors = new Dictionary<int, ColorWrapper>() {
             {0, new ColorWrapper(Colors.Gray) },
             {1, new ColorWrapper(Colors.Gray)}, //first will be best curve and have same color as second best
-            {2, new ColorWrapper(ResourcesUtility.GetColor("SpirometryCurveColor1")) },
-            {3, new ColorWrapper(ResourcesUtility.GetColor("SpirometryCurveColor2")) },
-            {4, new ColorWrapper(ResourcesUtility.GetColor("SpirometryCurveColor3")) },
-            {5, new ColorWrapper(ResourcesUtility.GetColor("SpirometryCurveColor4")) },
-            {6, new ColorWrapper(ResourcesUtility.GetColor("SpirometryCurveColor5")) },
-            {7, new ColorWrapper(ResourcesUtility.GetColor("SpirometryCurveColor6")) },
-            {8, new ColorWrapper(ResourcesUtility.GetColor("SpirometryCurveColor7")) },
-            {9, new ColorWrapper(ResourcesUtility.GetColor("SpirometryCurveColor8")) },
+            {2, new ColorWrapper(ValneviaUtilities.ResourcesUtility.GetColor("SpirometryCurveColor1")) },
+            {3, new ColorWrapper(ValneviaUtilities.ResourcesUtility.GetColor("SpirometryCurveColor2")) },
+            {4, new ColorWrapper(ValneviaUtilities.ResourcesUtility.GetColor("SpirometryCurveColor3")) },
+            {5, new ColorWrapper(ValneviaUtilities.ResourcesUtility.GetColor("SpirometryCurveColor4")) },
+            {6, new ColorWrapper(ValneviaUtilities.ResourcesUtility.GetColor("SpirometryCurveColor5")) },
+            {7, new ColorWrapper(ValneviaUtilities.ResourcesUtility.GetColor("SpirometryCurveColor6")) },
+            {8, new ColorWrapper(ValneviaUtilities.ResourcesUtility.GetColor("SpirometryCurveColor7")) },
+            {9, new ColorWrapper(ValneviaUtilities.ResourcesUtility.GetColor("SpirometryCurveColor8")) },
         };
         #endregion
 

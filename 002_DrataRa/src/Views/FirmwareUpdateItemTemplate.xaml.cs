@@ -1,4 +1,3 @@
-using VALNEVIA.Convert;
 using System.Windows;
 using System.Windows.Controls;
 

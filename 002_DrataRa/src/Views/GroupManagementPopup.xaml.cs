@@ -1,4 +1,3 @@
-using DrataRa.Shared.BaseClasses;
 
 namespace DrataRa.Views;
 

@@ -4,12 +4,8 @@ using System.Windows.Controls;
 using DrataRa.ViewModels.Device;
 using DrataRa.ViewModels;
 using BradeRio;
-using BradeRio.Messages;
 using DrataRa.Services;
-using BradeRio.Messages.Responses;
 using DrataRa.Enums;
-using DrataRa.Messages;
-using BradeRio.DbModels;
 using MidaVik;
 
 namespace DrataRa.Views

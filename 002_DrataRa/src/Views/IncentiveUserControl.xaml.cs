@@ -1,6 +1,5 @@
 using SyviVia.Enums;
 using MidaVik;
-using ValneviaUtilities;
 using System;
 using System.IO;
 using System.Linq;
@@ -29,11 +28,11 @@ namespace DrataRa.Views
             {
                 if(_customIncentiveImagePath != null && File.Exists(_customIncentiveImagePath))
                 {
-                    incentiveImage.Source = new BitmapImage(new Uri(_customIncentiveImagePath)) ?? ResourcesUtility.GetByName<BitmapImage>("IncentiveImage");
+                    incentiveImage.Source = new BitmapImage(new Uri(_customIncentiveImagePath)) ?? ValneviaUtilities.ResourcesUtility.GetByName<BitmapImage>("IncentiveImage");
                 }
                 else
                 {
-                    incentiveImage.Source = ResourcesUtility.GetByName<BitmapImage>("IncentiveImage");
+                    incentiveImage.Source = ValneviaUtilities.ResourcesUtility.GetByName<BitmapImage>("IncentiveImage");
                 }
                 InspiratoryIncentiveUserControl = new PacmanInspiratoryIncentivePanel();
             };

@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 using DrataRa.ViewModels;
-using DrataRa.Controls;
 
 namespace DrataRa.Views
 {

@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using DrataRa.Consts;
 using DrataRa.Enums;
 
 namespace DrataRa.Views;

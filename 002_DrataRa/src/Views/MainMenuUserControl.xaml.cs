@@ -1,10 +1,7 @@
-using ValneviaUtilities.Visual;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Message = DrataRa.Models.ViewLogic.Message;
 using DrataRa.ViewModels;
-using DrataRa.Models.Navigation;
 using BradeRio;
 using DrataRa.Models;
 using DrataRa.Helpers.Services;

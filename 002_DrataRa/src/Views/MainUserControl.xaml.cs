@@ -1,10 +1,8 @@
 using SyviVia.Enums;
 using System.Windows;
 using System.Windows.Controls;
-using DrataRa.Controller;
 using DrataRa.Helpers.Services;
 using DrataRa.Views;
-using DrataRa.Views.Setting;
 
 namespace DrataRa.Views
 {

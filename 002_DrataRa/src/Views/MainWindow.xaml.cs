@@ -1,7 +1,4 @@
 using ValneviaUtilities;
-using ValneviaUtilities.Models;
-using ValneviaUtilities.Notifier;
-using ValneviaUtilities.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -15,7 +12,6 @@ using DrataRa.Extensions;
 using DrataRa.Helpers.Services;
 using DrataRa.Interfaces.Models;
 using DrataRa.Models;
-using DrataRa.Notification;
 using DrataRa.Properties;
 using DrataRa.Services;
 using DrataRa.Services.Startup;

@@ -43,6 +43,19 @@ namespace DrataRa.Views
         }
 
 
+        private void ShowMysqlPasswordFunction()
+        {
+            PasswordMysqlUnmask.Visibility = Visibility.Visible;
+            PasswordMysqlHidden.Visibility = Visibility.Collapsed;
+            PasswordMysqlUnmask.Text = PasswordMysqlHidden.Password;
+        }
+
+        private void HideMysqlPasswordFunction()
+        {
+            PasswordMysqlUnmask.Visibility = Visibility.Collapsed;
+            PasswordMysqlHidden.Visibility = Visibility.Visible;
+        }
+
         /// <summary>
         /// Metodo que actualiza el texto correcto de la contraseña de conexcion 
         /// </summary>

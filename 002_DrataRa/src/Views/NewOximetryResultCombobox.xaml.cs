@@ -4,7 +4,6 @@
  */
 using System.Windows;
 using System.Windows.Controls;
-using DrataRa.BaseTypes;
 
 namespace DrataRa.Views
 {

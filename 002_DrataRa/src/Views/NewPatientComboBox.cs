@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using DrataRa.Consts;
 using DrataRa.Enums;
 
 namespace DrataRa.Views;

@@ -1,6 +1,4 @@
-using SyviVia.Repositories;
 using BradeRio;
-using Notification.Wpf;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -92,7 +90,7 @@ namespace DrataRa.Views
         /// <param name="e"></param>
         private void SaveButton_MouseUp(object sender, MouseButtonEventArgs e)
         {
-            var mode = PulseDoseOption.IsSelected ? OxygenPhaseType.PulseDose : OxygenPhaseType.Continuous;
+            var mode = PulseDoseOption.IsSelected ? OxygenPhaseType.Pulse : OxygenPhaseType.Continuos;
             if (float.TryParse(BolusValue.SelectedItem?.ToString(), out float val))
             {
                 OnSave?.Invoke(this, new AddOxygenStepResult(mode, val));

@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using System.Linq;
 using BradeRio;
 using RenraLio;
-using Extension = ValneviaWpfUtilities.Extension;
 using System.Windows;
 using DrataRa.Extensions;
 using DrataRa.Interfaces.UnitsOfWork;
@@ -206,6 +205,16 @@ namespace DrataRa.Views
                 this.OnSaveData?.Invoke(this, new EventArgs());
                 this.Close();
             }
+        }
+
+        /// <summary>
+        /// Moves the cursor of the chart to the pointer and writes the values nearest to it.
+        /// </summary>
+        private void ChartMouseMove(object sender, MouseEventArgs e)
+        {
+            double offset = this.chartOxi.CalcXValueFromMouse(e.GetPosition(this.chartOxi).X);
+            this.chartOxi.SetOxyCursorValue(offset);
+            this.WriteNearestValue(offset);
         }
 
         /// <summary>

@@ -1,10 +1,6 @@
 using JalbeRo.Views;
 using BradeRio;
 using ObreVan;
-using MileLixCore.Models;
-using MileLixCore.Services.PrintBehavior;
-using MileLixCore.Views;
-using ValneviaUtilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,9 +13,7 @@ using DrataRa.Helper.Services;
 using DrataRa.Properties;
 using DrataRa.Services;
 using DrataRa.Views.OximetryExam.Results.Charts;
-using static DrataRa.Services.AppEventsNotificationCenter<DrataRa.Enums.DesertEvent>;
-using static DrataRa.Services.PDFReportService;
-using static DrataRa.Views.ActionsUserControl;
+using static DrataRa.AppEventsNotificationCenter<DrataRa.Enums.DesertEvent>;
 
 namespace DrataRa.Views
 {
@@ -145,11 +139,11 @@ namespace DrataRa.Views
                 OxiBarChartMovements.Initialize(new JalbeRo.Services.ChartConfiguration() { ChartType = RenraLio.ChartType.ChartOxyMov });
                 OxiBarChartMovements.AddOxyLine(0, 2, false, 0);
                 OxiBarChartMovements.AddOxyLine(1, 3, false, 0);
-                OxiBarChartMovements.SetLineColor(0, ResourcesUtility.GetColorWrapper("SpirometryCurveColor4"));
-                OxiBarChartMovements.SetLineColor(1, ResourcesUtility.GetColorWrapper("SecondaryColor"));
+                OxiBarChartMovements.SetLineColor(0, ValneviaUtilities.ResourcesUtility.GetColorWrapper("SpirometryCurveColor4"));
+                OxiBarChartMovements.SetLineColor(1, ValneviaUtilities.ResourcesUtility.GetColorWrapper("SecondaryColor"));
 
-                var mColor1 = ResourcesUtility.GetColorWrapper("SpirometryCurveColor4").MediaColor;
-                var mColor2 = ResourcesUtility.GetColorWrapper("SecondaryColor").MediaColor;
+                var mColor1 = ValneviaUtilities.ResourcesUtility.GetColorWrapper("SpirometryCurveColor4").MediaColor;
+                var mColor2 = ValneviaUtilities.ResourcesUtility.GetColorWrapper("SecondaryColor").MediaColor;
 
                 if (_viewModel.CurrentSession.Model.Trials.Count > 0)
                 {

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using DrataRa.Enums;
-using DrataRa.Helpers.Exams;
 using DrataRa.Services;
 using DrataRa.Utilities;
 using DrataRa.ViewModels;

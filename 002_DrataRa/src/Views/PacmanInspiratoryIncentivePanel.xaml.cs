@@ -1,4 +1,3 @@
-using ValneviaUtilities;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -61,9 +60,9 @@ namespace DrataRa.Views
                     {
                         // Change Image:
                         if (mouthOpen)
-                            Pacman.Source = ResourcesUtility.GetByName<BitmapImage>("PacmanClosed");
+                            Pacman.Source = ValneviaUtilities.ResourcesUtility.GetByName<BitmapImage>("PacmanClosed");
                         else
-                            Pacman.Source = ResourcesUtility.GetByName<BitmapImage>("PacmanOpen");
+                            Pacman.Source = ValneviaUtilities.ResourcesUtility.GetByName<BitmapImage>("PacmanOpen");
                     });
 
                     mouthOpen = !mouthOpen;

@@ -1,4 +1,3 @@
-using BradeRio.Smoking;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -14,7 +14,6 @@ namespace DrataRa.Views
   using DrataRa.Services;
   using DrataRa.ViewModels;
   using DrataRa.ViewModels.PatientList;
-  using UiComponents;
   using SyviVia.Enums;
 
   /// <summary>
@@ -48,7 +47,7 @@ namespace DrataRa.Views
     public PatientListManagerUserControl()
     {
       this.InitializeComponent();
-      this.ScrollViewer = this.patientList.GetDescendantByType(typeof(ScrollViewer)) as ScrollViewer;
+      this.ScrollViewer = ViewUtility.GetDescendantByType(this.patientList, typeof(ScrollViewer)) as ScrollViewer;
 
       AppEventsNotificationCenter<DesertEvent>.SubscribeToEvent(DesertEvent.RESET_SEARCH_BOX, this);
       AppEventsNotificationCenter<DesertEvent>.SubscribeToEvent(DesertEvent.SELECT_PATIENT_DETAILS, this);

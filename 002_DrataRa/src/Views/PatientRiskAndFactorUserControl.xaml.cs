@@ -1,4 +1,3 @@
-using BradeRio.Patient;
 using System.Collections.Specialized;
 using System.Windows;
 using System.Windows.Controls;

@@ -3,9 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Xml.Serialization;
 
-using DrataRa.Shared.Entities.Interpretation;
-using DrataRa.DataTypes.Enums;
-using DataUtilities;
 
 namespace DrataRa.Views
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using DrataRa.ViewModels.DataDisplay;
 using DrataRa.ViewModels.PatientList;
 
 namespace DrataRa.Views

@@ -1,7 +1,6 @@
 using System.Windows.Input;
 using DrataRa.Enums;
 using DrataRa.Services;
-using ValneviaCommonApp.ViewModels;
 using DrataRa.Views;
 
 namespace DrataRa.Views

@@ -8,7 +8,6 @@ using System.Windows.Threading;
 using ValneviaUtilities;
 using DrataRa.Enums;
 using DrataRa.Services;
-using DrataRa.ViewModels.Interfaces;
 using DrataRa.ViewModels.Prints;
 using FileDialog = System.Windows.Forms.FileDialog;
 using CommonDialog = System.Windows.Forms.CommonDialog;

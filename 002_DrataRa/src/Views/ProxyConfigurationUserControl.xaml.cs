@@ -77,6 +77,19 @@ public partial class ProxyConfigurationUserControl
         PasswordProxyUnmask.Text = PasswordProxyHidden.Password;
     }
 
+    private void ShowProxyPasswordFunction()
+    {
+        PasswordProxyUnmask.Visibility = Visibility.Visible;
+        PasswordProxyHidden.Visibility = Visibility.Collapsed;
+        PasswordProxyUnmask.Text = PasswordProxyHidden.Password;
+    }
+
+    private void HideProxyPasswordFunction()
+    {
+        PasswordProxyUnmask.Visibility = Visibility.Collapsed;
+        PasswordProxyHidden.Visibility = Visibility.Visible;
+    }
+
     private void UpdatePasswordProxyUnmaskText(string newPassword)
     {
         PasswordProxyHidden.Password = newPassword;

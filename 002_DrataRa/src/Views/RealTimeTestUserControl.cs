@@ -1,7 +1,6 @@
 using BradeRio;
 using MidaVik;
 using SeltaVel;
-using SpiroWebApiClient.Infrastructures.Extensions;
 using System;
 using System.Threading.Tasks;
 using System.Windows;

@@ -4,7 +4,6 @@ namespace DrataRa.Views
     using BradeRio;
     using ObreVan;
     using ValneviaUtilities.Visual;
-    using ValneviaWpfUtilities;
     using System;
     using System.Collections.Generic;
     using System.Windows;
@@ -13,7 +12,6 @@ namespace DrataRa.Views
     using DrataRa.Helpers;
     using DrataRa.Properties;
     using DrataRa.ViewModels.OximetryExam.Results;
-    using ValneviaUtilities;
     #endregion
 
     /// <summary>
@@ -141,13 +139,13 @@ namespace DrataRa.Views
 
                 OxiBarChartVar.GenerateService(_viewModel.CurrentSession.Model);
 
-                OxiBarChartVar.SetLineColor(0, ResourcesUtility.GetColorWrapper("OximetrySpo2Color"));
+                OxiBarChartVar.SetLineColor(0, ValneviaUtilities.ResourcesUtility.GetColorWrapper("OximetrySpo2Color"));
 
                 BpmBarChartVar.GenerateService(_viewModel.CurrentSession.Model);
-                BpmBarChartVar.SetLineColor(0, ResourcesUtility.GetColorWrapper("OximetryBpmColor"));
+                BpmBarChartVar.SetLineColor(0, ValneviaUtilities.ResourcesUtility.GetColorWrapper("OximetryBpmColor"));
 
                 DesaturationBarChartVar.GenerateService(_viewModel.CurrentSession.Model);
-                DesaturationBarChartVar.SetLineColor(0, ResourcesUtility.GetColorWrapper("OximetryDesatShadowColor"));
+                DesaturationBarChartVar.SetLineColor(0, ValneviaUtilities.ResourcesUtility.GetColorWrapper("OximetryDesatShadowColor"));
             }
         }
 

@@ -5,7 +5,6 @@ using DrataRa.Enums;
 using DrataRa.Helper.Services;
 using DrataRa.Properties;
 using DrataRa.Services;
-using DrataRa.Services.SpirometryTests;
 
 namespace DrataRa.Views
 {

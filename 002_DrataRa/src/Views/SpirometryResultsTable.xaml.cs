@@ -1,6 +1,5 @@
 using BradeRio;
 using SeltaVel;
-using ValneviaUtilities;
 using ValneviaUtilities.Visual;
 using System;
 using System.Collections.Generic;
@@ -223,7 +222,7 @@ namespace DrataRa.Views
                             _ => "",
                         };
 
-                        if (index == 2) header.RectangleBrush = new ColorWrapper(ResourcesUtility.GetColor("SpirometryCurveColor1")).Brush;
+                        if (index == 2) header.RectangleBrush = new ColorWrapper(ValneviaUtilities.ResourcesUtility.GetColor("SpirometryCurveColor1")).Brush;
                     }
                     else if (index >= parametersCount && index < preTrialCount + parametersCount)
                     {
@@ -463,7 +462,7 @@ namespace DrataRa.Views
                         }
 
                         if (currentColumn == ( (isBestTest) ? 1 : 2 ) && ViewModel.IsPost && ViewModel.TrialModels.Any(tm=> !tm.IsPost))
-                            header.RectangleBrush = new ColorWrapper(ResourcesUtility.GetColor("SpirometryCurveColor1")).Brush;
+                            header.RectangleBrush = new ColorWrapper(ValneviaUtilities.ResourcesUtility.GetColor("SpirometryCurveColor1")).Brush;
 
                     }
                     else if (currentColumn >= defaultParameters && currentColumn < preTrialCount + defaultParameters)

@@ -2,7 +2,6 @@
 
 using System.Windows;
 using System.Windows.Controls;
-using BluetoothUtilities;
 using BradeRio;
 
 #endregion

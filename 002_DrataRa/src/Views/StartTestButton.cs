@@ -1,6 +1,5 @@
 using System.Windows;
 using DrataRa.Enums;
-using DrataRa.Enums.Generic;
 using DrataRa.Interfaces.Models;
 
 namespace DrataRa.Views;

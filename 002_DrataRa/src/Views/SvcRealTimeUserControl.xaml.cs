@@ -3,7 +3,6 @@ using BradeRio;
 using DrataRa.Helpers.Services;
 using DrataRa.Helper.Services;
 using RenraLio;
-using DrataRa.Helper.Interfaces;
 using Res = ValneviaUtilities.ResourcesUtility;
 using DrataRa.Interfaces.Views;
 

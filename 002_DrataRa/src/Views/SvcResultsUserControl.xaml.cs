@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using RenraLio;
 using BradeRio;
-using ValneviaUtilities.Visual;
 using DrataRa.Enums;
 using DrataRa.Properties;
 using DrataRa.ViewModels;

@@ -1,5 +1,3 @@
-using VALNEVIA;
-using VALNEVIA.Convert;
 using System.Windows;
 using System.Windows.Controls;
 namespace DrataRa.Views

@@ -1,5 +1,3 @@
-using AlvaRo.HW;
-using MileLixCore.Services;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using DrataRa.Core.Dependency;
 using DrataRa.Enums;
 using DrataRa.ViewModels;
 

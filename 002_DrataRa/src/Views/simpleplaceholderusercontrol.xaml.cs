@@ -6,8 +6,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
-using DrataRa.Language;
-using DrataRa.MvvmSimpleElements;
 
 namespace DrataRa.Views
 {

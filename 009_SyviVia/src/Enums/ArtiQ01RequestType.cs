@@ -25,6 +25,11 @@ namespace SyviVia.Enums
         /// <summary>
         /// Request to generate All analyses
         /// </summary>
-        AllAnalyses
+        AllAnalyses,
+
+        /// <summary>
+        /// Marks a session whose analyses are closed
+        /// </summary>
+        ClosedSession
     }
 }

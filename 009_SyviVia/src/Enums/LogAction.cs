@@ -12,6 +12,8 @@ namespace SyviVia.Enums
         CALIBRATION_CHECK_DONE,
         SESSION_UPDATED_PATIENT_DETAILS,
         USER_CHANGED_PATIENT_SENSITIVE_DATA,
-        UPDATED_INTEROPERABILITY_CONNECTION
+        UPDATED_INTEROPERABILITY_CONNECTION,
+        Session_Created,
+        AddPatient, EditPatient
     }
 }

@@ -8,7 +8,8 @@ namespace SyviVia.Enums
         Assigned, 
         Treated, 
         Refused,
-        Stale,        
+        Stale,
+        FromExternalSource,
         NoStatus = 99  //this is needed for the initial second opinion status
     }
 }

@@ -209,5 +209,18 @@ namespace SyviVia.Enums
 
         OximetryTestUpdated = 2000,
         Specific_Provider_Set = 2001,
+
+        // DrataRa services: interoperability, export and report switches
+        ArtiQLanguage = 2100,
+        AutogeneratePatientCodeEnabled = 2101,
+        ExportPatientUponSessionCreationEnabled = 2102,
+        IsExternalHardware = 2103,
+        GetHeaderInformationFromSessionExport = 2104,
+        PrintSession = 2105,
+        RenderFVCVTCharacteristicPoints = 2106,
+        ShowImportedParametersInPDFReport = 2107,
+
+        // DrataRa view models: the test settings' turbine choice (stored negated: true = disposable)
+        TestTurbine = 2200,
     }
 }

@@ -17,6 +17,8 @@ namespace GaltaTia.Enums
         DDS_SELDEVO = 13,
         DORTARIO = 11,
         RfiProtocol = 14,
+        Cnam_Fct = 15,
+        WebSocketHl7 = 16,
         Other = 255
     }
 }

@@ -8,7 +8,8 @@ namespace GaltaTia.Enums
         GET_WORKLIST,
         SEARCH_PATIENTS,
         GET_OBSERVATIONS,
-        POST_TEST_RESULTS
+        POST_TEST_RESULTS,
+        Undefined, Unknown = Undefined // the DrataRa connection screens tag a configuration with it
     }
 }
 #pragma warning restore CA1707

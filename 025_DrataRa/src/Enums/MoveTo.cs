@@ -5,5 +5,11 @@ public enum MoveTo
 	Top,
 	Up,
 	Down,
-	Bottom
+	Bottom,
+
+	// other names of the values above
+	MoveDownOne = Down,
+	MoveToBottom = Bottom,
+	MoveToTop = Top,
+	MoveUpOne = Up
 }

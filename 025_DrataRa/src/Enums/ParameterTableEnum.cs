@@ -18,4 +18,9 @@ public enum ParameterTableEnum
 	PRINT_MVV_STANDARD,
 	PRINT_FVC_CRONOLOGY,
 	PRINT_SA_FVC_WINSPIROPRO_CLASSIC,
+
+	// other names of the values above
+	Table1 = FVC_TABLE,
+	Table2 = VC_TABLE,
+	Table3 = MVV_TABLE
 }

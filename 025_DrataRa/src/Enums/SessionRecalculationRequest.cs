@@ -4,5 +4,8 @@ public enum SessionRecalculationRequest
 {
 	None,
 	Opened_Only,
-	All_Sessions
+	All_Sessions,
+
+	// further values the code names
+	HistorySessionsGeneration
 }

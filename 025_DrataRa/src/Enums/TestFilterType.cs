@@ -13,5 +13,12 @@ public enum TestFilterType
 	VC_PRE,
 	VC_POST,
 	MVV,
-	OXI
+	OXI,
+
+	// other names of the values above
+	FvcBronchoChallenge = FVC_BC,
+	FvcPost = FVC_POST,
+	FvcPre = FVC_PRE,
+	SvcPost = VC_POST,
+	SvcPre = VC_PRE
 }

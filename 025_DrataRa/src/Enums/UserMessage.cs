@@ -47,5 +47,32 @@ public enum UserMessage
 	Oxi_Card_Not_Enabled,
 
 	Bronchodilator_Selection,
-	Bc_Agent_Selection
+	Bc_Agent_Selection,
+
+	// further values the code names
+	ASSIGN_TO_ANOTHER_PATIENT_ERROR,
+	ATM_INVALID,
+	ATS21_POST_NOT_SUPPORTED,
+	AT_LEAST_2_TRIALS_NEEDED,
+	BasicSpiroDevice,
+	CalibrationStorageError,
+	DELETE_FIRST_PRE_POST,
+	DeviceDisconnectedWarning,
+	DeviceNotConnected,
+	DeviceNotSupported,
+	DeviceRestartRequired,
+	DeviceTypeUnknown,
+	FirmwareNotSupported,
+	NEED_ONE_ENABLED_TRIAL,
+	OPERATION_CANCELLED,
+	OxiCardDisabledInCurrentDevice,
+	OxiCardNotSupportedInCurrentDevice,
+	ReportGenerationError,
+	SPIRO_POST_NEED_PRE,
+	SelectFirstElementFromTheList,
+	TEST_WAS_DELETED,
+	UpdateSecurityTokenToModelVersion,
+
+	// other names of the values above
+	DeviceCapabilityNotSupported = Device_Capability_Not_Supported
 }

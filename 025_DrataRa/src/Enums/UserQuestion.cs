@@ -12,5 +12,11 @@ public enum UserQuestion
 	Unprotected_Backup_Warning,
 	Wanna_Delete_Multiple_Patients,
 	Wanna_Delete_Single_Session,
-	Wanna_Delete_All_Trials_Of_This_Type
+	Wanna_Delete_All_Trials_Of_This_Type,
+
+	// further values the code names
+	Q4_DELETE_LAST_TRIAL,
+
+	// other names of the values above
+	Q1_DELETE_TRIAL = Should_Delete_Trial
 }

@@ -4,5 +4,8 @@ public enum ValneviaMessageBoxResult
 {
 	NoClick,
 	LeftButtonClick,
-	RightButtonClick
+	RightButtonClick,
+
+	// other names of the values above
+	LeftButton = LeftButtonClick
 }

@@ -43,12 +43,12 @@ namespace DrataRa.Helper.GlobalVariables
                 return;
             }
             var response = await DrataRaDependencyInjector.Instance.Resolve<ISecondOpinionService>().IsAvailable();
-            SoAvailable = response.SoLicense;
-            SoConnectionStatus = response.ConnectionStatus;
-            SoExpiringDate = response.ExpiringDate;
+            SoAvailable = response.response;
+            SoConnectionStatus = response.connectionStatus;
+            SoExpiringDate = response.activationDate;
 
-            if (SoAvailable == AvailableLicensesResponse.Active
-                && SoConnectionStatus == SecondOpinionConnectionStatus.NoError
+            if (SoAvailable == AvailableLicensesResponse.OK
+                && SoConnectionStatus == SecondOpinionConnectionStatus.ConnectionOK
                 && SoExpiringDate >= DateTime.Today)
             {
                 SecondOpinionCheckDate = DateTime.Today;

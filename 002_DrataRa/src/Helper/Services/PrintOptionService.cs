@@ -1,15 +1,12 @@
 using SyviVia.Enums;
 using BradeRio;
 using BradeRio.Utilities;
-using BradeRio.Utilities.Formulas;
-using GaltaTia.Entities.Settings;
 using MileLix;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using DrataRa.Enums;
 using DrataRa.Helpers.Services;
-using DrataRa.Resources;
 using DrataRa.Services;
 using DrataRa.Services.Customization;
 
@@ -87,13 +84,13 @@ namespace DrataRa.Helper.Services
             SoftwareVersion = VersionUtility.ProductVersionNumber(false),
             SoftwareName = "VALNEVIA Spiro",
             LogoStretch = SettingService.GetBoolean(SettingKey.PrintLogoStretch, false),
-            ShowPredictedArea = SettingService.GetBoolean(SettingKey.ShowPredictedArea, false),
-            PaperSize = SettingService.GetSingle<PaperSize>(SettingKey.PaperSize, false),
-            HeaderText1 = SettingService.GetString(SettingKey.HeaderText1, false),
-            HeaderText2 = SettingService.GetString(SettingKey.HeaderText2, false),
-            HeaderText3 = SettingService.GetString(SettingKey.HeaderText3, false),
+            ShowPredictedArea = SettingService.GetBoolean(SettingKey.Use_Predicted_Area, false),
+            PaperSize = SettingService.GetSingle<PaperSize>(SettingKey.Print_Paper_Size, false),
+            HeaderText1 = SettingService.GetString(SettingKey.DEFAULT_PRINTOUT_HEADER_1, false),
+            HeaderText2 = SettingService.GetString(SettingKey.DEFAULT_PRINTOUT_HEADER_2, false),
+            HeaderText3 = SettingService.GetString(SettingKey.DEFAULT_PRINTOUT_HEADER_3, false),
             IsUnitOfMeasureMetric = SettingService.GetBoolean(SettingKey.IsUnitOfMeasureMetric, false),
-            AddDefaultMetadata = SettingService.GetBoolean(SettingKey.PrintDefaultMetadata, false),
+            AddDefaultMetadata = SettingService.GetBoolean(SettingKey.Print_Add_Metadata_To_PDF, false),
             ShowOnlyCalculatedParameters = CustomizationService.Instance.MustBeHidden(CustomizationItem.ResultsFvcOnlyCalculated),
         };
 

@@ -2,8 +2,6 @@ using SyviVia.Enums;
 using SyviVia.Interfaces.UnitOfWork;
 using BradeRio;
 using MidaVik;
-using ProcedureLib.Utilities;
-using DrataRa.DataAccess.UnitsOfWork;
 using DrataRa.Enums;
 using DrataRa.Exceptions;
 using DrataRa.Helper.Utilities;
@@ -14,15 +12,11 @@ using DrataRa.Models;
 using DrataRa.Properties;
 using DrataRa.Services;
 using DrataRa.Services.ArtiQ01.Interfaces;
-using DrataRa.Services.SpirometerConnection;
 using DrataRa.ViewModels;
 using DrataRa.Views;
-using DrataRa.Services.Permissions;
-using DrataRa.Interoperability;
 using DrataRa.Services.UnitsOfWork;
 using AlvaRo;
 using System.Threading.Tasks;
-using NotificationType = DrataRa.Enums.NotificationType;
 
 namespace DrataRa.Helper.Services
 {
@@ -59,7 +53,7 @@ namespace DrataRa.Helper.Services
         /// <summary>
         /// Gets the trial type codes supported by the device.
         /// </summary>
-        protected override TrialTypeCode[] TrialTypeCodes { get; } = { TrialTypeCode.ACCURACY, TrialTypeCode.QUICK, TrialTypeCode.SINCRONIZATION };
+        protected override TrialTypeCode[] TrialTypeCodes { get; } = { TrialTypeCode.FVC, TrialTypeCode.VC, TrialTypeCode.MVV };
         private PrePostTrialCode PrePostCode { get; set; }
         private CalibrationEnvironmentInfo CalibrationEnvironmentInfo { get; set; }
 
@@ -105,13 +99,13 @@ namespace DrataRa.Helper.Services
 
             try
             {
-                if (SettingService.GetSingleInteger(SettingKey.STANDARD_ATS) == 2)
+                if (SettingService.GetSingleInteger(SettingKey.AtsStandard) == 2)
                 {
                     // check if relation is to ATS 2021
-                    var provider = SettingService.GetSingle<PredictedValuesProvider>(SettingKey.PRIMARY_PREDICTED_TABLE);
-                    var secondaryProvider = SettingService.GetSingle<PredictedValuesProvider>(SettingKey.SECONDARY_PREDICTED_TABLE);
+                    var provider = SettingService.GetSingle<PredictedValuesProvider>(SettingKey.Primary_Predicted_Provider);
+                    var secondaryProvider = SettingService.GetSingle<PredictedValuesProvider>(SettingKey.Secondary_Predicted_Provider);
 
-                    if (provider == PredictedValuesProvider.ATS2021 && secondaryProvider == PredictedValuesProvider.ATS2021
+                    if (provider == PredictedValuesProvider.GLI_Race_Neutral && secondaryProvider == PredictedValuesProvider.GLI_Race_Neutral
                         && !EnumsLists.EthnicCodeForGliRaceNeutralAts2021ObjectList.Exists(i => i.EnumElement == currentPatient.Ethnicity))
                     {
                         ethnicForAts2021NotValid = true;
@@ -120,9 +114,9 @@ namespace DrataRa.Helper.Services
                     }
 
                     // check if relation is to GLI Ats 2021
-                    if (provider == PredictedValuesProvider.GLI_BRUCELLA_2012 || provider == PredictedValuesProvider.ATS2021)
+                    if (provider == PredictedValuesProvider.GLI || provider == PredictedValuesProvider.GLI_Race_Neutral)
                     {
-                        if (secondaryProvider == PredictedValuesProvider.GLI_BRUCELLA_2012 || secondaryProvider == PredictedValuesProvider.ATS2021)
+                        if (secondaryProvider == PredictedValuesProvider.GLI || secondaryProvider == PredictedValuesProvider.GLI_Race_Neutral)
                         {
                             if (!EnumsLists.EthnicCodeForGliAts2021ObjectList.Exists(i => i.EnumElement == currentPatient.Ethnicity))
                             {
@@ -180,16 +174,16 @@ namespace DrataRa.Helper.Services
             var isValidPostTest = true;
 
             // check isValidPostTest
-            if (PrePostCode == PrePostTrialCode.POST)
+            if (PrePostCode == PrePostTrialCode.Post)
             {
                 // trial to be checked
                 var currentSessionSpiro = Session as SessionSpiro;
 
                 isValidPostTest = trialType switch
                 {
-                    TrialTypeCode.ACCURACY => currentSessionSpiro.IsPost(TrialTypeCode.QUICK) || currentSessionSpiro.IsPost(TrialTypeCode.SINCRONIZATION),
-                    TrialTypeCode.QUICK => currentSessionSpiro.IsPost(TrialTypeCode.ACCURACY) || currentSessionSpiro.IsPost(TrialTypeCode.SINCRONIZATION),
-                    TrialTypeCode.SINCRONIZATION => currentSessionSpiro.IsPost(TrialTypeCode.ACCURACY) || currentSessionSpiro.IsPost(TrialTypeCode.QUICK),
+                    TrialTypeCode.FVC => currentSessionSpiro.IsPost(TrialTypeCode.VC) || currentSessionSpiro.IsPost(TrialTypeCode.MVV),
+                    TrialTypeCode.VC => currentSessionSpiro.IsPost(TrialTypeCode.FVC) || currentSessionSpiro.IsPost(TrialTypeCode.MVV),
+                    TrialTypeCode.MVV => currentSessionSpiro.IsPost(TrialTypeCode.FVC) || currentSessionSpiro.IsPost(TrialTypeCode.VC),
                     _ => false,
                 };
 
@@ -205,7 +199,7 @@ namespace DrataRa.Helper.Services
             if (!(ConnectedDevice?.Info.TypeId).IsRfidDevice())
             {
                 using var checkSettingsUnitOfWork = DrataRaDependencyInjector.Instance.Resolve<ICheckSettingsUnitOfWork>();
-                if (!checkSettingsUnitOfWork.IsSettingIsSavedInDb(SettingKey.TURBINE_SELECTION, UserHelper.SelectedUserID))
+                if (!checkSettingsUnitOfWork.IsSettingIsSavedInDb(SettingKey.Selected_Turbine, UserHelper.SelectedUserID))
                 {
                     PopupUtility.ShowNewPopup(new TurbineSelectionPopup(), PopupType.GENERAL_POPUP);
                     return false;
@@ -236,7 +230,7 @@ namespace DrataRa.Helper.Services
 
             #region Validate turbine type
             if (MidaVik.ValneviaDeviceExtensions.OnlySupportsDisposableTurbine(MainUserControlViewModel.Instance.ConnectedDevice) &&
-                SettingService.GetSingle<TurbineType>(SettingKey.TURBINE_SELECTION) == TurbineType.REUSABLE)
+                SettingService.GetSingle<TurbineType>(SettingKey.Selected_Turbine) == TurbineType.Reusable)
             {
                 ValneviaMessageBox.Instance.ShowErrorMessage(AppResources4.CannotUseReusableTurbineWithThisDevice);
 
@@ -245,7 +239,7 @@ namespace DrataRa.Helper.Services
             #endregion
             
             #region Validate post with same trial type
-            if (PrePostCode == PrePostTrialCode.POST && session.GetUndeletedTrials().Count(t => ((TrialSpiro)t).PrePostTrial == PrePostTrialCode.POST) == 0)
+            if (PrePostCode == PrePostTrialCode.Post && session.GetUndeletedTrials().Count(t => ((TrialSpiro)t).PrePostTrial == PrePostTrialCode.Post) == 0)
             {
                 PopupUtility.ShowNewPopup(new MedicineManagementPopup(), PopupType.MEDICINE_MANAGEMENT_POPUP);
 
@@ -254,9 +248,9 @@ namespace DrataRa.Helper.Services
             #endregion
 
             #region Validate BCA
-            if (PrePostCode == PrePostTrialCode.BCA)
+            if (PrePostCode == PrePostTrialCode.BRCH)
             {
-                var bcaOrBoths = session.GetUndeletedTrials()?.Cast<TrialSpiro>().Where(t => t.PrePostTrial == PrePostTrialCode.BCA)
+                var bcaOrBoths = session.GetUndeletedTrials()?.Cast<TrialSpiro>().Where(t => t.PrePostTrial == PrePostTrialCode.BRCH)
                     .Select(t => new
                     {
                         BcAgentId = t.BcAgent?.Id,
@@ -287,7 +281,7 @@ namespace DrataRa.Helper.Services
             #endregion
 
             CalibrationEnvironmentInfo = null;
-            if (DeviceCapabilityUtility.CheckCapability(DeviceCapability.ENVIRONMENTAL_DATA) && ConnectedDevice?.Info.Family != DeviceFamily.EasyOne)
+            if (DeviceCapabilityUtility.CheckCapability(DeviceCapability.PressureTemperatureHumidity) && ConnectedDevice?.Info.Family != DeviceFamily.EasyOne)
             {
                 CalibrationEnvironmentInfo = MainUserControlViewModel.Instance.ConnectedDevice.GetCurrentCalibrationErrorsAndInfo();
             }
@@ -308,11 +302,11 @@ namespace DrataRa.Helper.Services
             var sessionSpiro = Session as SessionSpiro;
 
             // get the prime or default predictedProvider
-            sessionSpiro.SpirometryDetails.PrimaryPredictedProvider = SettingService.GetSingle<PredictedValuesProvider>(SettingKey.PRIMARY_PREDICTED_TABLE);
-            sessionSpiro.SpirometryDetails.SecondaryPredictedProvider = SettingService.GetSingle<PredictedValuesProvider>(SettingKey.SECONDARY_PREDICTED_TABLE);
+            sessionSpiro.SpirometryDetails.PrimaryPredictedProvider = SettingService.GetSingle<PredictedValuesProvider>(SettingKey.Primary_Predicted_Provider);
+            sessionSpiro.SpirometryDetails.SecondaryPredictedProvider = SettingService.GetSingle<PredictedValuesProvider>(SettingKey.Secondary_Predicted_Provider);
 
             if (CalibrationEnvironmentInfo != null &&
-                DeviceCapabilityUtility.CheckCapability(DeviceCapability.ENVIRONMENTAL_DATA))
+                DeviceCapabilityUtility.CheckCapability(DeviceCapability.PressureTemperatureHumidity))
             {
                 sessionSpiro.SpirometryDetails.CalibrationTemperature = CalibrationEnvironmentInfo.Temperature;
                 sessionSpiro.SpirometryDetails.CalibrationPressure = CalibrationEnvironmentInfo.Pressure;
@@ -323,17 +317,17 @@ namespace DrataRa.Helper.Services
             if (trialSpiro is not null)
             {
                 Task<CompleteHrPointsEventArgs> getHrPointsTask = null;
-                if (VersionUtility.IsArtiqEnabled && trialSpiro.TrialType == TrialTypeCode.ACCURACY)
+                if (VersionUtility.IsArtiqEnabled && trialSpiro.TrialType == TrialTypeCode.FVC)
                 {
                     getHrPointsTask = MainUserControlViewModel.Instance.ConnectedDevice.GetHrPoints();
                 }
 
-                if (trialSpiro.PrePostTrial == PrePostTrialCode.POST)
+                if (trialSpiro.PrePostTrial == PrePostTrialCode.Post)
                 {
                     // reuse the post step of the first post trial
 
                     var countedTrials = Session.Trials.Cast<TrialSpiro>().
-                                    Where(ts => ts.PrePostTrial == PrePostTrialCode.POST).ToList();
+                                    Where(ts => ts.PrePostTrial == PrePostTrialCode.Post).ToList();
 
                     if (countedTrials.Count() > 1)
                         trialSpiro.PostStepId = countedTrials.First().PostStepId;
@@ -354,7 +348,7 @@ namespace DrataRa.Helper.Services
                         ? ts.LastCalibrationCheck ?? trial.Device.LastCalibrationCheck
                         : trial.Device.LastCalibrationCheck;
 
-                    using var calibrationUnitOfWork = DrataRaDependencyInjector.Instance.Resolve<ICalibrationUnitOfWork>();
+                    using var calibrationUnitOfWork = DrataRaDependencyInjector.Instance.Resolve<DrataRa.Interfaces.UnitsOfWork.ICalibrationUnitOfWork>();
                     var lastCalibration = await calibrationUnitOfWork.GetPassOrCorrectedCalibrationsByDeviceSerialNumber(trial.Device.SerialNumber);
 
                     if (lastCalibration?.Where(c => c.DateAndTime <= Session.DateAndTime).MaxBy(c => c.DateAndTime) is { } localCalibration)
@@ -376,16 +370,16 @@ namespace DrataRa.Helper.Services
                     }
                 }
 
-                await SaveSession(trial.TrialType == TrialTypeCode.ACCURACY);
+                await SaveSession(trial.TrialType == TrialTypeCode.FVC);
 
-                await SpirometryUnitOfWork.RecalculateSessionInterpretation(Session.Id, documentAsymptotic: false);
+                await SpirometryUnitOfWork.RecalculateSessionInterpretation(Session.Id, overrideSessionPredicted: false);
 
                 var eventArgs = new TrialManipulationArgs() 
                 {  
-                    IsAcceptable = trialSpiro.TrialAcceptability == AcceptabilityStatus.ACCEPTABLE,
-                    IsPost = trialSpiro.PrePostTrial == PrePostTrialCode.POST,
+                    IsAcceptable = trialSpiro.TrialAcceptability == AcceptabilityStatus.Acceptable,
+                    IsPost = trialSpiro.PrePostTrial == PrePostTrialCode.Post,
                     SessionId = Session.Id,
-                    IsBroncoChallenge = trialSpiro.PrePostTrial == PrePostTrialCode.BCA
+                    IsBroncoChallenge = trialSpiro.PrePostTrial == PrePostTrialCode.BRCH
                 };
                 
                 AppEventsNotificationCenter<Enums.DesertEvent>.NotifyEventChanged(Enums.DesertEvent.SHOW_LOADING_INDICATOR, null);

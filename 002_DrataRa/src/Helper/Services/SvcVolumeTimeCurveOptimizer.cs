@@ -2,7 +2,6 @@ using RenraLio.Interfaces;
 using BradeRio;
 using System.Collections.Generic;
 using System.Windows.Threading;
-using DrataRa.Helpers.MoreElectronicsHeart;
 using DrataRa.Services;
 
 namespace DrataRa.Helper.Services

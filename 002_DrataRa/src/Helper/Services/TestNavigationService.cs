@@ -8,7 +8,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
-using DrataRa.Business.ProtocolAnalyzers;
 using DrataRa.Enums;
 using DrataRa.Extensions;
 using DrataRa.Helper;
@@ -16,7 +15,6 @@ using DrataRa.Helper.Services;
 using DrataRa.Helper.Utilities;
 using DrataRa.Helpers.Services;
 using DrataRa.Interfaces.UnitsOfWork;
-using DrataRa.Models.Trial;
 using DrataRa.Properties;
 using DrataRa.Services;
 using DrataRa.Services.Customization;
@@ -67,13 +65,13 @@ namespace DrataRa.Helper.Services
             {
                 switch (trialType)
                 {
-                    case TrialTypeCode.Spirometry:
-                    case TrialTypeCode.Pre_Bodymetry:
-                    case TrialTypeCode.Svc:
+                    case TrialTypeCode.FVC:
+                    case TrialTypeCode.MVV:
+                    case TrialTypeCode.VC:
                         instance = DrataRaDependencyInjector.Instance.Resolve<SpirometryTestNavigationService>();
                         instance.IsSpirometry = true;
                         break;
-                    case TrialTypeCode.QuikOx:
+                    case TrialTypeCode.Oximetry:
                         instance = DrataRaDependencyInjector.Instance.Resolve<OximetryTestNavigationService>();
                         instance.IsSpirometry = false;
                         break;
@@ -118,12 +116,12 @@ namespace DrataRa.Helper.Services
 
             switch (trialType)
             {
-                case TrialTypeCode.Spirometry:
-                case TrialTypeCode.QuikOx:
+                case TrialTypeCode.FVC:
+                case TrialTypeCode.Oximetry:
                     break;
                 default:
                     //Check validity with Pre / Post
-                    if (session.GetUndeletedTrials<TrialSpiro>().Any(t => t.PrePostTrial == PrePostTrialCode.FinalResult))//meaning Final Result
+                    if (session.GetUndeletedTrials<TrialSpiro>().Any(t => t.PrePostTrial == PrePostTrialCode.BRCH))//meaning Final Result
                     {
                         ValneviaMessageBox.Instance.ShowWarningMessage(AppResources4.NoTestAllowedWithBcDone);
                         return Task.FromResult(false);
@@ -138,22 +136,22 @@ namespace DrataRa.Helper.Services
             //Origin of Trial Set to Valnevia Spiro
             trial.TrialOrigin = new TrialOrigin()
             {
-                OriginType = OriginType.ValneviaSpiro
+                OriginType = OriginType.RealTimeTest
             };
 
             //Set Additional Session data if needed
             if (Session.Id < 1)//compare to 0 is here because for create it could be 0 or -1  -> negative value means a previously created pre-Bodymetry session
             {
                 using var sessionUnitOfWork = DrataRaDependencyInjector.Instance.Resolve<ISessionUnitOfWork>();
-                var lastSession = await sessionUnitOfWork.GetLastSessionAsync(SelectedPatientUtility.CurrentSelectedPatient!.Id, trial is TrialSpiro ? SessionType.Spirometry : SessionType.Oximetry);
+                var lastSession = await sessionUnitOfWork.GetLastSessionAsync(SelectedPatientUtility.CurrentSelectedPatient!.Id, trial is TrialSpiro ? SessionType.Spirometry : SessionType.Oximetry, false);
                 if (lastSession != null)
                 {
                     Session.BarometricPressureMmhg = lastSession.BarometricPressureMmhg;
                     Session.PatientDetails!.Position = lastSession.PatientDetails?.Position ?? PatientPosition.Sitting;
                 }
 
-                Session.Doctor = UserService.Instance.GetValue(SettingKey.DefaultDoctorName, false);
-                Session.Technician = UserService.Instance.GetValue(SettingKey.DefaultTechnicianName, false);
+                Session.Doctor = UserService.Instance.GetValue(SettingKey.Default_MedicalDoctor, false);
+                Session.Technician = UserService.Instance.GetValue(SettingKey.Default_Technician, false);
 
                 if (UserService.Instance.User != null)
                 {

@@ -20,15 +20,15 @@ internal static class DeviceAndInterpretationUtility
     /// Gets the predicted values providers according to the current settings.
     /// </summary>
     /// <returns>The current settings PredictedValuesTablesToUse and SecondPredictedValuesTableToUse.
-    /// If SecondPredictedValuesTableToUse is "None" (0), the provider returned will be null.
+    /// If SecondPredictedValuesTableToUse is "UNKNOWN" (0), the provider returned will be null.
     /// </returns>
     internal static (PredictedValuesProvider, PredictedValuesProvider?) GetProviders()
     {
         var predictedValuesTableToUse =
-            SettingService.GetSingle<PredictedValuesProvider>(SettingKey.PredictedValuesTableToUse);
+            SettingService.GetSingle<PredictedValuesProvider>(SettingKey.Primary_Predicted_Provider);
         PredictedValuesProvider? secondPredictedValuesTableToUse =
-            SettingService.GetSingle<PredictedValuesProvider>(SettingKey.SecondPredictedValuesTableToUse);
-        if (secondPredictedValuesTableToUse == PredictedValuesProvider.None)
+            SettingService.GetSingle<PredictedValuesProvider>(SettingKey.Secondary_Predicted_Provider);
+        if (secondPredictedValuesTableToUse == PredictedValuesProvider.UNKNOWN)
         {
             secondPredictedValuesTableToUse = null;
         }
@@ -59,7 +59,7 @@ internal static class DeviceAndInterpretationUtility
 
         if (session is SessionOxi sessionOxi)
         {
-            var trials = sessionOxi.Trials.FindAll(t => t.TrialType == TrialTypeCode.Oxi);
+            var trials = sessionOxi.Trials.FindAll(t => t.TrialType == TrialTypeCode.Oximetry);
             foreach (Trial trial in trials)
             {
                 _ = ((TrialOxi)trial).ParametersCompressed;
@@ -87,7 +87,7 @@ internal static class DeviceAndInterpretationUtility
                     ? BestSelectionCriteria.BestGarde
                     : BestSelectionCriteria.TraditionalBest;
         AutomaticInterpretationVersion automaticInterpretationVersionToUse =
-            SettingService.GetSingle<AutomaticInterpretationVersion>(SettingKey.AutomaticInterpretationVersion);
+            SettingService.GetSingle<AutomaticInterpretationVersion>(SettingKey.Automatic_Interpretation_Version);
         var (predictedValuesTableToUse, secondPredictedValuesTableToUse) = GetProviders();
 
         VeldaTiaConfiguration configuration = new(predictedValuesTableToUse, secondPredictedValuesTableToUse,

@@ -23,7 +23,7 @@ internal static class DeviceCapabilityUtility
             if (showErrorMessage)
             {
                 var userMessage = UserMessage.DeviceCapabilityNotSupported;
-                if (capability is DeviceCapability.Oximetry or DeviceCapability.Pulse)
+                if (capability is DeviceCapability.RealTimeOximetryTest or DeviceCapability.RealTimeOximetryTestWithPlethysmographic)
                 {
                     DeviceStatus status = device.Status;
                     if (!status.OxiCardOnBoard)

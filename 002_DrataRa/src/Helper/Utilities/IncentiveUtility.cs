@@ -10,17 +10,17 @@ internal static class IncentiveUtility
     internal static bool ShouldUseIncentive()
     {
         var currentSelectedPatient = SelectedPatientUtility.CurrentSelectedPatient;
-        IncentiveMode incentiveMode = SettingService.GetSingle<IncentiveMode>(SettingKey.IncentiveMode);
+        IncentiveMode incentiveMode = SettingService.GetSingle<IncentiveMode>(SettingKey.Show_Incentive);
         switch (incentiveMode)
         {
-            case IncentiveMode.Disabled:
+            case IncentiveMode.Never:
                 return false;
-            case IncentiveMode.Enabled:
+            case IncentiveMode.Show_Always:
                 break;
-            case IncentiveMode.DisabledForPatientOver:
+            case IncentiveMode.Choose_Years:
                 var patientAge = currentSelectedPatient?.Age;
                 double ageLimit =
-                    UserService.Instance.GetSingleIntegerSetting(SettingKey.IncentiveBonusVisualizationAgeLimit);
+                    UserService.Instance.GetSingleIntegerSetting(SettingKey.Show_Incentive_Years);
                 if (patientAge > ageLimit)
                 {
                     return false;

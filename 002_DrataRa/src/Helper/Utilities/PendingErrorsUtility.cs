@@ -4,6 +4,7 @@
  * service reports saved. Every path starts with GetCurrentPendingErrors, which yields an empty
  * list when the file is missing or older than a fixed cutoff.
  */
+using System.IO;
 using SyviVia.Enums;
 using IxvaNia.V1;
 using ValneviaUtilities;
@@ -41,7 +42,7 @@ namespace DrataRa.Helper.Utilities
         internal static void AddErrorToFile(Exception exception)
         {
             string specializedServiceName = SettingService.GetString(SettingKey.SPECIALIZED_SERVICE_NAME, false);
-            string programID = SettingService.GetString(SettingKey.PROGRAMA_ID, false);
+            string programID = SettingService.GetString(SettingKey.Program_Id_For_Activation, false);
             // A generated activation-type ID is used for this report only and is not stored in
             // settings here.
             if (string.IsNullOrEmpty(programID)) programID = ProgramIDutility.GenerateProgramID(ProgramIDutility.ProgramID_Type.Activation);

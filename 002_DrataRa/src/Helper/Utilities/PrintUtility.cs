@@ -18,7 +18,6 @@ using DrataRa.Enums;
 using DrataRa.Helper.Services;
 using DrataRa.Helpers.Services;
 using DrataRa.Interfaces.UnitsOfWork;
-using DrataRa.Model.SPI;
 using DrataRa.Services;
 
 namespace DrataRa.Helper.Utilities
@@ -49,14 +48,14 @@ namespace DrataRa.Helper.Utilities
                 }
                 else
                 {
-                    CheckPrintType(TrialTypeCode.SVC);
+                    CheckPrintType(TrialTypeCode.VC);
                 }
             }
             else // session.SessionType == SessionType.Oximetry
             {
                 var sessionOxi = (SessionOxi)session;
                 // Oximetry always resolves to PORT, refined by the trial's subtype.
-                CheckPrintType(TrialTypeCode.PORT, sessionOxi.TrialOxi.TrialSubType);
+                CheckPrintType(TrialTypeCode.Oximetry, sessionOxi.TrialOxi.TrialSubType);
             }
 
             var printOptionService = new PrintOptionService(defaultPrintType);
@@ -71,9 +70,9 @@ namespace DrataRa.Helper.Utilities
                 // The logo is read only when the setting differs from its default; an empty byte
                 // array or any exception leaves CompanyLogo unset, and the report is still
                 // produced.
-                if (!SettingService.HasDefaultValue(SyviVia.Enums.SettingKey.CompanyLogo))
+                if (!SettingService.HasDefaultValue(SyviVia.Enums.SettingKey.Print_Company_Logo))
                 {
-                    var imageBytes = GlobalSettingService.Instance.GetByteArraySetting(SyviVia.Enums.SettingKey.CompanyLogo);
+                    var imageBytes = GlobalSettingService.Instance.GetByteArraySetting(SyviVia.Enums.SettingKey.Print_Company_Logo);
 
                     if (imageBytes.Length > 0)
                     {
@@ -82,8 +81,8 @@ namespace DrataRa.Helper.Utilities
                 }
             }
             catch { }
-            printConfiguration.AddDefaultMetadata = SettingService.GetBoolean(SyviVia.Enums.SettingKey.ShowDefaultPdfMetadataProperties);
-            printConfiguration.LogoStretch = SettingService.GetBoolean(SyviVia.Enums.SettingKey.CompanyLogoStretch);
+            printConfiguration.AddDefaultMetadata = SettingService.GetBoolean(SyviVia.Enums.SettingKey.Print_Add_Metadata_To_PDF);
+            printConfiguration.LogoStretch = SettingService.GetBoolean(SyviVia.Enums.SettingKey.PrintLogoStretch);
             printConfiguration.ManufacturerLogo = VersionUtility.CurrentPrintoutLogo;
 
             // This is awaited before the report is built, so the session's signatures are loaded
@@ -104,8 +103,8 @@ namespace DrataRa.Helper.Utilities
                     {
                         TrialTypeCode.BT => PrintType.BT,
                         TrialTypeCode.FVC => PrintType.FVC,
-                        TrialTypeCode.SVC => PrintType.SVC,
-                        TrialTypeCode.PORT => trialSubTypeToCompare switch
+                        TrialTypeCode.VC => PrintType.SVC,
+                        TrialTypeCode.Oximetry => trialSubTypeToCompare switch
                         {
                             TrialSubTypeCode.RestingPORT => PrintType.PORT_Resting,
                             TrialSubTypeCode.ExercisePORT => PrintType.PORT_Exercise,

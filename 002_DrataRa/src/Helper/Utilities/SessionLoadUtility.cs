@@ -15,10 +15,10 @@ namespace DrataRa.Helper.Utilities
     {
         public static void LoadSessionDetailsScreen(Session sessionToLoad)
         {
-            // PORT is the fallback for every non-spirometry session. Spirometry picks BT, then
-            // FVC, then SVC, checking the whole Trials collection, so a session with no trials
-            // gets SVC.
-            TrialTypeCode trialTypeCodeToLoad = TrialTypeCode.PORT;
+            // Oximetry is the fallback for every non-spirometry session. Spirometry picks BT, then
+            // FVC, then VC, checking the whole Trials collection, so a session with no trials
+            // gets VC.
+            TrialTypeCode trialTypeCodeToLoad = TrialTypeCode.Oximetry;
 
             if (sessionToLoad.SessionType == SessionType.Spirometry)
             {
@@ -32,7 +32,7 @@ namespace DrataRa.Helper.Utilities
                 }
                 else
                 {
-                    trialTypeCodeToLoad = TrialTypeCode.SVC;
+                    trialTypeCodeToLoad = TrialTypeCode.VC;
                 }
             }
 

@@ -55,7 +55,7 @@ namespace DrataRa.Helper.Utilities
         /// </summary>
         public static Task<bool> InitializeProxyServerAsync()
         {
-            ProxyConfiguration proxySettings = !string.IsNullOrEmpty(SettingService.GetString(SettingKey.Proxy_Httpclient_settings)) ? JsonConvert.DeserializeObject<ProxyConfiguration>(SettingService.GetString(SettingKey.Proxy_Httpclient_settings)) : null;
+            ProxyConfiguration proxySettings = !string.IsNullOrEmpty(SettingService.GetString(SettingKey.Proxy_Settings)) ? JsonConvert.DeserializeObject<ProxyConfiguration>(SettingService.GetString(SettingKey.Proxy_Settings)) : null;
 
             if (proxySettings is { Host: not null } && proxySettings.Port is not null)
             {
@@ -99,9 +99,9 @@ namespace DrataRa.Helper.Utilities
             // check if the user arrived at limit of 30 days: show a popup
             if (VersionUtility.IsPlatinumVersion || VersionUtility.IsNetVersion)
             {
-                if (!SettingService.HasDefaultValue(SettingKey.SoftwareLastRegistrationValidation))
+                if (!SettingService.HasDefaultValue(SettingKey.MyValneviaLastConnection))
                 {
-                    var lastRegistration = SettingService.GetDateTime(SettingKey.SoftwareLastRegistrationValidation, false);
+                    var lastRegistration = SettingService.GetDateTime(SettingKey.MyValneviaLastConnection, false);
                     var days = (DateTime.Now - lastRegistration).TotalDays;
                     if (days > 30)
                     {
@@ -120,7 +120,7 @@ namespace DrataRa.Helper.Utilities
         {
             // SERIAL
             // if the user opens the software for the first time, a popup must be shown for user agreement(GDL)
-            if (SettingService.HasDefaultValue(SettingKey.FirstStartup))
+            if (SettingService.HasDefaultValue(SettingKey.App_First_Opening_Date))
             {
                 UserAgreementWindow currentWindow = new UserAgreementWindow { Owner = Application.Current.MainWindow };
 
@@ -146,7 +146,7 @@ namespace DrataRa.Helper.Utilities
                 await licenseConfigFile.WriteFileToDefaultPathAsync();
 
                 // update setting fist startup
-                _ = SettingService.UpdateSettingAsync(SettingKey.FirstStartup, true, DateTime.Now);
+                _ = SettingService.UpdateSettingAsyncTask(SettingKey.App_First_Opening_Date, true, DateTime.Now);
 
                 // if not startup windows will not appear
                 await LoginWindowsManager.FirstStartUp();
@@ -186,7 +186,7 @@ namespace DrataRa.Helper.Utilities
             {
                 try
                 {
-                    firstInstall = SettingService.HasDefaultValue(SettingKey.FirstStartup);
+                    firstInstall = SettingService.HasDefaultValue(SettingKey.App_First_Opening_Date);
                 }
                 catch
                 {
@@ -209,8 +209,8 @@ namespace DrataRa.Helper.Utilities
 
                 VersionUtility.SetAsNetVersion();
 
-                _ = SettingService.UpdateSettingAsync(SettingKey.FirstStartup, true, DateTime.Now);
-                _ = SettingService.UpdateSettingAsync(SettingKey.ValneviaLocalSwVersion, true, GetLocalSwVersion());
+                _ = SettingService.UpdateSettingAsyncTask(SettingKey.App_First_Opening_Date, true, DateTime.Now);
+                _ = SettingService.UpdateSettingAsyncTask(SettingKey.RemoteNetEditionSoftwareVersion, true, GetLocalSwVersion());
                 return true;
             }
 
@@ -251,7 +251,7 @@ namespace DrataRa.Helper.Utilities
 
                 if (newCulture.ToString() != CultureInfo.CurrentUICulture.ToString())
                 {
-                    _ = CultureConfiguration.ChangeUICulture(newCulture);
+                    CultureConfiguration.ChangeUICulture(newCulture);
                 }
             }
             catch (Exception ex)
@@ -285,35 +285,35 @@ namespace DrataRa.Helper.Utilities
         public static async Task AskForInstantSurveyAsync()
         {
             // check instant survey settings
-            if (!SettingService.GetBoolean(SettingKey.InstantSurveyEnable, false))
+            if (!SettingService.GetBoolean(SettingKey.Participate_To_Surveys, false))
             {
                 return;
             }
 
             // at first launch i cannot ask for survey
-            if (SettingService.HasDefaultValue(SettingKey.FirstStartupDateTime))
+            if (SettingService.HasDefaultValue(SettingKey.App_First_Opening_Date))
             {
                 return;
             }
 
             // check automatic feedback counter
-            if (SettingService.GetSingleInteger(SettingKey.AutomaticFeedbackCounter, false) < 3)
+            if (SettingService.GetSingleInteger(SettingKey.FeedbackNumberOfAutomaticRequests, false) < 3)
             {
                 return;
             }
 
             // check days since first startup
-            var firstStartupDate = SettingService.GetDateTime(SettingKey.FirstStartupDateTime, false);
+            var firstStartupDate = SettingService.GetDateTime(SettingKey.App_First_Opening_Date, false);
             if (DateTime.Now.Date - firstStartupDate.Date < new TimeSpan(15, 0, 0, 0))
             {
                 return;
             }
 
             // check last time survey showed
-            bool checkLastSurveyDone = SettingService.HasDefaultValue(SettingKey.SurveyDateTime);
+            bool checkLastSurveyDone = SettingService.HasDefaultValue(SettingKey.LastSurveyDate);
             if (!checkLastSurveyDone)
             {
-                var lastSurveyDate = SettingService.GetDateTime(SettingKey.SurveyDateTime, false);
+                var lastSurveyDate = SettingService.GetDateTime(SettingKey.LastSurveyDate, false);
                 checkLastSurveyDone = DateTime.Now.Date - lastSurveyDate.Date > new TimeSpan(21, 0, 0, 0);
             }
 
@@ -327,10 +327,10 @@ namespace DrataRa.Helper.Utilities
                     if (survey.IsAvailable && survey.Questions.Any())
                     {
                         // save instant survey id in settings table
-                        SettingService.UpdateSetting(SettingKey.SurveyId, true, survey.SurveyId);
+                        SettingService.UpdateSetting(SettingKey.LastSurveyId, true, survey.SurveyId);
 
                         // save last survey shown date
-                        SettingService.UpdateSetting(SettingKey.SurveyDateTime, true, DateTime.Now);
+                        SettingService.UpdateSetting(SettingKey.LastSurveyDate, true, DateTime.Now);
 
                         while (PopupUtility.IsPopupOpened())
                         {
@@ -356,7 +356,7 @@ namespace DrataRa.Helper.Utilities
                 {
                     bool showFeedbackThreeDayAfterFirstStartup;
 
-                    if (SettingService.HasDefaultValue(SettingKey.FirstStartupDateTime))
+                    if (SettingService.HasDefaultValue(SettingKey.App_First_Opening_Date))
                     {
                         // the first startup did not happen yet
                         var d = UserService.Instance.User?.CreationDate;
@@ -364,11 +364,11 @@ namespace DrataRa.Helper.Utilities
                     }
                     else
                     {
-                        var firstStartup = SettingService.GetDateTime(SettingKey.FirstStartupDateTime, false);
+                        var firstStartup = SettingService.GetDateTime(SettingKey.App_First_Opening_Date, false);
                         showFeedbackThreeDayAfterFirstStartup = (DateTime.Now - firstStartup).TotalDays > 6d;
                     }
 
-                    if (showFeedbackThreeDayAfterFirstStartup && SettingService.GetSingleInteger(SettingKey.AutomaticFeedbackCounter, false) < MiscellaneousVariables.AutomaticFeedbackRequests)
+                    if (showFeedbackThreeDayAfterFirstStartup && SettingService.GetSingleInteger(SettingKey.FeedbackNumberOfAutomaticRequests, false) < MiscellaneousVariables.AutomaticFeedbackRequests)
                     {
                         while (PopupUtility.IsPopupOpened())
                         {
@@ -452,7 +452,7 @@ namespace DrataRa.Helper.Utilities
         /// </summary>
         public static async Task CheckLegacyWspDatabaseImportAsync()
         {
-            if (GlobalSettingService.Instance.GetBooleanSetting(SettingKey.ImportLatestWSPDatabaseChecked, false) && InstalledProgramUtility.IsInstalled("winspiroPRO"))
+            if (GlobalSettingService.Instance.GetBooleanSetting(SettingKey.Ask_For_WinspiroPro_Legacy_Database_Import, false) && InstalledProgramUtility.IsInstalled("winspiroPRO"))
             {
                 await AsyncUtility.DoOnMainThread(async () =>
                                                   {
@@ -472,7 +472,7 @@ namespace DrataRa.Helper.Utilities
         /// </summary>
         public static async Task CheckValneviaSpiroDatabaseImportAsync()
         {
-            if (GlobalSettingService.Instance.GetBooleanSetting(SettingKey.ImportLatestValneviaSpiroDatabaseChecked, false) && InstalledProgramUtility.IsValneviaSpiroVersionInstalled("1.0.0", "1.99.0") && File.Exists(ValneviaFilePaths.ValneviaSpiro1xDatabaseFilePath))
+            if (GlobalSettingService.Instance.GetBooleanSetting(SettingKey.Ask_For_MIRSPIRO_1x_Database_Import, false) && InstalledProgramUtility.IsValneviaSpiroVersionInstalled("1.0.0", "1.99.0") && File.Exists(ValneviaFilePaths.ValneviaSpiro1xDatabaseFilePath))
             {
                 await AsyncUtility.DoOnMainThread(async () =>
                                                   {
@@ -542,7 +542,7 @@ namespace DrataRa.Helper.Utilities
             TryToDeleteSelectedFile(downloadTemporaryFilePath);
 
             // notify
-            if (!SettingService.GetBoolean(SettingKey.CheckForLateUpdates, false))
+            if (!SettingService.GetBoolean(SettingKey.Search_for_Update_at_Startup, false))
             {
                 return;
             }
@@ -560,7 +560,7 @@ namespace DrataRa.Helper.Utilities
                     return;
                 }
 
-                bool checkForUpdates = SettingService.GetBoolean(SettingKey.DownloadAvailableUpdates, false);
+                bool checkForUpdates = SettingService.GetBoolean(SettingKey.Automatic_Download_Available_Updates, false);
                 if (!VersionUtility.IsUpdateNeeded(versionResponse.LatestVersion))
                 {
                     // no need to update
@@ -574,7 +574,7 @@ namespace DrataRa.Helper.Utilities
 
                 ValneviaLogger.WriteErrorLog("---- UPDATES NEEDED -----");
 
-                if (!SettingService.GetBoolean(SettingKey.PerformAutomaticUpdates, false))
+                if (!SettingService.GetBoolean(SettingKey.Automatic_Install_Updates_after_App_Closing, false))
                 {
                     // manual update(only notify)
                     AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.NotifyUserForAvailableUpdates);
@@ -668,7 +668,7 @@ namespace DrataRa.Helper.Utilities
             string fileName = Path.Combine(MiscellaneousVariables.GetVALNEVIADownloadPath(), MiscellaneousVariables.SetupFileName);
 
             // check settings
-            if (!SettingService.GetBoolean(SettingKey.RunSetupOnClosingApplication, false))
+            if (!SettingService.GetBoolean(SettingKey.Automatic_Install_Updates_after_App_Closing, false))
             {
                 return;
             }
@@ -752,7 +752,7 @@ namespace DrataRa.Helper.Utilities
                 {
                     if (!ValneviaSpiroProLicenseConfigFile.GetFileFromDefaultPath(true).ParticipatesToImprovementProgram)
                     {
-                        if (SettingService.GetBoolean(SettingKey.EnableLogging, false))
+                        if (SettingService.GetBoolean(SettingKey.ShowPendingErrorWindow, false))
                         {
                             new Views.FeedBack.PendingErrorsWindows().ShowDialog();
                         }
@@ -799,7 +799,7 @@ namespace DrataRa.Helper.Utilities
         private static void SetLanguageAndCultureConfiguration()
         {
             CultureConfiguration.CurrentChosenLanguage = null;
-            _ = CultureConfiguration.ChangeUICulture(new CultureInfo(CultureConfiguration.CurrentChosenLanguage!.Name));
+            CultureConfiguration.ChangeUICulture(new CultureInfo(CultureConfiguration.CurrentChosenLanguage!.Name));
         }
 
         private static string GetLocalSwVersion()
@@ -810,7 +810,7 @@ namespace DrataRa.Helper.Utilities
         private static async Task<bool> CheckForRemoteValneviaSpiroVersionAsync()
         {
             // Retrieve Db VALNEVIA sw version.
-            var remoteValneviaSwVersion = SettingService.GetString(SettingKey.ValneviaLocalSwVersion);
+            var remoteValneviaSwVersion = SettingService.GetString(SettingKey.RemoteNetEditionSoftwareVersion);
             string localSwVersion = GetLocalSwVersion();
 
             // if not setting exists, simulate a "0.0.0" version on Db(forcing migration)
@@ -836,7 +836,7 @@ namespace DrataRa.Helper.Utilities
 
             // If local sw version is greater, execute migrations on the database
             // change db sw ValneviaSpiroVersion
-            SettingService.UpdateSetting(SettingKey.ValneviaLocalSwVersion, true, localSwVersion);
+            SettingService.UpdateSetting(SettingKey.RemoteNetEditionSoftwareVersion, true, localSwVersion);
 
             var dbContext = DrataRaDependencyInjector.Instance.Resolve<ValneviaDbContext>();
             try
@@ -960,7 +960,7 @@ namespace DrataRa.Helper.Utilities
             if (File.Exists(fileName))
             {
                 await CloseTheSoftwareAsync();
-                if (!SettingService.GetBoolean(SettingKey.RunSetupOnClosingApplication, false))
+                if (!SettingService.GetBoolean(SettingKey.Automatic_Install_Updates_after_App_Closing, false))
                 {
                     Process.Start(fileName);
                 }

@@ -8,7 +8,6 @@ using DrataRa.Services;
 using SyviVia.Extensions;
 using System.Windows;
 using System.Windows.Controls;
-using DrataRa.Helpers.Resources;
 using DrataRa.Enums;
 
 namespace DrataRa.Helpers.Enums
@@ -58,10 +57,10 @@ namespace DrataRa.Helpers.Enums
             {
                 return EthnicCodeList.Cast<EnumObject<EthnicCode>>()
                     .Where(i => i.EnumElement == EthnicCode.Caucasian ||
-                    i.EnumElement == EthnicCode.NorthAfrican ||
-                    i.EnumElement == EthnicCode.MiddleEast ||
+                    i.EnumElement == EthnicCode.MENAS ||
+                    i.EnumElement == EthnicCode.MiddleEastern ||
                     i.EnumElement == EthnicCode.Chinese ||
-                    i.EnumElement == EthnicCode.SoutheastAsian).ToList();
+                    i.EnumElement == EthnicCode.SouthEastAsian).ToList();
             }
         }
 
@@ -164,10 +163,10 @@ namespace DrataRa.Helpers.Enums
 
                 return new List<EnumObject<TrialSubTypeCode>>()
                 {
-                    new EnumObject<TrialSubTypeCode>(TrialSubTypeCode.MONITOR){ LocalizedDescription = "MONITOR"},
-                    new EnumObject<TrialSubTypeCode>(TrialSubTypeCode.WALKING6MIN){ LocalizedDescription =  "6MWT"},
-                    new EnumObject<TrialSubTypeCode>(TrialSubTypeCode.NIGHTSLEEP){ LocalizedDescription = "SLEEP"},
-                    new EnumObject<TrialSubTypeCode>(TrialSubTypeCode.HOLTER){LocalizedDescription = "HOLTER"}
+                    new EnumObject<TrialSubTypeCode>(TrialSubTypeCode.OxiMonitor){ LocalizedDescription = "MONITOR"},
+                    new EnumObject<TrialSubTypeCode>(TrialSubTypeCode.Oxi6MWT){ LocalizedDescription =  "6MWT"},
+                    new EnumObject<TrialSubTypeCode>(TrialSubTypeCode.OxiSleep){ LocalizedDescription = "SLEEP"},
+                    new EnumObject<TrialSubTypeCode>(TrialSubTypeCode.OxiHolter){LocalizedDescription = "HOLTER"}
 
                 };
             }

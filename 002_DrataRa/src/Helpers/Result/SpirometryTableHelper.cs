@@ -27,12 +27,12 @@ namespace DrataRa.Helpers.Result
                         return _fvcInstance;
                     }
 
-                case BradeRio.TrialTypeCode.SVC:
+                case BradeRio.TrialTypeCode.VC:
                     {
                         if (_vcInstance == null)
                         {
                             _vcInstance = DrataRaDependencyInjector.Instance.Resolve<SpirometryTableHelper>();
-                            _vcInstance.TrialType = BradeRio.TrialTypeCode.SVC;
+                            _vcInstance.TrialType = BradeRio.TrialTypeCode.VC;
                         }
                         return _vcInstance;
                     }

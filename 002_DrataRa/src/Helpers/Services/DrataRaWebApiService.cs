@@ -24,7 +24,6 @@ using IxvaNia.V5;
 using IxvaNia.V5.NET;
 using DrataRa.Enums;
 using DrataRa.Helper.Utilities;
-using DrataRa.Helpers.Configuration;
 using DrataRa.Interfaces;
 using DrataRa.Models.Device;
 using DrataRa.Services;
@@ -46,9 +45,7 @@ using Platform = IxvaNia.V5.Platform;
 using NotificationsResponse = IxvaNia.V5.NotificationsResponse;
 using LicenseTypes = IxvaNia.Services.Activation.LicenseTypes;
 using StartupResult = IxvaNia.StartupResult;
-using DrataRa.Services.SoftwareDownload;
 using IDesertWebApiService = DrataRa.Interfaces.IDesertWebApiService;
-using DrataRa.Enums.EventArgs;
 using LoginRequest = IxvaNia.V5.LoginRequest;
 using LoginResponse = IxvaNia.V5.LoginResponse;
 using FirmwareRequest = IxvaNia.V1.FirmwareRequest;
@@ -402,7 +399,7 @@ namespace DrataRa.Helpers.Services
         {
             string email;
             //Gets the saved email
-            email = SettingService.GetString(SettingKey.ID_Email);
+            email = SettingService.GetString(SettingKey.Spirometry_User_Email);
 
             //Gets the registered program against Cloud this onw (not all study program)
             var programId = (await ProgramActivationService.Instance.GetProgramIdForActivation()).Id;
@@ -417,11 +414,11 @@ namespace DrataRa.Helpers.Services
 
         private static string GetAnalyticsGUID()
         {
-            var guid = SettingService.GetString(SettingKey.ID_AnalyticsGUID);
+            var guid = SettingService.GetString(SettingKey.AnalyticsGuid);
             if (string.IsNullOrEmpty(guid))
             {
                 guid = Guid.NewGuid().ToString();
-                SettingService.UpdateSettingAsync(SettingKey.ID_AnalyticsGUID, false, guid);
+                SettingService.UpdateSettingAsync(SettingKey.AnalyticsGuid, false, guid);
             }
             return guid;
         }
@@ -602,7 +599,7 @@ namespace DrataRa.Helpers.Services
                 }, TryToRefreshToken);
             }
 
-            var email = SettingService.GetString(SettingKey.ID_Email);
+            var email = SettingService.GetString(SettingKey.Spirometry_User_Email);
             if (string.IsNullOrEmpty(email))
                 return null;
 
@@ -1017,7 +1014,7 @@ namespace DrataRa.Helpers.Services
         /// </summary>
         internal async Task ComunicateActiveUsertToWebServer()
         {
-            string email = SettingService.GetString(SettingKey.ID_Email);
+            string email = SettingService.GetString(SettingKey.Spirometry_User_Email);
             if (string.IsNullOrWhiteSpace(email))
             {
                 return;
@@ -1061,8 +1058,8 @@ namespace DrataRa.Helpers.Services
         {
             var platform = new Platform();
 
-            var activationCode = GlobalSettingService.Instance.GetStringSetting(SettingKey.ID_ProgramActivationCode);
-            var programId = GlobalSettingService.Instance.GetStringSetting(SettingKey.ID_WebApiProgramId);
+            var activationCode = GlobalSettingService.Instance.GetStringSetting(SettingKey.Activation_Code);
+            var programId = GlobalSettingService.Instance.GetStringSetting(SettingKey.Program_Id_For_Activation);
 
             StartupResponse response = null;
             response = await GetStartupResponse(programId, activationCode, platform);
@@ -1100,7 +1097,7 @@ namespace DrataRa.Helpers.Services
             if (Is2xVersion)
                 return null;
 
-            var email = SettingService.GetString(SettingKey.ID_Email);
+            var email = SettingService.GetString(SettingKey.Spirometry_User_Email);
             var request = new IxvaNia.V5.NET.UpdateRequest(email);
             var responseNet = await HttpClient.SendUpdateRequest(request);
 
@@ -1212,12 +1209,12 @@ namespace DrataRa.Helpers.Services
 
         private async Task<bool> TokenExists()
         {
-            if (!GlobalSettingService.Instance.IsSettingDefaultValue(SettingKey.ID_mirspiroOAuthToken) && !GlobalSettingService.Instance.IsSettingDefaultValue(SettingKey.ID_mirspiroRefreshToken))
+            if (!GlobalSettingService.Instance.IsSettingDefaultValue(SettingKey.ACCESS_TOKEN) && !GlobalSettingService.Instance.IsSettingDefaultValue(SettingKey.REFRESH_TOKEN))
             {
                 try
                 {
-                    TokenManagerV2.Token.access_token = ValneviaEncrypter.Decrypt(GlobalSettingService.Instance.GetStringSetting(SettingKey.ID_mirspiroOAuthToken), EncryptionKey);
-                    TokenManagerV2.Token.refresh_token = ValneviaEncrypter.Decrypt(GlobalSettingService.Instance.GetStringSetting(SettingKey.ID_mirspiroRefreshToken), EncryptionKey);
+                    TokenManagerV2.Token.access_token = ValneviaEncrypter.Decrypt(GlobalSettingService.Instance.GetStringSetting(SettingKey.ACCESS_TOKEN), EncryptionKey);
+                    TokenManagerV2.Token.refresh_token = ValneviaEncrypter.Decrypt(GlobalSettingService.Instance.GetStringSetting(SettingKey.REFRESH_TOKEN), EncryptionKey);
                     TokenManagerV2.Token.is_valid = true;
                     return true;
                 }
@@ -1233,8 +1230,8 @@ namespace DrataRa.Helpers.Services
             var refreshed = _httpClientProxyV5 != null ? await _httpClientProxyV5.RefreshToken() : await HttpClientV5.RefreshToken();
             if (refreshed.is_valid)
             {
-                GlobalSettingService.Instance.UpdateGlobalSettingAsyncTask(SettingKey.ID_mirspiroOAuthToken, true, ValneviaEncrypter.Encrypt(TokenManagerV2.Token.access_token, EncryptionKey));
-                GlobalSettingService.Instance.UpdateGlobalSettingAsyncTask(SettingKey.ID_mirspiroRefreshToken, true, ValneviaEncrypter.Encrypt(TokenManagerV2.Token.refresh_token, EncryptionKey));
+                GlobalSettingService.Instance.UpdateGlobalSettingAsyncTask(SettingKey.ACCESS_TOKEN, true, ValneviaEncrypter.Encrypt(TokenManagerV2.Token.access_token, EncryptionKey));
+                GlobalSettingService.Instance.UpdateGlobalSettingAsyncTask(SettingKey.REFRESH_TOKEN, true, ValneviaEncrypter.Encrypt(TokenManagerV2.Token.refresh_token, EncryptionKey));
                 return true;
             }
             else
@@ -1256,8 +1253,8 @@ namespace DrataRa.Helpers.Services
                 else
                 {
                     //refresh token is not valid
-                    await SettingService.ResetSettingToDefaultAsyncTask(SettingKey.ID_mirspiroOAuthToken);
-                    await SettingService.ResetSettingToDefaultAsyncTask(SettingKey.ID_mirspiroRefreshToken);
+                    await SettingService.ResetSettingToDefaultAsyncTask(SettingKey.ACCESS_TOKEN);
+                    await SettingService.ResetSettingToDefaultAsyncTask(SettingKey.REFRESH_TOKEN);
                     System.Windows.Application.Current.Dispatcher.Invoke(() =>
                     {
                         return ActivationManager.ShowActivationForms(true, UserLoginType.Log_Again_User);
@@ -1292,7 +1289,7 @@ namespace DrataRa.Helpers.Services
         /// </summary>
         private void UpdateMyValneviaLastConnectionDate()
         {
-            SettingService.UpdateSetting(SettingKey.ID_MyValneviaLastConnection, true, DateTime.Now);
+            SettingService.UpdateSetting(SettingKey.MyValneviaLastConnection, true, DateTime.Now);
         }
 
         /// <summary>
@@ -1302,7 +1299,7 @@ namespace DrataRa.Helpers.Services
         {
             if (expiresAt != null && expiresAt.Value.Date > DateTime.Now.Date)
             {
-                SettingService.UpdateSetting(SettingKey.ID_PlatinumExpiresAt, true, expiresAt.Value);
+                SettingService.UpdateSetting(SettingKey.PlatinumExpirationDate, true, expiresAt.Value);
             }
             else
             {
@@ -1346,7 +1343,7 @@ namespace DrataRa.Helpers.Services
         /// Gets a One Time Token to get an access to the myVALNEVIA page
         /// </summary>
         /// <returns></returns>
-        public async Task<GetOneTimeTokenResponse> GetOneTimeTokenToOpenMyVALNEVIA(Enums.OneTimeTokenType oneTimeTokenType)
+        public async Task<GetOneTimeTokenResponse> GetOneTimeTokenToOpenMyVALNEVIA(DrataRa.Enums.OneTimeTokenType oneTimeTokenType)
         {
             string action;
             switch (oneTimeTokenType)

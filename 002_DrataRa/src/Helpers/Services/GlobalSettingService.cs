@@ -2,7 +2,6 @@ using SyviVia;
 using SyviVia.AdditionalModels;
 using SyviVia.Enums;
 using SyviVia.Interfaces;
-using SyviVia.ViewModels;
 using BradeRio.Utilities;
 using Microsoft.EntityFrameworkCore;
 using System;

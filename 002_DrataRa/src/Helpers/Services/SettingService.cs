@@ -111,12 +111,12 @@ namespace DrataRa.Helpers.Services
             }
             catch (ArgumentNullException e)
             {
-                e.ManageException(writeInCrashesLogFile: true);
+                ValneviaExceptionHandler.ManageException(e, false);
                 return DateTime.Now;
             }
             catch (ArgumentException e)
             {
-                e.ManageException(writeInCrashesLogFile: true);
+                ValneviaExceptionHandler.ManageException(e, false);
                 return DateTime.Now;
             }
         }
@@ -131,7 +131,7 @@ namespace DrataRa.Helpers.Services
             }
             catch (Exception e)
             {
-                e.ManageException(writeInCrashesLogFile:true);
+                ValneviaExceptionHandler.ManageException(e, false);
                 return Array.Empty<byte>();
             }
         }
@@ -276,7 +276,7 @@ namespace DrataRa.Helpers.Services
             await ResetSettingToDefaultAsync(SettingKey.ATPSORT);
             await ResetSettingToDefaultAsync(SettingKey.Customer);
             await ResetSettingToDefaultAsync(SettingKey.UseInternalMyValneviaAccount);
-            await ResetSettingToDefaultAsync(SettingKey.UserEmail);
+            await ResetSettingToDefaultAsync(SettingKey.Spirometry_User_Email);
             await ResetSettingToDefaultAsync(SettingKey.PasswordReset);
             await ResetSettingToDefaultAsync(SettingKey.PasswordResetDate);
             await ResetSettingToDefaultAsync(SettingKey.ResetWaitDate);
@@ -284,7 +284,7 @@ namespace DrataRa.Helpers.Services
             await ResetSettingToDefaultAsync(SettingKey.AtsStandardSelectionPolicy);
         }
 
-        internal static async void UpdateSettingAsync<T>(SettingKey settingKey, bool writeLog, params T[] elements)
+        internal static async Task UpdateSettingAsync<T>(SettingKey settingKey, bool writeLog, params T[] elements)
         {
             await UpdateSettingAsyncTask(settingKey, writeLog, elements);
         }
@@ -299,7 +299,7 @@ namespace DrataRa.Helpers.Services
 
         internal static bool IsUsingInternalAccount()
         {
-            var email = GetString(SettingKey.UserEmail);
+            var email = GetString(SettingKey.Spirometry_User_Email);
             return email.Contains("@company.example", StringComparison.InvariantCultureIgnoreCase) || email.Equals("internal.user@mail.example", StringComparison.InvariantCultureIgnoreCase);
         }
 
@@ -320,7 +320,7 @@ namespace DrataRa.Helpers.Services
                 if (UserHelper.SelectedUserID == 0)
                 {
                     var ex = new InvalidOperationException("Cannot update user settings without a selected user.");
-                    ex.ManageException(writeInCrashesLogFile: true);
+                    ValneviaExceptionHandler.ManageException(ex, false);
                     return;
                 }
 
@@ -334,7 +334,7 @@ namespace DrataRa.Helpers.Services
                 catch (Exception dbEx)
                 {
                     var ex = new Exception("Error reading user settings from database.", dbEx);
-                    ex.ManageException(writeInCrashesLogFile: true);
+                    ValneviaExceptionHandler.ManageException(ex, false);
                     return;
                 }
 
@@ -381,7 +381,7 @@ namespace DrataRa.Helpers.Services
                     {
                         // Log error for this specific setting but continue processing others
                         var wrappedEx = new Exception($"Error processing user setting {kvp.Key}.", ex);
-                        wrappedEx.ManageException(writeInCrashesLogFile: true);
+                        ValneviaExceptionHandler.ManageException(wrappedEx, false);
                     }
                 }
 
@@ -395,14 +395,14 @@ namespace DrataRa.Helpers.Services
                     catch (Exception dbEx)
                     {
                         var wrappedEx = new Exception("Error saving user settings to database.", dbEx);
-                        wrappedEx.ManageException(writeInCrashesLogFile: true);
+                        ValneviaExceptionHandler.ManageException(wrappedEx, false);
                     }
                 }
             }
             catch (Exception ex)
             {
                 var wrappedEx = new Exception("Unexpected error in CheckIfParametersSettedBulk.", ex);
-                wrappedEx.ManageException(writeInCrashesLogFile: true);
+                ValneviaExceptionHandler.ManageException(wrappedEx, false);
             }
         }
 
@@ -434,14 +434,14 @@ namespace DrataRa.Helpers.Services
                     catch (Exception ex)
                     {
                         var wrappedEx = new Exception($"Error parsing parameter code '{tmpValue}'.", ex);
-                        wrappedEx.ManageException();
+                        ValneviaExceptionHandler.ManageException(wrappedEx, false);
                     }
                 }
             }
             catch (Exception ex)
             {
                 var wrappedEx = new Exception($"Error parsing parameter codes from value '{value}'.", ex);
-                wrappedEx.ManageException();
+                ValneviaExceptionHandler.ManageException(wrappedEx, false);
             }
 
             return result;
@@ -462,7 +462,7 @@ namespace DrataRa.Helpers.Services
         {
             if (deviceAtsStandardSupported is AtsStandard.ATS_2005_2019 or AtsStandard.ATS_2019)
             {
-                var userSelectedAtsStandard = GetSingle<AtsStandard>(SettingKey.ATSStandard);
+                var userSelectedAtsStandard = GetSingle<AtsStandard>(SettingKey.AtsStandard);
                 return userSelectedAtsStandard;
             }
 

@@ -11,11 +11,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using DrataRa.Interfaces.UnitsOfWork;
 using DrataRa.Services.UnitsOfWork;
-using DrataRa.Services.UnitsOfWork.Contracts;
 using DrataRa.ViewModels.User;
 using PelnoRia.DbContexts;
-using ValneviaAppLog;
-using SyviVia.Contracts.Services;
 
 namespace DrataRa.Helpers.Services
 {
@@ -90,7 +87,7 @@ namespace DrataRa.Helpers.Services
                 {
                     Username = SuperAdminUserName,
                     Password = string.Empty,
-                    UserType = UserType.user,
+                    UserType = UserType.User,
                     IsSuperUser = true,
                     CreationDate = DateTime.Now,
                     Settings = new List<UserSetting>()

@@ -6,7 +6,7 @@ namespace DrataRa.Interfaces.Models;
 public interface IAppConfiguration
 {
     InteroperabilityStandard? InteroperabilityStandard { get; }
-    MirSupportedProvider? InteroperabilityProvider { get; init; }
+    ValneviaSupportedProvider? InteroperabilityProvider { get; init; }
     DDSConfiguration InteroperabilityConfiguration { get; init; }
 
     bool IsSinglePatientMode { get; }       

@@ -1,6 +1,5 @@
 using DrataRa.ViewModels;
 using DrataRa.Views;
-using ValneviaWpfUtilities.Utilities;
 
 namespace DrataRa.Interfaces.Services
 {
@@ -55,7 +54,7 @@ namespace DrataRa.Interfaces.Services
         {
             var popup = new OutcomePopup
             {
-                DataContext = new OutcomePopupViewModel(_type, _caption, _message, subMessage: null)
+                DataContext = new OutcomePopupViewModel(_type, _caption, _message, secondaryText: null)
             };
 
             DrataRa.Services.PopupUtility.ShowNewPopup(popup, Enums.PopupType.CENTER_WINDOW);

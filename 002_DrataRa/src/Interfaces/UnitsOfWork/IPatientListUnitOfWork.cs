@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using SyviVia.Interfaces;
 using BradeRio;
 using DrataRa.Models;
-using DrataRa.Models.Configuration;
 using DrataRa.ViewModels.PatientList;
 
 namespace DrataRa.Interfaces.UnitsOfWork;

@@ -34,7 +34,7 @@ public class ParameterModel : DesertViewModel, IParameterModel
         {
             if (!_isInternalUsage.HasValue)
             {
-                var email = Helpers.Services.SettingService.GetString(SettingKey.UserEmail, false);
+                var email = Helpers.Services.SettingService.GetString(SettingKey.Spirometry_User_Email, false);
                 _isInternalUsage = email.ToLower().Contains("@company.example");
             }
 

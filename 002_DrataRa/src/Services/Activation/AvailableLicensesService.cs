@@ -19,7 +19,7 @@ namespace DrataRa.Services.Activation
 
         public async Task<(AvailableLicensesResponse, DateTime?)> IsLicenseAvailable(LicenseTypes licenseType)
         {
-            string? email = GlobalSettingService.Instance.GetStringSetting(SettingKey.WebActivationEmail);
+            string? email = GlobalSettingService.Instance.GetStringSetting(SettingKey.Spirometry_User_Email);
 
             if (string.IsNullOrEmpty(email))
                 return (AvailableLicensesResponse.EmailNotPresent, null);

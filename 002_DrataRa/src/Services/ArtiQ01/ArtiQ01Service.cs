@@ -1,3 +1,4 @@
+using System.IO;
 using IxvaNia.Models.V5;
 using SyviVia.Enums;
 using BradeRio;
@@ -42,7 +43,7 @@ public class ArtiQ01Service : IArtiQ01Service
             return new ArtiqQcgResponse(null, null, AppResources4.NoSessionSelectedForArtQExport);
         
         ArtiQ01QCGPreRequest request = MapperUtility.Map<ArtiQ01QCGPreRequest>(session);
-        request.Data.Metadata.SessionId = GetArtiqPid(session.Id, ArtiQ01RequestType.QualityPreDilatation);
+        request.Data.Metadata.SessionId = GetArtiqPid(session.Id, ArtiQ01RequestType.QualityPre);
         
         ArtiQ01QCGResponse response = await SendQualityPostRequest(request);   
         
@@ -61,7 +62,7 @@ public class ArtiQ01Service : IArtiQ01Service
             return new ArtiqQcgResponse(null, null, AppResources4.NoSessionSelectedForArtQExport);   
         
         ArtiQ01QCGPostRequest request = MapperUtility.Map<ArtiQ01QCGPostRequest>(session);
-        request.Data.Metadata.SessionId = GetArtiqPid(session.Id, ArtiQ01RequestType.QualityPostDilatation);
+        request.Data.Metadata.SessionId = GetArtiqPid(session.Id, ArtiQ01RequestType.QualityPost);
 
         ArtiQ01QCGResponse response = await SendQualityPostRequest(request);
         
@@ -141,7 +142,7 @@ public class ArtiQ01Service : IArtiQ01Service
     
     private string GetArtiqPid(int sessionId, ArtiQ01RequestType type)
     {
-        string base64Str = GuidUtility.GetGUID(SettingKey.ClientGuid);
+        string base64Str = GuidUtility.GetGUID(SettingKey.Artiq01Guid);
         
         return $"{base64Str}_{sessionId}_{(byte)type}";
     }

@@ -32,7 +32,7 @@ namespace DrataRa.Services.DataServices
 
         #region Public methods
 
-        public List<PatientListElementViewModel> GetPatientsList(int page, int quantityPerPage, PatientSearchConfiguration searchConfiguration, bool isSuggestions = false)
+        public virtual List<PatientListElementViewModel> GetPatientsList(int page, int quantityPerPage, PatientSearchConfiguration searchConfiguration, bool isSuggestions = false)
         {
             return LoadPatients(page, quantityPerPage, searchConfiguration, isSuggestions);
         }
@@ -84,7 +84,7 @@ namespace DrataRa.Services.DataServices
 
                 #region Order
 
-                if (searchConfiguration.OrderBy == PatientSearchConfiguration.OrderType.Alphabetical)
+                if (searchConfiguration.OrderBy == PatientSearchConfiguration.OrderType.BY_NAME)
                 {
                     if (searchConfiguration.IsAscendingOrder)
                     {
@@ -95,7 +95,7 @@ namespace DrataRa.Services.DataServices
                         patientsQuery = patientsQuery.OrderByDescending(p => p.LastName.ToUpper()).ThenByDescending(p => p.FirstName);
                     }
                 }
-                if (searchConfiguration.OrderBy == PatientSearchConfiguration.OrderType.RegistrationDate)
+                if (searchConfiguration.OrderBy == PatientSearchConfiguration.OrderType.BY_CREATION_DATE)
                 {
                     if (searchConfiguration.IsAscendingOrder)
                     {
@@ -106,7 +106,7 @@ namespace DrataRa.Services.DataServices
                         patientsQuery = patientsQuery.OrderByDescending(p => p.CreationDate);
                     }
                 }
-                if (searchConfiguration.OrderBy == PatientSearchConfiguration.OrderType.MeasurementDate)
+                if (searchConfiguration.OrderBy == PatientSearchConfiguration.OrderType.BY_TEST_DATE)
                 {
                     if (searchConfiguration.IsAscendingOrder)
                     {
@@ -141,30 +141,30 @@ namespace DrataRa.Services.DataServices
                             item.SOCount = secondOpinionUnitOfWork.CountSecondOpinionAsync(sessionIds).Result;
                         }
 
-                        item.SetInfo();
+                        item.SetInfo(true);
                         item.SetSessionInfoPatientView();
 
                         patientList.Add(item);
                     }
                     catch (Exception ex)
                     {
-                        ValneviaExceptionHandler.ManageException(ex);
+                        ValneviaExceptionHandler.ManageException(ex, true);
                     }
                 }
             }
             catch (Exception ex)
             {
-                ValneviaExceptionHandler.ManageException(ex);
+                ValneviaExceptionHandler.ManageException(ex, true);
             }
 
             return patientList;
         }
 
-        public async Task<PatientListElementViewModel> GetPatientsListElementViewModel(int patientId)
+        public virtual async Task<PatientListElementViewModel> GetPatientsListElementViewModel(int patientId)
         {
             var item = new PatientListElementViewModel(await Task.Run(() => Set<Patient>().Where(p => p.Id == patientId).Include(p => p.Sessions).AsNoTracking().First()));
 
-            item.SetInfo();
+            item.SetInfo(true);
             item.SetSessionInfoPatientView();
 
             return item;
@@ -207,7 +207,7 @@ namespace DrataRa.Services.DataServices
         #region Public transactions methods
 
         // 30/05/18, PROD-1547, new check if a patient with the same Code is already exist in the data base
-        public Patient ExistingPatientByCode(string code)
+        public virtual Patient ExistingPatientByCode(string code)
         {
             return Set<Patient>().Where(item => item.Code.Equals(code) && !item.Deleted).AsNoTracking().FirstOrDefault();
         }
@@ -215,7 +215,7 @@ namespace DrataRa.Services.DataServices
         public bool IsEsiAvailableForThePatient(int patientId)
         {
             return Set<SessionSpiro>().AsNoTracking().Where(s => !s.Deleted && s.PatientId == patientId).Include(s => s.Trials.Where(t => !t.Deleted)).AsNoTracking().ToImmutableList().Exists(session => session.SpiroTrials.Any(t =>
-                t.Parameters.Exists(param => param.Code == ParameterCode.ESI_SER_EXT_TLC && param.MeasuredValue > 0)));
+                t.Parameters.Exists(param => param.Code == ParameterCode.ESI && param.MeasuredValue > 0)));
         }
 
         /// <summary>
@@ -246,6 +246,11 @@ namespace DrataRa.Services.DataServices
         {
             NewSessionsNotSentYet.Remove(sessionId);
         }
+
+        // the local list sends results nowhere: the interoperability lists override these
+        public virtual Task<bool> SaveResults(int? sessionId) => Task.FromResult(false);
+
+        public virtual bool IsClientConnected() => false;
 
         #endregion Public transactions methods
 

@@ -1,12 +1,3 @@
-using BradeRio;
-using System.Buffers;
-using System.Collections.Concurrent;
-using System.Net.WebSockets;
-using System.Text.Json;
-using DrataRa.Shared;
-using DrataRa.Shared.Utils;
-using BradeRio.Models.Devices.MicroLoop;
-using System.Net.NetworkInformation;
 
 namespace DrataRa.Services.HL7
 {

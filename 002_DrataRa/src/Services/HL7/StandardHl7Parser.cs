@@ -138,9 +138,9 @@ namespace DrataRa.Services.HL7
                 if (valueParts.Length > 1)
                     patient.SmokingStatus = valueParts[0] switch
                     {
-                        "449868002" => SmokingStatus.Current,
-                        "8517006" => SmokingStatus.Past,
-                        _ => SmokingStatus.Never
+                        "449868002" => SmokingStatus.Smoker,
+                        "8517006" => SmokingStatus.Former_Smoker,
+                        _ => SmokingStatus.Non_Smoker
                     };
             }
         }
@@ -150,7 +150,7 @@ namespace DrataRa.Services.HL7
             var fields = nteLine.Split('|');
 
             if (fields.Length > 3 && !string.IsNullOrEmpty(fields[3]))
-                patient.AdditionalData = fields[3];
+                patient.AdditionalNotes = fields[3];
         }
     }
 }

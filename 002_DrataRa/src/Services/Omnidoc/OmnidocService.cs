@@ -46,13 +46,13 @@ namespace DrataRa.Services.Omnidoc
         }
         public bool IsClosedSession(int sessionId)
         {
-            using var dbContext = DrataRa.Services.DrataRaDependencyInjector.Instance.Resolve<ValneviaDbContext>();
+            using var dbContext = DrataRa.DrataRaDependencyInjector.Instance.Resolve<ValneviaDbContext>();
             return dbContext.OmnidocSessions.Any(s => s.SessionId == sessionId && s.Url != null);
         }
 
         public string GetSessionUrl(int sessionId)
         {
-            using var dbContext = DrataRa.Services.DrataRaDependencyInjector.Instance.Resolve<ValneviaDbContext>();
+            using var dbContext = DrataRa.DrataRaDependencyInjector.Instance.Resolve<ValneviaDbContext>();
             return dbContext.OmnidocSessions.FirstOrDefault(s => s.SessionId == sessionId)?.Url;
         }
 
@@ -60,7 +60,7 @@ namespace DrataRa.Services.Omnidoc
         {
             if (sessionId == 0) return false;
             
-            using var dbContext = DrataRa.Services.DrataRaDependencyInjector.Instance.Resolve<ValneviaDbContext>();
+            using var dbContext = DrataRa.DrataRaDependencyInjector.Instance.Resolve<ValneviaDbContext>();
             
             var omnidocSession = new OmnidocSession
             {

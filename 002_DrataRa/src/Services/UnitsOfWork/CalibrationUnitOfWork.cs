@@ -42,7 +42,7 @@ namespace DrataRa.Services.UnitsOfWork
 
                 if (device != null && rfid != null && !string.IsNullOrEmpty(rfid.SerialNumber))
                 {
-                    var saveAction = await SaveEntity(calibration, false, LogAction.Calibration);
+                    var saveAction = await SaveEntity(calibration, false, LogAction.CALIBRATION_CHECK_DONE);
 
                     if (saveAction.IsSuccessful && calibration.Id > 0)
                     {
@@ -52,13 +52,13 @@ namespace DrataRa.Services.UnitsOfWork
                             SerialRFID = rfid.SerialNumber
                         };
 
-                        return await SaveEntity(calibrationTurbine, false, LogAction.Calibration);
+                        return await SaveEntity(calibrationTurbine, false, LogAction.CALIBRATION_CHECK_DONE);
                     }
                     else
                         return new SaveActionResult(new System.Exception("Failed to save Calibration entity."));
                 }
                 else
-                    return await SaveEntity(calibration, false, LogAction.Calibration); // Save anyway
+                    return await SaveEntity(calibration, false, LogAction.CALIBRATION_CHECK_DONE); // Save anyway
                 #endregion Calibrates RFID Implementation
             }
             else
@@ -69,7 +69,7 @@ namespace DrataRa.Services.UnitsOfWork
                 existingCalibration.TempCelsius = calibration.TempCelsius;
                 existingCalibration.Humidity = calibration.Humidity;
 
-                return await SaveEntity(existingCalibration, false, LogAction.Calibration);
+                return await SaveEntity(existingCalibration, false, LogAction.CALIBRATION_CHECK_DONE);
             }
         }
 
@@ -91,7 +91,7 @@ namespace DrataRa.Services.UnitsOfWork
 
         public Task<List<Calibration>> GetPassOrCorrectedCalibrationsByDeviceSerialNumber(string serialNumber)
         {
-            return Set<Calibration>().AsNoTracking().Where(c => c.Device.SerialNumber.Equals(serialNumber) && (c.Outcome == Outcome.PASS || c.Outcome == Outcome.CORRECTED)).ToListAsync();
+            return Set<Calibration>().AsNoTracking().Where(c => c.Device.SerialNumber.Equals(serialNumber) && (c.Outcome == CalibrationOutcome.Pass || c.Outcome == CalibrationOutcome.Corrected)).ToListAsync();
         }
     }
 }

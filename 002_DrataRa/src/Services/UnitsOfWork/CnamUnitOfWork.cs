@@ -155,7 +155,7 @@ public class CnamUnitOfWork : SinglePatientUnitOfWork
 
                 #endregion
 
-                bool usePredictedArea = SettingService.GetBoolean(SettingKey.UsePredictedArea)!;
+                bool usePredictedArea = SettingService.GetBoolean(SettingKey.Use_Predicted_Area)!;
                 #region Image Export
                 foreach (Session session in sessions)
                 {
@@ -212,7 +212,7 @@ public class CnamUnitOfWork : SinglePatientUnitOfWork
                     }
                     else if (session is SessionOxi)
                     {
-                        Stream oxiImage = WinFormChartUtility.GetImage(ChartType.OxiChart, session, ChartImageFileFormat.Jpeg);
+                        Stream oxiImage = WinFormChartUtility.GetImage(ChartType.OxiChart, session, ChartImageFileFormat.JPEG);
                         WriteStreamToFile(OXI_IMAGE_FILE_NAME, oxiImage);
                     }
                 }

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Collections.ObjectModel;
 using DrataRa.Helpers.Services;
 using DrataRa.Interfaces.UnitsOfWork;
@@ -10,7 +11,6 @@ using SyviVia.Interfaces.Repositories;
 using BradeRio;
 using ZalvaZa.Services;
 using ZalvaZa.Services.GDT;
-using ZalvaZa.Services.XNP;
 
 namespace DrataRa.Services.UnitsOfWork
 {
@@ -117,7 +117,7 @@ namespace DrataRa.Services.UnitsOfWork
 
             if (exportInfo.IsOxiExporting)
             {
-                selectedParameters.AddRange(ParameterType.SPO2.GetAllParameters());
+                selectedParameters.AddRange(ParameterType.TestOxi.GetAllParameters());
             }
 
             this.FilterSessionByOptions(exportInfo, sessions);
@@ -139,7 +139,7 @@ namespace DrataRa.Services.UnitsOfWork
                         trialToRemove.Add(trial);
                     }
 
-                    if (trial.TrialType == TrialTypeCode.SVC && !exportInfo.IsSvcChecked)
+                    if (trial.TrialType == TrialTypeCode.VC && !exportInfo.IsSvcChecked)
                     {
                         trialToRemove.Add(trial);
                     }
@@ -149,7 +149,7 @@ namespace DrataRa.Services.UnitsOfWork
                         trialToRemove.Add(trial);
                     }
 
-                    if (trial.TrialType == TrialTypeCode.SPO2 && !exportInfo.IsOxiExporting)
+                    if (trial.TrialType == TrialTypeCode.Oximetry && !exportInfo.IsOxiExporting)
                     {
                         trialToRemove.Add(trial);
                     }

@@ -1,3 +1,4 @@
+using SymeTro.Utility;
 using Microsoft.EntityFrameworkCore;
 using DrataRa.Helpers.Services;
 using DrataRa.Interfaces.UnitsOfWork;
@@ -54,37 +55,37 @@ namespace DrataRa.Services.UnitsOfWork
         {
             try
             {
-                bool isAnonymized = UserService.Instance.GetBooleanSetting(SettingKey.IsExternalExportAnonymized);
+                bool isAnonymized = UserService.Instance.GetBooleanSetting(SettingKey.Anonymize_Database);
 
                 //Delete trials
                 List<int> trialsOfSessionsIds = sessions.SelectMany((s) => s.Trials).Select((t) => t.Id).ToList();
                 List<int> allDatabaseTrialsIds = this.GetAll<Trial>().Result.Select((t) => t.Id).ToList();
-                this.PersistentDelete<Trial>(allDatabaseTrialsIds.Except(trialsOfSessionsIds));
+                this.PersistentDelete<Trial>(allDatabaseTrialsIds.Except(trialsOfSessionsIds), false);
                 this.OnProgress(new ExportEventArgs(50));
 
                 //Delete spirometry details
                 List<int> spirometryDetaisOfSessionsIds = sessions.OfType<SessionSpiro>().Select((s) => s.SpirometryDetails.Id).ToList();
                 List<int> allSpirometryDetailsIds = this.GetAll<SpirometryDetails>().Result.Select((s) => s.Id).ToList();
-                this.PersistentDelete<SpirometryDetails>(allSpirometryDetailsIds.Except(spirometryDetaisOfSessionsIds));
+                this.PersistentDelete<SpirometryDetails>(allSpirometryDetailsIds.Except(spirometryDetaisOfSessionsIds), false);
                 this.OnProgress(new ExportEventArgs(60));
 
                 //Delete sessions
                 List<int> sessionsOfSessionsIds = sessions.Select((s) => s.Id).ToList();
                 List<int> allSessionsIds = this.GetAll<Session>().Result.Select((s) => s.Id).ToList();
-                this.PersistentDelete<Session>(allSessionsIds.Except(sessionsOfSessionsIds));
+                this.PersistentDelete<Session>(allSessionsIds.Except(sessionsOfSessionsIds), false);
                 this.OnProgress(new ExportEventArgs(70));
 
                 //Delete patient details
                 List<int> patientDetailsOfSessionsIds = sessions.Select((s) => s.PatientDetails.Id).ToList();
                 List<int> allPatientsDetailsIds = this.GetAll<PatientDetails>().Result.Select((p) => p.Id).ToList();
-                this.PersistentDelete<PatientDetails>(allPatientsDetailsIds.Except(patientDetailsOfSessionsIds));
+                this.PersistentDelete<PatientDetails>(allPatientsDetailsIds.Except(patientDetailsOfSessionsIds), false);
                 this.OnProgress(new ExportEventArgs(80));
 
 
                 //Delete patient but not details that may be used in other sessions
                 List<int> patientOfSessionsIds = sessions.Select((s) => s.Patient.Id).ToList();
                 List<int> allPatiensIds = this.GetAll<Patient>().Result.Select((p) => p.Id).ToList();
-                this.PersistentDelete<Patient>(allPatiensIds.Except(patientOfSessionsIds));
+                this.PersistentDelete<Patient>(allPatiensIds.Except(patientOfSessionsIds), false);
 
                 if (isAnonymized)
                 {

@@ -248,7 +248,7 @@ namespace DrataRa.Services.UnitsOfWork
 
                         #region Send Quadrant Matrix
 
-                        var printType = SettingService.GetFromString<PrintType>(SettingKey.ReportPrintType);
+                        var printType = SettingService.GetFromString<PrintType>(SettingKey.Default_Spirometry_Print_Type);
                         var printConfigurationService = new PrintOptionService(printType ?? PrintType.A4);
                         bool printAdvancedIndicesTable = printConfigurationService.GetPrintConfiguration().GetOptionValue(PrintOption.AdvancedIndicesTableInReports);
 

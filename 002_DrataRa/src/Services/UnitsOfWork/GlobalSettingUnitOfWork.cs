@@ -85,7 +85,7 @@ public class GlobalSettingUnitOfWork : BaseDesertUnitOfWork, IGlobalSettingUnitO
 
               if (writeLog && changeCount > 0)
               {
-                  AddLogEntry(existentEntity, isAdded ? LogSubCategory.Add : LogSubCategory.Edit, action);
+                  AddLogEntry(existentEntity, isAdded ? LogSubCategory.CREATE : LogSubCategory.UPDATE, action);
               }
 
               return new SaveActionResult(existentEntity.Id, changeCount);

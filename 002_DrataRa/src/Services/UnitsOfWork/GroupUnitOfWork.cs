@@ -67,7 +67,7 @@ namespace DrataRa.Services.UnitsOfWork;
 
             if (writeLog && changeCount > 0)
             {
-                AddLogEntry(newGroup, LogSubCategory.Add, action);
+                AddLogEntry(newGroup, LogSubCategory.CREATE, action);
             }
 
             return new SaveActionResult(newGroup.Id, changeCount);

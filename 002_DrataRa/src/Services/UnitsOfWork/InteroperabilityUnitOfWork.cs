@@ -41,7 +41,7 @@ namespace DrataRa.Services.UnitsOfWork;
                 }
             }
 
-            var result = SaveEntity(interoperabilityConnection, true, LogAction.GenericSave);
+            var result = SaveEntity(interoperabilityConnection, true, LogAction.UPDATED_INTEROPERABILITY_CONNECTION);
 
             return result;
         }

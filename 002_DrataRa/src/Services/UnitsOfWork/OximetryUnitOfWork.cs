@@ -23,7 +23,7 @@ public class OximetryUnitOfWork : BaseDesertUnitOfWork, IOximetryUnitOfWork
 
     public Task<List<SessionOxi>> GetSessions(int patientId)
     {
-        return GetUndeleted<SessionOxi>().Where(s => s.PatientId == patientId && s.SessionType == SessionType.Oxi)
+        return GetUndeleted<SessionOxi>().Where(s => s.PatientId == patientId && s.SessionType == SessionType.Oximetry)
             .Include(s => s.Trials)
             .Where(s => !s.Deleted)
             .Include(s => s.Trials)
@@ -176,7 +176,7 @@ public class OximetryUnitOfWork : BaseDesertUnitOfWork, IOximetryUnitOfWork
 
         if (writeLog && rowsAffected > 0)
         {
-            AddLogEntry(res.Entity, LogSubCategory.Oxi, action);
+            AddLogEntry(res.Entity, LogSubCategory.UPDATE, action);
         }
 
         return new SaveActionResult(res.Entity.Id, rowsAffected);

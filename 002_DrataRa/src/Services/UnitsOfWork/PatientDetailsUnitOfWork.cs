@@ -44,7 +44,7 @@ public class PatientDetailsUnitOfWork : BaseDesertUnitOfWork, IPatientDetailsUni
                 viewModel.PictogramViewModel = new SpirometryPictogramViewModel(null, true);
             }
 
-            var sessionOxi = query.Where(x => x.SessionType == SessionType.Oxi);
+            var sessionOxi = query.Where(x => x.SessionType == SessionType.Oximetry);
             if (sessionOxi is { } && sessionOxi.Any())
             {
                 viewModel.SessionOxiList = sessionOxi.OrderBy(x => x.DateAndTime).Cast<SessionOxi>().ToList();

@@ -38,7 +38,7 @@ public class PatientUnitOfWork : BaseDesertUnitOfWork, IPatientUnitOfWork
                 session.Deleted = true;
                 dbContext.Update(session);
 
-                AddLogEntry(session, LogSubCategory.Delete);
+                AddLogEntry(session, LogSubCategory.DELETE);
             }
         }
 
@@ -62,7 +62,7 @@ public class PatientUnitOfWork : BaseDesertUnitOfWork, IPatientUnitOfWork
                     session.Deleted = true;
                     dbContext.Update(session);
 
-                    AddLogEntry(session, LogSubCategory.Delete);
+                    AddLogEntry(session, LogSubCategory.DELETE);
                 }
             }
         }
@@ -115,7 +115,7 @@ public class PatientUnitOfWork : BaseDesertUnitOfWork, IPatientUnitOfWork
         if (writeLog && result > 0)
         {
             LogDescription = logDescription;
-            AddLogEntry(entry.Entity, LogCategory.Patient, create ? LogSubCategory.Create : LogSubCategory.Update, action);
+            AddLogEntry(entry.Entity, LogCategory.DATABASE, create ? LogSubCategory.CREATE : LogSubCategory.UPDATE, action);
             LogDescription = "";
         }
 

@@ -54,7 +54,7 @@ namespace DrataRa.Services.UnitsOfWork
         public RfiUnitOfWork(XProtocolMode mode, SyviVia.ValneviaDbContext dbContext, ILogEntryRepository logEntryRepository) : base(dbContext, logEntryRepository)
         {
             _mode = mode;
-            _patientSrvDirectory = UserService.Instance.GetValue(SyviVia.Enums.SettingKey.RfiPatientFolderPath, false);
+            _patientSrvDirectory = UserService.Instance.GetValue(SyviVia.Enums.SettingKey.InteroperabilityRfiPatientSrvFilePath, false);
             SubscribeToApplicationClosingEvent();
         }
 
@@ -91,24 +91,24 @@ namespace DrataRa.Services.UnitsOfWork
         /// </summary>
         private void SetDefaultPath()
         {
-            _patientSrvDirectory = UserService.Instance.GetValue(SyviVia.Enums.SettingKey.RfiPatientFolderPath, false);
+            _patientSrvDirectory = UserService.Instance.GetValue(SyviVia.Enums.SettingKey.InteroperabilityRfiPatientSrvFilePath, false);
 
             if (string.IsNullOrWhiteSpace(_patientSrvDirectory))
             {
-                _patientSrvDirectory = UserService.Instance.GetValue(SyviVia.Enums.SettingKey.RfiPatientFolderPath, true);
-                UserService.Instance.UpdateUserSettingAsync(SyviVia.Enums.SettingKey.RfiPatientFolderPath, false, _patientSrvDirectory);
+                _patientSrvDirectory = UserService.Instance.GetValue(SyviVia.Enums.SettingKey.InteroperabilityRfiPatientSrvFilePath, true);
+                UserService.Instance.UpdateUserSettingAsync(SyviVia.Enums.SettingKey.InteroperabilityRfiPatientSrvFilePath, false, _patientSrvDirectory);
             }
-            string resultsWspPath = UserService.Instance.GetValue(SyviVia.Enums.SettingKey.RfiSpiroResultsWspFolderPath, false);
+            string resultsWspPath = UserService.Instance.GetValue(SyviVia.Enums.SettingKey.InteroperabilityRfiWspResultsFilePath, false);
             if (string.IsNullOrWhiteSpace(resultsWspPath))
             {
-                resultsWspPath = UserService.Instance.GetValue(SyviVia.Enums.SettingKey.RfiSpiroResultsWspFolderPath, true);
-                UserService.Instance.UpdateUserSettingAsync(SyviVia.Enums.SettingKey.RfiSpiroResultsWspFolderPath, false, resultsWspPath);
+                resultsWspPath = UserService.Instance.GetValue(SyviVia.Enums.SettingKey.InteroperabilityRfiWspResultsFilePath, true);
+                UserService.Instance.UpdateUserSettingAsync(SyviVia.Enums.SettingKey.InteroperabilityRfiWspResultsFilePath, false, resultsWspPath);
             }
-            string resultsPdfPath = UserService.Instance.GetValue(SyviVia.Enums.SettingKey.RfiSpiroResultsPdfFolderPath, false);
+            string resultsPdfPath = UserService.Instance.GetValue(SyviVia.Enums.SettingKey.InteroperabilityRfiPdfResultsFilePath, false);
             if (string.IsNullOrWhiteSpace(resultsPdfPath))
             {
-                resultsPdfPath = UserService.Instance.GetValue(SyviVia.Enums.SettingKey.RfiSpiroResultsPdfFolderPath, true);
-                UserService.Instance.UpdateUserSettingAsync(SyviVia.Enums.SettingKey.RfiSpiroResultsPdfFolderPath, false, resultsPdfPath);
+                resultsPdfPath = UserService.Instance.GetValue(SyviVia.Enums.SettingKey.InteroperabilityRfiPdfResultsFilePath, true);
+                UserService.Instance.UpdateUserSettingAsync(SyviVia.Enums.SettingKey.InteroperabilityRfiPdfResultsFilePath, false, resultsPdfPath);
             }
         }
 
@@ -273,9 +273,9 @@ namespace DrataRa.Services.UnitsOfWork
             ApplicationNotificationCenter.AddOnApplicationClosingAsyncTask(async () =>
             {
                 // Validate paths settings (for Patient.srv and result paths)
-                _patientSrvDirectory = UserService.Instance.GetValue(SyviVia.Enums.SettingKey.RfiPatientFolderPath, false);
-                string resultsWspPath = UserService.Instance.GetValue(SyviVia.Enums.SettingKey.RfiSpiroResultsWspFolderPath, false);
-                string spiroResultsPdfPath = UserService.Instance.GetValue(SyviVia.Enums.SettingKey.RfiSpiroResultsPdfFolderPath, false);
+                _patientSrvDirectory = UserService.Instance.GetValue(SyviVia.Enums.SettingKey.InteroperabilityRfiPatientSrvFilePath, false);
+                string resultsWspPath = UserService.Instance.GetValue(SyviVia.Enums.SettingKey.InteroperabilityRfiWspResultsFilePath, false);
+                string spiroResultsPdfPath = UserService.Instance.GetValue(SyviVia.Enums.SettingKey.InteroperabilityRfiPdfResultsFilePath, false);
                 bool areInvalidArgs = string.IsNullOrWhiteSpace(_patientSrvDirectory) || !Directory.Exists(_patientSrvDirectory) ||
                                                                    string.IsNullOrWhiteSpace(resultsWspPath) || !Directory.Exists(resultsWspPath) ||
                                                                    string.IsNullOrWhiteSpace(spiroResultsPdfPath) || !Directory.Exists(spiroResultsPdfPath);
@@ -334,13 +334,13 @@ namespace DrataRa.Services.UnitsOfWork
 
                         if (loadedSessionEntity.GetEnabledAndUndeletedTrials(BradeRio.TrialTypeCode.FVC).Count > 0)
                         {
-                            SettingService.UpdateSetting(SyviVia.Enums.SettingKey.PrintType, false, PrintType.FVC);
+                            SettingService.UpdateSetting(SyviVia.Enums.SettingKey.Default_Spirometry_Print_Type, false, PrintType.FVC_ATS_STANDARD);
                             Stream spiroReport = await PrintUtility.GeneratePdfStream(loadedSessionEntity);
                             WriteStreamToFile(spiroResultsPdfPath, PDF_FILE_NAME.Replace("{InteroperabilityId}", Patient.InteroperabilityId).Replace("{testType}", "FVC"), spiroReport);
                         }
                         else if (loadedSessionEntity.GetEnabledAndUndeletedTrials(BradeRio.TrialTypeCode.VC).Count > 0)
                         {
-                            SettingService.UpdateSetting(SyviVia.Enums.SettingKey.PrintType, false, PrintType.SVC);
+                            SettingService.UpdateSetting(SyviVia.Enums.SettingKey.Default_Spirometry_Print_Type, false, PrintType.VC_STANDARD);
                             Stream spiroReport = await PrintUtility.GeneratePdfStream(loadedSessionEntity);
                             WriteStreamToFile(spiroResultsPdfPath, PDF_FILE_NAME.Replace("{InteroperabilityId}", Patient.InteroperabilityId).Replace("{testType}", "VC"), spiroReport);
                         }

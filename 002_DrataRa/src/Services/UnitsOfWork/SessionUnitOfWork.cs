@@ -1,3 +1,4 @@
+using SymeTro.Utility;
 using Microsoft.EntityFrameworkCore;
 using SyviVia;
 using SyviVia.Enums;
@@ -68,23 +69,23 @@ namespace DrataRa.Services.UnitsOfWork
 			{
 				var undeletedTrials = session.GetUndeletedTrials();
 
-				if (session.SessionType == SessionType.XrtSessionType ||
-					(session.SessionType == SessionType.FvcSessionType && undeletedTrials.Any(x => x.TrialType == TrialTypeCode.Fvc && ((TrialSpiro)x).PrePostTrial == PrePostTrialCode.None)))
+				if (session.SessionType == SessionType.Oximetry ||
+					(session.SessionType == SessionType.Spirometry && undeletedTrials.Any(x => x.TrialType == TrialTypeCode.FVC && ((TrialSpiro)x).PrePostTrial == PrePostTrialCode.Pre)))
 				{
 					return session;
 				}
 
-				if (undeletedTrials.Any(x => x.TrialType == TrialTypeCode.ClosedLoop && ((TrialSpiro)x).PrePostTrial == PrePostTrialCode.None))
+				if (undeletedTrials.Any(x => x.TrialType == TrialTypeCode.VC && ((TrialSpiro)x).PrePostTrial == PrePostTrialCode.Pre))
 				{
 					var sessionSpiro = CloneAsSessionSpiro(session) as SessionSpiro;
-					sessionSpiro.Trials.Where(x => x.TrialType == TrialTypeCode.Fvc).ForEach(x => x.Deleted = true);
+					sessionSpiro.Trials.Where(x => x.TrialType == TrialTypeCode.FVC).ForEach(x => x.Deleted = true);
 					return sessionSpiro;
 				}
 
-				if (undeletedTrials.Any(x => x.TrialType == TrialTypeCode.Oxi && ((TrialSpiro)x).PrePostTrial == PrePostTrialCode.None))
+				if (undeletedTrials.Any(x => x.TrialType == TrialTypeCode.MVV && ((TrialSpiro)x).PrePostTrial == PrePostTrialCode.Pre))
 				{
 					var sessionSpiro = CloneAsSessionSpiro(session) as SessionSpiro;
-					sessionSpiro.Trials.Where(x => x.TrialType == TrialTypeCode.Fvc || x.TrialType == TrialTypeCode.ClosedLoop).ForEach(x => x.Deleted = true);
+					sessionSpiro.Trials.Where(x => x.TrialType == TrialTypeCode.FVC || x.TrialType == TrialTypeCode.VC).ForEach(x => x.Deleted = true);
 					return sessionSpiro;
 				}
 			}
@@ -134,7 +135,7 @@ namespace DrataRa.Services.UnitsOfWork
 		public Task<List<TrialSpiro>> GetAllPatientFvcTrials(int patientId)
 		{
 			return GetUndeleted<SessionSpiro>().Where(s => s.PatientId == patientId)
-				.SelectMany(s => s.Trials).Cast<TrialSpiro>().Where(t => !t.Deleted && !t.Disabled && t.TrialType == TrialTypeCode.Fvc)
+				.SelectMany(s => s.Trials).Cast<TrialSpiro>().Where(t => !t.Deleted && !t.Disabled && t.TrialType == TrialTypeCode.FVC)
 				.OrderByDescending(t => t.DateAndTime)
 				.ToListAsync();
 		}
@@ -156,7 +157,7 @@ namespace DrataRa.Services.UnitsOfWork
 			var returnValue = SaveDbContext();
 			if (returnValue > 0)//if the session has been saved
 			{
-				AddLogEntry(session, LogSubCategory.Session);
+				AddLogEntry(session, LogSubCategory.UPDATE, LogAction.SESSION_UPDATED_CONCLUSIONS);
 			}
 
 			return new SaveActionResult(sessionId, returnValue);
@@ -188,7 +189,7 @@ namespace DrataRa.Services.UnitsOfWork
 			var returnValue = await SaveDbContextAsync();
 			if (returnValue > 0)//if the session has been saved
 			{
-				AddLogEntry(session, LogSubCategory.Session, LogAction.Modified);
+				AddLogEntry(session, LogSubCategory.UPDATE, LogAction.SESSION_UPDATED_ARTIQINFO);
 			}
 
 			return new SaveActionResult(sessionId, returnValue);

@@ -211,7 +211,7 @@ public abstract class SinglePatientUnitOfWork : BaseDesertUnitOfWork, ISinglePat
         SettingService.UpdateSetting(SettingKey.IsExternalHardware,
                                      false,
                                      ProtocolSpecificProvider.Lanrivia);
-        SettingService.UpdateSetting(SettingKey.Email,
+        SettingService.UpdateSetting(SettingKey.Spirometry_User_Email,
                                      false,
                                      "support@device-oem.example");
         SettingService.UpdateSetting(SettingKey.AutogeneratePatientCodeEnabled,
@@ -220,7 +220,7 @@ public abstract class SinglePatientUnitOfWork : BaseDesertUnitOfWork, ISinglePat
         SettingService.UpdateSetting(SettingKey.ExportPatientUponSessionCreationEnabled,
                                      false,
                                      false);
-        SettingService.UpdateSetting(SettingKey.Email,
+        SettingService.UpdateSetting(SettingKey.Spirometry_User_Email,
                                      true,
                                      "support@device-oem.example");
         VersionUtility.SetOfflineVersion(true);

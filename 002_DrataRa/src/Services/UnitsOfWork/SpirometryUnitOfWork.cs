@@ -100,7 +100,7 @@ namespace DrataRa.Services.UnitsOfWork
             return saveResult.IsSuccessful;
         }
 
-        public async Task<Session> RecalculateSessionInterpretation(int sessionId, bool overrideSessionPredicted, int? forcedBestTrialId = default, bool resetBestOrder = false, bool saveIntoDatabase = true, bool fillSessionInfoFromPatient = false, TrialTypeCode trialTypeToReset = TrialTypeCode.PreBd, bool shouldTakeHeightFromPatientDetails = true)
+        public async Task<Session> RecalculateSessionInterpretation(int sessionId, bool overrideSessionPredicted, int? forcedBestTrialId = default, bool resetBestOrder = false, bool saveIntoDatabase = true, bool fillSessionInfoFromPatient = false, TrialTypeCode trialTypeToReset = TrialTypeCode.NOT_DEFINE, bool shouldTakeHeightFromPatientDetails = true)
         {
             SessionSpiro sessionSpiro = await GetById<SessionSpiro>(sessionId);
             AtsStandard atsStandard = SettingService.GetAtsStandardToUse(sessionSpiro.GetUndeletedTrials<TrialSpiro>().FirstOrDefault()?.Device?.AtsStandardSupported);
@@ -112,21 +112,21 @@ namespace DrataRa.Services.UnitsOfWork
             int? forcedBestTrialId, bool resetBestOrder, bool saveAfter, bool fillSessionInfoFromPatient, TrialTypeCode trialTypeToReset)
         {
             TrialSpiro? forcedBestTrial = forcedBestTrialId.HasValue ? (TrialSpiro)sessionSpiro.Trials.SingleOrDefault(t => t.Id == forcedBestTrialId.Value) : null;
-            if (sessionSpiro.IsPre(TrialTypeCode.PreBd) || sessionSpiro.IsPre(TrialTypeCode.PostBd) || sessionSpiro.IsPre(TrialTypeCode.BronchoChallenge))
-                sessionSpiro.SpirometryDetails.InterpretationPostBd = Interpretation.Uninterpretable;
+            if (sessionSpiro.IsPre(TrialTypeCode.FVC) || sessionSpiro.IsPre(TrialTypeCode.VC) || sessionSpiro.IsPre(TrialTypeCode.MVV))
+                sessionSpiro.SpirometryDetails.InterpretationPostBd = Interpretation.NotAvailable;
 
             ForcedBestTrialConfiguration forcedBestTrialConfiguration;
             if (forcedBestTrial == null)
             {
                 if (resetBestOrder == true)
                 {
-                    if (trialTypeToReset == TrialTypeCode.PostBd)
+                    if (trialTypeToReset == TrialTypeCode.VC)
                     {
-                        TrialSpiro? bestPre = sessionSpiro.GetBestTrial(TrialTypeCode.PreBd, PrePostTrialCode.MainPre);
-                        TrialSpiro? bestPreFlc = sessionSpiro.GetBestTrial(TrialTypeCode.PreBd, PrePostTrialCode.AdditionalPre);
+                        TrialSpiro? bestPre = sessionSpiro.GetBestTrial(TrialTypeCode.FVC, PrePostTrialCode.Pre);
+                        TrialSpiro? bestPreFlc = sessionSpiro.GetBestTrial(TrialTypeCode.FVC, PrePostTrialCode.Post);
                         bestPre = (bestPre?.BestOrder == -1 ? bestPre : null);
                         bestPreFlc = (bestPreFlc?.BestOrder == -1 ? bestPreFlc : null);
-                        forcedBestTrialConfiguration = new ForcedBestTrialConfiguration(trialTypeToReset, TrialTypeCode.PreBd, bestPre, bestPreFlc);
+                        forcedBestTrialConfiguration = new ForcedBestTrialConfiguration(trialTypeToReset, TrialTypeCode.FVC, bestPre, bestPreFlc);
                     }
                     else
                     {
@@ -141,11 +141,11 @@ namespace DrataRa.Services.UnitsOfWork
             else
             {
                 forcedBestTrial!.Disabled = false;
-                if (forcedBestTrial.TrialType == TrialTypeCode.PostBd)
+                if (forcedBestTrial.TrialType == TrialTypeCode.VC)
                 {
-                    TrialSpiro? bestPre = sessionSpiro.GetBestTrial(TrialTypeCode.PreBd, forcedBestTrial.PrePostTrial);
+                    TrialSpiro? bestPre = sessionSpiro.GetBestTrial(TrialTypeCode.FVC, forcedBestTrial.PrePostTrial);
                     bestPre = (bestPre?.BestOrder == -1 ? bestPre : null);
-                    forcedBestTrialConfiguration = new ForcedBestTrialConfiguration(forcedBestTrial as TrialSpiro, TrialTypeCode.PreBd, bestPrePostTrialType: forcedBestTrial.PrePostTrial, bestPrePreTrial: bestPre);
+                    forcedBestTrialConfiguration = new ForcedBestTrialConfiguration(forcedBestTrial as TrialSpiro, TrialTypeCode.FVC, prePostTrialCode: forcedBestTrial.PrePostTrial, dependentForcedTrial: bestPre);
                 }
                 else
                 {
@@ -200,7 +200,7 @@ namespace DrataRa.Services.UnitsOfWork
                 {
                     trial.Device = GetDeviceForTrial(session, trial);
                 }
-                foreach (TrialSpiro trial in session.Trials.Cast<TrialSpiro>().Where(t => t.Id == 0 && t.PrePostTrial == PrePostTrialCode.BronchospasmCondition).AsEnumerable())
+                foreach (TrialSpiro trial in session.Trials.Cast<TrialSpiro>().Where(t => t.Id == 0 && t.PrePostTrial == PrePostTrialCode.BRCH).AsEnumerable())
                 {
                     if (trial.BcAgent?.Id > 0)
                         trial.BcAgent = dbContext.BcAgents.Find(trial.BcAgent.Id);

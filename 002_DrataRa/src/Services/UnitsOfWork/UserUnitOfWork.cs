@@ -32,7 +32,7 @@ namespace DrataRa.Services.UnitsOfWork {
         public SaveActionResult SaveNewUser(User user) {
             dbContext.Add(user);
             int result = SaveDbContext();
-            AddLogEntry(user, LogSubCategory.FiniteObject);
+            AddLogEntry(user, LogSubCategory.CREATE);
             return new SaveActionResult(user.Id, result);
         }
 
@@ -138,22 +138,22 @@ namespace DrataRa.Services.UnitsOfWork {
             User user = await Set<User>().SingleOrDefaultAsync(u => u.Id == userId);
 
             if (user == null) {
-                AddLogEntry(user, LogSubCategory.FailedLogin, LogAction.UserNotFound);
-                return UserLoginResult.UserNotFound;
+                AddLogEntry(user, LogSubCategory.USER_LOGIN_FAILED, LogAction.USER_LOGIN_FAILED_MISSING_USER);
+                return UserLoginResult.User_Not_Found;
             }
 
             bool isCorrect = string.IsNullOrEmpty(user.Password) ? string.IsNullOrEmpty(password) : ValneviaEncrypter.GetSHA256(password, PASSWORD_SALT) == user.Password;
 
             if (isCorrect) {
 
-                AddLogEntry(user, LogSubCategory.LogInOut);
+                AddLogEntry(user, LogSubCategory.USER_LOGGED_IN);
 
-                return UserLoginResult.Success;
+                return UserLoginResult.Ok;
             }
 
-            AddLogEntry(user, LogSubCategory.FailedLogin, LogAction.LoginFailed);
+            AddLogEntry(user, LogSubCategory.USER_LOGIN_FAILED, LogAction.USER_LOGIN_FAILED_WRONG_PASSWORD);
 
-            return UserLoginResult.InvalidCredentials;
+            return UserLoginResult.Wrong_Password;
         }
 
         public string GenerateAdditionalDescription<M>(M model) {

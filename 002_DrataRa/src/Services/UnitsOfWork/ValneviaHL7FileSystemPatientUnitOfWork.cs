@@ -1,3 +1,4 @@
+using System.IO;
 using SyviVia;
 using SyviVia.Interfaces.Repositories;
 using BradeRio;

@@ -152,12 +152,12 @@ public class WorkListUnitOfWork : BaseDesertUnitOfWork, IWorkListUnitOfWork
 
             switch (searchConfiguration.OrderBy)
             {
-                case PatientSearchConfiguration.OrderType.Name:
+                case PatientSearchConfiguration.OrderType.BY_NAME:
                     worklList = searchConfiguration.IsAscendingOrder ?
                         worklList.OrderBy(w => w.Name) :
                         worklList.OrderByDescending(w => w.Name);
                     break;
-                case PatientSearchConfiguration.OrderType.CreationDate:
+                case PatientSearchConfiguration.OrderType.BY_CREATION_DATE:
                     worklList = searchConfiguration.IsAscendingOrder ?
                          worklList.OrderBy(w => w.CreationDate) :
                          worklList.OrderByDescending(w => w.CreationDate);

@@ -215,7 +215,7 @@ public class XChangeProtocolUnitOfWork : SinglePatientUnitOfWork
                                                                                                   file.SpiroResults);
                                                                             }
 
-                                                                            bool usePredictedArea = SettingService.GetBoolean(SettingKey.UsePredictedAreaToCalculateFvc);
+                                                                            bool usePredictedArea = SettingService.GetBoolean(SettingKey.Use_Predicted_Area);
 
                                                                             foreach (Session session in sessionList)
                                                                             {
@@ -230,7 +230,7 @@ public class XChangeProtocolUnitOfWork : SinglePatientUnitOfWork
                                                                                             .InteroperabilityId;
                                                                                     }
 
-                                                                                    if (sessionSpiro.GetEnabledAndUndeletedTrials(TrialTypeCode.Fvc)
+                                                                                    if (sessionSpiro.GetEnabledAndUndeletedTrials(TrialTypeCode.FVC)
                                                                                                     .Count>0)
                                                                                     {
                                                                                         Stream pdfStream = await PrintUtility.GeneratePdfStream(sessionSpiro);
@@ -258,7 +258,7 @@ public class XChangeProtocolUnitOfWork : SinglePatientUnitOfWork
 
                                                                                         Stream fvcChartStream =
                                                                                             RenraLio.WinFormSpiroChartUtility
-                                                                                                       .GenerateChartStream(TrialTypeCode.Fvc,
+                                                                                                       .GenerateChartStream(TrialTypeCode.FVC,
                                                                                                                             ChartType.Fvc,
                                                                                                                             sessionSpiro,
                                                                                                                             showThreeLastCurvesAsBestTimesCurves,
@@ -267,7 +267,7 @@ public class XChangeProtocolUnitOfWork : SinglePatientUnitOfWork
                                                                                                           fvcChartStream);
 
                                                                                         Stream fvcVtChartStream =
-                                                                                            RenraLio.WinFormSpiroChartUtility.GenerateChartStream(TrialTypeCode.Fvc,
+                                                                                            RenraLio.WinFormSpiroChartUtility.GenerateChartStream(TrialTypeCode.FVC,
                                                                                                 chartType: ChartType.VolTime,
                                                                                                 session: sessionSpiro,
                                                                                                 showThreeLastCurvesAsBestTimesCurves: showThreeLastCurvesAsBestTimesCurves,
@@ -277,11 +277,11 @@ public class XChangeProtocolUnitOfWork : SinglePatientUnitOfWork
 
 
                                                                                         sessionSpiro.Trials.AddRange(pBdTrials);
-                                                                                        if (sessionSpiro.IsPost(TrialTypeCode.Fvc))
+                                                                                        if (sessionSpiro.IsPost(TrialTypeCode.FVC))
                                                                                         {
                                                                                             Stream fvcPostChartScream =
                                                                                                 RenraLio.WinFormSpiroChartUtility
-                                                                                                           .GenerateChartStream(TrialTypeCode.Fvc,
+                                                                                                           .GenerateChartStream(TrialTypeCode.FVC,
                                                                                                                                 ChartType.Fvc,
                                                                                                                                 sessionSpiro,
                                                                                                                                 showThreeLastCurvesAsBestTimesCurves,
@@ -308,7 +308,7 @@ public class XChangeProtocolUnitOfWork : SinglePatientUnitOfWork
                                                                                         }
                                                                                     }
 
-                                                                                    if (sessionSpiro.GetEnabledAndUndeletedTrials(TrialTypeCode.Vc)
+                                                                                    if (sessionSpiro.GetEnabledAndUndeletedTrials(TrialTypeCode.VC)
                                                                                                     .Count >0)
                                                                                     {
                                                                                         var settingService = new PrintOptionService(PrintType.Letter);
@@ -317,7 +317,7 @@ public class XChangeProtocolUnitOfWork : SinglePatientUnitOfWork
                                                                                                           .GetOptionValue(PrintOption
                                                                                                               .ThreeLastCurvesAsBestTimes);
                                                                                         Stream vcChartScream =
-                                                                                            RenraLio.WinFormSpiroChartUtility.GenerateChartStream(TrialTypeCode.Vc,
+                                                                                            RenraLio.WinFormSpiroChartUtility.GenerateChartStream(TrialTypeCode.VC,
                                                                                                 ChartType
                                                                                                    .SuperimposedGraph,
                                                                                                 sessionSpiro,
@@ -333,7 +333,7 @@ public class XChangeProtocolUnitOfWork : SinglePatientUnitOfWork
                                                                                         RenraLio.WinFormChartUtility.GetImage(ChartType
                                                                                                                                     .SpO2Overview,
                                                                                                                                  session,
-                                                                                                                                 ChartImageFileFormat.Jpeg);
+                                                                                                                                 ChartImageFileFormat.JPEG);
                                                                                     WriteStreamToFile(OXI_IMAGE_FILE_NAME,
                                                                                                       oxiChartStream);
                                                                                 }

@@ -2,7 +2,6 @@ using System.Diagnostics;
 using System.IO;
 using DrataRa.Interfaces.Services.Net;
 using DrataRa.Models.Starutp;
-using DrataRa.Models.Views;
 using DrataRa.Properties;
 using DrataRa.Views;
 

@@ -21,7 +21,7 @@ namespace DrataRa.ViewModels.Activation
 
         #region Properties
 
-        public static DateTime RegistrationReferenceDate => GlobalSettingService.Instance.GetDateTimeSetting(SettingKey.FirstLaunchDate, false);
+        public static DateTime RegistrationReferenceDate => GlobalSettingService.Instance.GetDateTimeSetting(SettingKey.App_First_Opening_Date, false);
 
         public int DaysLeft
         {
@@ -96,8 +96,8 @@ namespace DrataRa.ViewModels.Activation
 
             if (codeIsValid)
             {
-                SettingService.UpdateSettingAsync<string>(SettingKey.ActivationCode, true, activationCode);
-                SettingService.UpdateSettingAsync<DateTime>(SettingKey.ActivationDate, true, DateTime.Now);
+                SettingService.UpdateSettingAsync<string>(SettingKey.Activation_Code, true, activationCode);
+                SettingService.UpdateSettingAsync<DateTime>(SettingKey.Activation_Date, true, DateTime.Now);
             }
 
             return codeIsValid;

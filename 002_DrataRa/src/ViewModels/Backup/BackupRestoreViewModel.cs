@@ -19,7 +19,7 @@ namespace DrataRa.ViewModels.Backup
 
         public async Task LaunchBackup()
         {
-            if (!GlobalSettingService.Instance.GetBooleanSetting(SettingKey.HasGlobalDbPassword))
+            if (!GlobalSettingService.Instance.GetBooleanSetting(SettingKey.Is_Password_Protected_Mode_Active))
             {
                 bool doBackup = ValneviaMessageBox.Instance.AskForConfirmationDialog(AppResources.PasswordNotPresentGoOnQuestion,
                     AppResources.GoOnAnyway.ToUpper());
@@ -38,7 +38,7 @@ namespace DrataRa.ViewModels.Backup
         {
             FileDialogFilter fileDialogFilter = new FileDialogFilter(AppResources2.ValneviaDbFiles, ".mirdb".Substring(1));
 
-            string initialDirectory = UserService.Instance.GetStringSetting(SettingKey.LastSaveLocation);
+            string initialDirectory = UserService.Instance.GetStringSetting(SettingKey.Backup_Last_Folder_Path);
 
             string filename = "VALNEVIASpiro" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".mirdb";
 
@@ -79,7 +79,7 @@ namespace DrataRa.ViewModels.Backup
 
             FileDialogFilter fileDialogFilter = new FileDialogFilter(AppResources2.ValneviaDbFiles, ".mirdb".Substring(1));
 
-            string initialDirectory = UserService.Instance.GetStringSetting(SettingKey.LastSaveLocation);
+            string initialDirectory = UserService.Instance.GetStringSetting(SettingKey.Backup_Last_Folder_Path);
 
             FileDialogResult fileDialogResult;
 

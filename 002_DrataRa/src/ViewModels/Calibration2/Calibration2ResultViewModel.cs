@@ -12,11 +12,9 @@ using DrataRa.Helpers.Services;
 using DrataRa.Interfaces.UnitsOfWork;
 using DrataRa.Properties;
 using DrataRa.Services;
-using DrataRa.Validators;
 using DrataRa.ViewModels.Calibration;
 using DrataRa.ViewModels.Calibrations;
 using DrataRa.Views;
-using DrataRa.Views.Calibration;
 using DrataRa.Views.Calibrations;
 
 namespace DrataRa.ViewModels.Calibration2;
@@ -54,7 +52,7 @@ public class Calibration2ResultViewModel : DesertViewModel
     }
 
     private static bool AreAdditionalCalibrationInfoManaged =>
-        DeviceCapabilityUtility.CheckCapability(DeviceCapability.ADVANCED_TURBINE_CALIBRATION);
+        DeviceCapabilityUtility.CheckCapability(DeviceCapability.Calibration);
 
     public BradeRio.Calibration? Calibration
     {
@@ -62,8 +60,8 @@ public class Calibration2ResultViewModel : DesertViewModel
         set
         {
             _calibration = value;
-            HasCalibrationPassed = _calibration.Outcome == CalibrationOutcome.Success;
-            IsCalibrationCorrectable = _calibration.Outcome == CalibrationOutcome.Correctable;
+            HasCalibrationPassed = _calibration.Outcome == CalibrationOutcome.Pass;
+            IsCalibrationCorrectable = _calibration.Outcome == CalibrationOutcome.Fail_Within_Range;
             ExpiredFlowCorrection = GetPercentString(_calibration.ExpirationError);
             InspiredFlowCorrection = GetPercentString(_calibration.InspirationError);
             CalibratedBy = _calibration.Technician ?? string.Empty;
@@ -176,12 +174,12 @@ public class Calibration2ResultViewModel : DesertViewModel
 
     public void CheckForSaving()
     {
-        if (CalibrationOutcome == CalibrationOutcome.Normal)
+        if (CalibrationOutcome == CalibrationOutcome.Pass)
         {
             return;
         }
 
-        var name = SettingService.GetString(SettingKey.CurrentTechnician);
+        var name = SettingService.GetString(SettingKey.Default_Technician);
         if (!string.IsNullOrEmpty(name))
         {
             CalibratedBy = name;
@@ -321,7 +319,7 @@ public class Calibration2ResultViewModel : DesertViewModel
             return;
         }
 
-        CalibrationOutcome = CalibrationOutcome.Patched;
+        CalibrationOutcome = CalibrationOutcome.Corrected;
         HasCalibrationPassed = true;
 
         using var unitOfWork = DrataRaDependencyInjector.Instance
@@ -335,7 +333,7 @@ public class Calibration2ResultViewModel : DesertViewModel
         }
         else
         {
-            CalibrationOutcome = CalibrationOutcome.Success;
+            CalibrationOutcome = CalibrationOutcome.Pass;
             ValneviaMessageBox.Instance
                          .ShowErrorMessage(RealTimeTestResources
                                           .CalibrationCorrectionSuccessButSaveFailed);

@@ -1,16 +1,12 @@
 using AlvaRo;
-using AlvaRo.Enums;
 using BradeRio;
 using MidaVik;
-using ZalvaZa.BtManagementCode.AlvaRo;
-using ValneviaWpfUtilities.Commands;
 using System;
 using System.Collections.Generic;
 using DrataRa.Enums;
 using DrataRa.Helper.Utilities;
 using DrataRa.Interfaces.Models;
 using DrataRa.Models;
-using DrataRa.Models.ComponentsSize;
 using DrataRa.Properties;
 using DrataRa.Services;
 using DrataRa.Views;
@@ -32,7 +28,7 @@ namespace DrataRa.ViewModels.Calibrations
         private SimpleCommand _confirmCommand;
         public EventHandler OnCalibrationFactoryReset { get; set; }
 
-        private bool _environmentConditionButtonEnabled = DeviceCapabilityUtility.CheckCapability(BradeRio.DeviceCapability.EnvironmentalVerification);
+        private bool _environmentConditionButtonEnabled = DeviceCapabilityUtility.CheckCapability(BradeRio.DeviceCapability.PressureTemperatureHumidity);
         private bool _useAutomaticMode = true;
 
         public Calibration2MainViewModel(IAppConfiguration appConfiguration)
@@ -84,7 +80,7 @@ namespace DrataRa.ViewModels.Calibrations
                 }
 
                 // Buetooth
-                if (Device?.CommunicationType == CommunicationType.Bluetooth || Device?.CommunicationType == CommunicationType.BluetoothLE)
+                if (Device?.CommunicationType == CommunicationType.ClassicBluetooth || Device?.CommunicationType == CommunicationType.BluetoothLowEnergy)
                 {
                     if (!string.IsNullOrWhiteSpace(Device.Info.BluetoothAddress))
                     {
@@ -113,14 +109,14 @@ namespace DrataRa.ViewModels.Calibrations
             set => ChangeProperty(ref _deviceTooltip, value);
         }
 
-        public bool HasToShowFreeSpace => Device?.IsCapabilitySupported(BradeRio.DeviceCapability.GetFreeSpace) ?? false;
+        public bool HasToShowFreeSpace => Device?.IsCapabilitySupported(BradeRio.DeviceCapability.FreeSpaceMeasurement) ?? false;
         public bool HasToShowBatteryLevel => Device != null && (Device.Info.HasBluetooth || IsASpirolabDevice());
 
         public bool HasToShowMacAddress
         {
             get
             {
-                return Device?.CommunicationType == CommunicationType.Bluetooth || Device?.CommunicationType == CommunicationType.BluetoothLE;
+                return Device?.CommunicationType == CommunicationType.ClassicBluetooth || Device?.CommunicationType == CommunicationType.BluetoothLowEnergy;
             }
         }
 
@@ -145,7 +141,7 @@ namespace DrataRa.ViewModels.Calibrations
         {
             get
             {
-                return (Device != null && !IsCalibrationInProgress) ? (_environmentConditionButtonEnabled = DeviceCapabilityUtility.CheckCapability(BradeRio.DeviceCapability.EnvironmentalVerification)) : false;
+                return (Device != null && !IsCalibrationInProgress) ? (_environmentConditionButtonEnabled = DeviceCapabilityUtility.CheckCapability(BradeRio.DeviceCapability.PressureTemperatureHumidity)) : false;
             }
             set => ChangeProperty(ref _environmentConditionButtonEnabled, value);
         }
@@ -253,7 +249,7 @@ namespace DrataRa.ViewModels.Calibrations
                 return;
             }
 
-            if (MainUserControlViewModel.Instance.ConnectedDevice?.CommunicationType == CommunicationType.Bluetooth || MainUserControlViewModel.Instance.ConnectedDevice?.CommunicationType == CommunicationType.BluetoothLE)
+            if (MainUserControlViewModel.Instance.ConnectedDevice?.CommunicationType == CommunicationType.ClassicBluetooth || MainUserControlViewModel.Instance.ConnectedDevice?.CommunicationType == CommunicationType.BluetoothLowEnergy)
             {
 
                 ValneviaMessageBox.Instance.ShowErrorMessage(AppResources4.DeviceNotSupportedOpsButUsb);

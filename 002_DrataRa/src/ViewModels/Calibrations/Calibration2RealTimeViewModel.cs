@@ -1,5 +1,4 @@
 using ValneviaUtilities;
-using ValneviaUtilities.Extensions;
 using DrataRa.Helpers.Services;
 using DrataRa.Services;
 using BradeRio;
@@ -10,9 +9,7 @@ using DrataRa.Enums;
 using DrataRa.Views;
 using DrataRa.Properties;
 using MidaVik;
-using MidaVik.Interfaces;
 using AlvaRo;
-using DrataRa.App.Services;
 
 namespace DrataRa.ViewModels.Calibrations
 {
@@ -250,7 +247,7 @@ namespace DrataRa.ViewModels.Calibrations
                 return;
             }
 
-            if (DeviceType is null or DeviceType.Unknown)
+            if (DeviceType is null or BradeRio.DeviceType.UNKNOWN)
             {
                 ValneviaMessageBox.Instance.ShowErrorMessage(UserMessage.DeviceTypeUnknown);
                 return;
@@ -263,7 +260,7 @@ namespace DrataRa.ViewModels.Calibrations
                 return;
             }
 
-            if (SettingService.HasDefaultValue(SettingKey.CalibrationSyringeVolume))
+            if (SettingService.HasDefaultValue(SettingKey.Last_Selected_Calibration_Syringe_Volume))
             {
                 ValneviaMessageBox.Instance.ShowWarningMessage(RealTimeTestResources.CalibrationSyringeNotSelectedAlert);
                 return;
@@ -272,7 +269,7 @@ namespace DrataRa.ViewModels.Calibrations
             var isRfidDevice = ConnectedDevice.Info.TypeId.IsRfidDevice();
             if (!isRfidDevice)
             {
-                if (SettingService.HasDefaultValue(SettingKey.TurbineType))
+                if (SettingService.HasDefaultValue(SettingKey.Selected_Turbine))
                 {
                     ValneviaMessageBox.Instance.ShowWarningMessage(RealTimeTestResources.CalibrationTurbineNotSelectedAlert);
                     return;
@@ -331,7 +328,7 @@ namespace DrataRa.ViewModels.Calibrations
 
                     if (IsCalibrationInProgress)
                     {
-                        ConnectedDevice.StopCalibration(stopCalibration: true);
+                        ConnectedDevice.StopCalibration(isPreviousToStart: true);
                         await Task.Delay(100);
                     }
 
@@ -362,10 +359,10 @@ namespace DrataRa.ViewModels.Calibrations
                         fastFlowWeightValue = 1;
                     }
 
-                    _turbineType = isRfidDevice ? turbineInfo!.TurbineType : SettingService.GetSingle<TurbineType>(SettingKey.TurbineType, false);
+                    _turbineType = isRfidDevice ? turbineInfo!.TurbineType : SettingService.GetSingle<TurbineType>(SettingKey.Selected_Turbine, false);
                     TotalVolumeProgressValue = 0;
 
-                    SelectedSyringeVolume = SettingService.GetSingleInteger(SettingKey.CalibrationSyringeVolume, false);
+                    SelectedSyringeVolume = SettingService.GetSingleInteger(SettingKey.Last_Selected_Calibration_Syringe_Volume, false);
 
                     var configuration = new MidaVik.CalibrationConfiguration(_turbineType, SelectedSyringeVolume);
                     configuration.SetAsCalibration2();
@@ -391,12 +388,12 @@ namespace DrataRa.ViewModels.Calibrations
         {
             if (e.Error != null)
             {
-                if (e.Error == CalibrationReachedVolumeError.TooMuch)
+                if (e.Error == CalibrationReachedVolumeError.NotEnoughPointsInsideTheVolumeThreshold)
                 {
                     ErrorsText = AppResources4.KeepTheCurveInsideTheRange;
                 }
 
-                if (e.Error == CalibrationReachedVolumeError.Insufficient)
+                if (e.Error == CalibrationReachedVolumeError.NotEnoughReachedVolumeToChangePhase)
                 {
                     ErrorsText = AppResources4.CalibrationInsufficientVolume;
                 }
@@ -525,7 +522,7 @@ namespace DrataRa.ViewModels.Calibrations
                 UnsubscribeFromEvents();
                 if (stopCalibration)
                 {
-                    ConnectedDevice.StopCalibration(stopCalibration: false);
+                    ConnectedDevice.StopCalibration(isPreviousToStart: false);
                 }
             }
         }
@@ -550,7 +547,7 @@ namespace DrataRa.ViewModels.Calibrations
         private void OnCalibrationAborted(object sender, TestEndMode e)
         {
             if (!_isCalibrationChecking
-                && e == TestEndMode.Normal
+                && e == TestEndMode.SavedByUser
                 && ConnectedDevice != null)
             {
                 System.Windows.Application.Current.Dispatcher.BeginInvoke(new Func<Task>(async () => { await ConnectedDevice.ResetDeviceToOriginalCorrectionsAsync(); }));
@@ -572,7 +569,7 @@ namespace DrataRa.ViewModels.Calibrations
 
             switch (e.CurrFlowDirection)
             {
-                case FlowDirection.Exhale:
+                case FlowDirection.Expiring:
                     if (!IsExpiring)
                     {
                         IsExpiring = true;
@@ -592,7 +589,7 @@ namespace DrataRa.ViewModels.Calibrations
                     }
 
                     break;
-                case FlowDirection.Inspire:
+                case FlowDirection.Inspiring:
                     if (IsExpiring)
                     {
                         IsExpiring = false;

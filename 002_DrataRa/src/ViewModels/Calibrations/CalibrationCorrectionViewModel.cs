@@ -22,7 +22,7 @@ namespace DrataRa.ViewModels.Calibrations
     public class CalibrationCorrectionViewModel : DeviceDependentViewModel, IDataErrorInfo
     {
         private readonly ICalibrationUnitOfWork _calibrationUnitOfWork;
-        private Calibration _calibration;
+        private BradeRio.Calibration _calibration;
 
         public CalibrationCorrectionViewModel(ICalibrationUnitOfWork calibrationUnitOfWork) : base()
         {
@@ -34,7 +34,7 @@ namespace DrataRa.ViewModels.Calibrations
         public string Humidity { get; set; } = string.Empty;
         public string ExpiredFlowCorrection { get; set; }
         public string InspiredFlowCorrection { get; set; }
-        internal Calibration Calibration
+        internal BradeRio.Calibration Calibration
         {
             get => _calibration; 
             set
@@ -46,7 +46,7 @@ namespace DrataRa.ViewModels.Calibrations
             }
         }
 
-        public bool AreAdditionalCalibrationInfoManaged => DeviceCapabilityUtility.CheckCapability(DeviceCapability.AdditionalCalibrationInfoManaged); 
+        public bool AreAdditionalCalibrationInfoManaged => DeviceCapabilityUtility.CheckCapability(DeviceCapability.CalibrationWithPressureTemperatureHumidity); 
 
 
         public SimpleCommand CancelCommand
@@ -106,7 +106,7 @@ namespace DrataRa.ViewModels.Calibrations
                         
                         if (isCorrectionOnDeviceSuccessful)
                         {
-                            Calibration.Outcome = CalibrationOutcome.CALIBRATED;
+                            Calibration.Outcome = CalibrationOutcome.Corrected;
 
                             if (AreAdditionalCalibrationInfoManaged)
                             {

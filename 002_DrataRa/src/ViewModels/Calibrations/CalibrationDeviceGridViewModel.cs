@@ -68,13 +68,13 @@ namespace DrataRa.ViewModels.Calibrations
             {
                 if (_selectedSyringeVolume == null)
                 {
-                    if (SettingService.HasDefaultValue(SettingKey.LastCalibrationSyringeVolumeInLitres))
+                    if (SettingService.HasDefaultValue(SettingKey.Last_Selected_Calibration_Syringe_Volume))
                     {
                         _selectedSyringeVolume = null;
                     }
                     else
                     {
-                        int lastVolume = SettingService.GetSingleInteger(SettingKey.LastCalibrationSyringeVolumeInLitres);
+                        int lastVolume = SettingService.GetSingleInteger(SettingKey.Last_Selected_Calibration_Syringe_Volume);
 
                         _selectedSyringeVolume = SyringeVolumes.SingleOrDefault(sv => sv.VolumeInLiters == lastVolume) ?? SyringeVolumes.Single(sv => sv.VolumeInLiters == 3);
                     }
@@ -88,7 +88,7 @@ namespace DrataRa.ViewModels.Calibrations
 
                 if (value != null)
                 {
-                    _ = SettingService.UpdateSettingAsync(SettingKey.LastCalibrationSyringeVolumeInLitres, false, value.VolumeInLiters);
+                    SettingService.UpdateSettingAsync(SettingKey.Last_Selected_Calibration_Syringe_Volume, false, value.VolumeInLiters);
                 }
             }
         }
@@ -104,7 +104,7 @@ namespace DrataRa.ViewModels.Calibrations
 
                 if (value != null)
                 {
-                    _ = SettingService.UpdateSettingAsync(SettingKey.LastCalibrationTurbineType, false, value.EnumElement);
+                    SettingService.UpdateSettingAsync(SettingKey.Selected_Turbine, false, value.EnumElement);
                 }
             }
         }
@@ -262,9 +262,9 @@ namespace DrataRa.ViewModels.Calibrations
             TurbineRFIDmessage = string.Empty;
             TurbineRFIDCalibrationInfo = string.Empty;
             IsReadingTagOk = true;
-            SelectedTurbine = SettingService.HasDefaultValue(SettingKey.LastCalibrationTurbineType)
+            SelectedTurbine = SettingService.HasDefaultValue(SettingKey.Selected_Turbine)
                 ? null
-                : EnumsLists.TurbineTypeList.SingleOrDefault(e => e.EnumElement == SettingService.GetSingle<TurbineType>(SettingKey.LastCalibrationTurbineType));
+                : EnumsLists.TurbineTypeList.SingleOrDefault(e => e.EnumElement == SettingService.GetSingle<TurbineType>(SettingKey.Selected_Turbine));
         }
 
         private void UpdateRfidStatus(RfidTurbineInfo rfidData)
@@ -322,19 +322,19 @@ namespace DrataRa.ViewModels.Calibrations
         {
             if (ConnectedDevice.IsAllowedToManageTheTag())
             {
-                LimitExceeded = turbineType == (TurbineType.Validation) && testNumber == 0;
+                LimitExceeded = turbineType == (TurbineType.Disposable) && testNumber == 0;
                 if (LimitExceeded)
                 {
                     TurbineRFIDmessage = AppResources4.RFIDTurbineTestLimitExceeded;
                 }
                 else
                 {
-                    TurbineRFIDmessage = turbineType == TurbineType.Validation
+                    TurbineRFIDmessage = turbineType == TurbineType.Disposable
                         ? string.Format(AppResources4.RFIDTurbineRemainingTests, testNumber)
                         : string.Format(AppResources4.RFIDTurbineDoneTests, testNumber);
                 }
 
-                if (turbineType == TurbineType.Calibration && testNumber > 0 && (testNumber % 30 == 0))
+                if (turbineType == TurbineType.Reusable && testNumber > 0 && (testNumber % 30 == 0))
                 {
                     PopupUtility.ShowNewPopup(new WashableTurbinePopup(), PopupType.GENERAL_POPUP);
                 }

@@ -8,11 +8,11 @@ using DrataRa.Views;
 
 namespace DrataRa.ViewModels.Calibrations
 {
-    public class CalibrationListItemViewModel : DesertViewModel<Calibration>
+    public class CalibrationListItemViewModel : DesertViewModel<BradeRio.Calibration>
     {
-        private Calibration _calibration;
+        private BradeRio.Calibration _calibration;
 
-        public CalibrationListItemViewModel(Calibration calibration) : base(calibration)
+        public CalibrationListItemViewModel(BradeRio.Calibration calibration) : base(calibration)
         {
             var (background, foreground, letter) = ConvertOutcomeToStrings();
 
@@ -43,8 +43,8 @@ namespace DrataRa.ViewModels.Calibrations
 
         private (string CircleBackground, string LetterForeground, string CircleLetter) ConvertOutcomeToStrings() => Model.Outcome switch
         {
-            CalibrationOutcome.OUTCOME_OK => ("FirstStatusBrush10", "SixthStatusBrush", RealTimeTestResources.CalibrationPassLetter),
-            CalibrationOutcome.CALIBRATED => ("ThirdStatusBrush10", "FifthStatusBrush", RealTimeTestResources.CalibrationCorrectedLetter),
+            CalibrationOutcome.Pass => ("FirstStatusBrush10", "SixthStatusBrush", RealTimeTestResources.CalibrationPassLetter),
+            CalibrationOutcome.Corrected => ("ThirdStatusBrush10", "FifthStatusBrush", RealTimeTestResources.CalibrationCorrectedLetter),
             _ => ("SecondStatusBrush10", "FourthStatusBrush", RealTimeTestResources.CalibrationFailLetter),
         };
 

@@ -1,5 +1,3 @@
-using AlvaRo.DataUtils;
-using SyviVia.Queries;
 using BradeRio;
 using MidaVik;
 using System;

@@ -2,6 +2,7 @@ using AlvaRo;
 using BradeRio;
 using MidaVik;
 using DrataRa.Enums;
+using DrataRa.Properties;
 using DrataRa.Helper.Utilities;
 using DrataRa.Interfaces.Models;
 using DrataRa.Services;
@@ -16,7 +17,7 @@ namespace DrataRa.ViewModels.Calibrations
         private ValneviaDevice _device = MainUserControlViewModel.Instance.ConnectedDevice;
         private string _macAddress;
         private bool _isCalibrationInProgress = false;
-        private bool _environmentConditionButtonEnabled = DeviceCapabilityUtility.CheckCapability(DeviceCapability.AdditionalCalibrationInfoManaged);
+        private bool _environmentConditionButtonEnabled = DeviceCapabilityUtility.CheckCapability(DeviceCapability.CalibrationWithPressureTemperatureHumidity);
         private string _BTPS;
         private CalibrationDeviceGridViewModel _deviceGridViewModel;
         private CalibrationRealTimeViewModel _calibrationRealTimeViewModel;
@@ -61,13 +62,13 @@ namespace DrataRa.ViewModels.Calibrations
                     return _macAddress;
                 }
 
-                if ((Device?.CommunicationType == CommunicationType.BluetoothWindows || Device?.CommunicationType == CommunicationType.BluetoothDevice) && !string.IsNullOrWhiteSpace(Device.Info.BluetoothAddress))
+                if ((Device?.CommunicationType == CommunicationType.ClassicBluetooth || Device?.CommunicationType == CommunicationType.BluetoothLowEnergy) && !string.IsNullOrWhiteSpace(Device.Info.BluetoothAddress))
                 {
                     _macAddress = Device.Info.BluetoothAddress.Replace("BluetoothLE#BluetoothLEf4:", string.Empty);
                     return _macAddress;
                 }
 
-                if (Device?.CommunicationType == CommunicationType.Wireless)
+                if (Device?.CommunicationType == CommunicationType.Wifi)
                 {
                     _macAddress = "-";
                     return _macAddress;
@@ -130,7 +131,7 @@ namespace DrataRa.ViewModels.Calibrations
 
         public bool EnvironmentConditionButtonEnabled
         {
-            get => Device != null && !IsCalibrationInProgress && DeviceCapabilityUtility.CheckCapability(DeviceCapability.AdditionalCalibrationInfoManaged); set => ChangeProperty(ref _environmentConditionButtonEnabled, value);
+            get => Device != null && !IsCalibrationInProgress && DeviceCapabilityUtility.CheckCapability(DeviceCapability.CalibrationWithPressureTemperatureHumidity); set => ChangeProperty(ref _environmentConditionButtonEnabled, value);
         }
 
         public bool UseAutomaticMode

@@ -9,7 +9,7 @@ using DrataRa.Helpers.Services;
 using DrataRa.Interfaces.UnitsOfWork;
 using DrataRa.Properties;
 using DrataRa.Views;
-using static SyviVia.Enums;
+using SyviVia.Enums;
 
 namespace DrataRa.ViewModels.Calibrations
 {
@@ -99,8 +99,8 @@ namespace DrataRa.ViewModels.Calibrations
             {
                 ChangeProperty(ref _calibrationInProgress, value);
                 NotifyPropertyChanged(nameof(IsStartButtonEnabled));
-                AppEventsNotificationCenter.NotifyEventChanged(DesertEvent.CALIBRATION_BACKGROUND_IMAGE, value);
-                AppEventsNotificationCenter.NotifyEventChanged(DesertEvent.SHOW_NAVBAR, !value);
+                AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.CALIBRATION_BACKGROUND_IMAGE, value);
+                AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.SHOW_NAVBAR, !value);
             }
         }
 
@@ -140,7 +140,7 @@ namespace DrataRa.ViewModels.Calibrations
                 return;
             }
 
-            if (DeviceType is null || DeviceType == BradeRio.DeviceType.Unknown)
+            if (DeviceType is null || DeviceType == BradeRio.DeviceType.UNKNOWN)
             {
                 ValneviaMessageBox.Instance.ShowErrorMessage(UserMessage.DeviceRestartRequired);
                 return;
@@ -152,7 +152,7 @@ namespace DrataRa.ViewModels.Calibrations
                 return;
             }
 
-            if (SettingService.HasDefaultValue(SettingKey.CalibrationTestSyringeVolume))
+            if (SettingService.HasDefaultValue(SettingKey.Last_Selected_Calibration_Syringe_Volume))
             {
                 ValneviaMessageBox.Instance.ShowWarningMessage(RealTimeTestResources.CalibrationSyringeNotSelectedAlert);
                 return;
@@ -160,7 +160,7 @@ namespace DrataRa.ViewModels.Calibrations
 
             bool isRfidDevice = ConnectedDevice.Info.TypeId.IsRfidDevice();
 
-            if (!isRfidDevice && SettingService.HasDefaultValue(SettingKey.DefaultTurbine))
+            if (!isRfidDevice && SettingService.HasDefaultValue(SettingKey.Selected_Turbine))
             {
                 ValneviaMessageBox.Instance.ShowWarningMessage(RealTimeTestResources.CalibrationTurbineNotSelectedAlert);
                 return;
@@ -188,7 +188,7 @@ namespace DrataRa.ViewModels.Calibrations
                 IsCalibrationInProgress = true;
 
                 //Anticipate StopCalibration logic to avoid having 2 stop messages alerts in case stop message from device is received before message from ViewModel
-                ConnectedDevice.StopCalibration(isAutomaticReconnect: true);
+                ConnectedDevice.StopCalibration(isPreviousToStart: true);
                 
                 await Task.Delay(100);
                 IsInstructionTextVisible = false;
@@ -209,13 +209,13 @@ namespace DrataRa.ViewModels.Calibrations
                     }
                     else
                     {
-                        turbineType = SettingService.GetSingle<TurbineType>(SettingKey.DefaultTurbine);
+                        turbineType = SettingService.GetSingle<TurbineType>(SettingKey.Selected_Turbine);
                     }
 
                     TotalVolumeProgressValue = 0; //Reset calibration progress bar
-                    SelectedSyringeVolume = SettingService.GetSingleInteger(SettingKey.CalibrationTestSyringeVolume);
+                    SelectedSyringeVolume = SettingService.GetSingleInteger(SettingKey.Last_Selected_Calibration_Syringe_Volume);
 
-                    var configuration = new CalibrationConfiguration(turbineType: turbineType, syringeVolume: SelectedSyringeVolume);
+                    var configuration = new CalibrationConfiguration(turbineType: turbineType, syringeVolumeInLiters: SelectedSyringeVolume);
 
                     if (ConnectedDevice.SendCalibrationFactoryReset())
                     {
@@ -326,7 +326,7 @@ namespace DrataRa.ViewModels.Calibrations
 
         private async void OnCalibrationAborted(object sender, TestEndMode e)
         {
-            if (e == TestEndMode.Aborted)
+            if (e == TestEndMode.AbortedByUser)
             {
                 if (ConnectedDevice != null)
                 {
@@ -345,7 +345,7 @@ namespace DrataRa.ViewModels.Calibrations
             }
             switch (e.CurrFlowDirection)
             {
-                case FlowDirection.Expiration:
+                case FlowDirection.Expiring:
                     if (!IsExpiring)
                     {
                         IsExpiring = true;
@@ -353,32 +353,32 @@ namespace DrataRa.ViewModels.Calibrations
 
                     switch (e.Range)
                     {
-                        case CalibrationRange.Low:
+                        case CalibrationRange.Slow:
                             SlowExpiredValue = value;
                             break;
                         case CalibrationRange.Medium:
                             MediumExpiredValue = value;
                             break;
-                        case CalibrationRange.High:
+                        case CalibrationRange.Fast:
                             FastExpiredValue = value;
                             break;
                     }
                     break;
 
-                case FlowDirection.Inspiration:
+                case FlowDirection.Inspiring:
                     if (IsExpiring)
                     {
                         IsExpiring = false;
                     }
                     switch (e.Range)
                     {
-                        case CalibrationRange.Low:
+                        case CalibrationRange.Slow:
                             SlowInspiredValue = value;
                             break;
                         case CalibrationRange.Medium:
                             MediumInspiredValue = value;
                             break;
-                        case CalibrationRange.High:
+                        case CalibrationRange.Fast:
                             FastInspiredValue = value;
                             break;
                     }
@@ -393,7 +393,7 @@ namespace DrataRa.ViewModels.Calibrations
 
         private void OnCalibrationBtpsReceived(object sender, CalibrationBtpsArgs e)
         {
-            AppEventsNotificationCenter.NotifyEventChanged(DesertEvent.UPDATE_BTPS, e.Btps.ToString()); //Notify to footer control for it to update the displayed BTPS value
+            AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.UPDATE_BTPS, e.Btps.ToString()); //Notify to footer control for it to update the displayed BTPS value
         }
 
         private async void OnCalibrationComplete(object sender, CalibrationCompleteArgs e)
@@ -411,7 +411,7 @@ namespace DrataRa.ViewModels.Calibrations
             
             var calibration = e.Calibration;
             calibration.TurbineType = turbineType;
-            calibration.Technician = SettingService.GetString(SettingKey.TechnicianName);
+            calibration.Technician = SettingService.GetString(SettingKey.Default_Technician);
 
             var calibrationUnit = DrataRaDependencyInjector.Instance.Resolve<ICalibrationUnitOfWork>();
 

@@ -4,7 +4,6 @@ using DrataRa.Enums;
 using DrataRa.Interfaces.UnitsOfWork;
 using DrataRa.Properties;
 using DrataRa.Services;
-using DrataRa.Views.Calibration;
 using DrataRa.Views.Calibrations;
 
 namespace DrataRa.ViewModels.Calibrations
@@ -23,8 +22,8 @@ namespace DrataRa.ViewModels.Calibrations
             set
             {
                 _calibration = value;
-                HasCalibrationPassed = _calibration.Outcome == CalibrationOutcome.PASSED;
-                IsCalibrationCorrectable = _calibration.Outcome == CalibrationOutcome.CORRECTABLE;
+                HasCalibrationPassed = _calibration.Outcome == CalibrationOutcome.Pass;
+                IsCalibrationCorrectable = _calibration.Outcome == CalibrationOutcome.Fail_Within_Range;
                 ExpiredFlowCorrection = GetPercentString(_calibration.RelativeExpirationError);
                 InspiredFlowCorrection = GetPercentString(_calibration.RelativeInspirationError);
                 CalibratedBy = _calibration.Technician;
@@ -79,7 +78,7 @@ namespace DrataRa.ViewModels.Calibrations
 
         public SimpleCommand ExitCalibrationCommand => new (() =>
         {
-            AppEventsNotificationCenter.NotifyEventChanged(DesertEvent.CHANGE_VIEW, MainMenuItem.ARCHIVE);
+            AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.CHANGE_VIEW, MainMenuItem.ARCHIVE);
         });
 
         public SimpleCommand CorrectDeviceCommand => new (() =>

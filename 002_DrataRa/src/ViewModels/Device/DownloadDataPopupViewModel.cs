@@ -1,28 +1,21 @@
+using SymeTro.Utility;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using CalveRix.Parameters;
-using CalveRix.SerialPort;
-using SyviVia.Context;
 using SyviVia.Interfaces;
 using SyviVia.Interfaces.UnitOfWork;
 using BradeRio;
 using ValneviaUtilities.ViewModels;
-using ValneviaWpfUtilities.CommandPattern;
 using DrataRa.Enums;
 using DrataRa.Extensions;
 using DrataRa.Helper.Utilities;
 using DrataRa.Helpers.Services;
 using DrataRa.Interfaces.UnitsOfWork;
 using DrataRa.Models.Device;
-using DrataRa.Models.User;
-using DrataRa.Properties.Translations;
 using DrataRa.Services;
-using DrataRa.Services.Interfaces;
 using DrataRa.Services.Oximetry.Interfaces;
 using DrataRa.Services.UnitsOfWork;
-using DrataRa.ViewModels.Oximetry;
 using DrataRa.Views;
 using AppResources = DrataRa.Properties.AppResources;
 using AppResources1 = DrataRa.Properties.AppResources1;
@@ -238,7 +231,7 @@ namespace DrataRa.ViewModels.Device
                     archiveToSave.Sessions.SelectMany(s => s.Trials).Where(t => t.SessionId.HasValue).ForEach(t => t.Session = null);
 
 
-                    await SaveArchiveAsync(archiveToSave, OriginType.SpiroArc);
+                    await SaveArchiveAsync(archiveToSave, OriginType.DownloadedFromDevice);
 
                     ProgressBarValue = 0;
                     EnableSelectionList = true;
@@ -248,7 +241,7 @@ namespace DrataRa.ViewModels.Device
                     AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.NewArchiveAdded, null);
                     AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.SnackBarMessage,
                         true);
-                    OutcomeType outcomeType = OutcomeType.Success;
+                    OutcomeType outcomeType = OutcomeType.SUCCESS;
                     string? resultInformation = AppResources1.ImportDbCompleted + Environment.NewLine + AppResources.NowSearchNewPatientOrTestInTheList;
                     var viewModel = new OutcomePopupViewModel(outcomeType, _title, resultInformation);
                     var view = new OutcomePopup { DataContext = viewModel };
@@ -264,16 +257,16 @@ namespace DrataRa.ViewModels.Device
             var trialOxis = archiveToCheck.Sessions
                 .Where(s => s.SessionType == SessionType.Oximetry)
                 .Cast<SessionOxi>()
-                .Where(s => s.TrialOxi.TrialSubType == TrialSubTypeCode.SixMinuteWalkTest)
+                .Where(s => s.TrialOxi.TrialSubType == TrialSubTypeCode.Oxi6MWT)
                 .Select(s => s.TrialOxi).ToList();
             foreach(var trial in trialOxis)
             {
                 trial.Phases ??= [];
-                var start = trial.CurvePoints.Cast<CurvePointOxi>().FirstOrDefault(p => p.PhaseType == PhaseType.RestPhaseBeforeExercise);
-                var end = trial.CurvePoints.Cast<CurvePointOxi>().LastOrDefault(p => p.PhaseType == PhaseType.RestPhaseBeforeExercise);
+                var start = trial.CurvePoints.Cast<CurvePointOxi>().FirstOrDefault(p => p.PhaseType == PhaseType.Baseline);
+                var end = trial.CurvePoints.Cast<CurvePointOxi>().LastOrDefault(p => p.PhaseType == PhaseType.Baseline);
                 if (start is not null && end is not null)
                 {
-                    var phase = phases.FirstOrDefault(p => p.PhaseType == PhaseType.RestPhaseBeforeExercise);
+                    var phase = phases.FirstOrDefault(p => p.PhaseType == PhaseType.Baseline);
                     if (phase is null)
                     {
                         continue;
@@ -286,11 +279,11 @@ namespace DrataRa.ViewModels.Device
                     };
                     trial.Phases.Add(trialOxiPhase);
                 }
-                var start2 = trial.CurvePoints.Cast<CurvePointOxi>().FirstOrDefault(p => p.PhaseType == PhaseType.RestPhaseMeasurements);
-                var end2 = trial.CurvePoints.Cast<CurvePointOxi>().LastOrDefault(p => p.PhaseType == PhaseType.RestPhaseMeasurements);
+                var start2 = trial.CurvePoints.Cast<CurvePointOxi>().FirstOrDefault(p => p.PhaseType == PhaseType.Recovery);
+                var end2 = trial.CurvePoints.Cast<CurvePointOxi>().LastOrDefault(p => p.PhaseType == PhaseType.Recovery);
                 if (start2 is not null && end2 is not null)
                 {
-                    var phase = phases.FirstOrDefault(p => p.PhaseType == PhaseType.RestPhaseMeasurements);
+                    var phase = phases.FirstOrDefault(p => p.PhaseType == PhaseType.Recovery);
                     if (phase is not null)
                     {
                         var trialOxiPhase = new TrialOxiPhase
@@ -342,7 +335,7 @@ namespace DrataRa.ViewModels.Device
         {
             IsLoading = true;
             IsConfirmEnabled = false;
-            using var patientUnitOfWork = DrataRaDependencyInjector.Instance.Resolve<IPatientUnitOfWork>();
+            using var patientUnitOfWork = DrataRaDependencyInjector.Instance.Resolve<DrataRa.Interfaces.UnitsOfWork.IPatientUnitOfWork>();
             using var archiveUnitOfWork = DrataRaDependencyInjector.Instance.Resolve<IArchiveUnitOfWork>();
             var existingPatientCodes = await patientUnitOfWork.GetAllPatientCodesAsync();
             int itemNum = 0;
@@ -354,7 +347,7 @@ namespace DrataRa.ViewModels.Device
                 var percent = (100 * itemNum) / totalItem;
                 ProgressBarValue = percent;
 
-                SessionWithIdForSavedSession sessionAndId = await archiveUnitOfWork.SetIdForSavedSession(session, existingPatientCodes);
+                Session sessionAndId = await archiveUnitOfWork.SetIdForSavedSession(session, existingPatientCodes);
                 var newSession = MapperUtility.Map<ArchiveSession>(sessionAndId);
                 newSession.IsSelected = !newSession.IsSaved;
                 if (newSession.IsSaved)

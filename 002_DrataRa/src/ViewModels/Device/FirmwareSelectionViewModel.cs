@@ -1,6 +1,4 @@
-using DrataRa.Defines;
 using DrataRa.Enums;
-using DrataRa.Model.Events;
 using DrataRa.Models.Device;
 using DrataRa.Properties;
 using DrataRa.Services;
@@ -13,25 +11,21 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using DrataRa.Views;
+using ResourcesUtility = DrataRa.Views.ResourcesUtility;
 using BradeRio;
 using System.Threading.Tasks;
 using ValneviaUtilities;
 using SyviVia.Enums;
-using DrataRa.Externals.ValneviaBootloader;
 using MidaVik;
-using MileLixCore;
 using QRCoder;
 using IxvaNia.V1;
-using DrataRa.Defines.Constants;
 using DrataRa.Helper.Utilities;
 using DrataRa.Helpers.Services;
 using DrataRa.Interfaces.Services;
 using DrataRa.Model.Services;
-using DrataRa.Reports;
 using SyviVia;
 using Microsoft.Extensions.Logging;
 using AlvaRo;
-using static DrataRa.Models.DesertApplicationEvents;
 
 namespace DrataRa.ViewModels.Device
 {
@@ -198,7 +192,7 @@ namespace DrataRa.ViewModels.Device
         {
             get
             {
-                if (Device?.Info.TypeId == DeviceType.Unknown)
+                if (Device?.Info.TypeId == DeviceType.UNKNOWN)
                 {
                     deviceTooltip = ToolTipResources.DEVICEUnknown;
                 }
@@ -227,7 +221,7 @@ namespace DrataRa.ViewModels.Device
         {
             get
             {
-                if (Device?.Info.TypeId == DeviceType.Unknown)
+                if (Device?.Info.TypeId == DeviceType.UNKNOWN)
                 {
                     IsUnknowDevice = true;
                 }
@@ -319,7 +313,7 @@ namespace DrataRa.ViewModels.Device
         public void DeviceConnected(object sender, EventArgs e)
         {
             DeviceConnectionMessage = AppResources.DeviceConnected;
-            CanDownloadFirmware = Device?.CommunicationType == CommunicationType.Usb;
+            CanDownloadFirmware = Device?.CommunicationType == CommunicationType.USB;
             DeviceName = Device?.Info?.Name ?? string.Empty;
             DeviceSN = Device?.Info?.SerialNumber ?? string.Empty;
             DeviceFirmwareVer = Device?.Info?.FirmwareVersion ?? string.Empty;
@@ -384,7 +378,7 @@ namespace DrataRa.ViewModels.Device
         {
             var list = new List<FirmwareData>();
 
-            if (Device?.CommunicationType != CommunicationType.Usb)
+            if (Device?.CommunicationType != CommunicationType.USB)
             {
                 AreFirmwaresAvailable = false;
                 return list;
@@ -443,9 +437,9 @@ namespace DrataRa.ViewModels.Device
         public SimpleCommand AddLocalFirmwareCommand =>
             new(async () =>
             {
-                if (Device.CommunicationType != CommunicationType.Ble)
+                if (Device.CommunicationType != CommunicationType.BluetoothLowEnergy)
                 {
-                    var direction = SettingService.GetString(SettingKey.UpdateFirmwareLocalePath, false);
+                    var direction = SettingService.GetString(SettingKey.Firmware_Last_Folder, false);
                     var fileDialogService = DrataRaDependencyInjector.Instance.Resolve<IFileDialogService>();
                     var fileResult =
                         fileDialogService.OpenFile(direction, new FileDialogFilter("TSK files", ["tsk"]),
@@ -563,7 +557,7 @@ namespace DrataRa.ViewModels.Device
 
         private async Task UpdateDevice(string password)
         {
-            if (Device?.CommunicationType != CommunicationType.Ble)
+            if (Device?.CommunicationType != CommunicationType.BluetoothLowEnergy)
             {
                 if (SelectedItem != null && !SelectedItem.IsLocal)
                 {

@@ -79,7 +79,7 @@ public class FirmwareUpdateViewModel : BaseViewModel
  /// START_ARCHIVE) whenever the device asks for one; UpdateFile is passed with the null-forgiving
  /// operator, so it is expected to be set before the first call.
  /// </summary>
- public async Task StartOperation(FwUpdateUserStatus userStatus = FwUpdateUserStatus.UNDEFINED)
+ public async Task StartOperation(FwUpdateUserStatus userStatus = FwUpdateUserStatus.INITIAL_VALUE)
  {
   if (Device != null)
   {
@@ -87,7 +87,7 @@ public class FirmwareUpdateViewModel : BaseViewModel
 
    // Only the first call subscribes; restarts reuse the existing subscription so each progress
    // event is handled once.
-   if (userStatus == FwUpdateUserStatus.UNDEFINED)
+   if (userStatus == FwUpdateUserStatus.INITIAL_VALUE)
    {
     Device.OnFirmwareUpgradeProgress += OnFirmwareProgress;
    }
@@ -133,7 +133,7 @@ public class FirmwareUpdateViewModel : BaseViewModel
 
   // On finish the handler unsubscribes first, shows the success outcome, then deletes the file
   // named by FileName; a failed delete is ignored because the update itself already succeeded.
-  if (e.Status == UpgradeFirmwareStatus.FW_UPDATE_FINISHED)
+  if (e.Status == UpgradeFirmwareStatus.Complete)
   {
    if (Device != null)
    {
@@ -162,86 +162,86 @@ public class FirmwareUpdateViewModel : BaseViewModel
 
    switch (e.Status)
    {
-    case UpgradeFirmwareStatus.FW_UPDATE_START:
+    case UpgradeFirmwareStatus.InfoDevice:
      Info = DeviceResources.InfoDevice;
      break;
 
-    case UpgradeFirmwareStatus.FW_VERIFICATION_START:
+    case UpgradeFirmwareStatus.VerifyDevice:
      Info = DeviceResources.VerifyDevice;
      break;
 
-    case UpgradeFirmwareStatus.FW_VERIFICATION_SUCCESS:
+    case UpgradeFirmwareStatus.VerifyFirmware:
      Info = DeviceResources.VerifyFirmware;
      break;
 
-    case UpgradeFirmwareStatus.FW_INIT:
+    case UpgradeFirmwareStatus.Initializing:
      Info = DeviceResources.FirmwareInitializing;
      break;
 
-    case UpgradeFirmwareStatus.FW_STM32_PARSING:
+    case UpgradeFirmwareStatus.Parsing:
      Info = DeviceResources.FirmwareParsing;
      break;
 
-    case UpgradeFirmwareStatus.FW_STM32_WRITE_IMAGE:
+    case UpgradeFirmwareStatus.Write:
      Info = DeviceResources.FirmwareWrite;
      break;
 
-    case UpgradeFirmwareStatus.FW_STM32_VERIFY_FLASH:
+    case UpgradeFirmwareStatus.Verify:
      Info = DeviceResources.FirmwareVerify;
      break;
 
-    case UpgradeFirmwareStatus.FW_UPDATE_ERROR:
+    case UpgradeFirmwareStatus.Error:
      switch (e.Exception.Type)
      {
-      case DeviceFirmwareUpdateException.TypeException.BOOT_FW_ERROR:
+      case DeviceFirmwareUpdateException.TypeException.GenericException:
        msgOutcome = DeviceResources.FirmwareError;
        break;
 
-      case DeviceFirmwareUpdateException.TypeException.DEVICE_NOT_SUPPORTED:
+      case DeviceFirmwareUpdateException.TypeException.PidDeviceNotDetected:
        msgOutcome = DeviceResources.PidDeviceNotDetected;
        break;
 
-      case DeviceFirmwareUpdateException.TypeException.UPDATE_NOT_SUPPORTED:
+      case DeviceFirmwareUpdateException.TypeException.UpdateNotSupported:
        msgOutcome = DeviceResources.UpdateNotSupported;
        break;
 
-      case DeviceFirmwareUpdateException.TypeException.TSK_FILE_CORRUPTED:
+      case DeviceFirmwareUpdateException.TypeException.TskFileCorrupted:
        msgOutcome = DeviceResources.TskFileCorrupted;
        break;
 
-      case DeviceFirmwareUpdateException.TypeException.FILE_NOT_COMPATIBLE:
+      case DeviceFirmwareUpdateException.TypeException.TskFileNotCompatible:
        msgOutcome = DeviceResources.TskFileNotCompatible;
        break;
 
-      case DeviceFirmwareUpdateException.TypeException.TIMEOUT_DEVICE_NOTIFICATION_NOT_FOUND:
+      case DeviceFirmwareUpdateException.TypeException.DeviceNotDetected:
         msgOutcome = DeviceResources.PidDeviceNotDetected;
         break;
 
-      case DeviceFirmwareUpdateException.TypeException.TIMEOUT_DEVICE_AFTER_DOWNLOAD:
+      case DeviceFirmwareUpdateException.TypeException.DeviceNotDetectedAfterCodLoad:
         msgOutcome = AppResources2.DeviceNotDetectedAfterCodLoad1;
         break;
 
-      case DeviceFirmwareUpdateException.TypeException.STM32_ARCHIVE_FILE_UNAVAILABLE:
+      case DeviceFirmwareUpdateException.TypeException.ArchiveLengthUnavailable:
        msgOutcome = DeviceResources.ArchiveLengthUnavailable;
        break;
 
-      case DeviceFirmwareUpdateException.TypeException.STM32_ARCHIVE_FORMAT_INVALID:
+      case DeviceFirmwareUpdateException.TypeException.ArchiveNotEmpty:
        msgOutcome = DeviceResources.ArchiveNotEmpty;
        break;
 
-      case DeviceFirmwareUpdateException.TypeException.STM32_FLASH_ERASE_ERROR:
+      case DeviceFirmwareUpdateException.TypeException.FW_EraseFlashError:
        msgOutcome = DeviceResources.FW_EraseFlashError;
        break;
 
-      case DeviceFirmwareUpdateException.TypeException.STM32_FLASH_WRITE_ERROR:
+      case DeviceFirmwareUpdateException.TypeException.FW_GetStatusError:
        msgOutcome = DeviceResources.FW_GetStatusError;
        break;
 
-      case DeviceFirmwareUpdateException.TypeException.STM32_FLASH_PROGRAM_ERROR:
+      case DeviceFirmwareUpdateException.TypeException.FW_WriteError:
        msgOutcome = DeviceResources.FW_WriteError;
        break;
 
-      case DeviceFirmwareUpdateException.TypeException.STM32_FLASH_READ_ERROR:
+      case DeviceFirmwareUpdateException.TypeException.FW_ReadError:
        // The message is either a complete text or semicolon-separated fields; for example
        // "4;AB;08001000" gives index 4, data AB and address 08001000 for the FW_ReadError format.
        var readError = e.Exception.Message.Split(";");
@@ -256,7 +256,7 @@ public class FirmwareUpdateViewModel : BaseViewModel
        }
        break;
 
-      case DeviceFirmwareUpdateException.TypeException.STM32_FLASH_VERIFY_ERROR:
+      case DeviceFirmwareUpdateException.TypeException.FW_VerifyError:
        // Same pattern with five fields in order: index, data, expected value, value read, address.
        var verifyError = e.Exception.Message.Split(";");
        if (verifyError.Length == 1)
@@ -272,21 +272,21 @@ public class FirmwareUpdateViewModel : BaseViewModel
        }
        break;
 
-      case DeviceFirmwareUpdateException.TypeException.STM32_START_APPLICATION:
+      case DeviceFirmwareUpdateException.TypeException.FW_StartAppError:
        msgOutcome = DeviceResources.FW_StartAppError;
        break;
 
-      case DeviceFirmwareUpdateException.TypeException.DEVICE_LOCKED:
+      case DeviceFirmwareUpdateException.TypeException.PinProtected:
         // Returns early so neither EndOperation nor the debug text runs; CheckPIN either restarts
         // the update or ends it on its own.
         CheckPIN();
         return;
 
-      case DeviceFirmwareUpdateException.TypeException.MULTIPLE_USB_DEVICE_CONNECTED:
+      case DeviceFirmwareUpdateException.TypeException.MultipleConnectedDevices:
        msgOutcome = AppResources2.MultipleUsbDeviceConnected;
        break;
 
-      case DeviceFirmwareUpdateException.TypeException.INVALID_PASSWORD:
+      case DeviceFirmwareUpdateException.TypeException.Wrong_Password:
        // The wrong-password text depends on whether the device is currently in its boot mode.
        msgOutcome = Device!.IsInBoot ? AppResources4.FwUpdateWrongPasswordInBoot : ConfigResources.WrongPassword;
        break;
@@ -298,27 +298,27 @@ public class FirmwareUpdateViewModel : BaseViewModel
 
     // Confirming restarts the update with START; declining ends it with an empty message, which
     // gives an attention outcome rather than an error.
-    case UpgradeFirmwareStatus.FW_FLASH_ERASE_CONFIRMATION:
+    case UpgradeFirmwareStatus.Warning:
 
      switch (e.Exception.Type)
      {
-      case DeviceFirmwareUpdateException.TypeException.ASK_PRINT_BLUETOOTH:
+      case DeviceFirmwareUpdateException.TypeException.Warning_UpdateBT_NoStorage:
        msgOutcome = DeviceResources.WarningPrintBluetooth;
        break;
 
-      case DeviceFirmwareUpdateException.TypeException.ASK_PRINT_USB:
+      case DeviceFirmwareUpdateException.TypeException.Warning_UpdateNS_NoStorage:
        msgOutcome = DeviceResources.WarningPrintUSB;
        break;
      }
 
      if(ValneviaMessageBox.Instance.AskForConfirmationDialog(msgOutcome))
-        await StartOperation(FwUpdateUserStatus.START);
+        await StartOperation(FwUpdateUserStatus.FREE_TO_PROCEED);
      else
          await EndOperation();
 
      break;
 
-    case UpgradeFirmwareStatus.FW_ASK_CHECK_SERIAL_NUMBER:
+    case UpgradeFirmwareStatus.WarningBoot:
 
      // A yes answer leads to the Bluetooth print warning, a no to the USB one; the chosen warning
      // must also be confirmed to restart with START, and the one-second pause separates the two
@@ -330,7 +330,7 @@ public class FirmwareUpdateViewModel : BaseViewModel
       await Task.Delay(1000);
       if (ValneviaMessageBox.Instance.AskForConfirmationDialog(DeviceResources.WarningPrintBluetooth))
       {
-       await StartOperation(FwUpdateUserStatus.START);
+       await StartOperation(FwUpdateUserStatus.FREE_TO_PROCEED);
       }
       else
       {
@@ -342,7 +342,7 @@ public class FirmwareUpdateViewModel : BaseViewModel
       await Task.Delay(1000);
       if (ValneviaMessageBox.Instance.AskForConfirmationDialog(DeviceResources.WarningPrintUSB))
       {
-       await StartOperation(FwUpdateUserStatus.START);
+       await StartOperation(FwUpdateUserStatus.FREE_TO_PROCEED);
       }
       else
       {
@@ -352,51 +352,43 @@ public class FirmwareUpdateViewModel : BaseViewModel
 
      break;
 
-    case UpgradeFirmwareStatus.FW_ASK_START_NEW_ENOS:
+    case UpgradeFirmwareStatus.WarningNewAts:
 
      msgOutcome = DeviceResources.WarningNewAts;
 
      if (ValneviaMessageBox.Instance.AskForConfirmationDialog(msgOutcome))
      {
-      await StartOperation(FwUpdateUserStatus.START_ATS);
+      await StartOperation(FwUpdateUserStatus.INCOMPATIBILITY_WITH_WINSPIROPRO);
      }
      else
       await EndOperation();
      break;
 
-    case UpgradeFirmwareStatus.FW_ASK_START_NEW_ARCHIVE:
+    case UpgradeFirmwareStatus.WarningArchiveBoot:
 
      msgOutcome = DeviceResources.WarningArchiveBoot;
 
      if (ValneviaMessageBox.Instance.AskForConfirmationDialog(msgOutcome))
      {
-      await StartOperation(FwUpdateUserStatus.START_ARCHIVE);
+      await StartOperation(FwUpdateUserStatus.DEVICE_IN_BOOT_DOWNLOAD_ARCHIVE);
      }
      else
       await EndOperation();
      break;
 
-    case UpgradeFirmwareStatus.FW_STM32_ASK_PASSWORD:
+    case UpgradeFirmwareStatus.Password_Request:
      // Shows the password popup and then finalizes as an ending does: the device is reloaded, the
      // handler is unsubscribed and the in-progress flag is cleared.
      await ManagePasswordRequest();
      break;
 
-    case UpgradeFirmwareStatus.FW_STM32_READING_IMAGE:
-    {
-    }
-     break;
 
-    case UpgradeFirmwareStatus.FW_STM32_ERASING_FLASH:
-    {
-    }
-     break;
    }
 
    // Runs after the switch and overwrites the Info set there: for a logged-in user whose
    // lower-cased email contains the staff domain text, the device's debug info and the time since
    // DateTimeUpdateStarted are shown instead, e.g. 125 seconds appears as "(Elapsed: 2:05)".
-   if (SettingService.GetString(SettingKey.LOGGED_USER_EMAIL, false).ToLower().Contains("@staff.example"))
+   if (SettingService.GetString(SettingKey.Spirometry_User_Email, false).ToLower().Contains("@staff.example"))
    {
     Info = e.DebugInfo + "...";
     var elapsed = (DateTime.Now - DateTimeUpdateStarted);
@@ -422,7 +414,7 @@ public class FirmwareUpdateViewModel : BaseViewModel
      await deviceUnitOfWork.SaveLastPinUsed(Device.Info, pinText);
     }
 
-    await StartOperation(FwUpdateUserStatus.START_ARCHIVE);
+    await StartOperation(FwUpdateUserStatus.DEVICE_IN_BOOT_DOWNLOAD_ARCHIVE);
    }
    else
    {
@@ -459,7 +451,7 @@ public class FirmwareUpdateViewModel : BaseViewModel
   {
    if (Device!.UnlockDevice(pass, out _))
    {
-    await StartOperation(FwUpdateUserStatus.START_ARCHIVE);
+    await StartOperation(FwUpdateUserStatus.DEVICE_IN_BOOT_DOWNLOAD_ARCHIVE);
     return;
    }
    else
@@ -486,7 +478,7 @@ public class FirmwareUpdateViewModel : BaseViewModel
  internal Task EndOperation(string message = "", bool success = false)
  {
   var text = success ? DeviceResources.FirmwareComplete : message;
-  ManageOutcome(success ? OutcomeType.SUCCESS : (string.IsNullOrEmpty(message) ? OutcomeType.ATTENTION : OutcomeType.ERROR), text);
+  ManageOutcome(success ? OutcomeType.SUCCESS : (string.IsNullOrEmpty(message) ? OutcomeType.ATTENTION : OutcomeType.FAILURE), text);
 
   return FinalizePopupClosing();
  }

@@ -4,11 +4,9 @@ using MidaVik;
 using ValneviaUtilities.ViewModels;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using DrataRa.Dependencies;
 using DrataRa.Views;
 using DrataRa.Services;
 using DrataRa.Services.UnitsOfWork;
-using static DrataRa.Views.UnlockDevice;
 using DrataRa.Properties;
 using DrataRa.Enums;
 

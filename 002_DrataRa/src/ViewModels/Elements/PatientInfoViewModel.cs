@@ -1,3 +1,4 @@
+using SymeTro.Utility;
 using System;
 using BradeRio;
 using DrataRa.Enums;
@@ -56,7 +57,7 @@ public class PatientInfoViewModel : DesertViewModel
 		}
 		Gender = gender.ToCustomString();
 		SmokingStatus = smokingStatus.ToCustomString();
-		if (smokingStatus == BradeRio.SmokingStatus.Smoker || smokingStatus == BradeRio.SmokingStatus.ExSmoker)
+		if (smokingStatus == BradeRio.SmokingStatus.Smoker || smokingStatus == BradeRio.SmokingStatus.Former_Smoker)
 		{
 			SmokingStatus = SmokingStatus + " PA " + (packetYears.HasValue ? packetYears.ToString() : PatientService.PackYearToStr(cigarettesPerDay, smokerYears, smokerMonths));
 		}

@@ -80,10 +80,10 @@ internal class QualityGradeViewModel : DesertViewModel<SessionSpiro>
 
     private void InitFields()
     {
-        bool flag = base.Model.IsPre(TrialTypeCode.Forced);
-        bool flag2 = base.Model.IsPost(TrialTypeCode.Forced);
+        bool flag = base.Model.IsPre(TrialTypeCode.FVC);
+        bool flag2 = base.Model.IsPost(TrialTypeCode.FVC);
         SpirometryDetails spirometryDetails = base.Model.SpirometryDetails;
-        if (spirometryDetails.QualityControlGradeVersion != QualityControlGradeVersion.Current)
+        if (spirometryDetails.QualityControlGradeVersion != QualityControlGradeVersion.ATS_2021)
         {
             QualityControlFVCPre = ((spirometryDetails.ATS2005QualityControlGradePRE != 0 && flag) ? spirometryDetails.ATS2005QualityControlGradePRE.ToCustomString() : "-");
             QualityControlFEV1Pre = ((spirometryDetails.ATS2005QualityControlGradePOST != 0 && flag2) ? spirometryDetails.ATS2005QualityControlGradePOST.ToCustomString() : "-");

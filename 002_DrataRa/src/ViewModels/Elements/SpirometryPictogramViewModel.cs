@@ -69,7 +69,7 @@ public class SpirometryPictogramViewModel : DesertViewModel<SessionSpiro>
 	{
 		get
 		{
-			if (base.Model == null || !_hasAtLeastOneFvcTrial || !base.Model.IsPost(TrialTypeCode.Forced))
+			if (base.Model == null || !_hasAtLeastOneFvcTrial || !base.Model.IsPost(TrialTypeCode.FVC))
 			{
 				return string.Empty;
 			}
@@ -323,7 +323,7 @@ public class SpirometryPictogramViewModel : DesertViewModel<SessionSpiro>
 		{
 			return;
 		}
-		TrialSpiro trialSpiro = source.FirstOrDefault((TrialSpiro t) => t.TrialType == TrialTypeCode.Forced);
+		TrialSpiro trialSpiro = source.FirstOrDefault((TrialSpiro t) => t.TrialType == TrialTypeCode.FVC);
 		_hasAtLeastOneFvcTrial = trialSpiro != null;
 		TrialSpiro trialSpiro2 = ((!_hasAtLeastOneFvcTrial) ? source.First() : trialSpiro);
 		BTPS = new Decimals(DecimalToTextType.BTPS, decimal.Parse(trialSpiro2.Btps.ToString()));
@@ -340,21 +340,21 @@ public class SpirometryPictogramViewModel : DesertViewModel<SessionSpiro>
 		}
 		Fev1 = ((spirometryDetails.VariabilityFev1 != -1.0) ? new Decimals(DecimalToTextType.Fev1, decimal.Parse(spirometryDetails.VariabilityFev1.ToString()), decimal.Parse(spirometryDetails.VariabilityFev1Perc.ToString())) : null);
 		Fvc = ((spirometryDetails.VariabilityFvc != -1.0) ? new Decimals(DecimalToTextType.Fvc, decimal.Parse(spirometryDetails.VariabilityFvc.ToString()), decimal.Parse(spirometryDetails.VariabilityFvcPerc.ToString())) : null);
-		bool num = base.Model.IsPre(TrialTypeCode.Forced);
-		bool flag = base.Model.IsPost(TrialTypeCode.Forced);
+		bool num = base.Model.IsPre(TrialTypeCode.FVC);
+		bool flag = base.Model.IsPost(TrialTypeCode.FVC);
 		if (num && spirometryDetails.BestAndPredictedValues != null)
 		{
-			ZScoreFVCPre = spirometryDetails.BestAndPredictedValues.SingleOrDefault((ParameterSpiro x) => x.Code == ParameterCode.FVCBTPS)?.zScoreValue;
-			ZScoreFEV1Pre = spirometryDetails.BestAndPredictedValues.SingleOrDefault((ParameterSpiro x) => x.Code == ParameterCode.FEV1BTPS)?.zScoreValue;
+			ZScoreFVCPre = spirometryDetails.BestAndPredictedValues.SingleOrDefault((ParameterSpiro x) => x.Code == ParameterCode.FVC)?.zScoreValue;
+			ZScoreFEV1Pre = spirometryDetails.BestAndPredictedValues.SingleOrDefault((ParameterSpiro x) => x.Code == ParameterCode.FEV1)?.zScoreValue;
 			ZScoreFEV1FVCPre = spirometryDetails.BestAndPredictedValues.SingleOrDefault((ParameterSpiro x) => x.Code == ParameterCode.FEV1FVC)?.zScoreValue;
 		}
 		if (flag && spirometryDetails.BestPostValues != null)
 		{
-			ZScoreFVCPost = spirometryDetails.BestPostValues.SingleOrDefault((ParameterSpiro x) => x.Code == ParameterCode.FVCBTPS)?.zScoreValue;
-			ZScoreFEV1Post = spirometryDetails.BestPostValues.SingleOrDefault((ParameterSpiro x) => x.Code == ParameterCode.FEV1BTPS)?.zScoreValue;
+			ZScoreFVCPost = spirometryDetails.BestPostValues.SingleOrDefault((ParameterSpiro x) => x.Code == ParameterCode.FVC)?.zScoreValue;
+			ZScoreFEV1Post = spirometryDetails.BestPostValues.SingleOrDefault((ParameterSpiro x) => x.Code == ParameterCode.FEV1)?.zScoreValue;
 			ZScoreFEV1FVCPost = spirometryDetails.BestPostValues.SingleOrDefault((ParameterSpiro x) => x.Code == ParameterCode.FEV1FVC)?.zScoreValue;
 		}
-		if (spirometryDetails.QualityControlGradeVersion != QualityControlGradeVersion.Current)
+		if (spirometryDetails.QualityControlGradeVersion != QualityControlGradeVersion.ATS_2021)
 		{
 			QualityGrade = ((spirometryDetails.ATS2005QualityControlGradePRE != 0 && num) ? spirometryDetails.ATS2005QualityControlGradePRE.ToCustomString() : "-");
 			QualityGrade += " / ";

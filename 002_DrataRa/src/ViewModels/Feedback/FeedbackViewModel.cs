@@ -5,15 +5,15 @@ using ValneviaUtilities;
 using SyviVia.Enums;
 using DrataRa.Services;
 using DrataRa.Helpers;
+using DrataRa.Helpers.GlobalVariables;
 using DrataRa.Helpers.Services;
 using DrataRa.Properties;
 using DrataRa.Views;
+using ResourcesUtility = DrataRa.Views.ResourcesUtility;
 using IxvaNia.V1;
 using DrataRa.Models.Device;
 using DrataRa.Interfaces.Services;
-using SyviVia.BusinessObjects;
 using DrataRa.Utilities;
-using ValneviaSpiroCommonUtilities;
 
 namespace DrataRa.ViewModels.Feedback {
 	internal class FeedbackViewModel : DesertViewModel {
@@ -100,11 +100,11 @@ namespace DrataRa.ViewModels.Feedback {
 		public override async void OnViewLoaded() {
 			base.OnViewLoaded();
 			#region feedback variables operations
-			await SettingService.UpdateSettingAsyncTask(SettingKey.LATEST_FEEDBACK_ASKING_DATE, true, DateTime.Now);
-			feedbackAskings = SettingService.GetSingleInteger(SettingKey.FEEDBACK_ASKING_COUNT);
+			await SettingService.UpdateSettingAsyncTask(SettingKey.FeedbackLastRequest, true, DateTime.Now);
+			feedbackAskings = SettingService.GetSingleInteger(SettingKey.FeedbackNumberOfAutomaticRequests);
 			feedbackAskings++;
-			if (GlobalVariables.MiscellaneousVariables.AutomaticFeedbackRequests >= feedbackAskings)
-				await SettingService.UpdateSettingAsyncTask(SettingKey.FEEDBACK_ASKING_COUNT, true, feedbackAskings);
+			if (MiscellaneousVariables.AutomaticFeedbackRequests >= feedbackAskings)
+				await SettingService.UpdateSettingAsyncTask(SettingKey.FeedbackNumberOfAutomaticRequests, true, feedbackAskings);
 			#endregion
 			ResetRatingImages();
 		}
@@ -120,7 +120,7 @@ namespace DrataRa.ViewModels.Feedback {
 		}
 
 		private void CloseFeedback() {
-			PopupUtility.ClosePopup(returnToPreviousPopup: false);
+			PopupUtility.ClosePopup();
 		}
 
 
@@ -146,15 +146,15 @@ namespace DrataRa.ViewModels.Feedback {
 			FeedbackResponse response = await DrataRaWebApiService.Instance.SendFeedback(MainUserControlEnum.Patients, FeedBackText ?? " ", FeedbackRating);
 			IOutcomeService infoService = DrataRaDependencyInjector.Instance.Resolve<IOutcomeService>();
 			if (response == null || response?.Error != null) {
-				PopupUtility.ClosePopup(returnToPreviousPopup: false);
+				PopupUtility.ClosePopup();
 				infoService.ShowFailure(AppResources.ErrorFeedbackSending, (response == null ? "Undefined HTTP Error" : response.Error));
 				feedbackAskings--;
-				if (GlobalVariables.MiscellaneousVariables.AutomaticFeedbackRequests >= feedbackAskings)
-					await SettingService.UpdateSettingAsyncTask(SettingKey.FEEDBACK_ASKING_COUNT, true, feedbackAskings);
+				if (MiscellaneousVariables.AutomaticFeedbackRequests >= feedbackAskings)
+					await SettingService.UpdateSettingAsyncTask(SettingKey.FeedbackNumberOfAutomaticRequests, true, feedbackAskings);
 			} else {
-				PopupUtility.ClosePopup(returnToPreviousPopup: false);
+				PopupUtility.ClosePopup();
 				infoService.ShowSuccess(AppResources.FeedBack, AppResources.Thank_You_For_Your_Feedback);
-				await SettingService.UpdateSettingAsyncTask(SettingKey.FEEDBACK_ASKING_COUNT, true, 3);
+				await SettingService.UpdateSettingAsyncTask(SettingKey.FeedbackNumberOfAutomaticRequests, true, 3);
 			}
 		}
 

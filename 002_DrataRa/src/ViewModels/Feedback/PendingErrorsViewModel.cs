@@ -68,7 +68,7 @@ namespace DrataRa.ViewModels.Feedback {
 		/// </summary>
 		private void SaveSettings() {
 			if (DoNotShowAnyMore)
-				SettingService.UpdateSetting(SettingKey.SHOW_PENDING_EXCEPTIONS, false, false);
+				SettingService.UpdateSetting(SettingKey.ShowPendingErrorWindow, false, false);
 		}
 		#endregion Methods
 	}

@@ -7,12 +7,12 @@ using System.Collections.Generic;
 using DrataRa.Services;
 using System.IO;
 using ValneviaUtilities;
-using ValneviaSpiroCommonUtilities;
 using DrataRa.Model.Services;
 using SyviVia.Model;
 using DrataRa.Interfaces.Services;
 using DrataRa.Properties;
 using DrataRa.Utilities;
+using InstalledProgramUtility = DrataRa.Utilities.InstalledProgramUtility;
 using System;
 using DrataRa.Views;
 using System.Linq;
@@ -67,7 +67,7 @@ namespace DrataRa.ViewModels.Import {
 		public SimpleCommand CancelCommand {
 			get {
 				return new SimpleCommand(() => {
-					PopupUtility.ClosePopup(returnToPreviousPopup:false);
+					PopupUtility.ClosePopup();
 				});
 			}
 		}

@@ -3,23 +3,20 @@ using DrataRa.Services;
 using ValneviaUtilities.ViewModels;
 using ZalvaZa;
 using System.Windows;
-using ValneviaSpiroCommonUtilities;
 using BradeRio;
 using SyviVia.Model;
 using DrataRa.Helpers.Services;
 using SyviVia.Enums;
 using ValneviaUtilities;
-using DrataRa.DrataRa3;
 using DrataRa;
 using DrataRa.Utilities;
-using static ValneviaSpiroCommonUtilities.EventLog;
 
 namespace DrataRa.ViewModels.Import {
 	public class ImportValneviaSpiro1xDatabaseQuestionViewModel : DesertViewModel {
 		#region private fields
 		string _dbPath = String.Empty;
 		bool _openedAutomatically;
-		bool _doNotAskAgain = !SettingService.GetBoolean(SettingKey.MIRSPIRO_STARTUP_IMPORT, false);
+		bool _doNotAskAgain = !SettingService.GetBoolean(SettingKey.Ask_For_MIRSPIRO_1x_Database_Import, false);
 		bool _isQuestionViewVisible = true;
 
 		DrataRa.Services.ValneviaSpiroImportViewModel _valneviaSpiroImportViewModel;
@@ -40,7 +37,7 @@ namespace DrataRa.ViewModels.Import {
 			set {
 
 				ChangeProperty(ref _doNotAskAgain, value);
-				SettingService.UpdateSettingAsync(SettingKey.MIRSPIRO_STARTUP_IMPORT, true, !value);
+				SettingService.UpdateSettingAsync(SettingKey.Ask_For_MIRSPIRO_1x_Database_Import, true, !value);
 			}
 		}
 
@@ -57,7 +54,7 @@ namespace DrataRa.ViewModels.Import {
 
 		#region commands
 		public SimpleCommand CheckCommand => new SimpleCommand(() => { DoNotAskAgain = !DoNotAskAgain; });
-		public static SimpleCommand ExitCommand => new SimpleCommand(() => { PopupUtility.ClosePopup(returnToPreviousPopup: false); });
+		public static SimpleCommand ExitCommand => new SimpleCommand(() => { PopupUtility.ClosePopup(); });
 		public SimpleCommand StartImportCommand => new SimpleCommand(StartImport);
 		#endregion
 

@@ -10,7 +10,6 @@
 using SyviVia.AdditionalModels;
 using SyviVia.Enums;
 using SyviVia.Model;
-using BradeRio.Model;
 using GaltaTia.Enums;
 using System;
 using System.Collections.Generic;
@@ -33,7 +32,6 @@ using ValneviaUtilities;
 using System.Windows.Forms;
 using DialogResult = System.Windows.Forms.DialogResult;
 using System.Windows.Threading;
-using DrataRa.Utils.Extensions;
 
 namespace DrataRa.ViewModels.Interoperability
 {
@@ -86,12 +84,12 @@ namespace DrataRa.ViewModels.Interoperability
         /// WebSocket; with no standard picked, neither shows.
         /// </summary>
         public bool IsUrlSectionVisible => SelectedStandard is not null &&
-                                         SelectedStandard.EnumElement != InteroperabilityStandard.HL7ViaWebsocket;
+                                         SelectedStandard.EnumElement != InteroperabilityStandard.WebSocketHl7;
 
         public bool IsWebsocketHostVisible => SelectedStandard is not null &&
-                                            SelectedStandard.EnumElement == InteroperabilityStandard.HL7ViaWebsocket;
+                                            SelectedStandard.EnumElement == InteroperabilityStandard.WebSocketHl7;
 
-        public bool IsAuthSectionVisible => SelectedStandard?.EnumElement == InteroperabilityStandard.HL7Web;
+        public bool IsAuthSectionVisible => SelectedStandard?.EnumElement == InteroperabilityStandard.VALNEVIA_HL7_WebService;
 
         /// <summary>
         /// The HL7 version picker is offered for the file-system and WebSocket standards but not
@@ -102,12 +100,12 @@ namespace DrataRa.ViewModels.Interoperability
             get
             {
                 var selected = SelectedStandard?.EnumElement;
-                return selected is InteroperabilityStandard.HL7FileSystem
-                    or InteroperabilityStandard.HL7ViaWebsocket;
+                return selected is InteroperabilityStandard.VALNEVIA_HL7_FileSystem
+                    or InteroperabilityStandard.WebSocketHl7;
             }
         }
 
-        public string UrlOrPathTextLabel => SelectedStandard?.EnumElement == InteroperabilityStandard.HL7FileSystem
+        public string UrlOrPathTextLabel => SelectedStandard?.EnumElement == InteroperabilityStandard.VALNEVIA_HL7_FileSystem
             ? AppResources2.FileSystemPath
             : AppResources.EHRUrl;
 
@@ -256,8 +254,8 @@ namespace DrataRa.ViewModels.Interoperability
             set => ChangeProperty(ref _isDeleteButtonVisible, value);
         }
 
-        public bool IsUrlTextBoxEnabled => SelectedStandard?.EnumElement != InteroperabilityStandard.HL7FileSystem;
-        public bool IsFileSystemPathButtonVisible => SelectedStandard?.EnumElement == InteroperabilityStandard.HL7FileSystem && IsUrlSectionVisible;
+        public bool IsUrlTextBoxEnabled => SelectedStandard?.EnumElement != InteroperabilityStandard.VALNEVIA_HL7_FileSystem;
+        public bool IsFileSystemPathButtonVisible => SelectedStandard?.EnumElement == InteroperabilityStandard.VALNEVIA_HL7_FileSystem && IsUrlSectionVisible;
 
         /// <summary>
         /// Setting a non-null standard discards the previous configuration list, so any endpoint or
@@ -280,8 +278,8 @@ namespace DrataRa.ViewModels.Interoperability
                 NotifyPropertyChanged(nameof(IsWebsocketHostVisible));
                 if (value is not null)
                 {
-                    const ValneviaSupportedProvider provider = ValneviaSupportedProvider.Other;
-                    const OperationType operationType = OperationType.Export;
+                    const ValneviaSupportedProvider provider = ValneviaSupportedProvider.UNKNOWN;
+                    const OperationType operationType = OperationType.POST_TEST_RESULTS;
                     InteroperabilityConnection.InteroperabilityConfigurations = new()
                     {
                         new ValneviaSupportedProviderInteroperabilityConfiguration()
@@ -316,11 +314,11 @@ namespace DrataRa.ViewModels.Interoperability
         {
             get => _standards ??= new List<EnumObject<InteroperabilityStandard>>
             {
-                new(InteroperabilityStandard.HL7FileSystem)
+                new(InteroperabilityStandard.VALNEVIA_HL7_FileSystem)
                     { LocalizedDescription = AppResources2.Hl7FileSystem },
-                new(InteroperabilityStandard.HL7Web)
+                new(InteroperabilityStandard.VALNEVIA_HL7_WebService)
                     { LocalizedDescription = AppResources2.Hl7WebService },
-                new(InteroperabilityStandard.HL7ViaWebsocket)
+                new(InteroperabilityStandard.WebSocketHl7)
                     { LocalizedDescription = "HL7 via WebSocket" }
             };
         }
@@ -334,9 +332,9 @@ namespace DrataRa.ViewModels.Interoperability
         {
             get => _hL7Standards ??= new List<EnumObject<HL7Standard>>
             {
-                new(HL7Standard.ValneviaVersion)
+                new(HL7Standard.Hl7MirVersion)
                     { LocalizedDescription = "VALNEVIA HL7 Version" },
-                new(HL7Standard.v2_5_1)
+                new(HL7Standard.Hl7Version251)
                     { LocalizedDescription = "HL7 2.5.1" }
             };
         }
@@ -380,9 +378,9 @@ namespace DrataRa.ViewModels.Interoperability
 
             if (res.IsSuccessful)
             {
-                // Stores the id the save returned as InteroperabilityProfileId, so the saved
+                // Stores the id the save returned as Interoperability_Connection_Id, so the saved
                 // connection becomes the active profile.
-                await _settingService.UpdateSettingAsyncTask(SettingKey.InteroperabilityProfileId, true,
+                await _settingService.UpdateSettingAsyncTask(SettingKey.Interoperability_Connection_Id, true,
                     res.EntityId);
                 _popupService.ClosePopup();
                 _valneviaMessageBox.ShowInfoMessage(AppResources2.CustomInteroperabilitySetupSuccess);
@@ -416,7 +414,7 @@ namespace DrataRa.ViewModels.Interoperability
                     await _unitOfWork.DeleteConnection(InteroperabilityConnection);
                     // The connection is deleted first and the active-profile setting is then reset
                     // to its default, so no profile id is left pointing at the removed connection.
-                    await _settingService.ResetSettingToDefaultAsyncTask(SettingKey.InteroperabilityProfileId);
+                    await _settingService.ResetSettingToDefaultAsyncTask(SettingKey.Interoperability_Connection_Id);
                     ExitAndReturnToEhrManager();
                 });
             }
@@ -492,13 +490,13 @@ namespace DrataRa.ViewModels.Interoperability
                         NotifyPropertyChanged(nameof(IsWebsocketHostVisible));
 
                         var selected = _selectedStandard.EnumElement;
-                        if (selected is InteroperabilityStandard.HL7FileSystem
-                            or InteroperabilityStandard.HL7ViaWebsocket)
+                        if (selected is InteroperabilityStandard.VALNEVIA_HL7_FileSystem
+                            or InteroperabilityStandard.WebSocketHl7)
                         {
                             if (configuration.InteroperabilitySettings is not null)
                             {
                                 // For example, {"HL7Standard":"v2_5_1"} yields "v2_5_1", which
-                                // matches HL7Standard.v2_5_1 ignoring case. First throws if no
+                                // matches HL7Standard.Hl7Version251 ignoring case. First throws if no
                                 // enum name matches, and a match equal to the enum's zero value
                                 // leaves the selection unset.
                                 var jsonNode = JsonNode.Parse(configuration.InteroperabilitySettings);
@@ -518,7 +516,7 @@ namespace DrataRa.ViewModels.Interoperability
                             {
                                 // With no stored settings, the picker defaults to ValneviaVersion.
                                 // The setter then writes that default into the configuration.
-                                SelectedHL7Standard = HL7Standards.First(s => s.EnumElement == HL7Standard.ValneviaVersion);
+                                SelectedHL7Standard = HL7Standards.First(s => s.EnumElement == HL7Standard.Hl7MirVersion);
                             }
                         }
                     }
@@ -552,7 +550,7 @@ namespace DrataRa.ViewModels.Interoperability
                 return;
             }
 
-            if (_selectedStandard.EnumElement == InteroperabilityStandard.HL7ViaWebsocket)
+            if (_selectedStandard.EnumElement == InteroperabilityStandard.WebSocketHl7)
             {
                 IsConfirmEnabled = _selectedHL7Standard is not null &&
                                    !string.IsNullOrEmpty(_urlOrFileSystemPath) &&
@@ -576,7 +574,7 @@ namespace DrataRa.ViewModels.Interoperability
         {
             switch (_selectedStandard?.EnumElement)
             {
-                case InteroperabilityStandard.HL7Web:
+                case InteroperabilityStandard.VALNEVIA_HL7_WebService:
                     if (string.IsNullOrEmpty(UrlOrFileSystemPath) || UrlOrFileSystemPath == HL7_DEMO_FILE_SYTEM_PATH)
                     {
                         UrlOrFileSystemPath = HL7_DEMO_WEB_SERVICE_URL;
@@ -588,7 +586,7 @@ namespace DrataRa.ViewModels.Interoperability
                     }
 
                     break;
-                case InteroperabilityStandard.HL7FileSystem:
+                case InteroperabilityStandard.VALNEVIA_HL7_FileSystem:
                     if (string.IsNullOrEmpty(UrlOrFileSystemPath) || UrlOrFileSystemPath == HL7_DEMO_WEB_SERVICE_URL)
                     {
                         UrlOrFileSystemPath = HL7_DEMO_FILE_SYTEM_PATH;

@@ -131,7 +131,7 @@ namespace DrataRa.ViewModels.Interoperability
                         new ValneviaSupportedProviderInteroperabilityConfiguration
                         {
                             InteroperabilityStandard = (InteroperabilityStandard)value.EnumElement,
-                            OperationTypes = [OperationType.Undefined, OperationType.Query]
+                            OperationTypes = [OperationType.Undefined, OperationType.GET_PATIENTS]
                         }
                     ];
                     InteroperabilityConnection.Provider = ValneviaSupportedProvider.DDS;
@@ -165,7 +165,7 @@ namespace DrataRa.ViewModels.Interoperability
                     var saveConResult = await _unitOfWork.SaveConnection(InteroperabilityConnection);
                     if (saveConResult.IsSuccessful)
                     {
-                        await _settingService.UpdateSettingAsyncTask(SettingKey.InteroperabilityConnectionId, true, saveConResult.EntityId);
+                        await _settingService.UpdateSettingAsyncTask(SettingKey.Interoperability_Connection_Id, true, saveConResult.EntityId);
                         _popupService.ClosePopup(false);
                         _valneviaMessageBox.ShowInfoMessage(AppResources2.CustomInteroperabilitySetupSuccess);
                     }
@@ -195,7 +195,7 @@ namespace DrataRa.ViewModels.Interoperability
                         _ = System.Windows.Application.Current.Dispatcher.BeginInvoke(async () =>
                         {
                             await _unitOfWork.DeleteConnection(InteroperabilityConnection);
-                            await _settingService.ResetSettingToDefaultAsyncTask(SettingKey.InteroperabilityConnectionId);
+                            await _settingService.ResetSettingToDefaultAsyncTask(SettingKey.Interoperability_Connection_Id);
                             ExitAndReturnToEhrManager();
                         });
                     }

@@ -168,12 +168,12 @@ namespace DrataRa.ViewModels.Interoperability {
 
 			var saveResult = await _unitOfWork!.SaveConnection(InteroperabilityConnection);
 			if (saveResult.IsSuccessful) {
-				await _settingService.UpdateSettingAsyncTask(SettingKey.EHR_ACTIVE_CONNECTION, true, saveResult.EntityId);
+				await _settingService.UpdateSettingAsyncTask(SettingKey.Interoperability_Connection_Id, true, saveResult.EntityId);
 				_popupService!.ClosePopup(false);
 				_valneviaMessageBox!.ShowInfoMessage(AppResources2.CustomInteroperabilitySetupSuccess);
 			} else {
 				if (saveResult.Exception != null)
-					saveResult.Exception.WriteErrorLog();
+					ValneviaLogger.WriteErrorLog(saveResult.Exception);
 
 				_valneviaMessageBox!.ShowErrorMessage(AppResources2.CustomInteroperabilityFailure);
 				IsLoading = false;
@@ -184,7 +184,7 @@ namespace DrataRa.ViewModels.Interoperability {
 				IsLoading = true;
 				Application.Current.Dispatcher.BeginInvoke(new Func<Task>(async () => {
 					await _unitOfWork!.DeleteConnection(InteroperabilityConnection);
-					await _settingService.ResetSettingToDefaultAsyncTask(SettingKey.EHR_ACTIVE_CONNECTION);
+					await _settingService.ResetSettingToDefaultAsyncTask(SettingKey.Interoperability_Connection_Id);
 					ExitAndReturnToEhrManager();
 				}));
 			}
@@ -226,7 +226,7 @@ namespace DrataRa.ViewModels.Interoperability {
 		/// Close the current popup and returns to the EHR Manager one.
 		/// </summary>
 		private void ExitAndReturnToEhrManager() {
-			_popupService!.ClosePopup(returnToPreviousPopup: false);
+			_popupService!.ClosePopup();
 			_popupService.ShowNewPopup(IPopupService.Control.EHR_MANAGER, PopupType.GENERAL_POPUP);
 		}
 		/// <summary>

@@ -38,11 +38,11 @@ namespace DrataRa.ViewModels.Interoperability
             {
                 new ValneviaSupportedProviderInteroperabilityConfiguration
                 {
-                    InteroperabilityStandard = InteroperabilityStandard.Medimo,
-                    OperationTypes = new OperationType[] { OperationType.Undefined, OperationType.Query }
+                    InteroperabilityStandard = InteroperabilityStandard.AthenaNetApi,
+                    OperationTypes = new OperationType[] { OperationType.Undefined, OperationType.GET_PATIENTS }
                 }
             };
-            InteroperabilityConnection.Provider = ValneviaSupportedProvider.AthenaHealth;
+            InteroperabilityConnection.Provider = ValneviaSupportedProvider.ATHENA_HEALTH;
             InteroperabilityConnection.Name = "Athena Health";
         }
 
@@ -126,7 +126,7 @@ namespace DrataRa.ViewModels.Interoperability
                     SaveActionResult saveConResult = await _unitOfWork.SaveConnection(InteroperabilityConnection);
                     if (saveConResult.IsSuccessful)
                     {
-                         await _settingService.UpdateSettingAsyncTask(SettingKey.InteroperabilityConnectionId, true, saveConResult.EntityId);
+                         await _settingService.UpdateSettingAsyncTask(SettingKey.Interoperability_Connection_Id, true, saveConResult.EntityId);
                         _popupService.ClosePopup(false);
                         _valneviaMessageBox.ShowInfoMessage(AppResources2.CustomInteroperabilitySetupSuccess);
                     }
@@ -157,7 +157,7 @@ namespace DrataRa.ViewModels.Interoperability
                         _ = System.Windows.Application.Current.Dispatcher.BeginInvoke(async () =>
                         {
                             await _unitOfWork.DeleteConnection(InteroperabilityConnection);
-                            await _settingService.ResetSettingToDefaultAsyncTask(SettingKey.InteroperabilityConnectionId);
+                            await _settingService.ResetSettingToDefaultAsyncTask(SettingKey.Interoperability_Connection_Id);
                             ExitAndReturnToEhrManager();
                         });
                     }

@@ -46,12 +46,12 @@ namespace DrataRa.ViewModels.Interoperability
 
         private void Confirm()
         {
-            ValneviaSupportedProvider selectedConnection = ValneviaSupportedProvider.Undefined;
+            ValneviaSupportedProvider selectedConnection = ValneviaSupportedProvider.UNKNOWN;
             foreach (EHRListItemViewModel connection in InteroperabilityConnections)
             {
                 if (connection.IsSelected)
                 {
-                    SettingService.UpdateSetting(SettingKey.InteroperabilityConnectionId, true, connection.Id);
+                    SettingService.UpdateSetting(SettingKey.Interoperability_Connection_Id, true, connection.Id);
                     selectedConnection = connection.Provider!.Value;
                 }
             }
@@ -67,7 +67,7 @@ namespace DrataRa.ViewModels.Interoperability
                         AdvertisementService.ShowPopupToBuyPlatinum();
                     }
                     break;
-                case ValneviaSupportedProvider.UEGaRN:
+                case ValneviaSupportedProvider.DORTARIO:
                     PopupUtility.PushPopup(new DortarioConnectionUserControl(0), PopupType.GENERAL_POPUP);
                     break;
                 default:
@@ -84,13 +84,13 @@ namespace DrataRa.ViewModels.Interoperability
         private void LoadAllConnections()
         {
             interoperabilityConnections = new List<EHRListItemViewModel>();
-            int idInteroperabilityConnection = SettingService.GetSingleInteger(SettingKey.InteroperabilityConnectionId, defaultIfNotFound: false);
+            int idInteroperabilityConnection = SettingService.GetSingleInteger(SettingKey.Interoperability_Connection_Id, forceGetDefault: false);
             using (IInteroperabilityUnitOfWork unitOfWork = DrataRaDependencyInjector.Instance.Resolve<IInteroperabilityUnitOfWork>())
             {
                 foreach (var item in unitOfWork.GetAllConnections())
                 {
-                    if (item.Provider is not (ValneviaSupportedProvider.HealthSevenFhirGeneric or ValneviaSupportedProvider.Emis or ValneviaSupportedProvider.TPP
-                        or ValneviaSupportedProvider.UMobix or ValneviaSupportedProvider.Epic or ValneviaSupportedProvider.Cerner or ValneviaSupportedProvider.Allscripts))
+                    if (item.Provider is not (ValneviaSupportedProvider.HSP_CONSORTIUM
+                        or ValneviaSupportedProvider.EPIC or ValneviaSupportedProvider.CERNER or ValneviaSupportedProvider.ALL_SCRIPTS))
                     {
                         EHRListItemViewModel menuItem = new()
                         {

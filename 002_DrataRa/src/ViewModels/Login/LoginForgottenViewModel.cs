@@ -21,7 +21,7 @@ internal class LoginForgottenViewModel : DesertViewModel
         {
             if (string.IsNullOrEmpty(programId))
             {
-                programId = SettingService.GetString(SettingKey.SoftwareProgramId);
+                programId = SettingService.GetString(SettingKey.Program_Id_For_Activation);
             }
             return programId;
         }
@@ -35,7 +35,7 @@ internal class LoginForgottenViewModel : DesertViewModel
 
     private void ResetPassword()
     {
-        var programId = SettingService.GetString(SettingKey.SoftwareProgramId);
+        var programId = SettingService.GetString(SettingKey.Program_Id_For_Activation);
         var culture = CultureConfiguration.CurrentChosenLanguage;
         var url = $"https://portal.example/getpassword/{programId}?Lang={culture.ToString()}";
         BrowseUrlUtility.OpenUrlWithExternalBrowser(url);

@@ -117,7 +117,7 @@ public class LoginUsersManagerViewModel : DesertViewModel
     {
         using (var useUnitOfWork = DrataRaDependencyInjector.Instance.Resolve<IUserUnitOfWork>())
         {
-            if (useUnitOfWork.CheckUserPassword(userVM.Id, password ?? (password = ""))?.Result == SyviVia.Enums.UserLoginResult.Success)
+            if (useUnitOfWork.CheckUserPassword(userVM.Id, password ?? (password = ""))?.Result == SyviVia.Enums.UserLoginResult.Ok)
             {
                 UserHelper.SelectedUserID = userVM.Id;
                 return true;

@@ -57,7 +57,7 @@ internal class LoginWindowsManager
             using (var userUnitOfWork = DrataRaDependencyInjector.Instance.Resolve<IUserUnitOfWork>())
             {
 
-                userUnitOfWork.ChangeUserPassword(UserHelper.SelectedUserID, vm.Password, vm.PasswordHint);
+                userUnitOfWork.ChangeUserPassword(UserHelper.SelectedUserID, vm.Password, vm.PasswordHint, true);
                 
                 EnablePasswordAccess();
 
@@ -96,7 +96,7 @@ internal class LoginWindowsManager
     /// </summary>
     public static void DisablePasswordAccess()
     {
-        SettingService.UpdateSetting(SyviVia.Enums.SettingKey.SoftwarePasswordEnabled, true, false);
+        SettingService.UpdateSetting(SyviVia.Enums.SettingKey.Is_Password_Protected_Mode_Active, true, false);
     }
 
     /// <summary>
@@ -104,7 +104,7 @@ internal class LoginWindowsManager
     /// </summary>
     private static void EnablePasswordAccess()
     {
-        SettingService.UpdateSetting(SyviVia.Enums.SettingKey.SoftwarePasswordEnabled, true, true);
+        SettingService.UpdateSetting(SyviVia.Enums.SettingKey.Is_Password_Protected_Mode_Active, true, true);
     }
 
 
@@ -114,7 +114,7 @@ internal class LoginWindowsManager
     /// <returns></returns>
     public static bool ManageUserLogin()
     {
-        if (!SettingService.GetBoolean(SyviVia.Enums.SettingKey.SoftwarePasswordEnabled))
+        if (!SettingService.GetBoolean(SyviVia.Enums.SettingKey.Is_Password_Protected_Mode_Active))
         {
             LoadCurrentAdmin();
             return true;

@@ -99,7 +99,7 @@ namespace DrataRa.ViewModels.OximetryExam
         {
             if (CanSendResultsViaInteroperability && _patientUnitOfWork != null)
             {
-                if (_appConfiguration.InteroperabilityProvider == ValneviaSupportedProvider.INDAR &&
+                if (_appConfiguration.InteroperabilityProvider == ValneviaSupportedProvider.DDS &&
                     (_appConfiguration.InteroperabilityConfiguration is not DrataRa.Models.Services.DDS.DDSConfiguration { IsPlatinumRequired: false }) && !VersionUtility.IsPlatinumVersion)
                 {
                     AdvertisementService.ShowPopupToBuyPlatinum();

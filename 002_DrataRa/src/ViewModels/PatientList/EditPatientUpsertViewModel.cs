@@ -19,9 +19,7 @@ using DrataRa.Interfaces.UnitsOfWork;
 using DrataRa.Interfaces.Views;
 using DrataRa.Properties;
 using DrataRa.Services;
-using DrataRa.Services.SettingsManager;
 using DrataRa.ViewModels;
-using DrataRa.ViewModels.TestManager.Spiro;
 using DrataRa.Views;
 
 namespace DrataRa.ViewModels.PatientList
@@ -94,7 +92,7 @@ namespace DrataRa.ViewModels.PatientList
                 if (_dayOfBirth != value)
                 {
                     UpdateDateLog();
-                    var shouldUpdateDateOfBirth = HandleCriticalPropertyChanged(_dayOfBirth, value, "_dayOfBirth", "DayOfBirth", SessionRecalculationRequest.AllSessions);
+                    var shouldUpdateDateOfBirth = HandleCriticalPropertyChanged(_dayOfBirth, value, "_dayOfBirth", "DayOfBirth", SessionRecalculationRequest.All_Sessions);
 
                     if (shouldUpdateDateOfBirth)
                     {
@@ -119,7 +117,7 @@ namespace DrataRa.ViewModels.PatientList
                 if (_monthOfBirth != value)
                 {
                     UpdateDateLog();
-                    var shouldUpdateDateOfBirth = HandleCriticalPropertyChanged(_monthOfBirth, value, "_monthOfBirth", "MonthOfBirth", SessionRecalculationRequest.AllSessions);
+                    var shouldUpdateDateOfBirth = HandleCriticalPropertyChanged(_monthOfBirth, value, "_monthOfBirth", "MonthOfBirth", SessionRecalculationRequest.All_Sessions);
 
                     if (shouldUpdateDateOfBirth)
                     {
@@ -144,7 +142,7 @@ namespace DrataRa.ViewModels.PatientList
                 if (yearOfBirth != value)
                 {
                     UpdateDateLog();
-                    var shouldUpdateDateOfBirth = HandleCriticalPropertyChanged(yearOfBirth, value, "yearOfBirth", "YearOfBirth", SessionRecalculationRequest.AllSessions);
+                    var shouldUpdateDateOfBirth = HandleCriticalPropertyChanged(yearOfBirth, value, "yearOfBirth", "YearOfBirth", SessionRecalculationRequest.All_Sessions);
 
                     if (shouldUpdateDateOfBirth)
                     {
@@ -186,7 +184,7 @@ namespace DrataRa.ViewModels.PatientList
                     value = Math.Floor(value * 10) / 10;
                     UpdateWeigthLog();
                     base.ChangeProperty(ref _weight, value, "Weight");
-                    HandleCriticalPropertyChanged(_weight, value, "_weight", "Weight", SessionRecalculationRequest.AllConditionedSessions);
+                    HandleCriticalPropertyChanged(_weight, value, "_weight", "Weight", SessionRecalculationRequest.Opened_Only);
                     SetBmi(Height, Weight, Feet, Inches);
                 }
             }
@@ -201,7 +199,7 @@ namespace DrataRa.ViewModels.PatientList
                 {
                     UpdateHeightLog();
                     base.ChangeProperty(ref _inches, value, "Inches");
-                    HandleCriticalPropertyChanged(_inches, value, "_inches", "Inches", SessionRecalculationRequest.AllConditionedSessions);
+                    HandleCriticalPropertyChanged(_inches, value, "_inches", "Inches", SessionRecalculationRequest.Opened_Only);
                     SetBmi(Height, Weight, Feet, Inches);
                 }
             }
@@ -216,7 +214,7 @@ namespace DrataRa.ViewModels.PatientList
                 {
                     UpdateHeightLog();
                     base.ChangeProperty(ref _feet, value, "Feet");
-                    HandleCriticalPropertyChanged(_feet, value, "_feet", "Feet", SessionRecalculationRequest.AllConditionedSessions);
+                    HandleCriticalPropertyChanged(_feet, value, "_feet", "Feet", SessionRecalculationRequest.Opened_Only);
                     SetBmi(Height, Weight, Feet, Inches);
                 }
             }
@@ -239,7 +237,7 @@ namespace DrataRa.ViewModels.PatientList
                     UpdateHeightLog();
 
                     _height = value;
-                    HandleCriticalPropertyChanged(_height, value, "_height", "Height", SessionRecalculationRequest.AllConditionedSessions);
+                    HandleCriticalPropertyChanged(_height, value, "_height", "Height", SessionRecalculationRequest.Opened_Only);
                     SetBmi(Height, Weight, Feet, Inches);
                 }
             }
@@ -257,7 +255,7 @@ namespace DrataRa.ViewModels.PatientList
                         originalGender = value?.LocalizedDescription;
                     }
                     base.ChangeProperty(ref _gender, value, "Gender");
-                    HandleCriticalPropertyChanged(_gender, value, "_gender", "Gender", SessionRecalculationRequest.AllSessions);
+                    HandleCriticalPropertyChanged(_gender, value, "_gender", "Gender", SessionRecalculationRequest.All_Sessions);
                 }
             }
         }
@@ -269,7 +267,7 @@ namespace DrataRa.ViewModels.PatientList
             {
                 if (value != _ethnicity && value != null)
                 {
-                    if (_isLoadingData == false && value.EnumElement == EthnicCode.NonSpecified)
+                    if (_isLoadingData == false && value.EnumElement == EthnicCode.NotSpecified)
                     {
                         _valneviaMessageBox.ShowModal(AppResources2.YouDidNotSpecifyEthnicGroup);
                     }
@@ -278,7 +276,7 @@ namespace DrataRa.ViewModels.PatientList
                         originalEthnic = value.LocalizedDescription;
                     }
                     base.ChangeProperty(ref _ethnicity, value, "Ethnicity");
-                    HandleCriticalPropertyChanged(_ethnicity, value, "_ethnicity", "Ethnicity", SessionRecalculationRequest.AllSessions);
+                    HandleCriticalPropertyChanged(_ethnicity, value, "_ethnicity", "Ethnicity", SessionRecalculationRequest.All_Sessions);
                 }
             }
         }
@@ -534,7 +532,7 @@ namespace DrataRa.ViewModels.PatientList
         {
             switch (request)
             {
-                case SessionRecalculationRequest.AllConditionedSessions:
+                case SessionRecalculationRequest.Opened_Only:
                     //Gets sessions from less than 3 hours ago
                     var sessionsToUpdate = Sessions.Where(s => DateTime.Now > s.DateAndTime && (DateTime.Now - s.DateAndTime).TotalHours < 3).ToList();
                     if (sessionsToUpdate.Any())
@@ -544,7 +542,7 @@ namespace DrataRa.ViewModels.PatientList
                         _valneviaMessageBox.ShowInfoMessage(PatientResources.PatientTodaySessionRecalculation);
                     }
                     break;
-                case SessionRecalculationRequest.AllSessions:
+                case SessionRecalculationRequest.All_Sessions:
                     var confirmationResult = ValneviaMessageBox.Instance.AskForConfirmationDialog(PatientResources.PatientPropertyChangedWarning);
                     if (!confirmationResult)
                     {
@@ -567,7 +565,7 @@ namespace DrataRa.ViewModels.PatientList
                 switch (request)
                 {
                     //Gets sessions from less than 3 hours ago if both sessions exist
-                    case SessionRecalculationRequest.AllConditionedSessions:
+                    case SessionRecalculationRequest.Opened_Only:
                         var sessionsToUpdate = SessionsOxi.Where(s => DateTime.Now > s.DateAndTime && (DateTime.Now - s.DateAndTime).TotalHours < 3).ToList();
                         if (sessionsToUpdate.Any())
                         {
@@ -580,7 +578,7 @@ namespace DrataRa.ViewModels.PatientList
                             }
                         }
                         break;
-                    case SessionRecalculationRequest.AllSessions:
+                    case SessionRecalculationRequest.All_Sessions:
                         if (ispirometrySessionsEmpty)
                         {
                             var confirmationResult = ValneviaMessageBox.Instance.AskForConfirmationDialog(PatientResources.PatientPropertyChangedWarning);
@@ -733,7 +731,7 @@ namespace DrataRa.ViewModels.PatientList
                 return true;
             }
 
-            if (CurrentPatient.SmokingStatus != SmokingStatus.Never && CurrentPatient.SmokingEndDate != null && DateOfEndSmokingDate != null)
+            if (CurrentPatient.SmokingStatus != SmokingStatus.Non_Smoker && CurrentPatient.SmokingEndDate != null && DateOfEndSmokingDate != null)
             {
                 if (CurrentPatient.SmokingEndDate.Value.Date != DateOfEndSmokingDate.Value.Date)
                     return true;

@@ -1,4 +1,3 @@
-using static DrataRa.Helpers.ValidationHelper;
 using System;
 using BradeRio;
 using SyviVia.Enums;
@@ -27,7 +26,7 @@ namespace DrataRa.ViewModels.PatientList
 
         public NewPatientUpsertViewModel(IPatientUnitOfWork patientUnitOfWork, IGroupUnitOfWork groupsUnitOfWork, ISymptomUnitOfWork symptomUnitOfWork, IRiskFactorsUnitOfWork riskFactorUnitOfWork, IValneviaMessageBox valneviaMessageBox) : base(patientUnitOfWork, groupsUnitOfWork, symptomUnitOfWork, riskFactorUnitOfWork, valneviaMessageBox, true)
         {
-            if (_atsStandard == AtsStandard.Ref2BSpiro && _primaryPredictedProvider == PredictedValuesProvider.Grc2012)
+            if (_atsStandard == AtsStandard.ATS_2021 && _primaryPredictedProvider == PredictedValuesProvider.GLI_Race_Neutral)
             {
                 Ethnicity = EthnicCodes.First();
             }
@@ -157,7 +156,7 @@ namespace DrataRa.ViewModels.PatientList
             {
                 if (ethnicity != value)
                 {
-                    if (_atsStandard != AtsStandard.Ref2BSpiro && _primaryPredictedProvider != PredictedValuesProvider.Grc2012 && value.EnumElement == EthnicCode.NotSet)
+                    if (_atsStandard != AtsStandard.ATS_2021 && _primaryPredictedProvider != PredictedValuesProvider.GLI_Race_Neutral && value.EnumElement == EthnicCode.NotSpecified)
                     {
                         _valneviaMessageBox.ShowModal(AppResources2.YouDidNotSpecifyEthnicGroup);
                     }

@@ -1,3 +1,4 @@
+using SymeTro.Utility;
 using BradeRio;
 using System.Threading.Tasks;
 using System;
@@ -75,10 +76,10 @@ namespace DrataRa.ViewModels.PatientList
         {
             get
             {
-                if (this.LastSpirometryDetails?.BestAndPredictedValues?.FirstOrDefault(x => x.Code == ParameterCode.FER_LUNG_AGE)?.MeasuredValue == null)
+                if (this.LastSpirometryDetails?.BestAndPredictedValues?.FirstOrDefault(x => x.Code == ParameterCode.ELA)?.MeasuredValue == null)
                     return "-";
 
-                var la = this.LastSpirometryDetails.BestAndPredictedValues.FirstOrDefault(x => x.Code == ParameterCode.FER_LUNG_AGE)?.MeasuredValue;
+                var la = this.LastSpirometryDetails.BestAndPredictedValues.FirstOrDefault(x => x.Code == ParameterCode.ELA)?.MeasuredValue;
 
                 return ((int) la.Value).ToString();
             }
@@ -147,7 +148,7 @@ namespace DrataRa.ViewModels.PatientList
             var datesDifference = lastFev1Year - firstFev1Year + 1;
 
             var fev1Decrease = MeasureUnitConverter.ConvertMeasureUnit(MeasureUnitCode.L,
-                this.LastSessionBestMeasuredValue[this.LastSessionBestMeasuredValue.Count - 1].Item2 - this.LastSessionBestMeasuredValue[0].Item2, MeasureUnitCode.ML);
+                this.LastSessionBestMeasuredValue[this.LastSessionBestMeasuredValue.Count - 1].Item2 - this.LastSessionBestMeasuredValue[0].Item2, MeasureUnitCode.mL);
 
             fev1Decrease = fev1Decrease / datesDifference;
 

@@ -1,3 +1,4 @@
+using SymeTro.Utility;
 using BradeRio;
 using ValneviaWpfUtilities;
 using System;
@@ -16,7 +17,6 @@ using DrataRa.Services;
 using DrataRa.ViewModels;
 using DrataRa.ViewModels.Elements;
 using DrataRa.Views;
-using DrataRa.Views.Elements.Popups;
 using System.Collections.Generic;
 
 namespace DrataRa.ViewModels.PatientList
@@ -112,7 +112,7 @@ namespace DrataRa.ViewModels.PatientList
             {
                 if (_isShowAllPatientChecked is null)
                 {
-                    _isShowAllPatientChecked = DrataRa.Helpers.Services.UserService.Instance.GetBooleanSetting(SyviVia.Enums.SettingKey.ShowAllPatientsAsDefault);
+                    _isShowAllPatientChecked = DrataRa.Helpers.Services.UserService.Instance.GetBooleanSetting(SyviVia.Enums.SettingKey.ShowAllPatientsInPatientList);
                 }
                 return (bool)_isShowAllPatientChecked;
             }

@@ -1,3 +1,4 @@
+using SymeTro.Utility;
 using AutoMapper;
 using ClosedXML;
 using SyviVia.Enums;
@@ -11,7 +12,6 @@ using System.Linq;
 using System.Windows;
 using DrataRa;
 using DrataRa.Enums;
-using DrataRa.Factories.Mapper;
 using DrataRa.Helper;
 using DrataRa.Helpers;
 using DrataRa.Helpers.Enums;
@@ -21,7 +21,6 @@ using DrataRa.Interfaces.Views;
 using DrataRa.Properties;
 using DrataRa.Services;
 using DrataRa.Services.Customization;
-using DrataRa.DrataRaPacs.Interfaces.Views;
 using DrataRa.Views;
 
 namespace DrataRa.ViewModels.PatientList
@@ -101,13 +100,13 @@ namespace DrataRa.ViewModels.PatientList
 
             try
             {
-                int atsStandardConstant = SettingService.GetSingleInteger(SettingKey.Ats_Standard, false);
+                int atsStandardConstant = SettingService.GetSingleInteger(SettingKey.AtsStandard, false);
                 _atsStandard = (BradeRio.AtsStandard)atsStandardConstant;
 
-                if (_atsStandard == BradeRio.AtsStandard.Ats2021)
+                if (_atsStandard == BradeRio.AtsStandard.ATS_2021)
                 {
-                    _primaryPredictedProvider = SettingService.GetSingle<BradeRio.PredictedValuesProvider>(SettingKey.PredictedValuesProvider, false);
-                    _secondaryPredictedProvider = SettingService.GetSingle<BradeRio.PredictedValuesProvider>(SettingKey.SecondaryPredictedValuesProvider, false);
+                    _primaryPredictedProvider = SettingService.GetSingle<BradeRio.PredictedValuesProvider>(SettingKey.Primary_Predicted_Provider, false);
+                    _secondaryPredictedProvider = SettingService.GetSingle<BradeRio.PredictedValuesProvider>(SettingKey.Secondary_Predicted_Provider, false);
 
                     FilterEthnicCodesForProvider();
                 }
@@ -412,10 +411,10 @@ namespace DrataRa.ViewModels.PatientList
                 {
                     ChangeProperty(ref smokingStatusCode, value);
 
-                    IsInfoSmokerVisible = smokingStatusCode.EnumElement != SmokingStatus.NeverSmoke;
-                    IsInfoEndDateSmokerVisible = smokingStatusCode.EnumElement == SmokingStatus.FormerSmoke;
+                    IsInfoSmokerVisible = smokingStatusCode.EnumElement != SmokingStatus.Non_Smoker;
+                    IsInfoEndDateSmokerVisible = smokingStatusCode.EnumElement == SmokingStatus.Former_Smoker;
 
-                    if (value.EnumElement == SmokingStatus.NeverSmoke)
+                    if (value.EnumElement == SmokingStatus.Non_Smoker)
                     {
                         SmokerYears = 0;
                         SmokerMonths = 0;
@@ -1161,7 +1160,7 @@ namespace DrataRa.ViewModels.PatientList
             currentPatient.AdditionalNotes = AdditionalNotes;
             currentPatient.HealthCareProvider = HealthCareProvider;
             currentPatient.Company = Company;
-            currentPatient.SmokingStatus = smokingStatusCode == null ? SmokingStatus.NeverSmoke : smokingStatusCode.EnumElement;
+            currentPatient.SmokingStatus = smokingStatusCode == null ? SmokingStatus.Non_Smoker : smokingStatusCode.EnumElement;
 
             currentPatient.SmokerYears = SmokerYears;
             currentPatient.SmokerMonths = SmokerMonths;
@@ -1221,7 +1220,7 @@ namespace DrataRa.ViewModels.PatientList
 
         private void FilterEthnicCodesForProvider()
         {
-            if (_primaryPredictedProvider == BradeRio.PredictedValuesProvider.GLI && (_secondaryPredictedProvider == BradeRio.PredictedValuesProvider.GLI || _secondaryPredictedProvider == BradeRio.PredictedValuesProvider.None))
+            if (_primaryPredictedProvider == BradeRio.PredictedValuesProvider.GLI && (_secondaryPredictedProvider == BradeRio.PredictedValuesProvider.GLI || _secondaryPredictedProvider == BradeRio.PredictedValuesProvider.UNKNOWN))
             {
                 _ats2021EthnicCodes = EnumsLists.EthnicCodeForGliRaceNeutralAts2021ObjectList;
             }
@@ -1233,9 +1232,9 @@ namespace DrataRa.ViewModels.PatientList
             if (!IsNewPatient)
                 return;
 
-            if (_secondaryPredictedProvider == BradeRio.PredictedValuesProvider.GLI2012
+            if (_secondaryPredictedProvider == BradeRio.PredictedValuesProvider.GLI_Race_Neutral
                 || _secondaryPredictedProvider == BradeRio.PredictedValuesProvider.GLI
-                || _secondaryPredictedProvider == BradeRio.PredictedValuesProvider.None)
+                || _secondaryPredictedProvider == BradeRio.PredictedValuesProvider.UNKNOWN)
             {
                 EthnicCodes = _ats2021EthnicCodes;
             }
@@ -1248,9 +1247,9 @@ namespace DrataRa.ViewModels.PatientList
         /// <returns></returns>
         protected bool IsAtsStandardEthnicityError(EnumObject<BradeRio.EthnicCode> ethnicity)
         {
-            var result = _atsStandard == BradeRio.AtsStandard.Ats2021
-                && (_primaryPredictedProvider == BradeRio.PredictedValuesProvider.GLI || _primaryPredictedProvider == BradeRio.PredictedValuesProvider.GLI2012)
-                && (_secondaryPredictedProvider == BradeRio.PredictedValuesProvider.GLI || _secondaryPredictedProvider == BradeRio.PredictedValuesProvider.GLI2012 || _secondaryPredictedProvider == BradeRio.PredictedValuesProvider.None)
+            var result = _atsStandard == BradeRio.AtsStandard.ATS_2021
+                && (_primaryPredictedProvider == BradeRio.PredictedValuesProvider.GLI || _primaryPredictedProvider == BradeRio.PredictedValuesProvider.GLI_Race_Neutral)
+                && (_secondaryPredictedProvider == BradeRio.PredictedValuesProvider.GLI || _secondaryPredictedProvider == BradeRio.PredictedValuesProvider.GLI_Race_Neutral || _secondaryPredictedProvider == BradeRio.PredictedValuesProvider.UNKNOWN)
                 && !_ats2021EthnicCodes.Exists(i => i.EnumElement == ethnicity.EnumElement);
 
             return result;

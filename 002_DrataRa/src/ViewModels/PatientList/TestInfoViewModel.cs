@@ -68,21 +68,21 @@ namespace DrataRa.ViewModels.PatientList
 
             switch (trialSubTypeCode)
             {
-                case TrialSubTypeCode.DIAGNOSTIC:
+                case TrialSubTypeCode.DiagnosticSpirometry:
                     return "DIAGNOSTIC";
-                case TrialSubTypeCode.SPOT_MEASURE:
+                case TrialSubTypeCode.OxiSpot:
                     return "SPOT";
-                case TrialSubTypeCode.MONITOR:
+                case TrialSubTypeCode.OxiMonitor:
                     return "MONITOR";
-                case TrialSubTypeCode.SLEEP:
+                case TrialSubTypeCode.OxiSleep:
                     return "SLEEP";
-                case TrialSubTypeCode.WALKING:
+                case TrialSubTypeCode.Oxi6MWT:
                     return "6MWT";
-                case TrialSubTypeCode.EXERCISE:
+                case TrialSubTypeCode.OxiExercise:
                     return "EXERCISE";
-                case TrialSubTypeCode.HOLTER:
+                case TrialSubTypeCode.OxiHolter:
                     return "HOLTER";
-                case TrialSubTypeCode.HOME_CARE:
+                case TrialSubTypeCode.HomeCareSpirometry:
                     return "HOMECARE";
             }
 
@@ -93,9 +93,9 @@ namespace DrataRa.ViewModels.PatientList
         {
             var trials = Session.GetUndeletedTrials().Cast<TrialSpiro>().ToList();
 
-            string forcedCont = CheckSpiroTypePresence(TrialTypeCode.FC, ref trials, ParameterCode.FC.ToCustomString());
-            string svc = CheckSpiroTypePresence(TrialTypeCode.SVC, ref trials, BradeRio.Properties.resParameters.SVC);
-            string bronchodilatation = CheckSpiroTypePresence(TrialTypeCode.BD, ref trials, ParameterCode.BD.ToCustomString());
+            string forcedCont = CheckSpiroTypePresence(TrialTypeCode.FVC, ref trials, ParameterCode.FVC.ToCustomString());
+            string svc = CheckSpiroTypePresence(TrialTypeCode.VC, ref trials, BradeRio.Properties.resParameters.SVC);
+            string bronchodilatation = CheckSpiroTypePresence(TrialTypeCode.MVV, ref trials, ParameterCode.MVV.ToCustomString());
 
             return forcedCont + svc + bronchodilatation;
         }
@@ -103,11 +103,11 @@ namespace DrataRa.ViewModels.PatientList
         private static string CheckSpiroTypePresence(TrialTypeCode code, ref List<TrialSpiro> trials, string resultTrialType)
         {
             var resultStr = "";
-            if (trials.Any((t) => t.TrialType == code && t.PrePostTrial == PrePostTrialCode.POST))
+            if (trials.Any((t) => t.TrialType == code && t.PrePostTrial == PrePostTrialCode.Post))
             {
                 resultStr = $"{resultTrialType} POST        ";
             }
-            else if (trials.Any((t) => t.TrialType == code && t.PrePostTrial == PrePostTrialCode.PRE))
+            else if (trials.Any((t) => t.TrialType == code && t.PrePostTrial == PrePostTrialCode.Pre))
             {
                 resultStr = $"{resultTrialType} PRE           ";
             }

@@ -20,10 +20,10 @@ public class CalibrationPrintPreviewViewModel : PrintPreviewViewModel
 
 		if (ItemsToPrint != null && ItemsToPrint.Count > 0)
 		{
-			var calibration = (Calibration)ItemsToPrint.First();
+			var calibration = (BradeRio.Calibration)ItemsToPrint.First();
 			isRfidDevice = calibration.Device != null && calibration.Device.TypeId.IsRfidDevice();
 
-			await Task.Run(() => stream = Print.CreateCalibrationReport((Calibration)ItemsToPrint.First(), SettingService.GetSingle<PaperSize>(SettingKey.DefaultPaperSize),
+			await Task.Run(() => stream = Print.CreateCalibrationReport((BradeRio.Calibration)ItemsToPrint.First(), SettingService.GetSingle<PaperSize>(SettingKey.Print_Paper_Size),
 			                                                            "MIR Spiro", Assembly.GetExecutingAssembly().GetName().Version.ToString(), isRfidDevice));
 		}
 

@@ -20,7 +20,7 @@ public abstract class PrintPreviewViewModel : DesertViewModel
 	
 	private bool _isLoading;
 
-	private bool _isDicomExportVisible = SettingService.GetBoolean(SettingKey.ContainsDicomData);
+	private bool _isDicomExportVisible = SettingService.GetBoolean(SettingKey.Print_Allow_Dicom_Export);
 	private bool? _isPrintTypeVisible = false;
 	
 	/// <summary>
@@ -133,7 +133,7 @@ public abstract class PrintPreviewViewModel : DesertViewModel
 		}
 		else
 		{
-			MirMessageBox.Instance.ShowErrorMessage(UserMessage.ReportGenerationError);
+			ValneviaMessageBox.Instance.ShowErrorMessage(UserMessage.ReportGenerationError);
 		}
 
 		AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.PdfPreview, pdfStream);

@@ -1,9 +1,9 @@
+using SymeTro.Utility;
 using SyviVia.AdditionalModels;
 using SyviVia.Enums;
 using BradeRio;
 using SeltaVel;
 using MileLix;
-using MileLixCore;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -14,7 +14,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Forms;
 using DrataRa.Enums;
-using DrataRa.Helper.Config;
 using DrataRa.Helper.Services;
 using DrataRa.Helper.Utilities;
 using DrataRa.Helpers;
@@ -23,7 +22,6 @@ using DrataRa.Interfaces.UnitsOfWork;
 using DrataRa.Properties;
 using DrataRa.Services;
 using DrataRa.Services.Customization;
-using DrataRa.ViewModels.PrintOption.SpirometryPrintOption;
 using MessageBox = System.Windows.MessageBox;
 
 namespace DrataRa.ViewModels.Prints
@@ -66,7 +64,7 @@ namespace DrataRa.ViewModels.Prints
         {
             get 
             {
-                return SelectedSpirometryPrintType?.PrintType.EnumElement != PrintType.FVC_SVC &&
+                return SelectedSpirometryPrintType?.PrintType.EnumElement != PrintType.FVC_SVC_ATS_STANDARD &&
                        (ItemsToPrint.Cast<Session>().SelectMany(s => s.Trials).Any(t => t.TrialType == TrialTypeCode.FVC)
                     || ItemsToPrint.Count == 1);
             }
@@ -94,7 +92,7 @@ namespace DrataRa.ViewModels.Prints
                     // FVC_SA_WinSpiroProClassic is not offered.
                     try
                     {
-                        spiroPrintTypes.Remove(spiroPrintTypes.Where(e => e.EnumElement == PrintType.FVC_SA_WinSpiroProClassic).First());
+                        spiroPrintTypes.Remove(spiroPrintTypes.Where(e => e.EnumElement == PrintType.SA_FVC_WINSPIROPRO_CLASSIC).First());
                     }
                     catch { }
 
@@ -150,11 +148,11 @@ namespace DrataRa.ViewModels.Prints
                     }
                     else
                     {
-                        PrintType defaultPrintType = SettingService.GetSingle<PrintType>(SettingKey.DefaultPrintOption, false);
+                        PrintType defaultPrintType = SettingService.GetSingle<PrintType>(SettingKey.Default_Spirometry_Print_Type, false);
 
                         //FVC_SVC n'est gardé par défaut que si une session contient des essais VC et FVC.
                         //Sinon, on prend FVC_ATS_Standard.
-                        if (defaultPrintType == PrintType.FVC_SVC)
+                        if (defaultPrintType == PrintType.FVC_SVC_ATS_STANDARD)
                         {
                             bool hasFvcTrial = Sessions.Any(s =>
                             {
@@ -165,27 +163,27 @@ namespace DrataRa.ViewModels.Prints
                             });
 
                             if (!hasFvcTrial)
-                                defaultPrintType = PrintType.FVC_ATS_Standard;
+                                defaultPrintType = PrintType.FVC_ATS_STANDARD;
                         }
 
                         if (Sessions.Any(s => s.GetUndeletedTrials().Any(t => t is TrialSpiro { PrePostTrial: PrePostTrialCode.Post })))
-                            defaultPrintType = PrintType.FVC_BronchoChallenge;
+                            defaultPrintType = PrintType.FVC_BRONCHO_CHALLENGE;
 
                         _selectedSpirometryPrintType = SpirometryPrintTypes
                             .SingleOrDefault(pt => pt.PrintType.EnumElement == defaultPrintType);
 
                         if (_selectedSpirometryPrintType == null)
                         {
-                            if (SpirometryPrintTypes.Any(pt => pt.PrintType.EnumElement == PrintType.VC_Standard))
-                                _selectedSpirometryPrintType = SpirometryPrintTypes.Find(pt => pt.PrintType.EnumElement == PrintType.VC_Standard);
-                            else if (SpirometryPrintTypes.Any(pt => pt.PrintType.EnumElement == PrintType.MVV_Standard))
-                                _selectedSpirometryPrintType = SpirometryPrintTypes.Find(pt => pt.PrintType.EnumElement == PrintType.MVV_Standard);
+                            if (SpirometryPrintTypes.Any(pt => pt.PrintType.EnumElement == PrintType.VC_STANDARD))
+                                _selectedSpirometryPrintType = SpirometryPrintTypes.Find(pt => pt.PrintType.EnumElement == PrintType.VC_STANDARD);
+                            else if (SpirometryPrintTypes.Any(pt => pt.PrintType.EnumElement == PrintType.MVV_STANDARD))
+                                _selectedSpirometryPrintType = SpirometryPrintTypes.Find(pt => pt.PrintType.EnumElement == PrintType.MVV_STANDARD);
                         }
                         else
                         {
                             SpirometryPrintTypes = SpirometryPrintTypes.Where(pt =>
-                                pt.PrintType.EnumElement != PrintType.VC_Standard
-                                && pt.PrintType.EnumElement != PrintType.MVV_Standard).ToList();
+                                pt.PrintType.EnumElement != PrintType.VC_STANDARD
+                                && pt.PrintType.EnumElement != PrintType.MVV_STANDARD).ToList();
                         }
                     }
                 }
@@ -199,7 +197,7 @@ namespace DrataRa.ViewModels.Prints
 
                 _selectedSpirometryPrintType = value;
 
-                SettingService.UpdateSetting(SettingKey.DefaultPrintOption, false, _selectedSpirometryPrintType.PrintType.EnumElement);
+                SettingService.UpdateSetting(SettingKey.Default_Spirometry_Print_Type, false, _selectedSpirometryPrintType.PrintType.EnumElement);
 
                 NotifyPropertyChanged(nameof(SelectedSpirometryPrintType));
                 NotifyPropertyChanged(nameof(IsParametersVisible));
@@ -221,7 +219,7 @@ namespace DrataRa.ViewModels.Prints
             {
                 _selectedOximetryPrintType = value;
 
-                _ = SettingService.UpdateSettingAsync(SettingKey.DefaultOxiPrintOption, false, _selectedOximetryPrintType.EnumElement);
+                SettingService.UpdateSettingAsync(SettingKey.Default_Oximetry_Print_Type, false, _selectedOximetryPrintType.EnumElement);
 
                 ChangeProperty(ref _selectedOximetryPrintType, value);
 
@@ -302,19 +300,19 @@ namespace DrataRa.ViewModels.Prints
 
             BaseParametersCustomizerViewModel customizerDataContext = printType switch
             {
-                PrintType.FVC_BronchoChallenge => new PrintFvcBronchoChallengeCustomizerViewModel(TrialTypeCode.FVC, session),
-                PrintType.FVC_NIOSH_OSHA_Staggered => new PrintFvcNioshOshaStaggeredCustomizerViewModel(TrialTypeCode.FVC, session),
-                PrintType.FVC_ATS_Standard => new PrintFvcAtsStandardCustomizerViewModel(TrialTypeCode.FVC, session),
-                PrintType.FVC_WinSpiroProClassic => new PrintFvcWinSpiroProClassicCustomizerViewModel(TrialTypeCode.FVC, session),
-                PrintType.FVC_SA_WinSpiroProClassic => new PrintSaFvcWinSpiroProClassicCustomizerViewModel(TrialTypeCode.FVC, session),
-                PrintType.VC_Standard => new PrintVcStandardCustomizerViewModel(TrialTypeCode.VC, session),
-                PrintType.OXI_Generic => new PrintOxiGenericCustomizerViewModel(TrialTypeCode.Oxi, session),
-                PrintType.OXI_Sleep => new PrintOxiSleepCustomizerViewModel(TrialTypeCode.Oxi, session),
-                PrintType.OXI_6MWT_Sleep => new PrintOxi6MWTSleepCustomizerViewModel(TrialTypeCode.Oxi, session),
-                PrintType.OXI_Holter => new PrintOxiHolterCustomizerViewModel(TrialTypeCode.Oxi, session),
-                PrintType.FVC_SVC => new PrintFvcSvcCustomizerViewModel(TrialTypeCode.FVC, session),
-                PrintType.MVV_Standard => new PrintMvvStandardCustomizerViewModel(TrialTypeCode.MVV, session),
-                PrintType.FVC_Chronology_ATS_Standard => new PrintFvcCronologyStandardCustomizerViewModel(TrialTypeCode.FVC, session),
+                PrintType.FVC_BRONCHO_CHALLENGE => new PrintFvcBronchoChallengeCustomizerViewModel(TrialTypeCode.FVC, session),
+                PrintType.FVC_NIOSH_OSHA_STAGGERED => new PrintFvcNioshOshaStaggeredCustomizerViewModel(TrialTypeCode.FVC, session),
+                PrintType.FVC_ATS_STANDARD => new PrintFvcAtsStandardCustomizerViewModel(TrialTypeCode.FVC, session),
+                PrintType.FVC_WINSPIROPRO_CLASSIC => new PrintFvcWinSpiroProClassicCustomizerViewModel(TrialTypeCode.FVC, session),
+                PrintType.SA_FVC_WINSPIROPRO_CLASSIC => new PrintSaFvcWinSpiroProClassicCustomizerViewModel(TrialTypeCode.FVC, session),
+                PrintType.VC_STANDARD => new PrintVcStandardCustomizerViewModel(TrialTypeCode.VC, session),
+                PrintType.OXI_GENERIC => new PrintOxiGenericCustomizerViewModel(TrialTypeCode.Oximetry, session),
+                PrintType.OXI_SLEEP => new PrintOxiSleepCustomizerViewModel(TrialTypeCode.Oximetry, session),
+                PrintType.OXI_6MWT => new PrintOxi6MWTSleepCustomizerViewModel(TrialTypeCode.Oximetry, session),
+                PrintType.OXI_HOLTER => new PrintOxiHolterCustomizerViewModel(TrialTypeCode.Oximetry, session),
+                PrintType.FVC_SVC_ATS_STANDARD => new PrintFvcSvcCustomizerViewModel(TrialTypeCode.FVC, session),
+                PrintType.MVV_STANDARD => new PrintMvvStandardCustomizerViewModel(TrialTypeCode.MVV, session),
+                PrintType.FVC_CRONOLOGY => new PrintFvcCronologyStandardCustomizerViewModel(TrialTypeCode.FVC, session),
                 _ => throw new ArgumentOutOfRangeException(nameof(printType), printType, null)
             };
 
@@ -337,17 +335,17 @@ namespace DrataRa.ViewModels.Prints
 
                 Stream logoStream = default;
 
-                if (!SettingService.HasDefaultValue(SettingKey.SoftwareCompanyLogo))
+                if (!SettingService.HasDefaultValue(SettingKey.Print_Company_Logo))
                 {
-                    var imageArray = GlobalSettingService.Instance.GetByteArraySetting(SettingKey.SoftwareCompanyLogo, false);
+                    var imageArray = GlobalSettingService.Instance.GetByteArraySetting(SettingKey.Print_Company_Logo, false);
 
                     if (imageArray != null && imageArray.Length > default(int))
                         logoStream = new MemoryStream(imageArray);
                 }
 
                 var manufacturerLogo = VersionUtility.CurrentPrintoutLogo;
-                var usePredictedArea = SettingService.GetBoolean(SettingKey.SpirometryAskUserForPredictedArea, false);
-                var addDefaultMetadata = SettingService.GetBoolean(SettingKey.PrintAddMetadataReport, false);
+                var usePredictedArea = SettingService.GetBoolean(SettingKey.Use_Predicted_Area, false);
+                var addDefaultMetadata = SettingService.GetBoolean(SettingKey.Print_Add_Metadata_To_PDF, false);
 
                 foreach (var session in Sessions)
                 {
@@ -372,29 +370,29 @@ namespace DrataRa.ViewModels.Prints
                         // par défaut, on met au moins 10.
                         PrintType? printType = SelectedSpirometryPrintType?.PrintType.EnumElement;
 
-                        if (printType.HasValue && printType != PrintType.FVC_BronchoChallenge)
+                        if (printType.HasValue && printType != PrintType.FVC_BRONCHO_CHALLENGE)
                         {
                             if (session.GetUndeletedTrials().Any(t => t.TrialType == TrialTypeCode.FVC))
                             {
-                                if (printType == PrintType.FVC_SVC)
+                                if (printType == PrintType.FVC_SVC_ATS_STANDARD)
                                 {
                                     if (!session.GetUndeletedTrials().Any(t => t.TrialType == TrialTypeCode.VC))
-                                        printType = PrintType.FVC_ATS_Standard;
+                                        printType = PrintType.FVC_ATS_STANDARD;
                                 }
                             }
                             else
                             {
-                                if (!printType.HasValue || printType.Value != PrintType.VC_Standard)
+                                if (!printType.HasValue || printType.Value != PrintType.VC_STANDARD)
                                     printType = session.GetUndeletedTrials().Any(t => t.TrialType == TrialTypeCode.VC)
-                                        ? PrintType.VC_Standard
-                                        : PrintType.MVV_Standard;
+                                        ? PrintType.VC_STANDARD
+                                        : PrintType.MVV_STANDARD;
                             }
                         }
                         else
                         {
                             //Si il n'y a pas d'enum ce cas ne doit pas arriver.
                             if (!printType.HasValue)
-                                printType = PrintType.MVV_Standard;
+                                printType = PrintType.MVV_STANDARD;
                         }
 
                         var printOptionService = new PrintOptionService(printType.Value);
@@ -411,7 +409,7 @@ namespace DrataRa.ViewModels.Prints
                         // par défaut, on met au moins le premier.
                         PrintOptionService printOptionService = new(SelectedOximetryPrintType != null
                             ? SelectedOximetryPrintType.EnumElement
-                            : PrintType.OXI_Generic);
+                            : PrintType.OXI_GENERIC);
 
                         printConfigurationOptionsOxi = printOptionService.GetPrintConfiguration();
                     }
@@ -465,12 +463,12 @@ namespace DrataRa.ViewModels.Prints
                         config.Add(new Tuple<Session, PrintConfiguration>(session, printConfigurationOptionsOxi));
                     }
 
-                    if (printConfigurationOptionsSpiro.PrintType == PrintType.FVC_SVC)
+                    if (printConfigurationOptionsSpiro.PrintType == PrintType.FVC_SVC_ATS_STANDARD)
                     {
                         if (session.GetUndeletedTrials().Any(t => t.TrialType == TrialTypeCode.VC))
                         {
                             PrintConfiguration vcConfig = new PrintConfiguration();
-                            vcConfig.PrintType = PrintType.VC_Standard;
+                            vcConfig.PrintType = PrintType.VC_STANDARD;
                             vcConfig.AdditionalReport = secondOpinionText;
                             printConfigurationOptionsSpiro = vcConfig;
                             config.Add(new Tuple<Session, PrintConfiguration>(session, printConfigurationOptionsSpiro));
@@ -480,21 +478,21 @@ namespace DrataRa.ViewModels.Prints
 
                 config.ForEach(config =>
                 {
-                    config.Item2.PaperSize = SettingService.GetSingle<PaperSize>(SettingKey.PaperSize, false);
-                    config.Item2.IsUnitOfMeasureMetric = SettingService.GetBoolean(SettingKey.UnitOfMeasure, false);
+                    config.Item2.PaperSize = SettingService.GetSingle<PaperSize>(SettingKey.Print_Paper_Size, false);
+                    config.Item2.IsUnitOfMeasureMetric = SettingService.GetBoolean(SettingKey.IsUnitOfMeasureMetric, false);
                     config.Item2.SoftwareName = "VALNEVIA Spiro";
                     config.Item2.SoftwareVersion = VersionUtility.ProductVersionNumber(false);
                     config.Item2.CompanyLogo = logoStream;
                     config.Item2.ShowPredictedArea = usePredictedArea;
                     config.Item2.AddDefaultMetadata = addDefaultMetadata;
-                    config.Item2.LogoStretch = SettingService.GetBoolean(SettingKey.LogoStretch, false);
-                    config.Item2.HeaderText1 = SettingService.GetString(SettingKey.PrintHeader1, false);
-                    config.Item2.HeaderText2 = SettingService.GetString(SettingKey.PrintHeader2, false);
-                    config.Item2.HeaderText3 = SettingService.GetString(SettingKey.PrintHeader3, false);
+                    config.Item2.LogoStretch = SettingService.GetBoolean(SettingKey.PrintLogoStretch, false);
+                    config.Item2.HeaderText1 = SettingService.GetString(SettingKey.DEFAULT_PRINTOUT_HEADER_1, false);
+                    config.Item2.HeaderText2 = SettingService.GetString(SettingKey.DEFAULT_PRINTOUT_HEADER_2, false);
+                    config.Item2.HeaderText3 = SettingService.GetString(SettingKey.DEFAULT_PRINTOUT_HEADER_3, false);
                     config.Item2.ShowOnlyCalculatedParameters = CustomizationService.Instance.MustBeHidden(CustomizationItem.ResultsFvcOnlyCalculated);
                     config.Item2.ManufacturerLogo = manufacturerLogo;
 
-                    if (config.Item2.PrintType == PrintType.FVC_Chronology_ATS_Standard)
+                    if (config.Item2.PrintType == PrintType.FVC_CRONOLOGY)
                         config.Item2.CurvesColors = CurvesColors;
                 });
 
@@ -519,7 +517,7 @@ namespace DrataRa.ViewModels.Prints
                     yield return index;
             }
 
-            if (deviceFamily is DeviceFamily.Oximeter)
+            if (deviceFamily is DeviceFamily.OXI)
                 yield return ParameterCode.OXI_CUSTOM;
         }
 
@@ -844,7 +842,7 @@ namespace DrataRa.ViewModels.Prints
             updatedSession.DoctorSignatureId = session.DoctorSignatureId;
             updatedSession.TechnicianSignatureId = session.TechnicianSignatureId;
 
-            await sessionUnitOfWork.SaveEntity(updatedSession, logAction: LogAction.Modified);
+            await sessionUnitOfWork.SaveEntity(updatedSession, category: LogAction.SESSION_UPDATED_SIGNATURES);
         }
     }
 }

@@ -5,7 +5,6 @@ using SyviVia.Enums;
 using System.Collections.Generic;
 using System.Windows.Threading;
 using System;
-using ValneviaWpfUtilities;
 using DrataRa.ViewModels;
 using DrataRa.Extensions;
 using DrataRa.Properties;

@@ -10,7 +10,6 @@ using DrataRa.Helpers.Services;
 using DrataRa.Interfaces.UnitsOfWork.Net;
 using DrataRa.Interfaces.UnitsOfWork.Net.Dtos;
 using DrataRa.Interfaces.UnitsOfWork.Net.Enum;
-using DrataRa.Services.UnitsOfWork.Base;
 using DrataRaMySql.DbContexts;
 using DrataRaMySql.Exceptions;
 using PelnoRia.DbContexts;
@@ -151,7 +150,7 @@ namespace DrataRa.Services.UnitsOfWork.Net
             }
         }
 
-        public async Task<(NetUserLoginResult result, int foundUserId)> UserLoginAsync(string userName, string password)
+        public async Task<(NetUserLoginResult, int)> UserLoginAsync(string userName, string password)
         {
             var dbContext = DrataRaDependencyInjector.Instance.Resolve<DrataRaMySqlDbContext>();
             try
@@ -230,7 +229,7 @@ namespace DrataRa.Services.UnitsOfWork.Net
                         {
                             //Resume user
                             user.Deleted = false;
-                            user.UserType = UserType.Normal;
+                            user.UserType = UserType.User;
                             user.Password = encryptedPassword;
                             user.PasswordHint = passwordHint;
                             dbContext.Users.Update(user);
@@ -250,7 +249,7 @@ namespace DrataRa.Services.UnitsOfWork.Net
                     Password = encryptedPassword,
                     PasswordHint = passwordHint,
                     CreationDate = DateTime.UtcNow,
-                    UserType = UserType.Normal,
+                    UserType = UserType.User,
                     IsSuperUser = false
                 };
                 dbContext.Users.Add(user);
@@ -295,7 +294,7 @@ namespace DrataRa.Services.UnitsOfWork.Net
 
         public Task<List<PcUsedDto>> GetPcUsedListAsync()
         {
-            string pcUsedEncrypted = GlobalSettingService.Instance.GetStringSetting(SettingKey.Net_PcUsedList, false);
+            string pcUsedEncrypted = GlobalSettingService.Instance.GetStringSetting(SettingKey.NetPcUsedList, false);
             List<PcUsedDto> pcUsedList = new List<PcUsedDto>();
             if (!string.IsNullOrEmpty(pcUsedEncrypted))
             {
@@ -329,7 +328,7 @@ namespace DrataRa.Services.UnitsOfWork.Net
 
             var newPcListSerialized = JsonSerializer.Serialize(pcUsedList);
             var newPcListEncrypted = ValneviaEncrypter.Encrypt(newPcListSerialized, EncryptKey);
-            GlobalSettingService.Instance.UpdateGlobalSettingAsync(SettingKey.Net_PcUsedList, true, newPcListEncrypted);
+            GlobalSettingService.Instance.UpdateGlobalSettingAsync(SettingKey.NetPcUsedList, true, newPcListEncrypted);
         }
 
         private string GetCurrentPid()

@@ -142,7 +142,7 @@ internal class DDSPatientUnitOfWork : PatientListUnitOfWork, IPatientListUnitOfW
         await SaveResults(NewSessionsNotSentYet.Count > 0 ? NewSessionsNotSentYet[0] : Session?.Id);
     }
 
-    public async Task<bool> SaveResults(int? sessionId)
+    public override async Task<bool> SaveResults(int? sessionId)
     {
         if (!_isDDSEnabled)
             return true;

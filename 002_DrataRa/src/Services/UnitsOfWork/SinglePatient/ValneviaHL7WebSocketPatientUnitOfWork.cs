@@ -37,7 +37,7 @@ internal class ValneviaHL7WebSocketPatientUnitOfWork : PatientListUnitOfWork
         _webSocketHost = webSocketHost;
         _webSocketPort = webSocketPort;
         _hl7Service = hl7Service;
-        if (hl7Parser == HL7Standard.HL7_4)
+        if (hl7Parser == HL7Standard.Hl7Version251)
         {
             _hl7Parser = DrataRaDependencyInjector.Instance.Resolve<IStandardHl7Parser>();
         }
@@ -176,7 +176,7 @@ internal class ValneviaHL7WebSocketPatientUnitOfWork : PatientListUnitOfWork
         });
     }
 
-    public async Task<bool> SaveResults(int? sessionId)
+    public override async Task<bool> SaveResults(int? sessionId)
     {
         if (!sessionId.HasValue)
         {
@@ -232,7 +232,7 @@ internal class ValneviaHL7WebSocketPatientUnitOfWork : PatientListUnitOfWork
         }
     }
 
-    public bool IsClientConnected()
+    public override bool IsClientConnected()
     {
         return _networkStream != null;
     }

@@ -41,7 +41,7 @@ public class ValneviaHl7FileSystemPatientUnitOfWork : PatientListUnitOfWork, IPa
         : base(dbContext, logEntryRepository)
     {
         _hl7FileService = hl7FileService;
-        _hl7Parser = hl7Standard != HL7Standard.Standard
+        _hl7Parser = hl7Standard != HL7Standard.Hl7Version251
             ? DrataRaDependencyInjector.Instance.Resolve<IHL7PatientParser>()
             : DrataRaDependencyInjector.Instance.Resolve<IStandardHl7Parser>();
         FileSystemPath = fileSystemPath;
@@ -114,7 +114,7 @@ public class ValneviaHl7FileSystemPatientUnitOfWork : PatientListUnitOfWork, IPa
         return base.GetPatientsListElementViewModel(patientId);
     }
 
-    public async Task<bool> SaveResults(int? sessionId)
+    public override async Task<bool> SaveResults(int? sessionId)
     {
         if (sessionId == null)
             return false;

@@ -1,6 +1,5 @@
 using BradeRio;
 using MidaVik;
-using DrataRa.ViewModels.Base;
 
 namespace DrataRa.ViewModels.Device.Bluetooth
 {
@@ -24,7 +23,7 @@ namespace DrataRa.ViewModels.Device.Bluetooth
             get => _isConnected;
             set => ChangeProperty(ref _isConnected, value);
         }
-        public bool IsBLE => Device?.CommunicationType == CommunicationType.BLE;
+        public bool IsBLE => Device?.CommunicationType == CommunicationType.BluetoothLowEnergy;
 
         public SimpleCommand ConnectDeviceCommand => new SimpleCommand(ConnectDevice);
         public SimpleCommand DisconnectedDeviceCommand => new SimpleCommand(DisconnectDevice);

@@ -7,7 +7,6 @@ using System.Windows;
 using BradeRio;
 using ValneviaWpfUtilities.Services;
 using DrataRa;
-using DrataRa.Core.Mvvm;
 using DrataRa.Enums;
 using DrataRa.Helper.Utilities;
 using DrataRa.Properties;

@@ -2,7 +2,6 @@ using MaterialDesignThemes.Wpf;
 using BradeRio;
 using BelvaDex;
 using ObreVan;
-using ObreVan.Utility;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -22,17 +21,11 @@ using DrataRa.Interfaces;
 using DrataRa.Interfaces.Models;
 using DrataRa.Interfaces.UnitsOfWork;
 using DrataRa.Properties;
-using DrataRa.Select_Patient;
 using DrataRa.Services;
-using DrataRa.Spiro_Desert;
 using DrataRa.ViewModels.OximetryExam.Results;
 using DrataRa.Views;
 using DrataRa.Views.OximetryExam.Results;
 using DrataRa.Views.OximetryExam.Results.Charts;
-using DrataRa.Views.ResultsViewer.AddingParameters;
-using DrataRa.Views.SpirometryExam.Results;
-using DrataRa.Views.SpirometryExam.Results.Charts;
-using DrataRa.Views.SpirometryExam.Results.Curves;
 
 namespace DrataRa.ViewModels.OximetryExam.Results;
 
@@ -521,10 +514,10 @@ public class OxiResultsViewModel : DesertViewModel
             // questo controllo serve per la desincronizzazione tra combobox e lista delle opzioni del cambiamento della modalità
             _changeOxyTypePopup.ComboBoxTrialSubType.SelectedIndex = value.EnumElement switch
             {
-                TrialSubTypeCode.BasicTest => 0,
-                TrialSubTypeCode.Walk6Minutes => 1,
-                TrialSubTypeCode.RestingSleep => 2,
-                TrialSubTypeCode.Holter => 3,
+                TrialSubTypeCode.OxiMonitor => 0,
+                TrialSubTypeCode.Oxi6MWT => 1,
+                TrialSubTypeCode.OxiSleep => 2,
+                TrialSubTypeCode.OxiHolter => 3,
                 _ => -1
             };
 
@@ -700,7 +693,7 @@ public class OxiResultsViewModel : DesertViewModel
         Application.Current.Dispatcher.BeginInvoke(new Func<Task>(async () =>
         {
             // se sono stati impostati i 6MWT... bisogna cancellare le fasi precedenti creare quelle di inizio e fine valutazione (altrimenti disegnerebbe tutte le altre)
-            if (_trialSubTypeValue.EnumElement == TrialSubTypeCode.Walk6Minutes)
+            if (_trialSubTypeValue.EnumElement == TrialSubTypeCode.Oxi6MWT)
             {
                 await ResetAndCreate6MwtPhasesAsync();
             }
@@ -740,7 +733,7 @@ public class OxiResultsViewModel : DesertViewModel
         trialOxi.TrialSubType = _trialSubTypeValue.EnumElement;
 
         // cancella le fasi precedenti
-        List<TrialOxiPhase> phasesList = trialOxi.Phases.Where(p => p.OxiPhase.PhaseType != PhaseType.BaselineExerciseOximetryPhase && p.OxiPhase.PhaseType != PhaseType.OffExerciseOximetryPhase).ToList();
+        List<TrialOxiPhase> phasesList = trialOxi.Phases.Where(p => p.OxiPhase.PhaseType != PhaseType.Baseline && p.OxiPhase.PhaseType != PhaseType.Recovery).ToList();
 
         if (phasesList != null)
         {
@@ -762,7 +755,7 @@ public class OxiResultsViewModel : DesertViewModel
         TimeSpan threeMinutes = (endDate - startDate) / 3;
 
         // fase iniziale
-        if (trialOxi.Phases.All(p => p.OxiPhase.PhaseType != PhaseType.BaselineExerciseOximetryPhase))
+        if (trialOxi.Phases.All(p => p.OxiPhase.PhaseType != PhaseType.Baseline))
         {
             TrialOxiPhase initialPhase = new TrialOxiPhase
             {
@@ -774,7 +767,7 @@ public class OxiResultsViewModel : DesertViewModel
         }
 
         // fase finale
-        if (trialOxi.Phases.All(p => p.OxiPhase?.PhaseType != PhaseType.OffExerciseOximetryPhase))
+        if (trialOxi.Phases.All(p => p.OxiPhase?.PhaseType != PhaseType.Recovery))
         {
             TrialOxiPhase endPhase = new TrialOxiPhase
             {
@@ -1029,7 +1022,7 @@ public class OxiResultsViewModel : DesertViewModel
             PatientId = SelectedPatientUtility.CurrentSelectedPatient?.Id,
             Patient = SelectedPatientUtility.CurrentSelectedPatient,
             DateAndTime = DateTime.MinValue,
-            SessionType = SessionType.OximetryExam
+            SessionType = SessionType.Oximetry
         };
 
         TrialOxi trial = new TrialOxi
@@ -1139,7 +1132,7 @@ public class OxiResultsViewModel : DesertViewModel
         IsSelectedGraphButton = true;
         IsSelectedSleepButton = IsSelected6MWTButton = IsSelectedAnalyticsButton = IsSelectedHolterButton = false;
 
-        if (trial.TrialSubType == TrialSubTypeCode.Walk6Minutes)
+        if (trial.TrialSubType == TrialSubTypeCode.Oxi6MWT)
         {
             LoadParameterDefault(trial);
             LoadParameter6WT(trial);
@@ -1148,7 +1141,7 @@ public class OxiResultsViewModel : DesertViewModel
             return;
         }
 
-        if (trial.TrialSubType == TrialSubTypeCode.RestingSleep)
+        if (trial.TrialSubType == TrialSubTypeCode.OxiSleep)
         {
             IsSleep = true;
             IsLegendSleepVisible = true;
@@ -1157,7 +1150,7 @@ public class OxiResultsViewModel : DesertViewModel
             return;
         }
 
-        if (trial.TrialSubType == TrialSubTypeCode.Holter)
+        if (trial.TrialSubType == TrialSubTypeCode.OxiHolter)
         {
             IsHolter = true;
             IsLegendSleepVisible = true;
@@ -1178,37 +1171,37 @@ public class OxiResultsViewModel : DesertViewModel
             trial.Parameters.Clear();
             trial = new GenericOximetry().GenericOximetryAnalysis(trial);
 
-            Parameters.BaselineSpO2Value = TrialUtility.GetParameterString(trial, ParameterCode.BaselineOximetryPhaseSpO2Average);
-            Parameters.AvgSpO2Value = TrialUtility.GetParameterString(trial, ParameterCode.SpO2AverageOverTestTime);
-            Parameters.MinSpO2Value = TrialUtility.GetParameterString(trial, ParameterCode.MinimumSpO2OverTestTime);
-            Parameters.MaxSpO2Value = TrialUtility.GetParameterString(trial, ParameterCode.MaximumSpO2OverTestTime);
-            Parameters.SpO2DeltaIndex = TrialUtility.GetParameterString(trial, ParameterCode.OximetrySpO2Delta);
-            Parameters.SpO2_89Events = TrialUtility.GetParameterString(trial, ParameterCode.EventsBelow89PercentSpO2, 1, true);
-            Parameters.SpO2T90Time = TrialUtility.GetTimeString(trial, ParameterCode.TimePercentSpO290PercentSpO2, trial.AnalysisTime);
-            Parameters.SpO2T90Perc = TrialUtility.GetPercString(trial, ParameterCode.TimePercentSpO290PercentSpO2) + " (" + Parameters.SpO2T90Time + ")";
-            Parameters.SpO2T89Time = TrialUtility.GetTimeString(trial, ParameterCode.TimePercentSpO289PercentSpO2, trial.AnalysisTime);
-            Parameters.SpO2T89Perc = TrialUtility.GetPercString(trial, ParameterCode.TimePercentSpO289PercentSpO2) + " (" + Parameters.SpO2T89Time + ")";
-            Parameters.SpO2T88Time = TrialUtility.GetTimeString(trial, ParameterCode.TimePercentSpO288PercentSpO2, trial.AnalysisTime);
-            Parameters.SpO2T88Perc = TrialUtility.GetPercString(trial, ParameterCode.TimePercentSpO288PercentSpO2) + " (" + Parameters.SpO2T88Time + ")";
-            Parameters.SpO2T5Time = TrialUtility.GetTimeString(trial, ParameterCode.TimePercentSpO25PercentMinimum, trial.AnalysisTime);
-            Parameters.SpO2T5Perc = TrialUtility.GetPercString(trial, ParameterCode.TimePercentSpO25PercentMinimum) + " (" + Parameters.SpO2T5Time + ")";
+            Parameters.BaselineSpO2Value = TrialUtility.GetParameterString(trial, ParameterCode.OXI_GENERIC_BASE);
+            Parameters.AvgSpO2Value = TrialUtility.GetParameterString(trial, ParameterCode.OXI_GENERIC_SPO2AVG);
+            Parameters.MinSpO2Value = TrialUtility.GetParameterString(trial, ParameterCode.OXI_GENERIC_SPO2MIN);
+            Parameters.MaxSpO2Value = TrialUtility.GetParameterString(trial, ParameterCode.OXI_GENERIC_SPO2MAX);
+            Parameters.SpO2DeltaIndex = TrialUtility.GetParameterString(trial, ParameterCode.OXI_GENERIC_DELTAINDEX);
+            Parameters.SpO2_89Events = TrialUtility.GetParameterString(trial, ParameterCode.OXI_GENERIC_LOWSPO2EVENTS, 1, true);
+            Parameters.SpO2T90Time = TrialUtility.GetTimeString(trial, ParameterCode.OXI_GENERIC_T90, trial.AnalysisTime);
+            Parameters.SpO2T90Perc = TrialUtility.GetPercString(trial, ParameterCode.OXI_GENERIC_T90) + " (" + Parameters.SpO2T90Time + ")";
+            Parameters.SpO2T89Time = TrialUtility.GetTimeString(trial, ParameterCode.OXI_GENERIC_T89, trial.AnalysisTime);
+            Parameters.SpO2T89Perc = TrialUtility.GetPercString(trial, ParameterCode.OXI_GENERIC_T89) + " (" + Parameters.SpO2T89Time + ")";
+            Parameters.SpO2T88Time = TrialUtility.GetTimeString(trial, ParameterCode.OXI_GENERIC_T88, trial.AnalysisTime);
+            Parameters.SpO2T88Perc = TrialUtility.GetPercString(trial, ParameterCode.OXI_GENERIC_T88) + " (" + Parameters.SpO2T88Time + ")";
+            Parameters.SpO2T5Time = TrialUtility.GetTimeString(trial, ParameterCode.OXI_GENERIC_T5, trial.AnalysisTime);
+            Parameters.SpO2T5Perc = TrialUtility.GetPercString(trial, ParameterCode.OXI_GENERIC_T5) + " (" + Parameters.SpO2T5Time + ")";
 
-            Parameters.StepsString = TrialUtility.GetParameterString(trial, ParameterCode.Walks_Climbs, 0);
-            Parameters.VmuString = TrialUtility.GetParameterString(trial, ParameterCode.VMUMA_MeasurementAcceleration, 0);
+            Parameters.StepsString = TrialUtility.GetParameterString(trial, ParameterCode.OXI_GENERIC_STEPS, 0);
+            Parameters.VmuString = TrialUtility.GetParameterString(trial, ParameterCode.OXI_GENERIC_VMU, 0);
 
-            Parameters.BaselineBpmValue = TrialUtility.GetParameterString(trial, ParameterCode.BaselineOximetryPhasePulseRateAverage);
-            Parameters.AvgBpmValue = TrialUtility.GetParameterString(trial, ParameterCode.PulseRateAverageOverTestTime);
-            Parameters.MinBpmValue = TrialUtility.GetParameterString(trial, ParameterCode.MinimumPulseRateOverTestTime);
-            Parameters.MaxBpmValue = TrialUtility.GetParameterString(trial, ParameterCode.MaximumPulseRateOverTestTime);
+            Parameters.BaselineBpmValue = TrialUtility.GetParameterString(trial, ParameterCode.OXI_GENERIC_BASEBPM);
+            Parameters.AvgBpmValue = TrialUtility.GetParameterString(trial, ParameterCode.OXI_GENERIC_HRAVG);
+            Parameters.MinBpmValue = TrialUtility.GetParameterString(trial, ParameterCode.OXI_GENERIC_HRMIN);
+            Parameters.MaxBpmValue = TrialUtility.GetParameterString(trial, ParameterCode.OXI_GENERIC_HRMAX);
 
-            Parameters.BpmT40Time = TrialUtility.GetTimeString(trial, ParameterCode.TimePulseRateBelow40BeatsPerMinute, trial.AnalysisTime);
-            Parameters.BpmT40Perc = TrialUtility.GetPercString(trial, ParameterCode.TimePulseRateBelow40BeatsPerMinute) + " (" + Parameters.BpmT40Time + ")";
-            Parameters.BradycardiaEvents = TrialUtility.GetParameterString(trial, ParameterCode.BradycardiaEvents, 0);
-            Parameters.BradycardiaDuration = TrialUtility.GetTimeString(trial, ParameterCode.TotalBradycardiaDuration, trial.AnalysisTime);
-            Parameters.TachycardiaEvents = TrialUtility.GetParameterString(trial, ParameterCode.TachycardiaEvents, 0);
-            Parameters.TachycardiaDuration = TrialUtility.GetTimeString(trial, ParameterCode.TotalTachycardiaDuration, trial.AnalysisTime);
-            Parameters.BpmT120Time = TrialUtility.GetTimeString(trial, ParameterCode.TimePulseRateAbove120BeatsPerMinute, trial.AnalysisTime);
-            Parameters.BpmT120Perc = TrialUtility.GetPercString(trial, ParameterCode.TimePulseRateAbove120BeatsPerMinute) + " (" + Parameters.BpmT120Time + ")";
+            Parameters.BpmT40Time = TrialUtility.GetTimeString(trial, ParameterCode.OXI_GENERIC_T40, trial.AnalysisTime);
+            Parameters.BpmT40Perc = TrialUtility.GetPercString(trial, ParameterCode.OXI_GENERIC_T40) + " (" + Parameters.BpmT40Time + ")";
+            Parameters.BradycardiaEvents = TrialUtility.GetParameterString(trial, ParameterCode.OXI_GENERIC_BRADYCARDIAEVENTS, 0);
+            Parameters.BradycardiaDuration = TrialUtility.GetTimeString(trial, ParameterCode.OXI_GENERIC_BRADY_TIME_SECONDS, trial.AnalysisTime);
+            Parameters.TachycardiaEvents = TrialUtility.GetParameterString(trial, ParameterCode.OXI_GENERIC_TACHYCARDIAEVENTS, 0);
+            Parameters.TachycardiaDuration = TrialUtility.GetTimeString(trial, ParameterCode.OXI_GENERIC_TACHY_TIME_SECONDS, trial.AnalysisTime);
+            Parameters.BpmT120Time = TrialUtility.GetTimeString(trial, ParameterCode.OXI_GENERIC_T120, trial.AnalysisTime);
+            Parameters.BpmT120Perc = TrialUtility.GetPercString(trial, ParameterCode.OXI_GENERIC_T120) + " (" + Parameters.BpmT120Time + ")";
         }
         else
         {
@@ -1258,63 +1251,63 @@ public class OxiResultsViewModel : DesertViewModel
         // get parametri 6WT
         TrialOxi oxi6WT = wTA.Get6MwtParams(trial, trial.TimeStep_sec, trial.Session.Patient.Height, trial.Session.Patient.Weight);
 
-        Parameters.BaselineSpO2Value = TrialUtility.GetParameterString(oxi6WT, ParameterCode.BaselineOximetryPhaseSpO2Average1);
-        Parameters.AvgSpO2Value = TrialUtility.GetParameterString(oxi6WT, ParameterCode.AvgSpO2_6MWT);
-        Parameters.MinSpO2Value = TrialUtility.GetParameterString(oxi6WT, ParameterCode.MinSpO2_6MWT);
-        Parameters.MaxSpO2Value = TrialUtility.GetParameterString(oxi6WT, ParameterCode.MaxSpO2_6MWT);
-        Parameters.SpO2DeltaIndex = TrialUtility.GetParameterString(oxi6WT, ParameterCode.SpO2Delta6MWT);
-        Parameters.SpO2_89Events = TrialUtility.GetParameterString(oxi6WT, ParameterCode.EventsBelow89PercentSpO2Walking, 1, true);
-        Parameters.SpO2T90Time = TrialUtility.GetTimeString(oxi6WT, ParameterCode.TimePercentSpO290PercentSpO2Walking, oxi6WT.AnalysisTime);
-        Parameters.SpO2T90Perc = TrialUtility.GetPercString(oxi6WT, ParameterCode.TimePercentSpO290PercentSpO2Walking) + " (" + Parameters.SpO2T90Time + ")";
-        Parameters.SpO2T89Time = TrialUtility.GetTimeString(oxi6WT, ParameterCode.TimePercentSpO289PercentSpO2Walking, oxi6WT.AnalysisTime);
-        Parameters.SpO2T89Perc = TrialUtility.GetPercString(oxi6WT, ParameterCode.TimePercentSpO289PercentSpO2Walking) + " (" + Parameters.SpO2T89Time + ")";
-        Parameters.SpO2T88Time = TrialUtility.GetTimeString(oxi6WT, ParameterCode.TimePercentSpO288PercentSpO2Walking, oxi6WT.AnalysisTime);
-        Parameters.SpO2T88Perc = TrialUtility.GetPercString(oxi6WT, ParameterCode.TimePercentSpO288PercentSpO2Walking) + " (" + Parameters.SpO2T88Time + ")";
-        Parameters.SpO2T5Time = TrialUtility.GetTimeString(oxi6WT, ParameterCode.TimePercentSpO25PercentMinimumWalking, oxi6WT.AnalysisTime);
-        Parameters.SpO2T5Perc = TrialUtility.GetPercString(oxi6WT, ParameterCode.TimePercentSpO25PercentMinimumWalking) + " (" + Parameters.SpO2T5Time + ")";
+        Parameters.BaselineSpO2Value = TrialUtility.GetParameterString(oxi6WT, ParameterCode.OXI_6WT_BASELINE_SPO2AVG);
+        Parameters.AvgSpO2Value = TrialUtility.GetParameterString(oxi6WT, ParameterCode.OXI_6WT_WALK_SPO2AVG);
+        Parameters.MinSpO2Value = TrialUtility.GetParameterString(oxi6WT, ParameterCode.OXI_6WT_WALK_SPO2MIN);
+        Parameters.MaxSpO2Value = TrialUtility.GetParameterString(oxi6WT, ParameterCode.OXI_6WT_WALK_SPO2MAX);
+        Parameters.SpO2DeltaIndex = TrialUtility.GetParameterString(oxi6WT, ParameterCode.OXI_6WT_WALK_DELTAINDEX);
+        Parameters.SpO2_89Events = TrialUtility.GetParameterString(oxi6WT, ParameterCode.OXI_WALK_LOWSPO2EVENTS, 1, true);
+        Parameters.SpO2T90Time = TrialUtility.GetTimeString(oxi6WT, ParameterCode.OXI_6WT_WALK_T90, oxi6WT.AnalysisTime);
+        Parameters.SpO2T90Perc = TrialUtility.GetPercString(oxi6WT, ParameterCode.OXI_6WT_WALK_T90) + " (" + Parameters.SpO2T90Time + ")";
+        Parameters.SpO2T89Time = TrialUtility.GetTimeString(oxi6WT, ParameterCode.OXI_6WT_WALK_T89, oxi6WT.AnalysisTime);
+        Parameters.SpO2T89Perc = TrialUtility.GetPercString(oxi6WT, ParameterCode.OXI_6WT_WALK_T89) + " (" + Parameters.SpO2T89Time + ")";
+        Parameters.SpO2T88Time = TrialUtility.GetTimeString(oxi6WT, ParameterCode.OXI_6WT_WALK_T88, oxi6WT.AnalysisTime);
+        Parameters.SpO2T88Perc = TrialUtility.GetPercString(oxi6WT, ParameterCode.OXI_6WT_WALK_T88) + " (" + Parameters.SpO2T88Time + ")";
+        Parameters.SpO2T5Time = TrialUtility.GetTimeString(oxi6WT, ParameterCode.OXI_6WT_WALK_T5, oxi6WT.AnalysisTime);
+        Parameters.SpO2T5Perc = TrialUtility.GetPercString(oxi6WT, ParameterCode.OXI_6WT_WALK_T5) + " (" + Parameters.SpO2T5Time + ")";
 
-        Parameters.StepsString = TrialUtility.GetParameterString(oxi6WT, ParameterCode.Walks_Climbs, 0);
-        Parameters.VmuString = TrialUtility.GetParameterString(oxi6WT, ParameterCode.VMUMA_MeasurementAcceleration, 0);
+        Parameters.StepsString = TrialUtility.GetParameterString(oxi6WT, ParameterCode.OXI_GENERIC_STEPS, 0);
+        Parameters.VmuString = TrialUtility.GetParameterString(oxi6WT, ParameterCode.OXI_GENERIC_VMU, 0);
 
-        Parameters.BaselineBpmValue = TrialUtility.GetParameterString(oxi6WT, ParameterCode.BaselineOximetryPhasePulseRateAverage1);
-        Parameters.AvgBpmValue = TrialUtility.GetParameterString(oxi6WT, ParameterCode.AvgBPM_6MWT);
-        Parameters.MinBpmValue = TrialUtility.GetParameterString(oxi6WT, ParameterCode.MinBPM_6MWT);
-        Parameters.MaxBpmValue = TrialUtility.GetParameterString(oxi6WT, ParameterCode.MaxBPM_6MWT);
+        Parameters.BaselineBpmValue = TrialUtility.GetParameterString(oxi6WT, ParameterCode.OXI_6WT_BASELINE_HRAVG);
+        Parameters.AvgBpmValue = TrialUtility.GetParameterString(oxi6WT, ParameterCode.OXI_6WT_WALK_HRAVG);
+        Parameters.MinBpmValue = TrialUtility.GetParameterString(oxi6WT, ParameterCode.OXI_6WT_WALK_HRMIN);
+        Parameters.MaxBpmValue = TrialUtility.GetParameterString(oxi6WT, ParameterCode.OXI_6WT_WALK_HRMAX);
 
-        Parameters.BpmT40Time = TrialUtility.GetTimeString(oxi6WT, ParameterCode.TimePulseRateBelow40BeatsPerMinuteWalking, oxi6WT.AnalysisTime);
-        Parameters.BpmT40Perc = TrialUtility.GetPercString(oxi6WT, ParameterCode.TimePulseRateBelow40BeatsPerMinuteWalking) + " (" + Parameters.BpmT40Time + ")";
-        Parameters.BradycardiaEvents = oxi6WT.Parameters.FirstOrDefault(p => p.Code == ParameterCode.TIME_BRAD).MeasuredValue.ToString("N0");
-        Parameters.BradycardiaDuration = TrialUtility.GetTimeString(oxi6WT, ParameterCode.TIME_BRAD_TOTAL_DURATION, oxi6WT.Duration);
-        Parameters.TachycardiaEvents = oxi6WT.Parameters.FirstOrDefault(p => p.Code == ParameterCode.TIME_TACH).MeasuredValue.ToString("N0");
-        Parameters.TachycardiaDuration = TrialUtility.GetTimeString(oxi6WT, ParameterCode.TIME_TACH_TOTAL_DURATION, oxi6WT.Duration);
-        Parameters.BpmT120Time = TrialUtility.GetTimeString(oxi6WT, ParameterCode.TimePulseRateAbove120BeatsPerMinuteWalking, oxi6WT.AnalysisTime);
-        Parameters.BpmT120Perc = TrialUtility.GetPercString(oxi6WT, ParameterCode.TimePulseRateAbove120BeatsPerMinuteWalking) + " (" + Parameters.BpmT120Time + ")";
+        Parameters.BpmT40Time = TrialUtility.GetTimeString(oxi6WT, ParameterCode.OXI_6WT_WALK_T40, oxi6WT.AnalysisTime);
+        Parameters.BpmT40Perc = TrialUtility.GetPercString(oxi6WT, ParameterCode.OXI_6WT_WALK_T40) + " (" + Parameters.BpmT40Time + ")";
+        Parameters.BradycardiaEvents = oxi6WT.Parameters.FirstOrDefault(p => p.Code == ParameterCode.OXI_6WT_WALK_BRADYCARDIAEVENTS).MeasuredValue.ToString("N0");
+        Parameters.BradycardiaDuration = TrialUtility.GetTimeString(oxi6WT, ParameterCode.OXI_6WT_WALK_BRADY_TIME_SECONDS, oxi6WT.Duration);
+        Parameters.TachycardiaEvents = oxi6WT.Parameters.FirstOrDefault(p => p.Code == ParameterCode.OXI_6WT_WALK_TACHYCARDIAEVENTS).MeasuredValue.ToString("N0");
+        Parameters.TachycardiaDuration = TrialUtility.GetTimeString(oxi6WT, ParameterCode.OXI_6WT_WALK_TACHY_TIME_SECONDS, oxi6WT.Duration);
+        Parameters.BpmT120Time = TrialUtility.GetTimeString(oxi6WT, ParameterCode.OXI_6WT_WALK_T120, oxi6WT.AnalysisTime);
+        Parameters.BpmT120Perc = TrialUtility.GetPercString(oxi6WT, ParameterCode.OXI_6WT_WALK_T120) + " (" + Parameters.BpmT120Time + ")";
 
-        Parameters.BaselineTime = TrialUtility.GetTimeString(oxi6WT, ParameterCode.TIME_BASE_SPO2_BPM, oxi6WT.AnalysisTime);
-        Parameters.WalkTime = TrialUtility.GetTimeString(oxi6WT, ParameterCode.TIME_WALK_SPO2_BPM, oxi6WT.AnalysisTime);
-        Parameters.PostWalkTime = TrialUtility.GetTimeString(oxi6WT, ParameterCode.TIME_POST_WALK_SPO2_BPM, oxi6WT.AnalysisTime);
+        Parameters.BaselineTime = TrialUtility.GetTimeString(oxi6WT, ParameterCode.OXI_6WT_BASELINE_TIME, oxi6WT.AnalysisTime);
+        Parameters.WalkTime = TrialUtility.GetTimeString(oxi6WT, ParameterCode.OXI_6WT_WALK_TIME, oxi6WT.AnalysisTime);
+        Parameters.PostWalkTime = TrialUtility.GetTimeString(oxi6WT, ParameterCode.OXI_6WT_POSTWALK_TIME, oxi6WT.AnalysisTime);
         Parameters.Oxygen = (trial.Oxygen / 10.0).ToString("F2");
-        Parameters.T2 = TrialUtility.GetTimeString(oxi6WT, ParameterCode.TIME_THRESHOLD_T2, oxi6WT.AnalysisTime);
-        Parameters.T4 = TrialUtility.GetTimeString(oxi6WT, ParameterCode.TIME_THRESHOLD_T4, oxi6WT.AnalysisTime);
+        Parameters.T2 = TrialUtility.GetTimeString(oxi6WT, ParameterCode.OXI_6WT_T2_TIMESEC, oxi6WT.AnalysisTime);
+        Parameters.T4 = TrialUtility.GetTimeString(oxi6WT, ParameterCode.OXI_6WT_T4_TIMESEC, oxi6WT.AnalysisTime);
 
-        Parameters.SpO2Start = TrialUtility.GetParameterString(oxi6WT, ParameterCode.BaselineOximetryPhaseSpO2Average1);
-        Parameters.SpO2End = TrialUtility.GetParameterString(oxi6WT, ParameterCode.SpO2LastMinute);
-        Parameters.BpmStart = TrialUtility.GetParameterString(oxi6WT, ParameterCode.BaselineOximetryPhasePulseRateAverage1);
-        Parameters.BpmEnd = TrialUtility.GetParameterString(oxi6WT, ParameterCode.PulseRateLastMinute);
+        Parameters.SpO2Start = TrialUtility.GetParameterString(oxi6WT, ParameterCode.OXI_6WT_BASELINE_SPO2AVG);
+        Parameters.SpO2End = TrialUtility.GetParameterString(oxi6WT, ParameterCode.OXI_WALK_SPO2_END);
+        Parameters.BpmStart = TrialUtility.GetParameterString(oxi6WT, ParameterCode.OXI_6WT_BASELINE_HRAVG);
+        Parameters.BpmEnd = TrialUtility.GetParameterString(oxi6WT, ParameterCode.OXI_WALK_BPM_END);
 
         Parameters.BloodPressStart = trial.BloodPress_MAX_ini + "." + trial.BloodPress_MIN_ini;
         Parameters.BloodPressEnd = trial.BloodPress_MAX_end + "." + trial.BloodPress_MIN_end;
         Parameters.Distance = trial.Distance.ToString();
-        Parameters.TheoricDistance = TrialUtility.GetParameterString(oxi6WT, ParameterCode.WalkDistancePredicted, 1);
-        Parameters.TheoricDistancePerc = Math.Round(trial.Distance * 100 / oxi6WT.Parameters.FirstOrDefault(p => p.Code == ParameterCode.WalkDistancePredicted).MeasuredValue, 1) + "%";
-        Parameters.TheoricDistanceMin = TrialUtility.GetParameterString(oxi6WT, ParameterCode.WalkDistancePredictedMinimum, 1);
-        Parameters.TheoricDistanceMinPerc = Math.Round(trial.Distance * 100 / oxi6WT.Parameters.FirstOrDefault(p => p.Code == ParameterCode.WalkDistancePredictedMinimum).MeasuredValue, 1) + "%";
+        Parameters.TheoricDistance = TrialUtility.GetParameterString(oxi6WT, ParameterCode.OXI_6WT_DISTANCE_PREDICTED, 1);
+        Parameters.TheoricDistancePerc = Math.Round(trial.Distance * 100 / oxi6WT.Parameters.FirstOrDefault(p => p.Code == ParameterCode.OXI_6WT_DISTANCE_PREDICTED).MeasuredValue, 1) + "%";
+        Parameters.TheoricDistanceMin = TrialUtility.GetParameterString(oxi6WT, ParameterCode.OXI_6WT_DISTANCE_PREDICTED_LLN, 1);
+        Parameters.TheoricDistanceMinPerc = Math.Round(trial.Distance * 100 / oxi6WT.Parameters.FirstOrDefault(p => p.Code == ParameterCode.OXI_6WT_DISTANCE_PREDICTED_LLN).MeasuredValue, 1) + "%";
 
         Parameters.AUC = "0";
 
         if (trial.Distance > 0)
         {
-            double euclidean = oxi6WT.Parameters.FirstOrDefault(p => p.Code == ParameterCode.Distance_6MWT_Euclidean)?.MeasuredValue ?? 0;
+            double euclidean = oxi6WT.Parameters.FirstOrDefault(p => p.Code == ParameterCode.OXI_6WT_AUC)?.MeasuredValue ?? 0;
 
             if (euclidean > 0)
             {
@@ -1322,7 +1315,7 @@ public class OxiResultsViewModel : DesertViewModel
             }
         }
 
-        Parameters.O2Gap = TrialUtility.GetParameterString(oxi6WT, ParameterCode.OxygenGap, 1, true);
+        Parameters.O2Gap = TrialUtility.GetParameterString(oxi6WT, ParameterCode.OXI_6WT_O2GAP, 1, true);
 
         NotifyPropertyChanged(nameof(Parameters));
 
@@ -1336,29 +1329,29 @@ public class OxiResultsViewModel : DesertViewModel
         TrialOxi oxiSleep = new SleepOximetry().SleepOximetryAnalisys(trial);
         TrialOxi oxiSleepHr = new SleepHr().SleepHrAnalisys(trial);
 
-        SleepOxiParameters.NumDesatValue = TrialUtility.GetParameterString(oxiSleep, ParameterCode.NDESAT_COUNT);
+        SleepOxiParameters.NumDesatValue = TrialUtility.GetParameterString(oxiSleep, ParameterCode.OXI_SLEEP_NUMDESAT);
         SleepOxiParameters.ODIValue = TrialUtility.GetParameterString(oxiSleep, ParameterCode.ODI);
-        SleepOxiParameters.SupinePosODIValue = TrialUtility.GetParameterString(oxiSleep, ParameterCode.DESAT_INDEX_SUPINE);
+        SleepOxiParameters.SupinePosODIValue = TrialUtility.GetParameterString(oxiSleep, ParameterCode.OXI_SLEEP_SUPINE_ODI);
         if (SleepOxiParameters.SupinePosODIValue == "NaN")
         {
             SleepOxiParameters.SupinePosODIValue = NullStringValue;
         }
 
-        SleepOxiParameters.NotSupinePosODIValue = TrialUtility.GetParameterString(oxiSleep, ParameterCode.DESAT_INDEX_NON_SUPINE);
+        SleepOxiParameters.NotSupinePosODIValue = TrialUtility.GetParameterString(oxiSleep, ParameterCode.OXI_SLEEP_NON_SUPINE_ODI);
         if (SleepOxiParameters.NotSupinePosODIValue == "NaN")
         {
             SleepOxiParameters.NotSupinePosODIValue = NullStringValue;
         }
 
-        SleepOxiParameters.DurationAVGValue = TrialUtility.GetParameterString(oxiSleep, ParameterCode.DESAT_DURATION_AVG);
-        SleepOxiParameters.PeakDesatValue = TrialUtility.GetParameterString(oxiSleep, ParameterCode.DESAT_PEAK);
-        SleepOxiParameters.DesatAVGValue = TrialUtility.GetParameterString(oxiSleep, ParameterCode.DESAT_AVG);
+        SleepOxiParameters.DurationAVGValue = TrialUtility.GetParameterString(oxiSleep, ParameterCode.OXI_SLEEP_AVGDESATLEN);
+        SleepOxiParameters.PeakDesatValue = TrialUtility.GetParameterString(oxiSleep, ParameterCode.OXI_SLEEP_MAXDROP);
+        SleepOxiParameters.DesatAVGValue = TrialUtility.GetParameterString(oxiSleep, ParameterCode.OXI_SLEEP_DESAT_AVG);
 
-        SleepOxiParameters.NumPulseVarValue = TrialUtility.GetParameterString(oxiSleepHr, ParameterCode.PULSE_RATE_VARIABILITY_COUNT);
-        SleepOxiParameters.IndexPulseVarValue = TrialUtility.GetParameterString(oxiSleepHr, ParameterCode.PULSE_RATE_VARIABILITY_INDEX);
+        SleepOxiParameters.NumPulseVarValue = TrialUtility.GetParameterString(oxiSleepHr, ParameterCode.OXI_SLEEP_HR_VAR_NUM);
+        SleepOxiParameters.IndexPulseVarValue = TrialUtility.GetParameterString(oxiSleepHr, ParameterCode.OXI_SLEEP_HR_INDEX);
 
-        SleepOxiParameters.NOD89Value = TrialUtility.GetTimeString(oxiSleep, ParameterCode.TRANSPERC0_89, trial.AnalysisTime);
-        SleepOxiParameters.NOD90Value = TrialUtility.GetTimeString(oxiSleep, ParameterCode.TRANSPERC0_90, trial.AnalysisTime);
+        SleepOxiParameters.NOD89Value = TrialUtility.GetTimeString(oxiSleep, ParameterCode.OXI_SLEEP_NOD89DURATION, trial.AnalysisTime);
+        SleepOxiParameters.NOD90Value = TrialUtility.GetTimeString(oxiSleep, ParameterCode.CT90, trial.AnalysisTime);
 
         NotifyPropertyChanged(nameof(SleepOxiParameters));
     }
@@ -1368,15 +1361,15 @@ public class OxiResultsViewModel : DesertViewModel
         TrialOxi oxiHlt = new HolterOximetry().HolterOximetryAnalisys(trial);
         TrialOxi oxiSleepHr = new SleepHr().SleepHrAnalisys(trial);
 
-        _holterOxiParameters.NumDesatValue = TrialUtility.GetParameterString(oxiHlt, ParameterCode.NDESAT_COUNT);
-        _holterOxiParameters.DurationAVGValue = TrialUtility.GetParameterString(oxiHlt, ParameterCode.DESAT_DURATION_AVG);
-        _holterOxiParameters.PeakDesatValue = TrialUtility.GetParameterString(oxiHlt, ParameterCode.DESAT_PEAK);
-        _holterOxiParameters.DesatAVGValue = TrialUtility.GetParameterString(oxiHlt, ParameterCode.DESAT_AVG);
-        _holterOxiParameters.NumPulseVarValue = TrialUtility.GetParameterString(oxiSleepHr, ParameterCode.PULSE_RATE_VARIABILITY_COUNT);
+        _holterOxiParameters.NumDesatValue = TrialUtility.GetParameterString(oxiHlt, ParameterCode.OXI_SLEEP_NUMDESAT);
+        _holterOxiParameters.DurationAVGValue = TrialUtility.GetParameterString(oxiHlt, ParameterCode.OXI_SLEEP_AVGDESATLEN);
+        _holterOxiParameters.PeakDesatValue = TrialUtility.GetParameterString(oxiHlt, ParameterCode.OXI_SLEEP_MAXDROP);
+        _holterOxiParameters.DesatAVGValue = TrialUtility.GetParameterString(oxiHlt, ParameterCode.OXI_SLEEP_DESAT_AVG);
+        _holterOxiParameters.NumPulseVarValue = TrialUtility.GetParameterString(oxiSleepHr, ParameterCode.OXI_SLEEP_HR_VAR_NUM);
 
-        _holterOxiParameters.NOD89Value = TrialUtility.GetTimeString(oxiHlt, ParameterCode.TRANSPERC0_89, trial.AnalysisTime);
+        _holterOxiParameters.NOD89Value = TrialUtility.GetTimeString(oxiHlt, ParameterCode.OXI_SLEEP_NOD89DURATION, trial.AnalysisTime);
 
-        _holterOxiParameters.NOD90Value = TrialUtility.GetTimeString(oxiHlt, ParameterCode.TRANSPERC0_90, trial.AnalysisTime);
+        _holterOxiParameters.NOD90Value = TrialUtility.GetTimeString(oxiHlt, ParameterCode.CT90, trial.AnalysisTime);
 
         NotifyPropertyChanged(nameof(_holterOxiParameters));
     }
@@ -1491,7 +1484,7 @@ public class OxiResultsViewModel : DesertViewModel
 
         if (distance > 0)
         {
-            double euclidean = oxi6WT.Parameters.FirstOrDefault(p => p.Code == ParameterCode.Distance_6MWT_Euclidean).MeasuredValue;
+            double euclidean = oxi6WT.Parameters.FirstOrDefault(p => p.Code == ParameterCode.OXI_6WT_AUC).MeasuredValue;
 
             if (euclidean > 0)
             {
@@ -1499,9 +1492,9 @@ public class OxiResultsViewModel : DesertViewModel
             }
         }
 
-        _parameters.TheoricDistancePerc = Math.Round(distance * 100 / oxi6WT.Parameters.FirstOrDefault(p => p.Code == ParameterCode.WalkDistancePredicted).MeasuredValue, 1) + "%";
-        _parameters.TheoricDistanceMinPerc = Math.Round(distance * 100 / oxi6WT.Parameters.FirstOrDefault(p => p.Code == ParameterCode.WalkDistancePredictedMinimum).MeasuredValue, 1) + "%";
-        _parameters.O2Gap = TrialUtility.GetParameterString(oxi6WT, ParameterCode.OxygenGap, 1);
+        _parameters.TheoricDistancePerc = Math.Round(distance * 100 / oxi6WT.Parameters.FirstOrDefault(p => p.Code == ParameterCode.OXI_6WT_DISTANCE_PREDICTED).MeasuredValue, 1) + "%";
+        _parameters.TheoricDistanceMinPerc = Math.Round(distance * 100 / oxi6WT.Parameters.FirstOrDefault(p => p.Code == ParameterCode.OXI_6WT_DISTANCE_PREDICTED_LLN).MeasuredValue, 1) + "%";
+        _parameters.O2Gap = TrialUtility.GetParameterString(oxi6WT, ParameterCode.OXI_6WT_O2GAP, 1);
 
         NotifyPropertyChanged(nameof(_parameters));
 

@@ -15,10 +15,10 @@ public class OxiSessionViewModel : DesertViewModel<SessionOxi>
 
     public string TestType => Model.TrialOxi.TrialSubType switch
         {
-            TrialSubTypeCode.Oxi_Monitor => "MONITOR",
-            TrialSubTypeCode.Oxi_Sleep => "SLEEP",
-            TrialSubTypeCode.Oxi_6MWT => "6MWT",
-            TrialSubTypeCode.Oxi_Holter => "HOLTER",
+            TrialSubTypeCode.OxiMonitor => "MONITOR",
+            TrialSubTypeCode.OxiSleep => "SLEEP",
+            TrialSubTypeCode.Oxi6MWT => "6MWT",
+            TrialSubTypeCode.OxiHolter => "HOLTER",
             _ => "New session"
         };
 }

@@ -5,7 +5,6 @@ using SyviVia.Enums;
 using SeltaVel;
 using ValneviaUtilities;
 using Newtonsoft.Json;
-using DrataRa.Customization.schemas;
 using DrataRa.Enums;
 using DrataRa.Helpers;
 using DrataRa.Helpers.Enums;
@@ -17,7 +16,6 @@ using DrataRa.Services.Customization;
 using DrataRa.Services.Proxy;
 using DrataRa.Services.Proxy.Dtos;
 using DrataRa.Views;
-using static DrataRa.Helpers.Utilities.SuperUserUtility;
 
 namespace DrataRa.ViewModels.Settings.Content
 {
@@ -26,10 +24,10 @@ namespace DrataRa.ViewModels.Settings.Content
         
         #region Auto Updates Settings
 
-        private bool _searchForUpdates = SettingService.GetBoolean(SettingKey.SearchUpdates);
-        private bool _downloadUpdates = SettingService.GetBoolean(SettingKey.DownloadUpdates);
-        private bool _installUpdatesAfterClosing = SettingService.GetBoolean(SettingKey.InstallUpdatesAfterClose);
-        private bool _downloadOnlyCriticalUpdates = SettingService.GetBoolean(SettingKey.DownloadCriticalUpdates);
+        private bool _searchForUpdates = SettingService.GetBoolean(SettingKey.Search_for_Update_at_Startup);
+        private bool _downloadUpdates = SettingService.GetBoolean(SettingKey.Automatic_Download_Available_Updates);
+        private bool _installUpdatesAfterClosing = SettingService.GetBoolean(SettingKey.Automatic_Install_Updates_after_App_Closing);
+        private bool _downloadOnlyCriticalUpdates = SettingService.GetBoolean(SettingKey.Automatic_Download_Only_Critical_Updates);
 
         #region Properties
 
@@ -42,7 +40,7 @@ namespace DrataRa.ViewModels.Settings.Content
             set
             {
                 ChangeProperty(ref _searchForUpdates, value);
-                SettingService.UpdateSetting(SettingKey.SearchUpdates, true, value);
+                SettingService.UpdateSetting(SettingKey.Search_for_Update_at_Startup, true, value);
                 DownloadUpdates = value;
                 InstallUpdatesAfterClosing = value;
             }
@@ -57,7 +55,7 @@ namespace DrataRa.ViewModels.Settings.Content
             set
             {
                 ChangeProperty(ref _downloadUpdates, value);
-                SettingService.UpdateSetting(SettingKey.DownloadUpdates, true, value);
+                SettingService.UpdateSetting(SettingKey.Automatic_Download_Available_Updates, true, value);
                 InstallUpdatesAfterClosing = value;
             }
         }
@@ -71,7 +69,7 @@ namespace DrataRa.ViewModels.Settings.Content
             set
             {
                 ChangeProperty(ref _installUpdatesAfterClosing, value);
-                SettingService.UpdateSetting(SettingKey.InstallUpdatesAfterClose, true, value);
+                SettingService.UpdateSetting(SettingKey.Automatic_Install_Updates_after_App_Closing, true, value);
             }
         }
 
@@ -84,7 +82,7 @@ namespace DrataRa.ViewModels.Settings.Content
             set
             {
                 ChangeProperty(ref _downloadOnlyCriticalUpdates, value);
-                SettingService.UpdateSetting(SettingKey.DownloadCriticalUpdates, true, value);
+                SettingService.UpdateSetting(SettingKey.Automatic_Download_Only_Critical_Updates, true, value);
             }
         }
 
@@ -120,7 +118,7 @@ namespace DrataRa.ViewModels.Settings.Content
         #endregion
 
         #region Configuración Proxy
-        private ProxyConfiguration _proxyConfiguration = !string.IsNullOrEmpty(SettingService.GetString(SettingKey.ProxyConfiguration)) ? JsonConvert.DeserializeObject<ProxyConfiguration>(SettingService.GetString(SettingKey.ProxyConfiguration)) : new ProxyConfiguration();
+        private ProxyConfiguration _proxyConfiguration = !string.IsNullOrEmpty(SettingService.GetString(SettingKey.Proxy_Settings)) ? JsonConvert.DeserializeObject<ProxyConfiguration>(SettingService.GetString(SettingKey.Proxy_Settings)) : new ProxyConfiguration();
 
         public ProxyConfiguration ProxyConfiguration
         {
@@ -347,7 +345,7 @@ namespace DrataRa.ViewModels.Settings.Content
             {
                 if ((value != null) && (value != CultureConfiguration.CurrentChosenLanguage))
                 {
-                    SettingService.UpdateSetting(SettingKey.CultureInfo, true, value.ToString());
+                    SettingService.UpdateSetting(SettingKey.ApplicationLanguage, true, value.ToString());
                     _currentChosenLanguage = value;
                     CultureConfiguration.CurrentChosenLanguage = value;
                     ValneviaLogger.WriteDebugLog("Culture Configuration changed!");
@@ -416,7 +414,7 @@ namespace DrataRa.ViewModels.Settings.Content
                     // set the description Imperial ( Inch and Pounds)
                     MeasurementDescription = "(" + AppResources.FeetInch + ", " + AppResources.Pounds + ")";
                  }
-                SettingService.UpdateSetting(SettingKey.UnitMeasure, false, value);
+                SettingService.UpdateSetting(SettingKey.IsUnitOfMeasureMetric, false, value);
                 AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.MeasurementUnitChanged, null);
             }
         }
@@ -442,8 +440,8 @@ namespace DrataRa.ViewModels.Settings.Content
             {
                 if (_patientDoubleClickActionSelectedValue == null)
                 {
-                    PatientDoubleClickAction patientAction = SettingService.GetSingle<PatientDoubleClickAction>(SettingKey.PatientDoubleClickAction);
-                    _patientDoubleClickActionSelectedValue = patientAction.GetItemFromList(null);
+                    PatientDoubleClickAction patientAction = SettingService.GetSingle<PatientDoubleClickAction>(SettingKey.Patient_Double_Click_Action);
+                    _patientDoubleClickActionSelectedValue = EnumHelper.GetItemFromList(patientAction);
                 }
 
                 return _patientDoubleClickActionSelectedValue;
@@ -451,7 +449,7 @@ namespace DrataRa.ViewModels.Settings.Content
             set
             {
                 ChangeProperty(ref _patientDoubleClickActionSelectedValue, value);
-                if (value != null) SettingService.UpdateSetting(SettingKey.PatientDoubleClickAction, false, value.EnumElement);
+                if (value != null) SettingService.UpdateSetting(SettingKey.Patient_Double_Click_Action, false, value.EnumElement);
             }
         }
 

@@ -8,9 +8,9 @@ namespace DrataRa.ViewModels.Settings.Content
     {
         #region Private Fields
 
-        private string _patientSrvPath = UserService.Instance.GetValue(SettingKey.CustomWebPatientSrvPath);
-        private string _spiroResultsWspPath = UserService.Instance.GetValue(SettingKey.CustomWebSpiroResultsWspPath);
-        private string _spiroResultsPdfPath = UserService.Instance.GetValue(SettingKey.CustomWebSpiroResultsPdfPath);
+        private string _patientSrvPath = UserService.Instance.GetValue(SettingKey.InteroperabilityRfiPatientSrvFilePath, false);
+        private string _spiroResultsWspPath = UserService.Instance.GetValue(SettingKey.InteroperabilityRfiWspResultsFilePath, false);
+        private string _spiroResultsPdfPath = UserService.Instance.GetValue(SettingKey.InteroperabilityRfiPdfResultsFilePath, false);
 
         #endregion
 
@@ -80,9 +80,9 @@ namespace DrataRa.ViewModels.Settings.Content
 
         private void SaveCustomPaths()
         {
-            SettingService.UpdateSetting(SettingKey.CustomWebPatientSrvPath, true, PatientSrvPath);
-            SettingService.UpdateSetting(SettingKey.CustomWebSpiroResultsWspPath, true, SpiroResultsWspPath);
-            SettingService.UpdateSetting(SettingKey.CustomWebSpiroResultsPdfPath, true, SpiroResultsPdfPath);
+            SettingService.UpdateSetting(SettingKey.InteroperabilityRfiPatientSrvFilePath, true, PatientSrvPath);
+            SettingService.UpdateSetting(SettingKey.InteroperabilityRfiWspResultsFilePath, true, SpiroResultsWspPath);
+            SettingService.UpdateSetting(SettingKey.InteroperabilityRfiPdfResultsFilePath, true, SpiroResultsPdfPath);
         }
 
         #endregion

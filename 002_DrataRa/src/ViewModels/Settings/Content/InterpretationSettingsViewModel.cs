@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using SyviVia.Enums;
 using BradeRio;
-using DrataRa.Components.WPF;
 using DrataRa.Enums;
 using DrataRa.Helpers.Enums;
 using DrataRa.Helpers.Services;
@@ -30,13 +29,13 @@ internal class InterpretationSettingsViewModel : DesertViewModel
         _isLoading = true;
 
         var savedAtsStandard = SettingService.GetSingle<AtsStandard>(SettingKey.AtsStandard);
-        var primaryProviderValue = SettingService.GetSingle<PredictedValuesProvider>(SettingKey.PrimaryPredictedValues);
-        var secondaryProviderValue = SettingService.GetSingle<PredictedValuesProvider>(SettingKey.SecondaryPredictedValues);
+        var primaryProviderValue = SettingService.GetSingle<PredictedValuesProvider>(SettingKey.Primary_Predicted_Provider);
+        var secondaryProviderValue = SettingService.GetSingle<PredictedValuesProvider>(SettingKey.Secondary_Predicted_Provider);
 
         AtsStandardsList =
         [
-            new EnumObject<AtsStandard>(AtsStandard.Ats_2019) { LocalizedDescription = "ATS 2019" },
-            new EnumObject<AtsStandard>(AtsStandard.Ats_2021) { LocalizedDescription = "ATS 2021" }
+            new EnumObject<AtsStandard>(AtsStandard.ATS_2019) { LocalizedDescription = "ATS 2019" },
+            new EnumObject<AtsStandard>(AtsStandard.ATS_2021) { LocalizedDescription = "ATS 2021" }
         ];
         AtsStandardsSelectedValue = EnumHelper.GetItemFromList(savedAtsStandard, AtsStandardsList);
 
@@ -67,13 +66,13 @@ internal class InterpretationSettingsViewModel : DesertViewModel
 
     private static void WhyUseSecondaryInfo()
     {
-        var message = string.Format(AppResources.WhyChooseSecondaryText, System.Windows.Application.Current.MainWindow.Title, PredictedValuesProvider.Ganji.ToCustomString());
+        var message = string.Format(AppResources.WhyChooseSecondaryText, System.Windows.Application.Current.MainWindow.Title, PredictedValuesProvider.GLI.ToCustomString());
         ValneviaMessageBox.Instance.ShowInfoMessage(message);
     }
 
     private void UseSuggestedSecondaryPredicted()
     {
-        var author = SettingService.GetSingle<PredictedValuesProvider>(SettingKey.SecondaryPredictedValues, true);
+        var author = SettingService.GetSingle<PredictedValuesProvider>(SettingKey.Secondary_Predicted_Provider, true);
 
         var message = string.Format(AppResources.SuggestedSecondaryPredictedMessage, System.Windows.Application.Current.MainWindow.Title, author.ToCustomString());
         if (ValneviaMessageBox.Instance.AskForConfirmationDialog(message, AppResources.Change.ToUpper()))
@@ -84,7 +83,7 @@ internal class InterpretationSettingsViewModel : DesertViewModel
 
     private void UseSuggestedPrimaryPredicted()
     {
-        var author = SettingService.GetSingle<PredictedValuesProvider>(SettingKey.PrimaryPredictedValues, true);
+        var author = SettingService.GetSingle<PredictedValuesProvider>(SettingKey.Primary_Predicted_Provider, true);
 
         var message = string.Format(AppResources.SuggestedPrimaryPredictedMessage, System.Windows.Application.Current.MainWindow.Title, author.ToCustomString());
         if (ValneviaMessageBox.Instance.AskForConfirmationDialog(message, AppResources.Change.ToUpper()))
@@ -117,7 +116,7 @@ internal class InterpretationSettingsViewModel : DesertViewModel
             this.ChangeProperty(ref _primaryProviderSelectedValue, value);
             if (!_isLoading && value?.EnumElement is not null)
             {
-                SettingService.UpdateSetting(SettingKey.PrimaryPredictedValues, true, value.EnumElement);
+                SettingService.UpdateSetting(SettingKey.Primary_Predicted_Provider, true, value.EnumElement);
             }
         }
     }
@@ -126,7 +125,7 @@ internal class InterpretationSettingsViewModel : DesertViewModel
     {
         get
         {
-            _isSecondaryPredictedEnabled ??= SettingService.GetSingle<PredictedValuesProvider>(SettingKey.SecondaryPredictedValues) != PredictedValuesProvider.NoPrvKlass;
+            _isSecondaryPredictedEnabled ??= SettingService.GetSingle<PredictedValuesProvider>(SettingKey.Secondary_Predicted_Provider) != PredictedValuesProvider.UNKNOWN;
             return _isSecondaryPredictedEnabled.Value;
         }
 
@@ -137,7 +136,7 @@ internal class InterpretationSettingsViewModel : DesertViewModel
             {
                 if (_previouslySelectedSecondaryProvider is null)
                 {
-                    var author = SettingService.GetSingle<PredictedValuesProvider>(SettingKey.SecondaryPredictedValues, true);
+                    var author = SettingService.GetSingle<PredictedValuesProvider>(SettingKey.Secondary_Predicted_Provider, true);
                     SecondaryProviderSelectedValue = EnumHelper.GetItemFromList(author, SecondaryProviderList);
                 }
                 else
@@ -148,7 +147,7 @@ internal class InterpretationSettingsViewModel : DesertViewModel
             else
             {
                 _previouslySelectedSecondaryProvider = SecondaryProviderSelectedValue.EnumElement;
-                SettingService.UpdateSetting(SettingKey.SecondaryPredictedValues, true, PredictedValuesProvider.NoPrvKlass);
+                SettingService.UpdateSetting(SettingKey.Secondary_Predicted_Provider, true, PredictedValuesProvider.UNKNOWN);
             }
 
             NotifyPropertyChanged(nameof(IsSecondaryPredictedEnabled));
@@ -201,17 +200,17 @@ internal class InterpretationSettingsViewModel : DesertViewModel
 
     private EnumObject<PredictedValuesProvider> SecondaryValueCheck(EnumObject<PredictedValuesProvider> value)
     {
-        if (value.EnumElement is not PredictedValuesProvider.Ganji)
+        if (value.EnumElement is not PredictedValuesProvider.GLI)
         {
             var message = string.Format(AppResources3.SecondaryAuthorWarningMessage, value.LocalizedDescription, Environment.NewLine);
 
             if (ValneviaMessageBox.Instance.AskForConfirmationDialog(message))
             {
-                value = EnumHelper.GetItemFromList(PredictedValuesProvider.Ganji, SecondaryProviderList);
+                value = EnumHelper.GetItemFromList(PredictedValuesProvider.GLI, SecondaryProviderList);
             }
         }
 
-        SettingService.UpdateSetting(SettingKey.SecondaryPredictedValues, true, value.EnumElement);
+        SettingService.UpdateSetting(SettingKey.Secondary_Predicted_Provider, true, value.EnumElement);
         return value;
     }
 
@@ -242,7 +241,7 @@ internal class InterpretationSettingsViewModel : DesertViewModel
             return;
         }
 
-        providersList.Remove(providersList.SingleOrDefault(p => p.EnumElement is PredictedValuesProvider.NoPrvKlass));
+        providersList.Remove(providersList.SingleOrDefault(p => p.EnumElement is PredictedValuesProvider.UNKNOWN));
         providersList.Remove(providersList.First(p => p.EnumElement is PredictedValuesProvider.CalcInterpret));
         providersList.Remove(providersList.First(p => p.EnumElement is PredictedValuesProvider.Choi));
         providersList.Remove(providersList.First(p => p.EnumElement is PredictedValuesProvider.Chang_N2));
@@ -257,11 +256,11 @@ internal class InterpretationSettingsViewModel : DesertViewModel
     {
         _primaryProviderList ??= [];
         _primaryProviderList.Clear();
-        if (atsStandard == AtsStandard.Ats_2021)
+        if (atsStandard == AtsStandard.ATS_2021)
         {
             var gliList = EnumsLists.PredictedValuesProviderList.First(i => i.EnumElement is PredictedValuesProvider.GLI);
             _primaryProviderList.Add(gliList);
-            var gliGlobalList = EnumsLists.PredictedValuesProviderList.First(i => i.EnumElement is PredictedValuesProvider.GLI_Global);
+            var gliGlobalList = EnumsLists.PredictedValuesProviderList.First(i => i.EnumElement is PredictedValuesProvider.GLI_Race_Neutral);
             _primaryProviderList.Add(gliGlobalList);
         }
         else

@@ -31,14 +31,14 @@ namespace DrataRa.ViewModels.Settings.Content
         public List<string> LogoStretchOptions { get; set; } = new List<string> { AppResources4.LogoStretch, AppResources4.LogoNotStretch };
         private string _logoStretchSelected = AppResources4.LogoNotStretch;
 
-        private byte[] imageBuffer = SettingService.GetByteArray(SettingKey.VSR_img, false);
-        private string fileName = SettingService.GetString(SettingKey.PathLogo, false);
-        private string headerText1 = SettingService.GetString(SettingKey.VSFIntestazione1, false);
-        private string headerText2 = SettingService.GetString(SettingKey.VSFIntestazione2, false);
-        private string? _headerText3 = SettingService.GetString(SettingKey.VSFIntestazione3, false);
-        private EnumObject<PaperSize> paperSizeSelected = EnumHelper.GetItemFromList(SettingService.GetSingle<PaperSize>(SettingKey.PaperSize, false));
-        private bool _addMetadataToPdf = SettingService.GetBoolean(SettingKey.AddMetadataToPDF, false);
-        private bool _enableDicomExport = SettingService.GetBoolean(SettingKey.EnableDicomExport, false);
+        private byte[] imageBuffer = SettingService.GetByteArray(SettingKey.Print_Company_Logo, false);
+        private string fileName = SettingService.GetString(SettingKey.Print_Company_Logo, false);
+        private string headerText1 = SettingService.GetString(SettingKey.DEFAULT_PRINTOUT_HEADER_1, false);
+        private string headerText2 = SettingService.GetString(SettingKey.DEFAULT_PRINTOUT_HEADER_2, false);
+        private string? _headerText3 = SettingService.GetString(SettingKey.DEFAULT_PRINTOUT_HEADER_3, false);
+        private EnumObject<PaperSize> paperSizeSelected = EnumHelper.GetItemFromList(SettingService.GetSingle<PaperSize>(SettingKey.Print_Paper_Size, false));
+        private bool _addMetadataToPdf = SettingService.GetBoolean(SettingKey.Print_Add_Metadata_To_PDF, false);
+        private bool _enableDicomExport = SettingService.GetBoolean(SettingKey.Print_Allow_Dicom_Export, false);
 
 
         /// <summary>
@@ -50,7 +50,7 @@ namespace DrataRa.ViewModels.Settings.Content
             UpdateVisibilityBasedOnCustomFileObject();
 
             IsLogoStretchOrNotEnable = imageBuffer != null ? true : false;
-            _isLogoStretched = SettingService.GetBoolean(SettingKey.ImageResizing, false);
+            _isLogoStretched = SettingService.GetBoolean(SettingKey.PrintLogoStretch, false);
             LogoStretchSelected = _isLogoStretched ? AppResources4.LogoStretch : AppResources4.LogoNotStretch;
         }
         public string LogoWidth
@@ -70,7 +70,7 @@ namespace DrataRa.ViewModels.Settings.Content
 
                 _isLogoStretched = value == AppResources4.LogoStretch;
                 LogoWidth = _isLogoStretched ? WIDTHIMGSTRETCHED : WIDTHIMGDEFAULT;
-                SettingService.UpdateSetting(SettingKey.ImageResizing, true, _isLogoStretched);
+                SettingService.UpdateSetting(SettingKey.PrintLogoStretch, true, _isLogoStretched);
                 ChangeProperty(ref _logoStretchSelected, value);
             }
         }
@@ -105,7 +105,7 @@ namespace DrataRa.ViewModels.Settings.Content
                 NotifyPropertyChanged(nameof(CommentVisible));
                 if (imageBuffer != null)
                 {
-                    SettingService.UpdateSetting(SettingKey.VSR_img, false, imageBuffer);
+                    SettingService.UpdateSetting(SettingKey.Print_Company_Logo, false, imageBuffer);
                 }
                 IsLogoStretchOrNotEnable = true;
             }
@@ -125,7 +125,7 @@ namespace DrataRa.ViewModels.Settings.Content
 
                 ChangeProperty(ref fileName, value);
                 NotifyPropertyChanged(nameof(CommentVisible));
-                SettingService.UpdateSetting(SettingKey.PathLogo, false, value);
+                SettingService.UpdateSetting(SettingKey.Print_Company_Logo, false, value);
             }
         }
 
@@ -158,7 +158,7 @@ namespace DrataRa.ViewModels.Settings.Content
                 paperSizeSelected = value;
                 if (value != null)
                 {
-                    SettingService.UpdateSettingAsync(SettingKey.PaperSize, false, value.EnumElement);
+                    SettingService.UpdateSettingAsync(SettingKey.Print_Paper_Size, false, value.EnumElement);
                 }
             }
         }
@@ -170,7 +170,7 @@ namespace DrataRa.ViewModels.Settings.Content
             {
                 ChangeProperty(ref _addMetadataToPdf, value);
                 NotifyPropertyChanged(nameof(AddMetadataToPDF));
-                SettingService.UpdateSetting(SettingKey.AddMetadataToPDF, false, value);
+                SettingService.UpdateSetting(SettingKey.Print_Add_Metadata_To_PDF, false, value);
             }
         }
 
@@ -181,7 +181,7 @@ namespace DrataRa.ViewModels.Settings.Content
             {
                 ChangeProperty(ref _enableDicomExport, value);
                 NotifyPropertyChanged(nameof(EnableDicomExport));
-                SettingService.UpdateSetting(SettingKey.EnableDicomExport, false, value);
+                SettingService.UpdateSetting(SettingKey.Print_Allow_Dicom_Export, false, value);
             }
         }
 
@@ -233,7 +233,7 @@ namespace DrataRa.ViewModels.Settings.Content
             FileName = string.Empty;
             ImageBuffer = null;
             IsLogoStretchOrNotEnable = false;
-            SettingService.ResetSettingToDefault(SettingKey.VSR_img);
+            SettingService.ResetSettingToDefault(SettingKey.Print_Company_Logo);
         }
 
         /// <inheritdoc />

@@ -11,12 +11,12 @@ namespace DrataRa.ViewModels.Settings.Content
     /// </summary>
     internal class PrivacySettingsViewModel : DesertViewModel
     {
-        private bool exportAnonimousPDF = UserService.Instance.GetBooleanSetting(SettingKey.exportAnonPDF);
-        private bool exportAnonimousDB = UserService.Instance.GetBooleanSetting(SettingKey.exportAnonDB);
-        private bool exportAnonimousXLS = UserService.Instance.GetBooleanSetting(SettingKey.exportAnonXLS);
-        private bool printAnonimousReport = UserService.Instance.GetBooleanSetting(SettingKey.printAnon);
-        private bool partecipateToSurveys = UserService.Instance.GetBooleanSetting(SettingKey.surveysOk);
-        private bool hideLikeIcons = UserService.Instance.GetBooleanSetting(SettingKey.hideLikeIcons);
+        private bool exportAnonimousPDF = UserService.Instance.GetBooleanSetting(SettingKey.Anonymize_PDF);
+        private bool exportAnonimousDB = UserService.Instance.GetBooleanSetting(SettingKey.Anonymize_Database);
+        private bool exportAnonimousXLS = UserService.Instance.GetBooleanSetting(SettingKey.Anonymize_Excel);
+        private bool printAnonimousReport = UserService.Instance.GetBooleanSetting(SettingKey.Anonymize_Report);
+        private bool partecipateToSurveys = UserService.Instance.GetBooleanSetting(SettingKey.Participate_To_Surveys);
+        private bool hideLikeIcons = UserService.Instance.GetBooleanSetting(SettingKey.HideLikeIcons);
         private bool improveProgram = ValneviaSpiroProLicenseConfigFile.GetFileFromDefaultPath(true).ParticipatesToImprovementProgram;
 
         /// <summary>
@@ -34,7 +34,7 @@ namespace DrataRa.ViewModels.Settings.Content
             set
             {
                 ChangeProperty(ref exportAnonimousPDF, value);
-                SettingService.UpdateSetting(SettingKey.exportAnonPDF, true, value);
+                SettingService.UpdateSetting(SettingKey.Anonymize_PDF, true, value);
             }
         }
         public bool ExportAnonimousDB
@@ -43,7 +43,7 @@ namespace DrataRa.ViewModels.Settings.Content
             set
             {
                 ChangeProperty(ref exportAnonimousDB, value);
-                SettingService.UpdateSetting(SettingKey.exportAnonDB, true, value);
+                SettingService.UpdateSetting(SettingKey.Anonymize_Database, true, value);
             }
         }
         public bool ExportAnonimousXLS
@@ -52,7 +52,7 @@ namespace DrataRa.ViewModels.Settings.Content
             set
             {
                 ChangeProperty(ref exportAnonimousXLS, value);
-                SettingService.UpdateSetting(SettingKey.exportAnonXLS, true, value);
+                SettingService.UpdateSetting(SettingKey.Anonymize_Excel, true, value);
             }
         }
         public bool PrintAnonimousReport
@@ -61,7 +61,7 @@ namespace DrataRa.ViewModels.Settings.Content
             set
             {
                 ChangeProperty(ref printAnonimousReport, value);
-                SettingService.UpdateSetting(SettingKey.printAnon, true, value);
+                SettingService.UpdateSetting(SettingKey.Anonymize_Report, true, value);
             }
         }
 
@@ -71,7 +71,7 @@ namespace DrataRa.ViewModels.Settings.Content
             set
             {
                 ChangeProperty(ref partecipateToSurveys, value);
-                SettingService.UpdateSetting(SettingKey.surveysOk, true, value);
+                SettingService.UpdateSetting(SettingKey.Participate_To_Surveys, true, value);
             }
         }
         public bool HideLikeIcons
@@ -80,7 +80,7 @@ namespace DrataRa.ViewModels.Settings.Content
             set
             {
                 ChangeProperty(ref hideLikeIcons, value);
-                SettingService.UpdateSetting(SettingKey.hideLikeIcons, true, value);
+                SettingService.UpdateSetting(SettingKey.HideLikeIcons, true, value);
                 NotifyPropertyChanged(nameof(HideLikeIcons));
             }
         }

@@ -6,8 +6,6 @@ using DrataRa.Helpers.Services;
 using DrataRa.Interfaces.UnitsOfWork;
 using DrataRa.Properties;
 using DrataRa.Services;
-using DrataRa.ViewModels.Dialogs;
-using DrataRa.ViewModels.MainViewModels;
 using DrataRa.Views;
 using System;
 using System.IO;
@@ -32,7 +30,7 @@ namespace DrataRa.ViewModels.Settings.Content
 
 
 
-        private string? _medicalDoctor = SettingService.GetString(SettingKey.GeneralSettingMedicDesert, false);
+        private string? _medicalDoctor = SettingService.GetString(SettingKey.Default_MedicalDoctor, false);
 
         public string? MedicalDoctor
         {
@@ -61,7 +59,7 @@ namespace DrataRa.ViewModels.Settings.Content
 
         public SimpleCommand ClearDoctorSignatureCommand => new SimpleCommand(ClearDoctorSignature);
 
-        private string? _technician = SettingService.GetString(SettingKey.GeneralSettingAnalystDesert, false);
+        private string? _technician = SettingService.GetString(SettingKey.Default_Technician, false);
 
         public string? Technician
         {
@@ -300,11 +298,11 @@ namespace DrataRa.ViewModels.Settings.Content
 
         private void SaveMedicalDoctor()
         {
-            SettingService.UpdateSetting(SettingKey.GeneralSettingMedicDesert, true, MedicalDoctor);
+            SettingService.UpdateSetting(SettingKey.Default_MedicalDoctor, true, MedicalDoctor);
         }
         private void SaveTechnician()
         {
-            SettingService.UpdateSetting(SettingKey.GeneralSettingAnalystDesert, true, Technician);
+            SettingService.UpdateSetting(SettingKey.Default_Technician, true, Technician);
         }
         public override void OnViewUnloaded()
         {

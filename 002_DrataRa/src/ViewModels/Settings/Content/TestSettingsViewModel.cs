@@ -1,11 +1,10 @@
 using Microsoft.Win32;
 using SyviVia.AdditionalModels;
-using SyviVia.BackgroundImage;
 using SyviVia.Enums;
 using BradeRio;
 using MidaVik;
-using MidaVik.Base;
 using ValneviaUtilities;
+using ResourcesUtility = ValneviaUtilities.ResourcesUtility;
 using ValneviaWpfUtilities;
 using System;
 using System.IO;
@@ -34,15 +33,15 @@ namespace DrataRa.ViewModels.Settings.Content
         private bool _isIncentiveAlwaysShow;
         private bool _isIncentiveActive;
         private bool _isLoading;
-        private string _customIncentiveImagePath = SettingService.GetString(SettingKey.IncentiveImagePath) ?? ResourcesUtility.GetByName<BitmapImage>("IncentiveImage", null).UriSource.ToString();
+        private string _customIncentiveImagePath = SettingService.GetString(SettingKey.Custom_Incentive_Background_Path) ?? ResourcesUtility.GetByName<BitmapImage>("IncentiveImage", null).UriSource.ToString();
         private string _defaultIncentiveImagePath = ResourcesUtility.GetByName<BitmapImage>("IncentiveImage", null).UriSource.ToString();
-        private int _years = UserService.Instance.GetSingleIntegerSetting(SettingKey.IncentiveDisableYears);
+        private int _years = UserService.Instance.GetSingleIntegerSetting(SettingKey.Show_Incentive_Years);
 
         public TestSettingsViewModel() : base(DesertEvent.ConfigToolVisibilitymChanged, DesertEvent.ConfigToolPrinterChanged)
         {
             Task.Run(GetTurbineSetting);
 
-            var incentiveMode = SettingService.GetSingle<IncentiveMode>(SettingKey.IncentiveMode);
+            var incentiveMode = SettingService.GetSingle<IncentiveMode>(SettingKey.Show_Incentive);
             SetIncentiveMode(incentiveMode, false);
 
             CustomizationService.CustomFileObjectChanged += CustomFileObjectChangedHandler;
@@ -91,10 +90,10 @@ namespace DrataRa.ViewModels.Settings.Content
 
         public bool Maneuver_Errors
         {
-            get => _maneuverErrors = UserService.Instance.GetBooleanSetting(SettingKey.ManeuverCheckErrors);
+            get => _maneuverErrors = UserService.Instance.GetBooleanSetting(SettingKey.Show_Maneuver_Errors);
             set
             {
-                SettingService.UpdateSetting(SettingKey.ManeuverCheckErrors, true, value);
+                SettingService.UpdateSetting(SettingKey.Show_Maneuver_Errors, true, value);
                 ChangeProperty(ref _maneuverErrors, value);
             }
         }
@@ -108,7 +107,7 @@ namespace DrataRa.ViewModels.Settings.Content
                     var RFIDInfo = ConnectedDevice.GetRfidData();
                     if (RFIDInfo.IsRfidTurbineInserted)
                     {
-                        return RFIDInfo.TurbineType == TurbineType.TurbineA;
+                        return RFIDInfo.TurbineType == TurbineType.Reusable;
                     }
                 }
                 else
@@ -148,7 +147,7 @@ namespace DrataRa.ViewModels.Settings.Content
             {
                 if (_isIncentiveShowUnderYear == value) return;
                 _isIncentiveShowUnderYear = value;
-                SetIncentiveMode(IncentiveMode.StandardOnlyUnderYearsOfAge, true);
+                SetIncentiveMode(IncentiveMode.Choose_Years, true);
             }
         }
 
@@ -159,7 +158,7 @@ namespace DrataRa.ViewModels.Settings.Content
             {
                 if (_isIncentiveAlwaysShow == value) return;
                 _isIncentiveAlwaysShow = value;
-                SetIncentiveMode(IncentiveMode.AlwaysShow, true);
+                SetIncentiveMode(IncentiveMode.Show_Always, true);
             }
         }
 
@@ -171,8 +170,8 @@ namespace DrataRa.ViewModels.Settings.Content
                 if (_years == value) return;
                 if (value is < 0 or > 90) return;
                 _years = value;
-                SetIncentiveMode(IncentiveMode.StandardOnlyUnderYearsOfAge, true);
-                SettingService.UpdateSetting(SettingKey.IncentiveDisableYears, true, Years);
+                SetIncentiveMode(IncentiveMode.Choose_Years, true);
+                SettingService.UpdateSetting(SettingKey.Show_Incentive_Years, true, Years);
                 NotifyPropertyChanged(nameof(Years));
             }
         }
@@ -180,7 +179,7 @@ namespace DrataRa.ViewModels.Settings.Content
         public bool IsIncentiveActive
         {
             get => _isIncentiveActive;
-            set => SetIncentiveMode(value ? IncentiveMode.AlwaysShow : IncentiveMode.None, true);
+            set => SetIncentiveMode(value ? IncentiveMode.Show_Always : IncentiveMode.Never, true);
         }
 
         public bool IsLoading
@@ -300,13 +299,13 @@ namespace DrataRa.ViewModels.Settings.Content
                 File.Copy(selectedFilePath, destinationFilePath);
             }
 
-            SettingService.UpdateSetting(SettingKey.IncentiveImagePath, true, destinationFilePath);
+            SettingService.UpdateSetting(SettingKey.Custom_Incentive_Background_Path, true, destinationFilePath);
             IncentiveImagePath = destinationFilePath;
         }
 
         private void BackDefaultBackgroundImage(object parameter)
         {
-            SettingService.UpdateSetting(SettingKey.IncentiveImagePath, true, "");
+            SettingService.UpdateSetting(SettingKey.Custom_Incentive_Background_Path, true, "");
             IncentiveImagePath = _defaultIncentiveImagePath;
         }
 
@@ -315,23 +314,23 @@ namespace DrataRa.ViewModels.Settings.Content
             if (_incentiveMode == incentiveMode) return;
 
             _incentiveMode = incentiveMode;
-            if (saveSettings) SettingService.UpdateSetting(SettingKey.IncentiveMode, true, incentiveMode);
+            if (saveSettings) SettingService.UpdateSetting(SettingKey.Show_Incentive, true, incentiveMode);
 
-            if (incentiveMode == IncentiveMode.None)
+            if (incentiveMode == IncentiveMode.Never)
             {
                 _isIncentiveActive = false;
                 _isIncentiveAlwaysShow = false;
                 _isIncentiveShowUnderYear = false;
             }
 
-            if (incentiveMode == IncentiveMode.AlwaysShow)
+            if (incentiveMode == IncentiveMode.Show_Always)
             {
                 _isIncentiveActive = true;
                 _isIncentiveAlwaysShow = true;
                 _isIncentiveShowUnderYear = false;
             }
 
-            if (incentiveMode == IncentiveMode.StandardOnlyUnderYearsOfAge)
+            if (incentiveMode == IncentiveMode.Choose_Years)
             {
                 _isIncentiveActive = true;
                 _isIncentiveAlwaysShow = false;

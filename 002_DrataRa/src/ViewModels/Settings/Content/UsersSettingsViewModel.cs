@@ -22,9 +22,9 @@ namespace DrataRa.ViewModels.Settings.Content
         private string _titleText = VersionUtility.IsNetVersion ? AppResources.Users : AppResources.PasswordProtection;
         private bool _isLoading;
         private bool _viewEnabled;
-        private bool _isPasswordProtected = DrataRa.Helpers.Services.SettingService.GetBoolean(SettingKey.PasswordProtection);
+        private bool _isPasswordProtected = DrataRa.Helpers.Services.SettingService.GetBoolean(SettingKey.Is_Password_Protected_Mode_Active);
         private bool _isAdmin = DrataRa.Helpers.Services.UserService.Instance.User.IsSuperUser;
-        private List<User> _users;
+        private List<SyviVia.AdditionalModels.User> _users;
         private IUserUnitOfWork _unitOfWork = DrataRa.DrataRaDependencyInjector.Instance.Resolve<IUserUnitOfWork>();
         public event Action OnUsersChanged;
 
@@ -69,7 +69,7 @@ namespace DrataRa.ViewModels.Settings.Content
                     {
                         _isLoading = true;
                         using var unitOfWork = DrataRaDependencyInjector.Instance.Resolve<IUserUnitOfWork>();
-                        if (unitOfWork.CheckUserPassword(UserHelper.SelectedUserID, password).Result == UserLoginResult.WrongPassword)
+                        if (unitOfWork.CheckUserPassword(UserHelper.SelectedUserID, password).Result == UserLoginResult.Wrong_Password)
                         {
                             ValneviaMessageBox.Instance.ShowErrorMessage(ConfigResources.WrongPasswordRetryPlease);
                             IsLoading = false;
@@ -88,7 +88,7 @@ namespace DrataRa.ViewModels.Settings.Content
                     Users = LoadUsers();
                 }
 
-                DrataRa.Helpers.Services.SettingService.UpdateSetting(SettingKey.PasswordProtection, true, value);
+                DrataRa.Helpers.Services.SettingService.UpdateSetting(SettingKey.Is_Password_Protected_Mode_Active, true, value);
                 ChangeProperty(ref _isPasswordProtected, value);
                 NotifyPropertyChanged(nameof(this.ActivatedText));
             }
@@ -114,7 +114,7 @@ namespace DrataRa.ViewModels.Settings.Content
 
         private void DeleteUser(object obj)
         {
-            var user = obj as User;
+            var user = obj as SyviVia.AdditionalModels.User;
 
             var message = string.Format(ConfigResources.DeleteUserQuestion, user.Username);
             var action = new Func<Task>(async () =>
@@ -136,7 +136,7 @@ namespace DrataRa.ViewModels.Settings.Content
                             try
                             {
                                 unitOfWork.UpdateUser(user);
-                                if (user.UserType == UserType.Administrator) await unitOfWork.UpdateChildrenUserToNewCreator(user.Id, user.CreatorId);
+                                if (user.UserType == UserType.Admin) await unitOfWork.UpdateChildrenUserToNewCreator(user.Id, user.CreatorId);
                             }
                             finally
                             {
@@ -182,7 +182,7 @@ namespace DrataRa.ViewModels.Settings.Content
 
         private async void ModifyUser(object obj)
         {
-            var user = obj as User;
+            var user = obj as SyviVia.AdditionalModels.User;
 
             string newPassword = "";
             string newPasswordHint = user.PasswordHint;
@@ -218,7 +218,7 @@ namespace DrataRa.ViewModels.Settings.Content
 
         #region Users and permissions
 
-        public List<User> Users
+        public List<SyviVia.AdditionalModels.User> Users
         {
             get
             {
@@ -231,7 +231,7 @@ namespace DrataRa.ViewModels.Settings.Content
             set => _users = value;
         }
 
-        private List<User> LoadUsers()
+        private List<SyviVia.AdditionalModels.User> LoadUsers()
         {
             this.IsLoading = true;
             var users = _unitOfWork.GetAllUsers();
@@ -264,10 +264,10 @@ namespace DrataRa.ViewModels.Settings.Content
             }
             else
             {
-                ViewEnabled = (user.UserType == UserType.Administrator || user.IsSuperUser);
+                ViewEnabled = (user.UserType == UserType.Admin || user.IsSuperUser);
             }
 
-            return (user.UserType == UserType.Administrator || user.IsSuperUser);
+            return (user.UserType == UserType.Admin || user.IsSuperUser);
         }
         #endregion
 

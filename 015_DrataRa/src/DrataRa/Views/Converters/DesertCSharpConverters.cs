@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Windows;
-using ValneviaWpfUtilities.ValueConverters;
 using DrataRa.ViewModels;
 using System.Windows.Data;
 using BradeRio;
@@ -40,8 +39,8 @@ public class WizardStepToVisibility : IValueConverter
     public object Convert(object value, Type targetType, object parameter,
     CultureInfo culture)
     {
-        WizardStep wizardstep = WizardStep.WaveformType;
-        WizardStep wizardparameterstep = WizardStep.Finished;
+        WizardStep wizardstep = WizardStep.None;
+        WizardStep wizardparameterstep = WizardStep.None;
         if (Enum.TryParse(value?.ToString(), out wizardstep))
         {
             if (Enum.TryParse(parameter?.ToString(), out wizardparameterstep))

@@ -8,13 +8,13 @@ public class EhrProviderToLogoConverter : BaseResourceConverter<ValneviaSupporte
     public override string GetResourceName(ValneviaSupportedProvider? value, string parameter) =>
         value switch
         {
-            ValneviaSupportedProvider.AthenaHealth => "AthenaHealthLogoSVG",
-            ValneviaSupportedProvider.Cerner => "CernerLogoSVG",
-            ValneviaSupportedProvider.Epic => "EpicLogoSVG",
-            ValneviaSupportedProvider.GeneralElectricHealth => "GeneralElectricHealthLogoSVG",
-            ValneviaSupportedProvider.AllScripts => "AllScriptsLogoSVG",
-            ValneviaSupportedProvider.EClinicalWorks => "EClinicalWorksLogoSVG",
-            ValneviaSupportedProvider.Omron => "OmronLogoSVG",
+            ValneviaSupportedProvider.ATHENA_HEALTH => "AthenaHealthLogoSVG",
+            ValneviaSupportedProvider.CERNER => "CernerLogoSVG",
+            ValneviaSupportedProvider.EPIC => "EpicLogoSVG",
+            ValneviaSupportedProvider.GENERAL_ELECTRIC_HEALTH => "GeneralElectricHealthLogoSVG",
+            ValneviaSupportedProvider.ALL_SCRIPTS => "AllScriptsLogoSVG",
+            ValneviaSupportedProvider.ECLINICALWORKS => "EClinicalWorksLogoSVG",
+            ValneviaSupportedProvider.OMRON_CHINA => "OmronLogoSVG",
             _ => "DefaultEhrLogo"
         };
 }

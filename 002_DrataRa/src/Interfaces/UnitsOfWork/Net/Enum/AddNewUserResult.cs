@@ -5,6 +5,12 @@ namespace DrataRa.Interfaces.UnitsOfWork.Net.Enum
         UserAdded,
         AlreadyExistingUser,
         AlreadyExistingUserButDeleted,
-        DbSavingErrors
+        DbSavingErrors,
+
+        // further values the code names
+        AlreadyExistingButFailedSaving,
+
+        // other names of the values above
+        Ok = UserAdded
     };
 }

@@ -5,6 +5,10 @@ namespace DrataRa.Interfaces.UnitsOfWork.Net.Enum
         UserDeleted,
         UserNotFound,
         UserAlreadyDeleted,
-        DbSavingErrors
+        DbSavingErrors,
+
+        // other names of the values above
+        DbSavingError = DbSavingErrors,
+        Ok = UserDeleted
     };
 }

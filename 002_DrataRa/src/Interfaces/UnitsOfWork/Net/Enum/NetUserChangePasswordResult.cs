@@ -6,6 +6,10 @@ namespace DrataRa.Interfaces.UnitsOfWork.Net.Enum
         UserNotFound,
         PasswordMismatch,
         OldPasswordMissing,
-        DbSavingErrors
+        DbSavingErrors,
+
+        // other names of the values above
+        DbSavingError = DbSavingErrors,
+        Ok = PasswordChanged
     }
 }

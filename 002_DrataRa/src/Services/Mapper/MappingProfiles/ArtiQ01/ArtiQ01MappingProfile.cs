@@ -27,7 +27,7 @@ namespace DrataRa.Services.Mapper.MappingProfiles.ArtiQ01
                 .ForPath(d => d.Data.Weight,
                     s => s.MapFrom(session => GetAcceptableValue(session.PatientDetails.Weight, 10, 300)))
                 .ForPath(d => d.Data.Gender,
-                    s => s.MapFrom(session => session.Patient.Gender == Gender.Male ? "M" : "F"))
+                    s => s.MapFrom(session => session.Patient.Gender == GenderCode.Male ? "M" : "F"))
                 .ForPath(d => d.Data.PackYears,
                     s => s.MapFrom(session => GetPackYearsValue(session)))
                 .ForPath(d => d.Data.Smoker,
@@ -38,7 +38,7 @@ namespace DrataRa.Services.Mapper.MappingProfiles.ArtiQ01
                 .ForPath(d => d.Data.PreFev1,
                     s => s.MapFrom(session => GetBestValue(session.SpirometryDetails.BestAndPredictedValues, ResourceType.FEV1, 10)))
                 .ForPath(d => d.Data.PreFev1Fvc,
-                    s => s.MapFrom(session => GetBestValue(session.SpirometryDetails.BestAndPredictedValues, ResourceType.FEV1perFVC, 100)))
+                    s => s.MapFrom(session => GetBestValue(session.SpirometryDetails.BestAndPredictedValues, ResourceType.FEV1FVC, 100)))
                 .ForPath(d => d.Data.PrePef,
                     s => s.MapFrom(session => GetBestValue(session.SpirometryDetails.BestAndPredictedValues, ResourceType.PEF, 20)))
                 .ForPath(d => d.Data.PreFef25,
@@ -65,7 +65,7 @@ namespace DrataRa.Services.Mapper.MappingProfiles.ArtiQ01
                 .ForPath(d => d.Data.PostFev1,
                     s => s.MapFrom(session => GetBestValue(session.SpirometryDetails.BestPostValues, ResourceType.FEV1, 10)))
                 .ForPath(d => d.Data.PostFev1Fvc,
-                    s => s.MapFrom(session => GetBestValue(session.SpirometryDetails.BestPostValues, ResourceType.FEV1perFVC, 100)))
+                    s => s.MapFrom(session => GetBestValue(session.SpirometryDetails.BestPostValues, ResourceType.FEV1FVC, 100)))
                 .ForPath(d => d.Data.PostPef,
                     s => s.MapFrom(session => GetBestValue(session.SpirometryDetails.BestPostValues, ResourceType.PEF, 20)))
                 .ForPath(d => d.Data.PostFef25,
@@ -107,11 +107,11 @@ namespace DrataRa.Services.Mapper.MappingProfiles.ArtiQ01
 
             CreateMap<SessionSpiro, ArtiQ01QCGPreRequest>()
                 .ForPath(d => d.Data.Trials,
-                    s => s.MapFrom(session => session.GetEnabledAndUndeletedTrials(TrialTypeCode.Spirometry).Where(t => t.PrePostTrial == PrePostTrialCode.Pre)));
+                    s => s.MapFrom(session => session.GetEnabledAndUndeletedTrials(TrialTypeCode.FVC).Where(t => t.PrePostTrial == PrePostTrialCode.Pre)));
 
             CreateMap<SessionSpiro, ArtiQ01QCGPostRequest>()
                 .ForPath(d => d.Data.Trials,
-                    s => s.MapFrom(session => session.GetEnabledAndUndeletedTrials(TrialTypeCode.Spirometry).Where(t => t.PrePostTrial == PrePostTrialCode.Post)));
+                    s => s.MapFrom(session => session.GetEnabledAndUndeletedTrials(TrialTypeCode.FVC).Where(t => t.PrePostTrial == PrePostTrialCode.Post)));
         }
 
         #region Get Value
@@ -151,8 +151,8 @@ namespace DrataRa.Services.Mapper.MappingProfiles.ArtiQ01
         {
             return ethnicCode switch
             {
-                EthnicCode.Asian_NE => "NE Asian",
-                EthnicCode.Asian_SE => "SE Asian",
+                EthnicCode.NorthEastAsian => "NE Asian",
+                EthnicCode.SouthEastAsian => "SE Asian",
                 EthnicCode.Caucasian => "Caucasian",
                 EthnicCode.AfricanAmerican => "African-American",
                 _ => "Other",
@@ -163,9 +163,9 @@ namespace DrataRa.Services.Mapper.MappingProfiles.ArtiQ01
         {
             return smokingStatus switch
             {
-                SmokingStatus.NonSmoker => "N",
+                SmokingStatus.Non_Smoker => "N",
                 SmokingStatus.Smoker => "Y",
-                SmokingStatus.Former => "F",
+                SmokingStatus.Former_Smoker => "F",
                 _ => string.Empty,
             };
         }
@@ -174,7 +174,7 @@ namespace DrataRa.Services.Mapper.MappingProfiles.ArtiQ01
         {
             return position switch
             {
-                PatientPosition.NotApplicable => "NA",
+                PatientPosition.Not_Specified => "NA",
                 PatientPosition.Standing => "standing",
                 PatientPosition.Sitting => "sitting",
                 _ => string.Empty,
@@ -185,7 +185,7 @@ namespace DrataRa.Services.Mapper.MappingProfiles.ArtiQ01
         {
             var patientDetails = session.PatientDetails;
 
-            if (patientDetails.SmokingStatus == SmokingStatus.NonSmoker)
+            if (patientDetails.SmokingStatus == SmokingStatus.Non_Smoker)
             {
                 return 0;
             }

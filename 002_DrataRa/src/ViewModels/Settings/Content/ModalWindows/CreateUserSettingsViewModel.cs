@@ -5,6 +5,7 @@ using DrataRa.Enums;
 using System.Linq;
 using DrataRa.Helpers.Enums;
 using DrataRa.Services.UnitsOfWork;
+using DrataRa.Services;
 
 namespace DrataRa.ViewModels.Settings.Content.ModalWindows
 {
@@ -19,7 +20,7 @@ namespace DrataRa.ViewModels.Settings.Content.ModalWindows
 			if (VersionUtility.IsNetVersion)
 			{
 				IsPossibleChangeRole = false;
-				Role = Roles.First(r => r.EnumElement == UserType.Radiographer);
+				Role = Roles.First(r => r.EnumElement == UserType.Kinesiologist);
 			}
 		}
 		

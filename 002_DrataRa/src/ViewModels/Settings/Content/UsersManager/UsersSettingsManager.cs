@@ -8,8 +8,6 @@ using DrataRa.Services;
 using DrataRa.Services.UnitsOfWork;
 using DrataRa.ViewModels.Settings.Content.ModalWindows;
 using DrataRa.Views;
-using DrataRa.Views.Controls.ModalWindows;
-using DrataRa.Views.Settings.Contents.ModalWindows;
 
 namespace DrataRa.ViewModels.Settings.Content.UsersManager;
 
@@ -24,7 +22,7 @@ public class UsersSettingsManager
 		unitOfWork = userUnitOfWork;
 	}
 	
-	public bool NewUser(out User user)
+	public bool NewUser(out SyviVia.AdditionalModels.User user)
 	{
 		window = new CreateUserSettingsWindow();
 
@@ -38,7 +36,7 @@ public class UsersSettingsManager
 
 		var showDialogResult = window.ShowDialog();
 
-		user = new User();
+		user = new SyviVia.AdditionalModels.User();
 
 		if (!showDialogResult.HasValue)
 		    return false;
@@ -54,7 +52,7 @@ public class UsersSettingsManager
 		return showDialogResult.Value;
 	}
 
-	public bool EditUser(User user, ref string newPassword, ref string newPasswordHint)
+	public bool EditUser(SyviVia.AdditionalModels.User user, ref string newPassword, ref string newPasswordHint)
 	{
 		window = new EditUserSettingsWindow();
 

@@ -11,11 +11,11 @@ using Microsoft.Win32;
 using RenraLio;
 using JalbeRo.Services;
 using JalbeRo.Views;
+using TeeChartUserControl = JalbeRo.Views.TeeChartUserControl;
 using BradeRio;
 using SeltaVel;
-using MirUtilities;
-using MirWpfUtilities.Bases;
-using MirWpfUtilities.Controls;
+using ValneviaWpfUtilities.Services;
+using DrataRa.Common.ViewModels.PlotHelpers;
 using Steema.TeeChart.WPF.Drawing;
 using Steema.TeeChart.WPF.Styles;
 using DrataRa.Enums;
@@ -175,8 +175,8 @@ public partial class FullOximetryChart : DesertUserControl, IApplicationEventRes
         OximetryChart.Initialize(confChart);
         OximetryChart.AddOxyLine(0, 3);
         OximetryChart.AddOxyLine(1);
-        OximetryChart.SetLineColor(0, ResourcesUtility.GetColorWrapper("OximetryBpmColor"));
-        OximetryChart.SetLineColor(1, ResourcesUtility.GetColorWrapper("OximetrySpo2Color"));
+        OximetryChart.SetLineColor(0, ValneviaUtilities.ResourcesUtility.GetColorWrapper("OximetryBpmColor"));
+        OximetryChart.SetLineColor(1, ValneviaUtilities.ResourcesUtility.GetColorWrapper("OximetrySpo2Color"));
 
         if (_trialOxi!.CurvePoints.Any())
         {
@@ -202,8 +202,8 @@ public partial class FullOximetryChart : DesertUserControl, IApplicationEventRes
         foreach (var p in _trialOxi!.CurvePoints)
         {
             var point = p as CurvePointOxi;
-            var bpmColor = ResourcesUtility.GetColorWrapper("OximetryBpmColor")!.MediaColor;
-            var spo2Color = ResourcesUtility.GetColorWrapper("OximetrySpo2Color")!.MediaColor;
+            var bpmColor = ValneviaUtilities.ResourcesUtility.GetColorWrapper("OximetryBpmColor")!.MediaColor;
+            var spo2Color = ValneviaUtilities.ResourcesUtility.GetColorWrapper("OximetrySpo2Color")!.MediaColor;
             if (point?.HeartRate > 0)
             {
                 OximetryChart.AddColoredPoint(0, point.TimeStamp, point.HeartRate, bpmColor);
@@ -453,11 +453,11 @@ public partial class FullOximetryChart : DesertUserControl, IApplicationEventRes
                 }
             }
 
-            MirLogger.WriteDebugLog("Phases visual properties updated successfully");
+            ValneviaLogger.WriteDebugLog("Phases visual properties updated successfully");
         }
         catch (Exception ex)
         {
-            MirLogger.WriteErrorLog($"Error updating phases visual properties: {ex.Message}");
+            ValneviaLogger.WriteErrorLog($"Error updating phases visual properties: {ex.Message}");
         }
     }
 
@@ -488,7 +488,7 @@ public partial class FullOximetryChart : DesertUserControl, IApplicationEventRes
 
     private static string GetO2StepDescription(OxygenPhaseType phaseType, double amount)
     {
-        var textToShow = phaseType == OxygenPhaseType.LitersPerMinute
+        var textToShow = phaseType == OxygenPhaseType.Continuos
             ? amount.ToString("F1") + " L/min"
             : amount.ToString("0") + " " + AppResources2.Bolus;
         return textToShow;
@@ -515,6 +515,16 @@ public partial class FullOximetryChart : DesertUserControl, IApplicationEventRes
                 phase);
         }
     }
+
+    // Each of the three charts moves the oximetry cursor to the instant under the pointer.
+    private void OximetryChartMouseMove(object sender, MouseEventArgs e) =>
+        SetOximetryChartCursorValue(OximetryChart.CalcXValueFromMouse(e.GetPosition(OximetryChart).X));
+
+    private void OxygenStepsChartMouseMove(object sender, MouseEventArgs e) =>
+        SetOximetryChartCursorValue(O2StepChart.CalcXValueFromMouse(e.GetPosition(O2StepChart).X));
+
+    private void PhasesChartMouseMove(object sender, MouseEventArgs e) =>
+        SetOximetryChartCursorValue(PhasesChart.CalcXValueFromMouse(e.GetPosition(PhasesChart).X));
 
     public void SetOximetryChartCursorValue(double offset)
     {
@@ -818,7 +828,7 @@ public partial class FullOximetryChart : DesertUserControl, IApplicationEventRes
                 }
                 else
                 {
-                    MirMessageBox.Instance.ShowErrorMessage(AppResources.SaveError + ": " +_savingErrorMessage);
+                    ValneviaMessageBox.Instance.ShowErrorMessage(AppResources.SaveError + ": " +_savingErrorMessage);
                 }
 
                 var notificationInfo = new TrialManipulationArgs() { SessionId = _trialOxi!.SessionId!.Value };
@@ -922,7 +932,7 @@ public partial class FullOximetryChart : DesertUserControl, IApplicationEventRes
                 var phase = band.Obj as OxiPhase;
                 if (phase is null)
                 {
-                    MirLogger.WriteErrorLog("Oximetry saving method: OxiPhase object not found in series tag.");
+                    ValneviaLogger.WriteErrorLog("Oximetry saving method: OxiPhase object not found in series tag.");
                     return false;
                 }
 
@@ -991,12 +1001,12 @@ public partial class FullOximetryChart : DesertUserControl, IApplicationEventRes
             if (saveFileDialog.ShowDialog() == true)
             {
                 CaptureChartOxiUIElementAndSaveV2(saveFileDialog.FileName);
-                MirMessageBox.Instance.ShowInfoMessage(AppResources4.OximetryChartImageSaved + " : " + saveFileDialog.FileName);
+                ValneviaMessageBox.Instance.ShowInfoMessage(AppResources4.OximetryChartImageSaved + " : " + saveFileDialog.FileName);
             }
         }
         catch (Exception ex)
         {
-            MirMessageBox.Instance.ShowErrorMessage(AppResources4.ErrorDuringImageSaving + " : " + ex.Message);
+            ValneviaMessageBox.Instance.ShowErrorMessage(AppResources4.ErrorDuringImageSaving + " : " + ex.Message);
         }
         finally
         {

@@ -1,0 +1,17 @@
+// The Dortario patient-list server, at the address its connection settings give.
+using BradeRio;
+
+namespace DrataRa.Services.Dortario.Utilities;
+
+public class DortarioService : IDortarioService
+{
+    private readonly InteroperabilityHttpClient _client = new();
+
+    public void SetBaseUrl(string baseUrl) => _client.BaseUrl = baseUrl;
+
+    public Task<bool> Authenticate(string username, string password) => _client.Authenticate(new { username, password });
+
+    public Task<List<Patient>?> GetPatients() => _client.GetPatients();
+
+    public Task<bool> SendSpirometryResults(Patient patient, SessionSpiro spiroSession) => _client.SendSpirometryResults(patient, spiroSession);
+}

@@ -1,0 +1,71 @@
+// JSON over HTTP for the patient-list servers (DDS, Dortario): sign-in token, patient list, spirometry results.
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Text;
+using Newtonsoft.Json;
+using BradeRio;
+
+namespace DrataRa.Services;
+
+public class InteroperabilityHttpClient
+{
+    private static readonly JsonSerializerSettings JsonSettings = new() { ReferenceLoopHandling = ReferenceLoopHandling.Ignore };
+    private readonly HttpClient _httpClient = new();
+
+    public string BaseUrl { get; set; }
+
+    public async Task<bool> Authenticate(object credentials)
+    {
+        try
+        {
+            var response = await _httpClient.PostAsync(Url("auth"), Content(credentials));
+            if (!response.IsSuccessStatusCode)
+                return false;
+            string token = JsonConvert.DeserializeAnonymousType(await response.Content.ReadAsStringAsync(), new { token = "" })?.token;
+            if (string.IsNullOrEmpty(token))
+                return false;
+            _httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
+            return true;
+        }
+        catch (HttpRequestException)
+        {
+            return false;
+        }
+    }
+
+    public async Task<List<Patient>> GetPatients()
+    {
+        try
+        {
+            return JsonConvert.DeserializeObject<List<Patient>>(await _httpClient.GetStringAsync(Url("patients")), JsonSettings);
+        }
+        catch (HttpRequestException)
+        {
+            return null;
+        }
+    }
+
+    public async Task<bool> SendSpirometryResults(Patient patient, SessionSpiro spiroSession)
+    {
+        var results = new
+        {
+            patientId = patient.InteroperabilityId ?? patient.Code,
+            sessionDate = spiroSession.DateAndTime,
+            best = spiroSession.SpirometryDetails.BestAndPredictedValues?.Select(p => new { code = p.Code.ToString(), value = p.MeasuredValue, predicted = p.PredictedValue }),
+            bestPost = spiroSession.SpirometryDetails.BestPostValues?.Select(p => new { code = p.Code.ToString(), value = p.MeasuredValue }),
+            interpretation = spiroSession.SpirometryDetails.InterpretationPre.ToString()
+        };
+        try
+        {
+            return (await _httpClient.PostAsync(Url("results"), Content(results))).IsSuccessStatusCode;
+        }
+        catch (HttpRequestException)
+        {
+            return false;
+        }
+    }
+
+    private string Url(string endpoint) => BaseUrl.TrimEnd('/') + "/" + endpoint;
+
+    private static StringContent Content(object body) => new(JsonConvert.SerializeObject(body, JsonSettings), Encoding.UTF8, "application/json");
+}
