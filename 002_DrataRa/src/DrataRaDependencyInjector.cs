@@ -52,7 +52,8 @@ public class DrataRaDependencyInjector : ValneviaDependencyInjector
 
     public void EnqueueDbContext(ValneviaDbContext dbContext)
     {
-        if (dbContext == null || dbContext == _realTimeDbContext) return;
+        // a context opened on another database file (a backup, an import) is not handed out again
+        if (dbContext == null || dbContext == _realTimeDbContext || !string.IsNullOrEmpty(dbContext.DatabasePath)) return;
         dbContext.ChangeTracker.Clear();
         _dbContexts.Enqueue(dbContext);
     }

@@ -39,6 +39,7 @@ public class Patient : BaseInteroperableModel
     public string EmailAddress { get; set; }
     public string PhoneNumber { get; set; }
     public string Company { get; set; }
+    public string HealthCareProvider { get; set; }
     public string StudyID { get; set; }
     public string AdditionalNotes { get; set; }
     /// <summary>

@@ -185,4 +185,12 @@ public class SessionSpiro : Session
 
     public List<TrialSpiro> GetTrialsOrderedByBest(TrialTypeCode trialType, PrePostTrialCode prePost)
         => GetTrialsOrderedByBest(trialType, prePost, false);
+
+    // a copy with copies of its trials: changes to the copy's trials leave this session's trials as they are
+    public object Clone()
+    {
+        var clone = (SessionSpiro)MemberwiseClone();
+        clone.Trials = Trials.Select(t => (Trial)t.Clone()).ToList();
+        return clone;
+    }
 }

@@ -7,5 +7,7 @@ public enum TestEndMode
     AbortedByUser,
     Overflow,
     // a calibration run whose expiration and inspiration both ended (DrataRa calibration screens)
-    Combined
+    Combined,
+    // the end of the test is not known yet (DrataRa calibration screens)
+    NoEndComputedYet
 }

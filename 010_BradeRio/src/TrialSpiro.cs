@@ -40,6 +40,11 @@ namespace BradeRio
                 _qualityMessages = null;
             }
         }
+        /// <summary>
+        /// the quality messages of the trial, one a line (shown over its acceptability mark)
+        /// </summary>
+        public string AcceptabilityTooltip => string.Join(Environment.NewLine, QualityMessages ?? Array.Empty<QualityMessage>());
+
         public QualityMessage[] QualityMessages
         {
             get

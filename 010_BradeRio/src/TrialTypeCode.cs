@@ -8,6 +8,8 @@ public enum TrialTypeCode
     FVC = 0,
     VC = 1,
     MVV = 2,
+    // best test (DrataRa's results table and print/load utilities)
+    BT = 3,
 
     Oximetry = 5,
 }

@@ -8,7 +8,9 @@
 using AlvaRo;
 using BradeRio;
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using TordaTix.Extensions;
 
 namespace MidaVik
 {
@@ -17,6 +19,33 @@ namespace MidaVik
         private byte _difficultyLevel;
         private double? _predictedExpArea;
         private double? _predictedInspArea;
+
+        /// <summary>Predicted values of the patient, from the primary (and secondary) provider, as the incentive targets.</summary>
+        public IncentiveConfiguration(Patient patient, PredictedValuesProvider primaryPredictedProvider, PredictedValuesProvider? secondaryPredictedProvider, byte difficultyLevel)
+        {
+            Patient = patient;
+            PrimaryPredictedProvider = primaryPredictedProvider;
+            SecondaryPredictedProvider = secondaryPredictedProvider ?? PredictedValuesProvider.UNKNOWN;
+            DifficultyLevel = difficultyLevel;
+
+            var codes = new[] { ParameterCode.PEF, ParameterCode.FEV1, ParameterCode.FVC, ParameterCode.FEV1FVC, ParameterCode.FEF25, ParameterCode.FEF50, ParameterCode.FEF75, ParameterCode.PIF, ParameterCode.FIVC, ParameterCode.FIV1FIVC };
+            var session = new SessionSpiro(patient, DateTime.Now);
+            session.SpirometryDetails.BestAndPredictedValues = codes.Select(c => new ParameterSpiro(c)).ToList();
+            session.SpirometryDetails.BestPostValues = new List<ParameterSpiro>();
+            session.CalculateSessionPredicted(primaryPredictedProvider, secondaryPredictedProvider, false);
+            double Predicted(ParameterCode code) => session.SpirometryDetails.BestAndPredictedValues.First(p => p.Code == code).PredictedValue;
+
+            PredictedPef = Predicted(ParameterCode.PEF);
+            PredictedFev1 = Predicted(ParameterCode.FEV1);
+            PredictedFvc = Predicted(ParameterCode.FVC);
+            PredictedFev1Perc = Predicted(ParameterCode.FEV1FVC);
+            PredictedFef25 = Predicted(ParameterCode.FEF25);
+            PredictedFef50 = Predicted(ParameterCode.FEF50);
+            PredictedFef75 = Predicted(ParameterCode.FEF75);
+            PredictedPif = Predicted(ParameterCode.PIF);
+            PredictedFivc = Predicted(ParameterCode.FIVC);
+            PredictedFivcPerc = Predicted(ParameterCode.FIV1FIVC);
+        }
 
         /// <summary>User input for increasing/decreasing the expected threshold (the minimum flow that must be reached)</summary>
         /// <value>From 10 to 200</value>

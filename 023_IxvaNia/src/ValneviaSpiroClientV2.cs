@@ -216,6 +216,12 @@ public class ValneviaSpiroClientV2 : HttpClient
         return res.Body ?? new AnalyticsResponseV4 { IsReceived = false, NeedRefreshToken = res.Unauthorized, Errors = res.Error };
     }
 
+    public async Task<RFIDTurbineAnalyticsResponse> SendRFIDTurbineAnalyticsAsync(RFIDTurbineAnalyticsRequest request)
+    {
+        var res = await CallAsync<RFIDTurbineAnalyticsResponse>(HttpMethod.Post, BaseUrl + "rfid-turbine/analytics", request);
+        return res.Body ?? new RFIDTurbineAnalyticsResponse { Success = false, NeedRefreshToken = res.Unauthorized, Errors = res.Error };
+    }
+
     public async Task<CommunicateActiveUserResponse> CommunicateActiveUserAsync(string email)
     {
         var res = await CallAsync<CommunicateActiveUserResponse>(HttpMethod.Post, BaseUrl + "activeusercommunication",

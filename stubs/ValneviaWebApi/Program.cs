@@ -3,7 +3,8 @@
 // Serves the routes IxvaNia's clients call: /identityauth (client-credentials tokens for ValneviaSpiroClient),
 // /corewebapi/{v}/... (ValneviaSpiroClient) and /api/apps/desktop/{channel}/... (ValneviaSpiroClientV2).
 // It stores feedback, survey answers, analytics, errors, HL7 results and hardware logs, signs in against the users of
-// its folder and lists the firmware and manual files of its folder. Its activation, licence and platinum answers
+// its folder and lists the firmware and manual files of its folder. Its ArtiQ answers are plain results derived from
+// the request (Artiq.cs), not an AI's. Its activation, licence and platinum answers
 // always refuse. GET /stub/{kind} reads back what it was sent.
 using System.Text;
 using System.Text.RegularExpressions;
@@ -262,6 +263,16 @@ v2.MapPost("/feedback", Task<IResult> (HttpContext ctx) => Authorized(ctx, (subj
 v2.MapPost("/instantsurvey/ask", Task<IResult> (HttpContext ctx) => Authorized(ctx, (_, body) => Task.FromResult(Json(AskSurvey(body, true)))));
 v2.MapPost("/instantsurvey/save", Task<IResult> (HttpContext ctx) => Authorized(ctx, (_, body) => Task.FromResult(Json(SaveSurvey(body)))));
 v2.MapPost("/analytics", Task<IResult> (HttpContext ctx) => Authorized(ctx, (subject, body) => Task.FromResult(Json(SaveAnalytics(subject, body)))));
+v2.MapPost("/rfid-turbine/analytics", Task<IResult> (HttpContext ctx) => Authorized(ctx, (subject, body) =>
+{
+    if (body["turbines"] is not JArray { Count: > 0 } turbines || turbines.Any(t => string.IsNullOrWhiteSpace(Str(t as JObject, "serial_number"))))
+    {
+        return Task.FromResult(Json(new JObject { ["success"] = false, ["errors"] = "turbines with their serial_number are required" }));
+    }
+
+    store.Save("rfid-turbine-analytics", Stamp(subject, body));
+    return Task.FromResult(Json(new JObject { ["success"] = true, ["errors"] = "" }));
+}));
 v2.MapPost("/activeusercommunication", Task<IResult> (HttpContext ctx) => Authorized(ctx, (subject, body) =>
     Task.FromResult(Json(new JObject { ["errors"] = SaveActiveUser(subject, body) ?? "" }))));
 v2.MapPost("/hardware-logs", Task<IResult> (HttpContext ctx) => Authorized(ctx, (subject, body) =>
@@ -291,6 +302,17 @@ v2.MapPost("/omnidoc/session", Task<IResult> (HttpContext ctx) => Authorized(ctx
     var id = Guid.NewGuid().ToString("N");
     store.Save("omnidoc-sessions", Stamp(subject, new JObject { ["id"] = id, ["patient"] = body["patient"], ["context"] = body["context"], ["pdf_filename"] = body["pdf_filename"] }));
     return Task.FromResult(Json(new JObject { ["id"] = id, ["redirect_url"] = $"{Host(ctx)}/omnidoc/{id}" }));
+}));
+// ArtiQ quality control and interpretation: plain answers derived from the request (see Artiq.cs), each request kept
+v2.MapPost("/artiq/quality-control", Task<IResult> (HttpContext ctx) => Authorized(ctx, (subject, body) =>
+{
+    store.Save("artiq-quality", Stamp(subject, body));
+    return Task.FromResult(Json(Artiq.Quality(body)));
+}));
+v2.MapPost("/artiq/pft-report", Task<IResult> (HttpContext ctx) => Authorized(ctx, (subject, body) =>
+{
+    store.Save("artiq-interpretation", Stamp(subject, body));
+    return Task.FromResult(Json(Artiq.Interpretation(body)));
 }));
 
 #endregion

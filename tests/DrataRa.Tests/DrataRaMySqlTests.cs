@@ -51,7 +51,7 @@ namespace DrataRa.Tests
         {
             using var db = new DrataRaMySqlDbContext(options);
             Assert.Equal(db.Database.GetMigrations(), db.Database.GetAppliedMigrations());
-            Assert.Equal(3, db.Database.GetAppliedMigrations().Count());
+            Assert.Equal(4, db.Database.GetAppliedMigrations().Count());
             Assert.Equal(6, db.MeasureUnits.Count());
             Assert.Equal(8, db.Set<OxiPhase>().Count());
         }

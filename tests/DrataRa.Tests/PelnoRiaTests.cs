@@ -56,7 +56,7 @@ namespace DrataRa.Tests
             }
             using (var main = new PelnoRiaDbContext(dbPath))
             {
-                Assert.Equal(3, main.Database.GetPendingMigrations().Count());
+                Assert.Equal(4, main.Database.GetPendingMigrations().Count());
                 main.Database.Migrate();
                 main.GlobalSettings.Add(new GlobalSetting { SettingKey = SettingKey.ValneviaSpiroVersionAndFeatures, Value = "platinum;2" });
                 main.SaveChanges();

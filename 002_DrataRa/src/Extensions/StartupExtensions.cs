@@ -672,6 +672,9 @@ namespace DrataRa.Extensions
         }
 
         public static IServiceCollection SetConfigurationFromAppArgs(this IServiceCollection services)
+            => services.SetConfigurationFromAppArgs(Environment.GetCommandLineArgs());
+
+        public static IServiceCollection SetConfigurationFromAppArgs(this IServiceCollection services, string[] appArgs)
         {
             if (StartupConfigurationService.IsNetVersion())
             {
@@ -681,8 +684,6 @@ namespace DrataRa.Extensions
             }
             MigrationUtility.WaitForMigrationCompletion();
 
-            var appArgs = Environment.GetCommandLineArgs();
-            
             AppConfiguration appConfig = null;
 
             var dbContextFactory = services.BuildServiceProvider().GetRequiredService<IAppContextFactory>();

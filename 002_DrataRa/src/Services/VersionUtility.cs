@@ -8,7 +8,7 @@ using System.Reflection;
 using System.Windows;
 using SyviVia.Enums;
 using ZalvaZa;
-using MileLixCore;
+using RenteVel;
 using ValneviaUtilities;
 using DrataRa.Enums;
 using DrataRa.Extensions;
@@ -597,7 +597,7 @@ namespace DrataRa.Services
 
         private static bool PlatinumOptionMustBeDisabled()
         {
-            return GetCurrentSpecificProvider() == ProtocolSpecificProvider.Lanrivia;
+            return GetCurrentSpecificProvider() == ProtocolSpecificProvider.Norav;
         }
 
         private static ProtocolSpecificProvider GetCurrentSpecificProvider()
@@ -607,7 +607,7 @@ namespace DrataRa.Services
 
         private static ReportManufacturerLogo GetCurrentPrintoutLogo()
         {
-            if (GetCurrentSpecificProvider() != ProtocolSpecificProvider.Lanrivia)
+            if (GetCurrentSpecificProvider() != ProtocolSpecificProvider.Norav)
                 return null;
 
             var ms = new MemoryStream(Resources.LanriviaPrintoutLogo);

@@ -255,7 +255,7 @@ namespace DrataRa.ViewModels
             AllSessions = UnitOfWork.LoadSessions();
         }
 
-        private Tuple<DateTime?, DateTime?> InitializeSessions(ExportUnitOfWork unitOfWork = null, List<Session> sessions = null)
+        public Tuple<DateTime?, DateTime?> InitializePatientsAndSessionsChoiceStep(List<Session> sessions = null, ExportUnitOfWork unitOfWork = null)
         {
             // The unitOfWork argument is not read; the property's instance loads the sessions, and
             // its MinMax pair is copied out before AllSessions is swapped for the unit of work's

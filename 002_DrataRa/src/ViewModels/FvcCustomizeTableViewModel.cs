@@ -12,5 +12,5 @@ public class FvcCustomizeTableViewModel : SpirometryTableCustomizerViewModel
 
     public override TrialTypeCode TrialType => TrialTypeCode.FVC;
 
-    public override ParameterTableEnum ParameterTableEnum => ParameterTableEnum.FVC_TABLE;
+    public override ParameterTableEnum ParameterTableEnum => ParameterTableEnum.Table1;
 }

@@ -56,6 +56,9 @@ namespace DrataRa.ViewModels {
 
         #endregion private members
 
+        public GenericListViewModel() {
+        }
+
         public GenericListViewModel(List<BaseModel> allItems, List<BaseModel> selectedItems) {
             LoadAllItems(allItems, selectedItems);
         }

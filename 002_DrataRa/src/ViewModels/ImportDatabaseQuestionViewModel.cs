@@ -3,7 +3,7 @@ using DrataRa.Helpers.Services;
 using DrataRa.Services;
 using DrataRa.ViewModels.Import;
 using SyviVia.Enums;
-using DrataRa.Views;
+using DrataRa.Views.Import;
 
 namespace DrataRa.ViewModels
   {
@@ -12,7 +12,7 @@ namespace DrataRa.ViewModels
         // the variable _doNotAskAgain stored the setting for this window for user
         // this setting is stored with the invert value. Cause the message say
         // NADB (Not Ask Again Database). Thus the operator "!" during get/set
-        private bool _doNotAskAgain = !SettingService.GetBoolean (SettingKey.Ask_For_MIRSPIRO_1x_Database_Import, false);
+        private bool _doNotAskAgain = !SettingService.GetBoolean (SettingKey.Ask_For_WinspiroPro_Legacy_Database_Import, false);
         // but the visual checkbox toggle the correct one
         public bool DoNotAskAgain
           {
@@ -20,7 +20,7 @@ namespace DrataRa.ViewModels
             set
               {
                 ChangeProperty(ref _doNotAskAgain, value);
-                SettingService.UpdateSettingAsync(SettingKey.Ask_For_MIRSPIRO_1x_Database_Import, true, !value); // change the db Not Ask Again Database
+                SettingService.UpdateSettingAsync(SettingKey.Ask_For_WinspiroPro_Legacy_Database_Import, true, !value); // change the db Not Ask Again Database
               }
           }
 
@@ -49,7 +49,7 @@ namespace DrataRa.ViewModels
           () =>
           {
 
-              var importUserControl = new ImportDatabaseChoiceUserControl ();
+              var importUserControl = new ImportDatabaseInfoChoiceUserControl ();
 
               // create a new instance of the database manager list 
               importUserControl.DataContext = new ImportDbListViewModel ()

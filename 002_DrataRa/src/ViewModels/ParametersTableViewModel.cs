@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using BradeRio;
-using SyviVia.Enums;
+using DrataRa.Enums;
 using DrataRa.Helpers.Services;
 using DrataRa.Models.Result;
 
@@ -42,21 +42,15 @@ namespace DrataRa.ViewModels
         /// <summary>The table's rows: the parameters the user selected, in the user's order, that the trials hold, with their unit.</summary>
         public List<KeyValuePair<ParameterCode, MeasureUnitCode>> ParametersOrderedList =>
             _parametersOrderedList ??= GetParametersOrderedList(
-                SettingService.GetMulti<ParameterCode>(OrderSettingKey),
-                SettingService.GetMulti<ParameterCode>(SelectedSettingKey));
+                SettingService.GetMulti<ParameterCode>(TableEnum.GetOrderSettingKey()),
+                SettingService.GetMulti<ParameterCode>(TableEnum.GetSelectedSettingKey()));
 
-        private SettingKey OrderSettingKey => TrialType switch
+        /// <summary>The settings of this table, as its customization popup saves them.</summary>
+        private ParameterTableEnum TableEnum => TrialType switch
         {
-            TrialTypeCode.VC => SettingKey.ParametersVC_Order,
-            TrialTypeCode.MVV => SettingKey.ParametersMVV_Order,
-            _ => SettingKey.ParametersFVC_Order
-        };
-
-        private SettingKey SelectedSettingKey => TrialType switch
-        {
-            TrialTypeCode.VC => SettingKey.ParametersVC_Selected,
-            TrialTypeCode.MVV => SettingKey.ParametersMVV_Selected,
-            _ => SettingKey.ParametersFVC_Selected
+            TrialTypeCode.VC => ParameterTableEnum.Table2,
+            TrialTypeCode.MVV => ParameterTableEnum.Table3,
+            _ => ParameterTableEnum.Table1
         };
 
         internal List<KeyValuePair<ParameterCode, MeasureUnitCode>> GetParametersOrderedList(IEnumerable<ParameterCode> order, IEnumerable<ParameterCode> selected)

@@ -12,5 +12,5 @@ public class SvcCustomizeTableViewModel : SpirometryTableCustomizerViewModel
 
     public override TrialTypeCode TrialType => TrialTypeCode.VC;
 
-    public override ParameterTableEnum ParameterTableEnum => ParameterTableEnum.VC_TABLE;
+    public override ParameterTableEnum ParameterTableEnum => ParameterTableEnum.Table2;
 }

@@ -22,7 +22,7 @@ namespace DrataRa.Views
             this.DataContext = this;
 
             TxtVersionComplete.Text = VersionUtility.ProductVersionComplete(true, true);
-            TxtProgramId.Text = SettingService.GetString(SettingKey.AlephProgramId, false);
+            TxtProgramId.Text = SettingService.GetString(SettingKey.Program_Id_For_Activation, false);
         }
 
         private void Hyperlink_RequestNavigate(object sender, RequestNavigateEventArgs e)

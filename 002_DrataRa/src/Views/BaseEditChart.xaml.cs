@@ -50,7 +50,7 @@ namespace DrataRa.Views
 
 		protected void ChartEditUserControlLoaded(RenraLio.TeeChartUserControl chart, RenraLio.ChartType chartType, RenraLio.TeeChartUserControl sourceChart)
 		{
-			JalbeRo.ChartConfiguration chartConfiguration = new JalbeRo.ChartConfiguration
+			JalbeRo.Services.ChartConfiguration chartConfiguration = new JalbeRo.Services.ChartConfiguration
 			{
 				ChartType = chartType
 			};

@@ -43,14 +43,14 @@ namespace DrataRa.Views {
 
 			var trials = session.GetEnabledAndUndeletedTrials(trialTypeCode);
 
-			bool isPostOrBroncoChall = trials.Any(t => t.PrePostTrial == PrePostTrialCode.Post) || trials.Any(t => t.PrePostTrial == PrePostTrialCode.BroncoChallenge);
+			bool isPostOrBroncoChall = trials.Any(t => t.PrePostTrial == PrePostTrialCode.Post) || trials.Any(t => t.PrePostTrial == PrePostTrialCode.BRCH);
 
 			int totalCurves = isPostOrBroncoChall ? 3 : 2;
 			int typeCodeKeyCount = 0;
 
-			if (session.IsBronchoChall(TrialTypeCode.None))
+			if (session.IsBronchoChall(trialTypeCode))
 			{
-				typeCodeKeyCount = trials.Count((t) => t.PrePostTrial == PrePostTrialCode.BroncoChallenge || t.PrePostTrial == PrePostTrialCode.Post);
+				typeCodeKeyCount = trials.Count((t) => t.PrePostTrial == PrePostTrialCode.BRCH || t.PrePostTrial == PrePostTrialCode.Post);
 			}
 			else
 			{

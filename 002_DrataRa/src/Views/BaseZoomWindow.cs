@@ -66,13 +66,13 @@ namespace DrataRa.Views
         protected void ChartZoomUserControlLoaded(SessionSpiro session, IChart chart, ChartType chartType)
         {
             ChartConfiguration chartConfiguration = new ChartConfiguration() { ChartType = chartType };
-            if (chartType == ChartType.RawCurve)
+            if (chartType == ChartType.FVC_FlowVolume)
             {
-                chartConfiguration.ShowPredictedArea = SettingService.GetBoolean(SettingKey.PredictedArea);
+                chartConfiguration.ShowPredictedArea = SettingService.GetBoolean(SettingKey.Use_Predicted_Area);
             }
             chart.Initialize(chartConfiguration);
             Dictionary<int, ColorWrapper> colorDictionary = null;
-            if (chartType != ChartType.Loops)
+            if (chartType != ChartType.Broncho_Challenge_Fev1_Fall)
             {
                 colorDictionary = GetColorDictionary(session, chartType.GetTrialType());
             }
@@ -84,13 +84,13 @@ namespace DrataRa.Views
             Dictionary<int, ColorWrapper> colorDictionary = new Dictionary<int, ColorWrapper>();
 
             var trials = session.GetEnabledAndUndeletedTrials(trialTypeCode);
-            bool isPostOrBroncoChall = trials.Any(t => t.PrePostTrial == PrePostTrialCode.Post) || trials.Any(t => t.PrePostTrial == PrePostTrialCode.Post2);
+            bool isPostOrBroncoChall = trials.Any(t => t.PrePostTrial == PrePostTrialCode.Post) || trials.Any(t => t.PrePostTrial == PrePostTrialCode.BRCH);
 
             int length = isPostOrBroncoChall ? 3 : 2;
             int prePostTrialsCount = 0;
-            if (session.IsBronchoChall())
+            if (session.IsBronchoChall(trialTypeCode))
             {
-                prePostTrialsCount = trials.Count(t => t.PrePostTrial == PrePostTrialCode.Post2 || t.PrePostTrial == PrePostTrialCode.Post);
+                prePostTrialsCount = trials.Count(t => t.PrePostTrial == PrePostTrialCode.BRCH || t.PrePostTrial == PrePostTrialCode.Post);
             }
             else
             {

@@ -78,7 +78,7 @@ namespace DrataRa.Views
 
         void SetupChart()
         {
-            FlowVolumeChart.Initialize(ChartType.FlowVolumeLoop);
+            FlowVolumeChart.Initialize(ChartType.Calibration_FlowVolume);
             FlowVolumeChart.AddSeries(0, 2, false, 0, 0d);
 
             ViewModel.PropertyChanged += (o, args) =>

@@ -177,7 +177,7 @@ namespace DrataRa.Views
 
             if (MainUserControlViewModel.Instance != null && MainUserControlViewModel.Instance.ConnectedDevice != null)
             {
-                if (MainUserControlViewModel.Instance.ConnectedDevice.IsCapabilitySupported(DeviceCapability.ARCHIVE_TRIALS))
+                if (MainUserControlViewModel.Instance.ConnectedDevice.IsCapabilitySupported(DeviceCapability.SendArchive))
                 {
                     index = menuButtons.Children.Add(GetButtonStylized(AppResources.DownloadFromDeviceToDb, DeviceMenuItem.IMPORT_ARCHIVE));
                     ((DeviceMenuButton)(menuButtons.Children[index] as DeviceMenuButton)).ToolTip = ToolTipResources.DEVICEImport;
@@ -331,7 +331,7 @@ namespace DrataRa.Views
                     break;
                    
                 case DeviceMenuItem.IMPORT_ARCHIVE:
-                    if (MainUserControlViewModel.Instance.ConnectedDevice.IsCapabilitySupported(DeviceCapability.ARCHIVE_TRIALS))
+                    if (MainUserControlViewModel.Instance.ConnectedDevice.IsCapabilitySupported(DeviceCapability.SendArchive))
                     {
                         StringContentsList.Add(AppResources.ImportArchive);
                         StringContentsList.Add(AppResources.Device);
@@ -339,7 +339,7 @@ namespace DrataRa.Views
                     break;
                     
                 case DeviceMenuItem.EXPORT_ARCHIVE:
-                    if (MainUserControlViewModel.Instance.ConnectedDevice.IsCapabilitySupported(DeviceCapability.ARCHIVE_TRIALS))
+                    if (MainUserControlViewModel.Instance.ConnectedDevice.IsCapabilitySupported(DeviceCapability.SendArchive))
                     {
                         StringContentsList.Add(AppResources.ExportArchive);
                         StringContentsList.Add(ExportResources.PatientsAndTestsStep_GourpSelectionTitle);

@@ -91,7 +91,7 @@ namespace DrataRa.Views
             Grid.SetRow(FVChart, 1);
             fvChartContainer.Children.Insert(0, FVChart);
 
-            FVChart.Initialize(RenraLio.ChartType.SPIROMETRY);
+            FVChart.Initialize(RenraLio.ChartType.FVC_FlowVolume);
             SessionSpiro session = new SessionSpiro();
             var dict = GetColorDictionary(session);
             List<FVCItemViewModel> itemsToShow = viewModel.SelectedTrials.Where(t => !t.TrialCalculated).ToList();

@@ -23,7 +23,7 @@ public partial class FirmwareUpdatePopup : DesertUserControl
 
             DataContext = viewModel;
 
-            viewModel.StartOperation(FwUpdateUserStatus.Unknown);
+            viewModel.StartOperation(FwUpdateUserStatus.INITIAL_VALUE);
         };
     }
 

@@ -78,7 +78,7 @@ namespace DrataRa.Views {
         }
 
         internal override async Task SendStartTestCommand() {
-            var turbine = SettingService.GetSingle<TurbineType>(SyviVia.Enums.SettingKey.MinimumFeedbackType);
+            var turbine = SettingService.GetSingle<TurbineType>(SyviVia.Enums.SettingKey.Selected_Turbine);
             var incentiveConfiguration = (DataContext as ViewModels.SpirometryRealTimeTestViewModel).IncentiveConfiguration;
 
             try {
@@ -103,12 +103,12 @@ namespace DrataRa.Views {
                 base.CancelTest(sender, e);
             } catch (Exception ex) { Console.WriteLine(ex); }
             CloseIncentiveWindow();
-            UpdateParentUserControl(canStartSvcOrFvcTest: false);
+            UpdateParentUserControl(isTrialCompleted: false);
         }
         
         internal override void OnTestComplete(object sender, TrialSpiro trial) {
             base.OnTestComplete(sender, trial);
-            UpdateParentUserControl(canStartSvcOrFvcTest: true);
+            UpdateParentUserControl(isTrialCompleted: true);
         }
         #endregion
 
@@ -131,11 +131,11 @@ namespace DrataRa.Views {
         }
 
         private void InitChart() {
-            FVChart.Initialize(ChartType.FvcLoop);
+            FVChart.Initialize(ChartType.FVC_RealTime_FlowVolume);
             FVChart.AddSeries();
             FVChart.SetLineColor(0, ValneviaUtilities.ResourcesUtility.GetColorWrapper("mainColor"));
 
-            VTChart.Initialize(ChartType.VtCurve);
+            VTChart.Initialize(ChartType.FVC_RealTime_VolumeTime);
             VTChart.AddSeries();
             VTChart.SetLineColor(0, ValneviaUtilities.ResourcesUtility.GetColorWrapper("mainColor"));
 

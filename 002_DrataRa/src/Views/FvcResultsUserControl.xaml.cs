@@ -69,17 +69,17 @@ namespace DrataRa.Views
             vtChartContainer.Children.Insert(0, BRCHChart);
             var chartConfiguration = new ChartConfiguration
             {
-                ChartType = ChartType.ForcedVitalCapacity,
-                ShowPredictedArea = SettingService.GetBoolean(SettingKey.ShowPredictedArea, false)
+                ChartType = ChartType.FVC_FlowVolume,
+                ShowPredictedArea = SettingService.GetBoolean(SettingKey.Use_Predicted_Area, false)
             };
             FVChart.Initialize(chartConfiguration);
-            VTChart.Initialize(ChartType.ForcedVitalCapacityByTime);
+            VTChart.Initialize(ChartType.FVC_VolumeTime);
             BRCHChart.Visibility = Visibility.Hidden;
             var viewModel = DataContext as FvcResultsViewModel;
-            var colors = GetColorDictionary(viewModel!.Model, TrialTypeCode.Expiratory);
-            var isBroncoChal = viewModel.Model.IsBronchoChall(TrialTypeCode.Expiratory);
+            var colors = GetColorDictionary(viewModel!.Model, TrialTypeCode.FVC);
+            var isBroncoChal = viewModel.Model.IsBronchoChall(TrialTypeCode.FVC);
             if (isBroncoChal) {
-                BRCHChart.Initialize(ChartType.BronchoChallRealtimeDrug);
+                BRCHChart.Initialize(ChartType.Broncho_Challenge_Fev1_Fall);
             }
             FVChart.GenerateService(viewModel.Model, colors);
             VTChart.GenerateService(viewModel.Model, colors);
@@ -90,19 +90,19 @@ namespace DrataRa.Views
 
         private void FvChartZoom()
         {
-            new FvChartZoomUserControl((DataContext as FvcResultsViewModel)!.Model, ChartType.ForcedVitalCapacity).Show();
+            new FvChartZoomUserControl((DataContext as FvcResultsViewModel)!.Model, ChartType.FVC_FlowVolume).Show();
         }
 
         private void VtChartZoom()
         {
             if(BRCHChart.Visibility == Visibility.Visible) { 
-                new BronchoChallengeChartZoomUserControl((DataContext as FvcResultsViewModel)!.Model, ChartType.BronchoChallRealtimeDrug).Show();
+                new BronchoChallengeChartZoomUserControl((DataContext as FvcResultsViewModel)!.Model, ChartType.Broncho_Challenge_Fev1_Fall).Show();
             }else { 
                 var w = Application.Current?.MainWindow;
                 if(w == null) {
                     return;
                 }
-                new VtChartZoomUserControl((DataContext as FvcResultsViewModel)!.Model, ChartType.ForcedVitalCapacityByTime)
+                new VtChartZoomUserControl((DataContext as FvcResultsViewModel)!.Model, ChartType.FVC_VolumeTime)
                 {
                     Owner = w,
                     MaxHeight = w.ActualHeight,

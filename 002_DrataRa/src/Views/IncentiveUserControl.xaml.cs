@@ -15,7 +15,7 @@ namespace DrataRa.Views
     public partial class IncentiveUserControl : DesertUserControl
     {
         private bool _started = false;
-        private string _customIncentiveImagePath = SettingService.GetString(SettingKey.CustomIncentiveImagePath, false);
+        private string _customIncentiveImagePath = SettingService.GetString(SettingKey.Custom_Incentive_Background_Path, false);
         private Views.InspiratoryIncentiveUserControl _incentiveUserControl;
         public IncentiveUserControl()
         {

@@ -21,7 +21,7 @@ namespace DrataRa.Views
 
         private void MoreOptionsButtonClick(object sender, MouseButtonEventArgs e)
         {
-            MainWindow.Instance.ValneviaMainContextMenu.ChangeAccountBorder.Visibility = SettingService.GetBoolean(SyviVia.Enums.SettingKey.IsSPOErAutomaticMode, false) ? Visibility.Visible : Visibility.Collapsed;
+            MainWindow.Instance.ValneviaMainContextMenu.ChangeAccountBorder.Visibility = SettingService.GetBoolean(SyviVia.Enums.SettingKey.Is_Password_Protected_Mode_Active, false) ? Visibility.Visible : Visibility.Collapsed;
             MainWindow.Instance.ValneviaMainContextMenu.ShowMenu();
         }
 

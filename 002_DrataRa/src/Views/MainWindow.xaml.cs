@@ -189,7 +189,7 @@ public partial class MainWindow : IApplicationEventResponder<DesertEvent>, IMain
             if (!VersionUtility.IsNetVersion)
             {
                 bool isPlatinumVersion = VersionUtility.IsPlatinumVersion;
-                if ((!isPlatinumVersion || AdvertisementService.PlatinumUserShouldBeAdvertised()) && AdvertisementService.ShowActionPopup(isPlatinumVersion ? AdvertisementUserType.UNLOCK : AdvertisementUserType.BASIC))
+                if ((!isPlatinumVersion || AdvertisementService.PlatinumUserShouldBeAdvertised(false)) && AdvertisementService.ShowActionPopup(isPlatinumVersion ? AdvertisementUserType.UNLOCK : AdvertisementUserType.BASIC, false))
                 {
                     e.Cancel = true;
                     return;
@@ -204,11 +204,11 @@ public partial class MainWindow : IApplicationEventResponder<DesertEvent>, IMain
     {
         if (StartupConfigurationService.IsNetVersion())
         {
-            base.Title = "Valnevia Spiro NET " + VersionUtility.ProductVersionComplete(addNet: true) + " - " + AppResources4.User + ": " + UserService.Instance.User?.Username;
+            base.Title = "Valnevia Spiro NET " + VersionUtility.ProductVersionComplete() + " - " + AppResources4.User + ": " + UserService.Instance.User?.Username;
         }
         else
         {
-            base.Title = "Valnevia Spiro " + VersionUtility.ProductVersionComplete(addNet: true);
+            base.Title = "Valnevia Spiro " + VersionUtility.ProductVersionComplete();
         }
         if (VersionUtility.IsOfflineVersion())
         {

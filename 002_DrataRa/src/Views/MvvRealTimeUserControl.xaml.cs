@@ -19,8 +19,8 @@ namespace DrataRa.Views {
         }
 
         #region [Properties]
-        internal override TrialTypeCode TrialType => TrialTypeCode.Mvv;
-        internal override TestType TestEnum => TestType.Mvv;
+        internal override TrialTypeCode TrialType => TrialTypeCode.MVV;
+        internal override TestType TestEnum => TestType.MVV;
         internal override ITestTimer Timer => MvvTestTimer;
         internal override DesertHorizontalButton SaveButton => saveCancelButtons.saveButton;
 
@@ -49,7 +49,7 @@ namespace DrataRa.Views {
 
         internal override void OnTestComplete(object sender, TrialSpiro trial) {
             base.OnTestComplete(sender, trial);
-            UpdateParentUserControl(canStartSvcOrFvcTest: true);
+            UpdateParentUserControl(isTrialCompleted: true);
         }
 
         internal override void StartTest() {
@@ -58,7 +58,7 @@ namespace DrataRa.Views {
         }
 
         internal override async Task SendStartTestCommand() {
-            var turbine = SettingService.GetSingle<TurbineType>(SyviVia.Enums.SettingKey.MinimumFeedbackType);
+            var turbine = SettingService.GetSingle<TurbineType>(SyviVia.Enums.SettingKey.Selected_Turbine);
             try {
                 await Task.Run(() => {
                     // starts the MVV test, alerting to the device tho start the test
@@ -73,7 +73,7 @@ namespace DrataRa.Views {
 
         internal override void CancelTest(object sender, RoutedEventArgs e) {
             base.CancelTest(sender, e);
-            UpdateParentUserControl(canStartSvcOrFvcTest: false);
+            UpdateParentUserControl(isTrialCompleted: false);
         }
 
         #endregion
@@ -81,7 +81,7 @@ namespace DrataRa.Views {
         #region [Private Methods]
 
         private void InitChart() {
-            VtChart.Initialize(ChartType.VtMvvHoriz);
+            VtChart.Initialize(ChartType.MVV_RealTime_VolumeTime);
             VtChart.AddSeries();
             VtChart.SetDynamicAxis(true, false);
             VtChart.SetLineColor(0, Res.GetColorWrapper("mainColor"));

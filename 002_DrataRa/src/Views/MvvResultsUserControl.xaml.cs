@@ -36,14 +36,14 @@ namespace DrataRa.Views
             MvvChart.ToolTip = ToolTipResources.MVVGraph;
             Grid.SetRow(MvvChart, 1);
             vtChartContainer.Children.Insert(0, MvvChart);
-            MvvChart.Initialize(ChartType.MaximumVoluntaryVentilation);
+            MvvChart.Initialize(ChartType.MVV_VolumeTime);
             var viewModel = DataContext as MvvResultsViewModel;
             var colors = GetColorDictionary(viewModel!.Model, TrialTypeCode.MVV);
             MvvChart.GenerateService(viewModel.Model, colors);
         }
         private void MvvChartZoom()
         {
-            new VtChartZoomUserControl((DataContext as MvvResultsViewModel)!.Model, ChartType.MaximumVoluntaryVentilation).Show();
+            new VtChartZoomUserControl((DataContext as MvvResultsViewModel)!.Model, ChartType.MVV_VolumeTime).Show();
         }
     }
 }

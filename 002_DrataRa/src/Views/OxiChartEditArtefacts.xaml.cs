@@ -67,7 +67,7 @@ namespace DrataRa.Views
         /// <param name="chartSource">Data source chart.</param>
         public OxiChartEditArtefacts(SessionOxi session, ChartType chartType,
                                      RenraLio.TeeChartUserControl chartSource)
-            : base(isEditOption: true)
+            : base(disableWindow: true)
         {
             // Stored before InitializeComponent, so the session is available to any handler that
             // runs while the window is built.
@@ -84,9 +84,9 @@ namespace DrataRa.Views
 
                 this.ChartEditUserControlLoaded(this.chartOxi, chartType, chartSource);
 
-                // O2ISO trials copy their bands with phases in two colours; all other trials copy
+                // 6MWT trials copy their bands with phases in two colours; all other trials copy
                 // only the artefact bands, in pink.
-                if (session.TrialOxi.TrialSubType == TrialSubTypeCode.O2ISO)
+                if (session.TrialOxi.TrialSubType == TrialSubTypeCode.Oxi6MWT)
                 {
                     chartSource.CloneBandWithPhase(this.chartOxi, ResourcesUtility.FirstBlueColor, (ResourcesUtility.FirstPinkBrush as System.Windows.Media.SolidColorBrush).Color);
                 }

@@ -42,7 +42,7 @@ namespace DrataRa.Views
             _viewModel = DrataRaDependencyInjector.Instance.Resolve<ViewModels.OximetryExam.Results.OxiResultsViewModel>();
             DataContext = _viewModel;
 
-            if (SelectedPatientUtility.CurrentSelectedSession != null && SelectedPatientUtility.CurrentSelectedSession.SessionType == SessionType.Holter)
+            if (SelectedPatientUtility.CurrentSelectedSession != null && SelectedPatientUtility.CurrentSelectedSession.SessionType == SessionType.Oximetry)
             {
                 sessionOxiId = SelectedPatientUtility.CurrentSelectedSession.Id;
                 lastTest = false;
@@ -114,14 +114,14 @@ namespace DrataRa.Views
                 TimeTextRun.Text = duration.ToString(@"hh\:mm\:ss");
             }
 
-            if (_viewModel.CurrentSession.Model.TrialOxi.TrialSubType == TrialSubTypeCode.SixMinutesWalkingTest)
+            if (_viewModel.CurrentSession.Model.TrialOxi.TrialSubType == TrialSubTypeCode.Oxi6MWT)
             {
                 var test6 = new WalkTestAnalysis().Get6MwtParams(_viewModel.CurrentSession.Model.TrialOxi,
                                                                  _viewModel.CurrentSession.Model.TrialOxi.TimeStep_sec,
                                                                  _viewModel.CurrentSession.Model.TrialOxi.Session.Patient.Height,
                                                                  _viewModel.CurrentSession.Model.TrialOxi.Session.Patient.Weight);
                 var extraPx =
-                    test6.Parameters.Find(p => p.Code == ParameterCode.ExtraPXq);
+                    test6.Parameters.Find(p => p.Code == ParameterCode.OXI_6WT_WALK_TIME);
                 if (extraPx != null)
                 {
                     TimeTextAnalysis.Text = TimeSpan.FromSeconds(extraPx.MeasuredValue).ToString(@"hh\:mm\:ss");
@@ -132,11 +132,11 @@ namespace DrataRa.Views
             {
                 // Set Bar charts
                 OxiBarChartPosition = new TeeChartUserControl();
-                OxiBarChartPosition.Initialize(new JalbeRo.Services.ChartConfiguration(){ ChartType = RenraLio.ChartType.ChartGantt });
+                OxiBarChartPosition.Initialize(new JalbeRo.Services.ChartConfiguration(){ ChartType = RenraLio.ChartType.OXY_Position });
                 OxiBarChartPosition.AddGantt(0, 3, false, 0);
 
                 OxiBarChartMovements = new TeeChartUserControl();
-                OxiBarChartMovements.Initialize(new JalbeRo.Services.ChartConfiguration() { ChartType = RenraLio.ChartType.ChartOxyMov });
+                OxiBarChartMovements.Initialize(new JalbeRo.Services.ChartConfiguration() { ChartType = RenraLio.ChartType.OXY_Vmu });
                 OxiBarChartMovements.AddOxyLine(0, 2, false, 0);
                 OxiBarChartMovements.AddOxyLine(1, 3, false, 0);
                 OxiBarChartMovements.SetLineColor(0, ValneviaUtilities.ResourcesUtility.GetColorWrapper("SpirometryCurveColor4"));
@@ -313,7 +313,7 @@ namespace DrataRa.Views
         {
             Application.Current.Dispatcher.BeginInvoke(async () =>
             {
-                bool response = await TestNavigationService.HandleTestStartRequest(TrialTypeCode.PulsioximList);
+                bool response = await TestNavigationService.HandleTestStartRequest(TrialTypeCode.Oximetry, null, null);
                 if (response && Parent != null)
                 {
                     (Parent as ContentControl).Content = new OxiRealtimeUserControl();

@@ -17,7 +17,7 @@ namespace DrataRa.Views
 
     public static readonly DependencyProperty SubTypeCodeProperty =
         DependencyProperty.Register("SubTypeCode", typeof(TrialSubTypeCode), typeof(OximetryTrialBox),
-            new PropertyMetadata(TrialSubTypeCode.OXIMETRY_B, OnSubTypeCodeChanged));
+            new PropertyMetadata(TrialSubTypeCode.OxiMonitor, OnSubTypeCodeChanged));
 
     private static void OnSubTypeCodeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {

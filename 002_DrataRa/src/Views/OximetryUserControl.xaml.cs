@@ -48,7 +48,7 @@ public partial class OximetryUserControl : DesertUserControl
                         sessionId = (parameter as TrialManipulationArgs).SessionId;
                     }
                     SelectedPatientUtility.CurrentSelectedSession = null;
-                    mainContent.Content = new OxiResultsUserControl(sessionId, fromTest: false);
+                    mainContent.Content = new OxiResultsUserControl(sessionId, lastTest: false);
                     RightMenu.Visibility = Visibility.Visible;
                     break;
                 }

@@ -1,6 +1,6 @@
 using BradeRio;
 using System;
-using ValneviaSpiro.ViewModels;
+using DrataRa.ViewModels;
 
 namespace DrataRa.Views
 {
@@ -21,7 +21,7 @@ namespace DrataRa.Views
                 case TrialTypeCode.FVC:
                     DataContext = new FvcCustomizeTableViewModel(trialTypeCode, session);
                     break;
-                case TrialTypeCode.SVC:
+                case TrialTypeCode.VC:
                     DataContext = new SvcCustomizeTableViewModel(trialTypeCode, session);
                     break;
                 default:

@@ -56,7 +56,7 @@ public partial class PatientDetailsElement : DesertUserControl
 
     private void InitializeChart(PatientDetailsViewModel patientDetailsViewModel)
     {
-        Chart.Initialize(RenraLio.ChartType.Bubble);
+        Chart.Initialize(RenraLio.ChartType.SPIRO_TREND);
         Chart.InitializeComponent();
         Chart.Visibility = patientDetailsViewModel != null &&
             patientDetailsViewModel.LastSessionBestMeasuredValue != null &&

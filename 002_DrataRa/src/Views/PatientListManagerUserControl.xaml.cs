@@ -227,16 +227,16 @@ namespace DrataRa.Views
 
       int patientId = (this.patientList.SelectedItem as PatientListElementViewModel).Id;
 
-      PatientDoubleClickAction action = SettingService.GetSingle<PatientDoubleClickAction>(SettingKey.DOUBLE_CLICK_ON_RECENT_PATIENT_BEHAVIOUR, false);
+      PatientDoubleClickAction action = SettingService.GetSingle<PatientDoubleClickAction>(SettingKey.Patient_Double_Click_Action, false);
 
       try
       {
         switch (action)
         {
-          case PatientDoubleClickAction.TEST_LIST:
+          case PatientDoubleClickAction.Open_Patient_Results:
             AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.OPEN_TEST_LIST, null);
             break;
-          case PatientDoubleClickAction.OPEN_PATIENT_DETAILS:
+          case PatientDoubleClickAction.Open_Patient_Details:
             PopupUtility.ShowNewPopup(new PatientUpsertUserControl(patientId, false), DrataRa.Enums.PopupType.NEW_PATIENT_POPUP);
             PopupUtility.AvoidOtherPopups(true);
             break;

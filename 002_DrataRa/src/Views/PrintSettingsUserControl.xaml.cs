@@ -23,11 +23,11 @@ namespace DrataRa.Views
         {
             if ((sender as TextBox).Text == "")
             {
-                Helpers.Services.SettingService.ResetSettingToDefault(SyviVia.Enums.SettingKey.PdfHeaderText1);
+                Helpers.Services.SettingService.ResetSettingToDefault(SyviVia.Enums.SettingKey.DEFAULT_PRINTOUT_HEADER_1);
             }
             else
             {
-                Helpers.Services.SettingService.UpdateSettingAsync(SyviVia.Enums.SettingKey.PdfHeaderText1,true,(sender as TextBox).Text);
+                Helpers.Services.SettingService.UpdateSettingAsync(SyviVia.Enums.SettingKey.DEFAULT_PRINTOUT_HEADER_1,true,(sender as TextBox).Text);
             }
            
         }
@@ -36,11 +36,11 @@ namespace DrataRa.Views
         {
             if ((sender as TextBox).Text == "")
             {
-                Helpers.Services.SettingService.ResetSettingToDefault(SyviVia.Enums.SettingKey.PdfHeaderText2);
+                Helpers.Services.SettingService.ResetSettingToDefault(SyviVia.Enums.SettingKey.DEFAULT_PRINTOUT_HEADER_2);
             }
             else
             {
-                Helpers.Services.SettingService.UpdateSettingAsync(SyviVia.Enums.SettingKey.PdfHeaderText2, true, (sender as TextBox).Text);
+                Helpers.Services.SettingService.UpdateSettingAsync(SyviVia.Enums.SettingKey.DEFAULT_PRINTOUT_HEADER_2, true, (sender as TextBox).Text);
             }
            
         }
@@ -49,11 +49,11 @@ namespace DrataRa.Views
         {
             if ((sender as TextBox).Text == "")
             {
-                Helpers.Services.SettingService.ResetSettingToDefault(SyviVia.Enums.SettingKey.PdfHeaderText3);
+                Helpers.Services.SettingService.ResetSettingToDefault(SyviVia.Enums.SettingKey.DEFAULT_PRINTOUT_HEADER_3);
             }
             else
             {
-                Helpers.Services.SettingService.UpdateSettingAsync(SyviVia.Enums.SettingKey.PdfHeaderText3, true, (sender as TextBox).Text);
+                Helpers.Services.SettingService.UpdateSettingAsync(SyviVia.Enums.SettingKey.DEFAULT_PRINTOUT_HEADER_3, true, (sender as TextBox).Text);
             }
            
         }

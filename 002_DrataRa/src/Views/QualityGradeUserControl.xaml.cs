@@ -17,7 +17,7 @@ namespace DrataRa.Views
             Loaded += (a, b) =>
             {
                 if(!showArtiQQcg)
-                    if (session.SpirometryDetails.QualityControlGradeVersion != QualityControlGradeVersion.VALNEVIA_2023)
+                    if (session.SpirometryDetails.QualityControlGradeVersion != QualityControlGradeVersion.ATS_2021)
                     {
                         var gridLenght = 90;
                         mainGrid.ColumnDefinitions[2].Width = new System.Windows.GridLength(0);

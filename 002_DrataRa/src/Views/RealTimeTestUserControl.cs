@@ -41,7 +41,7 @@ namespace DrataRa.Views
             }
             catch (Exception ex)
             {
-                ValneviaExceptionHandler.ManageException(ex);
+                ValneviaExceptionHandler.ManageException(ex, true);
             }
         }
 
@@ -66,7 +66,7 @@ namespace DrataRa.Views
             }
             catch (Exception ex)
             {
-                ValneviaExceptionHandler.ManageException(ex);
+                ValneviaExceptionHandler.ManageException(ex, true);
             }
             if (cancelled)
                 AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.TestInStatusChanged, new RealTimeTestStatusArgs(false, TrialType));

@@ -133,9 +133,9 @@ namespace DrataRa.Views
                 BmpBarBorderVar.Children.Insert(0, BpmBarChartVar);
                 DesaturationBarBorderVar.Children.Insert(0, DesaturationBarChartVar);
 
-                OxiBarChartVar.Initialize(RenraLio.ChartType.OxiChart);
-                BpmBarChartVar.Initialize(RenraLio.ChartType.OxiBpmChart);
-                DesaturationBarChartVar.Initialize(RenraLio.ChartType.OximetryDesaturationPercentage);
+                OxiBarChartVar.Initialize(RenraLio.ChartType.OXY_SpO2Bar);
+                BpmBarChartVar.Initialize(RenraLio.ChartType.OXY_BpmBar);
+                DesaturationBarChartVar.Initialize(RenraLio.ChartType.OXY_SleepDesatBar);
 
                 OxiBarChartVar.GenerateService(_viewModel.CurrentSession.Model);
 
@@ -164,7 +164,7 @@ namespace DrataRa.Views
 
                 if (trialOxi.Parameters != null)
                 {
-                    paramValue = trialOxi_WithAllParameters.GetParamaterMeasuredValue(BradeRio.ParameterCode.StepCount);
+                    paramValue = trialOxi_WithAllParameters.GetParamaterMeasuredValue(BradeRio.ParameterCode.OXI_WALK_STEPS);
                 }
             }
 

@@ -93,7 +93,7 @@ namespace DrataRa.Views
                         SaveButton.IsEnabled = true;
 
                     break;
-                case TimerAction.Stop:
+                case TimerAction.Reset:
                     Timer.PauseTimer();
                     break;
             }
@@ -132,7 +132,7 @@ namespace DrataRa.Views
             trial.PrePostTrial = PrePostTrial;
             trial.PostStepId = PostStepId;
 
-            if (trial.PrePostTrial == PrePostTrialCode.PostChallenge)
+            if (trial.PrePostTrial == PrePostTrialCode.BRCH)
             {
                 SetBroncoChallengeValue(trial);
             }

@@ -163,12 +163,12 @@ namespace DrataRa.Views
 
         private void AddBroncoChallengeTrialsColumns(int rowNumber)
         {
-            var isPreTrialVisible = UserService.Instance.GetBooleanSetting(SyviVia.Enums.SettingKey.ShowPreTrialsColumnEvenAfter);
+            var isPreTrialVisible = UserService.Instance.GetBooleanSetting(SyviVia.Enums.SettingKey.Show_Pre_Trials);
             var preTrialCount = isPreTrialVisible ? ViewModel.PreTrialCount : 0;
             var bronchoChallTrialCount = ViewModel.BronchoChallTrialCount;
             var postTrialCount = ViewModel.PostTrialCount > 0 ? 1 : 0;
             const int parametersCount = 5;
-            Visibility showPrecision = UserService.Instance.GetBooleanSetting(SyviVia.Enums.SettingKey.ActualPrecision) ? Visibility.Visible : Visibility.Collapsed;
+            Visibility showPrecision = UserService.Instance.GetBooleanSetting(SyviVia.Enums.SettingKey.Show_Trial_Acceptability) ? Visibility.Visible : Visibility.Collapsed;
             SpirometryResultsTableColumnHeader header;
             BestResultSelection headerTest;
 
@@ -252,7 +252,7 @@ namespace DrataRa.Views
             {
                 CreateParameterCell(parameter, 0);
             }
-            var preTrialId = ViewModel.Model.GetBestTrial(ViewModel.TrialType, PrePostTrialCode.PRE, false)?.Id ?? 0;
+            var preTrialId = ViewModel.Model.GetBestTrial(ViewModel.TrialType, PrePostTrialCode.Pre, false)?.Id ?? 0;
             foreach (ParameterBestModel parameter in ViewModel.BestTrial.ParameterBest)
             {
                 CreateParameterCell(parameter, 2, preTrialId);
@@ -379,7 +379,7 @@ namespace DrataRa.Views
                 }
             }
 
-            if (UserService.Instance.GetBooleanSetting(SyviVia.Enums.SettingKey.ShowBestResults))
+            if (UserService.Instance.GetBooleanSetting(SyviVia.Enums.SettingKey.Show_Best_Values))
             {
                 HighlightBestParameters(true, isPreTrialVisible);
             }
@@ -391,10 +391,10 @@ namespace DrataRa.Views
         }
 
         private void AddTrialsColumns(int rowNumber) {
-            var isPreTrialVisible = UserService.Instance.GetBooleanSetting(SyviVia.Enums.SettingKey.ShowPreTrialsColumnEvenAfter);
+            var isPreTrialVisible = UserService.Instance.GetBooleanSetting(SyviVia.Enums.SettingKey.Show_Pre_Trials);
             var preTrialCount = !ViewModel.IsPost|| isPreTrialVisible ? ViewModel.PreTrialCount : 0 ;
             var postTrialCount = ViewModel.PostTrialCount;
-            var isBestTest = ViewModel.TrialType == TrialTypeCode.BEST_TEST;
+            var isBestTest = ViewModel.TrialType == TrialTypeCode.BT;
             var defaultParameters = isBestTest ? 3 : 5;
             defaultColumnNumber = isBestTest ? 6 : 9;
             var count = defaultColumnNumber;
@@ -409,7 +409,7 @@ namespace DrataRa.Views
                 AddRows(j, 0);
             }
 
-            Visibility showPrecision = (UserService.Instance.GetBooleanSetting(SyviVia.Enums.SettingKey.ActualPrecision) && !isBestTest)
+            Visibility showPrecision = (UserService.Instance.GetBooleanSetting(SyviVia.Enums.SettingKey.Show_Trial_Acceptability) && !isBestTest)
                 ? Visibility.Visible
                 : Visibility.Collapsed;
 
@@ -519,7 +519,7 @@ namespace DrataRa.Views
                     CreateParameterCell(parameter, 0);
                 }
 
-                var preTrialId = ViewModel.IsPost ? ViewModel.Model.GetBestTrial (ViewModel.TrialType, PrePostTrialCode.PRE, false)?.Id ?? 0 : 0 ;
+                var preTrialId = ViewModel.IsPost ? ViewModel.Model.GetBestTrial (ViewModel.TrialType, PrePostTrialCode.Pre, false)?.Id ?? 0 : 0 ;
                 foreach (ParameterBestModel parameter in ViewModel.BestTrial.ParameterBest)
                 {
                     CreateParameterCell(parameter, isBestTest ? 1: 2, preTrialId);
@@ -573,7 +573,7 @@ namespace DrataRa.Views
                             ParameterModel parameterModel = new ParameterModel
                             {
                                 MeasuredValue = percentageValue,
-                                Value = ParameterMappingProfile.GetParameterValue(percentageValue, MeasureUnitCode.PERCENTAGE, true),
+                                Value = ParameterMappingProfile.GetParameterValue(percentageValue, MeasureUnitCode.Percent, true),
                                 Code = bestParameter.Code,
                             };
                             CreateParameterCell(parameterModel, preTrialCount + (isBestTest? 5  : 8));
@@ -687,7 +687,7 @@ namespace DrataRa.Views
                     }
                 }
 
-                if (UserService.Instance.GetBooleanSetting(SyviVia.Enums.SettingKey.ShowBestResults))
+                if (UserService.Instance.GetBooleanSetting(SyviVia.Enums.SettingKey.Show_Best_Values))
                 {
                     HighlightBestParameters(true, isPreTrialVisible);
                 }
@@ -713,7 +713,7 @@ namespace DrataRa.Views
                 columnCount = (int)((containerWidth - parametersHeaderGrid.ActualWidth) / ColumnWidth);
             }
 
-            int finalColumnCount = Math.Max(columnCount, this.ViewModel.TrialType == TrialTypeCode.BEST_TEST ? defaultColumnNumber : defaultColumnNumberV2) * 2;
+            int finalColumnCount = Math.Max(columnCount, this.ViewModel.TrialType == TrialTypeCode.BT ? defaultColumnNumber : defaultColumnNumberV2) * 2;
 
             for (int column = 0; column < finalColumnCount; column += 1)
             {
@@ -875,11 +875,11 @@ namespace DrataRa.Views
             List<PrePostTrialCode> preAndPostCodes = new List<PrePostTrialCode>();
 
             if (ViewModel.IsPost || ViewModel.IsBronchoChall) {
-                preAndPostCodes.Add(PrePostTrialCode.POST);
-                if(showPre) preAndPostCodes.Add(PrePostTrialCode.PRE);
+                preAndPostCodes.Add(PrePostTrialCode.Post);
+                if(showPre) preAndPostCodes.Add(PrePostTrialCode.Pre);
             }
             else {
-                preAndPostCodes.Add(PrePostTrialCode.PRE);
+                preAndPostCodes.Add(PrePostTrialCode.Pre);
             }
                 
 
@@ -887,7 +887,7 @@ namespace DrataRa.Views
             {
                 IEnumerable<ParameterModel> bestParameters;
 
-                if (code == PrePostTrialCode.POST)
+                if (code == PrePostTrialCode.Post)
                 {
                     bestParameters = ViewModel.BestPostTrial.ParameterBest;
                 }

@@ -76,7 +76,7 @@ public partial class SpirometryTrialBox : Border
         {
             BradeRio.PrePostTrialCode.Pre => Properties.AppResources.PRE,
             BradeRio.PrePostTrialCode.Post => Properties.AppResources.POST,
-            BradeRio.PrePostTrialCode.Bronchodilator => Properties.AppResources4.BRCH
+            BradeRio.PrePostTrialCode.BRCH => Properties.AppResources4.BRCH
         };
 
         hyperLinkToTest.IsEnabled = true;

@@ -20,13 +20,13 @@ namespace DrataRa.Views
     {
         private TrialTypeCode _trialType;
 
-        public SpirometryUserControl() : base(eventsAttached: [DesertEvent.RESET_FVC_USER_CONTROL, DesertEvent.CHANGE_MAIN_USER_CONTROL, DesertEvent.RESET_SPIROMETRY_USER_CONTROL, DesertEvent.OPEN_REALTIME_TEST_WINDOW, DesertEvent.OPEN_ARCHIVE])
+        public SpirometryUserControl() : base(subscribedEvents: [DesertEvent.RESET_FVC_USER_CONTROL, DesertEvent.CHANGE_MAIN_USER_CONTROL, DesertEvent.RESET_SPIROMETRY_USER_CONTROL, DesertEvent.OPEN_REALTIME_TEST_WINDOW, DesertEvent.OPEN_ARCHIVE])
         {
             InitializeComponent();
         }
 
         public SpirometryUserControl(TrialTypeCode trialType, int sessionId = 0, bool createNewSession = false, bool startTestImmediately = false, bool createIfOpenedNotAvailable = false)
-            : base(eventsAttached: [DesertEvent.RESET_FVC_USER_CONTROL, DesertEvent.CHANGE_MAIN_USER_CONTROL, DesertEvent.RESET_SPIROMETRY_USER_CONTROL, DesertEvent.OPEN_REALTIME_TEST_WINDOW, DesertEvent.OPEN_ARCHIVE])
+            : base(subscribedEvents: [DesertEvent.RESET_FVC_USER_CONTROL, DesertEvent.CHANGE_MAIN_USER_CONTROL, DesertEvent.RESET_SPIROMETRY_USER_CONTROL, DesertEvent.OPEN_REALTIME_TEST_WINDOW, DesertEvent.OPEN_ARCHIVE])
         {
             InitializeComponent();
 
@@ -39,7 +39,7 @@ namespace DrataRa.Views
         {
             _trialType = trialType;
 
-            if (!startTestImmediately && SelectedPatientUtility.CurrentSelectedSession is not null && SelectedPatientUtility.CurrentSelectedSession.SessionType == SessionType.Archive)
+            if (!startTestImmediately && SelectedPatientUtility.CurrentSelectedSession is not null && SelectedPatientUtility.CurrentSelectedSession.SessionType == SessionType.Spirometry)
             {
                 sessionId = SelectedPatientUtility.CurrentSelectedSession.Id;
             }
@@ -79,7 +79,7 @@ namespace DrataRa.Views
                     break;
                 case DesertEvent.CHANGE_MAIN_USER_CONTROL:
                     var dataContext = this.DataContext as SpirometryViewModel;
-                    var isPostSessionInterrupted = dataContext is not null && dataContext.Model.GetEnabledAndUndeletedTrials().Any(t => t.PrePostTrial == PrePostTrialCode.Post || t.PrePostTrial == PrePostTrialCode.PostBronchodilator);
+                    var isPostSessionInterrupted = dataContext is not null && dataContext.Model.GetEnabledAndUndeletedTrials().Any(t => t.PrePostTrial == PrePostTrialCode.Post || t.PrePostTrial == PrePostTrialCode.BRCH);
                     if (dataContext is not null && (isPostSessionInterrupted || dataContext.IsSessionInterruptedForPatientSafety))
                         PopupUtility.ShowNewPopup(new GeneralConfirmationPopup(AppResources.PreSelectionConfirm, DesertEvent.RESET_SPIROMETRY_USER_CONTROL, true));
                     else
@@ -148,7 +148,7 @@ namespace DrataRa.Views
                 return PrePostTrialCode.Post;
 
             if (dataContext.IsBroncoChallSession)
-                return PrePostTrialCode.PostBronchodilator;
+                return PrePostTrialCode.BRCH;
 
             throw new ArgumentException("No PrePostTrialCode found for the trial");
         }
@@ -199,13 +199,13 @@ namespace DrataRa.Views
                     return false;
                 }
 
-                if (rfidData.TurbineType == TurbineType.CRT && rfidData.TestNumber == 0)
+                if (rfidData.TurbineType == TurbineType.Disposable && rfidData.TestNumber == 0)
                 {
                     ValneviaMessageBox.Instance.ShowErrorMessage(AppResources4.RFIDTurbineTestLimitExceeded);
                     return false;
                 }
 
-                if (rfidData.TurbineType == TurbineType.WASHABLE && rfidData.TestNumber > 0 && rfidData.TestNumber % 30 == 0)
+                if (rfidData.TurbineType == TurbineType.Reusable && rfidData.TestNumber > 0 && rfidData.TestNumber % 30 == 0)
                 {
                     return await ShowWashableTurbinePopupAsync();
                 }
@@ -278,7 +278,7 @@ namespace DrataRa.Views
             return trialType switch
             {
                 TrialTypeCode.FVC => DrataRaDependencyInjector.Instance.Resolve<FvcResultsUserControl>(),
-                TrialTypeCode.SVC => DrataRaDependencyInjector.Instance.Resolve<SvcResultsUserControl>(),
+                TrialTypeCode.VC => DrataRaDependencyInjector.Instance.Resolve<SvcResultsUserControl>(),
                 TrialTypeCode.MVV => DrataRaDependencyInjector.Instance.Resolve<MvvResultsUserControl>(),
                 _ => throw new ArgumentException("Only spirometry trial types are allowed"),
             };
@@ -288,10 +288,10 @@ namespace DrataRa.Views
         {
             return trialType switch
             {
-                TrialTypeCode.FVC => prePostTrialCode == PrePostTrialCode.PostBronchodilator ?
+                TrialTypeCode.FVC => prePostTrialCode == PrePostTrialCode.BRCH ?
                                         new FvcRealtimeUserControl(prePostTrialCode, bcAgent, bcAgentDosage, bcAgentDosageMeasureUnit, bcAgentConcentration, bcAgentConcentrationMeasureUnit) :
                                         new FvcRealtimeUserControl(prePostTrialCode, postStepId),
-                TrialTypeCode.SVC => new SvcRealtimeUserControl(prePostTrialCode, postStepId),
+                TrialTypeCode.VC => new SvcRealtimeUserControl(prePostTrialCode, postStepId),
                 TrialTypeCode.MVV => new MvvRealtimeUserControl(prePostTrialCode, postStepId),
                 _ => throw new ArgumentException("Only spirometry trial types are allowed"),
             };

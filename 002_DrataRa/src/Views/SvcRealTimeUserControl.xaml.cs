@@ -20,8 +20,8 @@ namespace DrataRa.Views {
 
         #region [Properties]
 
-        internal override TrialTypeCode TrialType => TrialTypeCode.Svc;
-        internal override TestType TestEnum => TestType.Svc;
+        internal override TrialTypeCode TrialType => TrialTypeCode.VC;
+        internal override TestType TestEnum => TestType.VC;
         internal override ITestTimer Timer => VcTestTimer;
         internal override DesertHorizontalButton SaveButton => saveCancelButtons.saveButton;
 
@@ -50,7 +50,7 @@ namespace DrataRa.Views {
 
         internal override void OnTestComplete(object sender, TrialSpiro trial) {
             base.OnTestComplete(sender, trial);
-            UpdateParentUserControl(canStartSvcOrFvcTest: true);
+            UpdateParentUserControl(isTrialCompleted: true);
         }
 
         internal override void StartTest() {
@@ -59,7 +59,7 @@ namespace DrataRa.Views {
         }
 
         internal override async Task SendStartTestCommand() {
-            var turbine = SettingService.GetSingle<TurbineType>(SyviVia.Enums.SettingKey.MinimumFeedbackType);
+            var turbine = SettingService.GetSingle<TurbineType>(SyviVia.Enums.SettingKey.Selected_Turbine);
             try {
                 await Task.Run(() => {
                     // starts the SVC  test, alerting to the device tho start the test
@@ -75,7 +75,7 @@ namespace DrataRa.Views {
 
         internal override void CancelTest(object sender, RoutedEventArgs e) {
             base.CancelTest(sender, e);
-            UpdateParentUserControl(canStartSvcOrFvcTest: false);
+            UpdateParentUserControl(isTrialCompleted: false);
         }
 
         #endregion
@@ -83,7 +83,7 @@ namespace DrataRa.Views {
         #region [Private Methods]
 
         private void InitChart() {
-            VtChart.Initialize(ChartType.VtSvc);
+            VtChart.Initialize(ChartType.VC_RealTime_VolumeTime);
             VtChart.AddSeries();
             VtChart.SetDynamicAxis(true, false);
             VtChart.SetLineColor(0, Res.GetColorWrapper("mainColor"));

@@ -34,14 +34,14 @@ namespace DrataRa.Views
             VcChart.ToolTip = ToolTipResources.SVCGraph;
             Grid.SetRow(VcChart, 1);
             vtChartContainer.Children.Insert(0, VcChart);
-            VcChart.Initialize(ChartType.SlowVitalCapacity);
+            VcChart.Initialize(ChartType.VC_VolumeTime);
             var viewModel = DataContext as SvcResultsViewModel;
-            var colors = GetColorDictionary(viewModel!.Model, TrialTypeCode.Inspiratory);
+            var colors = GetColorDictionary(viewModel!.Model, TrialTypeCode.VC);
             VcChart.GenerateService(viewModel.Model, colors);
         }
         private void VcChartZoom()
         {
-            new VtChartZoomUserControl((DataContext as SvcResultsViewModel)!.Model, ChartType.SlowVitalCapacity).Show();
+            new VtChartZoomUserControl((DataContext as SvcResultsViewModel)!.Model, ChartType.VC_VolumeTime).Show();
         }
     }
 }

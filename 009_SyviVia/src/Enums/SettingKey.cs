@@ -222,5 +222,31 @@ namespace SyviVia.Enums
 
         // DrataRa view models: the test settings' turbine choice (stored negated: true = disposable)
         TestTurbine = 2200,
+
+        // DrataRa: web API keys, instant surveys, the account menu, error reports and the results table
+        ID_3xKey = 2300,
+        ID_InstantSurveyPostpones = 2301,
+        IsSPOErAutomaticMode = 2302,
+        SPECIALIZED_SERVICE_NAME = 2303,
+        ActualPrecision = 2304,
+
+        // DrataRa: settings of the MyValnevia account, reset to their defaults at its logout
+        FullOutputUnit = 2400,
+        VolumeUnit = 2401,
+        GraphDataUnit = 2402,
+        FullOutputChartXAxisKnob = 2403,
+        FullOutputChartYAxisKnob = 2404,
+        PredictionEquationWithSafetyMargins = 2405,
+        DemographicDeterminantsUnit = 2406,
+        SignalQualityIsImplemented = 2407,
+        PredictionEquation = 2408,
+        ATPSORT = 2409,
+        Customer = 2410,
+        UseInternalMyValneviaAccount = 2411,
+        PasswordReset = 2412,
+        PasswordResetDate = 2413,
+        ResetWaitDate = 2414,
+        PredictionEquationSelectionPolicy = 2415,
+        AtsStandardSelectionPolicy = 2416,
     }
 }

@@ -10,6 +10,8 @@ public class PatientSearchConfiguration : BaseSearchConfiguration
 		BY_CREATION_DATE,
 		BY_TEST_DATE,
 		BY_LAST_SESSION,
+		Code,
+		Comment,
 	}
 
 	public OrderType OrderBy { get; set; }

@@ -705,6 +705,9 @@ namespace DrataRaMySql.Migrations
                     b.Property<int>("Gender")
                         .HasColumnType("int");
 
+                    b.Property<string>("HealthCareProvider")
+                        .HasColumnType("longtext");
+
                     b.Property<double>("Height")
                         .HasColumnType("double");
 

@@ -208,9 +208,8 @@ namespace DrataRa.Helper.Services
             #endregion
 
             #region [Validate Cyrinor platform]
-            if ((ConnectedDevice?.Info.CodProt.HasValue ?? false)
-                && ConnectedDevice.Info.CodProt.Value == DeviceCapabilityUtility.CyrinorProtCode
-                && ConnectedDevice?.Info.TypeId == DeviceFamily.EasyWPC)
+            if (ConnectedDevice?.Info.CodProt == DeviceCapabilityUtility.CardiolineProtCode
+                && ConnectedDevice?.Info.TypeId == DeviceType.EasyWPC)
             {
                 if (_singlePatientUnitOfWork != null)
                 {

@@ -97,7 +97,7 @@ namespace DrataRa.Helper.Services
                 ValneviaMessageBox.Instance.ShowErrorMessage(AppResources4.BleDeviceNotReady);
                 return Task.FromResult(false);
             }
-            else if (MainUserControlViewModel.Instance.ConnectedDevice.Info.TypeId == DeviceType.ValneviaSpiro)
+            else if (MainUserControlViewModel.Instance.ConnectedDevice.Info.TypeId == DeviceType.MIRSPIRO)
             {
                 ValneviaMessageBox.Instance.ShowErrorMessage(UserMessage.BasicSpiroDevice);
                 return Task.FromResult(false);

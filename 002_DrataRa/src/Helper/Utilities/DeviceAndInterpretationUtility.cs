@@ -75,17 +75,18 @@ internal static class DeviceAndInterpretationUtility
         AtsStandard atsStandard, bool shouldTakeHeightFromPatientDetails = true)
     {
         QualityControlGradeVersion qualityControlGradesVersionToUse =
-            atsStandard
-                is AtsStandard.AtsOsda2ndRev
-                or AtsStandard.AtsOsda1stRev
-                    ? QualityControlGradeVersion.Osda2NdRev
-                    : QualityControlGradeVersion.Standard;
+            atsStandard switch
+            {
+                AtsStandard.ATS_2021 => QualityControlGradeVersion.ATS_2021,
+                AtsStandard.ATS_2019 => QualityControlGradeVersion.ATS_2019,
+                _ => QualityControlGradeVersion.ATS_ERS_2005
+            };
         BestSelectionCriteria bestSelectionCriteriaToUse =
             atsStandard
-                is AtsStandard.AtsOsda2ndRev
-                or AtsStandard.AtsOsda1stRev
-                    ? BestSelectionCriteria.BestGarde
-                    : BestSelectionCriteria.TraditionalBest;
+                is AtsStandard.ATS_2021
+                or AtsStandard.ATS_2019
+                    ? BestSelectionCriteria.AcceptableFirst
+                    : BestSelectionCriteria.AllTrials;
         AutomaticInterpretationVersion automaticInterpretationVersionToUse =
             SettingService.GetSingle<AutomaticInterpretationVersion>(SettingKey.Automatic_Interpretation_Version);
         var (predictedValuesTableToUse, secondPredictedValuesTableToUse) = GetProviders();

@@ -27,7 +27,7 @@ namespace DrataRa.Helper.Utilities
         internal static async Task<Stream> GeneratePdfStream(Session session)
         {
 
-            var defaultPrintType = SettingService.GetSingle<PrintType>(SyviVia.Enums.SettingKey.DefaultPrintOption);
+            var defaultPrintType = SettingService.GetSingle<PrintType>(SyviVia.Enums.SettingKey.Default_Spirometry_Print_Type);
 
             // This is the trial type implied by the configured print type; null means it implies
             // none, which makes CheckPrintType always replace it.
@@ -54,7 +54,7 @@ namespace DrataRa.Helper.Utilities
             else // session.SessionType == SessionType.Oximetry
             {
                 var sessionOxi = (SessionOxi)session;
-                // Oximetry always resolves to PORT, refined by the trial's subtype.
+                // Oximetry always resolves to an OXI print type, refined by the trial's subtype.
                 CheckPrintType(TrialTypeCode.Oximetry, sessionOxi.TrialOxi.TrialSubType);
             }
 
@@ -93,23 +93,23 @@ namespace DrataRa.Helper.Utilities
 
             void CheckPrintType(TrialTypeCode trialTypeCodeToCompare, TrialSubTypeCode? trialSubTypeToCompare = null)
             {
-                // A matching print type is kept as configured, so a PORT default keeps its own
+                // A matching print type is kept as configured, so an OXI default keeps its own
                 // subtype. Otherwise the type is replaced: an FVC default on a session with BT
-                // trials becomes PrintType.BT, and a BT default on an ExercisePORT session becomes
-                // PORT_Exercise.
+                // trials becomes FVC_BRONCHO_CHALLENGE, and a BT default on an Oxi6MWT session becomes
+                // OXI_6MWT.
                 if (!trialTypeFromPrintType.HasValue || trialTypeFromPrintType.Value != trialTypeCodeToCompare)
                 {
                     defaultPrintType = trialTypeCodeToCompare switch
                     {
-                        TrialTypeCode.BT => PrintType.BT,
-                        TrialTypeCode.FVC => PrintType.FVC,
-                        TrialTypeCode.VC => PrintType.SVC,
+                        TrialTypeCode.BT => PrintType.FVC_BRONCHO_CHALLENGE,
+                        TrialTypeCode.FVC => PrintType.FVC_ATS_STANDARD,
+                        TrialTypeCode.VC => PrintType.VC_STANDARD,
                         TrialTypeCode.Oximetry => trialSubTypeToCompare switch
                         {
-                            TrialSubTypeCode.RestingPORT => PrintType.PORT_Resting,
-                            TrialSubTypeCode.ExercisePORT => PrintType.PORT_Exercise,
-                            TrialSubTypeCode.RecoveryPORT => PrintType.PORT_Recovery,
-                            _ => PrintType.PORT
+                            TrialSubTypeCode.OxiSleep => PrintType.OXI_SLEEP,
+                            TrialSubTypeCode.Oxi6MWT => PrintType.OXI_6MWT,
+                            TrialSubTypeCode.OxiHolter => PrintType.OXI_HOLTER,
+                            _ => PrintType.OXI_GENERIC
                         }
                     };
                 }

@@ -27,6 +27,7 @@ using DrataRa.Model.Services;
 using DrataRa.Models.Starutp;
 using DrataRa.Properties;
 using DrataRa.Services;
+using DrataRa.Services.Activation;
 using DrataRa.Services.Customization;
 using DrataRa.Services.Proxy;
 using DrataRa.ViewModels;

@@ -32,7 +32,7 @@ namespace DrataRa.Helpers.Enums
         {
             get
             {
-                var provider = Services.SettingService.GetSingle<PredictedValuesProvider>(SyviVia.Enums.SettingKey.SelectedProviderNorms, false);
+                var provider = Services.SettingService.GetSingle<PredictedValuesProvider>(SyviVia.Enums.SettingKey.Primary_Predicted_Provider, false);
 
                 if (provider != EthnicEnumObject._lastProviderUsed.GetValueOrDefault() || _ethnicCodeList is null)
                 {

@@ -27,6 +27,7 @@ using DrataRa.Helper.Utilities;
 using DrataRa.Interfaces;
 using DrataRa.Models.Device;
 using DrataRa.Services;
+using DrataRa.Services.Activation;
 using DrataRa.Services.RFIDTurbine;
 using DrataRa.ViewModels;
 using DrataRa.ViewModels.Activation;
@@ -743,7 +744,7 @@ namespace DrataRa.Helpers.Services
         /// <returns></returns>
         internal async Task<InstantSurveyGetResponseV3> AskForInstantSurvey()
         {
-            string swVer = VersionUtility.ProductVersionComplete(complete: false);
+            string swVer = VersionUtility.ProductVersionComplete(withBuild: false);
             var (email, programId) = await GetEmailAndProgramId();
             var country = RegionInfo.CurrentRegion.ThreeLetterISORegionName;
 
@@ -783,7 +784,7 @@ namespace DrataRa.Helpers.Services
         /// <returns></returns>
         internal async Task<InstantSurveySendResponseV3> SendInstantSurvey(List<SurveySendElement> answers)
         {
-            string swVer = VersionUtility.ProductVersionComplete(complete: false);
+            string swVer = VersionUtility.ProductVersionComplete(withBuild: false);
 
             var (email, programId) = await GetEmailAndProgramId();
 

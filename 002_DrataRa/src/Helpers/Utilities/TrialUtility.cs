@@ -9,7 +9,7 @@ namespace DrataRa.Helpers.Utilities
     {
         private const string VALUE_ABSENT_STRING = "--";
 
-        public static string GetParameterString(Trial trial, ParameterCode code, int numberOfZeroes, bool showEvenIfZero = false)
+        public static string GetParameterString(Trial trial, ParameterCode code, int numberOfZeroes = 1, bool showEvenIfZero = false)
         {
             var param = trial.Parameters.FirstOrDefault(p => p.Code == code);
 

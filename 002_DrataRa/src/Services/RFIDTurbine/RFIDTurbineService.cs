@@ -3,6 +3,7 @@
 using Microsoft.EntityFrameworkCore;
 using BradeRio;
 using SyviVia;
+using IxvaNia.V5;
 
 namespace DrataRa.Services.RFIDTurbine;
 
@@ -35,20 +36,4 @@ public class RFIDTurbineService
                                        .ToListAsync();
         return usages.Count == 0 ? null : new RFIDTurbineAnalyticsRequest { Turbines = usages };
     }
-}
-
-public class RFIDTurbineAnalyticsRequest
-{
-    public List<RFIDTurbineUsage> Turbines { get; set; } = [];
-}
-
-public class RFIDTurbineUsage
-{
-    public string SerialNumber { get; set; }
-    public int TrialCount { get; set; }
-}
-
-public class RFIDTurbineAnalyticsResponse
-{
-    public bool Success { get; set; }
 }

@@ -52,7 +52,7 @@ public class CnamUnitOfWork : SinglePatientUnitOfWork
         SubscribeToApplicationClosingEvent();
     }
 
-    protected override async Task<(Patient? Patient, ImportProcedureNotes? ImportProcedureNotes)> GetInitialPatientFromSource()
+    protected override async Task<(Patient?, ImportProcedureNotes?)> GetInitialPatientFromSource()
     {
         string wxpString;
         try
@@ -95,7 +95,7 @@ public class CnamUnitOfWork : SinglePatientUnitOfWork
 
     private void SubscribeToApplicationClosingEvent()
     {
-        if (_mode == XProtocolMode.CNAM)
+        if (_mode == XProtocolMode.PERFORM_TESTS)
         {
             ApplicationNotificationCenter.SubscribeOnApplicationClosing(async (_, _) =>
             {
@@ -175,7 +175,7 @@ public class CnamUnitOfWork : SinglePatientUnitOfWork
                             Stream stream = await PrintUtility.GeneratePdfStream(sessionSpirometry);
                             WriteStreamToFile(PDF_FILE_NAME, stream);
 
-                            bool isPatientDifferenceExclusive = new PrintOptionService(PrintType.PatientReport).GetPrintConfiguration().GetOptionValue(PrintOption.IsPatientDifferenceExclusive);
+                            bool isPatientDifferenceExclusive = new PrintOptionService(PrintType.FVC_ATS_STANDARD).GetPrintConfiguration().GetOptionValue(PrintOption.ShowOnlyBestCurve);
                             List<TrialSpiro> eliminableTrials = sessionSpirometry.Trials.OfType<TrialSpiro>()
                                 .Where(t => t.PrePostTrial is PrePostTrialCode.Post || t.TrialType is TrialTypeCode.VC)
                                 .ToList();
@@ -185,26 +185,26 @@ public class CnamUnitOfWork : SinglePatientUnitOfWork
                                 sessionSpirometry.Trials.Remove(trial);
                             }
 
-                            Stream fvcImage = WinFormSpiroChartUtility.GenerateChartStream(TrialTypeCode.FVC, ChartType.FVCSpirommetry, sessionSpirometry, isPatientDifferenceExclusive, usePredictedArea);
+                            Stream fvcImage = WinFormSpiroChartUtility.GenerateChartStream(TrialTypeCode.FVC, ChartType.FVC_FlowVolume, sessionSpirometry, isPatientDifferenceExclusive, usePredictedArea);
                             WriteStreamToFile(FVC_IMAGE_FILE_NAME, fvcImage);
 
-                            Stream fvcvtImage = WinFormSpiroChartUtility.GenerateChartStream(TrialTypeCode.FVC, ChartType.FVCVTChart, sessionSpirometry, isPatientDifferenceExclusive);
+                            Stream fvcvtImage = WinFormSpiroChartUtility.GenerateChartStream(TrialTypeCode.FVC, ChartType.FVC_VolumeTime, sessionSpirometry, isPatientDifferenceExclusive);
                             WriteStreamToFile(FVC_VT_IMAGE_FILE_NAME, fvcvtImage);
 
                             sessionSpirometry.Trials.AddRange(eliminableTrials);
 
                             if (sessionSpirometry.IsPost(TrialTypeCode.FVC))
                             {
-                                Stream fvcpostImage = WinFormSpiroChartUtility.GenerateChartStream(TrialTypeCode.FVC, ChartType.FVCSpirommetry, sessionSpirometry, isPatientDifferenceExclusive, usePredictedArea);
+                                Stream fvcpostImage = WinFormSpiroChartUtility.GenerateChartStream(TrialTypeCode.FVC, ChartType.FVC_FlowVolume, sessionSpirometry, isPatientDifferenceExclusive, usePredictedArea);
                                 WriteStreamToFile(FVC_POST_IMAGE_FILE_NAME, fvcpostImage);
                             }
                         }
 
                         if (sessionSpirometry.GetEnabledAndUndeletedTrials(TrialTypeCode.VC).Count > 0)
                         {
-                            bool isPatientDifferenceExclusive = new PrintOptionService(PrintType.WholeSession).GetPrintConfiguration().GetOptionValue(PrintOption.IsPatientDifferenceExclusive);
+                            bool isPatientDifferenceExclusive = new PrintOptionService(PrintType.VC_STANDARD).GetPrintConfiguration().GetOptionValue(PrintOption.ShowOnlyBestCurve);
 
-                            Stream vcImage = WinFormSpiroChartUtility.GenerateChartStream(TrialTypeCode.VC, ChartType.VCSpirommetry, sessionSpirometry, isPatientDifferenceExclusive, false);
+                            Stream vcImage = WinFormSpiroChartUtility.GenerateChartStream(TrialTypeCode.VC, ChartType.VC_VolumeTime, sessionSpirometry, isPatientDifferenceExclusive, false);
                             WriteStreamToFile(VC_IMAGE_FILE_NAME, vcImage);
                         }
 
@@ -212,7 +212,7 @@ public class CnamUnitOfWork : SinglePatientUnitOfWork
                     }
                     else if (session is SessionOxi)
                     {
-                        Stream oxiImage = WinFormChartUtility.GetImage(ChartType.OxiChart, session, ChartImageFileFormat.JPEG);
+                        Stream oxiImage = WinFormChartUtility.GetImage(ChartType.OXY_SpO2Bpm, session, ChartImageFileFormat.JPEG);
                         WriteStreamToFile(OXI_IMAGE_FILE_NAME, oxiImage);
                     }
                 }

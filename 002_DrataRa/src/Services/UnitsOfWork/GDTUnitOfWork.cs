@@ -1,15 +1,10 @@
 using SyviVia;
 using SyviVia.Interfaces.Repositories;
 using BradeRio;
-using BradeRio.Enums;
 using SyviVia.Enums;
-using BradeRio.Helpers;
-using BradeRio.Interfaces.Models;
-using ZalvaZa.Helpers;
 using ZalvaZa.Models;
 using ZalvaZa.Services;
 using ZalvaZa.Services.GDT;
-using VeldaTia.Interfaces;
 using System.IO;
 using DrataRa.Exceptions;
 using DrataRa.Helper.Utilities;
@@ -21,15 +16,9 @@ using DrataRa.Views;
 using Microsoft.Win32;
 using RenraLio.Models;
 using RenraLio;
-using BradeRio.Enumerations.Spirometry;
-using DrataRa.Services.MenuItemServices.CommonMenuItemServices;
-using RenraLio.Models.Flow_Volume;
-using BradeRio.Data.Models.Spirometry.FlowVolume;
 using JalbeRo.Enums;
-using RenraLio.Helpers;
 using ValneviaUtilities;
 using Microsoft.EntityFrameworkCore;
-using BradeRio.Data.Models;
 using DrataRa.Models;
 
 #nullable enable
@@ -84,7 +73,7 @@ namespace DrataRa.Services.UnitsOfWork
         /// Gets the <see cref="Patient"/> instance from the exchange folder.
         /// Exemplary content of input file: "WPROXXXX.GDT".
         /// </summary>
-        protected override async Task<(Patient Patient, ImportProcedureNotes ProcedureNotes)> GetInitialPatientFromSource()
+        protected override async Task<(Patient, ImportProcedureNotes)> GetInitialPatientFromSource()
         {
             string? inFile = GetGdtPathFromRegistry("InputDir", "WPROXXXX.GDT");
             string? outDir = GetGdtPathFromRegistry("OutputDir");
@@ -210,11 +199,11 @@ namespace DrataRa.Services.UnitsOfWork
                             foreach (var ret in removedRets) sessionSpiro!.Trials.Remove(ret);
                             
                             //Send FVC image
-                            var fvcChartStream = RenraLio.WinFormChartUtility.GetImage(ChartType.FlowVolumeLoop, sessionSpiro, cleanWatermark: renderFvcVtTrialPoints);
+                            var fvcChartStream = RenraLio.WinFormChartUtility.GetImage(ChartType.FVC_FlowVolume, sessionSpiro);
                             WriteStreamToFile(_exchangeFolderImagesOut, FvcImageFileName, fvcChartStream);
 
                             //Send FVC/VT image
-                            var fvcVTChartStream = RenraLio.WinFormChartUtility.GetImage(ChartType.FVCVT, sessionSpiro);
+                            var fvcVTChartStream = RenraLio.WinFormChartUtility.GetImage(ChartType.FVC_VolumeTime, sessionSpiro);
                             WriteStreamToFile(_exchangeFolderImagesOut, FvcVtImageFileName, fvcVTChartStream);
 
                             sessionSpiro!.Trials.AddRange(removedRets);
@@ -223,11 +212,11 @@ namespace DrataRa.Services.UnitsOfWork
 
                             if (sessionSpiro.IsPost(TrialTypeCode.FVC))
                             {
-                                var fvcChartPostStream = RenraLio.WinFormChartUtility.GetImage(ChartType.FlowVolumeLoop, sessionSpiro, cleanWatermark: renderFvcVtTrialPoints);
+                                var fvcChartPostStream = RenraLio.WinFormChartUtility.GetImage(ChartType.FVC_FlowVolume, sessionSpiro);
                                 WriteStreamToFile(_exchangeFolderImagesOut, FvcPostImageFileName, fvcChartPostStream);
 
                                 //Send FVC/VT image
-                                var fvcVTChartPostStream = RenraLio.WinFormChartUtility.GetImage(ChartType.FVCVT, sessionSpiro);
+                                var fvcVTChartPostStream = RenraLio.WinFormChartUtility.GetImage(ChartType.FVC_VolumeTime, sessionSpiro);
                                 WriteStreamToFile(_exchangeFolderImagesOut, FvcVtPostImageFileName, fvcVTChartPostStream);
                             }
                         }
@@ -248,9 +237,9 @@ namespace DrataRa.Services.UnitsOfWork
 
                         #region Send Quadrant Matrix
 
-                        var printType = SettingService.GetFromString<PrintType>(SettingKey.Default_Spirometry_Print_Type);
-                        var printConfigurationService = new PrintOptionService(printType ?? PrintType.A4);
-                        bool printAdvancedIndicesTable = printConfigurationService.GetPrintConfiguration().GetOptionValue(PrintOption.AdvancedIndicesTableInReports);
+                        var printType = SettingService.GetSingle<PrintType>(SettingKey.Default_Spirometry_Print_Type);
+                        var printConfigurationService = new PrintOptionService(printType);
+                        bool printAdvancedIndicesTable = printConfigurationService.GetPrintConfiguration().GetOptionValue(PrintOption.ShowQuadrantMatrix);
 
                         if (CultureConfiguration.IsJapanese() && printAdvancedIndicesTable)
                         {
@@ -300,16 +289,16 @@ namespace DrataRa.Services.UnitsOfWork
                     .FindAll(t => t.PrePostTrial == PrePostTrialCode.Post)
                     .OrderBy(t => t.BestOrder)
                     .ElementAtOrDefault(0);
-                return RenraLio.WinFormSpiroChartUtility.GetImage(ChartType.VC,
+                return RenraLio.WinFormSpiroChartUtility.GetImage(ChartType.VC_VolumeTime,
                     vctrials[0].CurvePoints,
                     vc_post_Trial?.CurvePoints,
                     null, 0, 0, 0, 0, 0, 0, 0, 0, 0, true);
             }
 
-            return RenraLio.WinFormSpiroChartUtility.GetImage(ChartType.VC,
+            return RenraLio.WinFormSpiroChartUtility.GetImage(ChartType.VC_VolumeTime,
                 vctrials[0].CurvePoints,
                 vctrials.ElementAtOrDefault(1)?.CurvePoints,
-                vctrials.ElementAtOrDefault(2)?.CurvePoints);
+                vctrials.ElementAtOrDefault(2)?.CurvePoints, 0, 0, 0, 0, 0, 0, 0, 0, 0);
         }
 
         private void WriteStreamToFile(string directory, string fileName, Stream stream)

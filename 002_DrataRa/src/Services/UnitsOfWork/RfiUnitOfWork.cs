@@ -2,7 +2,6 @@ using SyviVia.AdditionalModels;
 using SyviVia.Interfaces.Repositories;
 using BradeRio;
 using BradeRio.Models.Base;
-using BradeRio.Transmutators.Exceptions;
 using ZalvaZa.Enums;
 using ZalvaZa.Models;
 using ZalvaZa.Services;
@@ -153,7 +152,7 @@ namespace DrataRa.Services.UnitsOfWork
             List<OmnidocSession> allOmnidocSessions = await GetAll<OmnidocSession>();
             List<int> omnidocSessionsIds = allOmnidocSessions.Where(os => sessionIdsToDelete.Contains(os.SessionId)).Select(os => os.Id).ToList();
 
-            List<SecondOpinion> allSecondOpinions = await GetAll<SecondOpinion>();
+            List<SyviVia.AdditionalModels.SecondOpinion> allSecondOpinions = await GetAll<SyviVia.AdditionalModels.SecondOpinion>();
             List<int> secondOpinionsIds = allSecondOpinions.Where(so => sessionIdsToDelete.Contains(so.SessionId)).Select(so => so.Id).ToList();
 
             List<ArtiQ01Request> allArtiQ01Requests = await GetAll<ArtiQ01Request>();
@@ -176,7 +175,7 @@ namespace DrataRa.Services.UnitsOfWork
             PersistentDelete<Trial>(trialIdsToDelete, false);
             PersistentDelete<SpirometryDetails>(spirometryDetailsIds, false);
             PersistentDelete<OmnidocSession>(omnidocSessionsIds, false);
-            PersistentDelete<SecondOpinion>(secondOpinionsIds, false);
+            PersistentDelete<SyviVia.AdditionalModels.SecondOpinion>(secondOpinionsIds, false);
             PersistentDelete<ArtiQ01Request>(artiQ01RequestsIds, false);
             PersistentDelete<Session>(sessionIdsToDelete, false);
             PersistentDelete<WorklistPatients>(worklistPatientsIds, false);

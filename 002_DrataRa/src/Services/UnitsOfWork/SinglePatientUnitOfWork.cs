@@ -9,7 +9,6 @@ using ZalvaZa.Models;
 using ValneviaUtilities;
 using DrataRa.Enums;
 using DrataRa.Exceptions;
-using DrataRa.Helper.ExtensionMethods;
 using DrataRa.Helper.Utilities;
 using DrataRa.Helpers.Services;
 using DrataRa.Interfaces.UnitsOfWork;
@@ -56,7 +55,7 @@ public abstract class SinglePatientUnitOfWork : BaseDesertUnitOfWork, ISinglePat
             await UpdatePatientSessions(Patient.Id);
         }
 
-        if (importProcedureNotes.SpecificProvider != ProtocolSpecificProvider.Invalid)
+        if (importProcedureNotes.SpecificProvider != ProtocolSpecificProvider.None)
         {
             StartSoftwareAsExternalProvider(importProcedureNotes.SpecificProvider);
         }
@@ -109,18 +108,13 @@ public abstract class SinglePatientUnitOfWork : BaseDesertUnitOfWork, ISinglePat
         for (int i = 0; i < todaySessions.Count; i++)
         {
             SessionSpiro session = todaySessions[i];
-            Session recalculatedSession = await _spirometryUnitOfWork.RecalculateSessionInterpretation(session.Id,
-                                                                                                       trimSession: false,
-                                                                                                       firstValidTrialIndex: null,
-                                                                                                       onlyCurves: false,
-                                                                                                       recalculateSlopes: false,
-                                                                                                       recalculateIntersections: true);
+            Session recalculatedSession = await _spirometryUnitOfWork.RecalculateSessionInterpretation(session.Id, overrideSessionPredicted: true);
             modifiedSessions.Add(recalculatedSession);
         }
 
         if (modifiedSessions.Count > 0)
         {
-            modifiedSessions.ForEach(session => { session.Status = SessionStatus.Modified; });
+            modifiedSessions.ForEach(session => { session.Status = SessionStatus.RECALC_FOR_PATIENT_DATA_CHANGE; });
             await _spirometryUnitOfWork.SaveMultipleEntities(modifiedSessions);
         }
     }
@@ -160,10 +154,10 @@ public abstract class SinglePatientUnitOfWork : BaseDesertUnitOfWork, ISinglePat
             {
                 IEnumerable<string> existingPatientCodes = Set<Patient>()
                    .Select(p => p.Code);
-                Patient.Code = Utils.GenerateRandomPatientCode(existingPatientCodes);
+                Patient.Code = BradeRio.Utils.GenerateRandomPatientCode(existingPatientCodes);
             }
 
-            saveResult = SaveEntityInternal(Patient);
+            saveResult = SaveEntityInternal(Patient, true, null);
             return saveResult.IsSuccessful;
         }
 
@@ -176,7 +170,7 @@ public abstract class SinglePatientUnitOfWork : BaseDesertUnitOfWork, ISinglePat
         patientFromDatabase.Id = id;
         patientFromDatabase.Sessions = sessions;
 
-        saveResult = SaveEntityInternal(patientFromDatabase);
+        saveResult = SaveEntityInternal(patientFromDatabase, true, null);
         Patient = patientFromDatabase;
         return saveResult.IsSuccessful;
     }
@@ -200,7 +194,7 @@ public abstract class SinglePatientUnitOfWork : BaseDesertUnitOfWork, ISinglePat
 
     private static void StartSoftwareAsExternalProvider(ProtocolSpecificProvider specificProvider)
     {
-        if (specificProvider is ProtocolSpecificProvider.Lanrivia)
+        if (specificProvider is ProtocolSpecificProvider.Norav)
         {
             StartSoftwareWithLanriviaConstraints();
         }
@@ -210,7 +204,7 @@ public abstract class SinglePatientUnitOfWork : BaseDesertUnitOfWork, ISinglePat
     {
         SettingService.UpdateSetting(SettingKey.IsExternalHardware,
                                      false,
-                                     ProtocolSpecificProvider.Lanrivia);
+                                     ProtocolSpecificProvider.Norav);
         SettingService.UpdateSetting(SettingKey.Spirometry_User_Email,
                                      false,
                                      "support@device-oem.example");
@@ -272,6 +266,6 @@ public abstract class SinglePatientUnitOfWork : BaseDesertUnitOfWork, ISinglePat
         }
 
         VersionUtility.SetVersion(ValneviaSpiroVersionType.Gold,
-                                  overrideSystemSetting: true);
+                                  saveInDb: true);
     }
 }

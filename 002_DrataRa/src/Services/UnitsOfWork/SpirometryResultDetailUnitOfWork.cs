@@ -43,7 +43,7 @@ public class SpirometryResultDetailUnitOfWork : BaseDesertUnitOfWork,
             {
                 sessionDetailViewModels.Add(new SpirometryResultDetailListElementViewModel(session,
                                                                                            trialType,
-                                                                                           PrePostTrialCode.Both));
+                                                                                           PrePostTrialCode.BRCH));
                 continue;
             }
 

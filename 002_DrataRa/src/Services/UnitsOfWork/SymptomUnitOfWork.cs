@@ -7,10 +7,6 @@ using System.Collections.Generic;
 using DrataRa.Interfaces.UnitsOfWork;
 using SyviVia.AdditionalModels;
 using Microsoft.EntityFrameworkCore;
-using DrataRa.DataHandling;
-using DrataRa.Services.DataHandling.ValneviaData.Queries;
-using DrataRa.ModelMappingExtensions;
-using MileLixCore.Helpers;
 
 namespace DrataRa.Services.UnitsOfWork {
 

@@ -10,7 +10,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using DrataRa.DataManipulation.Login;
 using DrataRa.Interfaces.UnitsOfWork;
 using PelnoRia.DbContexts;
 
@@ -77,7 +76,7 @@ namespace DrataRa.Services.UnitsOfWork {
             int remoteResult = SaveDbContext();
 
             int localResult = 0;
-            using (var localDbContext = new StartupDbContext()) {
+            using (var localDbContext = new PelnoRiaDbContext()) {
                 User localSuperUser =
                     localDbContext.Users
                     .Include(u => u.Settings)
@@ -125,7 +124,7 @@ namespace DrataRa.Services.UnitsOfWork {
         }
 
         public void ResetToDefault(int userId, SettingKey settingKey) {
-            using (StartupDbContext dbContext = GetLocalDbContext()) {
+            using (PelnoRiaDbContext dbContext = GetLocalDbContext()) {
                 List<SettingKey> resetSettings = settingKey.GetRelatedSettingKeys();
                 List<SettingKey> localSettingToReset = resetSettings.Where(s => s.IsLocalSetting()).ToList();
                 List<UserSetting> toDelete = dbContext.UserSettings.Where(s => localSettingToReset.Contains(s.SettingKey)).ToList();
@@ -229,8 +228,8 @@ namespace DrataRa.Services.UnitsOfWork {
 
         }
 
-        private StartupDbContext GetLocalDbContext() {
-            return new StartupDbContext();
+        private PelnoRiaDbContext GetLocalDbContext() {
+            return new PelnoRiaDbContext();
         }
     }
 }

@@ -34,11 +34,11 @@ namespace DrataRa.Services.UnitsOfWork
         {
             var inputFilePath = Path.Combine(_fileSystemPath, "Patient.HL7");
 
-            var hl7Result = await _hl7FileService.GetHL7PatientString(inputFilePath);
+            var hl7Result = _hl7FileService.ReadHL7File(inputFilePath);
 
             try
             {
-                return (_hL7PatientParser.ParsePatientFromHL7String(hl7Result), new ImportProcedureNotes());
+                return (_hL7PatientParser.ParsePatientFromHl7String(hl7Result), new ImportProcedureNotes());
             }
             catch (HL7ParsingException e)
             {
@@ -94,7 +94,7 @@ namespace DrataRa.Services.UnitsOfWork
                 _hl7FileService.SaveResultsToFileSystem(outputFile1, hl7SpiroResult);
                 try
                 {
-                    var stream = PrintUtility.GeneratePdfStream((SessionSpiro)spiroSessions.First());
+                    var stream = PrintUtility.GeneratePdfStream((SessionSpiro)spiroSessions.First()).Result;
                     
                     _hl7FileService.SavePdfToFileSystem(outputFile2, stream);
                 }
@@ -112,7 +112,7 @@ namespace DrataRa.Services.UnitsOfWork
                 _hl7FileService.SaveResultsToFileSystem(outputFile3, hl7OxiResult);
                 try
                 {
-                    var stream = PrintUtility.GeneratePdfStream((SessionOxi)oxiSessions.First());
+                    var stream = PrintUtility.GeneratePdfStream((SessionOxi)oxiSessions.First()).Result;
                     _hl7FileService.SavePdfToFileSystem(outputFile4, stream);
                 }
                 catch (Exception)

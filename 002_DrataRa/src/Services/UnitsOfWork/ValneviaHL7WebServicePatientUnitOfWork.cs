@@ -2,7 +2,6 @@ using SyviVia;
 using SyviVia.Enums;
 using SyviVia.Interfaces.Repositories;
 using BradeRio;
-using BradeRio.Enums;
 using ZalvaZa.Models;
 using ZalvaZa.Services;
 using MileLix;
@@ -57,7 +56,7 @@ namespace DrataRa.Services.UnitsOfWork
         /// <summary>
         /// Gets the initial <see cref="Patient"/> from HL7 Web API.
         /// </summary>
-        protected override async Task<(Patient Patient, ImportProcedureNotes ProcedureNotes)> GetInitialPatientFromSource()
+        protected override async Task<(Patient, ImportProcedureNotes)> GetInitialPatientFromSource()
         {
             //Get Token
             await GetAccessTokenIfRequired();

@@ -88,7 +88,7 @@ public class XChangeProtocolUnitOfWork : SinglePatientUnitOfWork
             XProtocolPatient xProtocolPatient = new WxpImporter(xmlContent,
                                                                 _mode).ConvertToPatient();
 
-            if (_mode == XProtocolMode.Result)
+            if (_mode == XProtocolMode.READ_SESSION)
             {
                 if (xProtocolPatient.SessionDateAndTime is null)
                 {
@@ -136,7 +136,7 @@ public class XChangeProtocolUnitOfWork : SinglePatientUnitOfWork
 
     private void SubscribeToApplicationClosingEvent()
     {
-        if (_mode == XProtocolMode.Patient)
+        if (_mode == XProtocolMode.PERFORM_TESTS)
         {
             ApplicationNotificationCenter.SubscribeOnApplicationClosing(async (_,
                                                                                _) =>
@@ -222,7 +222,7 @@ public class XChangeProtocolUnitOfWork : SinglePatientUnitOfWork
                                                                                 session.PatientDetails = new PatientDetails(Patient);
                                                                                 if (session is SessionSpiro sessionSpiro)
                                                                                 {
-                                                                                    if (_mainIdToExport == ProtocolExportedMainId.Operator
+                                                                                    if (_mainIdToExport == ProtocolExportedMainId.InteroperabilityId
                                                                                         && !string.IsNullOrWhiteSpace(sessionSpiro.Patient
                                                                                                                                   .InteroperabilityId))
                                                                                     {
@@ -237,10 +237,10 @@ public class XChangeProtocolUnitOfWork : SinglePatientUnitOfWork
                                                                                         WriteStreamToFile(PDF_FILE_NAME,
                                                                                                           pdfStream);
 
-                                                                                        var settingService = new PrintOptionService(PrintType.A4);
+                                                                                        var settingService = new PrintOptionService(PrintType.FVC_ATS_STANDARD);
                                                                                         bool showThreeLastCurvesAsBestTimesCurves = settingService
                                                                                            .GetPrintConfiguration()
-                                                                                           .GetOptionValue(PrintOption.ThreeLastCurvesAsBestTimes);
+                                                                                           .GetOptionValue(PrintOption.ShowOnlyBestCurve);
                                                                                         List<TrialSpiro> pBdTrials = sessionSpiro.Trials
                                                                                                                                  .OfType<TrialSpiro>()
                                                                                                                                  .Where(t =>
@@ -249,7 +249,7 @@ public class XChangeProtocolUnitOfWork : SinglePatientUnitOfWork
                                                                                                                                                .Post ||
                                                                                                                                             t.TrialType ==
                                                                                                                                             TrialTypeCode
-                                                                                                                                               .Vc)
+                                                                                                                                               .VC)
                                                                                                                                  .ToList();
                                                                                         foreach (Trial pBdTrial in pBdTrials)
                                                                                         {
@@ -259,7 +259,7 @@ public class XChangeProtocolUnitOfWork : SinglePatientUnitOfWork
                                                                                         Stream fvcChartStream =
                                                                                             RenraLio.WinFormSpiroChartUtility
                                                                                                        .GenerateChartStream(TrialTypeCode.FVC,
-                                                                                                                            ChartType.Fvc,
+                                                                                                                            ChartType.FVC_FlowVolume,
                                                                                                                             sessionSpiro,
                                                                                                                             showThreeLastCurvesAsBestTimesCurves,
                                                                                                                             usePredictedArea: usePredictedArea);
@@ -268,9 +268,9 @@ public class XChangeProtocolUnitOfWork : SinglePatientUnitOfWork
 
                                                                                         Stream fvcVtChartStream =
                                                                                             RenraLio.WinFormSpiroChartUtility.GenerateChartStream(TrialTypeCode.FVC,
-                                                                                                chartType: ChartType.VolTime,
-                                                                                                session: sessionSpiro,
-                                                                                                showThreeLastCurvesAsBestTimesCurves: showThreeLastCurvesAsBestTimesCurves,
+                                                                                                chartType: ChartType.FVC_VolumeTime,
+                                                                                                sessionSpiro: sessionSpiro,
+                                                                                                showOnlyBestCurve: showThreeLastCurvesAsBestTimesCurves,
                                                                                                 usePredictedArea: false);
                                                                                         WriteStreamToFile(FVC_VT_IMAGE_FILE_NAME,
                                                                                                           fvcVtChartStream);
@@ -282,7 +282,7 @@ public class XChangeProtocolUnitOfWork : SinglePatientUnitOfWork
                                                                                             Stream fvcPostChartScream =
                                                                                                 RenraLio.WinFormSpiroChartUtility
                                                                                                            .GenerateChartStream(TrialTypeCode.FVC,
-                                                                                                                                ChartType.Fvc,
+                                                                                                                                ChartType.FVC_FlowVolume,
                                                                                                                                 sessionSpiro,
                                                                                                                                 showThreeLastCurvesAsBestTimesCurves,
                                                                                                                                 usePredictedArea: usePredictedArea);
@@ -311,15 +311,15 @@ public class XChangeProtocolUnitOfWork : SinglePatientUnitOfWork
                                                                                     if (sessionSpiro.GetEnabledAndUndeletedTrials(TrialTypeCode.VC)
                                                                                                     .Count >0)
                                                                                     {
-                                                                                        var settingService = new PrintOptionService(PrintType.Letter);
+                                                                                        var settingService = new PrintOptionService(PrintType.VC_STANDARD);
                                                                                         bool showThreeLastCurvesAsBestTimesCurves =
                                                                                             settingService.GetPrintConfiguration()
                                                                                                           .GetOptionValue(PrintOption
-                                                                                                              .ThreeLastCurvesAsBestTimes);
+                                                                                                              .ShowOnlyBestCurve);
                                                                                         Stream vcChartScream =
                                                                                             RenraLio.WinFormSpiroChartUtility.GenerateChartStream(TrialTypeCode.VC,
                                                                                                 ChartType
-                                                                                                   .SuperimposedGraph,
+                                                                                                   .VC_VolumeTime,
                                                                                                 sessionSpiro,
                                                                                                 showThreeLastCurvesAsBestTimesCurves,
                                                                                                 usePredictedArea: false);
@@ -331,7 +331,7 @@ public class XChangeProtocolUnitOfWork : SinglePatientUnitOfWork
                                                                                 {
                                                                                     Stream oxiChartStream =
                                                                                         RenraLio.WinFormChartUtility.GetImage(ChartType
-                                                                                                                                    .SpO2Overview,
+                                                                                                                                    .OXY_SpO2Bpm,
                                                                                                                                  session,
                                                                                                                                  ChartImageFileFormat.JPEG);
                                                                                     WriteStreamToFile(OXI_IMAGE_FILE_NAME,

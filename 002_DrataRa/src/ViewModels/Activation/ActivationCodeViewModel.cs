@@ -5,6 +5,7 @@ using DrataRa.Helper;
 using DrataRa.Helpers.Services;
 using DrataRa.Helpers.Utilities;
 using DrataRa.Properties;
+using DrataRa.Services.Activation;
 
 namespace DrataRa.ViewModels.Activation
 {

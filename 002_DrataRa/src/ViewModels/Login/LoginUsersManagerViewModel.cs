@@ -7,6 +7,7 @@ using DrataRa.Helpers.Services;
 using DrataRa.Properties;
 using DrataRa.Services;
 using DrataRa.Services.UnitsOfWork;
+using DrataRa.Services.Activation;
 
 namespace DrataRa.ViewModels.Login;
 

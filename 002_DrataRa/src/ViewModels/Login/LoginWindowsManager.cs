@@ -6,6 +6,7 @@ using DrataRa.Services;
 using DrataRa.Services.UnitsOfWork;
 using DrataRa.Views;
 using DrataRa.Views.Login;
+using DrataRa.Services.Activation;
 
 namespace DrataRa.ViewModels.Login;
 

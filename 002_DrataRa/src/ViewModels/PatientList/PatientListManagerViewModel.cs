@@ -478,12 +478,12 @@ namespace DrataRa.ViewModels.PatientList
                 switch (appEvent)
                 {
                     case DesertEvent.Clear:
-                        SearchArguments = new PatientSearchConfiguration() { IsAscendingOrder = true, OrderBy = PatientSearchConfiguration.OrderType.Date };
+                        SearchArguments = new PatientSearchConfiguration() { IsAscendingOrder = true, OrderBy = PatientSearchConfiguration.OrderType.BY_CREATION_DATE };
                         Filters = null;
                         LoadMorePatients(false);
                         break;
                     case DesertEvent.PatientListSearchByClinicalTrial:
-                        SearchArguments = new PatientSearchConfiguration() { IsAscendingOrder = true, OrderBy = PatientSearchConfiguration.OrderType.Date, TextSearch = SearchArguments.TextSearch };
+                        SearchArguments = new PatientSearchConfiguration() { IsAscendingOrder = true, OrderBy = PatientSearchConfiguration.OrderType.BY_CREATION_DATE, TextSearch = SearchArguments.TextSearch };
                         LoadMorePatients();
                         break;
                     case DesertEvent.PatientListSearchByComment:
@@ -491,11 +491,11 @@ namespace DrataRa.ViewModels.PatientList
                         LoadMorePatients();
                         break;
                     case DesertEvent.PatientListSearchByNameOrSurname:
-                        SearchArguments = new PatientSearchConfiguration() { Filters = SearchArguments.Filters, IsAscendingOrder = (bool)parameter, OrderBy = PatientSearchConfiguration.OrderType.Date, TextSearch = SearchArguments.TextSearch };
+                        SearchArguments = new PatientSearchConfiguration() { Filters = SearchArguments.Filters, IsAscendingOrder = (bool)parameter, OrderBy = PatientSearchConfiguration.OrderType.BY_CREATION_DATE, TextSearch = SearchArguments.TextSearch };
                         LoadMorePatients();
                         break;
                     case DesertEvent.PatientListSearchByGroup:
-                        SearchArguments = new PatientSearchConfiguration() { Filters = SearchArguments.Filters, IsAscendingOrder = (bool)parameter, OrderBy = PatientSearchConfiguration.OrderType.LastName, TextSearch = SearchArguments.TextSearch };
+                        SearchArguments = new PatientSearchConfiguration() { Filters = SearchArguments.Filters, IsAscendingOrder = (bool)parameter, OrderBy = PatientSearchConfiguration.OrderType.BY_NAME, TextSearch = SearchArguments.TextSearch };
                         LoadMorePatients();
                         break;
                     case DesertEvent.FilterByDate:
@@ -566,7 +566,7 @@ namespace DrataRa.ViewModels.PatientList
                         ClearPatients();
                         break;
                     case DesertEvent.LoadPatientListFromModify:
-                        SearchArguments = new PatientSearchConfiguration() { IsAscendingOrder = false, OrderBy = PatientSearchConfiguration.OrderType.LastName, TextSearch = SearchArguments.TextSearch };
+                        SearchArguments = new PatientSearchConfiguration() { IsAscendingOrder = false, OrderBy = PatientSearchConfiguration.OrderType.BY_NAME, TextSearch = SearchArguments.TextSearch };
                         int newPatient = (int)parameter;
                         var patientFromAdd = await patientUnitOfWork.GetPatientsListElementViewModel(newPatient);
 

@@ -158,7 +158,7 @@ namespace DrataRa.Views.Calibration2
 
         private void OnCalibrationReachedRangeVolume(object? sender, AlvaRo.CalibrationOnReachedRangeVolumeArgs e)
         {
-            BlinkErrorSyringeImage(e.Error is AlvaRo.CalibrationReachedVolumeError.ErrorFlowReverse);
+            BlinkErrorSyringeImage(e.Error is AlvaRo.CalibrationReachedVolumeError.NotEnoughReachedVolumeToChangePhase);
         }
 
         private void OnNewPoint(object? sender, MidaVik.FlowAndVolumeArgs e)
@@ -269,7 +269,7 @@ namespace DrataRa.Views.Calibration2
 
         private void OnCalibrationAborted(object? sender, BradeRio.TestEndMode testEndMode)
         {
-            if (testEndMode != BradeRio.TestEndMode.UserInterruption && testEndMode != BradeRio.TestEndMode.NoEndComputedYet)
+            if (testEndMode != BradeRio.TestEndMode.AbortedByUser && testEndMode != BradeRio.TestEndMode.NoEndComputedYet)
             {
                 ValneviaMessageBox.Instance.ShowAutoClosingErrorMessage(Properties.AppResources2.CalibrationError, ShowRealTimeSlide);
             }
@@ -308,7 +308,7 @@ namespace DrataRa.Views.Calibration2
         {
             CalibrationFlowVolumeChart.Initialize(new JalbeRo.Services.ChartConfiguration
             {
-                ChartType = RenraLio.ChartType.FlowVolumeCurve,
+                ChartType = RenraLio.ChartType.Calibration2FlowVolume,
             });
             CalibrationFlowVolumeChart.AddSeries(FlowRangeChartTags.Item1);
             CalibrationFlowVolumeChart.AddSeries(FlowRangeChartTags.Item2);
@@ -389,18 +389,18 @@ namespace DrataRa.Views.Calibration2
                 SyringeFastImage.Visibility = Visibility.Visible;
             }
 
-            CalibrationFlowVolumeChart.GetAxisMinMax(ChartAxis.PrimaryY);
-            CalibrationFlowVolumeChart.SetAxisMinMax(ChartAxis.PrimaryY, -chartMaxSize, chartMaxSize);
+            CalibrationFlowVolumeChart.GetAxisMinMax(ChartAxis.AXIS_Y);
+            CalibrationFlowVolumeChart.SetAxisMinMax(ChartAxis.AXIS_Y, -chartMaxSize, chartMaxSize);
 
             CalibrationFlowVolumeChart.ClearBands();
             CalibrationFlowVolumeChart.AddBand(
                 new Tuple<int, object>(2, null),
                 new Tuple<bool, bool>(false, false),
-                0, chartMaxSize, ChartBackgroundColor, ChartBackgroundColor, DesertTransparency.Opaque);
+                0, chartMaxSize, ChartBackgroundColor, ChartBackgroundColor, (int)ValneviaUtilities.WPF.Axes.Left, null, 0);
             CalibrationFlowVolumeChart.AddBand(
                 new Tuple<int, object>(2, null),
                 new Tuple<bool, bool>(false, false),
-                chartSegmentLength, -chartMaxSize, ChartBackgroundColor, ChartBackgroundColor, DesertTransparency.Opaque);
+                chartSegmentLength, -chartMaxSize, ChartBackgroundColor, ChartBackgroundColor, (int)ValneviaUtilities.WPF.Axes.Left, null, 0);
 
             if (showRangeBands is false)
                 return;
@@ -408,11 +408,11 @@ namespace DrataRa.Views.Calibration2
             CalibrationFlowVolumeChart.AddBand(
                 new Tuple<int, object>(2, null),
                 new Tuple<bool, bool>(false, false),
-                rangeUpperValue, rangeLowerValue, BandColor, BandColor, DesertTransparency.Opaque);
+                rangeUpperValue, rangeLowerValue, BandColor, BandColor, (int)ValneviaUtilities.WPF.Axes.Left, null, 0);
             CalibrationFlowVolumeChart.AddBand(
                 new Tuple<int, object>(2, null),
                 new Tuple<bool, bool>(false, false),
-                -rangeUpperValue, -rangeLowerValue, BandColor, BandColor, DesertTransparency.Opaque);
+                -rangeUpperValue, -rangeLowerValue, BandColor, BandColor, (int)ValneviaUtilities.WPF.Axes.Left, null, 0);
         }
 
         private void SetFinalChart()
@@ -421,11 +421,11 @@ namespace DrataRa.Views.Calibration2
             CalibrationFlowVolumeChart.AddBand(
                 new Tuple<int, object>(2, null),
                 new Tuple<bool, bool>(false, false),
-                0, MaxFlowRangeChartSize, BandColor, BandColor, DesertTransparency.Opaque);
+                0, MaxFlowRangeChartSize, BandColor, BandColor, (int)ValneviaUtilities.WPF.Axes.Left, null, 0);
             CalibrationFlowVolumeChart.AddBand(
                 new Tuple<int, object>(2, null),
                 new Tuple<bool, bool>(false, false),
-                -0.1, -MaxFlowRangeChartSize, BandColor, BandColor, DesertTransparency.Opaque);
+                -0.1, -MaxFlowRangeChartSize, BandColor, BandColor, (int)ValneviaUtilities.WPF.Axes.Left, null, 0);
             CalibrationFlowVolumeChart.ChangeSeriesColor(FlowRangeChartTags.Item1, Brushes.LightBlue.Color, DashStyles.Dot);
             CalibrationFlowVolumeChart.ChangeSeriesColor(FlowRangeChartTags.Item2, Brushes.MediumBlue.Color, DashStyles.DashDot);
             CalibrationFlowVolumeChart.ChangeSeriesColor(FlowRangeChartTags.Item3, Brushes.DarkBlue.Color, null);

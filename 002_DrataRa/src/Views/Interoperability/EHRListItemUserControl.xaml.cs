@@ -1,5 +1,4 @@
-using BradeRio;
-using DrataRa.ViewModels;
+using DrataRa.ViewModels.Interoperability;
 using System.Windows.Input;
 
 namespace DrataRa.Views.Interoperability;

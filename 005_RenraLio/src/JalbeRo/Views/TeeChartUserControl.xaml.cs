@@ -472,6 +472,8 @@ namespace JalbeRo.Views
             return new TeeChartService(this, _chartType, session, colorLines);
         }
 
+        public ValneviaChartService GenerateService(Session session) => GenerateService(session, null);
+
         public void AddPoint(int lineType, float x, float? y = null)
         {
             if (y.HasValue)
@@ -533,6 +535,8 @@ namespace JalbeRo.Views
             Chart.Series[lineType].Add(value, y, "");
             if (_dynamicAxis) UpdateAxesDate(value);
         }
+
+        public void AddOxyLine(int tag, int? axes = null) => AddOxyLine(tag, axes, false);
 
         public void AddOxyLine(int tag, int? axes, bool dash, int trialId = 0)
         {
@@ -1023,6 +1027,8 @@ namespace JalbeRo.Views
         {
             if (_cursorTool != null) _cursorTool.Active = false;
         }
+
+        public void AddSeries(int tag = 0) => AddSeries(tag, null, false);
 
         public void AddSeries(int tag, int? axes, bool dash, int trialId = 0, double seriesLineWidth = 0)
         {

@@ -9,7 +9,6 @@ using SyviVia.AdditionalModels;
 using SyviVia.Interfaces.Repositories;
 using BradeRio;
 using GaltaTia.Enums;
-using GaltaTia.Exceptions;
 using ValneviaUtilities;
 using DrataRa.Interfaces.UnitsOfWork;
 using DrataRa.Models;

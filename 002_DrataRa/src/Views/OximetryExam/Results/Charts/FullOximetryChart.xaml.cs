@@ -168,7 +168,7 @@ public partial class FullOximetryChart : DesertUserControl, IApplicationEventRes
         ToolTipService.SetShowDuration(OximetryChart, 3000);
         var confChart = new ChartConfiguration
         {
-            ChartType = RenraLio.ChartType.Oxy,
+            ChartType = RenraLio.ChartType.OXY_SpO2Bpm,
             BottomLabelVisible = false,
             BottomLineVisible = false
         };
@@ -272,7 +272,7 @@ public partial class FullOximetryChart : DesertUserControl, IApplicationEventRes
 
         var confChartOxy = new ChartConfiguration
         {
-            ChartType = RenraLio.ChartType.Gantt,
+            ChartType = RenraLio.ChartType.OXY_Oxygen,
             RightLineVisible = false,
             LeftLineVisible = false,
             BottomLabelVisible = true,
@@ -321,7 +321,7 @@ public partial class FullOximetryChart : DesertUserControl, IApplicationEventRes
         }
 
         O2StepChart.SetOxyCursor();
-        O2StepChart.SetAxisMinMax(ChartAxis.Bottom, _trialOxi.CurvePoints[0].TimeStamp.ToOADate(),
+        O2StepChart.SetAxisMinMax(ChartAxis.AXIS_X, _trialOxi.CurvePoints[0].TimeStamp.ToOADate(),
             _trialOxi.CurvePoints[^1].TimeStamp.ToOADate());
         O2StepChart.HideCursor();
 
@@ -335,7 +335,7 @@ public partial class FullOximetryChart : DesertUserControl, IApplicationEventRes
 
         var confChart = new ChartConfiguration
         {
-            ChartType = RenraLio.ChartType.Gantt,
+            ChartType = RenraLio.ChartType.OXY_Oxygen,
             BottomLabelVisible = false,
             TopLineVisible = false,
             RightLineVisible = false,
@@ -344,7 +344,7 @@ public partial class FullOximetryChart : DesertUserControl, IApplicationEventRes
         };
         PhasesChart.Initialize(confChart);
 
-        PhasesChart.SetAxisMinMax(ChartAxis.Bottom, _trialOxi!.CurvePoints[0].TimeStamp.ToOADate(),
+        PhasesChart.SetAxisMinMax(ChartAxis.AXIS_X, _trialOxi!.CurvePoints[0].TimeStamp.ToOADate(),
             _trialOxi.CurvePoints[^1].TimeStamp.ToOADate());
         PhasesChart.SetDynamicAxis(false, true);
 
@@ -361,7 +361,7 @@ public partial class FullOximetryChart : DesertUserControl, IApplicationEventRes
         foreach (var phase in _trialOxi.Phases)
         {
             
-            if (phase.OxiPhase.PhaseType != PhaseType.Prejection)
+            if (phase.OxiPhase.PhaseType != PhaseType.FakeUsedToUpgradePurpose)
             {
                 var description = phase.OxiPhase.Description;
                 var hexToRgbColor = ColorsUtility.HexToRgbColor(phase.OxiPhase.Color);
@@ -374,7 +374,7 @@ public partial class FullOximetryChart : DesertUserControl, IApplicationEventRes
                     showLeftArrow = false;
                 }
 
-                if (phase.OxiPhase.PhaseType == PhaseType.Wakefulness)
+                if (phase.OxiPhase.PhaseType == PhaseType.Awake)
                 {
                     showRightArrow = false;
                 }
@@ -404,7 +404,7 @@ public partial class FullOximetryChart : DesertUserControl, IApplicationEventRes
 
         PhasesChart.SetOxyCursor();
 
-        bool showArrows = _trialOxi.TrialSubType != TrialSubTypeCode.Prejection;
+        bool showArrows = _trialOxi.TrialSubType != TrialSubTypeCode.Oxi6MWT;
         if (_isEditable)
         {
             PhasesChart.SetGanttResizable(AppResources.Delete, showArrows, showArrows);

@@ -1,0 +1,60 @@
+using SyviVia.Enums;
+using DrataRa.Enums;
+using DrataRa.Helpers.Services;
+using DrataRa.Interfaces.Services;
+using DrataRa.Model.Services;
+using DrataRa.Models.Import;
+using DrataRa.Services;
+using DrataRa.ViewModels.Import;
+using DrataRa.Views.Import;
+
+namespace DrataRa.ViewModels
+{
+    /// <summary>
+    /// The import hub: the databases this program imports from (the legacy winspiroPRO archives found on this PC and a
+    /// ValneviaSpiro 1.x database file), each opening the import that reads it.
+    /// </summary>
+    public class ImportDatabaseChoiceViewModel : DesertViewModel
+    {
+        private readonly IFileDialogService _fileDialogService;
+
+        public ImportDatabaseChoiceViewModel(IFileDialogService fileDialogService)
+        {
+            _fileDialogService = fileDialogService;
+            ImportFiles =
+            [
+                new ImportFileItem { Title = "winspiroPRO", FileType = ImportFileType.WSP_LEGACY_DB, FileExtension = ".wdb", IsSelected = true },
+                new ImportFileItem { Title = "ValneviaSpiro 1.x", FileType = ImportFileType.MIRSPIRO_DB, FileExtension = ".db" }
+            ];
+            SelectedImportFiles = ImportFiles[0];
+        }
+
+        public ImportFileItem[] ImportFiles { get; }
+
+        public ImportFileItem SelectedImportFiles { get; set; }
+
+        public SimpleCommand CancelCommand => new(() => PopupUtility.ClosePopup(false));
+
+        public SimpleCommand ImportCommand => new(Import);
+
+        private void Import()
+        {
+            switch (SelectedImportFiles?.FileType)
+            {
+                case ImportFileType.WSP_LEGACY_DB:
+                    PopupUtility.ClosePopup(false);
+                    PopupUtility.ShowNewPopup(new ImportDatabaseInfoChoiceUserControl { DataContext = new ImportDbListViewModel() }, PopupType.IMPORTDATABASE_POPUP);
+                    break;
+                case ImportFileType.MIRSPIRO_DB:
+                    var lastPath = SettingService.GetString(SettingKey.Import_ValneviaSpiroDb_Last_Path, false);
+                    var file = _fileDialogService.OpenFile(lastPath, new FileDialogFilter("ValneviaSpiro 1.x", ["db"]));
+                    if (file == null)
+                        return;
+                    SettingService.UpdateSetting(SettingKey.Import_ValneviaSpiroDb_Last_Path, false, file.Directory);
+                    PopupUtility.ClosePopup(false);
+                    PopupUtility.ShowNewPopup(new ImportValneviaSpiro1xDatabaseUserControl(false, file.FullPath), PopupType.IMPORTDATABASE_POPUP);
+                    break;
+            }
+        }
+    }
+}
