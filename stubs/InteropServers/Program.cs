@@ -141,10 +141,10 @@ app.Run();
 
 static class Hl7Text
 {
-    /// <summary>Field <paramref name="index"/> of the first <paramref name="segment"/> segment: its first component, or all (spaced).</summary>
+    /// <summary>Field <paramref name="index"/> of the first <paramref name="segment"/> segment: its first non-empty component (a PID id is ^^^^ID), or all (spaced).</summary>
     public static string Field(string hl7, string segment, int index, bool whole = false) =>
         hl7?.Split('\r', '\n').Select(l => l.Trim()).FirstOrDefault(l => l.StartsWith(segment + "|"))?.Split('|') is { } fields && fields.Length > index
-            ? whole ? fields[index].Replace('^', ' ').Trim() : fields[index].Split('^')[0] : null;
+            ? whole ? fields[index].Replace('^', ' ').Trim() : fields[index].Split('^').FirstOrDefault(c => c.Length > 0) ?? "" : null;
 }
 
 static class SecondOpinion

@@ -147,6 +147,9 @@ namespace DrataRa.Extensions
             services.AddTransient<Calibration2ResultViewModel>();
             services.AddTransient<CalibrationCheck2ResultViewModel>();
             services.AddTransient<CalibrationListViewModel>();
+            services.AddTransient<CalibrationMainViewModel>();
+            services.AddTransient<CalibrationRealTimeViewModel>();
+            services.AddTransient<CalibrationResultViewModel>();
             services.AddTransient<CalibrationCorrectionViewModel>();
             services.AddTransient<CalibrationTechnicianViewModel>();
             services.AddTransient<CalibrationEnvironmentConditionsViewModel>();
@@ -959,34 +962,7 @@ namespace DrataRa.Extensions
                 {
                     if (dbContext.GlobalSettings.Any(s => s.SettingKey == SettingKey.Wants_To_Go_From_1x_To_2x))
                     {
-                        ValneviaLogger.WriteDebugLog($"-- -- Date not null");
-
-                        var result = MessageBox.Show(
-                            AppResources.StartUpBackupQuestion + Environment.NewLine +
-                            AppResources4.YouWillFindTheBackup + " " + ValneviaFilePaths.ValneviaSpiroBackupFolder, "VALNEVIA Spiro",
-                                                 MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1,
-                                                 MessageBoxOptions.DefaultDesktopOnly);
-
-                        if (result == DialogResult.Yes)
-                        {
-                            var fileName = $"VALNEVIASpiroBackup{DateTime.Now:yyyyMMdd_HHmmss}.mirdb";
-                            var filter = "VALNEVIA DB (*.mirdb)|*.mirdb";
-                            var initialFolder = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory) + @"\";
-                            
-                            
-                            if (!Directory.Exists(ValneviaFilePaths.ValneviaSpiroBackupFolder)) Directory.CreateDirectory(ValneviaFilePaths.ValneviaSpiroBackupFolder);
-                            var saveFilePath = DialogHelpers.ShowSaveFileDialogOnStaThread("Backup", initialFolder, fileName, filter);
-                            if (!string.IsNullOrEmpty(saveFilePath))
-                            {
-                                var valneviaDbContext = (ValneviaDbContext)dbContext;
-                                var currentDbFile = valneviaDbContext.Database.GetDbConnection().DataSource;
-                                BackupRestoreUtility.SecurityBackup(currentDbFile, saveFilePath);
-                            }
-                            
-                            //Backing up to default backup folder
-                            var defaultBackupFile = Path.Combine(ValneviaFilePaths.ValneviaSpiroBackupFolder, fileName);
-                            BackupRestoreUtility.SecurityBackup(@"C:\\VALNEVIA\\ValneviaSpiro\\2x\\mirspiro2x.mirdb",defaultBackupFile);
-                        }
+                        AskForBackupBeforeMigration(dbContext);
                     }
                 }
             }
@@ -1002,6 +978,39 @@ namespace DrataRa.Extensions
             }
 
             return true;
+        }
+
+        // Asks (Windows dialogs) whether to back the database up before migrating it, and backs it up
+        private static void AskForBackupBeforeMigration(ValneviaDbContext dbContext)
+        {
+            ValneviaLogger.WriteDebugLog($"-- -- Date not null");
+
+            var result = MessageBox.Show(
+                AppResources.StartUpBackupQuestion + Environment.NewLine +
+                AppResources4.YouWillFindTheBackup + " " + ValneviaFilePaths.ValneviaSpiroBackupFolder, "VALNEVIA Spiro",
+                                     MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1,
+                                     MessageBoxOptions.DefaultDesktopOnly);
+
+            if (result == DialogResult.Yes)
+            {
+                var fileName = $"VALNEVIASpiroBackup{DateTime.Now:yyyyMMdd_HHmmss}.mirdb";
+                var filter = "VALNEVIA DB (*.mirdb)|*.mirdb";
+                var initialFolder = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory) + @"\";
+                
+                
+                if (!Directory.Exists(ValneviaFilePaths.ValneviaSpiroBackupFolder)) Directory.CreateDirectory(ValneviaFilePaths.ValneviaSpiroBackupFolder);
+                var saveFilePath = DialogHelpers.ShowSaveFileDialogOnStaThread("Backup", initialFolder, fileName, filter);
+                if (!string.IsNullOrEmpty(saveFilePath))
+                {
+                    var valneviaDbContext = (ValneviaDbContext)dbContext;
+                    var currentDbFile = valneviaDbContext.Database.GetDbConnection().DataSource;
+                    BackupRestoreUtility.SecurityBackup(currentDbFile, saveFilePath);
+                }
+                
+                //Backing up to default backup folder
+                var defaultBackupFile = Path.Combine(ValneviaFilePaths.ValneviaSpiroBackupFolder, fileName);
+                BackupRestoreUtility.SecurityBackup(@"C:\\VALNEVIA\\ValneviaSpiro\\2x\\mirspiro2x.mirdb",defaultBackupFile);
+            }
         }
 
         private static async Task SeedSettingKeysIfNotExist(ValneviaDbContext dbContext, int superUserId)

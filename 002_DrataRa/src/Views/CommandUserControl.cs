@@ -13,6 +13,8 @@ public class CommandUserControl : DesertUserControl
     public static readonly DependencyProperty CommandParameterProperty =
         DependencyProperty.Register(nameof(CommandParameter), typeof(object), typeof(CommandUserControl), new PropertyMetadata(null));
 
+    public CommandUserControl() : this([]) { }
+
     public CommandUserControl(params DesertEvent[] subscribedEvents) : base(subscribedEvents) { }
 
     public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }

@@ -12,6 +12,9 @@ public class DesertUserControl : UserControl, IApplicationEventResponder<DesertE
     private readonly DesertEvent[] _subscribedEvents;
     private bool _subscribed;
 
+    // for XAML: a root element with x:Name needs a parameterless constructor
+    public DesertUserControl() : this([]) { }
+
     public DesertUserControl(params DesertEvent[] subscribedEvents)
     {
         _subscribedEvents = subscribedEvents ?? [];

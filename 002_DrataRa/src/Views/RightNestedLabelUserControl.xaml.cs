@@ -6,5 +6,12 @@ namespace DrataRa.Views
         {
             InitializeComponent();
         }
+
+        // the label text, as TrialTutorPopup.xaml sets it
+        public string LabelTextValue
+        {
+            get => LabelText;
+            set => LabelText = value;
+        }
     }
 }

@@ -11,6 +11,8 @@ namespace SyviVia.Configuration
             base.Configure(builder);
             builder.Ignore(s => s.BestAndPredictedValues);
             builder.Ignore(s => s.BestPostValues);
+            builder.Property(s => s.BestAndPredictedValuesCompressed).UsePropertyAccessMode(PropertyAccessMode.Property);
+            builder.Property(s => s.BestPostValuesCompressed).UsePropertyAccessMode(PropertyAccessMode.Property);
         }
     }
 }

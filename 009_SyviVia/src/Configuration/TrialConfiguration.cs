@@ -10,6 +10,9 @@ namespace SyviVia.Configuration
         {
             base.Configure(builder);
             builder.Ignore(s => s.CurvePoints).Ignore(s => s.Parameters);
+            // the compressed columns are filled by their getters from the lists the program sets
+            builder.Property(s => s.ParametersCompressed).UsePropertyAccessMode(PropertyAccessMode.Property);
+            builder.Property(s => s.CurvePointsCompressed).UsePropertyAccessMode(PropertyAccessMode.Property);
         }
     }
 }

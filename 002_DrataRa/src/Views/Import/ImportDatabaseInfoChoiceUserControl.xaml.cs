@@ -1,0 +1,10 @@
+// Choice of the WinspiroPRO database to import and progress of its import (DataContext: ImportDbListViewModel).
+namespace DrataRa.Views.Import;
+
+public partial class ImportDatabaseInfoChoiceUserControl : DesertUserControl
+{
+    public ImportDatabaseInfoChoiceUserControl()
+    {
+        InitializeComponent();
+    }
+}

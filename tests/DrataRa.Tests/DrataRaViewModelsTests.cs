@@ -1,0 +1,261 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using BradeRio;
+using DrataRa.Enums;
+using DrataRa.Extensions;
+using DrataRa.Interfaces.UnitsOfWork;
+using DrataRa.Interfaces.Views;
+using DrataRa.Models;
+using DrataRa.Properties;
+using DrataRa.Services;
+using DrataRa.Services.UnitsOfWork;
+using DrataRa.ViewModels;
+using DrataRa.ViewModels.Calibrations;
+using DrataRa.ViewModels.PatientList;
+using Microsoft.Data.Sqlite;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
+using PelnoRia.DbContexts;
+using SyviVia;
+using Xunit;
+
+namespace DrataRa.Tests
+{
+    /// <summary>
+    /// DrataRa's view models on a migrated SQLite database, with the units of work the start registers: the paths that
+    /// touch no WPF type (patient list, new patient, FVC table, calibration list, export).
+    /// </summary>
+    [Collection("DrataRa dependency injector")]
+    public class DrataRaViewModelsTests : IDisposable
+    {
+        // the program's own database file, where its local settings are read too; off Windows it lies under the working folder
+        private readonly string dbPath = Path.Combine(Environment.CurrentDirectory, ValneviaDbContext.DbFileNameAndPath.Replace('\\', '/'));
+
+        public DrataRaViewModelsTests()
+        {
+            SeltaVel.ValneviaLogger.ErrorLogFilePath ??= Path.Combine(Path.GetTempPath(), "drvm-logs");
+            Directory.CreateDirectory(Path.GetDirectoryName(dbPath));
+            using (var startup = new StartupDbContext(dbPath)) startup.Database.Migrate();
+            using (var db = new PelnoRiaDbContext(dbPath)) db.Database.Migrate();
+            var services = new ServiceCollection();
+            services.AddTransient<ValneviaDbContext>(_ => new PelnoRiaDbContext(dbPath));
+            services.AddValneviaUnitOfWorks().AddValneviaRepositories().AddValneviaServices();
+            DrataRaDependencyInjector.Instance.SetServiceCollection(services);
+            DrataRaDependencyInjector.Instance.SetServiceProvider(services.BuildServiceProvider());
+        }
+
+        public void Dispose()
+        {
+            SqliteConnection.ClearAllPools();
+            File.Delete(dbPath);
+        }
+
+        private T Resolve<T>() where T : class => DrataRaDependencyInjector.Instance.Resolve<T>();
+
+        private static Patient NewPatient(string code, string first, string last, bool deleted = false) => new Patient
+        {
+            Code = code, FirstName = first, LastName = last, Company = "", DateOfBirth = new DateTime(1970, 5, 1),
+            Gender = GenderCode.Male, Ethnicity = EthnicCode.Caucasian, Height = 175, Weight = 70, Deleted = deleted,
+            CreationDate = DateTime.Now
+        };
+
+        private void Store(params BaseModel[] models)
+        {
+            using var db = new PelnoRiaDbContext(dbPath);
+            db.AddRange(models);
+            db.SaveChanges();
+        }
+
+        private static TrialSpiro FvcTrial(PrePostTrialCode prePost, int minute, double fev1) => new TrialSpiro
+        {
+            TrialType = TrialTypeCode.FVC, PrePostTrial = prePost, DateAndTime = new DateTime(2025, 3, 4, 10, minute, 0),
+            Parameters = new List<Parameter> { new ParameterSpiro(ParameterCode.FEV1, fev1) }
+        };
+
+        private SessionSpiro StoreFvcSession()
+        {
+            var session = new SessionSpiro { Patient = NewPatient("P9", "Anna", "Verdi"), DateAndTime = new DateTime(2025, 3, 4, 10, 0, 0) };
+            session.AddTrial(FvcTrial(PrePostTrialCode.Pre, 1, 3.1));
+            session.AddTrial(FvcTrial(PrePostTrialCode.Pre, 2, 3.456));
+            session.AddTrial(FvcTrial(PrePostTrialCode.Post, 30, 3.7));
+            session.SpirometryDetails.BestAndPredictedValues = new List<ParameterSpiro>
+            {
+                new(ParameterCode.FEV1, 3.456) { PredictedValue = 3.2, LlnValue = 2.5, zScoreValue = 0.61 },
+                new(ParameterCode.FVC, 4.0) { PredictedValue = 0, LlnValue = 0 }
+            };
+            Store(session);
+            return session;
+        }
+
+        private List<string> LastNames(string text, bool ascending = true)
+        {
+            using var unitOfWork = Resolve<IPatientListUnitOfWork>();
+            var search = new PatientSearchConfiguration { TextSearch = text, OrderBy = PatientSearchConfiguration.OrderType.BY_NAME, IsAscendingOrder = ascending };
+            return unitOfWork.GetPatientsList(0, 20, search).Select(p => p.Model.LastName).ToList();
+        }
+
+        [Fact]
+        public void PatientListLoadsAndFiltersTheStoredPatients()
+        {
+            Store(NewPatient("A1", "Mario", "Rossini"), NewPatient("A2", "Luca", "Rossi"), NewPatient("B1", "Rosa", "Bianchi"),
+                NewPatient("C1", "Mario", "Rossetti", deleted: true));
+
+            Assert.Equal(new[] { "Bianchi", "Rossi", "Rossini" }, LastNames(""));
+            Assert.Equal(new[] { "Rossini", "Rossi", "Bianchi" }, LastNames("", ascending: false));
+        }
+
+        [Theory]
+        [InlineData("ross", "Rossi,Rossini")]   // last name
+        [InlineData("ROSA", "Bianchi")]         // first name, any case
+        [InlineData("b1", "Bianchi")]           // code
+        [InlineData("Mario Rossini", "Rossini")] // first and last name together
+        [InlineData("Rossini Mario", "Rossini")]
+        [InlineData("zz", "")]
+        public void PatientListSearchMatchesNameCodeOrBoth(string text, string expected)
+        {
+            Store(NewPatient("A1", "Mario", "Rossini"), NewPatient("A2", "Luca", "Rossi"), NewPatient("B1", "Rosa", "Bianchi"));
+
+            Assert.Equal(expected, string.Join(",", LastNames(text)));
+        }
+
+        private sealed class RecordingMessageBox : IValneviaMessageBox
+        {
+            public readonly List<string> Errors = new();
+            public void ShowInfoMessage(string message) { }
+            public void ShowWarningMessage(string text) { }
+            public ValneviaMessageBoxResult ShowModal(string text, string leftButtonText = null, string rightButtonText = null) => default;
+            public void ShowErrorMessage(string message, Action onClose = null) => Errors.Add(message);
+            public void ShowAutoClosingErrorMessage(string message, Action onClose = null) => Errors.Add(message);
+            public bool IsShown() => false;
+            public void Close() { }
+        }
+
+        private (NewPatientUpsertViewModel, RecordingMessageBox) NewPatientForm(string code, string lastName)
+        {
+            var messages = new RecordingMessageBox();
+            var form = new NewPatientUpsertViewModel(Resolve<IPatientUnitOfWork>(), Resolve<IGroupUnitOfWork>(), Resolve<ISymptomUnitOfWork>(),
+                Resolve<IRiskFactorsUnitOfWork>(), messages)
+            {
+                Code = code, FirstName = "Giulia", LastName = lastName, HealthCareProvider = "ASL 3", Height = 164, Weight = 58.25,
+                DayOfBirth = "07", MonthOfBirth = "09", YearOfBirth = 1985,
+                Gender = GenderItem(GenderCode.Female), Ethnicity = EthnicItem(EthnicCode.Caucasian)
+            };
+            return (form, messages);
+        }
+
+        private static EnumObject<GenderCode> GenderItem(GenderCode code) => Helpers.Enums.EnumsLists.GenderCodeList.First(g => g.EnumElement == code);
+        private static EnumObject<EthnicCode> EthnicItem(EthnicCode code) => Helpers.Enums.EnumsLists.EthnicCodeObjectList.First(e => e.EnumElement == code);
+
+        // ConfirmCommand runs SavePatient, then closes the popup (WPF); the save is called as Confirm calls it.
+        private static Task<bool> Save(NewPatientUpsertViewModel form) =>
+            (Task<bool>)typeof(NewPatientUpsertViewModel).GetMethod("SavePatient", BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(form, null);
+
+        [Fact]
+        public async Task NewPatientIsSavedWithTheFormValues()
+        {
+            var (form, messages) = NewPatientForm(" G-7 ", "Neri");
+
+            Assert.True(await Save(form));
+
+            Assert.Empty(messages.Errors);
+            using var db = new PelnoRiaDbContext(dbPath);
+            Patient saved = db.Patients.Single();
+            Assert.Equal(form.ID, saved.Id);
+            Assert.Equal(("G-7", "Neri", "ASL 3", new DateTime(1985, 9, 7), GenderCode.Female), (saved.Code, saved.LastName, saved.HealthCareProvider, saved.DateOfBirth, saved.Gender));
+            Assert.Equal(58.2, saved.Weight); // the form keeps one decimal, cut down
+        }
+
+        [Theory]
+        [InlineData("")]
+        [InlineData("A1")] // a code another patient holds
+        public async Task NewPatientWithoutAFreeCodeIsRefused(string code)
+        {
+            Store(NewPatient("A1", "Mario", "Rossini"));
+            var (form, messages) = NewPatientForm(code, "Neri");
+
+            Assert.False(await Save(form));
+
+            string expected = code == "" ? AppResources.PatientCodeMissing : AppResources.PatientCodeAlreadyInserted + ": A1";
+            Assert.Contains(expected, Assert.Single(messages.Errors));
+            using var db = new PelnoRiaDbContext(dbPath);
+            Assert.Equal(1, db.Patients.Count());
+        }
+
+        [Fact]
+        public void FvcTableOfAStoredSessionIsFilledByTheMappingProfiles()
+        {
+            int id = StoreFvcSession().Id;
+            using var db = new PelnoRiaDbContext(dbPath);
+            var session = db.Set<SessionSpiro>().Single(s => s.Id == id);
+
+            // as BaseSpirometryResultsViewModel.UpdateResultsTable builds its table
+            var table = new FvcTableViewModel(session);
+            MapperUtility.Map(session, table);
+
+            Assert.Equal((2, 1, 0), (table.PreTrialCount, table.PostTrialCount, table.BronchoChallTrialCount));
+            Assert.True(table.IsPost);
+            Assert.False(table.IsNewSession);
+            // trials ordered pre first, then by time; each column keeps its trial's parameters
+            Assert.Equal(new[] { "3.10", "3.46", "3.70" }, table.TrialModels.Select(t => t.Parameters.Single(p => p.Code == ParameterCode.FEV1).Value));
+            Assert.Equal(new[] { "3.46", "4.00" }, table.BestTrial.ParameterBest.Select(p => p.Value));
+            // predicted and LLN columns only for the parameters that have them
+            Assert.Equal("3.20", table.PredictedTrial.ParameterPredicted.Single().Value);
+            Assert.Equal("2.50", table.LlnTrial.ParameterSLL.Single().Value);
+            // values are stored with two decimals: 3.46 / 3.2 = 108.125 %, shown in the two-decimal format of FEV1's unit (L), rounded half to even
+            Assert.Equal("108.12", table.PercentPredictedTrial.ParameterPercentPredicted.Single().Value);
+        }
+
+        [Fact]
+        public async Task CalibrationListShowsTheStoredCalibrationsNewestFirst()
+        {
+            var device = new DeviceInfo { Name = "Spirometer", SerialNumber = "SN-1" };
+            Store(new Calibration { Device = device, DateAndTime = new DateTime(2025, 1, 1), Outcome = CalibrationOutcome.Pass },
+                new Calibration { Device = device, DateAndTime = new DateTime(2025, 2, 1), Outcome = CalibrationOutcome.Corrected },
+                new Calibration { Device = device, DateAndTime = new DateTime(2025, 3, 1), Outcome = CalibrationOutcome.Fail });
+
+            using var unitOfWork = Resolve<ICalibrationUnitOfWork>();
+            var items = (await unitOfWork.GetCalibrationsPaged(0, 50, false, null)).ToList();
+
+            Assert.Equal(new[] { 3, 2, 1 }, items.Select(i => i.DateAndTime.Month));
+            Assert.All(items, i => Assert.Equal(("Spirometer", "SN-1"), (i.DeviceName, i.DeviceSerialNumber)));
+            Assert.Equal(new[] { RealTimeTestResources.CalibrationFailLetter, RealTimeTestResources.CalibrationCorrectedLetter, RealTimeTestResources.CalibrationPassLetter },
+                items.Select(i => i.CircleLetter));
+            Assert.Equal(new[] { "SecondStatusBrush10", "ThirdStatusBrush10", "FirstStatusBrush10" }, items.Select(i => i.CircleBackground));
+            Assert.Equal(2, (await unitOfWork.GetCalibrationsPaged(1, 1, false, null)).Single().DateAndTime.Month);
+        }
+
+        [Fact]
+        public async Task ExportProducesTheCsvFileOfTheChosenSessions()
+        {
+            StoreFvcSession();
+            // the choices the export wizard leaves in its shared info (its own steps open message boxes: WPF)
+            var info = ExportInfoViewModel.Instance;
+            info.SelectedFileFormat = new ExportFileType { ExportFileFormat = ExportFileFormats.CSV };
+            (info.IsFvcChecked, info.IsSvcChecked, info.IsMvvChecked, info.IsOxiExporting) = (true, false, false, false);
+            info.FvcParameterList = new ObservableCollection<ExportParameter> { new() { Code = ParameterCode.FEV1, IsSelected = true } };
+            // the wizard keeps its unit of work, and the sessions it loaded, open until it closes
+            using var unitOfWork = Resolve<ExportUnitOfWork>();
+            List<Session> sessions = unitOfWork.LoadSessions();
+
+            // as ExecutingExportStep runs it
+            var execute = new ExecuteExportViewModel();
+            var done = new TaskCompletionSource<RunWorkerCompletedEventArgs>();
+            execute.ExportingBackgroundWorker.RunWorkerCompleted += (s, e) => done.SetResult(e);
+            execute.Export(info, sessions);
+            Assert.Null((await done.Task.WaitAsync(TimeSpan.FromSeconds(30))).Error);
+
+            // a header, then one line a trial with the patient, the trial and the chosen parameter with its predicted value
+            string[] lines = execute.FileContent.Replace(',', '.').Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+            Assert.Equal(4, lines.Length);
+            Assert.EndsWith(";TrialType;Accettability;PrePost;BestTrial;FEV1;FEV1_PRED;Medical Report", lines[0]);
+            Assert.All(lines.Skip(1), l => Assert.StartsWith("P9;Verdi;Anna;", l));
+            Assert.Equal(new[] { "Pre;;3.1;3.2;", "Pre;;3.46;3.2;", "Post;X;3.7;3.2;" }, lines.Skip(1).Select(l => string.Join(";", l.Split(';')[^5..])));
+        }
+    }
+}
