@@ -123,7 +123,7 @@ namespace DrataRa.Tests
             return saved.EntityId;
         }
 
-        [Fact(Skip = "PatientListUnitOfWork.GetPatientsList returns no element here: an exception inside its loop is swallowed (see report)")]
+        [Fact]
         public async Task PatientIsCreatedEditedListedSearchedAndRecovered()
         {
             int smith = await SavePatient(NewPatient("P-1", "Jane", "Smith"));
@@ -157,13 +157,15 @@ namespace DrataRa.Tests
             using (var db = new PelnoRiaDbContext(dbPath)) Assert.False(db.Patients.Single(p => p.Id == smith).Deleted);
         }
 
-        [Fact(Skip = "RecalculateSessionInterpretation opens the program's default database file (settings path), not the test one (see report)")]
+        [Fact(Skip = "the trials carry no Parameters (a device gives them; nothing derives them from the curve), so the recalculation finds no best FVC (see report)")]
         public async Task SpirometrySessionIsSavedWithItsTrialsAndRecalculated()
         {
-            int patientId = await SavePatient(NewPatient("P-1", "Jane", "Smith"));
-            using var spirometry = Resolve<ISpirometryUnitOfWork>();
+            Patient jane = NewPatient("P-1", "Jane", "Smith");
+            int patientId = await SavePatient(jane);
             SessionSpiro session = SyviViaTests.NewSpiroSession(patientId);
-            Assert.True((await spirometry.SaveEntity(session)).IsSuccessful);
+            session.PatientDetails = new PatientDetails(jane); // as the program's new sessions have
+            using (var saving = Resolve<ISpirometryUnitOfWork>()) Assert.True((await saving.SaveEntity(session)).IsSuccessful);
+            using var spirometry = Resolve<ISpirometryUnitOfWork>(); // as the program does: recalculated from the stored session
 
             var recalculated = (SessionSpiro)await spirometry.RecalculateSessionInterpretation(session.Id, overrideSessionPredicted: true);
 
@@ -306,7 +308,7 @@ namespace DrataRa.Tests
             Assert.Empty(await tests.GetTestsListAsync(1, 10, fvcPost));
         }
 
-        [Fact(Skip = "ExecuteExportUnitOfWork.Export returns null here: GetContent swallows the exporter's exception (see report)")]
+        [Fact]
         public async Task ExportRunsAsHL7()
         {
             int patientId = await SavePatient(NewPatient("P-1", "Jane", "Smith"));

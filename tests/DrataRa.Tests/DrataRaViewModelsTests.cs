@@ -45,7 +45,7 @@ namespace DrataRa.Tests
             using (var db = new PelnoRiaDbContext(dbPath)) db.Database.Migrate();
             var services = new ServiceCollection();
             services.AddTransient<ValneviaDbContext>(_ => new PelnoRiaDbContext(dbPath));
-            services.AddValneviaUnitOfWorks().AddValneviaRepositories().AddValneviaServices();
+            services.AddValneviaUnitOfWorks().AddValneviaRepositories().AddValneviaServices().AddDbContextFactory();
             DrataRaDependencyInjector.Instance.SetServiceCollection(services);
             DrataRaDependencyInjector.Instance.SetServiceProvider(services.BuildServiceProvider());
         }

@@ -9,7 +9,7 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using DrataRa.Shared;
-using PelnoRia.DbContexts;
+using DrataRa.Services.DbAppContextFactory.Interface;
 
 namespace DrataRa.Helpers.Services
 {
@@ -26,9 +26,9 @@ namespace DrataRa.Helpers.Services
 
         internal abstract Task ResetSettingAsyncTask(SettingKey settingKey);
 
-        protected static StartupDbContext GetLocalDbContext()
+        protected static ValneviaDbContext GetLocalDbContext()
         {
-            return new StartupDbContext();
+            return DrataRaDependencyInjector.Instance.Resolve<IAppContextFactory>().GetLocalDbContext();
         }
 
         protected static ValneviaDbContext GetRemoteDbContext()
