@@ -157,22 +157,26 @@ namespace DrataRa.Tests
             using (var db = new PelnoRiaDbContext(dbPath)) Assert.False(db.Patients.Single(p => p.Id == smith).Deleted);
         }
 
-        [Fact(Skip = "the trials carry no Parameters (a device gives them; nothing derives them from the curve), so the recalculation finds no best FVC (see report)")]
+        [Fact]
         public async Task SpirometrySessionIsSavedWithItsTrialsAndRecalculated()
         {
             Patient jane = NewPatient("P-1", "Jane", "Smith");
             int patientId = await SavePatient(jane);
             SessionSpiro session = SyviViaTests.NewSpiroSession(patientId);
             session.PatientDetails = new PatientDetails(jane); // as the program's new sessions have
+            // the device gives each trial its parameters
+            session.SpiroTrials.First(t => t.PrePostTrial == PrePostTrialCode.Pre).Parameters =
+                [new ParameterSpiro(ParameterCode.FVC, 3.0), new ParameterSpiro(ParameterCode.FEV1, 2.4)];
             using (var saving = Resolve<ISpirometryUnitOfWork>()) Assert.True((await saving.SaveEntity(session)).IsSuccessful);
             using var spirometry = Resolve<ISpirometryUnitOfWork>(); // as the program does: recalculated from the stored session
 
             var recalculated = (SessionSpiro)await spirometry.RecalculateSessionInterpretation(session.Id, overrideSessionPredicted: true);
 
             Assert.Equal(2, spirometry.GetCompleteSessionSpiroById(session.Id).Trials.Count);
-            // the best pre FVC is the only pre trial's: its largest volume, 300 hundredths of a litre
+            // the best pre FVC is the only pre trial's, with its predicted value for the patient
             ParameterSpiro fvc = recalculated.SpirometryDetails.BestAndPredictedValues.Single(p => p.Code == ParameterCode.FVC);
             Assert.Equal(3.0, fvc.MeasuredValue, 2);
+            Assert.True(fvc.PredictedValue > 0);
         }
 
         [Fact]
