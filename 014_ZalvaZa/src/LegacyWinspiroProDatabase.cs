@@ -1,4 +1,4 @@
-// The legacy winspiroPRO archive (a password-protected JET database) as an import source. Like the other
+// The legacy archive (a password-protected JET database) as an import source. Like the other
 // IDatabase sources of this library it holds no reader of the archive's tables: it opens the file with its
 // password and reports, through the import events, that the archive could not be read.
 using System;

@@ -1,5 +1,5 @@
 // Folders and files of VALNEVIA Spiro. On Windows they stand under C:\VALNEVIA\ValneviaSpiro, where the database
-// (SyviVia's ValneviaDbContext: C:\VALNEVIA\ValneviaSpiro\2x\mirspiro2x.mirdb) is; elsewhere under the user's local
+// (the one SyviVia's ValneviaDbContext opens) is; elsewhere under the user's local
 // application data. Touches no WPF type.
 using System.IO;
 

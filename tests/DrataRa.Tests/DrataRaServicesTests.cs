@@ -9,7 +9,10 @@ using System.Threading;
 using System.Threading.Tasks;
 using BradeRio;
 using DrataRa.Extensions;
+using DrataRa.Interfaces;
+using DrataRa.Interfaces.Models;
 using DrataRa.Interfaces.UnitsOfWork;
+using DrataRa.Interfaces.Views;
 using DrataRa.Models;
 using DrataRa.Models.Starutp;
 using DrataRa.Services;
@@ -24,6 +27,7 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using PelnoRia.DbContexts;
 using SyviVia;
+using SyviVia.Enums;
 using Xunit;
 
 namespace DrataRa.Tests
@@ -73,10 +77,11 @@ namespace DrataRa.Tests
     /// stand-in of stubs/InteropServers.
     /// </summary>
     [Collection("DrataRa dependency injector")]
-    public class DrataRaServicesTests : IDisposable, IClassFixture<InteropServersFixture>
+    public class DrataRaServicesTests : IDisposable, IClassFixture<InteropServersFixture>, IClassFixture<ValneviaWebApiServer>
     {
         private readonly string dbPath = Path.Combine(Path.GetTempPath(), $"drsvc-{Guid.NewGuid():N}.mirdb");
         private readonly InteropServersFixture servers;
+        private readonly ValneviaWebApiServer webApi;
 
         /// <summary>The program's context factory, on the test database instead of the program's own file.</summary>
         private sealed class TestDbFactory(string path) : IAppContextFactory
@@ -86,17 +91,19 @@ namespace DrataRa.Tests
             public ValneviaDbContext GetLocalDbContext() => new PelnoRiaDbContext(path);
         }
 
-        public DrataRaServicesTests(InteropServersFixture servers)
+        public DrataRaServicesTests(InteropServersFixture servers, ValneviaWebApiServer webApi)
         {
             this.servers = servers;
+            this.webApi = webApi;
+            Environment.SetEnvironmentVariable("DRATARA_WEBAPI_URL", webApi.Host);
             SeltaVel.ValneviaLogger.ErrorLogFilePath ??= Path.Combine(Path.GetTempPath(), "drataratests-error.log");
             using (var db = new PelnoRiaDbContext(dbPath)) db.Database.Migrate();
             var services = new ServiceCollection();
             services.AddTransient<ValneviaDbContext>(_ => new PelnoRiaDbContext(dbPath));
             services.AddSingleton<IAppContextFactory>(new TestDbFactory(dbPath));
-            services.AddValneviaRepositories().AddValneviaUnitOfWorks();
-            services.AddSingleton<IDDSService, DDSService>();
-            services.AddSingleton<DrataRa.Helpers.Services.UserService>();
+            services.AddSingleton<IAppConfiguration>(new AppConfiguration());
+            services.AddValneviaRepositories().AddValneviaUnitOfWorks().AddValneviaServices();
+            services.AddSingleton<IValneviaMessageBox, SilentMessageBox>(); // the program's is a WPF control
             DrataRaDependencyInjector.Instance.SetServiceCollection(services);
             DrataRaDependencyInjector.Instance.SetServiceProvider(services.BuildServiceProvider());
         }
@@ -255,7 +262,7 @@ namespace DrataRa.Tests
 
             var dds = new DDSService();
             Assert.True(await dds.Authenticate("user", "pwd", "token"));
-            Patient patient = Assert.Single(await dds.GetPatients());
+            Patient patient = Assert.Single(await dds.GetPatients(), p => p.InteroperabilityId == "D-9"); // the server is shared by the class
             Assert.Equal(("D-9", "Verdi"), (patient.InteroperabilityId, patient.LastName));
 
             var session = new SessionSpiro { DateAndTime = new DateTime(2024, 3, 4) };
@@ -266,6 +273,27 @@ namespace DrataRa.Tests
             string results = await client.GetStringAsync(servers.Host + "/dds/results");
             Assert.Contains("\"patientId\":\"D-9\"", results);
             Assert.Contains("\"code\":\"FVC\",\"value\":3.1", results);
+        }
+
+        [Fact]
+        public async Task DdsUnitOfWorkListsTheServersPatientsAndSendsResults()
+        {
+            Environment.SetEnvironmentVariable("DRATARA_DDS_URL", servers.Host + "/dds");
+            using (var http = new HttpClient())
+                await http.PostAsync(servers.Host + "/dds/patients", new StringContent("""{"Code":"D-7","InteroperabilityId":"D-7","FirstName":"Luca","LastName":"Neri"}""", Encoding.UTF8, "application/json"));
+            using var db = new PelnoRiaDbContext(dbPath);
+            using var dds = new DrataRa.Services.UnitsOfWork.SinglePatient.DDSPatientUnitOfWork(new DDSService(), // as SetConfigurationFromAppArgs builds it
+                new SyviVia.AdditionalModels.ValneviaSupportedProviderInteroperabilityConfiguration { EndpointUsername = "user", EndpointPassword = "pwd", EndpointUrl = "token" },
+                new DrataRa.Models.Services.DDS.DDSConfiguration(), db, Resolve<SyviVia.Interfaces.Repositories.ILogEntryRepository>());
+
+            var listed = Assert.Single(dds.GetPatientsList(0, 10, new PatientSearchConfiguration { TextSearch = "" }), p => p.Model.InteroperabilityId == "D-7");
+            Assert.Equal("Neri", listed.Model.LastName);
+            SessionSpiro session = SyviViaTests.NewSpiroSession(listed.Model.Id);
+            using (var spirometry = Resolve<ISpirometryUnitOfWork>()) Assert.True((await spirometry.SaveEntity(session)).IsSuccessful);
+            Assert.True(await dds.SaveResults(session.Id));
+
+            using var client = new HttpClient();
+            Assert.Contains("\"patientId\":\"D-7\"", await client.GetStringAsync(servers.Host + "/dds/results"));
         }
 
         [Fact]
@@ -280,7 +308,8 @@ namespace DrataRa.Tests
             {
                 new() { Code = ParameterCode.FVC, MeasuredValue = 12.5 },
                 new() { Code = ParameterCode.FEV1, MeasuredValue = 0 },
-                new() { Code = ParameterCode.PEF, MeasuredValue = 7.25 }
+                new() { Code = ParameterCode.PEF, MeasuredValue = 7.25 },
+                new() { Code = ParameterCode.FEV1FVC, MeasuredValue = 80 }
             };
 
             var request = MapperUtility.Map<ArtiQ01InterpretationRequest>(session);
@@ -288,13 +317,21 @@ namespace DrataRa.Tests
             Assert.Equal((50.0, 300.0, "M"), (request.Data.Height, request.Data.Weight, request.Data.Gender));
             Assert.Equal((10, "NA", 7.25), (request.Data.PreFvc, request.Data.PreFev1, request.Data.PrePef));
 
+            // sent by the program's web API client, at the DRATARA_WEBAPI_URL setting, to the stand-in (its token-refresh
+            // wrapper names WPF's Application, which cannot load here); FEV1/FVC 80 % is 0.80, not below 0.70
+            DrataRa.Helpers.CultureConfiguration.CurrentChosenLanguage = DrataRa.Helpers.CultureConfiguration.SupportedLanguages.First(l => l.Name == "en-US"); // as chosen in the settings
+            var desert = (DrataRa.Helpers.Services.DrataRaWebApiService)Resolve<IDesertWebApiService>();
+            Assert.NotNull((await desert.GetLoginResponse(ValneviaWebApiServer.User, ValneviaWebApiServer.Password)).BearerToken);
+            var answer = await desert.HttpClientV5.SendArtiqInterpretationRequestAsync(webApi.ApiUrl + "artiq/pft-report", request);
+            Assert.EndsWith("\nPRE: FEV1/FVC 0.80 not below 0.70 (FVC grade NA, FEV1 grade NA)", answer.Report);
+
             session.Patient = null;
             using var sessions = Resolve<ISessionUnitOfWork>();
             Assert.True((await sessions.SaveEntity(session)).IsSuccessful);
-            Assert.True((await sessions.UpdateArtiQInfoAsync(session.Id, "{\"pre\":1}", null, "report text")).IsSuccessful);
+            Assert.True((await sessions.UpdateArtiQInfoAsync(session.Id, "{\"pre\":1}", null, answer.Report)).IsSuccessful);
             using var db = new PelnoRiaDbContext(dbPath);
             var stored = db.SessionsSpiro.Single(s => s.Id == session.Id);
-            Assert.Equal(("{\"pre\":1}", null, "report text"), (stored.ArtiQPreQcgJson, stored.ArtiQPostQcgJson, stored.ArtiQInterpretationReport));
+            Assert.Equal(("{\"pre\":1}", null, answer.Report), (stored.ArtiQPreQcgJson, stored.ArtiQPostQcgJson, stored.ArtiQInterpretationReport));
         }
 
         [Fact]
@@ -336,6 +373,42 @@ namespace DrataRa.Tests
             var result = await sessions.UpdateArtiQInfoAsync(4242, "{}", "{}", "report");
             Assert.False(result.IsSuccessful);
             Assert.Equal(0, result.RowsAffected);
+        }
+
+        [Fact]
+        public async Task CalibrationIsSavedUpdatedAndListed()
+        {
+            // A new calibration is saved as SaveCalibrationAsync saves one made with no RFID turbine: its new-calibration
+            // branch reads the device of the main view, a WPF view model that cannot be built here.
+            var device = new DeviceInfo { Name = "Spirolab", SerialNumber = "A23-0001", FirmwareVersion = "5.2" };
+            var first = new DateTime(2024, 3, 1, 9, 0, 0);
+            using (var calibrations = Resolve<ICalibrationUnitOfWork>())
+            {
+                Assert.True((await calibrations.SaveEntity(new Calibration { Device = device, DateAndTime = first, Outcome = CalibrationOutcome.Fail, Technician = "Ann" }, false, LogAction.CALIBRATION_CHECK_DONE)).IsSuccessful);
+                Assert.True((await calibrations.SaveEntity(new Calibration { Device = device, DateAndTime = first.AddDays(1), Outcome = CalibrationOutcome.Pass, Technician = "Ann" }, false, LogAction.CALIBRATION_CHECK_DONE)).IsSuccessful);
+            }
+            // a calibration of the same time is the one saved before, updated
+            using (var calibrations = Resolve<ICalibrationUnitOfWork>())
+                Assert.True((await calibrations.SaveCalibrationAsync(new Calibration { Device = device, DateAndTime = first, Outcome = CalibrationOutcome.Corrected, Technician = "Bob" })).IsSuccessful);
+
+            using var list = Resolve<ICalibrationUnitOfWork>();
+            var listed = (await list.GetCalibrationsPaged(0, 10, false, null)).ToList();
+            Assert.Equal(new[] { (first.AddDays(1), "A23-0001"), (first, "A23-0001") }, listed.Select(c => (c.DateAndTime, c.DeviceSerialNumber)));
+            Assert.Equal((CalibrationOutcome.Corrected, "Bob"), (listed[1].Model.Outcome, listed[1].Model.Technician));
+            Assert.Equal(first.AddDays(1), Assert.Single(await list.GetCalibrationsPaged(0, 1, false, null)).DateAndTime);
+            Assert.Empty(await list.GetCalibrationsPaged(0, 10, true, null)); // none was made with an RFID turbine
+            Assert.Equal(2, (await list.GetPassOrCorrectedCalibrationsByDeviceSerialNumber("A23-0001")).Count);
+        }
+
+        private sealed class SilentMessageBox : IValneviaMessageBox
+        {
+            public void ShowInfoMessage(string message) { }
+            public void ShowWarningMessage(string text) { }
+            public DrataRa.Enums.ValneviaMessageBoxResult ShowModal(string text, string leftButtonText = null, string rightButtonText = null) => default;
+            public void ShowErrorMessage(string message, Action onClose = null) => throw new InvalidOperationException(message);
+            public void ShowAutoClosingErrorMessage(string message, Action onClose = null) => throw new InvalidOperationException(message);
+            public bool IsShown() => false;
+            public void Close() { }
         }
 
         private sealed class DefaultHttpClientFactory : IHttpClientFactory

@@ -158,6 +158,7 @@ namespace DrataRa.Extensions
             services.AddTransient<AcceptabilityPopupViewModel>();
             services.AddTransient<SecondOpinionPatientConsentViewModel>();
             services.AddTransient<SecondOpinionPopupViewModel>();
+            services.AddTransient<SecondOpinionExpiringViewModel>();
 
             services.AddTransient<SecondOpinionInfoViewModel>();
             services.AddTransient<FVCHistoryViewModel>();

@@ -14,6 +14,14 @@ public class InteroperabilityHttpClient
 
     public string BaseUrl { get; set; }
 
+    /// <summary>Runs a call to its end (on the thread pool) before giving back its task: the patient-list units of work read only ended calls</summary>
+    public static Task<T> Ended<T>(Func<Task<T>> call)
+    {
+        var task = Task.Run(call);
+        Task.WaitAny(task);
+        return task;
+    }
+
     public async Task<bool> Authenticate(object credentials)
     {
         try

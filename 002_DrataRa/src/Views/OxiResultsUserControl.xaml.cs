@@ -49,6 +49,9 @@ namespace DrataRa.Views
             }
 
             _viewModel.OnChangeSelection += ChangeSelection;
+            // The test's phases and artefacts are edited (and saved) in the full chart's edit mode
+            _viewModel.OnButtonEditPhases += () => _viewModel.OpenEditOximetryCommand.Execute(null);
+            _viewModel.OnButtonEditArtefacts += () => _viewModel.OpenEditOximetryCommand.Execute(null);
 
             Loaded += async (a, b) =>
             {

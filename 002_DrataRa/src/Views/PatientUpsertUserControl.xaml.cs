@@ -30,6 +30,7 @@ public partial class PatientUpsertUserControl
         {
             ViewModel = DrataRaDependencyInjector.Instance.Resolve<EditPatientUpsertViewModel>();
             (ViewModel as EditPatientUpsertViewModel).Initialize(patientId);
+            (ViewModel as EditPatientUpsertViewModel).OnCheckValidationError += CheckValidationErrors;
             txtHeader.Text = AppResources.EditPatient;
         }
 

@@ -13,6 +13,7 @@ public partial class TestSettingsUserControl : DesertUserControl
     public TestSettingsUserControl()
     {
         InitializeComponent();
+        DataContext = new ViewModels.Settings.Content.TestSettingsViewModel();
         Loaded += ( sender, e ) =>
         {
             AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged( DesertEvent.FocusIn, false );

@@ -4,9 +4,7 @@
  * closes. The host is stopped on exit.
  */
 using Microsoft.Extensions.Hosting;
-using Microsoft.Extensions.DependencyInjection;
 using System.Windows;
-using System.Windows.Threading;
 using DrataRa;
 using DrataRa.Extensions;
 using SeltaVel;

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using DrataRa;
 using DrataRa.Services;
 using System.Windows;
-using System.Windows.Threading;
 using DrataRa.Enums;
 using DrataRa.ViewModels;
 using DrataRa.Helper.Utilities;

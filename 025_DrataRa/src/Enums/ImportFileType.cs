@@ -8,4 +8,5 @@ public enum ImportFileType
 	NDD_XML,
 	OTHER_FILES,
 	HL7,
+	TurbineDatFile,
 }

@@ -72,6 +72,9 @@ namespace DrataRa.Helpers.Services
         private const string EncryptionKey = "<ENCRYPTION_KEY>";
         private const string DecryptingKey = "<DECRYPTING_KEY>";
         private bool Is2xVersion { get; set; } = true; // If false, will try 1x
+        // The maker's servers; the setting DRATARA_WEBAPI_URL (e.g. http://127.0.0.1:5391, the stand-in stubs/ValneviaWebApi) points both at another one
+        private static string ApiHost => Environment.GetEnvironmentVariable("DRATARA_WEBAPI_URL")?.TrimEnd('/') ?? "https://api.service.example";
+        private static string LegacyHost => Environment.GetEnvironmentVariable("DRATARA_WEBAPI_URL")?.TrimEnd('/') ?? "https://legacy.service.example";
 
         #region Singleton
 
@@ -91,7 +94,7 @@ namespace DrataRa.Helpers.Services
         private ValneviaSpiroClient _client;
         private ValneviaSpiroClient HttpClient
         {
-            get => _client ?? (_client = new ValneviaSpiroClient(TokenManager, "https://legacy.service.example/corewebapi/v1/"));
+            get => _client ?? (_client = new ValneviaSpiroClient(TokenManager, $"{LegacyHost}/corewebapi/v1/"));
             set => _client = value;
         }
 
@@ -101,7 +104,7 @@ namespace DrataRa.Helpers.Services
         private ValneviaSpiroClient _clientV2;
         private ValneviaSpiroClient HttpClientV2
         {
-            get => _clientV2 ?? (_clientV2 = new ValneviaSpiroClient(TokenManager, "https://legacy.service.example/corewebapi/v2/"));
+            get => _clientV2 ?? (_clientV2 = new ValneviaSpiroClient(TokenManager, $"{LegacyHost}/corewebapi/v2/"));
             set => _clientV2 = value;
         }
         #endregion Version 2.x HTTP Client
@@ -110,7 +113,7 @@ namespace DrataRa.Helpers.Services
         private ValneviaSpiroClient _clientV3;
         private ValneviaSpiroClient HttpClientV3
         {
-            get => _clientV3 ?? (_clientV3 = new ValneviaSpiroClient(TokenManager, "https://legacy.service.example/corewebapi/v3/"));
+            get => _clientV3 ?? (_clientV3 = new ValneviaSpiroClient(TokenManager, $"{LegacyHost}/corewebapi/v3/"));
             set => _clientV3 = value;
         }
 
@@ -120,7 +123,7 @@ namespace DrataRa.Helpers.Services
         private ValneviaSpiroClient _clientV4;
         private ValneviaSpiroClient HttpClientV4
         {
-            get => _clientV4 ?? (_clientV4 = new ValneviaSpiroClient(TokenManager, "https://legacy.service.example/corewebapi/v4/"));
+            get => _clientV4 ?? (_clientV4 = new ValneviaSpiroClient(TokenManager, $"{LegacyHost}/corewebapi/v4/"));
             set => _clientV4 = value;
         }
 
@@ -130,7 +133,7 @@ namespace DrataRa.Helpers.Services
         private ValneviaSpiroClientV2 _clientV5;
         public ValneviaSpiroClientV2 HttpClientV5
         {
-            get => _clientV5 ?? (_clientV5 = CreateValneviaSpiroClientV2("https://api.service.example/api/apps/desktop/2.x/"));
+            get => _clientV5 ?? (_clientV5 = CreateValneviaSpiroClientV2($"{ApiHost}/api/apps/desktop/2.x/"));
             set => _clientV5 = value;
         }
 
@@ -143,12 +146,12 @@ namespace DrataRa.Helpers.Services
                 ValneviaSpiroClientV2Configuration valneviaSpiroClientV2Configuration = new ValneviaSpiroClientV2Configuration()
                 {
                     TokenManager = TokenManagerV2,
-                    BaseUrl = "https://api.service.example/api/apps/desktop/2.x/",
+                    BaseUrl = $"{ApiHost}/api/apps/desktop/2.x/",
                     CallingSoftwareVersion = VersionUtility.ProductVersionNumber(),
                     CallingSoftwareLocale = ((CultureInfo)CultureConfiguration.CurrentChosenLanguage).Name
                 };
                 _httpClientProxyV5 = new ValneviaSpiroClientV2(valneviaSpiroClientV2Configuration, httpHandler, true, _isInternalUsage);
-                valneviaSpiroClientV2Configuration.BaseUrl = "https://api.service.example/api/apps/desktop/old/";
+                valneviaSpiroClientV2Configuration.BaseUrl = $"{ApiHost}/api/apps/desktop/old/";
                 _httpClientProxyV6 = new ValneviaSpiroClientV2(valneviaSpiroClientV2Configuration, httpHandler, true, _isInternalUsage);
             }
             else
@@ -165,7 +168,7 @@ namespace DrataRa.Helpers.Services
         private ValneviaSpiroClientV2 _clientV6;
         public ValneviaSpiroClientV2 HttpClientV6
         {
-            get => _clientV6 ?? (_clientV6 = CreateValneviaSpiroClientV2("https://api.service.example/api/apps/desktop/old/"));
+            get => _clientV6 ?? (_clientV6 = CreateValneviaSpiroClientV2($"{ApiHost}/api/apps/desktop/old/"));
             set => _clientV6 = value;
         }
 
@@ -184,7 +187,7 @@ namespace DrataRa.Helpers.Services
                     var user = ValneviaEncrypter.Decrypt(userEncrypted, DecryptingKey);
                     var passwordEncrypted = decrypted[1];
                     var password = ValneviaEncrypter.Decrypt(passwordEncrypted, DecryptingKey);
-                    _tokenManager = new ValneviaSpiroTokenManager("https://legacy.service.example/identityauth/", user, password, "<CLIENT_ID>");
+                    _tokenManager = new ValneviaSpiroTokenManager($"{LegacyHost}/identityauth/", user, password, "<CLIENT_ID>");
                 }
                 return _tokenManager;
             }
@@ -196,7 +199,7 @@ namespace DrataRa.Helpers.Services
         #region Token Manager V2
 
         private ValneviaSpiroTokenManagerV2 _tokenManagerV2;
-        public ValneviaSpiroTokenManagerV2 TokenManagerV2 => _tokenManagerV2 ?? (_tokenManagerV2 = new ValneviaSpiroTokenManagerV2(new ValneviaSpiroTokenManagerV2Configuration("https://api.service.example/api/apps/desktop/2.x/")
+        public ValneviaSpiroTokenManagerV2 TokenManagerV2 => _tokenManagerV2 ?? (_tokenManagerV2 = new ValneviaSpiroTokenManagerV2(new ValneviaSpiroTokenManagerV2Configuration($"{ApiHost}/api/apps/desktop/2.x/")
         {
             CallingSoftwareVersion = VersionUtility.ProductVersionNumber(),
             CallingSoftwareLocale = ((CultureInfo)CultureConfiguration.CurrentChosenLanguage).Name
@@ -456,7 +459,7 @@ namespace DrataRa.Helpers.Services
         {
             await TokenExists();
 
-            var apiURl = "https://api.service.example/api/apps/desktop/2.x/artiq/quality-control";
+            var apiURl = $"{ApiHost}/api/apps/desktop/2.x/artiq/quality-control";
 
             return await ExecuteWithTokenRefresh(async () =>
             {
@@ -480,7 +483,7 @@ namespace DrataRa.Helpers.Services
         {
             await TokenExists();
 
-            var apiURl = "https://api.service.example/api/apps/desktop/2.x/artiq/pft-report";
+            var apiURl = $"{ApiHost}/api/apps/desktop/2.x/artiq/pft-report";
 
             return await ExecuteWithTokenRefresh(async () =>
             {

@@ -15,12 +15,12 @@ public class DDSService : IDDSService
 
     public Task<bool> Authenticate(string username, string password, string accessToken)
     {
-        return _client.Authenticate(new { username, password, accessToken, region = _configuration?.Region, environment = _configuration?.Environment });
+        return InteroperabilityHttpClient.Ended(() => _client.Authenticate(new { username, password, accessToken, region = _configuration?.Region, environment = _configuration?.Environment }));
     }
 
-    public Task<List<Patient>> GetPatients() => _client.GetPatients();
+    public Task<List<Patient>> GetPatients() => InteroperabilityHttpClient.Ended(() => _client.GetPatients());
 
-    public Task<bool> SendSpirometryResults(Patient patient, SessionSpiro spiroSession) => _client.SendSpirometryResults(patient, spiroSession);
+    public Task<bool> SendSpirometryResults(Patient patient, SessionSpiro spiroSession) => InteroperabilityHttpClient.Ended(() => _client.SendSpirometryResults(patient, spiroSession));
 
     public void SetDDSConfiguration(DDSConfiguration config) => _configuration = config;
 }

@@ -9,9 +9,9 @@ public class DortarioService : IDortarioService
 
     public void SetBaseUrl(string baseUrl) => _client.BaseUrl = baseUrl;
 
-    public Task<bool> Authenticate(string username, string password) => _client.Authenticate(new { username, password });
+    public Task<bool> Authenticate(string username, string password) => InteroperabilityHttpClient.Ended(() => _client.Authenticate(new { username, password }));
 
-    public Task<List<Patient>?> GetPatients() => _client.GetPatients();
+    public Task<List<Patient>?> GetPatients() => InteroperabilityHttpClient.Ended(() => _client.GetPatients());
 
-    public Task<bool> SendSpirometryResults(Patient patient, SessionSpiro spiroSession) => _client.SendSpirometryResults(patient, spiroSession);
+    public Task<bool> SendSpirometryResults(Patient patient, SessionSpiro spiroSession) => InteroperabilityHttpClient.Ended(() => _client.SendSpirometryResults(patient, spiroSession));
 }

@@ -1,4 +1,4 @@
-// Choice of the WinspiroPRO database to import and progress of its import (DataContext: ImportDbListViewModel).
+// Choice of the legacy archive to import and progress of its import (DataContext: ImportDbListViewModel).
 namespace DrataRa.Views.Import;
 
 public partial class ImportDatabaseInfoChoiceUserControl : DesertUserControl
