@@ -277,7 +277,7 @@ namespace DrataRa.Extensions
             services.AddSingleton<IPopupService, PopupService>();
             services.AddSingleton<ISettingService, SettingServiceImpl>();
             services.AddSingleton<DrataRaWebApiService>();
-            services.AddSingleton<IDesertWebApiService, DrataRaWebApiService>();
+            services.AddSingleton<IDesertWebApiService>(provider => provider.GetRequiredService<DrataRaWebApiService>());
             services.AddSingleton<IHL7WebApiService, HL7WebApiService>();
             services.AddSingleton<IHL7FileService, HL7FileService>();
             services.AddSingleton<IHL7PatientParser, HL7PatientParser>();
