@@ -13,19 +13,29 @@ using FhirPatient = Hl7.Fhir.Model.Patient;
 
 namespace DrataRa.Tests;
 
-/// <summary>Starts the FHIR stand-in (stubs/FhirServer) on a free 127.0.0.1 port</summary>
+/// <summary>Starts the FHIR stand-in (stubs/FhirServer) on a free 127.0.0.1 port, trying another when one is taken</summary>
 internal static class FhirStandIn
 {
     internal static FhirStandInServer Start(Action<FhirStandInOptions> configure = null)
     {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var options = new FhirStandInOptions { Port = ((IPEndPoint)listener.LocalEndpoint).Port };
-        listener.Stop();
-        configure?.Invoke(options);
-        var server = new FhirStandInServer(options);
-        server.Start();
-        return server;
+        for (var attempt = 1; ; attempt++)
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var options = new FhirStandInOptions { Port = ((IPEndPoint)listener.LocalEndpoint).Port };
+            listener.Stop();
+            configure?.Invoke(options);
+            var server = new FhirStandInServer(options);
+            try
+            {
+                server.Start();
+                return server;
+            }
+            catch (HttpListenerException) when (attempt < 5)
+            {
+                // the free port was taken (by another test's connection) before the server bound it
+            }
+        }
     }
 
     internal static FhirClient Client(string baseUrl, string token = null)
