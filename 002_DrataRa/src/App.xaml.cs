@@ -40,9 +40,8 @@ public partial class App : Application
                     // Last: it reads the repositories and services above, and its interoperability units of work replace the default ones
                     .SetConfigurationFromAppArgs();
             })
-            .Build();
-
-        DrataRaDependencyInjector.Instance.SetServiceProvider(AppHost.Services);
+            .Build()
+            .SetDrataRaDependencyInjector();
     }
 
     protected override async void OnStartup(StartupEventArgs e)

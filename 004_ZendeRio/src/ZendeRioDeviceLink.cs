@@ -10,9 +10,8 @@ namespace ZendeRio;
 /// </summary>
 public class ZendeRioDevice : IDisposable
 {
-    // Device Information service: model number and firmware revision strings
+    // Device Information service: firmware revision string
     private static readonly Guid DeviceInformationService = new("0000180a-0000-1000-8000-00805f9b34fb");
-    private static readonly Guid ModelNumberCharacteristic = new("00002a24-0000-1000-8000-00805f9b34fb");
     private static readonly Guid FirmwareRevisionCharacteristic = new("00002a26-0000-1000-8000-00805f9b34fb");
 
     private BluetoothLEDevice _device;
@@ -23,11 +22,8 @@ public class ZendeRioDevice : IDisposable
     public event EventHandler<byte[]> PacketReceived;
 
     public List<DeviceService> Services { get; } = new();
-    public List<DeviceCharacteristic> Characteristics { get; } = new();
     public string Name => _device?.Name ?? string.Empty;
-    public string ModelNumber { get; private set; } = string.Empty;
     public string FirmwareVersion { get; private set; } = string.Empty;
-    public bool IsConnected => _device?.ConnectionStatus == BluetoothConnectionStatus.Connected;
 
     /// <summary>
     ///     Checksum of a command packet: the low byte of the sum of bytes 0..16.
@@ -42,7 +38,7 @@ public class ZendeRioDevice : IDisposable
 
     /// <summary>
     ///     Connects to the device id found by discovery, finds its write and notify characteristics and reads
-    ///     its model number and firmware version.
+    ///     its firmware version.
     /// </summary>
     public async Task<bool> ConnectAsync(string deviceId)
     {
@@ -60,10 +56,8 @@ public class ZendeRioDevice : IDisposable
             if (chars.Status != GattCommunicationStatus.Success) continue;
             foreach (var c in chars.Characteristics)
             {
-                Characteristics.Add(new DeviceCharacteristic { UIID = c.Uuid.ToString(), GattDeviceCharacteristic = c });
                 if (service.Uuid == DeviceInformationService)
                 {
-                    if (c.Uuid == ModelNumberCharacteristic) ModelNumber = await ReadStringAsync(c);
                     if (c.Uuid == FirmwareRevisionCharacteristic) FirmwareVersion = await ReadStringAsync(c);
                     continue;
                 }
@@ -137,7 +131,6 @@ public class ZendeRioDevice : IDisposable
     {
         foreach (var s in Services) s.GattDeviceService?.Dispose();
         Services.Clear();
-        Characteristics.Clear();
         _device?.Dispose();
         _device = null;
         _write = _notify = null;

@@ -20,7 +20,6 @@ namespace AlvaRo
         private const int ArchiveChunk = 512;
 
         private CancellationTokenSource _testCancellation;
-        private Task _testTask;
         private byte[] _rawInfo;
         private ushort _pid;
 
@@ -62,8 +61,13 @@ namespace AlvaRo
         /// <summary>Reads exactly count bytes into buffer, false on time-out or link error.</summary>
         protected abstract bool Receive(byte[] buffer, int count, int timeoutMs);
 
-        /// <summary>Reads the device information area (SDA) and the product id.</summary>
-        protected abstract bool ReadDeviceInfo(out byte[] rawInfo, out ushort pid);
+        /// <summary>Reads the device information area (SDA) and the product id: a cod_GET_DEVICE_INFO block, no product id.</summary>
+        protected virtual bool ReadDeviceInfo(out byte[] rawInfo, out ushort pid)
+        {
+            pid = 0;
+            rawInfo = Request(ValneviaCommand.cod_GET_DEVICE_INFO);
+            return rawInfo != null;
+        }
 
         public abstract int GetNumberOfConnectedDevices();
 
@@ -80,7 +84,7 @@ namespace AlvaRo
         }
 
         /// <summary>A data block: 2-byte big-endian length, then the bytes; null when the link fails.</summary>
-        protected byte[] ReadBlock()
+        private byte[] ReadBlock()
         {
             var length = ReadBytes(2);
             return length == null ? null : ReadBytes(length[0] * 256 + length[1]);
@@ -248,7 +252,7 @@ namespace AlvaRo
             }
             _testCancellation = new CancellationTokenSource();
             var token = _testCancellation.Token;
-            _testTask = Task.Run(() => RunSpirometryStream(testType, token));
+            Task.Run(() => RunSpirometryStream(testType, token));
         }
 
         /// <summary>
@@ -338,7 +342,7 @@ namespace AlvaRo
             }
             _testCancellation = new CancellationTokenSource();
             var token = _testCancellation.Token;
-            _testTask = Task.Run(() =>
+            Task.Run(() =>
             {
                 var curve = new List<byte>();
                 var packet = new byte[3];
@@ -444,7 +448,7 @@ namespace AlvaRo
 
             _testCancellation = new CancellationTokenSource();
             var token = _testCancellation.Token;
-            _testTask = Task.Run(() =>
+            Task.Run(() =>
             {
                 var curve = new List<byte>();
                 var packet = new byte[3];

@@ -16,8 +16,6 @@ namespace MidaVik
     /// </summary>
     public class ValneviaCommBLE : ValneviaCommBase
     {
-        private const byte cod_GET_DEVICE_INFO = 0x0B;
-
         private static ValneviaCommBLE _instance;
         private readonly BlockingCollection<byte> _received = new();
         private ZendeRioDevice _device;
@@ -161,13 +159,6 @@ namespace MidaVik
                 if (left < TimeSpan.Zero || !_received.TryTake(out buffer[i], left)) return false;
             }
             return true;
-        }
-
-        protected override bool ReadDeviceInfo(out byte[] rawInfo, out ushort pid)
-        {
-            pid = 0;
-            rawInfo = Send(cod_GET_DEVICE_INFO) ? ReadBlock() : null;
-            return rawInfo != null;
         }
 
         public override int GetNumberOfConnectedDevices() => deviceConnected ? 1 : 0;

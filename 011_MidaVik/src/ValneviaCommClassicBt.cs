@@ -95,13 +95,6 @@ namespace MidaVik
             return true;
         }
 
-        protected override bool ReadDeviceInfo(out byte[] rawInfo, out ushort pid)
-        {
-            pid = 0;
-            rawInfo = Send((byte)0x0B, null) ? ReadBlock() : null;    // cod_GET_DEVICE_INFO
-            return rawInfo != null;
-        }
-
         public override int GetNumberOfConnectedDevices() => _service.IsConnected ? 1 : 0;
     }
 }

@@ -28,10 +28,7 @@ namespace ZalvaZa
         {
             _dbPath = dbPath;
             _password = password;
-            PendingImportPath = pendingImportPath;
         }
-
-        public string PendingImportPath { get; }
 
         /// <summary>The application's groups, to which the archive's groups are matched.</summary>
         public List<Group> MspGroups { get; set; } = new();

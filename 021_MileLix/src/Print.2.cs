@@ -189,7 +189,7 @@ namespace MileLix
         /// <returns>True if some post tests pass the conditions</returns>
         private static bool IsAllCurvesConfig(TrialTypeCode trialType, bool showOnlyBestCurve, PrintConfiguration printConfiguration, List<TrialSpiro> spiroTrialsPost)
         {
-            if ((trialType == TrialTypeCode.FVC || trialType == TrialTypeCode.FVC) && !showOnlyBestCurve)
+            if (trialType == TrialTypeCode.FVC && !showOnlyBestCurve)
             {
                 var segmentedPrintTypeConditions = printConfiguration.PrintType == PrintType.EXPORT_ONE_TAB_REPORT_A4
                                                    || printConfiguration.PrintType == PrintType.PRINT_WITHOUT_SCORE_GRID;

@@ -14,7 +14,7 @@ namespace MileLix
         {
             for (var i = 0; i < bestAndPredictedValues.Count; i++)
             {
-                var isFvc = bestAndPredictedValues[i].Code == ParameterCode.FVC || bestAndPredictedValues[i].Code == ParameterCode.FVC;
+                var isFvc = bestAndPredictedValues[i].Code == ParameterCode.FVC;
 
                 rows[i].ParameterName = bestAndPredictedValues[i].Name;
                 rows[i].PredictedValue = bestAndPredictedValues[i].PredictedValue == 0 ? "-" : Math.Round(bestAndPredictedValues[i].PredictedValue, 2).ToString("N2");
@@ -30,8 +30,6 @@ namespace MileLix
                 if (printConfiguration.PrintType == PrintType.SpiroSmall)
                 {
                     if (bestAndPredictedValues[i].Code == ParameterCode.PEF ||
-                        bestAndPredictedValues[i].Code == ParameterCode.PEF ||
-                        bestAndPredictedValues[i].Code == ParameterCode.FEF2575 ||
                         bestAndPredictedValues[i].Code == ParameterCode.FEF2575 ||
                         bestAndPredictedValues[i].Code == ParameterCode.FEF75 ||
                         bestAndPredictedValues[i].Code == ParameterCode.FEF75)
@@ -77,8 +75,6 @@ namespace MileLix
                 if (isPost)
                 {
                     var isSpirometrySmallPrint = printConfiguration.PrintType == PrintType.SpiroSmall && (bestAndPredictedValues[i].Code == ParameterCode.PEF ||
-                                                                                                          bestAndPredictedValues[i].Code == ParameterCode.PEF ||
-                                                                                                          bestAndPredictedValues[i].Code == ParameterCode.FEF2575 ||
                                                                                                           bestAndPredictedValues[i].Code == ParameterCode.FEF2575 ||
                                                                                                           bestAndPredictedValues[i].Code == ParameterCode.FEF75 ||
                                                                                                           bestAndPredictedValues[i].Code == ParameterCode.FEF75);
@@ -166,7 +162,7 @@ namespace MileLix
         {
             for (var i = 0; i < bestAndPredictedValues.Count; i++)
             {
-                var isFvc = bestAndPredictedValues[i].Code == ParameterCode.FVC || bestAndPredictedValues[i].Code == ParameterCode.FVC;
+                var isFvc = bestAndPredictedValues[i].Code == ParameterCode.FVC;
 
                 rows[i].ParameterName = bestAndPredictedValues[i].Name;
                 rows[i].PredictedValue = bestAndPredictedValues[i].PredictedValue == 0 ? "-" : Math.Round(bestAndPredictedValues[i].PredictedValue, 2).ToString("N2");
@@ -182,8 +178,6 @@ namespace MileLix
                 if (printConfiguration.PrintType == PrintType.SpiroSmall)
                 {
                     if (bestAndPredictedValues[i].Code == ParameterCode.PEF ||
-                        bestAndPredictedValues[i].Code == ParameterCode.PEF ||
-                        bestAndPredictedValues[i].Code == ParameterCode.FEF2575 ||
                         bestAndPredictedValues[i].Code == ParameterCode.FEF2575 ||
                         bestAndPredictedValues[i].Code == ParameterCode.FEF75 ||
                         bestAndPredictedValues[i].Code == ParameterCode.FEF75)
@@ -231,8 +225,6 @@ namespace MileLix
                     if (printConfiguration.PrintType == PrintType.SpiroSmall)
                     {
                         if (bestAndPredictedValues[i].Code == ParameterCode.PEF ||
-                            bestAndPredictedValues[i].Code == ParameterCode.PEF ||
-                            bestAndPredictedValues[i].Code == ParameterCode.FEF2575 ||
                             bestAndPredictedValues[i].Code == ParameterCode.FEF2575 ||
                             bestAndPredictedValues[i].Code == ParameterCode.FEF75 ||
                             bestAndPredictedValues[i].Code == ParameterCode.FEF75)

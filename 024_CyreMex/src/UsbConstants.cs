@@ -5,7 +5,6 @@ namespace CyreMex
     /// </summary>
     public static class UsbConstants
     {
-        public const int WM_DEVICECHANGE = 0x0219;
         public const int DEVICE_ARRIVAL = 0x8000;
         public const int DEVICE_REMOVECOMPLETE = 0x8004;
         public const int DBT_DEVTYP_DEVICEINTERFACE = 5;

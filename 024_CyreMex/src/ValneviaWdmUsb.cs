@@ -40,7 +40,7 @@ namespace CyreMex
         /// </summary>
         /// <param name="devPid"></param>
         /// <returns></returns>
-        public virtual int GetSdaLen(ushort devPid)
+        public int GetSdaLen(ushort devPid)
         {
             return valneviaDevice.GetSdaLen(devPid);
         }
@@ -100,7 +100,7 @@ namespace CyreMex
         /// <param name="dataBuffer">A byte array for incomming data.</param>
         /// <param name="numData">The number of bytes to read.</param>
         /// <param name="Cmd">The command sent in the request.</param>
-        public virtual bool GetCommand(ref byte[] dataBuffer, int numData, byte cmd)
+        public bool GetCommand(ref byte[] dataBuffer, int numData, byte cmd)
         {
             AddDebugLog("GetCommand: " + BitConverter.ToString([cmd]).Replace("-", " "));
             byte[] bData = new byte[numData];

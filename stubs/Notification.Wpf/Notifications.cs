@@ -8,11 +8,11 @@ using Notification.Wpf.Classes;
 
 namespace Notification.Wpf
 {
-    public enum NotificationType { None, Information, Success, Warning, Error, Notification }
+    public enum NotificationType { None, Error }
 
-    public enum NotificationTextTrimType { NoTrim, Trim, Attach, AttachIfMoreRows }
+    public enum NotificationTextTrimType { NoTrim }
 
-    public enum ImagePosition { None, Left, Right, Top, Bottom, Center }
+    public enum ImagePosition { Left }
 
     public class NotificationContent
     {
@@ -85,9 +85,6 @@ namespace Notification.Wpf.Classes
 
     public class TextContentSettings
     {
-        public double FontSize { get; set; }
-        public FontFamily FontFamily { get; set; }
-        public FontWeight FontWeight { get; set; }
     }
 }
 

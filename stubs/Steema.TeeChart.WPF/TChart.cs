@@ -30,17 +30,15 @@ namespace Steema.TeeChart.WPF
         public string Text { get; set; }
         public double X { get; set; }
         public double Y { get; set; }
-        public bool DrawLabel { get; set; } = true;
         public double LabelValue { get; set; }
     }
 
     public class TChart : Control
     {
-        public TChart() { Chart = new Chart(this); }
         public event PaintChartEventHandler AfterDraw;
         public event SeriesEventHandler ClickSeries;
         public event MouseEventHandler ClickBackground;
-        public Chart Chart { get; }
+        public Chart Chart { get; } = new();
         public SeriesCollection Series => Chart.Series;
         public Axes Axes => Chart.Axes;
         public ToolsCollection Tools => Chart.Tools;
@@ -52,16 +50,10 @@ namespace Steema.TeeChart.WPF
         public bool AutoRepaint { get; set; } = true;
         public Header Header => Chart.Header;
         public Legend Legend => Chart.Legend;
-        public Aspect Aspect => Chart.Aspect;
-        public void Invalidate() { }
-        public void Refresh() { }
     }
 
     public class Chart
     {
-        public Chart() { }
-        public Chart(TChart parent) { Parent = parent; }
-        public TChart Parent { get; }
         public SeriesCollection Series { get; } = new();
         public Axes Axes { get; } = new();
         public ToolsCollection Tools { get; } = new();
@@ -70,15 +62,12 @@ namespace Steema.TeeChart.WPF
         public Scroll Panning { get; } = new();
         public Header Header { get; } = new();
         public Legend Legend { get; } = new();
-        public Aspect Aspect { get; } = new();
         public bool AutoRepaint { get; set; } = true;
-        public void Invalidate() { }
     }
 
     public class TeeBase { public bool Visible { get; set; } = true; }
     public class Header : TeeBase { public string Text { get; set; } }
     public class Legend : TeeBase { }
-    public class Aspect { public bool View3D { get; set; } }
     public class Zoom { public ZoomDirections Direction { get; set; } public bool Allow { get; set; } = true; }
     public class Scroll { public ScrollModes Allow { get; set; } }
 
@@ -136,25 +125,17 @@ namespace Steema.TeeChart.WPF
 
     public class Axis : TeeBase
     {
-        public Axis() { }
-        public Axis(bool horizontal, bool otherSide, Chart chart) { Horizontal = horizontal; OtherSide = otherSide; }
-        public Axis(Chart chart) { }
         public event GetAxisDrawLabelEventHandler GetAxisDrawLabel;
         public bool Horizontal { get; set; }
-        public bool OtherSide { get; set; }
         public double Minimum { get; set; }
         public double Maximum { get; set; }
         public double Increment { get; set; }
         public bool Automatic { get; set; } = true;
-        public bool AutomaticMinimum { get; set; } = true;
-        public bool AutomaticMaximum { get; set; } = true;
         public double StartPosition { get; set; }
-        public double EndPosition { get; set; } = 100;
         public double RelativePosition { get; set; }
         public ChartPen AxisPen { get; } = new();
         public Grid Grid { get; } = new();
         public Ticks Ticks { get; } = new();
-        public Ticks MinorTicks { get; } = new();
         public AxisLabels Labels { get; } = new();
         public AxisTitle Title { get; } = new();
         public AxisCollection SubAxes { get; } = new();
@@ -178,7 +159,6 @@ namespace Steema.TeeChart.WPF
         public string ValueFormat { get; set; }
         public string Text { get; set; }
         public double Angle { get; set; }
-        public StringList Items { get; } = new();
     }
 
 
@@ -186,7 +166,6 @@ namespace Steema.TeeChart.WPF
     {
         public new Series Add(Series s) { base.Add(s); return s; }
         public List<T> OfType<T>() => Enumerable.OfType<T>(this).ToList();
-        public Series WithTitle(string title) => this.FirstOrDefault(s => s.Title == title);
     }
 
     public class ToolsCollection : List<Tool>
@@ -201,7 +180,6 @@ namespace Steema.TeeChart.WPF.Drawing
     {
         public ChartPen Pen { get; } = new();
         public ChartFont Font { get; } = new();
-        public void TextOut(double x, double y, string text) { }
         public void Line(double x0, double y0, double x1, double y1) { }
     }
 }
@@ -248,12 +226,10 @@ namespace Steema.TeeChart.WPF.Styles
 
     public class MarksItems { public TeeBase this[int index] => new(); }
     public class SeriesLegend : TeeBase { }
-    public class SeriesPointer : TeeBase { public PointerStyles Style { get; set; } public double HorizSize { get; set; } public double VertSize { get; set; } public double SizeDouble { get; set; } public bool InflateMargins { get; set; } public ChartPen Pen { get; } = new(); public Color Color { get; set; } }
+    public class SeriesPointer : TeeBase { public PointerStyles Style { get; set; } public double VertSize { get; set; } public double SizeDouble { get; set; } public bool InflateMargins { get; set; } public ChartPen Pen { get; } = new(); public Color Color { get; set; } }
 
     public class Series
     {
-        public Series() { }
-        public Series(Chart chart) { chart?.Series.Add(this); }
         public event MouseEventHandler MouseEnter;
         public event MouseEventHandler MouseLeave;
         public string Title { get; set; }
@@ -265,7 +241,6 @@ namespace Steema.TeeChart.WPF.Styles
         public Cursor Cursor { get; set; }
         public string ValueFormat { get; set; }
         public Axis CustomVertAxis { get; set; }
-        public Axis CustomHorizAxis { get; set; }
         public ValueList XValues { get; } = new();
         public ValueList YValues { get; } = new();
         public StringList Labels { get; set; } = new();
@@ -297,8 +272,6 @@ namespace Steema.TeeChart.WPF.Styles
         public void ColorRange(ValueList values, double fromValue, double toValue, Color color) { }
         public double MinXValue() => XValues.Minimum;
         public double MaxXValue() => XValues.Maximum;
-        public double MinYValue() => YValues.Minimum;
-        public double MaxYValue() => YValues.Maximum;
 
         public virtual void Clear()
         {
@@ -315,27 +288,18 @@ namespace Steema.TeeChart.WPF.Styles
         }
 
         public void Repaint() { }
-        public void BeginUpdate() { }
-        public void EndUpdate() { }
-        public int Clicked(double x, double y) => -1;
-        public int Clicked(Point p) => -1;
-        public double CalcXPos(int index) => XValues[index];
-        public double CalcYPos(int index) => YValues[index];
     }
 
-    public class CustomPoint : Series { public CustomPoint() { } public CustomPoint(Chart c) : base(c) { } public SeriesPointer Pointer { get; } = new(); }
-    public class FastLine : Series { public FastLine() { } public FastLine(Chart c) : base(c) { } public bool DrawAllPoints { get; set; } = true; public bool TreatNulls { get; set; } }
-    public class Line : CustomPoint { public Line() { } public Line(Chart c) : base(c) { } public bool Stairs { get; set; } }
-    public class Points : CustomPoint { public Points() { } public Points(Chart c) : base(c) { } }
-    public class Area : Series { public Area() { } public Area(Chart c) : base(c) { } public ChartPen AreaLines { get; } = new(); public bool UseOrigin { get; set; } public ChartBrush AreaBrush { get; } = new(); public MultiAreas MultiArea { get; set; } }
+    public class CustomPoint : Series { public SeriesPointer Pointer { get; } = new(); }
+    public class FastLine : Series { }
+    public class Line : CustomPoint { }
+    public class Area : Series { public ChartPen AreaLines { get; } = new(); public bool UseOrigin { get; set; } public ChartBrush AreaBrush { get; } = new(); public MultiAreas MultiArea { get; set; } }
     public class ChartBrush { public bool Visible { get; set; } = true; public Color Color { get; set; } }
-    public class Bar : Series { public Bar() { } public Bar(Chart c) : base(c) { } }
-    public class Bubble : CustomPoint { public Bubble() { } public Bubble(Chart c) : base(c) { } public ValueList RadiusValues { get; } = new(); public int Add(double x, double y, double radius, string text, Color color) { RadiusValues.Add(radius); return Add(x, y, text); } }
+    public class Bar : Series { }
+    public class Bubble : CustomPoint { public ValueList RadiusValues { get; } = new(); public int Add(double x, double y, double radius, string text, Color color) { RadiusValues.Add(radius); return Add(x, y, text); } }
 
     public class Gantt : CustomPoint
     {
-        public Gantt() { }
-        public Gantt(Chart c) : base(c) { }
         public ValueList StartValues => XValues;
         public ValueList EndValues { get; } = new();
         public bool ColorEach { get; set; }
@@ -368,7 +332,6 @@ namespace Steema.TeeChart.WPF.Tools
         public int x { get; set; }
         public int y { get; set; }
         public Series Series { get; set; }
-        public int ValueIndex { get; set; }
         public int SnapPoint { get; set; }
     }
 
@@ -415,7 +378,6 @@ namespace Steema.TeeChart.WPF.Tools
         public object Tag { get; set; }
         public bool ResizeStart { get; set; }
         public bool ResizeEnd { get; set; }
-        public bool AllowDrag { get; set; }
         public ChartPen Pen { get; } = new();
         public ChartPen StartLinePen { get; } = new();
         public ChartPen EndLinePen { get; } = new();
@@ -467,7 +429,6 @@ namespace Steema.TeeChart.WPF
 {
     public static class Utils
     {
-        public static DateTimeSteps DateTimeStep(double value) => DateTimeSteps.None;
         public static double GetDateTimeStep(DateTimeSteps step) => step switch
         {
             DateTimeSteps.OneSecond => 1.0 / 86400, DateTimeSteps.TenSeconds => 10.0 / 86400, DateTimeSteps.FifteenSeconds => 15.0 / 86400,

@@ -19,7 +19,6 @@ namespace System.Windows.Forms.DataVisualization.Charting
     public class NamedCollection<T> : Collection<T>
     {
         public T this[string name] => this.FirstOrDefault(i => (i as ChartNamedElement)?.Name == name);
-        public T FindByName(string name) => this[name];
     }
 
     public abstract class ChartNamedElement { public string Name { get; set; } }
@@ -29,11 +28,9 @@ namespace System.Windows.Forms.DataVisualization.Charting
         public NamedCollection<Series> Series { get; } = new();
         public NamedCollection<ChartArea> ChartAreas { get; } = new();
         public NamedCollection<Legend> Legends { get; } = new();
-        public NamedCollection<Title> Titles { get; } = new();
         public Collection<Annotation> Annotations { get; } = new();
         public int Width { get; set; } = 300;
         public int Height { get; set; } = 300;
-        public Size Size { get => new(Width, Height); set { Width = value.Width; Height = value.Height; } }
         public bool Visible { get; set; } = true;
         public Color BackColor { get; set; } = Color.White;
         public string Name { get; set; }
@@ -48,7 +45,6 @@ namespace System.Windows.Forms.DataVisualization.Charting
         public ChartArea(string name) { Name = name; }
         public Axis AxisX { get; } = new();
         public Axis AxisY { get; } = new();
-        public Axis AxisX2 { get; } = new();
         public Axis AxisY2 { get; } = new();
         public Color BackColor { get; set; }
         public Color BorderColor { get; set; }
@@ -56,7 +52,6 @@ namespace System.Windows.Forms.DataVisualization.Charting
         public ChartDashStyle BorderDashStyle { get; set; }
         public string AlignWithChartArea { get; set; }
         public ElementPosition Position { get; set; } = new();
-        public ElementPosition InnerPlotPosition { get; set; } = new();
     }
 
     public class ElementPosition
@@ -67,7 +62,6 @@ namespace System.Windows.Forms.DataVisualization.Charting
         public float Y { get; set; }
         public float Width { get; set; }
         public float Height { get; set; }
-        public bool Auto { get; set; } = true;
     }
 
     public class Axis
@@ -80,14 +74,11 @@ namespace System.Windows.Forms.DataVisualization.Charting
         public double Interval { get; set; }
         public Color LineColor { get; set; }
         public int LineWidth { get; set; } = 1;
-        public bool IsStartedFromZero { get; set; } = true;
         public bool IsMarginVisible { get; set; } = true;
         public LabelAutoFitStyles LabelAutoFitStyle { get; set; }
         public LabelStyle LabelStyle { get; set; } = new();
         public Grid MajorGrid { get; set; } = new();
-        public Grid MinorGrid { get; set; } = new() { Enabled = false };
         public TickMark MajorTickMark { get; set; } = new();
-        public TickMark MinorTickMark { get; set; } = new() { Enabled = false };
         public Collection<StripLine> StripLines { get; } = new();
         public CustomLabelsCollection CustomLabels { get; } = new();
     }
@@ -101,7 +92,6 @@ namespace System.Windows.Forms.DataVisualization.Charting
         public double Interval { get; set; }
         public double IntervalOffset { get; set; }
         public bool IsStaggered { get; set; }
-        public int Angle { get; set; }
     }
 
     public class Grid
@@ -130,23 +120,15 @@ namespace System.Windows.Forms.DataVisualization.Charting
 
     public class CustomLabel
     {
-        public CustomLabel() { }
-        public CustomLabel(double fromPosition, double toPosition, string text, int labelRow, LabelMarkStyle markStyle)
-        { FromPosition = fromPosition; ToPosition = toPosition; Text = text; RowIndex = labelRow; }
-        public double FromPosition { get; set; }
-        public double ToPosition { get; set; }
         public string Text { get; set; }
-        public int RowIndex { get; set; }
         public Color ForeColor { get; set; }
     }
-
-    public enum LabelMarkStyle { None, SideMark, LineSideMark, Box }
 
     public class CustomLabelsCollection : Collection<CustomLabel>
     {
         public CustomLabel Add(double fromPosition, double toPosition, string text)
         {
-            var label = new CustomLabel { FromPosition = fromPosition, ToPosition = toPosition, Text = text };
+            var label = new CustomLabel { Text = text };
             Add(label);
             return label;
         }
@@ -168,7 +150,6 @@ namespace System.Windows.Forms.DataVisualization.Charting
         public Color MarkerBorderColor { get; set; }
         public int MarkerSize { get; set; } = 5;
         public AxisType YAxisType { get; set; }
-        public AxisType XAxisType { get; set; }
         public int YValuesPerPoint { get; set; } = 1;
         public bool IsVisibleInLegend { get; set; } = true;
         public string LegendText { get; set; }
@@ -184,7 +165,6 @@ namespace System.Windows.Forms.DataVisualization.Charting
         public double[] YValues { get; set; } = new double[1];
         public Color Color { get; set; }
         public bool IsEmpty { get; set; }
-        public string Label { get; set; }
         public MarkerStyle MarkerStyle { get; set; }
         public int MarkerSize { get; set; }
         public Color MarkerColor { get; set; }
@@ -207,16 +187,6 @@ namespace System.Windows.Forms.DataVisualization.Charting
             Add(point);
             return Count - 1;
         }
-
-        public int AddY(params object[] yValue)
-        {
-            var point = new DataPoint { XValue = Count + 1, YValues = yValue.Select(DataPoint.ToDouble).ToArray() };
-            Add(point);
-            return Count - 1;
-        }
-
-        public DataPoint FindMaxByValue(string valueName = "Y") => this.OrderByDescending(p => valueName == "X" ? p.XValue : p.YValues[0]).FirstOrDefault();
-        public DataPoint FindMinByValue(string valueName = "Y") => this.OrderBy(p => valueName == "X" ? p.XValue : p.YValues[0]).FirstOrDefault();
     }
 
     public class Legend : ChartNamedElement
@@ -228,20 +198,10 @@ namespace System.Windows.Forms.DataVisualization.Charting
         public StringAlignment Alignment { get; set; }
         public Font Font { get; set; }
         public bool Enabled { get; set; } = true;
-        public bool IsDockedInsideChartArea { get; set; }
-        public string DockedToChartArea { get; set; }
         public ElementPosition Position { get; set; } = new();
         public Color BackColor { get; set; }
         public Color ForeColor { get; set; }
         public Color BorderColor { get; set; }
-    }
-
-    public class Title : ChartNamedElement
-    {
-        public string Text { get; set; }
-        public Font Font { get; set; }
-        public Color ForeColor { get; set; }
-        public Docking Docking { get; set; }
     }
 
     public abstract class Annotation : ChartNamedElement
@@ -250,10 +210,7 @@ namespace System.Windows.Forms.DataVisualization.Charting
         public double Y { get; set; } = double.NaN;
         public double Width { get; set; } = double.NaN;
         public double Height { get; set; } = double.NaN;
-        public string AxisXName { get; set; }
-        public string AxisYName { get; set; }
         public string ClipToChartArea { get; set; }
-        public bool IsSizeAlwaysRelative { get; set; } = true;
         public ContentAlignment Alignment { get; set; }
         public ContentAlignment AnchorAlignment { get; set; }
         public double AnchorX { get; set; } = double.NaN;

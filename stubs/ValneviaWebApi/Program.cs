@@ -2,7 +2,7 @@
 // Settings (command line --Name value, or environment VALNEVIAWEBAPI_Name): Port (default 5080), DataFolder (default ./data).
 // Serves the routes IxvaNia's clients call: /identityauth (client-credentials tokens for ValneviaSpiroClient),
 // /corewebapi/{v}/... (ValneviaSpiroClient) and /api/apps/desktop/{channel}/... (ValneviaSpiroClientV2).
-// It stores feedback, survey answers, analytics, errors, HL7 results and hardware logs, signs in against the users of
+// It stores feedback, survey answers, analytics, errors and hardware logs, signs in against the users of
 // its folder and lists the firmware and manual files of its folder. Its ArtiQ answers are plain results derived from
 // the request (Artiq.cs), not an AI's. Its activation, licence and platinum answers
 // always refuse. GET /stub/{kind} reads back what it was sent.
@@ -68,28 +68,6 @@ identity.MapPost("/connect/token", async (HttpContext ctx) =>
 
 var legacy = app.MapGroup("/corewebapi/{apiVersion}");
 
-legacy.MapGet("/version", (HttpContext ctx) =>
-{
-    var setup = store.LatestSetup();
-
-    if (ctx.Request.Query.ContainsKey("version"))
-    {
-        return setup != null && ctx.Request.Query["version"] == setup.Value.Version
-            ? Results.File(setup.Value.File, "application/octet-stream")
-            : Results.NotFound();
-    }
-
-    return Json(setup == null
-        ? new JObject { ["Error"] = "No version available" }
-        : new JObject
-        {
-            ["LatestVersion"] = setup.Value.Version,
-            ["IsDownloadAvailable"] = true,
-            ["IsCritical"] = false,
-            ["FileSize"] = new FileInfo(setup.Value.File).Length,
-            ["Url"] = $"{Host(ctx)}/corewebapi/{ctx.Request.RouteValues["apiVersion"]}/version/download/"
-        });
-});
 legacy.MapGet("/version/download", () => store.LatestSetup() is { } setup ? Results.File(setup.File, "application/octet-stream") : Results.NotFound());
 
 legacy.MapPost("/firmware", Task<IResult> (HttpContext ctx) => Authorized(ctx, async (_, body) =>
@@ -105,7 +83,6 @@ foreach (var route in new[] { "/activation", "/activation/CheckEmailActivation",
 
 legacy.MapPost("/activation/LicenseAvailable", Task<IResult> (HttpContext ctx) => Authorized(ctx, (_, _) =>
     Task.FromResult(Json(new JObject { ["is_successful"] = false, ["expiring_date"] = null, ["message"] = ActivationRefusal }))));
-legacy.MapPost("/activation/legacy", Task<IResult> (HttpContext ctx) => Authorized(ctx, (_, _) => Task.FromResult(Json(new JObject { ["email"] = null }))));
 
 legacy.MapPost("/feedback", Task<IResult> (HttpContext ctx) => Authorized(ctx, (subject, body) => Task.FromResult(Json(SaveFeedback(subject, body)))));
 legacy.MapPost("/instantsurvey/ask", Task<IResult> (HttpContext ctx) => Authorized(ctx, (_, body) => Task.FromResult(Json(AskSurvey(body, false)))));
@@ -118,22 +95,6 @@ legacy.MapPost("/errors", Task<IResult> (HttpContext ctx) => Authorized(ctx, (su
 }));
 legacy.MapPost("/activeusercommunication", Task<IResult> (HttpContext ctx) => Authorized(ctx, (subject, body) =>
     Task.FromResult(Json(SaveActiveUser(subject, body) ?? ""))));
-
-legacy.MapGet("/hl7/patient", (HttpContext ctx) => AuthorizedGet(ctx, _ =>
-{
-    var path = store.PathOf("hl7", "patient.hl7");
-    return File.Exists(path) ? Json(new JObject { ["patient"] = File.ReadAllText(path) }) : Json(new JObject { ["ErrorMessage"] = "No demo patient" }, 404);
-}));
-legacy.MapPost("/hl7/results", Task<IResult> (HttpContext ctx) => Authorized(ctx, (subject, body) =>
-{
-    if (string.IsNullOrWhiteSpace(Str(body, "hl7")))
-    {
-        return Task.FromResult(Json(new JObject { ["saved"] = false, ["ErrorMessage"] = "hl7 is required" }, 400));
-    }
-
-    store.Save("hl7-results", Stamp(subject, body));
-    return Task.FromResult(Json(new JObject { ["saved"] = true }));
-}));
 
 legacy.MapPost("/version/switchVersion", Task<IResult> (HttpContext ctx) => Authorized(ctx, (subject, body) =>
     Task.FromResult(Json(SaveSwitch(subject, body) ?? ""))));

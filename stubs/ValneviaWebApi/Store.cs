@@ -6,7 +6,7 @@ namespace ValneviaWebApi;
 
 /// <summary>
 /// The stand-in's own folder: users.json and clients.json (who may sign in), surveys.json, firmware/&lt;device pid&gt;/,
-/// manuals/&lt;device&gt;/&lt;language&gt;/, version/ (latest setup), hl7/patient.hl7, configuration/; what it is sent is
+/// manuals/&lt;device&gt;/&lt;language&gt;/, version/ (latest setup), configuration/; what it is sent is
 /// kept in memory and appended to received/&lt;kind&gt;.json.
 /// </summary>
 public class Store

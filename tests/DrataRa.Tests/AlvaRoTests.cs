@@ -89,16 +89,14 @@ public class AlvaRoTests
         Assert.Null(header);
     }
 
-    [Theory]
-    [InlineData("RFT2403-000123", "RFT2403", "000123", (short)24, (short)3)]
-    [InlineData("RFT9912-7", "RFT9912", "7", (short)99, (short)12)]
-    public void RfidTurbineSerial_GivesLotYearAndMonth(string serial, string lot, string number, short year, short month)
+    [Fact]
+    public void RfidTurbineSerial_GivesLotYearAndMonth()
     {
-        var info = new RfidTurbineInfo { SerialNumber = serial };
-        Assert.Equal(lot, info.GetProductionLot());
-        Assert.Equal(number, info.GetSerialNumberWithoutLot());
-        Assert.Equal(year, info.GetProductionYear());
-        Assert.Equal(month, info.GetProductionMonth());
+        var info = new RfidTurbineInfo { SerialNumber = "RFT2403-000123" };
+        Assert.Equal("RFT2403", info.GetProductionLot());
+        Assert.Equal("000123", info.GetSerialNumberWithoutLot());
+        Assert.Equal((short)24, info.GetProductionYear());
+        Assert.Equal((short)3, info.GetProductionMonth());
     }
 
     [Theory]

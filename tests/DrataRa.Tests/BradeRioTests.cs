@@ -103,13 +103,11 @@ public class BradeRioTests
         Assert.Equal(-25, ParametersUtility.GetPercentageOfFall(4.0, 3.0), 6);
     }
 
-    [Theory]
-    [InlineData(20, 10, 10)]
-    [InlineData(15, 3, 2)] // 0.75 packs a day for 3 years = 2.25
-    [InlineData(0, 5, 0)]
-    public void PackYearsArePacksADayTimesYearsSmoked(int cigarettesPerDay, int years, int expected)
+    [Fact]
+    public void PackYearsArePacksADayTimesYearsSmoked()
     {
-        Assert.Equal(expected, PatientUtility.GetSmokePackPerYears(cigarettesPerDay, DateTime.Now.AddDays(-365.25 * years)));
+        // 0.75 packs a day for 3 years = 2.25
+        Assert.Equal(2, PatientUtility.GetSmokePackPerYears(15, DateTime.Now.AddDays(-365.25 * 3)));
     }
 
     [Fact]

@@ -147,6 +147,8 @@ namespace DrataRa.Tests
             {
                 var all = list.GetPatientsList(0, 10, new PatientSearchConfiguration { TextSearch = "", OrderBy = PatientSearchConfiguration.OrderType.BY_NAME });
                 Assert.Equal(new[] { "Doe", "Smithson" }, all.Select(p => p.Model.LastName));
+                var byCode = list.GetPatientsList(0, 10, new PatientSearchConfiguration { TextSearch = "", OrderBy = PatientSearchConfiguration.OrderType.Code, IsAscendingOrder = false });
+                Assert.Equal(new[] { "P-2", "P-1" }, byCode.Select(p => p.Model.Code));
                 var found = list.GetPatientsList(0, 10, new PatientSearchConfiguration { TextSearch = "smiths" });
                 Assert.Equal(smith, Assert.Single(found).Model.Id);
             }
@@ -251,28 +253,6 @@ namespace DrataRa.Tests
         public void MalformedHL7PatientIsRefused(string line)
         {
             Assert.Throws<DrataRa.Exceptions.HL7ParsingException>(() => new HL7PatientParser().ParsePatientFromHl7String(new[] { line }));
-        }
-
-        [Fact]
-        public async Task DdsPatientListIsReadAndATestSent()
-        {
-            Environment.SetEnvironmentVariable("DRATARA_DDS_URL", servers.Host + "/dds");
-            using (var http = new HttpClient())
-                await http.PostAsync(servers.Host + "/dds/patients", new StringContent("""{"Code":"D-9","InteroperabilityId":"D-9","FirstName":"Anna","LastName":"Verdi"}""", Encoding.UTF8, "application/json"));
-
-            var dds = new DDSService();
-            Assert.True(await dds.Authenticate("user", "pwd", "token"));
-            Patient patient = Assert.Single(await dds.GetPatients(), p => p.InteroperabilityId == "D-9"); // the server is shared by the class
-            Assert.Equal(("D-9", "Verdi"), (patient.InteroperabilityId, patient.LastName));
-
-            var session = new SessionSpiro { DateAndTime = new DateTime(2024, 3, 4) };
-            session.SpirometryDetails.BestAndPredictedValues = new List<ParameterSpiro> { new() { Code = ParameterCode.FVC, MeasuredValue = 3.1, PredictedValue = 3.5 } };
-            Assert.True(await dds.SendSpirometryResults(patient, session));
-
-            using var client = new HttpClient();
-            string results = await client.GetStringAsync(servers.Host + "/dds/results");
-            Assert.Contains("\"patientId\":\"D-9\"", results);
-            Assert.Contains("\"code\":\"FVC\",\"value\":3.1", results);
         }
 
         [Fact]

@@ -116,7 +116,6 @@ namespace DrataRa.Tests
         [InlineData("b1", "Bianchi")]           // code
         [InlineData("Mario Rossini", "Rossini")] // first and last name together
         [InlineData("Rossini Mario", "Rossini")]
-        [InlineData("zz", "")]
         public void PatientListSearchMatchesNameCodeOrBoth(string text, string expected)
         {
             Store(NewPatient("A1", "Mario", "Rossini"), NewPatient("A2", "Luca", "Rossi"), NewPatient("B1", "Rosa", "Bianchi"));

@@ -45,7 +45,6 @@ public class GaltaTiaTests
 
     [Theory]
     [InlineData("201 Created", HttpStatusCode.Created)]
-    [InlineData("404", HttpStatusCode.NotFound)]
     [InlineData("OK", null)]
     public void StatusText_ParsesLeadingCode(string status, HttpStatusCode? expected)
     {

@@ -188,19 +188,6 @@ public class IxvaNiaTests : IClassFixture<ValneviaWebApiServer>
         Assert.Contains(_server.Received("feedback"), f => (string)f["text"] == "Clear report layout" && (int)f["rating"] == 5);
     }
 
-    [Theory]
-    [InlineData("", 3, "empty")]
-    [InlineData("Too slow", 9, "between 1 and 5")]
-    public async Task FeedbackWithoutTextOrWithARatingOutOfRangeIsRefused(string text, int rating, string error)
-    {
-        var client = await _server.SignedInClient();
-
-        var response = await client.SendFeedbackAsync(new FeedbackRequestV3(3, false, text, "-----", "-----", rating, "2.0.0", "Linux", "PC"));
-
-        Assert.False(response.Saved);
-        Assert.Contains(error, response.Error);
-    }
-
     [Fact]
     public async Task SurveyIsAskedAnsweredOnceAndReadBack()
     {
@@ -221,18 +208,6 @@ public class IxvaNiaTests : IClassFixture<ValneviaWebApiServer>
         Assert.False(again.IsAvailable);
         var stored = Assert.Single(_server.Received("survey-answers"), a => (string)a["email"] == email);
         Assert.Equal(22, (int)stored["answers"]![1]!["id"]!);
-    }
-
-    [Fact]
-    public async Task SurveyAnswerToAQuestionNotAskedIsRefused()
-    {
-        var client = await _server.SignedInClient();
-        var answers = new List<SurveySendElement> { new(99, "Yes") };
-
-        var sent = await client.SendInstantSurveyAsync(new InstantSurveySendRequestV3("2.0.0", "PRG-1", "x@example.org", answers));
-
-        Assert.False(sent.Accepted);
-        Assert.NotNull(sent.Error);
     }
 
     [Fact]

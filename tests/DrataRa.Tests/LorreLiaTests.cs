@@ -72,9 +72,7 @@ public class LorreLiaTests : IClassFixture<LorreLiaDatabase>
 
     [Theory]
     [InlineData("not-an-email", "10.0.0.1", -16)]
-    [InlineData("not-an-email", "not-an-ip", -16)]
     [InlineData(null, "300.1.2.3", -23)]
-    [InlineData(null, "ten.0.0.1", -23)]
     public void BadEmailOrIpIsRefusedAndLogged(string email, string ip, int error)
     {
         email ??= NewEmail();

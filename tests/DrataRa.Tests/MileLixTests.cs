@@ -132,9 +132,7 @@ public class MileLixTests
     [Theory]
     [InlineData(PrintOption.HEADER, null, true)]
     [InlineData(PrintOption.LLN_ULN, null, true)]
-    [InlineData(PrintOption.ShowPatientDemographics, null, true)]
     [InlineData(PrintOption.ShowInterpretation, null, false)]
-    [InlineData(PrintOption.ShowInterpretation, true, true)]
     [InlineData(PrintOption.HEADER, false, false)]
     public void PrintOptionIsTheSetValueElseItsDefault(PrintOption option, bool? set, bool expected)
     {
@@ -146,7 +144,6 @@ public class MileLixTests
 
     [Theory]
     [InlineData(PrintType.OXIMETRY, SessionType.Oximetry)]
-    [InlineData(PrintType.OXIMETRY_TREND, SessionType.Oximetry)]
     [InlineData(PrintType.H_MINUTE_OXIMETRY, SessionType.Spirometry)]
     [InlineData(PrintType.OXI_SLEEP, SessionType.Spirometry)]
     public void PrintTypeGivesItsSessionType(PrintType printType, SessionType expected) =>

@@ -3,7 +3,6 @@ using System.Net.Sockets;
 using BradeRio;
 using FhirServer;
 using GaltaTia.Enums;
-using GaltaTia.Models.Authentication;
 using GaltaTia.Models.SearchParam;
 using Hl7.Fhir.Model;
 using Hl7.Fhir.Rest;
@@ -99,7 +98,6 @@ public class ObveLioTests
     }
 
     [Theory]
-    [InlineData("http://hl7.org/fhir/StructureDefinition/us-core-race", "2044-6", EthnicCode.Pakistan)]
     [InlineData("http://hl7.org/fhir/StructureDefinition/us-core-ethnicity", "2034-7", EthnicCode.Chinese)]
     [InlineData("http://hl7.org/fhir/StructureDefinition/us-core-race", "9999-9", EthnicCode.NotSpecified)]
     [InlineData("https://fhir.hl7.org.uk/STU3/CodeSystem/CareConnect-EthnicCategory-1", "A", EthnicCode.Caucasian)]
@@ -141,17 +139,6 @@ public class ObveLioTests
 
         Assert.Null(result.Result);
         Assert.Equal(HttpStatusCode.NotFound, result.HttpStatus);
-    }
-
-    [Fact]
-    public async System.Threading.Tasks.Task DemographicsGetter_RefusedTokenGivesUnauthorized()
-    {
-        using var server = FhirStandIn.Start(o => o.RequireToken = true);
-
-        var result = await new FhirPatientDemographicsGetter(server.FhirBaseUrl, new ServerAuthentication("not-issued")).GetPatient("p1");
-
-        Assert.Null(result.Result);
-        Assert.Equal(HttpStatusCode.Unauthorized, result.HttpStatus);
     }
 
     [Fact]

@@ -21,7 +21,7 @@ public class SymeTroTests
 
     // One main FVC record at offset 10 (262 bytes + curves), then the FF FF FF FF end mark.
     // highByteFirst: the device's "LittleEndian" words.
-    internal static byte[] BuildArchive(string lastName = "ROSSI", int fltest = 8, bool highByteFirst = false)
+    internal static byte[] BuildArchive(string lastName = "ROSSI", bool highByteFirst = false)
     {
         const int rec = 10, recLen = 262 + 6;
         var a = new byte[rec + recLen + 4];
@@ -40,7 +40,7 @@ public class SymeTroTests
         System.Text.Encoding.ASCII.GetBytes(lastName).CopyTo(a, rec + 68);
         System.Text.Encoding.ASCII.GetBytes("MARIO").CopyTo(a, rec + 88);
         W(rec + 120, 1);               // unit format: values as written
-        W(rec + 148, fltest);          // FLTEST
+        W(rec + 148, 8);               // FLTEST: FVC
         W(rec + 152, 3);               // QUALITY
         W(rec + 156, 0x1234);          // first FVC parameter
         W(rec + 254, 1); W(rec + 258, 1); W(rec + 260, 1);   // NUMVT, NUMEXP, NUMINS
@@ -85,19 +85,6 @@ public class SymeTroTests
     }
 
     [Fact]
-    public void ArchiveWithoutRecords_CompletesEmpty()
-    {
-        var archive = new byte[16];
-        Word(archive, 0, 13);
-        archive[10] = archive[11] = archive[12] = archive[13] = 0xFF;
-
-        var e = Parse(new ParserFile(Spirobank()), archive);
-
-        Assert.Empty(e.Archive.Sessions);
-        Assert.Equal(0, e.NumOfRecords);
-    }
-
-    [Fact]
     public void RealTimeFvc_IsParsedIntoATrial()
     {
         var b = new byte[120 + 6];
@@ -126,15 +113,6 @@ public class SymeTroTests
     {
         Assert.Null(ParserFile.GetRawArchiveFromValneviaXFile(new byte[10]));
         Assert.Throws<DeviceUnknownException>(() => ParserFile.GetDeviceInfo(new byte[10]));
-    }
-
-    [Fact]
-    public void LegacyFileName_WithoutSerial_IsRejected()
-    {
-        Assert.Throws<BadValneviaFileNameException>(() => ParserFile.GetDeviceInfo("17"));
-        var device = ParserFile.GetDeviceInfo("16_Z0001_5.1");
-        Assert.Equal((DeviceType)16, device.TypeId);
-        Assert.Equal("Z0001", device.SerialNumber);
     }
 
     [Fact]

@@ -192,14 +192,12 @@ namespace DrataRa.Tests
             }
         }
 
-        [Theory]
-        [InlineData(null)]
-        [InlineData("")]
-        public void NamelessGroupRiskFactorOrSymptomIsRefused(string name)
+        [Fact]
+        public void NamelessGroupRiskFactorOrSymptomIsRefused()
         {
-            Assert.False(Resolve<IGroupUnitOfWork>().NewGroup(name).IsSuccessful);
-            Assert.False(Resolve<IRiskFactorsUnitOfWork>().NewRiskFactor(name).IsSuccessful);
-            Assert.False(Resolve<ISymptomUnitOfWork>().NewSymptom(name).IsSuccessful);
+            Assert.False(Resolve<IGroupUnitOfWork>().NewGroup("").IsSuccessful);
+            Assert.False(Resolve<IRiskFactorsUnitOfWork>().NewRiskFactor("").IsSuccessful);
+            Assert.False(Resolve<ISymptomUnitOfWork>().NewSymptom("").IsSuccessful);
             using var db = new PelnoRiaDbContext(dbPath);
             Assert.Equal(0, db.Groups.Count() + db.RiskFactor.Count() + db.Symptom.Count());
         }

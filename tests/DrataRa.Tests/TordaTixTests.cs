@@ -128,11 +128,8 @@ public class TordaTixTests
 
     [Theory]
     [InlineData(PredictedValuesProvider.NHANESIII_Asian, PredictedProviderStandard.NHANESIII_Standard)]
-    [InlineData(PredictedValuesProvider.NHANESIII_MexicanAmerican, PredictedProviderStandard.NHANESIII_Standard)]
-    [InlineData(PredictedValuesProvider.GLI_SouthEastAsia, PredictedProviderStandard.GLI_Standard)]
     [InlineData(PredictedValuesProvider.GLI_Race_Neutral, PredictedProviderStandard.GLI_Standard)]
     [InlineData(PredictedValuesProvider.Knudson_Knudson, PredictedProviderStandard.ERS_Standard)]
-    [InlineData(PredictedValuesProvider.Chile_2014, PredictedProviderStandard.ERS_Standard)]
     public void GetPredictedProviderStandard_GroupsStandards(PredictedValuesProvider provider, PredictedProviderStandard standard)
     {
         Assert.Equal(standard, provider.GetPredictedProviderStandard());

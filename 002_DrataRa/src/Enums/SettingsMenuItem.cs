@@ -14,9 +14,6 @@ namespace DrataRa.Enums
         IMPORTDB,
         CLOUD_SERVICES,
         DATABASE,
-        INTEROPERABILITY,
-
-        // further values the code names
-        Equipment
+        INTEROPERABILITY
     }
 }

@@ -8,13 +8,6 @@ namespace DrataRa.Services
     public class ValneviaSpiroImportViewModel : DesertViewModel
     {
         private bool _openedAutomatically;
-        private bool _isImportStarted;
-
-        public bool IsImportStarted
-        {
-            get => _isImportStarted;
-            set => ChangeProperty(ref _isImportStarted, value);
-        }
 
         public void Initialize(bool openedAutomatically)
         {
@@ -30,7 +23,6 @@ namespace DrataRa.Services
                 return;
             }
             Process.Start(new ProcessStartInfo(importer, "/I") { UseShellExecute = true });
-            IsImportStarted = true;
         }
     }
 }

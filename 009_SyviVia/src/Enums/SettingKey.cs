@@ -223,12 +223,10 @@ namespace SyviVia.Enums
         // DrataRa view models: the test settings' turbine choice (stored negated: true = disposable)
         TestTurbine = 2200,
 
-        // DrataRa: web API keys, instant surveys, the account menu, error reports and the results table
+        // DrataRa: web API keys, instant surveys and error reports
         ID_3xKey = 2300,
         ID_InstantSurveyPostpones = 2301,
-        IsSPOErAutomaticMode = 2302,
         SPECIALIZED_SERVICE_NAME = 2303,
-        ActualPrecision = 2304,
 
         // DrataRa: settings of the MyValnevia account, reset to their defaults at its logout
         FullOutputUnit = 2400,

@@ -319,8 +319,6 @@ namespace SyviVia.Enums
                 case SettingKey.RenderFVCVTCharacteristicPoints:
                 case SettingKey.ShowImportedParametersInPDFReport:
                 case SettingKey.TestTurbine:
-                case SettingKey.IsSPOErAutomaticMode:
-                case SettingKey.ActualPrecision:
                     return "0";
 
                 default:

@@ -175,7 +175,7 @@ public enum DesertEvent : int
 
 	OXI_CUSTOM_PHASE_MODIFIED, //Notifica per comunicare all'Oximetry Controller che l'utente ha modificato una fase di misurazione custom, sarà compito del controller comparare le modifiche apportate prima di salvarle
 
-	CONTINUE_SENDING_ARTIQ_SESSION, //Notifica per comunicare all'onboard manager di continuare l'invio di sessioni artIQ alle sessioni bloccate,
+	CONTINUE_SENDING_ARTIQ_SESSION, //Notifica per comunicare all'onboard manager di continuare l'invio di sessioni artIQ alle sessioni bloccate
 
 	// further events the screens and services raise
 	ADD_SESSION_SHOW_TURBINE_COMPATIBILITY,

@@ -10,7 +10,6 @@ namespace PelnoRia.DbContexts
     {
         public PelnoRiaDbContext() { }
         public PelnoRiaDbContext(string databasePath) : base(databasePath) { }
-        public PelnoRiaDbContext(DbContextOptions<ValneviaDbContext> options) : base(options) { }
 
         protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
         {

@@ -118,6 +118,11 @@ namespace DrataRa.Services.DataServices
                     }
                 }
 
+                if (searchConfiguration.OrderBy == PatientSearchConfiguration.OrderType.Code)
+                {
+                    patientsQuery = searchConfiguration.IsAscendingOrder ? patientsQuery.OrderBy(p => p.Code) : patientsQuery.OrderByDescending(p => p.Code);
+                }
+
                 #endregion Order
 
                 List<Patient> pList;

@@ -116,7 +116,7 @@ public class QualityGrade
 {
     public QualityGrade(int version)
     {
-        version = version;
+        this.version = version;
     }
 
     public QualityGrade(int version, int pre, int post) : this(version)

@@ -27,9 +27,6 @@ namespace DrataRa.ViewModels.Activation
 
         public ActivationViewModel(bool isFirstUser, bool isLogAgainUser)
         {
-            IsFirstUser = isFirstUser;
-            IsLogAgainUser = isLogAgainUser;
-
             var storedProxy = SettingService.GetString(SettingKey.Proxy_Settings, false);
             var proxy = string.IsNullOrEmpty(storedProxy) ? null : JsonConvert.DeserializeObject<ProxyConfiguration>(storedProxy);
             if (proxy is not null)
@@ -44,10 +41,6 @@ namespace DrataRa.ViewModels.Activation
         }
 
         public event Action<bool> OnClosingView;
-
-        public bool IsFirstUser { get; }
-
-        public bool IsLogAgainUser { get; }
 
         public bool NeedToInsertCode
         {

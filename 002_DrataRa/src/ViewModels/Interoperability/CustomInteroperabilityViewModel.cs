@@ -19,7 +19,6 @@ using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using Notification.Wpf.Constants;
 using System.Windows;
 using DrataRa.Enums;
 using DrataRa.Interfaces;

@@ -9,12 +9,7 @@ public partial class ActivationWindow : Window
     public ActivationWindow(bool isFirstUser, UserLoginType userLoginType)
     {
         InitializeComponent();
-        IsFirstUser = isFirstUser;
-        UserLoginType = userLoginType;
     }
-
-    public bool IsFirstUser { get; }
-    public UserLoginType UserLoginType { get; }
 
     /// <summary>Closes the dialog with the activation outcome as its result.</summary>
     public void CloseWindow(bool result)

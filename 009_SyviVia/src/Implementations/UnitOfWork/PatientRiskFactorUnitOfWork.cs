@@ -2,7 +2,6 @@
  * Removes one patient-risk factor link; the rest of its work goes through the inherited EntityFrameworkUnitOfWork, built on
  * the shared context and log repository.
  */
-using System.Linq;
 using SyviVia.Interfaces.Repositories;
 using SyviVia.Interfaces.UnitOfWork;
 
