@@ -84,6 +84,7 @@ public class ZalvaZaTests
         // FEV1 of the best trial: 8420 measured, 8460 predicted, 8461 % of predicted (2.91 / 3.0 = 97 %), each field
         // led by its record length (3 + 4 + value + 2)
         var lines = gdt.Split(Environment.NewLine);
+        Assert.All(lines[..^1], line => Assert.Equal(line.Length + 2, int.Parse(line[..3])));
         var fev1 = Array.IndexOf(lines, "0138410FEV1");
         Assert.Equal(["01384202.91", "01084603", "011846197"], new[] { lines[fev1 + 1], lines[fev1 + 3], lines[fev1 + 4] });
         Assert.Equal($"0148100{gdt.Replace(lines[1], "0148100XXXXX").Length:00000}", lines[1]);

@@ -94,7 +94,7 @@ public class GdtExporter : MellaLorer<string>
         gdt.AppendLine("0178316MIRWPRO1");
         gdt.AppendLine("01092062"); // GDT File Type
         gdt.AppendLine("014921802.10"); // GDT Version
-        gdt.AppendLine("0120102VALNEVIA"); // Sender: VALNEVIA
+        gdt.AppendLine("0170102VALNEVIA"); // Sender: VALNEVIA
         gdt.AppendLine("0200103winspiroPRO"); // Which system sent the GDT
         gdt.AppendLine("0120132x.x"); // Character set
 
