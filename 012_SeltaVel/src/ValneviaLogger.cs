@@ -79,6 +79,7 @@ namespace SeltaVel
             logDate ??= DateTime.Now.ToString(dateTimeFormat);
             
             // Sorting helps the search engine so it doesn't have to go through all files
+            Directory.CreateDirectory(logFolderPath); // none on a new install
             var filePaths = Directory.GetFiles(logFolderPath);
             Array.Sort(filePaths, StringComparer.InvariantCulture);
             var lastLogFile = filePaths.Where(p => p.EndsWith(_logExtension)).LastOrDefault();
@@ -112,6 +113,7 @@ namespace SeltaVel
             logDate ??= DateTime.Now.ToString(dateTimeFormat);
 
             // Sorting helps the search engine so it doesn't have to go through all files
+            Directory.CreateDirectory(logFolderPath); // none on a new install
             var filePaths = Directory.GetFiles(logFolderPath);
             Array.Sort(filePaths, StringComparer.InvariantCulture);
             var lastLogFile = filePaths.Where(p => p.EndsWith(_logExtension)).LastOrDefault();

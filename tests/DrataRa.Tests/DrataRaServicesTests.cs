@@ -380,6 +380,53 @@ namespace DrataRa.Tests
             Assert.Equal(2, (await list.GetPassOrCorrectedCalibrationsByDeviceSerialNumber("A23-0001")).Count);
         }
 
+        [Fact]
+        public async Task SecondOpinionStatusesSinceADateAfterTheLastAnswerAreNone()
+        {
+            Environment.SetEnvironmentVariable("DRATARA_SECONDOPINION_URL", servers.Host + "/secondopinion");
+            int patientId = await SavePatient(NewPatient("P-1", "Jane", "Smith"));
+            SessionSpiro session = SyviViaTests.NewSpiroSession(patientId);
+            using (var spirometry = Resolve<ISpirometryUnitOfWork>()) Assert.True((await spirometry.SaveEntity(session)).IsSuccessful);
+            var secondOpinion = Resolve<DrataRa.Services.SecondOpinion.ISecondOpinionService>();
+            string requestId = (await secondOpinion.SendSessionById(session.Id)).requestId;
+
+            Assert.Contains((await secondOpinion.GetAllSessionStatus(DateTime.Today.AddDays(-1))).secondOpinionStatusResponse, s => s.Id == requestId);
+            var (later, status) = await secondOpinion.GetAllSessionStatus(DateTime.Today.AddDays(2));
+            Assert.Equal(SecondOpinionConnectionStatus.ConnectionOK, status);
+            Assert.Empty(later);
+        }
+
+        [Fact]
+        public void DdsServerErrorReachesTheUnitOfWorkAsItsDdsError()
+        {
+            Environment.SetEnvironmentVariable("DRATARA_DDS_URL", servers.Host + "/dds");
+            using var db = new PelnoRiaDbContext(dbPath);
+            using var dds = new DrataRa.Services.UnitsOfWork.SinglePatient.DDSPatientUnitOfWork(new DDSService(), // the stand-in refuses a sign-in without a user name (401)
+                new SyviVia.AdditionalModels.ValneviaSupportedProviderInteroperabilityConfiguration { EndpointUsername = "", EndpointPassword = "pwd", EndpointUrl = "token" },
+                new DrataRa.Models.Services.DDS.DDSConfiguration(), db, Resolve<SyviVia.Interfaces.Repositories.ILogEntryRepository>());
+
+            // the message box of the test throws what it is given to show
+            var shown = Assert.Throws<InvalidOperationException>(() => dds.GetPatientsList(0, 10, new PatientSearchConfiguration { TextSearch = "" }));
+            Assert.StartsWith(DrataRa.Properties.AppResources4.EHRDDSUnauthorized, shown.Message);
+        }
+
+        [Fact]
+        public async Task HL7WorklistPatientsResultFileCarriesItsId()
+        {
+            string folder = Directory.CreateTempSubdirectory("hl7folder").FullName;
+            File.WriteAllText(Path.Combine(folder, "Patient.HL7"), "MSH|^~\\&|HIS|WARD|||20240304||ORM^O01|1|P|2.5.1\r\nPID|1|H-77||^^^^|Rossi^Mario||19600215|M\r\n");
+            using var db = new PelnoRiaDbContext(dbPath);
+            using var hl7 = new DrataRa.Services.UnitsOfWork.SinglePatient.ValneviaHl7FileSystemPatientUnitOfWork(folder, // as SetConfigurationFromAppArgs builds it
+                GaltaTia.Enums.HL7Standard.Hl7Version251, Resolve<IHL7FileService>(), db, Resolve<SyviVia.Interfaces.Repositories.ILogEntryRepository>());
+
+            var listed = Assert.Single(hl7.GetPatientsList(0, 10, new PatientSearchConfiguration { TextSearch = "" }));
+            SessionSpiro session = SyviViaTests.NewSpiroSession(listed.Model.Id);
+            using (var spirometry = Resolve<ISpirometryUnitOfWork>()) Assert.True((await spirometry.SaveEntity(session)).IsSuccessful);
+            Assert.True(await hl7.SaveResults(session.Id));
+
+            Assert.Contains("PID|1||MRN^H-77||Rossi^Mario||19600215|M|", File.ReadAllText(Path.Combine(folder, "SPIRO_H-77.HL7")));
+        }
+
         private sealed class SilentMessageBox : IValneviaMessageBox
         {
             public void ShowInfoMessage(string message) { }

@@ -49,4 +49,19 @@ public class SeltaVelTests
             ValneviaLogger.ErrorLogFilePath = saved;
         }
     }
+
+    [Fact]
+    public void ErrorLoggedOnANewInstallReachesItsFile()
+    {
+        // the program's error-log folder on a new install: nothing has made it yet
+        string folder = Path.Combine(Path.GetTempPath(), $"newinstall-{Guid.NewGuid():N}", "Logs", "Error");
+        ValneviaLogger.ErrorLogFilePath = folder;
+
+        ValneviaLogger.WriteErrorLog("first error");
+
+        var deadline = DateTime.Now.AddSeconds(10);
+        while (DateTime.Now < deadline && !(Directory.Exists(folder) && Directory.GetFiles(folder, "*.mirlog").Any(f => File.ReadAllText(f).Contains("first error"))))
+            Thread.Sleep(50);
+        Assert.Contains("first error", string.Concat(Directory.GetFiles(folder, "*.mirlog").Select(File.ReadAllText)));
+    }
 }

@@ -1,9 +1,11 @@
 // JSON over HTTP for the patient-list servers (DDS, Dortario): sign-in token, patient list, spirometry results.
+using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
 using Newtonsoft.Json;
 using BradeRio;
+using DrataRa.Exceptions;
 
 namespace DrataRa.Services;
 
@@ -26,18 +28,16 @@ public class InteroperabilityHttpClient
     {
         try
         {
-            var response = await _httpClient.PostAsync(Url("auth"), Content(credentials));
-            if (!response.IsSuccessStatusCode)
-                return false;
+            var response = (await _httpClient.PostAsync(Url("auth"), Content(credentials))).EnsureSuccessStatusCode();
             string token = JsonConvert.DeserializeAnonymousType(await response.Content.ReadAsStringAsync(), new { token = "" })?.token;
             if (string.IsNullOrEmpty(token))
                 return false;
             _httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
             return true;
         }
-        catch (HttpRequestException)
+        catch (HttpRequestException e)
         {
-            return false;
+            throw Failure(e, DDSCommunicationError.AUTHENTICATION_NETWORK_ERROR, DDSCommunicationError.AUTHENTICATION_UNAUTHORIZED, DDSCommunicationError.AUTHENTICATION_FORBIDDEN);
         }
     }
 
@@ -47,9 +47,9 @@ public class InteroperabilityHttpClient
         {
             return JsonConvert.DeserializeObject<List<Patient>>(await _httpClient.GetStringAsync(Url("patients")), JsonSettings);
         }
-        catch (HttpRequestException)
+        catch (HttpRequestException e)
         {
-            return null;
+            throw Failure(e, DDSCommunicationError.GET_PATIENTS_NETWORK_ERROR, DDSCommunicationError.GET_PATIENTS_UNAUTHORIZED, DDSCommunicationError.GET_PATIENTS_FORBIDDEN, DDSCommunicationError.GET_PATIENTS_HAS_NO_PATIENTS);
         }
     }
 
@@ -65,13 +65,24 @@ public class InteroperabilityHttpClient
         };
         try
         {
-            return (await _httpClient.PostAsync(Url("results"), Content(results))).IsSuccessStatusCode;
+            (await _httpClient.PostAsync(Url("results"), Content(results))).EnsureSuccessStatusCode();
+            return true;
         }
-        catch (HttpRequestException)
+        catch (HttpRequestException e)
         {
-            return false;
+            throw Failure(e, DDSCommunicationError.SEND_RESULTS_NETWORK_ERROR, DDSCommunicationError.SEND_RESULTS_UNAUTHORIZED, DDSCommunicationError.SEND_RESULTS_FORBIDDEN);
         }
     }
+
+    /// <summary>What the callers' ManageApiException reads of a failed call: no answer, or the server's refusal</summary>
+    private static DDSCommunicationException Failure(HttpRequestException e, DDSCommunicationError network, DDSCommunicationError unauthorized, DDSCommunicationError forbidden, DDSCommunicationError? notFound = null) => e.StatusCode switch
+    {
+        null => new(network),
+        HttpStatusCode.Unauthorized => new(unauthorized),
+        HttpStatusCode.Forbidden => new(forbidden),
+        HttpStatusCode.NotFound when notFound != null => new(notFound.Value),
+        _ => new()
+    };
 
     private string Url(string endpoint) => BaseUrl.TrimEnd('/') + "/" + endpoint;
 

@@ -63,7 +63,7 @@ public class SecondOpinionService : ISecondOpinionService
 
     public async Task<(SecondOpinionSessionStatus[] secondOpinionStatusResponse, SecondOpinionConnectionStatus secondOpinionConnection)> GetAllSessionStatus(DateTime last_request)
     {
-        return await Send<SecondOpinionSessionStatus[]>(HttpMethod.Get, $"sessions?since={last_request:yyyy-MM-dd}");
+        return await Send<SecondOpinionSessionStatus[]>(HttpMethod.Get, $"sessions?last_request={last_request:yyyy-MM-dd}");
     }
 
     public void RedirectToSecondOpinionWebApp() => BrowseUrlUtility.OpenUrlWithExternalBrowser(_baseUrl);

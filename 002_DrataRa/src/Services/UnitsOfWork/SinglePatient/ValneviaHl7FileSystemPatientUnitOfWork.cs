@@ -80,6 +80,7 @@ public class ValneviaHl7FileSystemPatientUnitOfWork : PatientListUnitOfWork, IPa
             {
                 if (_dbContext.Patients.Count(p => !p.Deleted && p.InteroperabilityId == patient.InteroperabilityId) == 0)
                 {
+                    patient.Code ??= patient.InteroperabilityId;
                     _dbContext.Patients.Add(patient);
                 }
                 _patientsInteroperabilityIds.Add(patient.InteroperabilityId);
