@@ -213,4 +213,34 @@ public class BelvaDexTests
 
         Assert.Equal(expected, ObreVan.WalkTestAnalysis.CalculateDistanceFromSteps(patient, steps), 6);
     }
+
+    [Fact]
+    public void HeartRateRiseUnderAnArtefactIsLeftOut()
+    {
+        var trial = Curve(Enumerable.Repeat((byte)96, 3600).ToList(), hr: 60);
+        var points = trial.CurvePoints.Cast<CurvePointOxi>().ToList();
+        foreach (var s in new[] { 600, 2000 })
+        {
+            for (int k = 0; k <= 30; k++) points[s + k].HeartRate = (short)(k <= 10 ? 60 + 2 * k : k <= 20 ? 80 : 80 - 2 * (k - 20));
+        }
+        trial.Artifacts = new List<TrialOxiArtifact> { new() { StartTime = T0.AddSeconds(2000), EndTime = T0.AddSeconds(2030) } };
+
+        var hr = new SleepHr().SleepHrAnalisys(trial);
+
+        Assert.Equal(1, Value(hr, ParameterCode.OXI_SLEEP_HR_VAR_NUM));
+    }
+
+    [Fact]
+    public void WalkTestPredictedDistanceIsCutToWholeMetres()
+    {
+        var trial = WalkCurve();
+        var patient = new Patient { Gender = GenderCode.Male, Height = 175, Weight = 70, DateOfBirth = new DateTime(1975, 6, 1) };
+        var analysis = new ObreVan.WalkTestAnalysis();
+
+        // as the results view runs it: the predicted distance first, then the walk-test parameters
+        analysis.WalkTestPredictedDistanceMeters(patient, trial.DateAndTime, 500);
+        var result = analysis.Get6MwtParams(trial, trial.TimeStep_sec, patient.Height, patient.Weight);
+
+        Assert.Equal(641, Value(result, ParameterCode.OXI_6WT_DISTANCE_PREDICTED));   // (757 * 175 - 502 * 50 - 176 * 70 - 30900) / 100 = 641.55
+    }
 }

@@ -256,5 +256,34 @@ namespace DrataRa.Tests
             Assert.All(lines.Skip(1), l => Assert.StartsWith("P9;Verdi;Anna;", l));
             Assert.Equal(new[] { "Pre;;3.1;3.2;", "Pre;;3.46;3.2;", "Post;X;3.7;3.2;" }, lines.Skip(1).Select(l => string.Join(";", l.Split(';')[^5..])));
         }
+
+        // The results view loads a chosen session from its CurrentSession setter (SessionChange, then its WPF brushes);
+        // the load is called as the setter calls it.
+        [Fact]
+        public void SleepResultsShowOdiAndTimeBelowNinety()
+        {
+            // one hour at 96 %, three dips to 88 % and one stretch of 400 s at 85 %
+            var spo2 = Enumerable.Repeat((byte)96, 3600).ToList();
+            foreach (var s in new[] { 300, 1100, 1900 })
+            {
+                for (int k = 0; k <= 26; k++) spo2[s + k] = (byte)(k <= 8 ? 96 - k : k <= 18 ? 88 : 88 + (k - 18));
+            }
+            for (int k = 0; k <= 422; k++) spo2[2400 + k] = (byte)(k <= 11 ? 96 - k : k <= 411 ? 85 : 85 + (k - 411));
+            var start = new DateTime(2026, 3, 1, 22, 0, 0);
+            var trial = new TrialOxi
+            {
+                TrialType = TrialTypeCode.Oximetry, TrialSubType = TrialSubTypeCode.OxiSleep, TimeStep_sec = 1, DateAndTime = start,
+                CurvePoints = spo2.Select((v, i) => (CurvePoint)new CurvePointOxi(start.AddSeconds(i), v, 70)).ToList()
+            };
+            var session = new SessionOxi { Patient = NewPatient("S1", "Carla", "Neri"), DateAndTime = start, SessionType = SessionType.Oximetry };
+            session.Trials.Add(trial);
+            var results = new DrataRa.ViewModels.OximetryExam.Results.OxiResultsViewModel(null);
+
+            typeof(DrataRa.ViewModels.OximetryExam.Results.OxiResultsViewModel).GetMethod("SessionChange", BindingFlags.Instance | BindingFlags.NonPublic)!
+                .Invoke(results, new object[] { new DrataRa.ViewModels.OximetryExam.Results.OxiSessionViewModel(session) });
+
+            Assert.Equal("3", results.SleepOxiParameters.ODIValue);            // the three dips in one hour
+            Assert.Equal("00:06:48", results.SleepOxiParameters.NOD90Value);   // 409 points below 90 %, (409 - 1) s
+        }
     }
 }

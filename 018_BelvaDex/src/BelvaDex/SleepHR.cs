@@ -120,6 +120,7 @@ namespace BelvaDex
         	foreach (var point in oximetryTrial.CurvePoints.Cast<CurvePointOxi>())
             {
             	hrPoints[counter] = point.HeartRate;
+            	ArtefactsPoints[counter] = point.ArtefactPoint;
                 counter++;
             }
         	
@@ -194,7 +195,7 @@ namespace BelvaDex
 			double Timeout=0;
 			for (int i=0; i<HRPointsBuffer.Length; i++)
 			{
-				if (HRPointsBuffer[i]>0)  // ищем начало интересующей последовательности
+				if (HRPointsBuffer[i]>0 && ArtefactsBuffer[i]==0)  // ищем начало интересующей последовательности
 				{
 					int currHRPoint = HRPointsBuffer[i];
 					if (i+bTR_HR_max>HRPointsBuffer.Length-1)
@@ -211,7 +212,7 @@ namespace BelvaDex
 					// поиск точки HR_index_begin - i_min- точки начала резкого пульса.		
 					for (int j=i+bTR_HR_min; j<=i+bTR_HR_max; j++)
 					{
-						if (HRPointsBuffer[j]==0)
+						if (HRPointsBuffer[j]==0 || ArtefactsBuffer[j]==1)
 						{   		// no data
 							break;
 						}

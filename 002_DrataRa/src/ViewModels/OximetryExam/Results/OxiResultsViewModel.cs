@@ -1330,7 +1330,7 @@ public class OxiResultsViewModel : DesertViewModel
         TrialOxi oxiSleepHr = new SleepHr().SleepHrAnalisys(trial);
 
         SleepOxiParameters.NumDesatValue = TrialUtility.GetParameterString(oxiSleep, ParameterCode.OXI_SLEEP_NUMDESAT);
-        SleepOxiParameters.ODIValue = TrialUtility.GetParameterString(oxiSleep, ParameterCode.ODI);
+        SleepOxiParameters.ODIValue = TrialUtility.GetParameterString(oxiSleep, ParameterCode.OXI_SLEEP_ODI);
         SleepOxiParameters.SupinePosODIValue = TrialUtility.GetParameterString(oxiSleep, ParameterCode.OXI_SLEEP_SUPINE_ODI);
         if (SleepOxiParameters.SupinePosODIValue == "NaN")
         {
@@ -1351,7 +1351,7 @@ public class OxiResultsViewModel : DesertViewModel
         SleepOxiParameters.IndexPulseVarValue = TrialUtility.GetParameterString(oxiSleepHr, ParameterCode.OXI_SLEEP_HR_INDEX);
 
         SleepOxiParameters.NOD89Value = TrialUtility.GetTimeString(oxiSleep, ParameterCode.OXI_SLEEP_NOD89DURATION, trial.AnalysisTime);
-        SleepOxiParameters.NOD90Value = TrialUtility.GetTimeString(oxiSleep, ParameterCode.CT90, trial.AnalysisTime);
+        SleepOxiParameters.NOD90Value = TrialUtility.GetTimeString(oxiSleep, ParameterCode.OXI_SLEEP_NOD85DURATION, trial.AnalysisTime);
 
         NotifyPropertyChanged(nameof(SleepOxiParameters));
     }
@@ -1369,7 +1369,7 @@ public class OxiResultsViewModel : DesertViewModel
 
         _holterOxiParameters.NOD89Value = TrialUtility.GetTimeString(oxiHlt, ParameterCode.OXI_SLEEP_NOD89DURATION, trial.AnalysisTime);
 
-        _holterOxiParameters.NOD90Value = TrialUtility.GetTimeString(oxiHlt, ParameterCode.CT90, trial.AnalysisTime);
+        _holterOxiParameters.NOD90Value = TrialUtility.GetTimeString(oxiHlt, ParameterCode.OXI_SLEEP_NOD85DURATION, trial.AnalysisTime);
 
         NotifyPropertyChanged(nameof(_holterOxiParameters));
     }
