@@ -223,7 +223,14 @@ public class BelvaDexTests
         {
             for (int k = 0; k <= 30; k++) points[s + k].HeartRate = (short)(k <= 10 ? 60 + 2 * k : k <= 20 ? 80 : 80 - 2 * (k - 20));
         }
-        trial.Artifacts = new List<TrialOxiArtifact> { new() { StartTime = T0.AddSeconds(2000), EndTime = T0.AddSeconds(2030) } };
+        // a rise of 8 beats, counted only from a false low of 50 bpm before it
+        for (int k = 0; k < 5; k++) points[2990 + k].HeartRate = 50;
+        for (int k = 0; k <= 12; k++) points[3000 + k].HeartRate = (short)(k <= 4 ? 60 + 2 * k : k <= 8 ? 68 : 68 - 2 * (k - 8));
+        trial.Artifacts = new List<TrialOxiArtifact>
+        {
+            new() { StartTime = T0.AddSeconds(2000), EndTime = T0.AddSeconds(2030) },
+            new() { StartTime = T0.AddSeconds(2990), EndTime = T0.AddSeconds(2994) }
+        };
 
         var hr = new SleepHr().SleepHrAnalisys(trial);
 
