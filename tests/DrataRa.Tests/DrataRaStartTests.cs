@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using BradeRio;
 using DrataRa.Extensions;
 using DrataRa.Helper.Utilities;
+using DrataRa.Helpers.Services;
 using DrataRa.Interfaces.Models;
 using DrataRa.Interfaces.UnitsOfWork;
 using DrataRa.Models;
@@ -224,6 +225,53 @@ namespace DrataRa.Tests
                 upgraded.O2Steps.OrderBy(s => s.StartTime).Select(s => ((s.StartTime - t0).Seconds, (s.EndTime - t0).Seconds, s.Amount, s.OxygenPhaseType)));
             Assert.All(upgraded.CurvePoints.Cast<CurvePointOxi>(), p => Assert.Equal((PhaseType.Noone, 0, 0), (p.PhaseType, (int)p.ArtefactPoint, (int)p.Oxygen)));
             Assert.Equal("1", check.GlobalSettings.Single(s => s.SettingKey == SettingKey.OximetryTestUpdated).Value);
+        }
+
+        // the start's services with its units of work and services, published to the program as App does
+        private static void PublishStartedServices()
+        {
+            var services = StartedServices().AddValneviaUnitOfWorks().AddValneviaServices();
+            DrataRaDependencyInjector.Instance.SetServiceCollection(services);
+            DrataRaDependencyInjector.Instance.SetServiceProvider(services.BuildServiceProvider());
+        }
+
+        [Fact]
+        public async Task RegistrationCheckOfTheStartRefusesANewDatabaseWithoutActivation()
+        {
+            PublishStartedServices();
+
+            Assert.False(await StartupCheckUtility.CheckRegistrationAsync());
+        }
+
+        [Fact]
+        public void NewSettingIsSavedThenUpdated()
+        {
+            PublishStartedServices();
+
+            SettingService.UpdateSetting(SettingKey.Is_Password_Protected_Mode_Active, true, true);
+            Assert.True(SettingService.GetBoolean(SettingKey.Is_Password_Protected_Mode_Active));
+            SettingService.UpdateSetting(SettingKey.Is_Password_Protected_Mode_Active, true, false);
+            Assert.False(SettingService.GetBoolean(SettingKey.Is_Password_Protected_Mode_Active));
+        }
+
+        [Fact]
+        public void NetworkStationWithoutLocalDatabaseFallsBackToTheLocalOne()
+        {
+            // a PC set up directly as a network station: the start-up file and no local database yet, only the program id
+            // the start-up settings keep (generated from this PC's hardware, which Windows alone gives)
+            using (var startup = new StartupDbContext(DbPath))
+            {
+                startup.Database.Migrate();
+                startup.StartupSettings.Add(new StartupSetting { IsNetVersion = false, Pid = "A1B2C3D4E" });
+                startup.SaveChanges();
+            }
+            File.WriteAllText(StartupConfigurationService.FilePath, JsonConvert.SerializeObject(new StartupConfiguration { Host = "localhost", DataBaseName = "dratara" }));
+
+            StartedServices();
+
+            Assert.False(StartupConfigurationService.IsNetVersion());
+            using var main = new PelnoRiaDbContext(DbPath);
+            Assert.True(main.Users.Single().IsSuperUser);
         }
     }
 }

@@ -82,7 +82,9 @@ namespace DrataRa.Extensions
                 }
             }
 
-            if (configuration.IsNetVersion && IsPlatinumVersion(dbContext) && IsNotExpiredVersion(dbContext) && IsValidProgramId(dbContext))
+            // the licence settings are read from the local database, which a PC set up directly as a network station lacks
+            using var localDbContext = new PelnoRiaDbContext();
+            if (configuration.IsNetVersion && localDbContext.Database.GetAppliedMigrations().Any() && IsPlatinumVersion(dbContext) && IsNotExpiredVersion(dbContext) && IsValidProgramId(dbContext))
             {
                 VersionUtility.SetAsNetVersion();
             }

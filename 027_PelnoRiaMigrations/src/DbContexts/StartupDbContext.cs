@@ -39,6 +39,8 @@ namespace PelnoRia.DbContexts
         {
             modelBuilder.ApplyConfiguration(new GlobalSettingConfiguration());
             modelBuilder.Entity<GlobalSetting>().ToTable("GlobalSettings", t => t.ExcludeFromMigrations());
+            // the table the main context shares with UserSetting: its rows of that type are left out
+            modelBuilder.Entity<GlobalSetting>().HasDiscriminator<string>("Discriminator").HasValue(nameof(GlobalSetting)).IsComplete(false);
         }
     }
 }
