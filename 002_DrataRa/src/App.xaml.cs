@@ -7,6 +7,8 @@ using System.Windows;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using DrataRa.Extensions;
+using DrataRa.Helper.Utilities;
+using DrataRa.Services.Startup;
 using DrataRa.Views;
 using SeltaVel;
 using ValneviaUtilities;
@@ -50,7 +52,31 @@ public partial class App : Application
         await AppHost.StartAsync();
         var mainWindow = AppHost.Services.GetRequiredService<MainWindow>();
         MainWindow = mainWindow;
+        // the start-up checks: the network version signs in before its window shows the user, the local one asks over
+        // the main window (user agreement, activation, registration and login); neither goes on when refused
+        await StartupCheckUtility.InitializeProxyServerAsync();
+        if (StartupConfigurationService.IsNetVersion() && !await StartupCheckUtility.DoLoginPageChecksForNetVersionAsync()) return;
         mainWindow.Show();
+        if (!StartupConfigurationService.IsNetVersion() && !await StartupCheckUtility.DoLoginPageChecksForLocalVersionAsync()) return;
+        StartupCheckUtility.CultureCheck();
+        if (!StartupCheckUtility.CheckVersionsCompliance())
+        {
+            await StartupCheckUtility.CloseTheSoftwareAsync();
+            return;
+        }
+        await StartupCheckUtility.ConnectedSinceThirtyDaysAsync();
+        await StartupCheckUtility.DoSendingCheckAsync();
+        await StartupCheckUtility.AskForInstantSurveyAsync();
+        await StartupCheckUtility.AskForFeedbackAsync();
+        await StartupCheckUtility.CommunicateActiveUserAsync();
+        await StartupCheckUtility.LoadRemoteConfigurationAsync();
+        await StartupCheckUtility.CheckLegacyWspDatabaseImportAsync();
+        await StartupCheckUtility.CheckValneviaSpiroDatabaseImportAsync();
+        await StartupCheckUtility.AddMartiniPatientAsync();
+        StartupCheckUtility.CheckIfDriversAreCorrectlyInstalled();
+        _ = StartupCheckUtility.CheckNewValneviaSpiroUpdatesAsync();
+        await StartupCheckUtility.SendPendingErrorsAsync();
+        StartupCheckUtility.CheckForAdvertisement();
     }
 
     protected override async void OnExit(ExitEventArgs e)

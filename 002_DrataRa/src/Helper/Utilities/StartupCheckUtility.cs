@@ -116,8 +116,8 @@ namespace DrataRa.Helper.Utilities
         /// <summary>
         /// Does the login page checks for local version.
         /// </summary>
-        /// <returns>Asynchronous task.</returns>
-        public static async Task DoLoginPageChecksForLocalVersionAsync()
+        /// <returns>True when the user may go on, false when the software closes.</returns>
+        public static async Task<bool> DoLoginPageChecksForLocalVersionAsync()
         {
             // SERIAL
             // if the user opens the software for the first time, a popup must be shown for user agreement(GDL)
@@ -129,7 +129,7 @@ namespace DrataRa.Helper.Utilities
                 if (result is not true)
                 {
                     await CloseTheSoftwareAsync();
-                    return;
+                    return false;
                 }
 
                 var licenseConfigFile = new ValneviaSpiroProLicenseConfigFile
@@ -152,12 +152,10 @@ namespace DrataRa.Helper.Utilities
                 // if not startup windows will not appear
                 await LoginWindowsManager.FirstStartUp();
 
-                if (await ProgramActivationService.Instance.ActivateWithConfigurationFile())
+                if (await ProgramActivationService.Instance.ActivateWithConfigurationFile() || Application.Current.Dispatcher.Invoke(() => ActivationManager.ShowActivationForms(true, UserLoginType.First_User)))
                 {
-                    return;
+                    return true;
                 }
-
-                Application.Current.Dispatcher.Invoke(() => ActivationManager.ShowActivationForms(true, UserLoginType.First_User));
             }
             else
             {
@@ -165,13 +163,14 @@ namespace DrataRa.Helper.Utilities
                 {
                     if (LoginWindowsManager.ManageUserLogin())
                     {
-                        return;
+                        return true;
                     }
                 }
-
-                // SERIAL
-                await CloseTheSoftwareAsync();
             }
+
+            // SERIAL
+            await CloseTheSoftwareAsync();
+            return false;
         }
 
         /// <summary>

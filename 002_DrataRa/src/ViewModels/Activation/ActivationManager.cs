@@ -40,7 +40,7 @@ namespace DrataRa.ViewModels.Activation
 
                 if (!isActivated)
                 {
-                    ShowActivationForms();
+                    isActivated = ShowActivationForms();
                 }
             }
 
