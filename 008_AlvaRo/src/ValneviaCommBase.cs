@@ -285,8 +285,12 @@ namespace AlvaRo
                         case ValneviaCommand.cod_FLU:
                             flow = value / 100f;
                             break;
+                        case ValneviaCommand.cod_STEPV:
+                        case ValneviaCommand.cod_STEPt:
+                            curve.AddRange(packet);
+                            break;
                         case ValneviaCommand.cod_VOL:
-                            curve.AddRange(packet.Skip(1));
+                            curve.AddRange(packet);
                             float volume = value / 100f;
                             double time = sample++ * 0.01;
                             if (testType == TestType.FVC)
@@ -468,8 +472,12 @@ namespace AlvaRo
                                 flow = value / 100f;
                                 peakFlow = Math.Max(peakFlow, Math.Abs(flow));
                                 break;
+                            case ValneviaCommand.cod_STEPV:
+                            case ValneviaCommand.cod_STEPt:
+                                curve.AddRange(packet);
+                                break;
                             case ValneviaCommand.cod_VOL:
-                                curve.AddRange(packet.Skip(1));
+                                curve.AddRange(packet);
                                 OnFvcCurvePoint?.Invoke(this, new FV_CurvePointArgs(flow, value / 100f));
                                 break;
                             case ValneviaCommand.cod_EXP_VOL:

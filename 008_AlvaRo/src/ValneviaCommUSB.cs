@@ -60,7 +60,7 @@ namespace AlvaRo
                 if (!_usb.FindMyDevice()) return false;
                 pid = _usb.GetActualPid();
                 var sda = new byte[_usb.GetSdaLen(pid)];
-                if (!_usb.GetCommand(ref sda, sda.Length, (byte)ValneviaCommand.cod_GET_DEVICE_INFO)) return true;
+                if (!_usb.GetCommand(ref sda, sda.Length, (byte)ValneviaCommand.cod_GET_DEVICE_INFO)) return false;
                 rawInfo = sda;
                 return true;
             }

@@ -109,6 +109,11 @@ namespace MidaVik
         /// </summary>
         private static ArchiveDownloadSettings currSettings;
 
+        /// <summary>
+        /// Context of the caller of GetArchive: the archive is parsed in it.
+        /// </summary>
+        private SynchronizationContext _archiveContext;
+
         private BradeRio.TurbineType lastUsedTurbine;
 
         private BradeRio.TurbineType _initialCalibrationTurbineSelected;
@@ -995,6 +1000,12 @@ namespace MidaVik
 
         private void OnTestComplete(object sender, TestCompleteArgs e)
         {
+            if (e.Exception != null)
+            {
+                UnsubscribeFromRealTimeTestCallbacks();
+                OnError?.Invoke(this, new ErrorsArgs(e.Exception));
+                return;
+            }
             if (CommunicationType == CommunicationType.USB || CommunicationType == CommunicationType.ClassicBluetooth)
             {
                 ParserUSB parserDevice = CommunicationType == CommunicationType.USB ? new ParserUSB(Info) : new ParserStandardBt(Info);
@@ -1284,6 +1295,7 @@ namespace MidaVik
 
             OnlyRawDataForValneviaXFile = false;
             InterpretationConfiguration = interpretationConfiguration;
+            _archiveContext = SynchronizationContext.Current;
 
             switch (CommunicationType)
             {
@@ -1432,7 +1444,7 @@ namespace MidaVik
                     Parser = new ParserUSB(Info);
                     Parser.OnArchiveParsingComplete += OnArchiveParsingComplete;
                     Parser.OnArchiveParsingProgress += OnArchiveParsingProgress;
-                    Parser.ParseArchive(e.Archive);
+                    (_archiveContext ?? new SynchronizationContext()).Send(_ => Parser.ParseArchive(e.Archive), null);
                 }
                 else if (CommunicationType == CommunicationType.ClassicBluetooth)
                 {
@@ -1444,8 +1456,13 @@ namespace MidaVik
 
                     Parser.OnArchiveParsingComplete += OnArchiveParsingComplete;
                     Parser.OnArchiveParsingProgress += OnArchiveParsingProgress;
-                    Parser.ParseArchive(archive);
+                    (_archiveContext ?? new SynchronizationContext()).Send(_ => Parser.ParseArchive(archive), null);
                 }
+            }
+            else if (e.Exception != null)
+            {
+                if (OnlyRawDataForValneviaXFile) OnGetValneviaXFileComplete?.Invoke(this, new GetValneviaXFileCompleteArgs(null, e.Exception));
+                else OnGetArchiveComplete?.Invoke(this, new GetArchiveCompleteArgs(null, 0, e.Exception));
             }
             ValneviaComm.OnArchiveComplete -= OnArchiveComplete;
             ValneviaComm.OnArchiveProgress -= OnArchiveProgress;

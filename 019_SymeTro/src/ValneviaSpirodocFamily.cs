@@ -29,7 +29,7 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
     public override void ParseArchive(byte[] archive)
     {
         base.ParseArchive(archive);
-        mContext = SynchronizationContext.Current;
+        mContext = SynchronizationContext.Current ?? new SynchronizationContext();
 
         var t = new Thread(ParseArchiveOnOtherThread);
         t.Start(archive);
@@ -88,6 +88,7 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
         switch (CommunicationType)
         {
             case CommunicationType.USB:
+            case CommunicationType.ClassicBluetooth:
             case CommunicationType.FromFile:
                 {
                     GetUsbArchiveHeaderStructure(currProtocol);
@@ -1533,7 +1534,7 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
                 tempParams.Add(0);
                 tempParams.Add(paramLength);
 
-                if (activeEndianess == Endianness.LittleEndian) Array.Reverse(values);
+                if (activeEndianess == Endianness.BigEndian) Array.Reverse(values);
                 tempParams.AddRange(values);
             }
 
@@ -1557,13 +1558,13 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
                 switch (PositionInArray)
                 {
                     case 1:
-                        return ParameterCode.TYPE;
+                        return ParameterCode.FVC;
                     case 2:
-                        return ParameterCode.UNITS;
+                        return ParameterCode.FEV1;
                     case 3:
-                        return ParameterCode.DIR;
+                        return ParameterCode.PEF;
                     case 4:
-                        return ParameterCode.QC;
+                        return ParameterCode.Invalid;
                     case 5:
                         return ParameterCode.REPRO;
                     case 6:
@@ -1614,7 +1615,7 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
                     case 28:
                         return ParameterCode.DVMAX_EA;
                     case 29:
-                        return ParameterCode.FEV1;
+                        return ParameterCode.Invalid;
                     case 30:
                         return ParameterCode.FEV075;
                     case 31:

@@ -119,7 +119,7 @@ public class AlvaRoTests
     }
 
     // USB link stand-in: answers come from a byte queue filled by the test, commands are recorded.
-    private sealed class StandInUsb : ValneviaWdmUsb
+    internal sealed class StandInUsb : ValneviaWdmUsb
     {
         public readonly Queue<byte> Answers = new();
         public readonly List<byte> Commands = new();
@@ -169,7 +169,7 @@ public class AlvaRoTests
         Assert.Equal(new[] { (5f, 1f), (-2f, 2f) }, points);
         Assert.Equal(new[] { PlateauOrFet15Indicator.PLATEAU }, indicators);
         Assert.Equal(TestEndMode.SavedByUser, complete.CompletionType);
-        Assert.Equal(new byte[] { 0x00, 0x64, 0x00, 0xC8 }, complete.RealTimeCurve);
+        Assert.Equal(new byte[] { 0x20, 0x00, 0x64, 0x20, 0x00, 0xC8 }, complete.RealTimeCurve);
         var trial = new ParserUSB(SymeTroTests.Spirobank()).ParseRealTimeSpirometry(complete.Results, complete.RealTimeCurve, TestType.FVC);
         Assert.Equal(TrialTypeCode.FVC, trial.TrialType);
         Assert.Equal(21, trial.TempCelsius);
@@ -339,5 +339,16 @@ public class AlvaRoTests
 
         Assert.True(done.Wait(10000));
         Assert.Equal(expected, results.Outcome);
+    }
+
+    [Fact]
+    public void DeviceInfo_NotRead_IsNoDevice()
+    {
+        byte[] rawInfo = null;
+        ushort pid = 0;
+
+        // the device-info control request fails: no device, not a device in boot mode with a product id and no info
+        Assert.Equal(0, new ValneviaCommUSB(new StandInUsb()).GetDeviceInfo(ref rawInfo, ref pid));
+        Assert.Equal(0, pid);
     }
 }

@@ -256,5 +256,24 @@ namespace DrataRa.Tests
             Assert.All(lines.Skip(1), l => Assert.StartsWith("P9;Verdi;Anna;", l));
             Assert.Equal(new[] { "Pre;;3.1;3.2;", "Pre;;3.46;3.2;", "Post;X;3.7;3.2;" }, lines.Skip(1).Select(l => string.Join(";", l.Split(';')[^5..])));
         }
+
+        [Fact]
+        public void DeviceScreen_AnswersTheBluetoothEvents()
+        {
+            // as the start registers it, built by the container
+            var provider = new ServiceCollection().AddSingleton<DrataRa.Interfaces.Services.IOutcomeService, DrataRa.Interfaces.Services.OutcomeService>()
+                .AddTransient<DeviceViewModel>().BuildServiceProvider();
+            var device = provider.GetRequiredService<DeviceViewModel>();
+            device.IsLoading = true;
+            try
+            {
+                AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.BLE_DISCOVER_COMPLETE);
+
+                Assert.False(device.IsLoading);
+                Assert.Equal(AppResources.ProcessingComplete, device.TitleSelectBleDevices);
+                Assert.Empty(device.AvailableDevices);
+            }
+            finally { device.UnSubscribeEvents(); }
+        }
     }
 }

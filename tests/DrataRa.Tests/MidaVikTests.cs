@@ -1,3 +1,5 @@
+using System.Reflection;
+using AlvaRo;
 using BradeRio;
 using MidaVik;
 using VeldaTia;
@@ -105,5 +107,117 @@ public class MidaVikTests
             manager.GetVirtualDeviceFromValneviaFile(new byte[20], "spirobank", FileType.Legacy_Valnevia_file));
         Assert.Throws<SymeTro.DeviceUnknownException>(() =>
             manager.GetVirtualDeviceFromValneviaFile(new byte[10], "a.mirx", FileType.new_ValneviaX_file));
+    }
+
+    // The program's USB device (ValneviaDevice on the shared ValneviaCommUSB) over a scripted link.
+    private static ValneviaDevice UsbDevice(AlvaRoTests.StandInUsb usb)
+    {
+        typeof(ValneviaCommUSB).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static)!.SetValue(null, new ValneviaCommUSB(usb));
+        return new ValneviaDevice(CommunicationType.USB) { Info = SymeTroTests.Spirobank(), Status = new DeviceStatus() };
+    }
+
+    // Spirodoc archive, words low byte first: main records of 262 bytes (no curve points) from offset 10, chained by
+    // NEXTREC (words from the first record), each with its patient, test flags and parameter words; then FF FF FF FF.
+    private static byte[] SpirodocArchive(params (string lastName, int testFlags, int parametersAt, int[] values)[] records)
+    {
+        const int first = 10, length = 262;
+        var a = new byte[first + records.Length * length + 4];
+        SymeTroTests.Word(a, 0, first + 3);
+        for (int r = 0; r < records.Length; r++)
+        {
+            int at = first + r * length;
+            SymeTroTests.Word(a, at, (r + 1) * length / 2);
+            System.Text.Encoding.ASCII.GetBytes(records[r].lastName).CopyTo(a, at + 68);
+            SymeTroTests.Word(a, at + 120, 1);                       // unit format: values as written
+            SymeTroTests.Word(a, at + 148, records[r].testFlags);
+            for (int i = 0; i < records[r].values.Length; i++) SymeTroTests.Word(a, at + records[r].parametersAt + 2 * i, records[r].values[i]);
+        }
+        a[^4] = a[^3] = a[^2] = a[^1] = 0xFF;
+        return a;
+    }
+
+    private static GetArchiveCompleteArgs DownloadArchive(ValneviaDevice device)
+    {
+        GetArchiveCompleteArgs result = null;
+        using var done = new ManualResetEventSlim();
+        device.OnGetArchiveComplete += (s, e) => { result = e; done.Set(); };
+        var previous = SynchronizationContext.Current;
+        SynchronizationContext.SetSynchronizationContext(new InlineContext());      // started from the UI thread
+        try { device.GetArchive(); } finally { SynchronizationContext.SetSynchronizationContext(previous); }
+        Assert.True(done.Wait(20000));
+        return result;
+    }
+
+    [Fact]
+    public void UsbArchive_OfTwoPatients_GivesTheirTrialsAndValues()
+    {
+        var usb = new AlvaRoTests.StandInUsb();
+        // FVC record: FVC 4.50 L, FEV1 3.80 L, PEF 8.12 L/s first in its parameter area; VC record: VC 3.90 L first in its own
+        var archive = SpirodocArchive(("ROSSI", 8, 156, new[] { 450, 380, 812 }), ("BIANCHI", 2, 226, new[] { 390 }));
+        usb.Feed(0, 0, (byte)(archive.Length >> 8), (byte)archive.Length);
+        usb.Feed(archive);
+
+        var result = DownloadArchive(UsbDevice(usb));
+
+        Assert.Null(result.Exception);
+        Assert.Equal(0xC0, usb.Commands[0]);                 // cod_ARC
+        var fvc = Assert.Single(result.Archive.Sessions.Single(s => s.Patient.LastName == "ROSSI").Trials);
+        Assert.Equal(TrialTypeCode.FVC, fvc.TrialType);
+        Assert.Equal(4.5, fvc.GetParamaterMeasuredValue(ParameterCode.FVC), 3);
+        Assert.Equal(3.8, fvc.GetParamaterMeasuredValue(ParameterCode.FEV1), 3);
+        Assert.Equal(8.12, fvc.GetParamaterMeasuredValue(ParameterCode.PEF), 3);
+        var vc = Assert.Single(result.Archive.Sessions.Single(s => s.Patient.LastName == "BIANCHI").Trials);
+        Assert.Equal(TrialTypeCode.VC, vc.TrialType);
+        Assert.Equal(3.9, vc.GetParamaterMeasuredValue(ParameterCode.VC), 3);
+    }
+
+    [Fact]
+    public void UsbArchive_Empty_ReachesTheCallerAsAnError()
+    {
+        var usb = new AlvaRoTests.StandInUsb();
+        usb.Feed(0, 0, 0, 0);
+
+        var result = DownloadArchive(UsbDevice(usb));
+
+        Assert.Null(result.Archive);
+        Assert.IsType<AlvaRo.DeviceArchiveEmptyException>(result.Exception);
+    }
+
+    [Fact]
+    public void RealTimeVc_OverUsb_GivesTheVolumeTimeCurve()
+    {
+        var usb = new AlvaRoTests.StandInUsb();
+        var results = new byte[120];                          // Spirodoc real-time results, low byte first
+        SymeTroTests.Word(results, 84, 390);                  // first VC parameter: VC 3.90 L
+        // stream packets [channel, high, low]: 0x40 time step 10 ms, 0x20 volume (cL from 5000), 0xA2 end, then the results
+        usb.Feed(0x40, 0x00, 0x0A, 0x20, 0x13, 0xEC, 0x20, 0x14, 0x82, 0xA2, 0, 0, 0, (byte)results.Length);
+        usb.Feed(results);
+        var device = UsbDevice(usb);
+        TrialSpiro trial = null;
+        using var done = new ManualResetEventSlim();
+        device.OnVcComplete += (s, t) => { trial = t; done.Set(); };
+
+        device.StartTest(TestType.VC, TurbineType.Reusable);
+
+        Assert.True(done.Wait(10000));
+        Assert.Equal(0x02, usb.Commands[0]);                  // cod_VC
+        Assert.Equal(3.9, trial.GetParamaterMeasuredValue(ParameterCode.VC), 3);
+        // compressed VC curve: protocol version, 1 (VC), the time step, ..., then the volume words after a 15-byte header
+        Assert.Equal(new byte[] { 1, 0x00, 0x0A }, trial.CurvePointsCompressed.Skip(1).Take(3).ToArray());
+        Assert.Equal(new byte[] { 0x13, 0xEC, 0x14, 0x82 }, trial.CurvePointsCompressed.Skip(15).ToArray());
+    }
+
+    [Fact]
+    public void RealTimeFvc_SilentDevice_ReachesTheCallerAsAnError()
+    {
+        var device = UsbDevice(new AlvaRoTests.StandInUsb());
+        ErrorsArgs error = null;
+        using var done = new ManualResetEventSlim();
+        device.OnError += (s, e) => { error = e; done.Set(); };
+
+        device.StartTest(TestType.FVC, TurbineType.Reusable);
+
+        Assert.True(done.Wait(15000));
+        Assert.IsType<DeviceComunicationTimeOutException>(error.Exception);
     }
 }

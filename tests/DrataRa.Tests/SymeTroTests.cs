@@ -78,8 +78,8 @@ public class SymeTroTests
         Assert.Equal(TrialTypeCode.FVC, trial.TrialType);
         Assert.Equal(new DateTime(2024, 3, 15, 10, 30, 5), trial.DateAndTime);
         Assert.Equal(3, trial.QualityIndex);
-        // compressed parameters: version 1, then code, 0, length, value as stored
-        Assert.Equal(new byte[] { 1, unchecked((byte)ParameterCode.TYPE), 0, 2, 0x34, 0x12 }, trial.ParametersCompressed.Take(6).ToArray());
+        // compressed parameters: version 1, then code, 0, length, value high byte first
+        Assert.Equal(new byte[] { 1, (byte)ParameterCode.FVC, 0, 2, 0x12, 0x34 }, trial.ParametersCompressed.Take(6).ToArray());
         // compressed curve: 30-byte header, then exp, ins and volume-time points (2 bytes each)
         Assert.Equal(new byte[] { 0x11, 0x22, 0x33, 0x44, 0x55, 0x66 }, trial.CurvePointsCompressed.Skip(30).ToArray());
     }
@@ -102,7 +102,7 @@ public class SymeTroTests
         Assert.Equal(TrialTypeCode.FVC, trial.TrialType);
         Assert.Equal(23, trial.TempCelsius);
         Assert.Equal(4, trial.QualityIndex);
-        Assert.Equal(new byte[] { 1, unchecked((byte)ParameterCode.TYPE), 0, 2, 0x56, 0x04 }, trial.ParametersCompressed.Take(6).ToArray());
+        Assert.Equal(new byte[] { 1, (byte)ParameterCode.FVC, 0, 2, 0x04, 0x56 }, trial.ParametersCompressed.Take(6).ToArray());
         // header: flow scale 2000/10000 L/s x 10000 = 2000, volume divisor 100 (not a Spirodoc-coded family), step 500
         Assert.Equal(new byte[] { 0, 0, 0x07, 0xD0, 0, 100, 0x01, 0xF4 }, trial.CurvePointsCompressed.Take(8).ToArray());
         Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6 }, trial.CurvePointsCompressed.Skip(30).ToArray());
@@ -120,5 +120,13 @@ public class SymeTroTests
     {
         var parser = new ParserFile(new DeviceInfo { TypeId = DeviceType.UNKNOWN });
         Assert.Throws<DeviceProtocolNotFoundException>(() => parser.ParseArchive(new byte[16]));
+    }
+
+    [Fact]
+    public void ArchiveOverClassicBluetooth_IsParsed()
+    {
+        var e = Parse(new ParserStandardBt(Spirobank()), BuildArchive());
+
+        Assert.Equal("ROSSI", Assert.Single(e.Archive.Sessions).Patient.LastName);
     }
 }

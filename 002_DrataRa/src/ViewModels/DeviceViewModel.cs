@@ -30,16 +30,25 @@ internal class DeviceViewModel : DesertViewModel
     private bool _isEnabled;
     private bool _canSearchBluetoothDevice;
 
+    public DeviceViewModel(IOutcomeService outcomeService) : base(DesertEvent.BLE_BOARD_CONNECTED, DesertEvent.BLE_BOARD_DISCONNECTED,
+        DesertEvent.BLE_INIT_OK, DesertEvent.BleDeviceDiscovered, DesertEvent.BLE_DISCOVER_COMPLETE, DesertEvent.BLE_INIT_ERROR,
+        DesertEvent.BLE_BOARD_CONNECTION_ERROR, DesertEvent.ClassicBtDeviceDiscovered, DesertEvent.BT_DEVICE_DISCOVER_COMPLETE,
+        DesertEvent.BT_ADAPTER_SEARCH_COMPLETE, DesertEvent.BT_BOARD_CONNECTION_ERROR, DesertEvent.DEVICE_LOCKED)
+    {
+        _outcomeService = outcomeService;
+        _availableDevices = new ObservableCollection<BluetoothDeviceItemModel>();
+    }
+
     internal void UnSubscribeEvents()
     {
         AppEventsNotificationCenter<DesertEvent>.UnsubscribeToEvent(DesertEvent.BLE_BOARD_CONNECTED, this);
         AppEventsNotificationCenter<DesertEvent>.UnsubscribeToEvent(DesertEvent.BLE_BOARD_DISCONNECTED, this);
         AppEventsNotificationCenter<DesertEvent>.UnsubscribeToEvent(DesertEvent.BLE_INIT_OK, this);
-        AppEventsNotificationCenter<DesertEvent>.UnsubscribeToEvent(DesertEvent.BLE_BOARD_SELECTED, this);
+        AppEventsNotificationCenter<DesertEvent>.UnsubscribeToEvent(DesertEvent.BleDeviceDiscovered, this);
         AppEventsNotificationCenter<DesertEvent>.UnsubscribeToEvent(DesertEvent.BLE_DISCOVER_COMPLETE, this);
         AppEventsNotificationCenter<DesertEvent>.UnsubscribeToEvent(DesertEvent.BLE_INIT_ERROR, this);
         AppEventsNotificationCenter<DesertEvent>.UnsubscribeToEvent(DesertEvent.BLE_BOARD_CONNECTION_ERROR, this);
-        AppEventsNotificationCenter<DesertEvent>.UnsubscribeToEvent(DesertEvent.BT_DEVICE_SELECTED, this);
+        AppEventsNotificationCenter<DesertEvent>.UnsubscribeToEvent(DesertEvent.ClassicBtDeviceDiscovered, this);
         AppEventsNotificationCenter<DesertEvent>.UnsubscribeToEvent(DesertEvent.BT_DEVICE_DISCOVER_COMPLETE, this);
         AppEventsNotificationCenter<DesertEvent>.UnsubscribeToEvent(DesertEvent.BT_ADAPTER_SEARCH_COMPLETE, this);
         AppEventsNotificationCenter<DesertEvent>.UnsubscribeToEvent(DesertEvent.BT_BOARD_CONNECTION_ERROR, this);
@@ -127,11 +136,11 @@ internal class DeviceViewModel : DesertViewModel
                 OnDeviceConnected();
                 IsDeviceConnected = true;
                 break;
-            case DesertEvent.BLE_BOARD_SELECTED:
+            case DesertEvent.BleDeviceDiscovered:
                 DeviceDiscovered((parameter as BLEDeviceAdvertisement).Id,
                     (parameter as BLEDeviceAdvertisement).Name, CommunicationType.BluetoothLowEnergy);
                 break;
-            case DesertEvent.BT_DEVICE_SELECTED:
+            case DesertEvent.ClassicBtDeviceDiscovered:
                 DeviceDiscovered((parameter as C.BluetoothDeviceInfo).Address,
                     (parameter as C.BluetoothDeviceInfo).Name, CommunicationType.ClassicBluetooth);
                 break;
