@@ -220,4 +220,23 @@ public class MidaVikTests
         Assert.True(done.Wait(15000));
         Assert.IsType<DeviceComunicationTimeOutException>(error.Exception);
     }
+
+    [Fact]
+    public void UsbArchive_StartedWithoutAContext_IsParsed()
+    {
+        var usb = new AlvaRoTests.StandInUsb();
+        var archive = SymeTroTests.BuildArchive();
+        usb.Feed(0, 0, (byte)(archive.Length >> 8), (byte)archive.Length);
+        usb.Feed(archive);
+        var device = UsbDevice(usb);
+        GetArchiveCompleteArgs result = null;
+        using var done = new ManualResetEventSlim();
+        device.OnGetArchiveComplete += (s, e) => { result = e; done.Set(); };
+        var previous = SynchronizationContext.Current;
+        SynchronizationContext.SetSynchronizationContext(null);
+        try { device.GetArchive(null); } finally { SynchronizationContext.SetSynchronizationContext(previous); }
+
+        Assert.True(done.Wait(20000));
+        Assert.Equal("ROSSI", Assert.Single(result.Archive.Sessions).Patient.LastName);
+    }
 }
