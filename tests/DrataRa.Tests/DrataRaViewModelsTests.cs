@@ -285,5 +285,24 @@ namespace DrataRa.Tests
             Assert.Equal("3", results.SleepOxiParameters.ODIValue);            // the three dips in one hour
             Assert.Equal("00:06:48", results.SleepOxiParameters.NOD90Value);   // 409 points below 90 %, (409 - 1) s
         }
+
+        [Fact]
+        public void DeviceScreen_AnswersTheBluetoothEvents()
+        {
+            // as the start registers it, built by the container
+            var provider = new ServiceCollection().AddSingleton<DrataRa.Interfaces.Services.IOutcomeService, DrataRa.Interfaces.Services.OutcomeService>()
+                .AddTransient<DeviceViewModel>().BuildServiceProvider();
+            var device = provider.GetRequiredService<DeviceViewModel>();
+            device.IsLoading = true;
+            try
+            {
+                AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.BLE_DISCOVER_COMPLETE);
+
+                Assert.False(device.IsLoading);
+                Assert.Equal(AppResources.ProcessingComplete, device.TitleSelectBleDevices);
+                Assert.Empty(device.AvailableDevices);
+            }
+            finally { device.UnSubscribeEvents(); }
+        }
     }
 }
