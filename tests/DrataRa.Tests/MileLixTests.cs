@@ -6,17 +6,6 @@ using Xunit;
 
 namespace DrataRa.Tests;
 
-/// <summary>A fact that runs on Windows only: the reports draw their charts and logo through System.Drawing (GDI+).</summary>
-public sealed class WindowsFactAttribute : FactAttribute
-{
-    public WindowsFactAttribute() { if (!OperatingSystem.IsWindows()) Skip = "System.Drawing (GDI+) runs on Windows only"; }
-}
-
-public sealed class WindowsTheoryAttribute : TheoryAttribute
-{
-    public WindowsTheoryAttribute() { if (!OperatingSystem.IsWindows()) Skip = "System.Drawing (GDI+) runs on Windows only"; }
-}
-
 public class MileLixTests
 {
     private static readonly DateTime T0 = new(2024, 3, 5, 10, 0, 0);
@@ -26,7 +15,7 @@ public class MileLixTests
     // three FVC trials (best first) and best values with predicted, LLN and ULN
     private static SessionSpiro SpiroSession()
     {
-        var session = new SessionSpiro(Jane(), T0) { PatientDetails = new PatientDetails { Height = 165, Weight = 60, Position = PatientPosition.Sitting } };
+        var session = new SessionSpiro(Jane(), T0) { PatientDetails = new PatientDetails(Jane()) { Height = 165, Weight = 60, Position = PatientPosition.Sitting } };
         for (var i = 0; i < 3; i++)
         {
             var f = 1 - 0.02 * i;
@@ -49,7 +38,7 @@ public class MileLixTests
         trial.CurvePoints = Enumerable.Range(0, 3600).Select(s => (CurvePoint)new CurvePointOxi(T0.AddSeconds(s), (byte)(s is >= 600 and < 620 ? 88 : 96), 70)
             { PhaseType = s < 120 ? PhaseType.Baseline : s < 480 ? PhaseType.Walk : PhaseType.Recovery }).ToList();
         new ObreVan.GenericOximetry().GenericOximetryAnalysis(trial);
-        var session = new SessionOxi(Jane(), T0) { PatientDetails = new PatientDetails { Height = 165, Weight = 60 } };
+        var session = new SessionOxi(Jane(), T0) { PatientDetails = new PatientDetails(Jane()) { Height = 165, Weight = 60 } };
         session.AddTrial(trial);
         return session;
     }
@@ -68,7 +57,7 @@ public class MileLixTests
         return stream;
     }
 
-    [WindowsTheory]
+    [Theory]
     [InlineData(PrintType.FVC_ATS_STANDARD)]
     [InlineData(PrintType.FVC_SVC_ATS_STANDARD)]
     [InlineData(PrintType.FVC_NIOSH_OSHA_STAGGERED)]
@@ -84,7 +73,7 @@ public class MileLixTests
         Assert.Equal("3.5", document.Info.Elements.GetString("/FVC"));
     }
 
-    [WindowsTheory]
+    [Theory]
     [InlineData(PrintType.OXI_SLEEP)]
     [InlineData(PrintType.OXI_6MWT)]
     [InlineData(PrintType.OXI_HOLTER)]
