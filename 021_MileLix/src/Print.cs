@@ -53,7 +53,9 @@ namespace MileLix
                     report = CreateFvcReport(new ReportSpiroFvcSA(paperSize), sessionSpiro, printConfiguration, ChartType.FVC_FlowVolume, ChartType.FVC_VolumeTime);
                     break;
                 case PrintType.FVC_CRONOLOGY:
-                    report = CreateFvcReport(new ReportSpiroFvcCronology(paperSize, sessionSpiro, printConfiguration.ParametersCodeToPrintOrdered), sessionSpiro, printConfiguration, ChartType.FVC_FlowVolume, ChartType.FVC_VolumeTime);
+                    var cronologyReport = CreateFvcReport(new ReportSpiroFvcCronology(paperSize, sessionSpiro, printConfiguration.ParametersCodeToPrintOrdered) { CurvesColors = printConfiguration.CurvesColors }, sessionSpiro, printConfiguration, ChartType.FVC_FlowVolume, ChartType.FVC_VolumeTime);
+                    cronologyReport.ChartFlowVolume = WinFormSpiroChartUtility.GetFvcChronologyImage(ChartType.FVC_FlowVolumeAtsStandard, sessionSpiro.Trials.Cast<TrialSpiro>().Where(t => t.BestOrder != 3000).ToList(), printConfiguration.CurvesColors);
+                    report = cronologyReport;
                     break;
                 case PrintType.FVC_BRONCHO_CHALLENGE:
                     var bcReport = new ReportSpiroFvcBronchoChallenge(paperSize) { ReportBronchoChallengeRows = new List<ReportBronchoChallengeRow>() };

@@ -34,7 +34,7 @@ public class MileLixTests
     // one hour of oximetry at 96% / 70 bpm with one dip to 88%, analysed as the program does on import
     private static SessionOxi OxiSession()
     {
-        var trial = new TrialOxi { TrialType = TrialTypeCode.Oximetry, TimeStep_sec = 1, DateAndTime = T0, Distance = 450 };
+        var trial = new TrialOxi { TrialType = TrialTypeCode.Oximetry, TimeStep_sec = 1, DateAndTime = T0, Distance = 450, Phases = new List<TrialOxiPhase>() };
         trial.CurvePoints = Enumerable.Range(0, 3600).Select(s => (CurvePoint)new CurvePointOxi(T0.AddSeconds(s), (byte)(s is >= 600 and < 620 ? 88 : 96), 70)
             { PhaseType = s < 120 ? PhaseType.Baseline : s < 480 ? PhaseType.Walk : PhaseType.Recovery }).ToList();
         new ObreVan.GenericOximetry().GenericOximetryAnalysis(trial);
@@ -44,7 +44,7 @@ public class MileLixTests
     }
 
     private static PrintConfiguration Config(PrintType printType) =>
-        new() { PrintType = printType, PaperSize = PaperSize.A4, SoftwareName = "DrataRa", SoftwareVersion = "1.0", AddDefaultMetadata = true };
+        new() { PrintType = printType, PaperSize = PaperSize.A4, SoftwareName = "DrataRa", SoftwareVersion = "1.0", AddDefaultMetadata = true, CurvesColors = new() { System.Drawing.Color.Gray, System.Drawing.Color.Blue } };
 
     private static PdfDocument Open(Stream pdf) => PdfReader.Open(pdf, PdfDocumentOpenMode.Import);
 

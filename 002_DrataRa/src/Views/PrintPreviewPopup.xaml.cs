@@ -39,7 +39,7 @@ namespace DrataRa.Views
             Loaded += async (a, b) =>
             {
                 PopupUtility.ShowNewPopup(null, PopupType.GENERAL_POPUP);
-                AppEventsNotificationCenter<DesertEvent>.SubscribeToEvent(DesertEvent.STREAM_CREATED, this);
+                AppEventsNotificationCenter<DesertEvent>.SubscribeToEvent(DesertEvent.PRINT_STREAM_CREATED, this);
                 AppEventsNotificationCenter<DesertEvent>.SubscribeToEvent(DesertEvent.KEY_PRESSED, this);
                 if (DataContext is SessionPrintPreviewViewModel vm)
                 {
@@ -49,7 +49,7 @@ namespace DrataRa.Views
             Unloaded += (a, b) =>
             {
                 PopupUtility.ClosePopup(false);
-                AppEventsNotificationCenter<DesertEvent>.UnsubscribeToEvent(DesertEvent.STREAM_CREATED, this);
+                AppEventsNotificationCenter<DesertEvent>.UnsubscribeToEvent(DesertEvent.PRINT_STREAM_CREATED, this);
                 AppEventsNotificationCenter<DesertEvent>.UnsubscribeToEvent(DesertEvent.KEY_PRESSED, this);
 
             };
@@ -66,7 +66,7 @@ namespace DrataRa.Views
         {
             switch (appEvent)
             {
-                case DesertEvent.STREAM_CREATED:
+                case DesertEvent.PRINT_STREAM_CREATED:
                     if (parameter is null)
                     {
                         CloseWindow();

@@ -136,7 +136,7 @@ public abstract class PrintPreviewViewModel : DesertViewModel
 			ValneviaMessageBox.Instance.ShowErrorMessage(UserMessage.ReportGenerationError);
 		}
 
-		AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.PdfPreview, pdfStream);
+		AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.PRINT_STREAM_CREATED, pdfStream);
 		IsLoading = false;
 	}
 }

@@ -76,7 +76,8 @@ namespace DrataRa.ViewModels.Prints
             set => _printConfiguration = value;
         }
 
-        public List<Color> CurvesColors { get; set; }
+        // the chronology report's trial curves, in the colours of the FVC history
+        public List<Color> CurvesColors { get; set; } = new() { Color.Gray, Color.Blue, Color.Red, Color.Green, Color.Orange, Color.Purple, Color.Brown, Color.Teal };
 
         public List<PrintTypeComboboxItemViewModel> SpirometryPrintTypes
         {
