@@ -1,4 +1,5 @@
 using RenraLio;
+using RenteVel;
 using JalbeRo.Enums;
 using BradeRio;
 using System;
@@ -58,7 +59,7 @@ namespace MileLix
                     report = cronologyReport;
                     break;
                 case PrintType.FVC_BRONCHO_CHALLENGE:
-                    var bcReport = new ReportSpiroFvcBronchoChallenge(paperSize) { ReportBronchoChallengeRows = new List<ReportBronchoChallengeRow>() };
+                    var bcReport = new ReportSpiroFvcBronchoChallenge(paperSize) { ReportBronchoChallengeRows = GetBronchoChallengeRows(sessionSpiro) };
                     CreateFvcReport(bcReport, sessionSpiro, printConfiguration, ChartType.FVC_Broncho_Challenge_FlowVolume, ChartType.FVC_VolumeTime);
                     bcReport.ChartFev1Fall = WinFormSpiroChartUtility.GetBronchoChallengeChartImage(sessionSpiro);
                     report = bcReport;
@@ -90,6 +91,38 @@ namespace MileLix
             return printConfiguration.AddDefaultMetadata
                 ? SaveMetadataToPDFStream(pdf, new List<Dictionary<string, string>> { GetDefaultPDFMetadata(session) })
                 : pdf;
+        }
+
+        /// <summary>
+        /// One row per step of the challenge, in time order: the best PRE trial, each dose (BRCH trial) and the POST trial,
+        /// each value with its change from PRE; the delta is the FEV1 fall the challenge chart draws.
+        /// </summary>
+        private static List<ReportBronchoChallengeRow> GetBronchoChallengeRows(SessionSpiro sessionSpiro)
+        {
+            var pre = sessionSpiro.GetPreFvcOrderByBest(true).FirstOrDefault();
+            if (pre == null)
+                return new List<ReportBronchoChallengeRow>();
+            var doses = sessionSpiro.GetTrialsOrderedByDateAsc(TrialTypeCode.FVC, PrePostTrialCode.BRCH, false);
+            var preFev1 = pre.GetParamaterMeasuredValue(ParameterCode.FEV1);
+            var diluentFev1 = doses.FirstOrDefault(t => t.BcAgentDosage == 0)?.GetParamaterMeasuredValue(ParameterCode.FEV1);
+            string Change(TrialSpiro trial, ParameterCode code) => pre.GetParamaterMeasuredValue(code) == 0 ? "-"
+                : ((trial.GetParamaterMeasuredValue(code) - pre.GetParamaterMeasuredValue(code)) / pre.GetParamaterMeasuredValue(code) * 100).ToString("N1");
+            return new[] { pre }.Concat(doses).Concat(sessionSpiro.GetTrialsOrderedByDateAsc(TrialTypeCode.FVC, PrePostTrialCode.Post, false))
+                .Select(t => new ReportBronchoChallengeRow
+                {
+                    TestDate = t.DateAndTime.ToString("HH:mm:ss"),
+                    Phase = t == pre ? strings.PreTrialTitle : t.PrePostTrial == PrePostTrialCode.BRCH ? strings.BroncTrialTitle : strings.PostTrialTitle,
+                    Dosage = t.BcAgentDosage?.ToString("0.###") ?? "-",
+                    FEV1 = t.GetParamaterMeasuredValue(ParameterCode.FEV1).ToString("N2"),
+                    PercentDelta = t == pre ? "-" : BradeRio.Extension.SessionExtensions.GetFev1FallSignedValue(preFev1, diluentFev1, t.GetParamaterMeasuredValue(ParameterCode.FEV1)).ToString("N1"),
+                    PercentChangeFEV1 = Change(t, ParameterCode.FEV1),
+                    FVC = t.GetParamaterMeasuredValue(ParameterCode.FVC).ToString("N2"),
+                    PercentChangeFVC = Change(t, ParameterCode.FVC),
+                    PEF = t.GetParamaterMeasuredValue(ParameterCode.PEF).ToString("N2"),
+                    PercentChangePEF = Change(t, ParameterCode.PEF),
+                    FEF2575 = t.GetParamaterMeasuredValue(ParameterCode.FEF2575).ToString("N2"),
+                    PercentChangeFEF2575 = Change(t, ParameterCode.FEF2575)
+                }).ToList();
         }
 
         private static ReportSpiro CreateFvcReport(ReportSpiro report, SessionSpiro sessionSpiro, PrintConfiguration printConfiguration, ChartType flowVolume, ChartType volumeTime)
@@ -239,9 +272,12 @@ namespace MileLix
 
         /// <summary>
         /// Parameters in the order the codes give; a code the list lacks gets an empty (zero) parameter, so that rows line up.
+        /// An empty list (no POST values) stays empty.
         /// </summary>
         private static List<Parameter> GetParameterToPrint(List<Parameter> parameters, ParameterCode[] codesOrdered)
         {
+            if (parameters.Count == 0)
+                return parameters;
             return codesOrdered
                 .Select(code => parameters.Find(p => p.Code == code) ?? new ParameterSpiro(code, 0.0))
                 .ToList();

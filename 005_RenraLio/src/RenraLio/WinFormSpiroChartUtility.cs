@@ -1066,6 +1066,7 @@ public static class WinFormSpiroChartUtility
         switch (chartType)
         {
             case ChartType.FVC_FlowVolume:
+            case ChartType.FVC_Broncho_Challenge_FlowVolume:
             case ChartType.FVC_FlowVolumeStaggered:
             case ChartType.FVC_FlowVolumeAtsStandard:
                 for (var i = 0; i < preCurvesPoints.Count && i < seriesArrayPre.Length; i++)
