@@ -1,5 +1,16 @@
+using System.Reflection;
 using BradeRio;
+using DrataRa.Enums;
+using DrataRa.Extensions;
+using DrataRa.Helper.Utilities;
+using DrataRa.Services;
+using DrataRa.ViewModels.Prints;
+using Microsoft.Data.Sqlite;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
 using MileLix;
+using PelnoRia.DbContexts;
+using SyviVia;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
 using Xunit;
@@ -13,7 +24,7 @@ public class MileLixTests
     private static Patient Jane() => new() { FirstName = "Jane", LastName = "Rossi", Code = "P-17", DateOfBirth = new DateTime(1970, 5, 1), Gender = GenderCode.Female };
 
     // three FVC trials (best first) and best values with predicted, LLN and ULN
-    private static SessionSpiro SpiroSession()
+    internal static SessionSpiro SpiroSession()
     {
         var session = new SessionSpiro(Jane(), T0) { PatientDetails = new PatientDetails(Jane()) { Height = 165, Weight = 60, Position = PatientPosition.Sitting } };
         for (var i = 0; i < 3; i++)
@@ -31,8 +42,55 @@ public class MileLixTests
         return session;
     }
 
+    // an FVC trial at the given minute whose values are the best PRE values times f
+    private static TrialSpiro Fvc(PrePostTrialCode prePost, int minute, double f, float? dose = null) => new()
+    {
+        TrialType = TrialTypeCode.FVC, PrePostTrial = prePost, BestOrder = 1, IsAcceptable = true, DateAndTime = T0.AddMinutes(minute), BcAgentDosage = dose,
+        Parameters = new List<Parameter> { new ParameterSpiro(ParameterCode.FVC, 3.5 * f), new ParameterSpiro(ParameterCode.FEV1, 2.8 * f), new ParameterSpiro(ParameterCode.PEF, 7.0 * f), new ParameterSpiro(ParameterCode.FEF2575, 3.0 * f) },
+        CurvePoints = Enumerable.Range(0, 60).Select(k => (CurvePoint)new CurvePointSpiro(7 * f * Math.Exp(-k / 12.0), 3.5 * f * (1 - Math.Exp(-k / 12.0)), T0.AddMilliseconds(k * 100))).ToList()
+    };
+
+    // the PRE trials, the diluent and two doses of the challenge agent, then the POST trial
+    internal static SessionSpiro BronchialChallengeSession()
+    {
+        var session = SpiroSession();
+        session.AddTrial(Fvc(PrePostTrialCode.BRCH, 10, 0.99, 0));
+        session.AddTrial(Fvc(PrePostTrialCode.BRCH, 15, 0.9, 0.1f));
+        session.AddTrial(Fvc(PrePostTrialCode.BRCH, 20, 0.75, 0.4f));
+        session.AddTrial(Fvc(PrePostTrialCode.Post, 30, 0.98));
+        return session;
+    }
+
+    // the FVC session with two slow vital capacity trials
+    internal static SessionSpiro FvcAndSvcSession()
+    {
+        var session = SpiroSession();
+        for (var i = 0; i < 2; i++)
+            session.AddTrial(new TrialSpiro
+            {
+                TrialType = TrialTypeCode.VC, PrePostTrial = PrePostTrialCode.Pre, BestOrder = i + 1, IsAcceptable = true, DateAndTime = T0.AddMinutes(10 + i),
+                Parameters = new List<Parameter> { new ParameterSpiro(ParameterCode.EVC, 3.6 - 0.1 * i), new ParameterSpiro(ParameterCode.IVC, 3.4), new ParameterSpiro(ParameterCode.IC, 2.4), new ParameterSpiro(ParameterCode.ERV, 1.2), new ParameterSpiro(ParameterCode.TV, 0.6) },
+                CurvePoints = Enumerable.Range(0, 100).Select(k => (CurvePoint)new CurvePointSpiro(0, 3.6 * Math.Sin(k / 100.0 * Math.PI), T0.AddMilliseconds(k * 100))).ToList()
+            });
+        session.SpirometryDetails.AddBestAndPredictedValue(new ParameterSpiro(ParameterCode.EVC, 3.6) { PredictedValue = 3.5, LlnValue = 2.8 });
+        return session;
+    }
+
+    // the text of a PDF as poppler's pdftotext reads it, in its layout
+    internal static string Text(Stream pdf)
+    {
+        var file = Path.GetTempFileName();
+        pdf.Position = 0;
+        using (var output = File.Create(file)) pdf.CopyTo(output);
+        using var pdftotext = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("pdftotext", $"-layout {file} -") { RedirectStandardOutput = true });
+        var text = pdftotext.StandardOutput.ReadToEnd();
+        pdftotext.WaitForExit();
+        File.Delete(file);
+        return text;
+    }
+
     // one hour of oximetry at 96% / 70 bpm with one dip to 88%, analysed as the program does on import
-    private static SessionOxi OxiSession()
+    internal static SessionOxi OxiSession()
     {
         var trial = new TrialOxi { TrialType = TrialTypeCode.Oximetry, TimeStep_sec = 1, DateAndTime = T0, Distance = 450, Phases = new List<TrialOxiPhase>() };
         trial.CurvePoints = Enumerable.Range(0, 3600).Select(s => (CurvePoint)new CurvePointOxi(T0.AddSeconds(s), (byte)(s is >= 600 and < 620 ? 88 : 96), 70)
@@ -145,5 +203,87 @@ public class MileLixTests
             new PrintConfiguration { PrintType = PrintType.FVC_ATS_STANDARD }.ParametersCodeToPrintOrdered);
         Assert.Equal(new[] { ParameterCode.ODI }, new PrintConfiguration { PrintType = PrintType.H_MINUTE_OXIMETRY_VM }.ParametersCodeToPrintOrdered);
         Assert.Equal(new[] { ParameterCode.VC }, new PrintConfiguration { PrintType = PrintType.H_MINUTE_OXIMETRY, ParametersCodeToPrintOrdered = new[] { ParameterCode.VC } }.ParametersCodeToPrintOrdered);
+    }
+
+    [Fact]
+    public void PreOnlyFvcReportHasNoPostColumn()
+    {
+        var text = Text(Print.CreatePdfReportFromSession(SpiroSession(), Config(PrintType.FVC_ATS_STANDARD)));
+
+        Assert.Contains("Rossi", text);
+        Assert.DoesNotContain("POST", text);
+    }
+}
+
+/// <summary>
+/// DrataRa's print preview and its report stream, on a migrated SQLite database with the units of work the start registers.
+/// </summary>
+[Collection("DrataRa dependency injector")]
+public class PrintPreviewTests : IDisposable
+{
+    private readonly string dbPath = Path.Combine(Environment.CurrentDirectory, ValneviaDbContext.DbFileNameAndPath.Replace('\\', '/'));
+
+    public PrintPreviewTests()
+    {
+        SeltaVel.ValneviaLogger.ErrorLogFilePath ??= Path.Combine(Path.GetTempPath(), "drvm-logs");
+        Directory.CreateDirectory(Path.GetDirectoryName(dbPath));
+        using (var startup = new StartupDbContext(dbPath)) startup.Database.Migrate();
+        using (var db = new PelnoRiaDbContext(dbPath)) db.Database.Migrate();
+        var services = new ServiceCollection();
+        services.AddTransient<ValneviaDbContext>(_ => new PelnoRiaDbContext(dbPath));
+        services.AddValneviaUnitOfWorks().AddValneviaRepositories().AddValneviaServices().AddDbContextFactory();
+        DrataRaDependencyInjector.Instance.SetServiceCollection(services);
+        DrataRaDependencyInjector.Instance.SetServiceProvider(services.BuildServiceProvider());
+    }
+
+    public void Dispose()
+    {
+        SqliteConnection.ClearAllPools();
+        File.Delete(dbPath);
+    }
+
+    // the report the preview makes of its sessions, as its loading calls it (the loading itself shows WPF message boxes)
+    private static Task<Stream> PrintStream(SessionPrintPreviewViewModel preview) =>
+        (Task<Stream>)typeof(SessionPrintPreviewViewModel).GetMethod("GetPrintStream", BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(preview, null);
+
+    [Fact]
+    public async Task PreviewOfAnFvcAndSvcSessionMakesTheFvcSvcReport()
+    {
+        var preview = new SessionPrintPreviewViewModel
+        {
+            ItemsToPrint = new List<BaseModel> { MileLixTests.FvcAndSvcSession() },
+            PrintConfiguration = new PrintConfiguration { PrintType = PrintType.FVC_SVC_ATS_STANDARD }
+        };
+
+        var text = MileLixTests.Text(await PrintStream(preview));
+
+        // the FVC report in the ATS layout, then the slow vital capacity report with its own parameters
+        Assert.Contains("FVC(L)", text);
+        Assert.Matches(@"EVC\(L\)\s+3\.60", text);
+    }
+
+    [Fact]
+    public async Task PreviewOfABronchialChallengeMakesItsReportWithARowPerStep()
+    {
+        var text = MileLixTests.Text(await PrintStream(new SessionPrintPreviewViewModel { ItemsToPrint = new List<BaseModel> { MileLixTests.BronchialChallengeSession() } }));
+
+        // pre, diluent, two doses and post: time, dose, FEV1, its fall and change from PRE
+        Assert.Matches(@"10:00:00.*Pre trial title", text);
+        Assert.Matches(@"10:10:00.*Bronc trial title\s+0\s+2\.77", text);
+        Assert.Matches(@"10:15:00.*Bronc trial title\s+0\.1\s+2\.52\s+-10\.0", text);
+        Assert.Matches(@"10:20:00.*Bronc trial title\s+0\.4\s+2\.10\s+-25\.0", text);
+        Assert.Matches(@"10:30:00.*Post trial title", text);
+    }
+
+    [Fact]
+    public async Task SixMinuteWalkSessionGetsItsReport()
+    {
+        var session = MileLixTests.OxiSession();
+        session.TrialOxi.TrialSubType = TrialSubTypeCode.Oxi6MWT;
+
+        var text = MileLixTests.Text(await PrintUtility.GeneratePdfStream(session));
+
+        Assert.Contains("Six MWT", text);
+        Assert.Contains("Rossi", text);
     }
 }

@@ -38,7 +38,8 @@ namespace DrataRa.Enums
         //Print options (PrintOptionService)
         public static SyviVia.Enums.SettingKey GetConfigurationSettingKey(this ParameterTableEnum parameterTableEnum) => parameterTableEnum switch
         {
-            ParameterTableEnum.PRINT_FVC_ATS_STANDARD => SyviVia.Enums.SettingKey.FVC_ATS_STANDARD_Configuration,
+            // FVC + SVC and the bronchial challenge print their FVC part in the ATS standard layout and keep its settings
+            ParameterTableEnum.PRINT_FVC_ATS_STANDARD or ParameterTableEnum.PRINT_FVC_SVC_ATS_STANDARD or ParameterTableEnum.PRINT_FVC_BRONCHO_CHALLENGE => SyviVia.Enums.SettingKey.FVC_ATS_STANDARD_Configuration,
             ParameterTableEnum.PRINT_FVC_NIOSH_OSHA_STAGGERED => SyviVia.Enums.SettingKey.FVC_NIOSH_OSHA_Configuration,
             ParameterTableEnum.PRINT_FVC_WINSPIROPRO_CLASSIC => SyviVia.Enums.SettingKey.FVC_WINSPIROPRO_CLASSIC_Configuration,
             ParameterTableEnum.PRINT_VC_STANDARD => SyviVia.Enums.SettingKey.VC_STANDARD_Configuration,
@@ -57,6 +58,8 @@ namespace DrataRa.Enums
             switch (parameterTableEnum)
             {
                 case ParameterTableEnum.PRINT_FVC_ATS_STANDARD:
+                case ParameterTableEnum.PRINT_FVC_SVC_ATS_STANDARD:
+                case ParameterTableEnum.PRINT_FVC_BRONCHO_CHALLENGE:
                     return new SyviVia.Enums.SettingKey[] {
                         SyviVia.Enums.SettingKey.FVC_ATS_STANDARD_Print_Order,
                         SyviVia.Enums.SettingKey.FVC_ATS_STANDARD_Print_Selected
@@ -77,6 +80,7 @@ namespace DrataRa.Enums
                         SyviVia.Enums.SettingKey.VC_STANDARD_Print_Selected
                     };
                 case ParameterTableEnum.PRINT_OXI_GENERIC:
+                case ParameterTableEnum.PRINT_OXI_6MWT:
                     return new SyviVia.Enums.SettingKey[] {
                         SyviVia.Enums.SettingKey.OXI_GENERIC_Print_Order,
                         SyviVia.Enums.SettingKey.OXI_GENERIC_Print_Selected

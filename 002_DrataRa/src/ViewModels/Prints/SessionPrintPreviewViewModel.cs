@@ -470,6 +470,7 @@ namespace DrataRa.ViewModels.Prints
                         {
                             PrintConfiguration vcConfig = new PrintConfiguration();
                             vcConfig.PrintType = PrintType.VC_STANDARD;
+                            vcConfig.ParametersCodeToPrintOrdered = PrintUtility.GetArrayOfOrderedSelectedParameters(ParameterTableEnum.PRINT_VC_STANDARD).ToArray();
                             vcConfig.AdditionalReport = secondOpinionText;
                             printConfigurationOptionsSpiro = vcConfig;
                             config.Add(new Tuple<Session, PrintConfiguration>(session, printConfigurationOptionsSpiro));
