@@ -61,6 +61,16 @@ public class MileLixTests
         return session;
     }
 
+    // the PRE trials and one POST trial after the bronchodilator, with its best values
+    internal static SessionSpiro PrePostSession()
+    {
+        var session = SpiroSession();
+        var post = Fvc(PrePostTrialCode.Post, 30, 1.1);
+        session.AddTrial(post);
+        post.Parameters.ForEach(p => session.SpirometryDetails.AddBestPostValue((ParameterSpiro)p));
+        return session;
+    }
+
     // the FVC session with two slow vital capacity trials
     internal static SessionSpiro FvcAndSvcSession()
     {
@@ -285,5 +295,14 @@ public class PrintPreviewTests : IDisposable
 
         Assert.Contains("Six MWT", text);
         Assert.Contains("Rossi", text);
+    }
+
+    [Fact]
+    public async Task PreviewOfAPrePostSessionMakesTheFvcReportWithItsPostColumn()
+    {
+        var text = MileLixTests.Text(await PrintStream(new SessionPrintPreviewViewModel { ItemsToPrint = new List<BaseModel> { MileLixTests.PrePostSession() } }));
+
+        Assert.Matches(@"Parameters PRE .* POST ", text);
+        Assert.Matches(@"FEV1\(L\)\s+2\.80.*3\.08", text);
     }
 }

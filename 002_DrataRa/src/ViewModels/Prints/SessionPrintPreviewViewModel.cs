@@ -167,7 +167,7 @@ namespace DrataRa.ViewModels.Prints
                                 defaultPrintType = PrintType.FVC_ATS_STANDARD;
                         }
 
-                        if (Sessions.Any(s => s.GetUndeletedTrials().Any(t => t is TrialSpiro { PrePostTrial: PrePostTrialCode.Post })))
+                        if (Sessions.Any(s => s.GetUndeletedTrials().Any(t => t is TrialSpiro { PrePostTrial: PrePostTrialCode.BRCH })))
                             defaultPrintType = PrintType.FVC_BRONCHO_CHALLENGE;
 
                         _selectedSpirometryPrintType = SpirometryPrintTypes
