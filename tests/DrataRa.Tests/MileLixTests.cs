@@ -305,4 +305,19 @@ public class PrintPreviewTests : IDisposable
         Assert.Matches(@"Parameters PRE .* POST ", text);
         Assert.Matches(@"FEV1\(L\)\s+2\.80.*3\.08", text);
     }
+
+    [Fact]
+    public async Task PreviewOfTheChronologyLayoutMakesItsReport()
+    {
+        var preview = new SessionPrintPreviewViewModel
+        {
+            ItemsToPrint = new List<BaseModel> { MileLixTests.SpiroSession() },
+            PrintConfiguration = new PrintConfiguration { PrintType = PrintType.FVC_CRONOLOGY }
+        };
+
+        var text = MileLixTests.Text(await PrintStream(preview));
+
+        Assert.Contains("Forced vital capacity", text);
+        Assert.Matches(@"FEV1\s+L\s+2\.8", text);
+    }
 }
