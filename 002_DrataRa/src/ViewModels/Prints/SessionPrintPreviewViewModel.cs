@@ -76,7 +76,8 @@ namespace DrataRa.ViewModels.Prints
             set => _printConfiguration = value;
         }
 
-        public List<Color> CurvesColors { get; set; }
+        // the chronology report's trial curves, in the colours of the FVC history
+        public List<Color> CurvesColors { get; set; } = new() { Color.Gray, Color.Blue, Color.Red, Color.Green, Color.Orange, Color.Purple, Color.Brown, Color.Teal };
 
         public List<PrintTypeComboboxItemViewModel> SpirometryPrintTypes
         {
@@ -166,7 +167,7 @@ namespace DrataRa.ViewModels.Prints
                                 defaultPrintType = PrintType.FVC_ATS_STANDARD;
                         }
 
-                        if (Sessions.Any(s => s.GetUndeletedTrials().Any(t => t is TrialSpiro { PrePostTrial: PrePostTrialCode.Post })))
+                        if (Sessions.Any(s => s.GetUndeletedTrials().Any(t => t is TrialSpiro { PrePostTrial: PrePostTrialCode.BRCH })))
                             defaultPrintType = PrintType.FVC_BRONCHO_CHALLENGE;
 
                         _selectedSpirometryPrintType = SpirometryPrintTypes
@@ -469,6 +470,7 @@ namespace DrataRa.ViewModels.Prints
                         {
                             PrintConfiguration vcConfig = new PrintConfiguration();
                             vcConfig.PrintType = PrintType.VC_STANDARD;
+                            vcConfig.ParametersCodeToPrintOrdered = PrintUtility.GetArrayOfOrderedSelectedParameters(ParameterTableEnum.PRINT_VC_STANDARD).ToArray();
                             vcConfig.AdditionalReport = secondOpinionText;
                             printConfigurationOptionsSpiro = vcConfig;
                             config.Add(new Tuple<Session, PrintConfiguration>(session, printConfigurationOptionsSpiro));
