@@ -605,7 +605,8 @@ namespace SymeTro
                     ActualCode = GetParameterCodeBLE(trialType, Increment, ref Lenght);
                 }
 
-                if (ActualCode != ParameterCode.NoParam)
+                // the compressed format holds a code in one byte: a code past it would stand for another parameter
+                if (ActualCode != ParameterCode.NoParam && (int)ActualCode <= byte.MaxValue)
                 {
                     Par = new byte[Lenght];
                     Array.Copy(archive, position, Par, 0, Lenght);

@@ -1525,7 +1525,8 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
             positionInArray++;
             var newCode = GetParameterCode(trialType, positionInArray, ref paramLength);
 
-            if (newCode != ParameterCode.Invalid)
+            // the compressed format holds a code in one byte: a code past it would stand for another parameter
+            if (newCode != ParameterCode.Invalid && (int)newCode <= byte.MaxValue)
             {
                 values = new byte[paramLength];
                 Array.Copy(archive, runnigStream, values, 0, paramLength);
@@ -1631,9 +1632,9 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
                     case 36:
                         return ParameterCode.VC;
                     case 37:
-                        return ParameterCode.EXP_RESERVE;
+                        return ParameterCode.ERV;
                     case 38:
-                        return ParameterCode.INSP_RESERVE;
+                        return ParameterCode.IRV;
                     case 39:
                         return ParameterCode.IC;
                     case 40:
@@ -1673,9 +1674,9 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
                     case 1:
                         return ParameterCode.VC;
                     case 2:
-                        return ParameterCode.EXP_RESERVE;
+                        return ParameterCode.ERV;
                     case 3:
-                        return ParameterCode.INSP_RESERVE;
+                        return ParameterCode.IRV;
                     case 4:
                         return ParameterCode.IC;
                     case 5:

@@ -166,6 +166,8 @@ public class MidaVikTests
         Assert.Equal(4.5, fvc.GetParamaterMeasuredValue(ParameterCode.FVC), 3);
         Assert.Equal(3.8, fvc.GetParamaterMeasuredValue(ParameterCode.FEV1), 3);
         Assert.Equal(8.12, fvc.GetParamaterMeasuredValue(ParameterCode.PEF), 3);
+        // the record's other positions name codes that one byte can't hold: none stands in as an oximetry parameter
+        Assert.DoesNotContain(fvc.Parameters, p => p.Code.ToString().StartsWith("OXI_"));
         var vc = Assert.Single(result.Archive.Sessions.Single(s => s.Patient.LastName == "BIANCHI").Trials);
         Assert.Equal(TrialTypeCode.VC, vc.TrialType);
         Assert.Equal(3.9, vc.GetParamaterMeasuredValue(ParameterCode.VC), 3);
