@@ -184,7 +184,7 @@ namespace DrataRa.ViewModels
       if (SettingService.GetBoolean(SettingKey.Is_Password_Protected_Mode_Active, false))
       {
         LoginWindowsManager.ManageUserLogin();
-        AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.LEFT_MENU_ITEM_SELECTED, MainMenuItem.ARCHIVE);
+        AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.SELECT_MENU_ITEM, MainMenuItem.ARCHIVE);
         PopupUtility.ClosePopup();
       }
       else
@@ -193,7 +193,7 @@ namespace DrataRa.ViewModels
         {
           SettingService.UpdateSetting(SettingKey.Is_Password_Protected_Mode_Active, true, true);
           LoginWindowsManager.ManageUserLogin();
-          AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.LEFT_MENU_ITEM_SELECTED, MainMenuItem.ARCHIVE);
+          AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.SELECT_MENU_ITEM, MainMenuItem.ARCHIVE);
         }
       }
     }

@@ -76,6 +76,8 @@ namespace DrataRa.Views
 
             ViewModel = new FiltersViewModel(config);
             this.DataContext = ViewModel;
+            btnConfirmCancel.LeftButtonMouseUp = () => ViewModel.ConfirmCommand.Execute(null);
+            btnConfirmCancel.RightButtonMouseUp = () => ViewModel.CancelCommand.Execute(null);
         }
 
         public override void OnEventChanged(DesertEvent appEvent, object parameter)

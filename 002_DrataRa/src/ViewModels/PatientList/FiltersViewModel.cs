@@ -360,7 +360,7 @@ namespace DrataRa.ViewModels.PatientList
                 filtersConfiguration = this.ToFiltersConfiguration();
             }
 
-            AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.ChangedFilters, filtersConfiguration);
+            AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.FilterApplied, filtersConfiguration);
 
             _isRemainSelected = filtersConfiguration != null;
 
