@@ -256,5 +256,42 @@ namespace DrataRa.Tests
             Assert.All(lines.Skip(1), l => Assert.StartsWith("P9;Verdi;Anna;", l));
             Assert.Equal(new[] { "Pre;;3.1;3.2;", "Pre;;3.46;3.2;", "Post;X;3.7;3.2;" }, lines.Skip(1).Select(l => string.Join(";", l.Split(';')[^5..])));
         }
+
+        [Fact]
+        public async Task PatientSavedWithoutACodeReportsTheTextOfTheMessage()
+        {
+            var (form, messages) = NewPatientForm("", "Neri");
+
+            Assert.False(await Save(form));
+
+            Assert.Equal("Errors found\n\r \n\rPatient code missing", Assert.Single(messages.Errors));
+        }
+
+        [Fact]
+        public async Task ConfirmedTestFilterReachesTheTestList()
+        {
+            int fvcSession = StoreFvcSession().Id;
+            var svcSession = new SessionSpiro { Patient = NewPatient("S1", "Ugo", "Bassi"), DateAndTime = new DateTime(2025, 3, 5, 9, 0, 0) };
+            svcSession.AddTrial(new TrialSpiro { TrialType = TrialTypeCode.VC, PrePostTrial = PrePostTrialCode.Pre, DateAndTime = svcSession.DateAndTime });
+            Store(svcSession);
+            var testList = new TestListViewModel();
+            try
+            {
+                // the filters popup, as the test list opens it with no filter yet: FVC PRE chosen, then confirmed
+                var filters = new FiltersViewModel(null);
+                filters.TestFilterCommand.Execute(TestFilterType.FvcPre);
+                try { filters.ConfirmCommand.Execute(null); }
+                catch (TypeInitializationException) { } // closing the popup needs the WPF main window, after the filters are sent
+
+                for (int i = 0; i < 100 && testList.Tests.Count == 0; i++) await Task.Delay(100);
+                Assert.Equal(new[] { fvcSession }, testList.Tests.Select(t => t.Model.Id));
+            }
+            finally
+            {
+                foreach (var appEvent in new[] { DesertEvent.FilterApplied, DesertEvent.TestListTrialApproved, DesertEvent.TestDeleted, DesertEvent.PatientDeletionOngoing,
+                    DesertEvent.ApplyGlobalPatient, DesertEvent.ReleaseVersionUpdated, DesertEvent.MedicalReport, DesertEvent.ConditionsChanged, DesertEvent.StartTheSpiro })
+                    AppEventsNotificationCenter<DesertEvent>.UnsubscribeToEvent(appEvent, testList);
+            }
+        }
     }
 }
