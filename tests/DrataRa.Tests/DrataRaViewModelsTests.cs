@@ -37,7 +37,10 @@ namespace DrataRa.Tests
         // the program's own database file, where its local settings are read too; off Windows it lies under the working folder
         private readonly string dbPath = Path.Combine(Environment.CurrentDirectory, ValneviaDbContext.DbFileNameAndPath.Replace('\\', '/'));
 
-        public DrataRaViewModelsTests()
+        public DrataRaViewModelsTests() => StartServices(dbPath);
+
+        // the start's units of work, repositories and services on a migrated database file
+        internal static void StartServices(string dbPath)
         {
             SeltaVel.ValneviaLogger.ErrorLogFilePath ??= Path.Combine(Path.GetTempPath(), "drvm-logs");
             Directory.CreateDirectory(Path.GetDirectoryName(dbPath));

@@ -233,18 +233,7 @@ public class PrintPreviewTests : IDisposable
 {
     private readonly string dbPath = Path.Combine(Environment.CurrentDirectory, ValneviaDbContext.DbFileNameAndPath.Replace('\\', '/'));
 
-    public PrintPreviewTests()
-    {
-        SeltaVel.ValneviaLogger.ErrorLogFilePath ??= Path.Combine(Path.GetTempPath(), "drvm-logs");
-        Directory.CreateDirectory(Path.GetDirectoryName(dbPath));
-        using (var startup = new StartupDbContext(dbPath)) startup.Database.Migrate();
-        using (var db = new PelnoRiaDbContext(dbPath)) db.Database.Migrate();
-        var services = new ServiceCollection();
-        services.AddTransient<ValneviaDbContext>(_ => new PelnoRiaDbContext(dbPath));
-        services.AddValneviaUnitOfWorks().AddValneviaRepositories().AddValneviaServices().AddDbContextFactory();
-        DrataRaDependencyInjector.Instance.SetServiceCollection(services);
-        DrataRaDependencyInjector.Instance.SetServiceProvider(services.BuildServiceProvider());
-    }
+    public PrintPreviewTests() => DrataRaViewModelsTests.StartServices(dbPath);
 
     public void Dispose()
     {
