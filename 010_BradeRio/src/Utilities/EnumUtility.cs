@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -21,7 +22,7 @@ public class EnumUtility<T> where T : struct, Enum
     /// <summary>
     ///     The enums dictionary
     /// </summary>
-    private static readonly Dictionary<Type, IEnumerable<T>> _enumsDictionary = new();
+    private static readonly ConcurrentDictionary<Type, IEnumerable<T>> _enumsDictionary = new();
 
     /// <summary>
     ///     Gets the as enumerable.
