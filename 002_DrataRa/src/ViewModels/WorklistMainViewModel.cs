@@ -72,7 +72,7 @@ public class WorklistMainViewModel : DesertViewModel
 
     public WorklistMainViewModel()
     {
-        AppEventsNotificationCenter<DesertEvent>.SubscribeToEvent(DesertEvent.ADD_PATIENT_TO_WORKLIST, this);
+        AppEventsNotificationCenter<DesertEvent>.SubscribeToEvent(DesertEvent.SUGGESTED_PATIENT_CLICK, this);
         AppEventsNotificationCenter<DesertEvent>.SubscribeToEvent(DesertEvent.ORDERING_BY_ASC, this);
         AppEventsNotificationCenter<DesertEvent>.SubscribeToEvent(DesertEvent.ORDERING_BY_DESC, this);
         AppEventsNotificationCenter<DesertEvent>.SubscribeToEvent(DesertEvent.REFRESH_WORKLIST_PATIENTS, this);
@@ -212,7 +212,7 @@ public class WorklistMainViewModel : DesertViewModel
     {
         switch (appEvent)
         {
-            case DesertEvent.ADD_PATIENT_TO_WORKLIST:
+            case DesertEvent.SUGGESTED_PATIENT_CLICK:
                 AddSelectedPatientToWorklistAsync((int)parameter);
                 break;
             case DesertEvent.ORDERING_BY_ASC:
