@@ -257,7 +257,7 @@ namespace AlvaRo
 
         /// <summary>
         /// Reads the real-time stream until cod_LAST (results follow as a block) or cod_CAN (test aborted):
-        /// cod_FLU then cod_VOL make one flow/volume point (FVC) or volume/time point (VC, MVV, 10 ms steps);
+        /// cod_FLU then cod_VOL make one flow/volume point (FVC) or volume/time point (VC, MVV: cL from a zero of 5000, 10 ms steps);
         /// cod_PLATEAU / cod_FET15 mark the end criteria; cod_TEMP starts the timer.
         /// </summary>
         protected void RunSpirometryStream(TestType testType, CancellationToken token)
@@ -299,9 +299,9 @@ namespace AlvaRo
                                 OnVtCurvePoint?.Invoke(this, new VT_CurvePointArgs(time, volume));
                             }
                             else if (testType == TestType.VC)
-                                OnVcCurvePoint?.Invoke(this, new VT_CurvePointArgs(time, volume));
+                                OnVcCurvePoint?.Invoke(this, new VT_CurvePointArgs(time, (value - 5000) / 100f));
                             else
-                                OnMvvCurvePoint?.Invoke(this, new VT_CurvePointArgs(time, volume));
+                                OnMvvCurvePoint?.Invoke(this, new VT_CurvePointArgs(time, (value - 5000) / 100f));
                             break;
                         case ValneviaCommand.cod_PLATEAU:
                             OnPlateauOrFet15Reached?.Invoke(this, new PlateauOrFet15IndicatorArgs(PlateauOrFet15Indicator.PLATEAU));
@@ -469,6 +469,7 @@ namespace AlvaRo
                                 OnCalibrationBtps?.Invoke(this, new CalibrationBtpsEventArgs(_btps));
                                 break;
                             case ValneviaCommand.cod_FLU:
+                                curve.AddRange(packet);
                                 flow = value / 100f;
                                 peakFlow = Math.Max(peakFlow, Math.Abs(flow));
                                 break;
@@ -477,7 +478,6 @@ namespace AlvaRo
                                 curve.AddRange(packet);
                                 break;
                             case ValneviaCommand.cod_VOL:
-                                curve.AddRange(packet);
                                 OnFvcCurvePoint?.Invoke(this, new FV_CurvePointArgs(flow, value / 100f));
                                 break;
                             case ValneviaCommand.cod_EXP_VOL:

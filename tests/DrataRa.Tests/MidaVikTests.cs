@@ -241,4 +241,64 @@ public class MidaVikTests
         Assert.True(done.Wait(20000));
         Assert.Equal("ROSSI", Assert.Single(result.Archive.Sessions).Patient.LastName);
     }
+
+    [Fact]
+    public void RealTimeVc_OverUsb_LivePointsAreTheVolumesSent()
+    {
+        var usb = new AlvaRoTests.StandInUsb();
+        // volumes in cL from a zero of 5000: 1.00 L, 2.50 L; then the end and a results block
+        usb.Feed(0x40, 0x00, 0x0A, 0x20, 0x13, 0xEC, 0x20, 0x14, 0x82, 0xA2, 0, 0, 0, 120);
+        usb.Feed(new byte[120]);
+        var device = UsbDevice(usb);
+        var volumes = new List<double>();
+        using var done = new ManualResetEventSlim();
+        device.OnVcVolumeTime += (s, e) => volumes.Add(e.Volume);
+        device.OnVcComplete += (s, t) => done.Set();
+
+        device.StartTest(TestType.VC, TurbineType.Reusable);
+
+        Assert.True(done.Wait(10000));
+        Assert.Equal(new[] { 1.0, 2.5 }, volumes.Select(v => Math.Round(v, 2)));
+    }
+
+    [Fact]
+    public void Calibration_OverUsb_CompletesWithTheRangeFlowAverages()
+    {
+        var usb = new AlvaRoTests.StandInUsb();
+        usb.Feed(0, 6, 0, 0, 0, 0, 0, 0);                     // former device errors: 0 %, 0 %
+        usb.Feed(0x30, 0x00, 0x0A);                           // volume step
+        // per range two strokes each way: flow (cL/s), volume, then the stroke volume 3.00 L (0xA1 out, 0xA3 in)
+        foreach (short flow in new short[] { 200, -190, 210, -200, 600, -580, 620, -600, 1000, -980, 1020, -1000 })
+            usb.Feed(0x10, (byte)(flow >> 8), (byte)flow, 0x20, 0x01, 0x2C, flow > 0 ? (byte)0xA1 : (byte)0xA3, 0x01, 0x2C);
+        usb.Feed(0x86, 0, 0, 0, 120);                         // end of acquisition and its results block
+        usb.Feed(new byte[120]);
+        var device = UsbDevice(usb);
+        Calibration calibration = null;
+        using var done = new ManualResetEventSlim();
+        device.OnCalibrationComplete += (s, e) => { calibration = e.Calibration; done.Set(); };
+
+        device.StartCalibration(new CalibrationConfiguration(TurbineType.Reusable, 3, 15, 2));
+
+        Assert.True(done.Wait(10000));
+        Assert.Equal(CalibrationOutcome.Pass, calibration.Outcome);
+        Assert.Equal(3.0, calibration.MediumFvc_L, 3);
+        Assert.Equal(new[] { 2.05, 1.95, 6.1, 5.9, 10.1, 9.9 }, new[] { calibration.SlowPef_Ls, calibration.SlowPif_Ls,
+            calibration.MediumPef_Ls, calibration.MediumPif_Ls, calibration.FastPef_Ls, calibration.FastPif_Ls }.Select(f => Math.Round(f, 2)));
+    }
+
+    [Fact]
+    public void Calibration_OverUsb_CancelledByTheDevice_IsAborted()
+    {
+        var usb = new AlvaRoTests.StandInUsb();
+        usb.Feed(0, 6, 0, 0, 0, 0, 0, 0, 0x10, 0x00, 0xC8, 0x1C, 0, 0);      // a flow, then cod_CAN
+        var device = UsbDevice(usb);
+        TestEndMode? aborted = null;
+        using var done = new ManualResetEventSlim();
+        device.OnCalibrationAborted += (s, e) => { aborted = e; done.Set(); };
+
+        device.StartCalibration(new CalibrationConfiguration(TurbineType.Reusable, 3));
+
+        Assert.True(done.Wait(10000));
+        Assert.Equal(TestEndMode.AbortedByUser, aborted);
+    }
 }
