@@ -2,6 +2,7 @@ using RenraLio;
 using RenteVel;
 using JalbeRo.Enums;
 using BradeRio;
+using BradeRio.Extension;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -59,9 +60,20 @@ namespace MileLix
                     report = cronologyReport;
                     break;
                 case PrintType.FVC_BRONCHO_CHALLENGE:
-                    var bcReport = new ReportSpiroFvcBronchoChallenge(paperSize) { ReportBronchoChallengeRows = GetBronchoChallengeRows(sessionSpiro) };
+                    var lastBcTrial = sessionSpiro.GetTrialsOrderedByDateAsc(TrialTypeCode.FVC, PrePostTrialCode.BRCH, false).LastOrDefault();
+                    var bcReport = new ReportSpiroFvcBronchoChallenge(paperSize)
+                    {
+                        ReportBronchoChallengeRows = GetBronchoChallengeRows(sessionSpiro),
+                        BcAgent = lastBcTrial?.BcAgent?.Description,
+                        PC20 = sessionSpiro.GetPc20Value()?.ToString("N2") ?? "-",
+                        PD20 = sessionSpiro.GetPd20Value()?.ToString("N2") ?? "-",
+                        IsComplete = sessionSpiro.IsBronchoChallengeSessionComplete()
+                    };
                     CreateFvcReport(bcReport, sessionSpiro, printConfiguration, ChartType.FVC_Broncho_Challenge_FlowVolume, ChartType.FVC_VolumeTime);
                     bcReport.ChartFev1Fall = WinFormSpiroChartUtility.GetBronchoChallengeChartImage(sessionSpiro);
+                    bcReport.ChartPreVolumeTime = GetVolumeTimeChart(sessionSpiro.GetPreFvcOrderByBest(true).FirstOrDefault());
+                    bcReport.ChartLastBronchoChallenge = GetVolumeTimeChart(lastBcTrial);
+                    bcReport.ChartPostBD = GetVolumeTimeChart(sessionSpiro.GetPostFvcOrderByBest().FirstOrDefault());
                     report = bcReport;
                     break;
                 case PrintType.FVC_ATS_STANDARD:
@@ -124,6 +136,10 @@ namespace MileLix
                     PercentChangeFEF2575 = Change(t, ParameterCode.FEF2575)
                 }).ToList();
         }
+
+        // the volume-time chart of one trial, none without the trial
+        private static Stream GetVolumeTimeChart(TrialSpiro trial) => trial?.CurvePoints == null ? null
+            : WinFormSpiroChartUtility.GetChartImage(ChartType.FVC_VolumeTime, new List<List<CurvePoint>> { trial.CurvePoints }, new List<List<CurvePoint>>(), 0, 0, 0, 0, 0, 0, 0, 0, 0, true, false);
 
         private static ReportSpiro CreateFvcReport(ReportSpiro report, SessionSpiro sessionSpiro, PrintConfiguration printConfiguration, ChartType flowVolume, ChartType volumeTime)
         {

@@ -61,6 +61,22 @@ public class MileLixTests
         return session;
     }
 
+    // methacholine: the diluent, then 0.5 / 1 / 2 mg/mL (0.1 / 0.2 / 0.4 mg) with FEV1 3.55, 3.40, 3.10, 2.70 L of a PRE 3.63 L, then the POST trial
+    internal static SessionSpiro MethacholineChallengeSession()
+    {
+        var session = SpiroSession();
+        var agent = new BcAgent { Description = "Methacholine", IsMethacoline = true };
+        foreach (var (minute, fev1, dose, concentration) in new[] { (10, 3.55, 0f, 0f), (15, 3.40, 0.1f, 0.5f), (20, 3.10, 0.2f, 1f), (25, 2.70, 0.4f, 2f) })
+        {
+            var step = Fvc(PrePostTrialCode.BRCH, minute, fev1 / 3.63, dose);
+            step.BcAgent = agent;
+            step.BcAgentConcentration = concentration;
+            session.AddTrial(step);
+        }
+        session.AddTrial(Fvc(PrePostTrialCode.Post, 30, 0.98));
+        return session;
+    }
+
     // the PRE trials and one POST trial after the bronchodilator, with its best values
     internal static SessionSpiro PrePostSession()
     {
@@ -308,5 +324,15 @@ public class PrintPreviewTests : IDisposable
 
         Assert.Contains("Forced vital capacity", text);
         Assert.Matches(@"FEV1\s+L\s+2\.8", text);
+    }
+
+    [Fact]
+    public async Task PreviewOfABronchialChallengePrintsItsAgentPc20AndPd20()
+    {
+        var text = MileLixTests.Text(await PrintStream(new SessionPrintPreviewViewModel { ItemsToPrint = new List<BaseModel> { MileLixTests.MethacholineChallengeSession() } }));
+
+        Assert.Matches(@"response curve\s+Methacholine", text);
+        Assert.Contains("PC20 = 1.40 mg/mL", text);
+        Assert.Contains("PD20 = 0.28 mg", text);
     }
 }
