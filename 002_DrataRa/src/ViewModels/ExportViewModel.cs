@@ -253,6 +253,10 @@ namespace DrataRa.ViewModels
             ChangeStep(false, true);
             // Reading UnitOfWork here creates the unit of work through the dependency injector.
             AllSessions = UnitOfWork.LoadSessions();
+            // The patients step chooses from the stored patients into a list that Dispose clears.
+            UnitOfWork.Load();
+            Info.Items = new ObservableCollection<ExportPatientItemViewModel>(UnitOfWork.Patients);
+            Info.ExportingItems = new ObservableCollection<ExportPatientItemViewModel>();
         }
 
         public Tuple<DateTime?, DateTime?> InitializePatientsAndSessionsChoiceStep(List<Session> sessions = null, ExportUnitOfWork unitOfWork = null)
