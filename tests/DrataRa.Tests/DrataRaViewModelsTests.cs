@@ -5,10 +5,13 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Threading;
 using System.Threading.Tasks;
 using BradeRio;
 using DrataRa.Enums;
 using DrataRa.Extensions;
+using DrataRa.Interfaces.Models;
 using DrataRa.Interfaces.UnitsOfWork;
 using DrataRa.Interfaces.Views;
 using DrataRa.Models;
@@ -18,6 +21,7 @@ using DrataRa.Services.UnitsOfWork;
 using DrataRa.ViewModels;
 using DrataRa.ViewModels.Calibrations;
 using DrataRa.ViewModels.PatientList;
+using DrataRa.ViewModels.OximetryExam;
 using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
@@ -128,8 +132,8 @@ namespace DrataRa.Tests
 
         private sealed class RecordingMessageBox : IValneviaMessageBox
         {
-            public readonly List<string> Errors = new();
-            public void ShowInfoMessage(string message) { }
+            public readonly List<string> Errors = new(), Infos = new();
+            public void ShowInfoMessage(string message) => Infos.Add(message);
             public void ShowWarningMessage(string text) { }
             public ValneviaMessageBoxResult ShowModal(string text, string leftButtonText = null, string rightButtonText = null) => default;
             public void ShowErrorMessage(string message, Action onClose = null) => Errors.Add(message);
@@ -342,6 +346,79 @@ namespace DrataRa.Tests
                 foreach (var appEvent in new[] { DesertEvent.FilterApplied, DesertEvent.TestListTrialApproved, DesertEvent.TestDeleted, DesertEvent.PatientDeletionOngoing,
                     DesertEvent.ApplyGlobalPatient, DesertEvent.ReleaseVersionUpdated, DesertEvent.MedicalReport, DesertEvent.ConditionsChanged, DesertEvent.StartTheSpiro })
                     AppEventsNotificationCenter<DesertEvent>.UnsubscribeToEvent(appEvent, testList);
+            }
+        }
+
+        // the start's services with the configuration it reads from its arguments, and the oximetry screen's view model
+        private IServiceCollection ScreenServices(IAppConfiguration configuration)
+        {
+            var services = new ServiceCollection();
+            services.AddTransient<ValneviaDbContext>(_ => new PelnoRiaDbContext(dbPath));
+            services.AddValneviaUnitOfWorks().AddValneviaRepositories().AddValneviaServices().AddDbContextFactory();
+            return services.AddSingleton(configuration).AddTransient<OximetryViewModel>();
+        }
+
+        // The print button of the oximetry screen's right menu (its TestMenuViewModel) opens the screen's print preview: a WPF
+        // window, which cannot load here, so the preview is seen as its load fails in this test's flow.
+        [Fact]
+        public async Task TestMenuPrintOpensThePrintPreviewOfTheOximetryScreen()
+        {
+            DrataRaDependencyInjector.Instance.SetServiceProvider(ScreenServices(new AppConfiguration()).BuildServiceProvider());
+            var oximetry = new OximetryViewModel(new AppConfiguration());
+            var thisTest = new AsyncLocal<bool> { Value = true };
+            FileNotFoundException preview = null;
+            EventHandler<FirstChanceExceptionEventArgs> seen = (_, e) =>
+            {
+                if (thisTest.Value && e.Exception is FileNotFoundException { FileName: var name } f && name.StartsWith("PresentationFramework")) preview ??= f;
+            };
+            AppDomain.CurrentDomain.FirstChanceException += seen;
+            try
+            {
+                oximetry.TestMenuViewModel.PrintCommand.Execute(null);
+
+                for (int i = 0; i < 50 && preview == null; i++) await Task.Delay(100);
+                Assert.NotNull(preview);
+            }
+            finally
+            {
+                AppDomain.CurrentDomain.FirstChanceException -= seen;
+                oximetry.OnViewUnloaded();
+            }
+        }
+
+        [Fact]
+        public async Task OximetryScreenSendsItsSessionToTheEhr()
+        {
+            string folder = Directory.CreateTempSubdirectory("hl7folder").FullName;
+            var messages = new RecordingMessageBox();
+            // as the start registers the HL7 file-system exchange
+            var configuration = new AppConfiguration { InteroperabilityStandard = GaltaTia.Enums.InteroperabilityStandard.VALNEVIA_HL7_FileSystem, CanSendResultsViaInteroperability = true };
+            DrataRaDependencyInjector.Instance.SetServiceProvider(ScreenServices(configuration).AddSingleton<IValneviaMessageBox>(messages)
+                .AddSingleton<IPatientListUnitOfWork>(p => new DrataRa.Services.UnitsOfWork.SinglePatient.ValneviaHl7FileSystemPatientUnitOfWork(folder,
+                    GaltaTia.Enums.HL7Standard.Hl7Version251, p.GetRequiredService<IHL7FileService>(), p.GetRequiredService<ValneviaDbContext>(),
+                    p.GetRequiredService<SyviVia.Interfaces.Repositories.ILogEntryRepository>())).BuildServiceProvider());
+            var start = new DateTime(2026, 3, 1, 9, 0, 0);
+            var patient = NewPatient("O1", "Carla", "Neri");
+            patient.InteroperabilityId = "H-5";
+            var session = new SessionOxi { Patient = patient, DateAndTime = start, SessionType = SessionType.Oximetry };
+            session.Trials.Add(new TrialOxi { TrialType = TrialTypeCode.Oximetry, TimeStep_sec = 1, DateAndTime = start,
+                CurvePoints = Enumerable.Range(0, 60).Select(i => (CurvePoint)new CurvePointOxi(start.AddSeconds(i), 96, 70)).ToList() });
+            Store(session);
+            (SelectedPatientUtility.CurrentSelectedPatient, SelectedPatientUtility.CurrentSelectedSession) = (patient, session);
+            // as the oximetry screen takes its view model
+            var oximetry = DrataRaDependencyInjector.Instance.Resolve<OximetryViewModel>();
+            try
+            {
+                oximetry.SendResultsViaInteroperabilityCommand.Execute(null);
+
+                for (int i = 0; i < 100 && messages.Infos.Count == 0 && messages.Errors.Count == 0; i++) await Task.Delay(100);
+                Assert.Equal("The results of the session have been exported.", Assert.Single(messages.Infos));
+                Assert.Contains("PID|1||MRN^O1||Neri^Carla||19700501|M|", File.ReadAllText(Path.Combine(folder, "OXI_H-5.HL7")));
+            }
+            finally
+            {
+                oximetry.OnViewUnloaded();
+                SelectedPatientUtility.CurrentSelectedPatient = null;
             }
         }
     }

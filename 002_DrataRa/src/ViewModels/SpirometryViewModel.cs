@@ -157,7 +157,7 @@ namespace DrataRa.ViewModels
             AppEventsNotificationCenter<DesertEvent>.UnsubscribeToEvent(DesertEvent.TRIAL_HAS_BEEN_REMOVED, this);
             AppEventsNotificationCenter<DesertEvent>.UnsubscribeToEvent(DesertEvent.SPIROMETRY_TRIAL_HAS_BEEN_UPDATED, this);
             AppEventsNotificationCenter<DesertEvent>.UnsubscribeToEvent(DesertEvent.REALTIME_EXAM_MOVEMENT_STARTED, this);
-            AppEventsNotificationCenter<DesertEvent>.UnsubscribeToEvent(DesertEvent.PRINT_BUTTON_CLICK, this);
+            AppEventsNotificationCenter<DesertEvent>.UnsubscribeToEvent(DesertEvent.OPEN_PRINT_PREVIEW, this);
             AppEventsNotificationCenter<DesertEvent>.UnsubscribeToEvent(DesertEvent.BACK_BUTTON_CLICK, this);
             AppEventsNotificationCenter<DesertEvent>.UnsubscribeToEvent(DesertEvent.SPIROMETRY_DATA_TRANSFORM_CHANGED, this);
             AppEventsNotificationCenter<DesertEvent>.UnsubscribeToEvent(DesertEvent.SELECTED_BC_AGENT_DOSE_HAS_BEEN_UPDATED, this);
@@ -510,7 +510,7 @@ namespace DrataRa.ViewModels
                     IsTestMenuVisible = !realTimeTestStatusArgs.IsInExecution;
                     break;
 
-                case DesertEvent.PRINT_BUTTON_CLICK:
+                case DesertEvent.OPEN_PRINT_PREVIEW:
                     Print();
                     break;
 
@@ -710,7 +710,7 @@ namespace DrataRa.ViewModels
             AppEventsNotificationCenter<DesertEvent>.SubscribeToEvent(DesertEvent.TRIAL_HAS_BEEN_REMOVED, this);
             AppEventsNotificationCenter<DesertEvent>.SubscribeToEvent(DesertEvent.SPIROMETRY_TRIAL_HAS_BEEN_UPDATED, this);
             AppEventsNotificationCenter<DesertEvent>.SubscribeToEvent(DesertEvent.REALTIME_EXAM_MOVEMENT_STARTED, this);
-            AppEventsNotificationCenter<DesertEvent>.SubscribeToEvent(DesertEvent.PRINT_BUTTON_CLICK, this);
+            AppEventsNotificationCenter<DesertEvent>.SubscribeToEvent(DesertEvent.OPEN_PRINT_PREVIEW, this);
             AppEventsNotificationCenter<DesertEvent>.SubscribeToEvent(DesertEvent.BACK_BUTTON_CLICK, this);
             AppEventsNotificationCenter<DesertEvent>.SubscribeToEvent(DesertEvent.SPIROMETRY_DATA_TRANSFORM_CHANGED, this);
             AppEventsNotificationCenter<DesertEvent>.SubscribeToEvent(DesertEvent.SELECTED_BC_AGENT_DOSE_HAS_BEEN_UPDATED, this);

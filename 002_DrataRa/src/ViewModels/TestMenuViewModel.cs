@@ -112,8 +112,8 @@ namespace DrataRa.ViewModels
 
                     await Task.Delay(50);
 
-                    // Erasing adorner layer
-                    AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.WorksheetPreparePrinterInterface, false);
+                    // The screen shown opens its print preview
+                    AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.OPEN_PRINT_PREVIEW, false);
 
                     // Show actual printer interface
                     IsPrintEnabled = true;

@@ -51,7 +51,7 @@ namespace DrataRa.Views
 
       AppEventsNotificationCenter<DesertEvent>.SubscribeToEvent(DesertEvent.RESET_SEARCH_BOX, this);
       AppEventsNotificationCenter<DesertEvent>.SubscribeToEvent(DesertEvent.SELECT_PATIENT_DETAILS, this);
-      AppEventsNotificationCenter<DesertEvent>.SubscribeToEvent(DesertEvent.PRINT_COMMAND, this);
+      AppEventsNotificationCenter<DesertEvent>.SubscribeToEvent(DesertEvent.OPEN_PRINT_PREVIEW, this);
       AppEventsNotificationCenter<DesertEvent>.SubscribeToEvent(DesertEvent.PRINT_AVAILABLE_CHANGED, this);
 
       this.Unloaded += (a, b) => {
@@ -77,7 +77,7 @@ namespace DrataRa.Views
         case DesertEvent.SELECT_PATIENT_DETAILS:
           this.SelectPatientDetails();
           break;
-        case DesertEvent.PRINT_COMMAND:
+        case DesertEvent.OPEN_PRINT_PREVIEW:
           if (this.IsVisible)
             ViewModel.PrintCommand.Execute(null);
           break;

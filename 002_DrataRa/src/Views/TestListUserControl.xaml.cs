@@ -38,7 +38,7 @@ public partial class TestListUserControl : DesertUserControl
     this.InitializeComponent();
     this.viewModel = DrataRaDependencyInjector.Instance.Resolve<TestListViewModel>();
     this.DataContext = (object) this.viewModel;
-    AppEventsNotificationCenter<DesertEvent>.SubscribeToEvent(DesertEvent.ON_PRINT_CLICKED, (IApplicationEventResponder<DesertEvent>) this);
+    AppEventsNotificationCenter<DesertEvent>.SubscribeToEvent(DesertEvent.OPEN_PRINT_PREVIEW, (IApplicationEventResponder<DesertEvent>) this);
     AppEventsNotificationCenter<DesertEvent>.SubscribeToEvent(DesertEvent.FILTERS_CLICKED, (IApplicationEventResponder<DesertEvent>) this);
     this.viewModel.OnChangeSelectedItem += new Action<TestListElementViewModel>(this.ChangeSelectedItem);
     this.viewModel.PropertyChanged += new PropertyChangedEventHandler(this.OnViewModelPropertyChanged);
@@ -99,7 +99,7 @@ public partial class TestListUserControl : DesertUserControl
     if (appEvent != DesertEvent.FILTERS_CLICKED)
     {
       // Printing runs only while this control is visible, so a hidden instance ignores the event.
-      if (appEvent != DesertEvent.ON_PRINT_CLICKED || !this.IsVisible)
+      if (appEvent != DesertEvent.OPEN_PRINT_PREVIEW || !this.IsVisible)
         return;
       TestListViewModel viewModel = this.viewModel;
       if (viewModel == null)

@@ -27,12 +27,13 @@ namespace DrataRa.ViewModels.OximetryExam
         private PatientInfoViewModel? info;
         private TestMenuViewModel? _testMenuViewModel;
 
-        public OximetryViewModel(IAppConfiguration appConfiguration, IValneviaMessageBox valneviaMessageBox = null) :
-                   base([DesertEvent.ShowPrintPreview,
+        public OximetryViewModel(IAppConfiguration appConfiguration, IValneviaMessageBox valneviaMessageBox = null, IPatientListUnitOfWork patientUnitOfWork = null) :
+                   base([DesertEvent.OPEN_PRINT_PREVIEW,
                          DesertEvent.CloseRespiratoryTest])
         {
             _appConfiguration = appConfiguration;
             _valneviaMessageBox = valneviaMessageBox;
+            _patientUnitOfWork = patientUnitOfWork;
         }
 
         public PatientInfoViewModel? Info
@@ -86,7 +87,7 @@ namespace DrataRa.ViewModels.OximetryExam
                 case DesertEvent.CloseRespiratoryTest:
                     AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.UnloadContent, MainMenuItem.ARCHIVE);
                     break;
-                case DesertEvent.ShowPrintPreview:
+                case DesertEvent.OPEN_PRINT_PREVIEW:
                     PrintPreview();
                     break;
             }

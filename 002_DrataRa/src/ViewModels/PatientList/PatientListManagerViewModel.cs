@@ -649,7 +649,7 @@ namespace DrataRa.ViewModels.PatientList
                             }
                         }
                         break;
-                    case DesertEvent.PrintSelectedPatient:
+                    case DesertEvent.OPEN_PRINT_PREVIEW:
                         PrintCommand.Execute(null);
                         break;
                     case DesertEvent.ActivateProVersion:
