@@ -480,7 +480,6 @@ public enum DesertEvent : int
 	RemoveFlowVolumeChartTransientTrace,
 
 	// other names of the events above
-	ADD_PATIENT_TO_WORKLIST = ADD_PATIENTS_TO_WORKLIST,
 	AddPatientsToWorkList = ADD_PATIENTS_TO_WORKLIST,
 	AppConfigurationUpdated = APP_CONFIGURATION_CHANGED,
 	AvailableNewFirmware = NEW_FIRMWARE_AVAILABLE_FOR_DOWNLOAD,
