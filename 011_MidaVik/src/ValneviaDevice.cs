@@ -611,10 +611,10 @@ namespace MidaVik
                     calibration = new ParserUSB(Info).ParseCalibration(args.Results,
                          args.CurvePoints,
                          args.CalibrationRangeTresholds,
-                         e.FormerDeviceCorrection.GetErrorPercentage(FlowDirection.Inspiring),
                          e.FormerDeviceCorrection.GetErrorPercentage(FlowDirection.Expiring),
-                         e.ResultingCorrection.GetErrorPercentage(FlowDirection.Inspiring),
+                         e.FormerDeviceCorrection.GetErrorPercentage(FlowDirection.Inspiring),
                          e.ResultingCorrection.GetErrorPercentage(FlowDirection.Expiring),
+                         e.ResultingCorrection.GetErrorPercentage(FlowDirection.Inspiring),
                          args.SyringeVolume_cL);
                     calibration.Outcome = e.Outcome;
                     calibration.FastFvc_L = e.ExpirationVolumes[CalibrationRange.Fast];
@@ -637,10 +637,10 @@ namespace MidaVik
                     calibration = new ParserBluetooth(Info).ParseCalibration(args.Results,
                              args.CurvePoints,
                              args.CalibrationRangeTresholds,
-                             e.FormerDeviceCorrection.GetErrorPercentage(FlowDirection.Inspiring),
                              e.FormerDeviceCorrection.GetErrorPercentage(FlowDirection.Expiring),
-                             e.ResultingCorrection.GetErrorPercentage(FlowDirection.Inspiring),
+                             e.FormerDeviceCorrection.GetErrorPercentage(FlowDirection.Inspiring),
                              e.ResultingCorrection.GetErrorPercentage(FlowDirection.Expiring),
+                             e.ResultingCorrection.GetErrorPercentage(FlowDirection.Inspiring),
                              args.SyringeVolume_cL);
                     calibration.Outcome = e.Outcome;
                     calibration.FastFvc_L = e.ExpirationVolumes[CalibrationRange.Fast];

@@ -265,11 +265,15 @@ public class MidaVikTests
     public void Calibration_OverUsb_CompletesWithTheRangeFlowAverages()
     {
         var usb = new AlvaRoTests.StandInUsb();
-        usb.Feed(0, 6, 0, 0, 0, 0, 0, 0);                     // former device errors: 0 %, 0 %
+        usb.Feed(0, 6, 0, 0, 50, 0, 0, 0);                    // former device errors: expiratory -0.50 %, inspiratory 0 %
         usb.Feed(0x30, 0x00, 0x0A);                           // volume step
-        // per range two strokes each way: flow (cL/s), volume, then the stroke volume 3.00 L (0xA1 out, 0xA3 in)
-        foreach (short flow in new short[] { 200, -190, 210, -200, 600, -580, 620, -600, 1000, -980, 1020, -1000 })
-            usb.Feed(0x10, (byte)(flow >> 8), (byte)flow, 0x20, 0x01, 0x2C, flow > 0 ? (byte)0xA1 : (byte)0xA3, 0x01, 0x2C);
+        // per range two strokes each way: flow (cL/s), volume, then the stroke volume (cL; 0xA1 out, 0xA3 in):
+        // range errors out +1 / +2 / 0 %, in -1 / -2 / 0 %
+        short[] flows = { 200, -190, 210, -200, 600, -580, 620, -600, 1000, -980, 1020, -1000 };
+        short[] volumes = { 302, 298, 304, 296, 306, 294, 306, 294, 300, 300, 300, 300 };
+        for (int i = 0; i < flows.Length; i++)
+            usb.Feed(0x10, (byte)(flows[i] >> 8), (byte)flows[i], 0x20, 0x01, 0x2C, flows[i] > 0 ? (byte)0xA1 : (byte)0xA3,
+                (byte)(volumes[i] >> 8), (byte)volumes[i]);
         usb.Feed(0x86, 0, 0, 0, 120);                         // end of acquisition and its results block
         usb.Feed(new byte[120]);
         var device = UsbDevice(usb);
@@ -281,7 +285,9 @@ public class MidaVikTests
 
         Assert.True(done.Wait(10000));
         Assert.Equal(CalibrationOutcome.Pass, calibration.Outcome);
-        Assert.Equal(3.0, calibration.MediumFvc_L, 3);
+        Assert.Equal(3.06, calibration.MediumFvc_L, 3);
+        Assert.Equal(new[] { -0.5, 0, 0.5, -1 }, new[] { calibration.FormerDeviceExpirationError, calibration.FormerDeviceInspirationError,
+            calibration.ExpirationError, calibration.InspirationError }.Select(f => Math.Round(f, 2)));
         Assert.Equal(new[] { 2.05, 1.95, 6.1, 5.9, 10.1, 9.9 }, new[] { calibration.SlowPef_Ls, calibration.SlowPif_Ls,
             calibration.MediumPef_Ls, calibration.MediumPif_Ls, calibration.FastPef_Ls, calibration.FastPif_Ls }.Select(f => Math.Round(f, 2)));
     }
