@@ -17,7 +17,9 @@ namespace ELLERA
 
         internal static string AddTempFile(string Extension)
         {
-            string NewTempFile = Path.ChangeExtension(Path.GetTempFileName(), Extension);
+            string TempFileName = Path.GetTempFileName();
+            m_TempFiles.Add(TempFileName);
+            string NewTempFile = Path.ChangeExtension(TempFileName, Extension);
             m_TempFiles.Add(NewTempFile);
             return NewTempFile;
         }
@@ -157,17 +159,20 @@ namespace ELLERA
                 {
                     if (pageId > 0)
                     {
-                        string zipFileName = System.IO.Path.GetTempFileName().Replace(".tmp", ".zip");
+                        string tmpFileName = System.IO.Path.GetTempFileName();
+                        string zipFileName = tmpFileName.Replace(".tmp", ".zip");
+                        File.Delete(tmpFileName);
                         ZipFiles(file, zipFileName);
 
                         DOCUMENT d = new DOCUMENT();
                         d.RECORDID = 0;
                         d.DOCUMENTPAGEID = pageId;
-                        d.DOCTYPE = System.IO.Path.GetExtension(file).Substring(1);
+                        d.DOCTYPE = System.IO.Path.GetExtension(file).TrimStart('.');
                         d.LOCATION = 1;
                         d.FILENAME = file;
                         d.COMPRESSION = 1;
                         d.CONTENT = ReadBinary(zipFileName);
+                        File.Delete(zipFileName);
                         d.CREATED = DateTime.Now;
                         d.CREATEDBY = UserId;
                         d.UPDATED = DateTime.Now;
@@ -429,7 +434,7 @@ namespace ELLERA
             
             using (PatientEntities context = new PatientEntities())
             {
-                var pat = (from p in context.PATIENTS where p.INTERNALID == patientId select p).First();
+                var pat = (from p in context.PATIENTS where p.INTERNALID == patientId select p).FirstOrDefault();
 
                 if (pat != null)
                 {
