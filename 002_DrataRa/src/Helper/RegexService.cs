@@ -8,7 +8,7 @@ namespace DrataRa.Helper
 
         public bool IsInteger(string text)
         {
-            Regex regex = new Regex("[0-9]");
+            Regex regex = new Regex("^-?[0-9]+$");
             return regex.IsMatch(text);
         }
     }
