@@ -10,6 +10,7 @@ internal abstract class BaseSpirometryCurveOptimizer<T>(IChart chart, bool isFvc
 {
     protected AddPointsDelegate MethodToInvoke;
     protected bool Stopped;
+    private CancellationTokenSource _loopCts;
     protected bool IsFvcFlowVolumeRealTime = isFvcFlowVolumeRealTime;
 
     protected readonly BlockingCollection<T> Points = [];
@@ -37,10 +38,13 @@ internal abstract class BaseSpirometryCurveOptimizer<T>(IChart chart, bool isFvc
     internal virtual void SubscribeToDeviceCallback()
     {
         Stopped = false;
+        IsFirstFlow = true;
+        _loopCts?.Cancel();
+        var loopCts = _loopCts = new CancellationTokenSource();
 
         Task.Run(async () =>
         {
-            while (!Stopped)
+            while (!Stopped && !loopCts.IsCancellationRequested)
             {
                 var volumesAndTimes = ProcessPoints();
 
@@ -75,6 +79,7 @@ internal abstract class BaseSpirometryCurveOptimizer<T>(IChart chart, bool isFvc
     internal virtual void UnsubscribeToDeviceCallback()
     {
         Stopped = true;
+        _loopCts?.Cancel();
     }
 
     protected delegate void AddPointsDelegate(List<T> points);
