@@ -110,7 +110,9 @@ namespace DrataRa.Helper.Services
                     {
                         ethnicForAts2021NotValid = true;
 
-                        errorMessage = AppResources4.InvalidEthnicGroupForAts2021;
+                        errorMessage = currentPatient.Age < 3
+                            ? AppResources1.SpirometryMinPatientAgeError + Environment.NewLine + Environment.NewLine + AppResources4.InvalidEthnicGroupForAts2021
+                            : AppResources4.InvalidEthnicGroupForAts2021;
                     }
 
                     // check if relation is to GLI Ats 2021
@@ -122,7 +124,9 @@ namespace DrataRa.Helper.Services
                             {
                                 ethnicForAts2021NotValid = true;
 
-                                errorMessage = AppResources4.InvalidEthnicGroupForAts2021;
+                                errorMessage = currentPatient.Age < 3
+                                    ? AppResources1.SpirometryMinPatientAgeError + Environment.NewLine + Environment.NewLine + AppResources4.InvalidEthnicGroupForAts2021
+                                    : AppResources4.InvalidEthnicGroupForAts2021;
                             }
                         }
                     }
@@ -218,6 +222,7 @@ namespace DrataRa.Helper.Services
                         VersionUtility.IsPlatinumVersion
                     )
                     {
+                        CalibrationEnvironmentInfo = null;
                         return true;
                     }
                 }
