@@ -40,7 +40,15 @@ internal static class DatabaseExternalUtility
         ValneviaLogger.WriteDebugLog($"Valnevia Spiro.exe path: {argumentsToPass[3]}");
         ValneviaLogger.WriteDebugLog("--- RESTORE DB PROCEDURE ... ---");
 
-        System.Windows.Clipboard.SetText(cmdCalling);
+#if DEBUG
+        try
+        {
+            System.Windows.Clipboard.SetText(cmdCalling);
+        }
+        catch (System.Runtime.InteropServices.ExternalException)
+        {
+        }
+#endif
 
         var program = string.Empty;
         ValneviaLogger.WriteDebugLog($"OS >= Win8 :{Environment.OSVersion}");
