@@ -8,6 +8,8 @@ using SyviVia.Model;
 using SyviVia.Services;
 using SeltaVel;
 using DrataRa.Model.Services;
+using DrataRa.Properties;
+using DrataRa.Views;
 
 namespace DrataRa.Helper.Utilities;
 
@@ -63,8 +65,12 @@ internal static class DbBackupUtility
         }
 
         string fileName = $"valneviaDatabaseBackup-{DateTime.Now:yyyyMMdd-HHmm}.mirdb";
-        await BackupCurrentDatabase(
-            Path.Combine(backupDirectory, fileName));
+        if (!await BackupCurrentDatabase(
+                Path.Combine(backupDirectory, fileName)))
+        {
+            ValneviaMessageBox.Instance.ShowErrorMessage(AppResources2.BackupErrorMessage, null);
+            return;
+        }
 
         await ApplicationNotificationCenter.ApplicationClosingAsync();
         ApplicationNotificationCenter.ApplicationClosing();
