@@ -99,6 +99,8 @@ namespace DrataRa.Helper.Utilities
                 }
             }
 
+            // Re-read the queue so reports added while sending are kept.
+            pendingErrors = GetCurrentPendingErrors();
             foreach (var error in errorToDelete)
             {
                 // Entries are matched by DateAndTime, not by reference, so the first queued entry
