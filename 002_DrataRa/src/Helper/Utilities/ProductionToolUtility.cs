@@ -9,6 +9,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using System.Text;
 
 namespace DrataRa.Helper.Utilities
 {
@@ -49,17 +50,37 @@ namespace DrataRa.Helper.Utilities
                 ProcessStartInfo startInfo = new ProcessStartInfo
                 {
                     FileName = exeFolderPath,
-                    Arguments = $"/json={serializedContext}", // Pass the JSON string
+                    Arguments = QuoteArgument($"/json={serializedContext}"), // Pass the JSON string
                     CreateNoWindow = true,
                     UseShellExecute = false
                 };
 
                 // Start the process
-                Process.Start(startInfo);
+                Process.Start(startInfo)?.Dispose();
             }
             catch (Exception)
             {
             }
+        }
+
+        private static string QuoteArgument(string arg)
+        {
+            var sb = new StringBuilder("\"");
+            int backslashes = 0;
+            foreach (var c in arg)
+            {
+                if (c == '\\')
+                {
+                    backslashes++;
+                    continue;
+                }
+                sb.Append('\\', c == '"' ? backslashes * 2 + 1 : backslashes);
+                backslashes = 0;
+                sb.Append(c);
+            }
+            sb.Append('\\', backslashes * 2);
+            sb.Append('"');
+            return sb.ToString();
         }
     }
 }
