@@ -567,7 +567,7 @@ namespace DrataRa.Helper.Utilities
                     return;
                 }
 
-                if (checkForUpdates && !versionResponse.IsCritical)
+                if (!checkForUpdates && !versionResponse.IsCritical)
                 {
                     return;
                 }
@@ -631,6 +631,7 @@ namespace DrataRa.Helper.Utilities
                 }
                 else
                 {
+                    UpdatesDownloadingInProgress = false;
                     AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.NotEnoughMemorySpace);
                 }
             }
@@ -876,6 +877,13 @@ namespace DrataRa.Helper.Utilities
             catch
             {
                 return false;
+            }
+            finally
+            {
+                if (dbContext != null)
+                {
+                    dbContext.Dispose();
+                }
             }
         }
 
