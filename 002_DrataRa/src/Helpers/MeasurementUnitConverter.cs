@@ -45,7 +45,7 @@ namespace DrataRa.Helpers
 
         private static DateTime CarbonTimeStampToDateTime(long value)
         {
-            return new DateTime(1970, 1, 1).AddTicks(value * 10000000);
+            return new DateTime(1970, 1, 1).AddTicks(value * TimeSpan.TicksPerMillisecond);
         }
 
         public static double GetStringToDouble(string value, double defaultValue)
