@@ -904,7 +904,7 @@ namespace DrataRa.Helpers.Services
                 if (manualBytes == null)
                     return false;
 
-                using (var file = File.OpenWrite(savingPath))
+                using (var file = File.Create(savingPath))
                 {
                     file.Write(manualBytes);
                     file.Close();
@@ -940,7 +940,7 @@ namespace DrataRa.Helpers.Services
                 }
 
                 var manualBytes = resourceResponse.Bytes;
-                using (var file = File.OpenWrite(savingPath))
+                using (var file = File.Create(savingPath))
                 {
                     file.Write(manualBytes);
                     file.Close();
@@ -1068,7 +1068,7 @@ namespace DrataRa.Helpers.Services
             StartupResponse response = null;
             response = await GetStartupResponse(programId, activationCode, platform);
 
-            if (response.StartupResult == StartupResult.OK)
+            if (response?.StartupResult == StartupResult.OK)
             {
                 if (response.Update != null)
                 {
@@ -1152,7 +1152,8 @@ namespace DrataRa.Helpers.Services
                     if (sourceStream == null)
                         return false;
 
-                    using (var ouputStream = File.OpenWrite(destinationTemporaryFileName))
+                    using (sourceStream)
+                    using (var ouputStream = File.Create(destinationTemporaryFileName))
                     {
                         var bufferSize = 10 * 1024 * 1024; //10MB. Data from web is read in blocks of this size
                         var buffer = new byte[bufferSize];
@@ -1247,7 +1248,7 @@ namespace DrataRa.Helpers.Services
         internal async Task<T> ExecuteWithTokenRefresh<T>(Func<Task<T>> apiCall, Func<Task<bool>> refreshAction)
         {
             var result = await apiCall();
-            if (GetNeedRefreshToken(result) || result == null)
+            if (result == null || GetNeedRefreshToken(result))
             {
                 var isRefreshed = await refreshAction();
                 if (isRefreshed)
