@@ -103,6 +103,8 @@ namespace DrataRa.Helpers.Services
                 UserHelper.SelectedUserID = user.Id;
             }
 
+            _selectedUserId = user.Id;
+
             return user;
         }
 
@@ -133,10 +135,10 @@ namespace DrataRa.Helpers.Services
 
             if (settingKey.IsRemoteSetting())
                 using (var dbContext = GetRemoteDbContext())
-                    setting = dbContext.GlobalSettings.SingleOrDefault(s => s.SettingKey == settingKey && s.UserId != UserHelper.SelectedUserID);
+                    setting = dbContext.GlobalSettings.SingleOrDefault(s => s.SettingKey == settingKey && s.UserId == UserHelper.SelectedUserID);
             else
                 using (var dbContext = GetLocalDbContext())
-                    setting = dbContext.GlobalSettings.SingleOrDefault(s => s.SettingKey == settingKey && s.UserId != UserHelper.SelectedUserID);
+                    setting = dbContext.GlobalSettings.SingleOrDefault(s => s.SettingKey == settingKey && s.UserId == UserHelper.SelectedUserID);
 
             return setting?.IsDefault ?? false;
         }
