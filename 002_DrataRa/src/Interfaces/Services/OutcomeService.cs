@@ -72,10 +72,7 @@ namespace DrataRa.Interfaces.Services
 
         private void ShowFirmwareUpdatePopup(byte[] file)
         {
-            var popup = new OutcomePopup
-            {
-                DataContext = new FirmwareUpdatePopup(file, string.Empty, string.Empty)
-            };
+            var popup = new FirmwareUpdatePopup(file, string.Empty, string.Empty);
 
             DrataRa.Services.PopupUtility.ShowNewPopup(popup, Enums.PopupType.CENTER_WINDOW);
         }
