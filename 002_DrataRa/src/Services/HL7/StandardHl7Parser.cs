@@ -61,6 +61,7 @@ namespace DrataRa.Services.HL7
 
             return blocks
                 .Select(ParsePatient)
+                .OfType<Patient>()
                 .ToList();
         }
 
@@ -111,20 +112,20 @@ namespace DrataRa.Services.HL7
                 identifier.ToUpper().Contains("HEIGHT"))
             {
                 if (fields.Length > 5 &&
-                    double.TryParse(fields[5], out var height))
+                    double.TryParse(fields[5], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var height))
                     patient.Height = height;
             }
             else if (identifier.Contains("29463-7") ||
                      identifier.ToUpper().Contains("WEIGHT"))
             {
                 if (fields.Length > 5 &&
-                    double.TryParse(fields[5], out var weight))
+                    double.TryParse(fields[5], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var weight))
                     patient.Weight = weight;
             }
             else if (identifier.Contains("SPIRO_ETHNICITY"))
             {
                 // Value is a coded element: "0^Eurasia^2.16..."
-                var valueParts = fields[5].Split('^');
+                var valueParts = fields.Length > 5 ? fields[5].Split('^') : Array.Empty<string>();
 
                 if (valueParts.Length > 1 &&
                     int.TryParse(valueParts[0], out var ethnicCode))
@@ -133,7 +134,7 @@ namespace DrataRa.Services.HL7
             else if (identifier.Contains("72166-2"))
             {
                 // Smoking status coded element: "449868002^Current smoker"
-                var valueParts = fields[5].Split('^');
+                var valueParts = fields.Length > 5 ? fields[5].Split('^') : Array.Empty<string>();
 
                 if (valueParts.Length > 1)
                     patient.SmokingStatus = valueParts[0] switch
