@@ -77,7 +77,7 @@ namespace DrataRa.Services
 
                 hasPatientLine = true;
 
-                if (string.IsNullOrEmpty(fields[3]) || !fields[3].Contains("^^^^") || fields[3] == "^^^^")
+                if (string.IsNullOrEmpty(fields[3]) || !fields[3].StartsWith("^^^^", StringComparison.Ordinal) || fields[3] == "^^^^")
                 {
                     throw new HL7ParsingException("Patient ID field isn't properly formatted. Must start with ^^^^ and contain at least one character", HL7ExceptionType.INVALID_PATIENT_ID);
                 }
@@ -157,15 +157,15 @@ namespace DrataRa.Services
 
         private double ParseHeightOrWeightDouble(string number, string fieldName)
         {
-            bool success = double.TryParse(number, out double doubleValue);
+            var invariantCulture = CultureInfo.InvariantCulture;
+            bool success = double.TryParse(number, NumberStyles.Float, invariantCulture, out double doubleValue);
 
             if (success)
             {
                 return doubleValue;
             }
 
-            var invariantCulture = CultureInfo.InvariantCulture;
-            success = double.TryParse(number, NumberStyles.Any, invariantCulture, out doubleValue);
+            success = double.TryParse(number, out doubleValue);
 
             if (success)
             {
