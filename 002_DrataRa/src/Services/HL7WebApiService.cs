@@ -29,8 +29,8 @@ namespace DrataRa.Services
             var jsonRequest = JsonSerializer.Serialize(authRequest);
             var content = new StringContent(jsonRequest, Encoding.UTF8, "application/json");
 
-            var result = Application.Current.Dispatcher.Invoke(() => _httpClient.PostAsync(url, content));
-            var responseContent = await result.Result.Content.ReadAsStringAsync();
+            var result = await Application.Current.Dispatcher.Invoke(() => _httpClient.PostAsync(url, content));
+            var responseContent = await result.Content.ReadAsStringAsync();
 
             try
             {
@@ -47,9 +47,9 @@ namespace DrataRa.Services
             {
                 return HL7AuthenticationResponseV3.WithError($"Couldn't parse the JSON response: {e}");
             }
-            catch (Exception)
+            catch (Exception e)
             {
-                return null;
+                return HL7AuthenticationResponseV3.WithError($"Couldn't read the authentication response: {e}");
             }
         }
 
@@ -76,8 +76,8 @@ namespace DrataRa.Services
             var jsonRequest = JsonSerializer.Serialize(request);
             var content = new StringContent(jsonRequest, Encoding.UTF8, "application/json");
 
-            var result = Application.Current.Dispatcher.Invoke(() => _httpClient.PostAsync(url, content));
-            var responseContent = await result.Result.Content.ReadAsStringAsync();
+            var result = await Application.Current.Dispatcher.Invoke(() => _httpClient.PostAsync(url, content));
+            var responseContent = await result.Content.ReadAsStringAsync();
 
             try
             {
