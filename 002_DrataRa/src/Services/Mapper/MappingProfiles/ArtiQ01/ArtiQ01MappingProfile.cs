@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using AutoMapper;
 using BradeRio;
 using BradeRio.Utilities;
@@ -17,7 +18,7 @@ namespace DrataRa.Services.Mapper.MappingProfiles.ArtiQ01
             CreateMap<SessionSpiro, ArtiQ01InterpretationRequest>()
                 // Session
                 .ForPath(d => d.Data.Date,
-                    s => s.MapFrom(session => DateTime.Now.ToString("dd/MM/yy")))
+                    s => s.MapFrom(session => session.DateAndTime.ToString("dd/MM/yy", CultureInfo.InvariantCulture)))
                 .ForPath(d => d.Data.Age,
                     s => s.MapFrom(session => GetAcceptableValue(session.Patient.CalculateAge(session.DateAndTime), 5, 120)))
                 .ForPath(d => d.Data.Race,
