@@ -40,9 +40,17 @@ namespace DrataRa.Services.UnitsOfWork
                         .Where(s => s.SettingKey == settingKey)
                         .AsNoTracking()
                         .Any(s => s.User.Id == userId)
-                : new StartupDbContext().GlobalSettings
+                : IsSettingSavedInStartupDb(settingKey);
+        }
+
+        private static bool IsSettingSavedInStartupDb(SettingKey settingKey)
+        {
+            using (var startupDbContext = new StartupDbContext())
+            {
+                return startupDbContext.GlobalSettings
                     .AsNoTracking()
                     .Any(s => s.SettingKey == settingKey);
+            }
         }
     }
 }
