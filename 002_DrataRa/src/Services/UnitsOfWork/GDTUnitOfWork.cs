@@ -303,6 +303,7 @@ namespace DrataRa.Services.UnitsOfWork
 
         private void WriteStreamToFile(string directory, string fileName, Stream stream)
         {
+            using (stream)
             using (var ms = new MemoryStream())
             {
                 var filePath = Path.Combine(directory, fileName);
