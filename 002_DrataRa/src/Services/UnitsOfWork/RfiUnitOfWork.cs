@@ -280,10 +280,13 @@ namespace DrataRa.Services.UnitsOfWork
                                                                    string.IsNullOrWhiteSpace(spiroResultsPdfPath) || !Directory.Exists(spiroResultsPdfPath);
 
                 // Set default spiro pdfs generation path if one of paths is invalid
-                if (Patient != null && Session != null && areInvalidArgs)
+                if (areInvalidArgs)
                 {
                     spiroResultsPdfPath = _patientSrvDirectory = resultsWspPath = _defaultFolder;
-                    System.Windows.MessageBox.Show(Properties.AppResources4.ErrorDuringRfiSessionFilesSaving, Properties.AppResources4.InvalidPathsDetected, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
+                    if (Patient != null && Session != null)
+                    {
+                        System.Windows.MessageBox.Show(Properties.AppResources4.ErrorDuringRfiSessionFilesSaving, Properties.AppResources4.InvalidPathsDetected, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
+                    }
                 }
 
                 // Delete RFI xprotocol that we generate, in order to not overwrite the patient
@@ -334,13 +337,13 @@ namespace DrataRa.Services.UnitsOfWork
                         if (loadedSessionEntity.GetEnabledAndUndeletedTrials(BradeRio.TrialTypeCode.FVC).Count > 0)
                         {
                             SettingService.UpdateSetting(SyviVia.Enums.SettingKey.Default_Spirometry_Print_Type, false, PrintType.FVC_ATS_STANDARD);
-                            Stream spiroReport = await PrintUtility.GeneratePdfStream(loadedSessionEntity);
+                            using Stream spiroReport = await PrintUtility.GeneratePdfStream(loadedSessionEntity);
                             WriteStreamToFile(spiroResultsPdfPath, PDF_FILE_NAME.Replace("{InteroperabilityId}", Patient.InteroperabilityId).Replace("{testType}", "FVC"), spiroReport);
                         }
                         else if (loadedSessionEntity.GetEnabledAndUndeletedTrials(BradeRio.TrialTypeCode.VC).Count > 0)
                         {
                             SettingService.UpdateSetting(SyviVia.Enums.SettingKey.Default_Spirometry_Print_Type, false, PrintType.VC_STANDARD);
-                            Stream spiroReport = await PrintUtility.GeneratePdfStream(loadedSessionEntity);
+                            using Stream spiroReport = await PrintUtility.GeneratePdfStream(loadedSessionEntity);
                             WriteStreamToFile(spiroResultsPdfPath, PDF_FILE_NAME.Replace("{InteroperabilityId}", Patient.InteroperabilityId).Replace("{testType}", "VC"), spiroReport);
                         }
                     }
@@ -359,9 +362,9 @@ namespace DrataRa.Services.UnitsOfWork
                 // Delete the files code
                 File.Delete(Path.Combine(folderPath, fileName));
             }
-            catch
+            catch (Exception e)
             {
-                throw new ApplicationArgsParsingException("Error deleting the Patient.srv file");
+                throw new ApplicationArgsParsingException($"Error deleting the {fileName} file", e);
             }
 
         }
