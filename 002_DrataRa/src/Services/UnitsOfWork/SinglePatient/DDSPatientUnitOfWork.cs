@@ -188,7 +188,7 @@ internal class DDSPatientUnitOfWork : PatientListUnitOfWork, IPatientListUnitOfW
 
     private void ManageApiException(Exception exception)
     {
-        var msg = ((DDSCommunicationException)exception).ErrorCode switch
+        var msg = (exception as DDSCommunicationException)?.ErrorCode switch
         {
             DDSCommunicationError.AUTHENTICATION_NETWORK_ERROR or DDSCommunicationError.GET_PATIENTS_NETWORK_ERROR or DDSCommunicationError.SEND_RESULTS_NETWORK_ERROR => AppResources4.EHRDDSCommunicationError,
             DDSCommunicationError.AUTHENTICATION_UNAUTHORIZED or DDSCommunicationError.GET_PATIENTS_UNAUTHORIZED or DDSCommunicationError.SEND_RESULTS_UNAUTHORIZED => AppResources4.EHRDDSUnauthorized,
