@@ -55,7 +55,7 @@ internal class ValneviaHL7WebSocketPatientUnitOfWork : PatientListUnitOfWork
         tcpServerThread = new Thread(async () =>
         {
             // start a TCP server
-            _tcpListener = new TcpListener(System.Net.IPAddress.Any, _webSocketPort);
+            _tcpListener = new TcpListener(System.Net.IPAddress.TryParse(_webSocketHost, out var hostAddress) ? hostAddress : System.Net.IPAddress.Any, _webSocketPort);
             try
             {
                 _tcpListener.Start();
@@ -70,9 +70,13 @@ internal class ValneviaHL7WebSocketPatientUnitOfWork : PatientListUnitOfWork
                     _ = Task.Run(() => HandleTcpConnection(client));
                 }
             }
-            catch
+            catch (Exception e)
             {
-                // ignore
+                // ignore when the server is being stopped
+                if (_isServerRunning)
+                {
+                    ShowDialog("error", "The HL7 server could not be started or has stopped: " + e.Message);
+                }
             }
         });
         tcpServerThread.Start();
@@ -85,16 +89,18 @@ internal class ValneviaHL7WebSocketPatientUnitOfWork : PatientListUnitOfWork
             var buffer = new byte[4096];
             var cancellationToken = CancellationToken.None;
             var currentClient = tcpClient.Client; // retrieve it once, as it dispose itself if the connection is lost
-            _networkStream = tcpClient.GetStream();
+            var stream = tcpClient.GetStream();
+            _networkStream = stream;
+            var decoder = Encoding.UTF8.GetDecoder();
             var hl7String = new StringBuilder();
 
             while (tcpClient.Connected && !cancellationToken.IsCancellationRequested)
             {
-                var read = await _networkStream.ReadAsync(buffer, 0, buffer.Length, cancellationToken);
+                var read = await stream.ReadAsync(buffer, 0, buffer.Length, cancellationToken);
                 if (read > 0)
                 {
                     var chars = new char[Encoding.UTF8.GetMaxCharCount(read)];
-                    var charCount = _utf8Decoder.GetChars(buffer, 0, read, chars, 0);
+                    var charCount = decoder.GetChars(buffer, 0, read, chars, 0);
                     var receivedText = new string(chars, 0, charCount);
 
 
@@ -123,7 +129,7 @@ internal class ValneviaHL7WebSocketPatientUnitOfWork : PatientListUnitOfWork
                 else if (read == 0)
                 {
                     ShowDialog("info", $"The user {currentClient.RemoteEndPoint} is now disconnected.");
-                    _networkStream = null;
+                    Interlocked.CompareExchange(ref _networkStream, null, stream);
                     return;
                 }
             }
@@ -205,6 +211,7 @@ internal class ValneviaHL7WebSocketPatientUnitOfWork : PatientListUnitOfWork
                 }
                 catch (Exception)
                 {
+                    return false;
                 }
             }
 
@@ -220,7 +227,7 @@ internal class ValneviaHL7WebSocketPatientUnitOfWork : PatientListUnitOfWork
                 }
                 catch (Exception)
                 {
-                    // ignore
+                    return false;
                 }
             }
             RemoveSessionToExport(sessionId.Value);
