@@ -76,6 +76,7 @@ public class ValneviaHl7FileSystemPatientUnitOfWork : PatientListUnitOfWork, IPa
 
         try
         {
+            _patientsInteroperabilityIds.Clear();
             foreach (var patient in _hl7Parser.ParsePatientsFromHl7String(file))
             {
                 if (_dbContext.Patients.Count(p => !p.Deleted && p.InteroperabilityId == patient.InteroperabilityId) == 0)
