@@ -134,7 +134,6 @@ public abstract class SinglePatientUnitOfWork : BaseDesertUnitOfWork, ISinglePat
         patientFromDatabase.Height = patientFromExternalSource.Height;
         patientFromDatabase.Weight = patientFromExternalSource.Weight;
         patientFromDatabase.Ethnicity = patientFromExternalSource.Ethnicity;
-        patientFromDatabase.SmokingStatus = patientFromExternalSource.SmokingStatus;
         if (importProcedureNotes.SmokerFieldPresentInPatientRepresentation)
         {
             patientFromDatabase.SmokingStatus = patientFromExternalSource.SmokingStatus;
