@@ -62,6 +62,7 @@ namespace DrataRa.Services.UnitsOfWork {
 
         private int UpdateUserForNetVersion(int userId, IEnumerable<UserSetting> settings) {
             User remoteUser = Set<User>()
+                .Include(u => u.Settings)
                 .Single(u => u.Id == userId);
 
             UserSetting[] settingArray = settings as UserSetting[] ?? settings.ToArray();
@@ -115,7 +116,7 @@ namespace DrataRa.Services.UnitsOfWork {
                         break;
                     default:
                         specificSettings.Remove(specificSettings.OrderByDescending(s => s.CreationDate).First());
-                        user.Settings.RemoveAll(us => specificSettings.Contains(us));
+                        user.Settings.RemoveAll(us => us.SettingKey == setting.SettingKey);
                         user.Settings.Add(setting);
                         break;
                 }
@@ -201,7 +202,7 @@ namespace DrataRa.Services.UnitsOfWork {
         /// </summary>
         /// <returns></returns>
         public User GetVALNEVIAAdmin() {
-            User user = dbContext.Users.FirstOrDefault(u => u.Username.Contains(VersionUtility.IsNetVersion ? "SUPERADMIN" : "MIRSPIRO"));
+            User user = dbContext.Users.FirstOrDefault(u => u.Username.Contains("MIRSPIRO"));
 
             if (user != null)
                 return user;
