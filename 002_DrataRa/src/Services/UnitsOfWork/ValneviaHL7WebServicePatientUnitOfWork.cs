@@ -132,10 +132,12 @@ namespace DrataRa.Services.UnitsOfWork
                     }
 
                     Stream mergedPDF = Print.MergeDocumentStreams(pdfStreams);
+                    using Stream mergedSourcePDF = mergedPDF;
                     bool printAdvancedIndicesTable = SettingService.GetBoolean(SettingKey.ShowImportedParametersInPDFReport);
                     if (printAdvancedIndicesTable) mergedPDF = Print.SaveMetadataToPDFStream(mergedPDF, pdfsMetadata);
+                    using Stream finalPDF = mergedPDF;
 
-                    GetAccessTokenIfRequired().Wait();
+                    await GetAccessTokenIfRequired();
 
                     HL7ResultsRequestV3        postHl7ResultsRequest  = new()
                     {
@@ -145,7 +147,8 @@ namespace DrataRa.Services.UnitsOfWork
                             pdf = PrintUtility.ConvertPDFStreamToBase64(mergedPDF),
                         }
                     };
-                    _ = _webApiService.SendHL7Results(_endpointUrl, postHl7ResultsRequest).Result;
+                    _ = await _webApiService.SendHL7Results(_endpointUrl, postHl7ResultsRequest);
+                    foreach (Stream pdfStream in pdfStreams) pdfStream.Dispose();
                 }
             });
         }
