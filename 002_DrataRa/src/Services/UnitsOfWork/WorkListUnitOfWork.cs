@@ -74,6 +74,9 @@ public class WorkListUnitOfWork : BaseDesertUnitOfWork, IWorkListUnitOfWork
 
         var worklistOrder = workList.PatientList.FirstOrDefault(w => w.Patient.Id == patientId);
         workList.PatientList.Remove(worklistOrder);
+        int newOrder = 0;
+        foreach (var relation in workList.PatientList.OrderBy(pl => pl.Order).ToList())
+            relation.Order = newOrder++;
         await dbContext.SaveChangesAsync();
         return workList;
     }
