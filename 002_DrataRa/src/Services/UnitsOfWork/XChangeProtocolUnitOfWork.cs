@@ -376,6 +376,7 @@ public class XChangeProtocolUnitOfWork : SinglePatientUnitOfWork
     private void WriteStreamToFile(string fileName,
                                    Stream stream)
     {
+        using Stream sourceStream = stream;
         using var memoryStream = new MemoryStream();
         string filePath = Path.Combine(_exchangeFolder,
                                        fileName);
