@@ -115,7 +115,7 @@ namespace DrataRa.Services
                 var path = dialog.FileName;
                 var extension = Path.GetExtension(path);
                 var fileName = Path.GetFileName(path);
-                var directory = path.Remove(path.IndexOf(dialog.SafeFileName));
+                var directory = path.Remove(path.LastIndexOf(dialog.SafeFileName));
 
                 return new FileDialogResult(path, directory, fileName, extension);
             }
