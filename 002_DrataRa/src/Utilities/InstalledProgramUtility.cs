@@ -44,6 +44,7 @@ namespace DrataRa.Utilities
                         // Get list of program names that may match with 
                         var applicationKeysWithUninstallEntry = key.GetSubKeyNames().Select(keyName => key.OpenSubKey(keyName));
                         foreach (var subkey in applicationKeysWithUninstallEntry)
+                        using (subkey)
                         {
                             var displayName = subkey.GetValue("DisplayName") as string;
                             if (displayName != null && displayName.StartsWith(internalProgramName))
