@@ -103,7 +103,7 @@ namespace DrataRa.ViewModels.Assistance
             {
                 Process MANUAL = new Process();
                 MANUAL.StartInfo.FileName = "explorer";
-                MANUAL.StartInfo.Arguments = filename;
+                MANUAL.StartInfo.Arguments = "\"" + filename + "\"";
                 MANUAL.Start();
             }
             else
