@@ -172,6 +172,7 @@ namespace DrataRa.ViewModels
                 if ((bool)UsingDefaultSettings!)
                 {
                     await SettingService.ResetSettingToDefaultAsyncTask(SelectedSettingKey);
+                    await SettingService.ResetSettingToDefaultAsyncTask(OrderSettingKey);
                 }
                 else
                 {
@@ -318,6 +319,7 @@ namespace DrataRa.ViewModels
                             endIndex--;
                         }
                         SpirometryParametersItems.Move(starIndex, endIndex);
+                        UsingDefaultSettings = false;
                     }
                     break;
             }
