@@ -280,6 +280,8 @@ public abstract class BaseSpirometryResultsViewModel : DesertViewModel<SessionSp
 
         NotifyPropertyChanged(nameof(PrePostBrush));
         NotifyPropertyChanged(nameof(PrePostMouseOverBrush));
+        NotifyPropertyChanged(nameof(BroncoChallMouseOverBrush));
+        NotifyPropertyChanged(nameof(ShowBronchoChallengeChart));
     }
 
     public SimpleCommand ResetBestTrialCommand => new SimpleCommand(async () =>
