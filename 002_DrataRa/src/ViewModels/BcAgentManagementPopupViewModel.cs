@@ -32,6 +32,7 @@ namespace DrataRa.ViewModels
 
         int _windowsDepth;
         int _checkedId;
+        int _loadVersion;
 
         #endregion Private fields //===================================================================================
 
@@ -103,7 +104,12 @@ namespace DrataRa.ViewModels
             set => this.ChangeProperty(ref _isConfirmEnabled, value);
         }
 
-        public bool IsRenameVisible { get; set; }
+        bool _isRenameVisible;
+        public bool IsRenameVisible
+        {
+            get => _isRenameVisible;
+            set => this.ChangeProperty(ref _isRenameVisible, value);
+        }
         public bool IsMultiPatientManager { get; }
 
         bool _isDeletionPopupVisible;
@@ -242,6 +248,7 @@ namespace DrataRa.ViewModels
         }
         async Task<bool> UpdateItem()
         {
+            NewAddItem = NewAddItem?.Trim();
             if (string.IsNullOrEmpty(NewAddItem))
             {
                 ValneviaMessageBox.Instance.ShowErrorMessage(AppResources1.NullValueNotAllowed);
@@ -249,6 +256,20 @@ namespace DrataRa.ViewModels
             }
 
             var updateTarget = SelectedItem?.Model as BcAgent;
+
+            BcAgent existing;
+            using (var lookupUnitOfWork = DrataRaDependencyInjector.Instance.Resolve<IBcAgentUnitOfWork>())
+            {
+                existing = await lookupUnitOfWork.GetByDescriptionAsync(NewAddItem);
+            }
+
+            if (existing != null && existing.Id != updateTarget?.Id)
+            {
+                ValneviaMessageBox.Instance.ShowErrorMessage($"{NewAddItem}: {AppResources4.AlreadyExistingBcAgent}");
+                return false;
+            }
+
+            string previousDescription = updateTarget?.Description;
             if (updateTarget != null)
             {
                 updateTarget.Description = NewAddItem;
@@ -264,6 +285,10 @@ namespace DrataRa.ViewModels
             }
             else
             {
+                if (updateTarget != null)
+                {
+                    updateTarget.Description = previousDescription;
+                }
                 ValneviaMessageBox.Instance.ShowErrorMessage(AppResources.SaveError);
             }
             return result;
@@ -427,8 +452,13 @@ namespace DrataRa.ViewModels
         }
         async Task LoadItems(string filter = "")
         {
+            int version = ++_loadVersion;
             using var unitOfWork = DrataRaDependencyInjector.Instance.Resolve<IBcAgentUnitOfWork>();
             var itemsList = await unitOfWork.GetAll<BcAgent>();
+            if (version != _loadVersion)
+            {
+                return;
+            }
 
             ObjectList?.Clear();
             ObjectList = new ObservableCollection<ElementsManagementListElementViewModel>();
