@@ -182,6 +182,7 @@ public class Calibration2ResultViewModel : DesertViewModel
         var name = SettingService.GetString(SettingKey.Default_Technician);
         if (!string.IsNullOrEmpty(name))
         {
+            Calibration!.Technician = name;
             CalibratedBy = name;
             CheckForAdditionalInfo();
 
@@ -215,7 +216,14 @@ public class Calibration2ResultViewModel : DesertViewModel
         {
             Application.Current.Dispatcher.BeginInvoke(async () =>
             {
-                await SaveCalibration();
+                try
+                {
+                    await SaveCalibration();
+                }
+                catch (Exception)
+                {
+                    ValneviaMessageBox.Instance.ShowErrorMessage(RealTimeTestResources.CalibrationCorrectionFailed);
+                }
             });
 
             return;
@@ -247,6 +255,10 @@ public class Calibration2ResultViewModel : DesertViewModel
                     AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.LOG_OUT_ENABLE,
                         true);
                     await SaveCalibration();
+                }
+                catch (Exception)
+                {
+                    ValneviaMessageBox.Instance.ShowErrorMessage(RealTimeTestResources.CalibrationCorrectionFailed);
                 }
                 finally
                 {
