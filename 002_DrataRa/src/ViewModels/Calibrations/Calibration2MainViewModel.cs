@@ -54,6 +54,7 @@ namespace DrataRa.ViewModels.Calibrations
             set
             {
                 ChangeProperty(ref _device, value);
+                _macAddress = null;
 
                 NotifyPropertyChanged("DeviceName");
                 NotifyPropertyChanged("IsPlusDevice");
