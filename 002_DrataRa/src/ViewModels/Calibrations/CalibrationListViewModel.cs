@@ -76,17 +76,23 @@ namespace DrataRa.ViewModels.Calibrations
 
             IsLoading = true;
 
-            if (loadFromToggleButton)
+            try
             {
-                ResetCalibrationList();
-            }
+                if (loadFromToggleButton)
+                {
+                    ResetCalibrationList();
+                }
 
-            var connectedDevice = MainUserControlViewModel.Instance.ConnectedDevice;
-            var serialRfid = GetSerialRfid(connectedDevice);
-            bool isRfidChecked = IsRFIDDevice && connectedDevice != null;
-            AddCalibrations(await _calibrationUnitOfWork.GetCalibrationsPaged(_currentPage, CALIBRATIONS_PER_PAGE, isRfidChecked, serialRfid));
-            IsLoading = false;
-            NotifyPropertyChanged(nameof(ShouldShowEmptyListText));
+                var connectedDevice = MainUserControlViewModel.Instance.ConnectedDevice;
+                var serialRfid = GetSerialRfid(connectedDevice);
+                bool isRfidChecked = IsRFIDDevice && connectedDevice != null;
+                AddCalibrations(await _calibrationUnitOfWork.GetCalibrationsPaged(_currentPage, CALIBRATIONS_PER_PAGE, isRfidChecked, serialRfid));
+            }
+            finally
+            {
+                IsLoading = false;
+                NotifyPropertyChanged(nameof(ShouldShowEmptyListText));
+            }
         }
         private void ResetCalibrationList()
         {
