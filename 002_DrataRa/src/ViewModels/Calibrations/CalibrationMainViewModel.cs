@@ -38,6 +38,7 @@ namespace DrataRa.ViewModels.Calibrations
             get => _device;
             set
             {
+                _macAddress = null;
                 ChangeProperty(ref _device, value);
                 NotifyPropertyChanged(nameof(DeviceName));
                 NotifyPropertyChanged(nameof(IsPlusDevice));
