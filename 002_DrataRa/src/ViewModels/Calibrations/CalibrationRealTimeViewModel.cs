@@ -221,6 +221,11 @@ namespace DrataRa.ViewModels.Calibrations
                     {
                         ConnectedDevice.StartCalibration(configuration, false, 1, 1, 1);
                     }
+                    else
+                    {
+                        StopCalibration();
+                        ValneviaMessageBox.Instance.ShowErrorMessage(RealTimeTestResources.CalibrationStartError);
+                    }
                 }
                 catch
                 {
@@ -434,8 +439,13 @@ namespace DrataRa.ViewModels.Calibrations
                 
                 IsLoading = false;
             }
+            catch (Exception)
+            {
+                ValneviaMessageBox.Instance.ShowErrorMessage(UserMessage.CalibrationStorageError);
+            }
             finally
             {
+                IsLoading = false;
                 calibrationUnit?.Dispose();
             }
         }
