@@ -100,7 +100,7 @@ namespace DrataRa.ViewModels.Device
 
         public override void OnViewLoaded()
         {
-            base.OnViewUnloaded();
+            base.OnViewLoaded();
             AppEventsNotificationCenter<DesertEvent>.SubscribeToEvent(DesertEvent.RFID_SENSOR_TEST_INCREMENTED, this);
         }
 
