@@ -404,6 +404,12 @@ public class FirmwareUpdateViewModel : BaseViewModel
  /// </summary>
  private async void ConfirmPIN(string pinText, bool remember)
  {
+  if (Device == null)
+  {
+   ValneviaMessageBox.Instance.ShowErrorMessage(DeviceResources.DeviceNotLinked);
+   return;
+  }
+
   if (Device!.UnlockDevice(pinText, out _))
   {
    if (Device != null)
