@@ -27,6 +27,7 @@ namespace DrataRa.ViewModels.Device
         private int _progressPercentage;
         private string _info;
         private bool _startEnabled;
+        private ValneviaDevice? _subscribedDevice;
 
         /// <summary>
         /// Gets the valnevia device.
@@ -138,6 +139,8 @@ namespace DrataRa.ViewModels.Device
         /// </param>
         private void GetArchiveComplete(object? sender, GetArchiveCompleteArgs e)
         {
+            this.Unsubscribe();
+
             if (e.Exception != null)
             {
                 this.Info = e.Exception.Message;
@@ -168,11 +171,26 @@ namespace DrataRa.ViewModels.Device
         private  void CancelOperation(object sender)
         {
             this.ValneviaDevice?.StopGettingArchive();
-            this._startEnabled = false;
+            this.Unsubscribe();
+            this.StartEnabled = false;
 
             PopupUtility.ClosePopup();
             AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.CancelImportArchive);
 
+        }
+
+        private void ShowDeviceError(object? sender, AlvaRo.ErrorsArgs e)
+        {
+            ValneviaMessageBox.Instance.ShowErrorMessage(e.Exception.Message);
+        }
+
+        private void Unsubscribe()
+        {
+            if (this._subscribedDevice is null) return;
+            this._subscribedDevice.OnError -= this.ShowDeviceError;
+            this._subscribedDevice.OnGetArchiveProgress -= this.GetArchiveProgress;
+            this._subscribedDevice.OnGetArchiveComplete -= this.GetArchiveComplete;
+            this._subscribedDevice = null;
         }
 
         public async Task StartProcess()
@@ -183,9 +201,11 @@ namespace DrataRa.ViewModels.Device
                 return;
             }
 
-            this._startEnabled = true;
-            this.ValneviaDevice.OnError += (ss, ee) => { ValneviaMessageBox.Instance.ShowErrorMessage(ee.Exception.Message); };
+            this.StartEnabled = true;
            
+            this.Unsubscribe();
+            this._subscribedDevice = this.ValneviaDevice;
+            this.ValneviaDevice.OnError += this.ShowDeviceError;
             this.ValneviaDevice.OnGetArchiveProgress += this.GetArchiveProgress;
             this.ValneviaDevice.OnGetArchiveComplete += this.GetArchiveComplete;
             this.Info = string.Empty;
@@ -244,6 +264,12 @@ namespace DrataRa.ViewModels.Device
 
         private async void ConfirmPIN(string pinText, bool remember)
         {
+            if (this.ValneviaDevice is null)
+            {
+                ValneviaMessageBox.Instance.ShowErrorMessage(DeviceResources.DeviceNotLinked);
+                return;
+            }
+
             if (ValneviaDevice.UnlockDevice(pinText, out var attemptsLeft))
             {
                 if (this.ValneviaDevice is not null)
