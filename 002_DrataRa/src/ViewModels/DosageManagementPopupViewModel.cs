@@ -233,7 +233,10 @@ namespace DrataRa.ViewModels
             var saveResult = await measureUnitOfWork.SaveEntity(measure, true);
             if (saveResult.IsSuccessful)
             {
-                DosageMeasureUnits.Add(measure);
+                if (measure.Description.Contains('/') || measure.Description.Contains('\\'))
+                    ConcentrationMeasureUnits.Add(measure);
+                else
+                    DosageMeasureUnits.Add(measure);
                 IsCreationPopupVisible = false;
             }
             else
@@ -259,12 +262,12 @@ namespace DrataRa.ViewModels
 
         private bool IsValidValues()
         {
-            if (_stepNumber > 0 && BcAgentDosage <= 0)
+            if (BcAgentDosage is null || (_stepNumber > 0 && BcAgentDosage <= 0))
             {
                 ValneviaMessageBox.Instance.ShowWarningMessage(AppResources4.BcAgentDosageNotValid);
                 return false;
             }
-            if (_stepNumber > 0 && BcAgentConcentration <= 0)
+            if (BcAgentConcentration is null || (_stepNumber > 0 && BcAgentConcentration <= 0))
             {
                 ValneviaMessageBox.Instance.ShowWarningMessage(AppResources4.BcAgentDosageNotValid);
                 return false;
@@ -289,7 +292,7 @@ namespace DrataRa.ViewModels
                 ValneviaMessageBox.Instance.ShowWarningMessage(AppResources4.EmptyDescriptionWarning);
                 return false;
             }
-            if (DosageMeasureUnits.Any(u => u.Description.Equals(ItemDescription.Trim(), StringComparison.InvariantCultureIgnoreCase)))
+            if (DosageMeasureUnits.Concat(ConcentrationMeasureUnits).Any(u => u.Description.Equals(ItemDescription.Trim(), StringComparison.InvariantCultureIgnoreCase)))
             {
                 ValneviaMessageBox.Instance.ShowWarningMessage(AppResources4.DuplicatedDescriptionWarning);
                 return false;
