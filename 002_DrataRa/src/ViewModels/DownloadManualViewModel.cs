@@ -228,7 +228,8 @@ namespace DrataRa.ViewModels
 
                 var systemLanguage = CultureInfo.CurrentCulture.TwoLetterISOLanguageName.ToUpper();
 
-                ManualsLanguageSelected = ManualsAvailableLanguages.Contains(systemLanguage) ? systemLanguage : "EN";
+                ManualsLanguageSelected = ManualsAvailableLanguages.Contains(systemLanguage) ? systemLanguage
+                    : ManualsAvailableLanguages.Contains("EN") ? "EN" : ManualsAvailableLanguages[0];
             }
             else
             {
