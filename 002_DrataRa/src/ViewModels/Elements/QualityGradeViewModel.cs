@@ -107,12 +107,12 @@ internal class QualityGradeViewModel : DesertViewModel<SessionSpiro>
     private void InitArtiQFields()
     {
         var artiQPre = HttpClientUtility.DeserializeResponse<ArtiQ01QCGResponse>(base.Model.ArtiQPreQcgJson);
-        QualityControlFVCPre = artiQPre?.SessionResult.FvcGrade ?? "-";
-        QualityControlFEV1Pre = artiQPre?.SessionResult.Fev1Grade ?? "-";
+        QualityControlFVCPre = artiQPre?.SessionResult?.FvcGrade ?? "-";
+        QualityControlFEV1Pre = artiQPre?.SessionResult?.Fev1Grade ?? "-";
 
         var artiQPost = HttpClientUtility.DeserializeResponse<ArtiQ01QCGResponse>(base.Model.ArtiQPostQcgJson);
-        QualityControlFVCPost = artiQPost?.SessionResult.FvcGrade ?? "-";
-        QualityControlFEV1Post = artiQPost?.SessionResult.Fev1Grade ?? "-";
+        QualityControlFVCPost = artiQPost?.SessionResult?.FvcGrade ?? "-";
+        QualityControlFEV1Post = artiQPost?.SessionResult?.Fev1Grade ?? "-";
     }
     private void CloseWindow()
     {
