@@ -304,7 +304,7 @@ public class SpirometryPictogramViewModel : DesertViewModel<SessionSpiro>
 			SecondOpinion secondOpinionBySessionId = secondOpinionUnitOfWork.GetSecondOpinionBySessionId(base.Model.Id);
 			if (secondOpinionBySessionId != null)
 			{
-				SecondOpinionText += string.Format(secondOpinionBySessionId.SecondOpinionText);
+				SecondOpinionText += secondOpinionBySessionId.SecondOpinionText;
 				_isSecondOpinionTextVisible = true;
 			}
 		}
