@@ -213,6 +213,8 @@ namespace DrataRa.ViewModels
             catch (Exception ex)
             {
                 Console.WriteLine($"Erreur : {ex.Message}");
+                SeltaVel.ValneviaLogger.WriteDebugLog($"Export error: {ex}");
+                _fatatErrorIntercepted = true;
             }
         }
 
@@ -228,6 +230,7 @@ namespace DrataRa.ViewModels
             using var targetDbContext = new PelnoRia.DbContexts.PelnoRiaDbContext(ValneviaFilePaths.ValneviaSpiroExportDatabaseFilePath);
             targetDbContext.Database.Migrate();
             ExecutionProgress(20);
+            var exportCompleted = false;
             if (TryToExportUsers(targetDbContext, out var usersExportingError))
             {
                 ExecutionProgress(30);
@@ -240,7 +243,8 @@ namespace DrataRa.ViewModels
                         if (TryToExportSessions(targetDbContext, sessions, out var sessionExportingError))
                         {
                             ExecutionProgress(95);
-                            if (!TryToExportCalibrations(targetDbContext, out var error))
+                            exportCompleted = TryToExportCalibrations(targetDbContext, out var error);
+                            if (!exportCompleted)
                             {
                                 ValneviaMessageBox.Instance.ShowErrorMessage(error);
                             }
@@ -269,7 +273,10 @@ namespace DrataRa.ViewModels
             {
                 Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
             }
-            GlobalValneviaDbFileContent = File.ReadAllBytes(ValneviaFilePaths.ValneviaSpiroExportDatabaseFilePath);
+            if (exportCompleted)
+            {
+                GlobalValneviaDbFileContent = File.ReadAllBytes(ValneviaFilePaths.ValneviaSpiroExportDatabaseFilePath);
+            }
         }
 
         private bool TryToExportCalibrations(PelnoRia.DbContexts.PelnoRiaDbContext targetDbContext, out string error)
