@@ -162,11 +162,23 @@ public class ExpiredLicenceViewModel : DesertViewModel
 
         if (UseProxy)
         {
+            int? port = null;
+            if (!string.IsNullOrEmpty(ProxyPort))
+            {
+                if (!int.TryParse(ProxyPort, out var parsedPort))
+                {
+                    FormActive = true;
+                    IsLoading = false;
+                    return;
+                }
+                port = parsedPort;
+            }
+
             ProxyConfiguration = new(
                 ProxyIpAddress,
                 string.IsNullOrEmpty(ProxyUserName) ? null : ProxyUserName,
                 string.IsNullOrEmpty(ProxyUserPassword) ? null : ProxyUserPassword,
-                string.IsNullOrEmpty(ProxyPort) ? null : int.Parse(ProxyPort));
+                port);
 
             proxyConfigurationDTO = new ProxyConfigurationDTO(
                 useProxy: UseProxy,
