@@ -114,7 +114,7 @@ namespace DrataRa.ViewModels
         {
             if (ExportInfoViewModel.Instance.ExportingItems.ToList().Exists(ei => ei.Id == Id))
             {
-                ExportInfoViewModel.Instance.ExportingItems.Remove(this);
+                ExportInfoViewModel.Instance.ExportingItems.Remove(ExportInfoViewModel.Instance.ExportingItems.First(ei => ei.Id == Id));
             }
             this.IsAddEnabled = true;
         }
