@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Media;
+using System.Threading;
 using System.Threading.Tasks;
 using ValneviaUtilities;
 using SyviVia.Enums;
@@ -31,6 +32,7 @@ namespace DrataRa.ViewModels.Feedback {
 		private ImageSource ratingImage3;
 		private ImageSource ratingImage4;
 		private ImageSource ratingImage5;
+		private readonly SemaphoreSlim ratingClickGate = new SemaphoreSlim(1, 1);
 		#endregion
 		#region Commands
 		public SimpleCommand ConfirmCommand => new SimpleCommand(SendFeedback);
@@ -162,6 +164,7 @@ namespace DrataRa.ViewModels.Feedback {
 			if (obj == null)
 				return;
 			int newRating = Convert.ToInt32(obj as string);
+			await ratingClickGate.WaitAsync();
 
 			if (newRating > FeedbackRating) {
 				if (newRating >= 1 && FeedbackRating < 1) {
@@ -208,6 +211,7 @@ namespace DrataRa.ViewModels.Feedback {
 			}
 
 			FeedbackRating = newRating;
+			ratingClickGate.Release();
 		}
 
 		#endregion
