@@ -115,7 +115,7 @@ namespace DrataRa.ViewModels.Import {
 			foreach (var app in InstalledProgramUtility.CheckAppInstallations("winspiroPRO")) {
 				var dbPath = app.AppPath+ "\\winspiroPRO.wdb";
 				if (!File.Exists(dbPath))
-					break;
+					continue;
 				SetDbElementList(list, dbPath, app);
 			}
 			return list;
