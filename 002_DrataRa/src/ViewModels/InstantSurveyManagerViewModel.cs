@@ -52,7 +52,12 @@ internal class InstantSurveyManagerViewModel : DesertViewModel
     {
         if (vm != null)
         {
-            SaveActualAnswer();
+            var actualQuestion = _survey.Questions[_actualSurveyIndex];
+            var answer = answers.FirstOrDefault(a => a.QuestionId == actualQuestion.Id);
+            if (answer != null)
+            {
+                answer.Text = vm.GetAnswer();
+            }
             vm.SendButtonIsEnabled = SurveyIsComplete();
         }
     }
