@@ -257,8 +257,8 @@ namespace DrataRa.ViewModels.Interoperability
         public bool IsFileSystemPathButtonVisible => SelectedStandard?.EnumElement == InteroperabilityStandard.VALNEVIA_HL7_FileSystem && IsUrlSectionVisible;
 
         /// <summary>
-        /// Setting a non-null standard discards the previous configuration list, so any endpoint or
-        /// HL7 settings pushed into the old configuration are not carried over by this step.
+        /// Setting a non-null standard replaces the previous configuration list with a new one
+        /// built from the endpoint, credentials and HL7 settings currently held by the fields.
         /// </summary>
         private EnumObject<InteroperabilityStandard> _selectedStandard;
 
@@ -286,6 +286,17 @@ namespace DrataRa.ViewModels.Interoperability
                             // The configuration is tagged with both Unknown and Export operation
                             // types, and the provider is fixed to Other.
                             InteroperabilityStandard = value.EnumElement,
+                            EndpointUrl = value.EnumElement == InteroperabilityStandard.WebSocketHl7
+                                ? _webSocketHost
+                                : _urlOrFileSystemPath,
+                            EndpointUsername = _serverUsername,
+                            EndpointPassword = _serverPassword,
+                            InteroperabilitySettings = _selectedHL7Standard is null
+                                ? null
+                                : JsonSerializer.Serialize(new
+                                {
+                                    HL7Standard = _selectedHL7Standard.EnumElement.ToString().ToLower()
+                                }),
                             OperationTypes = new[]
                             {
                                 OperationType.Unknown,
@@ -478,13 +489,17 @@ namespace DrataRa.ViewModels.Interoperability
                         // These setters copy the loaded values back into the same configuration
                         // and re-validate. The visibility notifications that follow refresh the
                         // rows for the loaded standard.
-                        UrlOrFileSystemPath = configuration.EndpointUrl;
+                        if (configuration.InteroperabilityStandard == InteroperabilityStandard.WebSocketHl7)
+                            WebSocketHost = configuration.EndpointUrl;
+                        else
+                            UrlOrFileSystemPath = configuration.EndpointUrl;
                         ServerUsername = configuration.EndpointUsername;
                         ServerPassword = configuration.EndpointPassword;
                         NotifyPropertyChanged(nameof(IsUrlSectionVisible));
                         NotifyPropertyChanged(nameof(IsAuthSectionVisible));
                         NotifyPropertyChanged(nameof(IsHl7StandardVersionVisible));
                         NotifyPropertyChanged(nameof(UrlOrPathTextLabel));
+                        NotifyPropertyChanged(nameof(IsUrlTextBoxEnabled));
                         NotifyPropertyChanged(nameof(IsFileSystemPathButtonVisible));
                         NotifyPropertyChanged(nameof(IsWebsocketHostVisible));
 
@@ -539,7 +554,7 @@ namespace DrataRa.ViewModels.Interoperability
         /// <summary>
         /// Run by every setter. The rules are: no standard means never confirmable. WebSocket also
         /// needs an HL7 version and a host matching WebSocketHostRegex, in addition to a non-empty
-        /// endpoint and name. The other standards need only a non-empty endpoint and name.
+        /// name. The other standards need only a non-empty endpoint and name.
         /// </summary>
         private void ValidateFields()
         {
@@ -552,7 +567,6 @@ namespace DrataRa.ViewModels.Interoperability
             if (_selectedStandard.EnumElement == InteroperabilityStandard.WebSocketHl7)
             {
                 IsConfirmEnabled = _selectedHL7Standard is not null &&
-                                   !string.IsNullOrEmpty(_urlOrFileSystemPath) &&
                                    !string.IsNullOrEmpty(_name) &&
                                    !string.IsNullOrEmpty(_webSocketHost) &&
                                    WebSocketHostRegex.IsMatch(_webSocketHost);
