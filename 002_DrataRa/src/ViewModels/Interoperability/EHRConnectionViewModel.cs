@@ -128,6 +128,7 @@ namespace DrataRa.ViewModels.Interoperability
                     {
                          await _settingService.UpdateSettingAsyncTask(SettingKey.Interoperability_Connection_Id, true, saveConResult.EntityId);
                         _popupService.ClosePopup(false);
+                        _unitOfWork.Dispose();
                         _valneviaMessageBox.ShowInfoMessage(AppResources2.CustomInteroperabilitySetupSuccess);
                     }
                     else
@@ -171,6 +172,7 @@ namespace DrataRa.ViewModels.Interoperability
         private void ExitAndReturnToEhrManager()
         {
             _popupService.ClosePopup(false);
+            _unitOfWork.Dispose();
         }
 
         public async Task Load(int interoperabilityConnectionId)
