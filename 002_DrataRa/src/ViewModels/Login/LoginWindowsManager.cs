@@ -135,7 +135,10 @@ internal class LoginWindowsManager
             if (viewmodel.RecoveryPasswordUsed)
             {
                 MessageBox.Show(AppResources.RecoveryPasswordUsedChangeNow, AppResources._AppName, MessageBoxButton.OK, MessageBoxImage.Warning);
-                AskNewUserPassword();
+                if (!AskNewUserPassword())
+                {
+                    EnablePasswordAccess();
+                }
             }
             return true;
         }
