@@ -32,6 +32,7 @@ namespace DrataRa.ViewModels
 
         private bool _isClassicBtScanning;
         private bool _isBleScanning;
+        private volatile int _viewLoadVersion;
         private CommunicationType CommunicationType { get; set; } = CommunicationType.USB;
         private readonly Properties.Settings _settings = Properties.Settings.Default;
         public MainUserControlViewModel(IAppConfiguration appConfiguration) : base(DesertEvent.ViewLoading, DesertEvent.AppConfigurationUpdated)
@@ -168,7 +169,7 @@ namespace DrataRa.ViewModels
                                     OnDeviceConnected(sender);
                                 });
                             });
-                            break;
+                            return;
                         // If a Usb device is already connected, we switch to the new one and display a warning message
                         case CommunicationType.USB:
                             ValneviaMessageBox.Instance.ShowWarningMessage(AppResources4.UsbDeviceConnectedAndSwitchedToNewOne);
@@ -331,9 +332,11 @@ namespace DrataRa.ViewModels
         public override void OnViewLoaded()
         {
             base.OnViewLoaded();
+            var loadVersion = ++_viewLoadVersion;
             Task.Run(async () =>
             {
                 await Task.Delay(1000);
+                if (loadVersion != _viewLoadVersion) return;
                 #region USB Manager
                 UsbManager.RegisterToUsbEvents(OnDeviceConnected, OnDeviceDisconnected);
                 #endregion USB Manager
@@ -374,6 +377,7 @@ namespace DrataRa.ViewModels
         public override void OnViewUnloaded()
         {
             base.OnViewUnloaded();
+            _viewLoadVersion++;
 
             #region USB Manager
             UsbManager.UnregisterToUsbEvents(OnDeviceConnected, OnDeviceDisconnected);
