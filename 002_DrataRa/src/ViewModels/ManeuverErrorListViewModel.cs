@@ -63,6 +63,8 @@ public class ManeuverErrorListViewModel : DesertViewModel
 
     public SimpleCommand ErrorDetailCommand => new SimpleCommand(() =>
     {
+        if (SelectedItem == null)
+            return;
         ErrorDetailViewModel = new ManeuverErrorDetailViewModel
         {
             Error = SelectedItem.Error,
