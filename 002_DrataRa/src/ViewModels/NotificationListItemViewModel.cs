@@ -78,6 +78,7 @@ public class NotificationListItemViewModel : DesertViewModel<SyviVia.AdditionalM
 		{
 			AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.NOTIFICATION_CENTER_ON_OFF, false);
 			AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.REMOVE_NOTIFICATION, this);
+			AppEventsNotificationCenter<DesertEvent>.UnsubscribeToEvent(DesertEvent.CHECK_NOTIFICATIONS, this);
 			NotificationAction(base.Model.LinkedObjectId);
 		}
 	});
