@@ -137,10 +137,13 @@ namespace DrataRa.ViewModels
         {
             if (_isModified)
             {
-                _ = double.TryParse(BarometricPressureMmhg, out double barometric_pressure_mmhg);
+                bool isPressureParsed = double.TryParse(BarometricPressureMmhg, out double barometric_pressure_mmhg);
                 Model.Technician = string.IsNullOrEmpty(Technician) ? null : Technician;
                 Model.Doctor = string.IsNullOrEmpty(Doctor) ? null : Doctor;
-                Model.BarometricPressureMmhg = barometric_pressure_mmhg;
+                if (isPressureParsed)
+                {
+                    Model.BarometricPressureMmhg = barometric_pressure_mmhg;
+                }
                 if (IsStandingChecked)
                 {
                     Model.PatientDetails.Position = PatientPosition.Standing;
