@@ -426,7 +426,7 @@ namespace DrataRa.ViewModels.PatientList
 
                     using(var spirometryUnitOfWork = DrataRaDependencyInjector.Instance.Resolve<ISpirometryUnitOfWork>())
                         await spirometryUnitOfWork.RecalculateSessionInterpretation(session.Id, true, null, false, true, haveRecalculateAppliedDistances);
-                    ProgressBarValue = (100 / totalSessionsToUpdate) * (i + 1);
+                    ProgressBarValue = 100 * (i + 1) / totalSessionsToUpdate;
                 }
 
                 for (int i = 0; i < SessionsOxiToCheckForUpdate?.Count; i++)
@@ -440,7 +440,7 @@ namespace DrataRa.ViewModels.PatientList
                         }
                             
                     }
-                        ProgressBarValue = (100 / totalSessionsToUpdate) * (i + 1 + totalSessionsSpirometryToUpdate);
+                        ProgressBarValue = 100 * (i + 1 + totalSessionsSpirometryToUpdate) / totalSessionsToUpdate;
                 }
 
                 ProgressBarValue = 100;
@@ -507,17 +507,22 @@ namespace DrataRa.ViewModels.PatientList
             if (IsAtsStandardEthnicityError(Ethnicity))
             {
                 _valneviaMessageBox.ShowErrorMessage(AppResources4.InvalidEthnicGroupForAts2021);
-                privateField.SetValue(this, newValue);
                 return false;
             }
 
             if (!ProcessSessions(Sessions, () => SetSessionsSpiroToCheckForInterpretation(request)))
             {
-                privateField.SetValue(this, newValue);
                 return false;
             }
 
-            return ProcessSessions(SessionsOxi, () => SetSessionsOxiToCheckForUpdate(request));
+            var oxiResult = ProcessSessions(SessionsOxi, () => SetSessionsOxiToCheckForUpdate(request));
+            if (oxiResult)
+            {
+                privateField.SetValue(this, newValue);
+                NotifyPropertyChanged(publicPropertyName);
+            }
+
+            return oxiResult;
         }
 
         private bool ProcessSessions<T>(IList<T> sessions, Func<bool> setSessionsToUpdateFunction)
@@ -570,6 +575,7 @@ namespace DrataRa.ViewModels.PatientList
                         if (sessionsToUpdate.Any())
                         {
                             SessionsOxiToCheckForUpdate = sessionsToUpdate;
+                            SessionRecalculationRequest = request;
                             // Show a message alerting that today's session will be recalculated if there is no spirometry session
                             if (ispirometrySessionsEmpty)
                             {
