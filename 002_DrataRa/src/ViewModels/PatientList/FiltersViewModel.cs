@@ -297,7 +297,7 @@ namespace DrataRa.ViewModels.PatientList
 
             this.InitializeSelectionProperties();
 
-            this.IsConfirmEnabled = _wasInitialized || IsFvcTestSelected || IsFvcPostTestSelected || this.IsSvcTestSelected || IsSvcPostTestSelected || IsMvvTestSelected || IsOxiTestSelected || IsFvcBCTestSelected;
+            this.IsConfirmEnabled = _wasInitialized || this.IsSomethingSelected();
 
             this.NotifyTestFilterChanges();
         }
@@ -347,7 +347,7 @@ namespace DrataRa.ViewModels.PatientList
 
             if (this.DateFilter == DateFilterType.None)
             {
-                this.IsConfirmEnabled = _wasInitialized;
+                this.IsConfirmEnabled = _wasInitialized || this.IsSomethingSelected();
             }
         }
 
