@@ -195,7 +195,10 @@ namespace DrataRa.ViewModels.PatientList
                     int.TryParse(MonthOfBirth, out int month);
                     DateOfBirth = new DateTime(YearOfBirth, month, day);
                 }
-                catch { }
+                catch
+                {
+                    dateOfBirth = DateTime.MinValue;
+                }
             }
 
             if (CheckPatientData(DateOfBirth, Gender, Ethnicity))
