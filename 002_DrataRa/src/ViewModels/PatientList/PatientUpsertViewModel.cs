@@ -512,7 +512,7 @@ namespace DrataRa.ViewModels.PatientList
                         if (YearOfEndSmokingDate.HasValue)
                             dateOfEndSmokingDate = new DateTime(yearOfEndSmokingDate.Value, monthOfEndSmokingDate, dayOfEndSmokingDate);
                     }
-                    catch { }
+                    catch { dateOfEndSmokingDate = null; }
                 }
             }
         }
@@ -531,7 +531,7 @@ namespace DrataRa.ViewModels.PatientList
                         if (YearOfEndSmokingDate.HasValue)
                             dateOfEndSmokingDate = new DateTime(yearOfEndSmokingDate.Value, monthOfEndSmokingDate, dayOfEndSmokingDate);
                     }
-                    catch { }
+                    catch { dateOfEndSmokingDate = null; }
                 }
             }
         }
@@ -552,7 +552,7 @@ namespace DrataRa.ViewModels.PatientList
                         if (yearOfEndSmokingDate.HasValue)
                             dateOfEndSmokingDate = new DateTime(yearOfEndSmokingDate.Value, monthOfEndSmokingDate, dayOfEndSmokingDate);
                     }
-                    catch { }
+                    catch { dateOfEndSmokingDate = null; }
                 }
             }
         }
@@ -1100,7 +1100,7 @@ namespace DrataRa.ViewModels.PatientList
 
             OnCheckValidationError?.Invoke(msg);
 
-            if (dateOfBirth.Date < DateTime.MinValue)
+            if (dateOfBirth.Date <= DateTime.MinValue)
                 msg.Add(AppResources.BirthDateValid);
 
             if (gender == null)
@@ -1115,7 +1115,7 @@ namespace DrataRa.ViewModels.PatientList
             if (YearOfEndSmokingDate != null && SmokerYears > (YearOfEndSmokingDate - dateOfBirth.Year))
                 msg.Add(AppResources1.InvalidSmokerYears);
 
-            if (IsAtsStandardEthnicityError(ethnicity))
+            if (ethnicity != null && IsAtsStandardEthnicityError(ethnicity))
                 msg.Add(AppResources4.InvalidEthnicGroupForAts2021);
 
             if (msg.Count > 0)
