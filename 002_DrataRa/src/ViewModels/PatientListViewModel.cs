@@ -234,8 +234,8 @@ namespace DrataRa.ViewModels
             patientSelectedVm.OnDelete += RemoveSelectedItem;
 
             vm.IsSelected = true;
-            vm.IsSelectable = new Tuple<bool, bool>(false, PatientsOrTests.IndexOf(SelectedPatient) % 2 == 1);
-            vm.IsTestSelectable = new Tuple<bool, bool>(true, PatientsOrTests.IndexOf(SelectedPatient) % 2 == 1);
+            vm.IsSelectable = new Tuple<bool, bool>(false, PatientsOrTests.IndexOf(vm) % 2 == 1);
+            vm.IsTestSelectable = new Tuple<bool, bool>(true, PatientsOrTests.IndexOf(vm) % 2 == 1);
 
             PatientsOrTestsSelected.Add(patientSelectedVm);
 
