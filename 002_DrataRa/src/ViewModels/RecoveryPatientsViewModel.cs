@@ -267,7 +267,7 @@ namespace DrataRa.ViewModels
         {
             var sessionIds = new List<int>();
 
-            DeletedPatients?.Where(p => p.Selected).ForEach(p =>
+            DeletedPatients?.ForEach(p =>
             {
                 p.Trials.Where(t => t.Selected)
                     .ForEach(t =>
