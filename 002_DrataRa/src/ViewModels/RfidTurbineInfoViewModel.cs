@@ -31,7 +31,7 @@ namespace DrataRa.ViewModels
         public bool TurbineDetected { get; set; } = true;
 
         public string DeviceNameForImage => Device.GetDeviceImageName();
-        public bool CanSeeTestsRfidInfo { get; } = Device.Info.CodProt < 11;
+        public bool CanSeeTestsRfidInfo { get; } = Device?.Info.CodProt < 11;
         
         public RfidTurbineInfoViewModel()
         {
