@@ -9,7 +9,7 @@ namespace DrataRa.ViewModels
     public class SecondOpinionExpiringViewModel : DesertViewModel
     {
         public string ExpiringText { get; set; }
-        private static DateTime? _expiringDate = GlobalVariables.SecondOpinionVariables.SoExpiringDate;
+        private readonly DateTime? _expiringDate = GlobalVariables.SecondOpinionVariables.SoExpiringDate;
         private readonly ISecondOpinionService _secondOpinionService;
         public SecondOpinionExpiringViewModel(ISecondOpinionService secondOpinionService)
         {
