@@ -100,12 +100,13 @@ namespace DrataRa.ViewModels.Settings.Content
             set => ChangeProperty(ref _isAdmin, value);
         }
 
-        public override void OnViewUnloaded()
+        public override async void OnViewUnloaded()
         {
             base.OnViewUnloaded();
             while (this.IsLoading)
             {
                 // we wait that possible things are operated before exiting
+                await Task.Delay(50);
             }
             _unitOfWork?.Dispose();
         }
@@ -122,7 +123,7 @@ namespace DrataRa.ViewModels.Settings.Content
                 if (ValneviaMessageBox.Instance.AskForConfirmationDialog(message) == true)
                 {
                     this.IsLoading = true;
-                    await Application.Current.Dispatcher.BeginInvoke(new Func<Task>(async () =>
+                    await Application.Current.Dispatcher.Invoke(new Func<Task>(async () =>
                     {
                         if (VersionUtility.IsNetVersion)
                         {
