@@ -213,6 +213,7 @@ namespace DrataRa.ViewModels
             else
             {
                 PatientName = AppResources.NoPatientSelectedYet;
+                PatientCode = string.Empty;
             }
         }
 
@@ -233,7 +234,8 @@ namespace DrataRa.ViewModels
                    || filter.IsSvcPost == true
                    || filter.IsSvcPre == true
                    || filter.IsMvv == true
-                   || filter.IsOxi == true;
+                   || filter.IsOxi == true
+                   || filter.IsFvcBronchoChallenge == true;
         }
 
         private async Task LoadTests(bool populateSuggestionList = false)
@@ -418,8 +420,8 @@ namespace DrataRa.ViewModels
                             {
                                 SelectedTest.Model.MedicalReport = eventParameter.Notes;
                                 AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.SaveGlobalTest, true);
-                                DrataRaDependencyInjector.Instance.Resolve<ISessionUnitOfWork>()
-                                    .UpdateMedicalReport(SelectedTest.Model.Id, eventParameter.Notes);
+                                using var sessionUnitOfWork = DrataRaDependencyInjector.Instance.Resolve<ISessionUnitOfWork>();
+                                sessionUnitOfWork.UpdateMedicalReport(SelectedTest.Model.Id, eventParameter.Notes);
                                 AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.SaveGlobalTest, false);
                             }
                         }
@@ -628,6 +630,7 @@ namespace DrataRa.ViewModels
         public void AddToSelectedList(TestListElementViewModel item)
         {
             item.IsSelected = true;
+            item.OnUnselectedItem -= RemoveFromSelectedList;
             item.OnUnselectedItem += RemoveFromSelectedList;
 
             if (SelectedTests.Any(i => i.Model.Id == item.Model.Id) is false)
