@@ -134,7 +134,14 @@ namespace DrataRa.ViewModels
 
                 case DesertEvent.PatientListChanged:
                     AddWorkListHidden = SelectedPatientUtility.CurrentSelectedPatient == null && !SelectedPatientUtility.IsMultiSelection;
-                    FvcHidden = SvcHidden = MvvHidden = OxiHidden = SelectedPatientUtility.IsMultiSelection;
+                    if (SelectedPatientUtility.IsMultiSelection)
+                    {
+                        FvcHidden = SvcHidden = MvvHidden = OxiHidden = true;
+                    }
+                    else
+                    {
+                        UpdateVisibilityBasedOnCustomFileObject();
+                    }
                     IsPrintEnabled = !SelectedPatientUtility.IsMultiSelection;
                     break;
             }
