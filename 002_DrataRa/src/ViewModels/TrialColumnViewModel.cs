@@ -334,6 +334,8 @@ namespace DrataRa.ViewModels
                             var args = new TrialManipulationArgs(IsAcceptable, IsPost, SessionId);
                             AppEventsNotificationCenter<DesertEvent>.NotifyEventChanged(DesertEvent.REPORT_SESSIONS_UPDATE, args);
                         }
+                        else
+                            Deleted = false;
                     });
                 }
             }
