@@ -161,6 +161,10 @@ namespace DrataRa.ViewModels.UserManagement
             get => _useNetVersion;
             set
             {
+                if (value == _useNetVersion)
+                {
+                    return;
+                }
                 this.ChangeProperty(ref _useNetVersion, value, "UseNetVersion");
                 TestButtonEnable = CanBeEnabledTestButton();
                 if (!value)
@@ -347,6 +351,7 @@ namespace DrataRa.ViewModels.UserManagement
 
         private async Task SaveMySqlStartupInfo()
         {
+            _startupConfig ??= GetConnectionSettingsFromForm();
             await using (var startupDbContext = new StartupDbContext())
             {
                 StartupSetting setting = startupDbContext.StartupSettings.FirstOrDefault();
