@@ -116,29 +116,35 @@ namespace DrataRa.ViewModels.UserManagement
                 return;
             }
             IsLoading = true;
-            if (AllFieldsValid())
+            try
             {
-                if (await UserLoginAsync())
+                if (AllFieldsValid())
                 {
-                    var loginUnitOfWork = DrataRaDependencyInjector.Instance.Resolve<INetLoginUserUnitOfWork>();
-                    if (!NetUsername.Equals(loginUnitOfWork.GetSuperAdminUserName()))
+                    if (await UserLoginAsync())
                     {
-                        await using (var startupDbContext = new StartupDbContext())
+                        var loginUnitOfWork = DrataRaDependencyInjector.Instance.Resolve<INetLoginUserUnitOfWork>();
+                        if (!NetUsername.Equals(loginUnitOfWork.GetSuperAdminUserName()))
                         {
-                            StartupSetting setting = startupDbContext.StartupSettings.FirstOrDefault();
-                            if (setting != null)
+                            await using (var startupDbContext = new StartupDbContext())
                             {
-                                setting.ValneviaSpiroUserName = NetUsername;
-                                startupDbContext.StartupSettings.Update(setting);
-                                await startupDbContext.SaveChangesAsync();
+                                StartupSetting setting = startupDbContext.StartupSettings.FirstOrDefault();
+                                if (setting != null)
+                                {
+                                    setting.ValneviaSpiroUserName = NetUsername;
+                                    startupDbContext.StartupSettings.Update(setting);
+                                    await startupDbContext.SaveChangesAsync();
+                                }
                             }
                         }
+                        OnClosingView?.Invoke(true);
                     }
-                    OnClosingView?.Invoke(true);
                 }
             }
-            IsLoading = false;
-            FormActive = true;
+            finally
+            {
+                IsLoading = false;
+                FormActive = true;
+            }
         }
 
         private bool AllFieldsValid()
@@ -208,10 +214,17 @@ namespace DrataRa.ViewModels.UserManagement
         {
             FormActive = false;
             IsLoading = true;
-            await Task.Delay(500);
-            string hint = await GetUserPasswordHint();
-            IsLoading = false;
-            FormActive = true;
+            string hint;
+            try
+            {
+                await Task.Delay(500);
+                hint = await GetUserPasswordHint();
+            }
+            finally
+            {
+                IsLoading = false;
+                FormActive = true;
+            }
             if (string.IsNullOrWhiteSpace(hint))
             {
                 MessageBox.Show(AppResources4.NoPasswordHint, "ValneviaSpiro Net");
