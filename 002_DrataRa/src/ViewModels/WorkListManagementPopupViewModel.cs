@@ -84,7 +84,12 @@ public class WorkListManagementPopupViewModel : DesertViewModel
         set => ChangeProperty(ref _isConfirmEnabled, value);
     }
 
-    public bool IsRenameVisible { get; set; }
+    private bool _isRenameVisible;
+    public bool IsRenameVisible
+    {
+        get => _isRenameVisible;
+        set => ChangeProperty(ref _isRenameVisible, value);
+    }
 
     public bool IsMultiPatientManager { get; }
 
@@ -190,6 +195,12 @@ public class WorkListManagementPopupViewModel : DesertViewModel
 
     private void RenameItemPopup()
     {
+        if (SelectedItem == null)
+        {
+            ValneviaMessageBox.Instance.ShowWarningMessage(AppResources.NoItemSelected);
+            return;
+        }
+
         EditType = EditType.Edit;
         NewAddItem = SelectedItem?.Description;
         FinalizePopupOpening();
