@@ -78,8 +78,8 @@ namespace DrataRa.Views
         // Background color for the control
         public Brush MainBackground
         {
-            get => (Brush)GetValue(Control.BackgroundProperty);
-            set => SetValue(Control.BackgroundProperty, value);
+            get => (Brush)GetValue(BackgroundBrushProperty);
+            set => SetValue(BackgroundBrushProperty, value);
         }
 
         // Background color for the label area
