@@ -59,7 +59,12 @@ namespace DrataRa.Views
         /// Dependency property for the secondary menu button's background with no mouseover effect.
         /// </summary>
         public static readonly DependencyProperty defaultBackgroundNoMouseOverBrushProperty =
-            DependencyProperty.Register(nameof(defaultBackgroundNoMouseOverBrush), typeof(Brush), typeof(BaseDesertSecondaryMenuButton), new PropertyMetadata(defaultBackgroundBrush));
+            DependencyProperty.Register(nameof(defaultBackgroundNoMouseOverBrush), typeof(Brush), typeof(BaseDesertSecondaryMenuButton), new PropertyMetadata(defaultBackgroundBrush, OnDefaultBackgroundNoMouseOverBrushChanged));
+
+        private static void OnDefaultBackgroundNoMouseOverBrushChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((BaseDesertSecondaryMenuButton)d).ButtonBackground = (Brush)e.NewValue;
+        }
 
         // Dependency property for the secondary menu button's text foreground.
         public static readonly DependencyProperty ButtonTextForegroundProperty =
