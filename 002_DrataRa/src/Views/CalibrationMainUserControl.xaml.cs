@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -42,6 +43,7 @@ namespace DrataRa.Views
             Unloaded += (a, b) =>
             {
                 SubscribeToDeviceCallbacks(false);
+                ViewModel.PropertyChanged -= OnViewModelPropertyChanged;
                 AppEventsNotificationCenter<DesertEvent>.UnsubscribeToEvent(DesertEvent.keyDown, this);
                 AppEventsNotificationCenter<DesertEvent>.UnsubscribeToEvent(DesertEvent.deviceDisconnect_ASYNC, this);
                 AppEventsNotificationCenter<DesertEvent>.UnsubscribeToEvent(DesertEvent.deviceConnect_ASYNC, this);
@@ -81,8 +83,12 @@ namespace DrataRa.Views
             FlowVolumeChart.Initialize(ChartType.Calibration_FlowVolume);
             FlowVolumeChart.AddSeries(0, 2, false, 0, 0d);
 
-            ViewModel.PropertyChanged += (o, args) =>
-              {
+            ViewModel.PropertyChanged -= OnViewModelPropertyChanged;
+            ViewModel.PropertyChanged += OnViewModelPropertyChanged;
+        }
+
+        void OnViewModelPropertyChanged(object o, PropertyChangedEventArgs args)
+        {
                   if (args.PropertyName == nameof(ViewModel.IsCalibrationInProgress))
                   {
                       if (ViewModel.IsCalibrationInProgress)
@@ -96,7 +102,6 @@ namespace DrataRa.Views
                           curveOptimizer.UnsubscribeToDeviceCallback();
                       }
                   }
-              };
         }
 
         internal void ShowRealTimeSlide()
