@@ -36,7 +36,11 @@ public partial class CreateUserSettingsWindow : Window
 
     private void ShowPassword_PreviewMouseUp(object sender, MouseButtonEventArgs e) => HidePasswordFunction();
 
-    private void ShowPassword_MouseLeave(object sender, MouseEventArgs e) => HidePasswordFunction();
+    private void ShowPassword_MouseLeave(object sender, MouseEventArgs e)
+    {
+        if (PasswordUnmask.Visibility == Visibility.Visible)
+            HidePasswordFunction();
+    }
 
     private void ShowPasswordFunction()
     {
@@ -64,7 +68,11 @@ public partial class CreateUserSettingsWindow : Window
 
     private void ShowPassword1_PreviewMouseUp(object sender, MouseButtonEventArgs e) => HidePassword1Function();
 
-    private void ShowPassword1_MouseLeave(object sender, MouseEventArgs e) => HidePassword1Function();
+    private void ShowPassword1_MouseLeave(object sender, MouseEventArgs e)
+    {
+        if (PasswordUnmask1.Visibility == Visibility.Visible)
+            HidePassword1Function();
+    }
 
     private void ShowPassword1Function()
     {
