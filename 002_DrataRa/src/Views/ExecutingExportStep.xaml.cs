@@ -43,7 +43,7 @@ namespace DrataRa.Views
 
         private void hlExportDetails_Click(object sender, RoutedEventArgs e)
         {
-            Process p = new Process();
+            using Process p = new Process();
             p.StartInfo.FileName = NOTEPAD_FILENAME;
             p.StartInfo.Arguments = this.GetLogFile(LogDirectoryPath);
             p.Start();
@@ -138,9 +138,10 @@ namespace DrataRa.Views
                     var isHKDR = feViewModel.FileContent == null;
                     if (feViewModel.PdfStream != null)
                     {
-                        PdfViewer viewer = new PdfViewer
+                        using PdfDocument document = PdfDocument.Load(feViewModel.PdfStream);
+                        using PdfViewer viewer = new PdfViewer
                         {
-                            Document = PdfDocument.Load(feViewModel.PdfStream)
+                            Document = document
                         };
                         viewer.SaveAs(saveFileDialog.FileName);
                     }
@@ -159,7 +160,7 @@ namespace DrataRa.Views
                     else
                     {
                         LogExportingError(warningErrorsMessage);
-
+                        throw new Exception();
                     }
                     return Tuple.Create(OutcomeType.SUCCESS, ExportResources.FinalStep_ResultCreatedSentence);
                 }
