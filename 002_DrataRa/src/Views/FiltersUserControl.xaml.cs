@@ -32,8 +32,9 @@ namespace DrataRa.Views
             // empty constructor required in order to show designer
         }
 
-        public FiltersUserControl(FiltersViewModel viewModel)
+        public FiltersUserControl(FiltersViewModel viewModel) : base(DesertEvent.KeyPressed)
         {
+            InitializeComponent();
             ViewModel = viewModel;
             this.DataContext = ViewModel;
         }
@@ -184,6 +185,11 @@ namespace DrataRa.Views
             // SingleDay setup
             if (ViewModel.DateFilter == DateFilterType.SingleDay)
             {
+                if (e.AddedItems.Count == 0)
+                {
+                    return;
+                }
+
                 this.ViewModel.FromDate = (DateTime)e.AddedItems[0];
                 this.ViewModel.ToDate = ((DateTime)e.AddedItems[0]).AddDays(1);
                 this.ViewModel.IsConfirmEnabled = true;
@@ -213,6 +219,11 @@ namespace DrataRa.Views
 
         private void ToCalendarSelectedDatesChanged(object sender, SelectionChangedEventArgs e)
         {
+            if (e.AddedItems.Count == 0)
+            {
+                return;
+            }
+
             List<DateTime> dates = new List<DateTime>();
             if (!CommonSelectedDatesChangedCallback(dates, e.AddedItems))
             {
