@@ -155,6 +155,7 @@ namespace DrataRa.Views {
         }
 
         private void IncentiveZoom() {
+            this.IncentiveWindow?.Close();
             this.IncentiveWindow = new IncentiveWindow(IncentiveControl);
             this.IncentiveWindow.Show();
         }
