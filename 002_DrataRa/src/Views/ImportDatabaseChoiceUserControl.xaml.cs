@@ -57,6 +57,6 @@ public partial class ImportDatabaseChoiceUserControl : DesertUserControl
     private void borderButtons1_MouseDown(object sender, MouseButtonEventArgs e)
     {
         buttonsScrollView.RaiseEvent(e);
-        buttonsScrollView.RaiseEvent(new RoutedEventArgs(MouseDownEvent, buttonsScrollView));
+        buttonsScrollView.RaiseEvent(new MouseButtonEventArgs(e.MouseDevice, e.Timestamp, e.ChangedButton) { RoutedEvent = MouseDownEvent, Source = buttonsScrollView });
     }
 }
