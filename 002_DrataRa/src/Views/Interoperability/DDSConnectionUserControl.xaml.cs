@@ -14,7 +14,7 @@ namespace DrataRa.Views.Interoperability
         /// A control constructor to configure Interoperability's connections
         /// </summary>
         /// <param name="interoperabilityConnectionId">This is an id of an existing interoperability (in database) id, if it is 0 will create a new one</param>
-        public DDSConnectionUserControl(int interoperabilityConnectionId = 0) : base(new[] { DesertEvent.UrlSend })
+        public DDSConnectionUserControl(int interoperabilityConnectionId = 0) : base(new[] { DesertEvent.UrlSend, DesertEvent.DDSUrlSend })
         {
             InitializeComponent();
             viewModel = DrataRaDependencyInjector.Instance.Resolve<DDSConnectionViewModel>();
