@@ -195,9 +195,11 @@ public partial class MainWindow : IApplicationEventResponder<DesertEvent>, IMain
                     return;
                 }
             }
-            Application.Current.Dispatcher.BeginInvoke((Func<Task<bool>>)ApplicationNotificationCenter.ApplicationClosingAsync).Wait();
-            base.OnClosing(e);
         }
+        System.Windows.Threading.DispatcherFrame closingFrame = new System.Windows.Threading.DispatcherFrame();
+        ApplicationNotificationCenter.ApplicationClosingAsync().ContinueWith(_ => closingFrame.Continue = false, TaskScheduler.Default);
+        System.Windows.Threading.Dispatcher.PushFrame(closingFrame);
+        base.OnClosing(e);
     }
 
     private void SetWindowTitle()
