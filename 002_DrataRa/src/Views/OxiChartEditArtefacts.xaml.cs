@@ -132,10 +132,11 @@ namespace DrataRa.Views
             popupConfirm.OnConfirm += OnConfirmWindow;
             popupConfirm.OnCancel += OnCancelWindow;
             // ShowDialog blocks until the popup closes, so the window stays dimmed only while the
-            // user decides. It is then made fully transparent, whichever choice the user made.
+            // user decides. Its earlier opacity is then restored, whichever choice the user made.
+            var previousOpacity = this.Opacity;
             this.Opacity = 0.7;
             popupConfirm.ShowDialog();
-            this.Opacity = 0;
+            this.Opacity = previousOpacity;
         }
 
         private void OnConfirmWindow(object sender, EventArgs e)
