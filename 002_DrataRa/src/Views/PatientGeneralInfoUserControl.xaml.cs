@@ -92,6 +92,7 @@ namespace DrataRa.Views
                     e.Handled = (number <= 0 || number >= 32);
                     break;
                 case "txtBirthMonth":
+                case "txtSmokingMonth":
                 case "txtSmokingMonths":
                     e.Handled = (number <= 0 || number > 12);
                     break;
