@@ -131,7 +131,6 @@ namespace DrataRa.Views
                     _processPdfToJpg.StartInfo.UseShellExecute = false;
                     _processPdfToJpg.Exited += ProcessPdfToJpg_Exited;
                     _processPdfToJpg.Start();
-                    _processPdfToJpg.WaitForExit();
                 }
                 catch (Exception ex)
                 {
@@ -146,12 +145,17 @@ namespace DrataRa.Views
 
         private void ProcessPdfToJpg_Exited(object sender, EventArgs e)
         {
+            var exitCode = ((Process)sender).ExitCode;
             _processPdfToJpg?.Dispose();
 
             try
             {
+                if (exitCode != 0)
+                {
+                    throw new InvalidOperationException($"{DicomConvertExt} exited with code {exitCode}.");
+                }
                 // GDCMIMG doesn't accept directory reference and it's required to pass all the .jpg file paths.
-                var filePaths = Directory.GetFiles(ValneviaFilePaths.DicomTemporaryFolderPath, JpgExtension).AsEnumerable().OrderBy(i => i);
+                var filePaths = Directory.GetFiles(ValneviaFilePaths.DicomTemporaryFolderPath, JpgExtension).AsEnumerable().OrderBy(i => i.Length).ThenBy(i => i);
                 var filePathsString = string.Empty;
                 foreach (var filePath in filePaths)
                 {
@@ -180,9 +184,14 @@ namespace DrataRa.Views
 
         private void ProcessJpgToDicom_Exited(object sender, EventArgs e)
         {
+            var exitCode = ((Process)sender).ExitCode;
             _processJpgToDicom?.Dispose();
             try
             {
+                if (exitCode != 0)
+                {
+                    throw new InvalidOperationException($"{DicomGdcmimgExe} exited with code {exitCode}.");
+                }
                 Directory.Delete(ValneviaFilePaths.DicomTemporaryFolderPath, true);
                 SetLoadingMousePointer(false);
                 System.Windows.Forms.MessageBox.Show(Properties.AppResources4.FileCreatedCorrectly, Application.Current.MainWindow?.Title);
