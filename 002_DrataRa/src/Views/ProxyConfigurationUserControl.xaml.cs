@@ -56,7 +56,9 @@ public partial class ProxyConfigurationUserControl
         string concatenatedString = "";
         // If input has length, concat input text with text for validation
         BorderedPlaceHolderUserControl? formPlaceHolder = sender as BorderedPlaceHolderUserControl;
-        concatenatedString = formPlaceHolder?.MainText != null ? formPlaceHolder?.MainText + e.Text : e.Text;
+        concatenatedString = e.OriginalSource is TextBox textBox
+            ? textBox.Text.Remove(textBox.SelectionStart, textBox.SelectionLength).Insert(textBox.SelectionStart, e.Text)
+            : formPlaceHolder?.MainText != null ? formPlaceHolder?.MainText + e.Text : e.Text;
         // Accept only digits
         foreach (char c in e.Text)
         {
