@@ -30,6 +30,10 @@ namespace DrataRa.Views.RealtimeTest
                 var newKeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(newDuration));
                 XKeyFrame.KeyTime = newKeyTime;
                 YKeyFrame.KeyTime = newKeyTime;
+                if (_started)
+                {
+                    HeartAnimation.Begin(this, true);
+                }
             }
             if (!_started)
             {
