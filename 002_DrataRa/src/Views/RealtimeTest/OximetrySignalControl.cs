@@ -51,6 +51,11 @@ namespace DrataRa.Views.RealtimeTest
                         await System.Threading.Tasks.Task.Delay(400 / signal);
 
                     }
+
+                    if (currentCycle != cycle)
+                    {
+                        return;
+                    }
                 }
             }
         }
