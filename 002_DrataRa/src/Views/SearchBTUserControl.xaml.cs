@@ -30,6 +30,7 @@ namespace DrataRa.Views
             };
 
             Loaded += (a, b) => timer.Start();
+            Unloaded += (a, b) => timer.Stop();
         }
     }
 }
