@@ -19,6 +19,9 @@ public partial class SessionOverviewTable : DesertUserControl
         typeof(SessionOverviewTable),
         new PropertyMetadata(new List<SelectedPatientParameterRow>(), OnParameterRowsChanged));
 
+    private readonly List<UIElement> parameterCells = new();
+    private readonly List<RowDefinition> parameterRowDefinitions = new();
+
     public SessionOverviewTable()
     {
         InitializeComponent();
@@ -51,6 +54,7 @@ public partial class SessionOverviewTable : DesertUserControl
     {
         if (d is SessionOverviewTable control)
         {
+            control.ClearParameters();
             if (e.NewValue is List<SelectedPatientParameterRow> parameterRows)
             {
                 for (var index = 0; index < parameterRows.Count; index++)
@@ -63,15 +67,30 @@ public partial class SessionOverviewTable : DesertUserControl
         }
     }
 
+    private void ClearParameters()
+    {
+        foreach (var cell in parameterCells)
+        {
+            mainGrid.Children.Remove(cell);
+        }
+        foreach (var rowDefinition in parameterRowDefinitions)
+        {
+            mainGrid.RowDefinitions.Remove(rowDefinition);
+        }
+        parameterCells.Clear();
+        parameterRowDefinitions.Clear();
+    }
+
     private void AddParameter(SelectedPatientParameterRow row, bool isLastRow)
     {
         var rowIndex = mainGrid.RowDefinitions.Count;
 
-        mainGrid.RowDefinitions.Add(
-            new RowDefinition
-            {
-                Height = new GridLength(1, GridUnitType.Auto)
-            });
+        var rowDefinition = new RowDefinition
+        {
+            Height = new GridLength(1, GridUnitType.Auto)
+        };
+        parameterRowDefinitions.Add(rowDefinition);
+        mainGrid.RowDefinitions.Add(rowDefinition);
 
         var columnIndex = 0;
         var parameterNameCell = CreateGridCell(rowIndex, columnIndex++, row.Name);
@@ -129,6 +148,7 @@ public partial class SessionOverviewTable : DesertUserControl
 
         Grid.SetRow(border, rowIndex);
         Grid.SetColumn(border, columnIndex);
+        parameterCells.Add(border);
         return border;
     }
 
