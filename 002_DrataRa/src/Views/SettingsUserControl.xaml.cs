@@ -368,11 +368,22 @@ namespace DrataRa.Views
         public void SearchInSettings(string textToSearch)
         {
             ChangeSettingsContent(null);
+            GetAllSettings();
+            var visibleItems = new HashSet<SettingsMenuItem>();
+            foreach (SettingsMenuButton visibleButton in menuButtons.Children)
+            {
+                visibleItems.Add(visibleButton.MenuItem);
+            }
             menuButtons.Children.Clear();
             CurrentSelectedItem = SettingsMenuItem.UNKNOWN;
 
             foreach (SettingsMenuItem item in Enum.GetValues(typeof(SettingsMenuItem)))
             {
+                if (!visibleItems.Contains(item))
+                {
+                    continue;
+                }
+
                 string[] contents = GetContents(item);
 
                 var buttons = GetButtons(contents, textToSearch, item);
