@@ -254,12 +254,12 @@ namespace DrataRa.Views
                 VerticalAlignment = verticalAlignment;
                 if (OnClose is not null)
                 {
-                    OnClose?.Invoke();
+                    Action previousOnClose = OnClose;
+                    OnClose = null;
+                    previousOnClose.Invoke();
                 }
-                else
-                { 
-                    StartHideAnimation(false);
-                }
+
+                StartHideAnimation(false);
 
                 CloseButton.Visibility = addCloseButton ? Visibility.Visible : Visibility.Collapsed;
                 ConfirmCancelButtons.Visibility = addYesNoButtons ? Visibility.Visible : Visibility.Collapsed;
