@@ -35,6 +35,7 @@ public partial class UsersSettingsUserControl : DesertUserControl
     private void LoadUsers()
     {
         UserList.Children.Clear();
+        UserList.RowDefinitions.Clear();
 
         UsersSettingsViewModel context = (UsersSettingsViewModel)DataContext;
         var loggedInUser = UserService.Instance.User;
