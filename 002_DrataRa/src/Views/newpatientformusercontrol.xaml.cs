@@ -150,9 +150,9 @@ namespace DrataRa.Views
 
             string txt = (sender as TextBox).Text;
             string sel = (sender as TextBox).SelectedText;
-            var pos = txt.IndexOf(sel);
+            var pos = (sender as TextBox).SelectionStart;
             txt = txt.Remove(pos, sel.Length);
-            txt += e.Text;
+            txt = txt.Insert(pos, e.Text);
             e.Handled = HandleText((sender as TextBox).Name, txt);
         }
 
@@ -160,8 +160,8 @@ namespace DrataRa.Views
         {
             bool CorrectHeight()
             {
-                int.TryParse(txtFoot.Text, out int feetValue);
-                int.TryParse(txtInches.Text, out int inchesValue);
+                int.TryParse(Name == nameof(txtFoot) ? text : txtFoot.Text, out int feetValue);
+                int.TryParse(Name == nameof(txtInches) ? text : txtInches.Text, out int inchesValue);
                 return MeasurementUnitConverter.ImperialToMetric_Length(feetValue, inchesValue) < 250;
             }
 
@@ -219,7 +219,7 @@ namespace DrataRa.Views
                 string text = Clipboard.GetText();
                 if (int.TryParse(text, out int val))
                 {
-                    HandleText((sender as TextBox).Name, text);
+                    e.Handled = HandleText((sender as TextBox).Name, text);
                 }
                 else
                 {
