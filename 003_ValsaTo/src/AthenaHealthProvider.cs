@@ -94,8 +94,10 @@ public class AthenaHealthProvider : InteroperabilityProvider, IFhirProvider {
     }
 
     public override async Task<IEnumerable<InteroperabilityResult<AnthropometricParameter>>> GetPatientMeasuredWeight(string patientId, DateTimeOffset? startingDate) {
-        await CheckElements();
-        return await base.GetPatientMeasuredWeight(patientId, startingDate);
+        if (await CheckElements()) {
+            return await base.GetPatientMeasuredWeight(patientId, startingDate);
+        }
+        return new List<InteroperabilityResult<AnthropometricParameter>>();
     }
 
     public override async Task<IEnumerable<InteroperabilityResult<Parameter>>> SendSessionResults(Session session) {
