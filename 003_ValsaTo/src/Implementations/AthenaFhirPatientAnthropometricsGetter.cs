@@ -24,7 +24,7 @@ internal class AthenaFhirPatientAnthropometricsGetter : FhirPatientAnthropometri
     }
 
     protected override IEnumerable<InteroperabilityResult<AnthropometricParameter>> GetParametersFromBundle(Bundle bundle, ParameterCode parameterCode, HttpStatusCode status) {
-        bundle.Entry.RemoveAll(e => (e.Resource as Observation).Value is null);
+        bundle.Entry.RemoveAll(e => e.Resource is Observation observation && observation.Value is null);
         return base.GetParametersFromBundle(bundle, parameterCode, status);
     }
 }
