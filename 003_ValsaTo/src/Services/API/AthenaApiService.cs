@@ -59,8 +59,9 @@ internal class AthenaApiService : IDisposable {
         using var formContent = new StringContent(formString, null, "application/x-www-form-urlencoded");
 
         var valneviaHttpClient = ValneviaHttpClient.Instance;
-        valneviaHttpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Token);
-        var response = await valneviaHttpClient.PostAsync(url, formContent);
+        using var request = new HttpRequestMessage(HttpMethod.Post, url) { Content = formContent };
+        request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", Token);
+        var response = await valneviaHttpClient.SendAsync(request);
         var resultContent = await response.Content.ReadAsStringAsync();
         if (response.IsSuccessStatusCode) {
             var resultObject = JsonConvert.DeserializeObject(await response.Content.ReadAsStringAsync()) as JObject;
@@ -91,7 +92,7 @@ internal class AthenaApiService : IDisposable {
 
     private async Task<List<T>> GetElementsOfJsonArray<T>(HttpResponseMessage response, string arrayName) {
         List<T> elements = new List<T>();
-        if (response != null) {
+        if (response != null && response.IsSuccessStatusCode) {
             var jsonResponse = JsonConvert.DeserializeObject(await response.Content.ReadAsStringAsync()) as JObject;
             foreach (var jsonObject in jsonResponse.GetJsonArray(arrayName)) {
                 elements.Add(JsonConvert.DeserializeObject<T>(jsonObject.ToString()));
