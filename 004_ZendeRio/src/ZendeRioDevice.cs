@@ -357,7 +357,7 @@ internal class ZendeRioSpirobankDevice : ZendeRioDeviceFamily
     {
         var l = new List<byte>();
         var n = input[4];
-        if (buffer[3] != 0x01)
+        if (input[3] != 0x01)
             l.AddRange(BLEUtility.GetBytesFromArray(input, 5, n));
         else
             l.AddRange(BLEUtility.GetBytesFromArray(input, 7,
