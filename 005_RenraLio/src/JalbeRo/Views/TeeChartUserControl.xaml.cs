@@ -931,6 +931,17 @@ namespace JalbeRo.Views
 
             _bands.Clear();
             _bandsText.Clear();
+
+            foreach (int tag in _ganttTag)
+            {
+                if (Series.ContainsKey(tag))
+                {
+                    (Series[tag] as Gantt)?.Clear();
+                    Series.Remove(tag);
+                }
+            }
+
+            _ganttTag.Clear();
         }
 
         public void SetCursorValue(double value)
@@ -1376,6 +1387,7 @@ namespace JalbeRo.Views
             Chart.Export.Image.TIFF.Height = height;
             Chart.Export.Image.TIFF.Width = width;
             Chart.Export.Image.TIFF.Save(image);
+            image.Position = 0;
             return image;
         }
 
@@ -2175,8 +2187,8 @@ namespace JalbeRo.Views
                     }
                     else if (index > Chart.Series[indexSeries].XValues.Value.Count() - limitIndex)
                     {
-                        start = Chart.Series[indexSeries].XValues.Value[index];
-                        end = Chart.Series[indexSeries].XValues.Value[index - (limitIndex * 2)];
+                        start = Chart.Series[indexSeries].XValues.Value[index - (limitIndex * 2)];
+                        end = Chart.Series[indexSeries].XValues.Value[index];
                         break;
                     }
                 }
@@ -2237,7 +2249,7 @@ namespace JalbeRo.Views
             {
                 if (value <= x)
                 {
-                    if (index + offsetIndex <= Chart.Series[indexSeries].XValues.Value.Count() && index != 0)
+                    if (index + offsetIndex < Chart.Series[indexSeries].XValues.Value.Count() && index + offsetIndex >= 0 && index != 0)
                         return Chart.Series[indexSeries].XValues.Value[index + offsetIndex];
                     else
                         return Chart.Series[indexSeries].XValues.Value[index];
@@ -2314,9 +2326,9 @@ namespace JalbeRo.Views
                 if (_isDragging)
                 {
                     _allowDrag = false;
-                    var start = GetMinBand(_phaseDrag.Item1);
-                    var end = GetMaxBand(_phaseDrag.Item1);
-                    OnResizeBand?.Invoke(sender, new Tuple<int, Tuple<double, double>>(_phaseDrag.Item1, new Tuple<double, double>(start, end)));
+                    var start = GetMinBand(_sleepPhaseDrag.Item1.Item1, _sleepPhaseDrag.Item1.Item2);
+                    var end = GetMaxBand(_sleepPhaseDrag.Item1.Item1, _sleepPhaseDrag.Item1.Item2);
+                    OnResizeBand?.Invoke(sender, new Tuple<int, Tuple<double, double>>(_sleepPhaseDrag.Item1.Item1, new Tuple<double, double>(start, end)));
                 }
 
                 _isDragging = false;
@@ -2557,7 +2569,7 @@ namespace JalbeRo.Views
                     _allowDrag = false;
                     var start = GetMinBand(_artefactsDrag.Item1.Item1, _artefactsDrag.Item1.Item2);
                     var end = GetMaxBand(_artefactsDrag.Item1.Item1, _artefactsDrag.Item1.Item2);
-                    OnResizeArtefacts?.Invoke(sender, new Tuple<int, Tuple<double, double>>(_phaseDrag.Item1, new Tuple<double, double>(start, end)));
+                    OnResizeArtefacts?.Invoke(sender, new Tuple<int, Tuple<double, double>>(_artefactsDrag.Item1.Item1, new Tuple<double, double>(start, end)));
                 }
 
                 _isDragging = false;
@@ -2699,6 +2711,7 @@ namespace JalbeRo.Views
             {
                 var serie = Series[_tagGanttToBeRemove] as Gantt;
                 serie?.Clear();
+                Series.Remove(_tagGanttToBeRemove);
                 _ganttTag.Remove(_tagGanttToBeRemove);
                 foreach (Tool tool in Chart.Tools)
                 {
