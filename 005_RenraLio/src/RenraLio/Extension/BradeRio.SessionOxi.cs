@@ -37,7 +37,7 @@ internal static class SessionOxiExtension
         yield return curvePoints.Count(p => p.SpO2 is >= 80 and <= 84);
         yield return curvePoints.Count(p => p.SpO2 is >= 85 and <= 89);
         yield return curvePoints.Count(p => p.SpO2 is >= 90 and <= 94);
-        yield return curvePoints.Count(p => p.SpO2 is >= 95 and <= 99);
+        yield return curvePoints.Count(p => p.SpO2 is >= 95 and <= 100);
     }
 
     // Counts the desaturation events grouped by duration in seconds (events shorter than 10 s are ignored).
