@@ -55,9 +55,17 @@ namespace RenraLio.Services
                             AsyncUtility.DoOnMainThread(() => 
                                 chart.AddPoints(lineType, copyOfCurvePoints));
 
-                        // Wait until new points arrive (or at most one second).
-                        waitHandle.WaitOne(1000);
+                        // Wait until new points arrive (or at most one cycle duration).
+                        waitHandle.WaitOne(threadCycleDurationMilliseconds);
                     }
+
+                    // Push points that arrived after the last cycle.
+                    var remainingPoints = new List<(double v1, double v2)>();
+                    while (curvePoints.TryTake(out var remaining))
+                        remainingPoints.Add((remaining.Item1, remaining.Item2));
+                    if (remainingPoints.Count > 0)
+                        AsyncUtility.DoOnMainThread(() =>
+                            chart.AddPoints(lineType, remainingPoints));
 
                     waitHandle.Dispose();
                 }).Start();
