@@ -468,7 +468,7 @@ namespace RenraLio
                 {
                     Chart.Panning.Allow = ScrollModes.Vertical;
                     _leftAxes = new Tuple<double, double>(0, 10);
-                    _dateAxes = new Tuple<DateTime, DateTime>(DateTime.Parse("09/07/2015"), DateTime.Parse("15/07/2024"));
+                    _dateAxes = new Tuple<DateTime, DateTime>(new DateTime(2015, 7, 9), new DateTime(2024, 7, 15));
                     Chart.Axes.Bottom.Labels.DateTimeFormat = "dd/MM/yyyy";
                     Chart.Axes.Bottom.Increment = Utils.GetDateTimeStep(DateTimeSteps.OneYear);
                     Chart.Axes.Bottom.SetMinMax(_dateAxes.Item1, _dateAxes.Item2);
@@ -1648,9 +1648,19 @@ namespace RenraLio
             teeChartUserControl.Chart.Import.Template.Load(stream);
             teeChartUserControl.Chart.Tools.Clear();
 
+            var clonedSeries = new Dictionary<int, Series>();
+            foreach (var pair in Series)
+            {
+                var seriesIndex = Chart.Series.IndexOf(pair.Value);
+                if (seriesIndex >= 0 && seriesIndex < teeChartUserControl.Chart.Series.Count)
+                {
+                    clonedSeries.Add(pair.Key, teeChartUserControl.Chart.Series[seriesIndex]);
+                }
+            }
+
             teeChartUserControl.RemoveGanttSeries();
             teeChartUserControl.CloneCustomVertAxesSeries(Chart);
-            teeChartUserControl.Series = Series;
+            teeChartUserControl.Series = clonedSeries;
         }
 
 
@@ -2564,8 +2574,8 @@ namespace RenraLio
                     }
                     else if (index > Chart.Series[indexSeries].XValues.Value.Count() - count)
                     {
-                        min = Chart.Series[indexSeries].XValues.Value[index];
-                        max = Chart.Series[indexSeries].XValues.Value[index - count * 2];
+                        min = Chart.Series[indexSeries].XValues.Value[index - count * 2];
+                        max = Chart.Series[indexSeries].XValues.Value[index];
                         break;
                     }
                 }
@@ -2634,7 +2644,7 @@ namespace RenraLio
             {
                 if (value <= item)
                 {
-                    if (index + offsetIndex <= Chart.Series[indexSeries].XValues.Value.Count() && index != 0)
+                    if (index + offsetIndex < Chart.Series[indexSeries].XValues.Value.Count() && index != 0)
                     {
                         return Chart.Series[indexSeries].XValues.Value[index + offsetIndex];
                     }
@@ -2734,10 +2744,10 @@ namespace RenraLio
                 {
                     _allowDrag = false;
 
-                    double min = GetMinBand(_phaseDrag.Item1);
-                    double max = GetMaxBand(_phaseDrag.Item1);
+                    double min = GetMinBand(_sleepPhaseDrag.Item1.Item1, _sleepPhaseDrag.Item1.Item2);
+                    double max = GetMaxBand(_sleepPhaseDrag.Item1.Item1, _sleepPhaseDrag.Item1.Item2);
 
-                    OnResizeBand?.Invoke(sender, new Tuple<int, Tuple<double, double>>(_phaseDrag.Item1, new Tuple<double, double>(min, max)));
+                    OnResizeBand?.Invoke(sender, new Tuple<int, Tuple<double, double>>(_sleepPhaseDrag.Item1.Item1, new Tuple<double, double>(min, max)));
                 }
 
                 _beginDrag = false;
@@ -2975,7 +2985,7 @@ namespace RenraLio
                     double min = GetMinBand(_artefactsDrag.Item1.Item1, _artefactsDrag.Item1.Item2);
                     double max = GetMaxBand(_artefactsDrag.Item1.Item1, _artefactsDrag.Item1.Item2);
 
-                    OnResizeArtefacts?.Invoke(sender, new Tuple<int, Tuple<double, double>>(_phaseDrag.Item1, new Tuple<double, double>(min, max)));
+                    OnResizeArtefacts?.Invoke(sender, new Tuple<int, Tuple<double, double>>(_artefactsDrag.Item1.Item2, new Tuple<double, double>(min, max)));
                 }
                 _beginDrag = false;
 
@@ -3102,6 +3112,8 @@ namespace RenraLio
         private void DeleteOxygen_Click(object sender, RoutedEventArgs e)
         {
             (Chart.Series[_tagGanttToBeRemove] as Gantt).Clear();
+            GanttTag.Remove(_tagGanttToBeRemove);
+            Series.Remove(_tagGanttToBeRemove);
             foreach (var item in Chart.Tools)
             {
                 if (item is ColorBand)
@@ -3316,6 +3328,7 @@ namespace RenraLio
             if (Series.ContainsKey(tag) && Series[tag] is Bubble bubble)
             {
                 ((Bubble)Chart.Series[tag]).Clear();
+                Chart.Series.Remove(bubble);
                 Series.Remove(tag);
             }
         }
@@ -3355,15 +3368,16 @@ namespace RenraLio
 
         public void AddCustomHorizontalAxisAt(Tuple<double, double> extremes, double yPosition)
         {
-            Chart.Axes.Custom.Add(new Axis());
+            var axis = new Axis();
+            Chart.Axes.Custom.Add(axis);
 
-            Chart.Axes.Custom[0].AxisPen.Visible = true;
-            Chart.Axes.Custom[0].AxisPen.Width = 1;
+            axis.AxisPen.Visible = true;
+            axis.AxisPen.Width = 1;
 
-            Chart.Axes.Custom[0].AxisPen.Color = Color.FromRgb(0, 0, 255);
-            Chart.Axes.Custom[0].Horizontal = true;
+            axis.AxisPen.Color = Color.FromRgb(0, 0, 255);
+            axis.Horizontal = true;
 
-            Chart.Axes.Custom[0].RelativePosition = (yPosition - extremes.Item1) / (extremes.Item2 - extremes.Item1) * 100;
+            axis.RelativePosition = (yPosition - extremes.Item1) / (extremes.Item2 - extremes.Item1) * 100;
 
         }
         internal void ModifyCustomHorizontalAxisPosition(Tuple<double, double> extremes)
