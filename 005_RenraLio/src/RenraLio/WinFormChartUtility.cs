@@ -12,17 +12,26 @@ namespace RenraLio
 	{
 		public static Stream GetImage(ChartType chartType, Session session)
 		{
-			return GetImage(GetChart(chartType, session, false), ChartImageFileFormat.PNG);
+			using (var chart = GetChart(chartType, session, false))
+			{
+				return GetImage(chart, ChartImageFileFormat.PNG);
+			}
 		}
 
 		public static Stream GetImage(ChartType chartType, Session session, ChartImageFileFormat fileFormat, bool usePredictedCurve = false)
 		{
-			return GetImage(GetChart(chartType, session, usePredictedCurve), fileFormat);
+			using (var chart = GetChart(chartType, session, usePredictedCurve))
+			{
+				return GetImage(chart, fileFormat);
+			}
 		}
 
 		public static List<Stream> GetHolterChartsImages(List<List<CurvePoint>> oxiSections, ChartType chartType)
 		{
-			return GetImages(GetHolterCharts(oxiSections, chartType));
+			var charts = GetHolterCharts(oxiSections, chartType);
+			var images = GetImages(charts);
+			charts.ForEach(chart => chart?.Dispose());
+			return images;
 		}
 
 		internal static Chart GetChart(ChartType chartType, Session session, bool usePredictedArea)
