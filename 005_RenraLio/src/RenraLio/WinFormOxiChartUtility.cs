@@ -627,7 +627,7 @@ namespace RenraLio
                         if (cpo.PhaseType == PhaseType.Walk && !restStopFlag)
                         {
                             restStopFlag = true;
-                            seriesPhaseRest1.Points.AddXY(curvePoints[count - 1].TimeStamp, 0, 100);
+                            seriesPhaseRest1.Points.AddXY(curvePoints[Math.Max(count - 1, 0)].TimeStamp, 0, 100);
                         }
                         if (cpo.PhaseType == PhaseType.Recovery && !recoverStartFlag)
                         {
@@ -728,6 +728,7 @@ namespace RenraLio
                     {
                         lastOxygen = cpo.Oxygen;
                         mark1 = cpo.TimeStamp.ToOADate();
+                        mark2 = mark1;
                     }
                     else if (lastOxygen == cpo.Oxygen)
                     {
@@ -736,7 +737,9 @@ namespace RenraLio
                     else
                     {
                         AddOxiEndPoint(lastOxygen, chart, count0, mark1, mark2);
-                        lastOxygen = 0;
+                        lastOxygen = cpo.Oxygen;
+                        mark1 = cpo.TimeStamp.ToOADate();
+                        mark2 = mark1;
                         i++;
                     }
                 }
