@@ -80,6 +80,7 @@ public class ClassicBluetoothService : IBluetoothService, IDisposable
                 }
                 catch
                 {
+                    throw;
                 }
                 Console.WriteLine("Scanning done...");
                 return Task.CompletedTask;
@@ -133,6 +134,9 @@ public class ClassicBluetoothService : IBluetoothService, IDisposable
             var endpoint = new BluetoothEndPoint(deviceInfo.DeviceAddress, BluetoothService.SerialPort, 0);
 
             // Connect using the device info from discovery
+
+            if (_client == null)
+                _client = new BluetoothClient();
 
             await Task.Run(() => _client.Connect(endpoint));
 
@@ -260,7 +264,7 @@ public class ClassicBluetoothService : IBluetoothService, IDisposable
 
             while ((DateTime.Now - startTime).TotalMilliseconds < timeoutMs)
             {
-                int bytesRead = _stream.Read(readBuffer, 0, readBuffer.Length);
+                int bytesRead = _stream.DataAvailable ? _stream.Read(readBuffer, 0, readBuffer.Length) : 0;
                 if (bytesRead > 0)
                 {
                     Console.WriteLine($"Received {bytesRead} bytes");
