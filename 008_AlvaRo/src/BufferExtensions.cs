@@ -37,6 +37,7 @@ public static class BufferExtensions
             }
             else
             {
+                index -= currentIterator;
                 currentIterator = 0;
             }
 
@@ -73,7 +74,10 @@ public static class BufferExtensions
             if (currentByte == lastBytes[match])
                 match++;
             else
+            {
+                index -= match;
                 match = 0;
+            }
 
             index++;
         }
