@@ -50,7 +50,7 @@ namespace AlvaRo
     {
         private string _StackTrace;
 
-        public override string StackTrace => _StackTrace;
+        public override string StackTrace => base.StackTrace ?? _StackTrace;
 
         public DeviceComunicationException()
         {
