@@ -415,6 +415,12 @@ namespace AlvaRo
 
                     ushort indirizzo2 = (ushort)(indirizzo + 0x7FF);
                     wRes = core.ReadATMEL(pagina_flash, indirizzo, indirizzo2, ref wBufferLetto);
+                    int lenVerifica = Math.Min(0x800, wBinaryArray.Length - i);
+                    if (!wRes || !wBufferLetto.AsSpan(0, lenVerifica).SequenceEqual(wBinaryArray.AsSpan(i, lenVerifica)))
+                    {
+                        progressDelegate?.Invoke(UpgradeFirmwareStatus.Error, 85, new DeviceFirmwareUpdateException(DeviceFirmwareUpdateException.TypeException.FW_VerifyError));
+                        return;
+                    }
                     indirizzo = (ushort)(indirizzo2 + 0x01);
 
                     j = j + 1;
@@ -605,7 +611,7 @@ namespace AlvaRo
             await Task.Delay(50);
 
             byte[] dataBuffer = new byte[0x23];
-            if (await WaitDeviceReboot(false, false) > 0)
+            if (await WaitDeviceReboot(false, false) != 0)
             {
                 SendError("Couldn't reboot the device");
                 return;
@@ -621,7 +627,7 @@ namespace AlvaRo
             {
                 {
                     // Attendiamo la discesa del device
-                    if (await WaitDeviceReboot(true, true) > 0)
+                    if (await WaitDeviceReboot(true, true) != 0)
                     {
                         SendError("Couldn't reboot the device");
                         return;
@@ -629,7 +635,7 @@ namespace AlvaRo
 
                 }
             }
-            else if (await WaitDeviceReboot(false, true) > 0)
+            else if (await WaitDeviceReboot(false, true) != 0)
             {
                 SendError("Couldn't reboot the device");
                 return;
@@ -667,7 +673,7 @@ namespace AlvaRo
             byte num_page = dataBuffer[0];
             currentProgressMaxValue = num_page;
 
-            if (await WaitDeviceReboot(false, false) > 0)
+            if (await WaitDeviceReboot(false, false) != 0)
             {
                 SendError("Couldn't reboot the device");
                 return;
@@ -901,7 +907,7 @@ namespace AlvaRo
                 return;
             }
 
-            int indice_buffer_grafica_ori = indice_buffer_grafica - 1;
+            int indice_buffer_grafica_ori = indice_buffer_grafica;
             indice_buffer_grafica = 0;
 
             int num_frame_scaricati = 0;
@@ -995,7 +1001,7 @@ namespace AlvaRo
             ValneviaUsbIspCore valneviaUsbIspCore = null;
             int timeOut = 0;
 
-            async Task ReconnectDevice()
+            async Task<bool> ReconnectDevice()
             {
                 valneviaUsbIspCore = new ValneviaUsbIspCore();
                 timeOut = 0;
@@ -1005,7 +1011,7 @@ namespace AlvaRo
                     if (timeOut > 5)
                     {
                         progressDelegate?.Invoke(UpgradeFirmwareStatus.Error, 10, new DeviceFirmwareUpdateException(DeviceFirmwareUpdateException.TypeException.DeviceNotDetectedAfterCodLoad));
-                        return;
+                        return false;
                     }
 
                     timeOut++;
@@ -1013,6 +1019,7 @@ namespace AlvaRo
                 } while (!valneviaUsbIspCore.FindMyDevice());
 
                 await LogProgressInfo("USB instance re-attached");
+                return true;
             }
 
             async Task WaitDeviceReady(int delay)
@@ -1080,14 +1087,14 @@ namespace AlvaRo
                         Thread.Sleep(500);
                         if (!valneviaUsbIspCore.SendCommand(cod_LOAD))
                         {
-                            await ReconnectDevice();
+                            if (!await ReconnectDevice()) return;
                             await LogProgressInfo("Secondary Cod_LOAD NOT Send (SendCommand = false)");
                             break;
                         }
                     }
                     catch (Exception exp)
                     {
-                        await ReconnectDevice();
+                        if (!await ReconnectDevice()) return;
                         await LogProgressInfo($"Secondary Cod_LOAD NOT Send (catch triggered): {exp.Message}");
                         break;
                     }
@@ -1171,7 +1178,7 @@ namespace AlvaRo
             //First reset the USB and find the device
             if (!valneviaUsbIspCore.FindMyDevice())
             {
-                await ReconnectDevice();
+                if (!await ReconnectDevice()) return;
             }
 
             //Here we send the command to initialize the flash with the buffer to know when to stop
@@ -1185,6 +1192,16 @@ namespace AlvaRo
                 {
                     await LogProgressInfo("Cod_INIT write data done");
                 }
+                else
+                {
+                    progressDelegate?.Invoke(UpgradeFirmwareStatus.Error, 25, new DeviceFirmwareUpdateException(DeviceFirmwareUpdateException.TypeException.FW_WriteError));
+                    return;
+                }
+            }
+            else
+            {
+                progressDelegate?.Invoke(UpgradeFirmwareStatus.Error, 25, new DeviceFirmwareUpdateException(DeviceFirmwareUpdateException.TypeException.FW_WriteError));
+                return;
             }
 
             progressDelegate?.Invoke(UpgradeFirmwareStatus.Parsing, 30, null, "Erasing the external flash");
@@ -1284,7 +1301,7 @@ namespace AlvaRo
             await LogProgressInfo("Done to write in the external flash");
 
             // Verifico la scrittura
-            if (_updateConfiguration.Stm32UpdateOptions.MustVerifyFlash)
+            if (_updateConfiguration?.Stm32UpdateOptions.MustVerifyFlash != false)
             {
                 try
                 {
@@ -1397,6 +1414,7 @@ namespace AlvaRo
                 catch
                 {
                     progressDelegate?.Invoke(UpgradeFirmwareStatus.Error, 100, new DeviceFirmwareUpdateException(DeviceFirmwareUpdateException.TypeException.GenericException, "Verify error"));
+                    return;
                 }
             }
 
@@ -1470,6 +1488,7 @@ namespace AlvaRo
                 if (i + 0x0800 > wFile.Length)
                 {
                     frameLength = wFile.Length - i;
+                    Array.Fill(wDataBlock, (byte)0xFF);
                 }
 
                 Buffer.BlockCopy(wFile, i, wDataBlock, 0, frameLength);
@@ -1599,14 +1618,21 @@ namespace AlvaRo
             {
                 _ = Task.Run(async () =>
                 {
-                    await CheckFirmwareDeviceMinispir(
-                    devicePID,
-                    codProt,
-                    firmwareHeader,
-                    deviceStatus,
-                    tskFromFile,
-                    progressDelegate,
-                    userStatus);
+                    try
+                    {
+                        await CheckFirmwareDeviceMinispir(
+                        devicePID,
+                        codProt,
+                        firmwareHeader,
+                        deviceStatus,
+                        tskFromFile,
+                        progressDelegate,
+                        userStatus);
+                    }
+                    catch (Exception ex)
+                    {
+                        progressDelegate?.Invoke(UpgradeFirmwareStatus.Error, 100, new DeviceFirmwareUpdateException(ex.Message));
+                    }
                 });
 
                 return;
@@ -1648,15 +1674,21 @@ namespace AlvaRo
             {
                 _ = Task.Run(async () =>
                 {
-                    await CheckFirmwareDeviceSpirolab(
-                    devicePID,
-                    codProt,
-                    firmwareHeader,
-                    deviceStatus,
-                    tskFromFile,
-                    progressDelegate,
-                    userStatus);
-
+                    try
+                    {
+                        await CheckFirmwareDeviceSpirolab(
+                        devicePID,
+                        codProt,
+                        firmwareHeader,
+                        deviceStatus,
+                        tskFromFile,
+                        progressDelegate,
+                        userStatus);
+                    }
+                    catch (Exception ex)
+                    {
+                        progressDelegate?.Invoke(UpgradeFirmwareStatus.Error, 100, new DeviceFirmwareUpdateException(ex.Message));
+                    }
                 });
 
                 return;
