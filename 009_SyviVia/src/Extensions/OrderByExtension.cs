@@ -56,7 +56,8 @@ namespace SyviVia.Extensions
                             .OrderByDescending(s => s.DateAndTime)
                             .Select(s => s.Patient)
                             .Union(Patient_without_sessions)
-                            .Distinct();
+                            .Distinct()
+                            .OrderByDescending(p => p.Sessions.Select(s => s.DateAndTime).OrderByDescending(d => d).FirstOrDefault());
 
                 }
             }
