@@ -24,8 +24,8 @@ namespace SyviVia.Implementations.UnitOfWork
     {
         public ArchiveUnitOfWork(ValneviaDbContext dbContext, ILogEntryRepository logEntryRepository) : base(dbContext, logEntryRepository) { }
         /// <summary>
-        /// Stages the archive, saves, and only then logs, so the log receives the session Ids left
-        /// on the entities after the save. An archive with no sessions is still saved but is not
+        /// Stages the archive, saves, and only then logs, so the log receives the stored session
+        /// Ids after the save. An archive with no sessions is still saved but is not
         /// logged.
         /// </summary>
         public async Task<int> SaveArchive(Archive archive, OriginType originType)
@@ -45,7 +45,7 @@ namespace SyviVia.Implementations.UnitOfWork
         {
             if (session == null)
             {
-                return null;
+                return Task.FromResult<Session?>(null);
             }
             // Runs the archive matching without an archive, so patients are always found by the
             // default name, birth date and device code rules, and uses a throwaway list of coded
@@ -139,7 +139,7 @@ namespace SyviVia.Implementations.UnitOfWork
         {
             // SaveArchive calls this only with at least one session, which the index into Sessions
             // relies on; that session's creator is credited for the whole archive.
-            logEntryRepository.AddArchiveLogEntry(archive.Sessions[0].CreatorId, archive.Sessions.Select(s => s.Id).ToArray());
+            logEntryRepository.AddArchiveLogEntry(archive.Sessions[0].CreatorId, archive.Sessions.Select(s => s.Id != 0 ? s.Id : GetUndeleted<Session>().FirstOrDefault(db => db.DateAndTime == s.DateAndTime && db.PatientId == s.PatientId)?.Id ?? s.Id).ToArray());
         }
 
         private async Task InsertArchive(Archive archive, OriginType originType)
