@@ -408,10 +408,7 @@ namespace SyviVia.Implementations.UnitOfWork
                 {
                     if (entitiesSaved.ContainsKey(entity))
                     {
-                        if (entity is BradeRio.Patient patient)
-                        {
-                            patient.FirstName = patient.Code;
-                        }
+                        continue;
                     }
 
                     dbContext.Add(entity);
