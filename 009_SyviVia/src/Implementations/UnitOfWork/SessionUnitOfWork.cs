@@ -158,7 +158,7 @@ namespace SyviVia.Implementations.UnitOfWork
             {
                 // Sorts by DateAndTime in the direction orderBy gives, then pages the same
                 // zero-based way as the filtered branch.
-                return orderBy.Value.IsOrderByDescending() ?
+                return orderBy.HasValue && orderBy.Value.IsOrderByDescending() ?
                     await GetUndeleted<Session>().OrderByDescending(s => s.DateAndTime).Skip(page * quantity).Take(quantity).ToListAsync()
                     : await GetUndeleted<Session>().OrderBy(s => s.DateAndTime).Skip(page * quantity).Take(quantity).ToListAsync();
             }
