@@ -58,7 +58,7 @@ public class GlobalSettingUnitOfWork : EntityFrameworkUnitOfWork, IGlobalSetting
 
     private GlobalSetting GetCorrectSetting(GlobalSetting newEntity)
     {
-        var dbEntity = this.Set<GlobalSetting>().SingleOrDefault(e => e.SettingKey == newEntity.SettingKey);
+        var dbEntity = this.Set<GlobalSetting>().SingleOrDefault(e => e.SettingKey == newEntity.SettingKey && e.UserId == newEntity.UserId);
 
         if (dbEntity != null)
         {
