@@ -74,7 +74,7 @@ namespace BradeRio
             
             foreach (var criterion in UniqueCriteria)
             {
-                switch (criterion)
+                switch (VALID_CRITERIA.FirstOrDefault(v => string.Equals(v, criterion, StringComparison.OrdinalIgnoreCase)))
                 {
                     case "Id":
                         keyParts.Add(patient.Code ?? string.Empty);
