@@ -347,7 +347,7 @@ namespace BradeRio
 
                 // time step between points in tenths of a second
                 TimeSpan ts = curvePointsOxi[1].TimeStamp - curvePointsOxi[0].TimeStamp;
-                int timeStepScaled = ts.Seconds * 10;
+                int timeStepScaled = (int)Math.Round(ts.TotalSeconds * 10);
                 compressedCurvesPointscompressedCurvesPoints.AddRange(Utils.GetBytesForSize(timeStepScaled, 2));
 
                 // device code on 2 bytes
@@ -628,7 +628,7 @@ namespace BradeRio
             int lenVmu, startVmu, lenPosition, startPosition, lenWalkStepIncrement, startWalkStepIncrement, lenPhase, startPhase, lenOxygen, startOxygen, startHr;
             double accelerationK;
 
-            stepTime = Utils.GetIntFromBytes(curvePointsCompressed, 2, 2) / 10;
+            stepTime = Utils.GetIntFromBytes(curvePointsCompressed, 2, 2);
 
             lenSpO2 = Utils.GetIntFromBytes(curvePointsCompressed, 6, 3);
             startSpO2 = Utils.GetIntFromBytes(curvePointsCompressed, 9, 3);
@@ -655,7 +655,7 @@ namespace BradeRio
                 byte spo2 = (byte)Utils.GetIntFromBytes(curvePointsCompressed, startSpO2 + i, 1);
                 short hr = (short)Utils.GetIntFromBytes(curvePointsCompressed, startHr + i * 2, 2);
 
-                CurvePointOxi curvePointOxi = new CurvePointOxi(dateAndTime.AddSeconds(i * stepTime), spo2, hr);
+                CurvePointOxi curvePointOxi = new CurvePointOxi(dateAndTime.AddSeconds(i * stepTime / 10.0), spo2, hr);
                 if (lenArtefact > 0)
                 {
                     curvePointOxi.ArtefactPoint = (byte)Utils.GetIntFromBytes(curvePointsCompressed, startArtefact + i, 1);
