@@ -99,7 +99,6 @@ namespace BradeRio.Extension
 
             actualFev1 = breathChallengeTests[1].Parameters.Single(p => p.Code == ParameterCode.FEV1).MeasuredValue;
             double lessConcentratedFev1Fall = GetFev1Fall(preFev1, step1Fev1, actualFev1);
-            lessConcentratedFev1Fall = Math.Abs(lessConcentratedFev1Fall);
             double lessConcentratedDose = breathChallengeTests[1].BcAgentConcentration ?? 0;
 
             var denominator = Math.Log(lessConcentratedDose) + ((Math.Log(moreConcentratedDose) - Math.Log(lessConcentratedDose)) * (fev1Fall - lessConcentratedFev1Fall) / (moreConcentratedFev1Fall - lessConcentratedFev1Fall));
@@ -130,7 +129,6 @@ namespace BradeRio.Extension
 
             actualFev1 = breathChallengeTests[1].Parameters.Single(p => p.Code == ParameterCode.FEV1).MeasuredValue;
             double lessConcentratedFev1Fall = GetFev1Fall(preFev1, step1Fev1, actualFev1);
-            lessConcentratedFev1Fall = Math.Abs(lessConcentratedFev1Fall);
             double lessConcentratedDose = breathChallengeTests[1].BcAgentDosage ?? 0;
 
             var denominator = Math.Log(lessConcentratedDose) + ((Math.Log(moreConcentratedDose) - Math.Log(lessConcentratedDose)) * (fev1Fall - lessConcentratedFev1Fall) / (moreConcentratedFev1Fall - lessConcentratedFev1Fall));
