@@ -277,7 +277,7 @@ namespace BradeRio
                     if(parameterCode == ParameterCode.MVV || parameterCode == ParameterCode.MVVCALC)
                         return (double)rawValue / 10; // devices sends maximum three digits, Lmin max value is 999 and not 9999.
                     else if(parameterCode == ParameterCode.VE)
-                        return (int)Math.Round(((double)rawValue / 100), 0); // Host Software display VE in l/min with 0 digits only
+                        return (int)Math.Round(((double)rawValue / 10), 0); // Host Software display VE in l/min with 0 digits only
                     break;
                 default:
                     return(double)rawValue;
