@@ -14,6 +14,11 @@ namespace BradeRio
             return Math.Round(patientWeight / Math.Pow((patientHeight / 100), 2),2);
         }
 
+        private static byte GetRawValueLen(int raw)
+        {
+            return raw < (Math.Pow(2, 16) / 2) ? (byte)2 : (byte)4;
+        }
+
         internal static byte[] GetBytesForSize(int value, int arraySize)
         {
             byte[] result = BitConverter.GetBytes(value);
@@ -159,7 +164,7 @@ namespace BradeRio
             byte valueLen = 0;
             foreach (var param in parameters)
             {
-                if (Parameter.GetRawFromValue(param.Code, param.MeasuredValue) <= (Math.Pow(2, 16) / 2)) //Value have been translated to raw. So we can use it for compare
+                if (Parameter.GetRawFromValue(param.Code, param.MeasuredValue) < (Math.Pow(2, 16) / 2)) //Value have been translated to raw. So we can use it for compare
                     valueLen = 2;
                 else
                     valueLen = 4;
@@ -173,13 +178,13 @@ namespace BradeRio
                     //Prev Value byteList
                     byteList.Add((byte)param.Code);
                     byteList.Add((byte)ParameterValueType.PredictedValue);
-                    byteList.Add(valueLen);
-                    byteList.AddRange(Utils.GetBytesForSize(Parameter.GetRawFromValue(param.Code, ((ParameterSpiro)param).PredictedValue), valueLen));
+                    byteList.Add(GetRawValueLen(Parameter.GetRawFromValue(param.Code, ((ParameterSpiro)param).PredictedValue)));
+                    byteList.AddRange(Utils.GetBytesForSize(Parameter.GetRawFromValue(param.Code, ((ParameterSpiro)param).PredictedValue), GetRawValueLen(Parameter.GetRawFromValue(param.Code, ((ParameterSpiro)param).PredictedValue))));
                     //LLN Value byteList
                     byteList.Add((byte)param.Code);
                     byteList.Add((byte)ParameterValueType.LlnValue);
-                    byteList.Add(valueLen);
-                    byteList.AddRange(Utils.GetBytesForSize(Parameter.GetRawFromValue(param.Code, ((ParameterSpiro)param).LlnValue), valueLen));
+                    byteList.Add(GetRawValueLen(Parameter.GetRawFromValue(param.Code, ((ParameterSpiro)param).LlnValue)));
+                    byteList.AddRange(Utils.GetBytesForSize(Parameter.GetRawFromValue(param.Code, ((ParameterSpiro)param).LlnValue), GetRawValueLen(Parameter.GetRawFromValue(param.Code, ((ParameterSpiro)param).LlnValue))));
                     //ZScore
                     byteList.Add((byte)param.Code);
                     byteList.Add((byte)ParameterValueType.ZscoreValue);
