@@ -19,6 +19,11 @@ namespace MidaVik.BLE
             // dbcc_devicetype is encoded as an integer starting at the
             // fifth byte, so we get this:
             Int32 devicetype = Marshal.ReadInt32(lParam, 4);
+            // Only DBT_DEVTYP_DEVICEINTERFACE (5) carries the device interface layout.
+            if (devicetype != 5)
+            {
+                return false;
+            }
             // We could jump by five bytes to find out the full name
             // of the device, but instead of adding five bytes to the
             // pointer and then trying to figure out what the string really is,
