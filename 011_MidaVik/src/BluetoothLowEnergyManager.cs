@@ -39,6 +39,7 @@ namespace MidaVik
         /// </summary>
         private static ValneviaCommBLE bleComm = ValneviaCommBLE.GetInstance();
         private HwndSource _source;
+        private readonly object _hookLock = new object();
 
         public static BluetoothLowEnergyManager GetInstance()
         {
@@ -170,8 +171,9 @@ namespace MidaVik
         }
 
         /// <summary>
-        /// Removes only the handlers that are given. For connected and disconnected handlers it
-        /// also removes the event's remaining delegate from bleComm.
+        /// Removes only the handlers that are given. For connected and state handlers it also
+        /// removes the given handler from bleComm; for disconnected handlers it removes the
+        /// event's remaining delegate from bleComm.
         /// </summary>
         public void UnregisterToBleEvents(EventHandler onDeviceConnected = null,
                                           EventHandler onDeviceDisconnected = null,
@@ -182,7 +184,19 @@ namespace MidaVik
             if (onDeviceConnected != null)
             {
                 OnValneviaDeviceConnected -= onDeviceConnected;
-                bleComm.connected -= OnValneviaDeviceConnected;
+                bleComm.connected -= onDeviceConnected;
+            }
+
+            if (bluetoothStateOn != null)
+            {
+                ValneviaBluetoothStateOn -= bluetoothStateOn;
+                bleComm.bluetoothPowerOn -= bluetoothStateOn;
+            }
+
+            if (bluetoothStateOff != null)
+            {
+                ValneviaBluetoothStateOff -= bluetoothStateOff;
+                bleComm.bluetoothPowerOff -= bluetoothStateOff;
             }
 
             if (onDeviceDisconnected != null)
@@ -214,7 +228,7 @@ namespace MidaVik
                     bleComm.GetDeviceInfo(ref rawInfo);
                     var info = ParserBluetooth.GetDeviceInfo(rawInfo, BleAddressId, bleComm.GetDeviceName());
 
-                    if (ShouldGetFirmwareByCod_On())
+                    if (info != null && ShouldGetFirmwareByCod_On())
                     {
                         info.FirmwareVersion = bleComm.GetFirmwareVersion();
                     }
@@ -270,7 +284,11 @@ namespace MidaVik
 
         private void SetAndGetHwndHandler()
         {
-            Source.AddHook(HwndHandler);
+            lock (_hookLock)
+            {
+                Source.RemoveHook(HwndHandler);
+                Source.AddHook(HwndHandler);
+            }
         }
 
         /// <summary>
