@@ -75,12 +75,14 @@ namespace MidaVik
             }
 
             if (onDeviceDisconnected != null) OnValneviaDeviceDisconnected -= onDeviceDisconnected;
+            if (bluetoothStateOn != null) ValneviaBluetoothStateOn -= bluetoothStateOn;
+            if (bluetoothStateOff != null) ValneviaBluetoothStateOff -= bluetoothStateOff;
             if (connectionError != null) OnValneviaDeviceConnectionError -= connectionError;
         }
 
         /// <summary>
         /// Returns the cached value without reading when there is no connection or when a device is
-        /// already cached. Otherwise it waits one second and then reads 53 bytes; a response of 0
+        /// already cached and no new instance is forced. Otherwise it waits one second and then reads 53 bytes; a response of 0
         /// disconnects and returns null. The buffer is parsed for info and status, with 0 as the
         /// second argument to both, and the new device is cached.
         /// </summary>
@@ -88,7 +90,7 @@ namespace MidaVik
         {
             if (!classicBtComm.IsConnected) return _connectedDevice;
 
-            if (_connectedDevice != null) return _connectedDevice;
+            if (_connectedDevice != null && !forceNewInstance) return _connectedDevice;
 
             var rawInfo = new byte[53];
             Thread.Sleep(1000);
