@@ -10,11 +10,17 @@ namespace MidaVik.USB
     internal static class UsbUtility
     {
         private const string ValneviaVendorId = "152B";
+        private const int DbtDevtypDeviceInterface = 0x00000005;
 
         internal static int? GetValneviaDevicePid(IntPtr ptrToData)
         {
             try
             {
+                // dbch_devicetype sits at offset 4 of every broadcast header.
+                if (Marshal.ReadInt32(ptrToData, 4) != DbtDevtypDeviceInterface)
+                {
+                    return null;
+                }
                 string s = new string(Marshal.PtrToStructure<DEV_BROADCAST_DEVICEINTERFACE>(ptrToData).dbcc_name);
                 s = s.ToUpper();
                 // Cutting at the first brace drops the class guid and the array's null padding.
