@@ -138,6 +138,7 @@ namespace MidaVik
             {                
                 OnValneviaDeviceDisconnected += onDeviceDisconnected;
             }
+            Source.RemoveHook(new HwndSourceHook(HwndHandler));
             Source.AddHook(new HwndSourceHook(HwndHandler));
         }
 
@@ -152,12 +153,15 @@ namespace MidaVik
             {
                 OnValneviaDeviceDisconnected -= onDeviceDisconnected;
             }
-            // RemoveHook finds the hook by delegate equality, which matches because the delegate
-            // wraps the same instance method. Source is then nulled so a later RegisterToUsbEvents
-            // registers again.
-            Source.RemoveHook(new HwndSourceHook(HwndHandler));
-            USB.UsbNotification.UnregisterUsbDeviceNotification();
-            Source = null;
+            // Once no handlers remain, RemoveHook finds the hook by delegate equality, which matches
+            // because the delegate wraps the same instance method. Source is then nulled so a later
+            // RegisterToUsbEvents registers again.
+            if (OnValneviaDeviceConnected == null && OnValneviaDeviceDisconnected == null)
+            {
+                Source.RemoveHook(new HwndSourceHook(HwndHandler));
+                USB.UsbNotification.UnregisterUsbDeviceNotification();
+                Source = null;
+            }
         }
 
         private IntPtr HwndHandler(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
