@@ -724,7 +724,7 @@ namespace MidaVik
                 ((ValneviaCommUSB)ValneviaComm).RealTimefvcReadingInterval_ms = 30;
             }
 
-            if (this.OnlySupportsDisposableTurbine() && turbineType == TurbineType.Disposable)
+            if (this.OnlySupportsDisposableTurbine() && turbineType != TurbineType.Disposable)
             {
                 throw new DeviceUnsupportedTurbineException(turbineType, "This device cannot support the specified turbine type");
             }
@@ -1348,8 +1348,8 @@ namespace MidaVik
             }
             List<double> VtValuesSec = new List<double>();
             List<double> FtValuesSec = new List<double>();
-            int vtCount = Math.Max(hrBytesValues.VtBytes.Count, hrBytesValues.FtBytes.Count);
-            for (int i = 0; i < vtCount; i += 2)
+            int vtCount = Math.Min(hrBytesValues.VtBytes.Count, hrBytesValues.FtBytes.Count);
+            for (int i = 0; i + 1 < vtCount; i += 2)
             {
                 VtValuesSec.Add((hrBytesValues.VtBytes[i] * 256 + hrBytesValues.VtBytes[i + 1]) / 100.0);
                 FtValuesSec.Add((hrBytesValues.FtBytes[i] * 256 + hrBytesValues.FtBytes[i + 1]) / 100.0);
