@@ -3,8 +3,8 @@
  * the parsed archive on to interpretation. The whole job raises one progress stream and one
  * completion event. GetArchive wires the parser's events to private handlers, the parse-complete
  * handler either finishes the job or starts interpretation, and the interpretation callbacks
- * finish it. The progress weights live in a static field, so every instance reads the split set by
- * the most recent GetArchive call on any instance.
+ * finish it. The progress weights live in an instance field, so each instance reads the split set by
+ * its own most recent GetArchive call.
  */
 using BradeRio;
 using SeltaVel;
@@ -18,7 +18,7 @@ namespace MidaVik
     {
         public event EventHandler<GetArchiveProgressArgs> OnGetArchiveProgress;
         public event EventHandler<GetArchiveCompleteArgs> OnGetArchiveComplete;
-        private static ArchiveDownloadSettings currSettings;
+        private ArchiveDownloadSettings currSettings;
         private VeldaTiaConfiguration InterpretationConfiguration { get; set; }
 
         public DeviceInfo DeviceInfoFromfile { get; set; }
