@@ -175,9 +175,17 @@ namespace SeltaVel
                 {
                     while (errorLogTaskInProgress)
                     {
-                        if (errorLogCollection.TryTake(out var logArray))
+                        int pending = errorLogCollection.Count;
+                        while (pending-- > 0 && errorLogCollection.TryTake(out var logArray))
                         {
-                            await WriteLogAsync(logArray[1], ErrorLogFilePath, logArray[0], errorLogCollection);
+                            try
+                            {
+                                await WriteLogAsync(logArray[1], ErrorLogFilePath, logArray[0], errorLogCollection);
+                            }
+                            catch
+                            {
+                                // Keep the error writer running if the log folder can't be read
+                            }
                         }
 
                         await Task.Delay(500);
@@ -198,8 +206,15 @@ namespace SeltaVel
                     {
                         if (debugLogCollection.TryTake(out var logArray))
                         {
-                            await WriteLogAsync(logArray[1], DebugLogFilePath, logArray[0], debugLogCollection);
-                            DeleteOldDebugFiles();
+                            try
+                            {
+                                await WriteLogAsync(logArray[1], DebugLogFilePath, logArray[0], debugLogCollection);
+                                DeleteOldDebugFiles();
+                            }
+                            catch
+                            {
+                                // Keep the debug writer running
+                            }
 
                         }
                         await Task.Delay(500);
