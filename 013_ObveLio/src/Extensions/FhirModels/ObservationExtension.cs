@@ -14,7 +14,9 @@ internal static class ObservationExtension
         parameterCode ??= observation.Code.GetValneviaParameterCode();
 
         var quantity = observation.Value as Quantity;
-        var effective = observation.Effective as FhirDateTime;
+        var effective = observation.Effective as FhirDateTime
+            ?? (observation.Effective as Period)?.StartElement
+            ?? (observation.Issued is null ? null : new FhirDateTime(observation.Issued.Value));
         var measurementUnit = GetMeasureUnitCode(quantity?.Unit);
         var timeOfMeasurement = effective!.ToDateTimeOffset(TimeSpan.Zero).LocalDateTime;
         var observationValue = quantity is null ? 0 : quantity.Value!.Value;
