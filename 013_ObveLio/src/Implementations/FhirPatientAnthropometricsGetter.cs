@@ -64,8 +64,13 @@ namespace ObveLio.Implementations
             try
             {
                 Bundle responseBundle = await FhirClient.SearchAsync<Observation>(searchParams);
-                return new List<InteroperabilityResult<AnthropometricParameter>>(
-                    GetParametersFromBundle(responseBundle, parameterCode, HttpStatusCode.OK));
+                var results = new List<InteroperabilityResult<AnthropometricParameter>>();
+                while (responseBundle != null)
+                {
+                    results.AddRange(GetParametersFromBundle(responseBundle, parameterCode, HttpStatusCode.OK));
+                    responseBundle = await FhirClient.ContinueAsync(responseBundle);
+                }
+                return results;
             }
             catch (FhirOperationException fhirOperationException)
             {
