@@ -122,7 +122,7 @@ namespace ObveLio.Implementations
                     foreach(var participant in fhirAppointment.Participant)
                     {
                         var actor = participant.Actor;
-                        if(actor.Reference.StartsWith("Patient"))
+                        if(actor?.Reference != null && actor.Reference.StartsWith("Patient"))
                         {
                             string id = actor.Reference.Split('/')[1];
                             var task = GetPatient(id);
