@@ -71,7 +71,7 @@ namespace ZalvaZa.HL7
         public override IEnumerable<Session> ConvertToSessions(out int sessionCountFromSource)
         {
             sessionCountFromSource = 0;
-            return ConvertToPatients(out var _).SelectMany((Patient s) => s.Sessions);
+            return ConvertToPatients(out sessionCountFromSource).SelectMany((Patient s) => s.Sessions);
         }
 
         private void RemoveSmokingBlock(List<string[]> fld)
@@ -435,8 +435,8 @@ namespace ZalvaZa.HL7
             patient.FirstName = completeName[1];
 
             patient.DateOfBirth = ConvertToDateTime(fld[1][7]);
-            patient.Height = double.Parse(fld[5][5]);
-            patient.Weight = double.Parse(fld[6][5]);
+            patient.Height = double.Parse(fld[5][5], CultureInfo.InvariantCulture);
+            patient.Weight = double.Parse(fld[6][5], CultureInfo.InvariantCulture);
 
             GenderCode gender = GenderCode.Male;
 
@@ -489,7 +489,7 @@ namespace ZalvaZa.HL7
 
             // convert linear into camelcase, eg. normal (spirometria) or restrictive (diffusione)
             char[] splitter = new char[] { ' ' };
-            string[] substrings = sFrase.Split(splitter);
+            string[] substrings = sFrase.Split(splitter, StringSplitOptions.RemoveEmptyEntries);
             string interpretationStr = "";
             foreach (string subString in substrings)
             {
@@ -630,7 +630,7 @@ namespace ZalvaZa.HL7
 
             string normalized = value.ToLowerInvariant();
 
-            if (value.Contains("266919005") || normalized.Contains("never smoker") || normalized.Contains("non smoker"))
+            if (value.Contains("266919005") || normalized.Contains("never smoker") || normalized.Contains("non smoker") || normalized.Contains("non-smoker"))
                 return SmokingStatus.Non_Smoker;
             if (value.Contains("8517006") || normalized.Contains("ex-smoker") || normalized.Contains("former"))
                 return SmokingStatus.Former_Smoker;
