@@ -284,6 +284,7 @@ namespace ZalvaZa
         {
             DatabaseSize = databaseSize;
             WinspiroProVersion = databaseVersion;
+            DatabaseVersionCompatibility = databaseVersionCompatibility;
             DatabaseApplication = databaseApplication;
             PatientCount = patientCount;
             TrialCount = trialCount;
@@ -299,6 +300,11 @@ namespace ZalvaZa
         /// Property contening the string  databaseVersion
         /// </summary>
         public string WinspiroProVersion { get; }
+
+        /// <summary>
+        /// Property contening the integer databaseVersionCompatibility
+        /// </summary>
+        public int DatabaseVersionCompatibility { get; }
 
         /// <summary>
         /// Property contening the string databaseApplication
