@@ -240,8 +240,8 @@ namespace MellaLor
             int _y = int.Parse(tempDay.Substring(6, 2));
 
             s.Patient.DateOfBirth = new DateTime(_d, _m, _y);
-            s.PatientDetails.Height = double.Parse(fld[5][5]);
-            s.PatientDetails.Weight = double.Parse(fld[6][5]);
+            s.PatientDetails.Height = double.Parse(fld[5][5], System.Globalization.CultureInfo.InvariantCulture);
+            s.PatientDetails.Weight = double.Parse(fld[6][5], System.Globalization.CultureInfo.InvariantCulture);
             GenderCode lGender = GenderCode.Male;
             if (fld[1][8] == "M") lGender = GenderCode.Male;
             if (fld[1][8] == "F") lGender = GenderCode.Female;
@@ -253,7 +253,7 @@ namespace MellaLor
         public Interpretation GetInterpretationValFromString(string sFrase)
         {
             char[] l_sp = new char[] { ' ' };
-            string[] fSp = sFrase.Split(l_sp);
+            string[] fSp = sFrase.Split(l_sp, StringSplitOptions.RemoveEmptyEntries);
 
             string lOK = "";
             string s1 = "";
