@@ -82,6 +82,7 @@ namespace ZalvaZa
             {
                 var stack = e.StackTrace;
                 Utils.writeLog($"{e.Message} {stack}");
+                throw;
             }
 
             return dataTable;
@@ -104,7 +105,7 @@ namespace ZalvaZa
             {
                 var stack = e.StackTrace;
                 Utils.writeLog($"{e.Message} {stack}");
-                return 0;
+                throw;
             }
         }
     }
