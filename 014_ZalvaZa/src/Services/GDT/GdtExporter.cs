@@ -46,7 +46,7 @@ public class GdtExporter : MellaLorer<string>
             try
             {
                 gdt.Append(GetGdtString((SessionSpiro)session, exportConfiguration));
-                NotifyProgressChanged(i * 100 / (double)sessions.Count);
+                NotifyProgressChanged((i + 1) * 100 / (double)sessions.Count);
                 i++;
             }
             catch (Exception ex) 
@@ -280,7 +280,9 @@ public class GdtExporter : MellaLorer<string>
 
         var gdtLength = gdt.Length;
         var gdtLengthString = $"{gdtLength:00000}";
-        return gdt.ToString().Replace("XXXXX", gdtLengthString);
+        var gdtText = gdt.ToString();
+        var lengthIndex = gdtText.IndexOf("XXXXX", StringComparison.Ordinal);
+        return gdtText.Remove(lengthIndex, 5).Insert(lengthIndex, gdtLengthString);
     }
 
     private string FormatField(string code, string value)
