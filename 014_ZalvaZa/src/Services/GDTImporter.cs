@@ -27,7 +27,7 @@ namespace ZalvaZa.Services
                 {
                     GetPatientInfoFromSingleLine(line, ref patientData);
                 }
-            } while (!string.IsNullOrEmpty(line));
+            } while (line != null);
 
             sr.Close();
 
@@ -154,7 +154,7 @@ namespace ZalvaZa.Services
 
         private DateTime ConvertStringDataToDateTime(string date)
         {
-            if (string.IsNullOrWhiteSpace(date))
+            if (string.IsNullOrWhiteSpace(date) || !DateTime.TryParseExact(date, "ddMMyyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out _))
             {
                 date = DateTime.Now.ToString("ddMMyyyy");
             }
