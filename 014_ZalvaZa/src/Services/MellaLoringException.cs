@@ -31,7 +31,7 @@ namespace ZalvaZa.Services
                 _ => throw new NotImplementedException()
             };
 
-            return ret;
+            return string.IsNullOrEmpty(message) ? ret : $"{ret} {message}";
         }
     }
 }
