@@ -170,7 +170,7 @@ namespace ZalvaZa.Services
                     string par_att = double.IsNaN(p.MeasuredValue) ? "0,0" : Math.Round(p.MeasuredValue, 2).ToString();
                     string par_per = double.IsNaN(p.MeasuredValuePercPred) ? "0" : Math.Round(p.MeasuredValuePercPred, 2).ToString();
                     ParameterSpiro pt = this.GetParameter(p.Code, tsBest);
-                    string par_chg = Math.Round(((p.MeasuredValue - pt.MeasuredValue) / pt.MeasuredValue * 100), 1).ToString();
+                    string par_chg = (pt.MeasuredValue == 0 || double.IsNaN(pt.MeasuredValue)) ? "0" : Math.Round(((p.MeasuredValue - pt.MeasuredValue) / pt.MeasuredValue * 100), 1).ToString();
                     txt += parName + tab + par_um + tab + par_att + tab + par_per + tab + par_chg + crlf;
                 }
             }
@@ -218,7 +218,7 @@ namespace ZalvaZa.Services
                 {
                     par_pos = Math.Round(pb.MeasuredValue, 2).ToString();
                     par_ppos = Math.Round(pb.MeasuredValuePercPred, 2).ToString();
-                    par_chg = Math.Round(((pb.MeasuredValue - p.MeasuredValue) / p.MeasuredValue * 100), 1).ToString();
+                    par_chg = (p.MeasuredValue == 0 || double.IsNaN(p.MeasuredValue)) ? "0" : Math.Round(((pb.MeasuredValue - p.MeasuredValue) / p.MeasuredValue * 100), 1).ToString();
                 }
                 else
                 {
