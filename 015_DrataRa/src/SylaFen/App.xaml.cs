@@ -22,6 +22,7 @@ public partial class App : Application {
         // case-sensitively; for example "/i" or "/I extra" triggers shutdown.
         if (cmdArgs.Length != 2 || !cmdArgs[1].Equals("/I")) {
             System.Windows.Application.Current.Shutdown();
+            return;
         }
 
         AppHost = Host.CreateDefaultBuilder()
@@ -52,9 +53,11 @@ public partial class App : Application {
     }
     
 
-    protected async override void OnExit(ExitEventArgs e) {
+    protected override void OnExit(ExitEventArgs e) {
         // Stops the host before the base exit handling runs.
-        await AppHost.StopAsync();
+        if (AppHost != null) {
+            Task.Run(() => AppHost.StopAsync()).GetAwaiter().GetResult();
+        }
         base.OnExit(e);
     }
 }
