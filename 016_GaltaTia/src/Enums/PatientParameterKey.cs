@@ -21,7 +21,7 @@ namespace GaltaTia.Enums
                 PatientParameterKey.ID => "id",
                 PatientParameterKey.NAME => "given",
                 PatientParameterKey.SURNAME => "family",
-                PatientParameterKey.DATE_OF_BIRTH => "dateOfBirth",
+                PatientParameterKey.DATE_OF_BIRTH => "birthdate",
                 _ => throw new ArgumentException(),
             };
         }
