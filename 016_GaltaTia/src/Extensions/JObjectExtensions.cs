@@ -26,7 +26,7 @@ public static class JObjectExtensions
     /// <returns></returns>
     public static string? GetString(this JObject jObject, string key)
     {
-        return jObject.GetValue(key)!.Value<string>();
+        return jObject.GetValue(key)?.Value<string>();
     }
     
     /// <summary>
@@ -48,6 +48,6 @@ public static class JObjectExtensions
     /// <returns></returns>
     public static JArray? GetJsonArray(this JObject jObject, string key)
     {
-        return jObject.GetValue(key)!.Value<JArray>();
+        return jObject.GetValue(key)?.Value<JArray>();
     }
 }
