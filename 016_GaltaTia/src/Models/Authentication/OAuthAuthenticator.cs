@@ -37,8 +37,7 @@ namespace GaltaTia.Models.Authentication
 
             try
             {
-                var postUrl = exchangeParameter.GetPostRequestUrl();
-                response = await webClient.UploadStringTaskAsync(postUrl, "");
+                response = await webClient.UploadStringTaskAsync(exchangeParameter.TokenUrl, exchangeParameter.GetPostRequestBody().ToString());
             }
             catch (WebException)
             {
