@@ -95,7 +95,7 @@ public class GlobalSettingUnitOfWork : BaseDesertUnitOfWork, IGlobalSettingUnitO
 
       private GlobalSetting GetCorrectSetting(GlobalSetting entityToUpdate)
       {
-          var updateSetting = Set<GlobalSetting>().SingleOrDefault(e => e.SettingKey == entityToUpdate.SettingKey);
+          var updateSetting = Set<GlobalSetting>().SingleOrDefault(e => e.SettingKey == entityToUpdate.SettingKey && e.UserId == entityToUpdate.UserId);
 
           if (updateSetting is null)
               return entityToUpdate;
