@@ -241,6 +241,12 @@ namespace DrataRa.Tests
             Assert.Equal(("H-77", "Rossi", "Mario"), (patient.InteroperabilityId, patient.LastName, patient.FirstName));
             Assert.Equal((new DateTime(1960, 2, 15), GenderCode.Male, 82.5, 171.0, EthnicCode.Caucasian),
                 (patient.DateOfBirth, patient.Gender, patient.Weight, patient.Height, patient.Ethnicity));
+
+            // on a computer whose culture writes a decimal comma, the message's 82.5 kg stays 82.5 kg
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("it-IT");
+            try { Assert.Equal(82.5, new HL7PatientParser().ParsePatientFromHl7String(answer.Patient.Split('\r')).Weight); }
+            finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
         }
 
         [Theory]
@@ -296,6 +302,7 @@ namespace DrataRa.Tests
             // height and weight clamped to 50-230 cm and 10-300 kg, FVC to 10 l; a zero value is "NA"
             Assert.Equal((50.0, 300.0, "M"), (request.Data.Height, request.Data.Weight, request.Data.Gender));
             Assert.Equal((10, "NA", 7.25), (request.Data.PreFvc, request.Data.PreFev1, request.Data.PrePef));
+            Assert.Equal("04/03/24", request.Data.Date); // the session's date, from which the age is taken
 
             // sent by the program's web API client, at the DRATARA_WEBAPI_URL setting, to the stand-in (its token-refresh
             // wrapper names WPF's Application, which cannot load here); FEV1/FVC 80 % is 0.80, not below 0.70
@@ -425,6 +432,48 @@ namespace DrataRa.Tests
             Assert.True(await hl7.SaveResults(session.Id));
 
             Assert.Contains("PID|1||MRN^H-77||Rossi^Mario||19600215|M|", File.ReadAllText(Path.Combine(folder, "SPIRO_H-77.HL7")));
+        }
+
+        [Fact]
+        public void HL7Version251FileSystemPatientKeepsItsHeightAndWeightOnADecimalCommaComputer()
+        {
+            string folder = Directory.CreateTempSubdirectory("hl7folder").FullName;
+            File.WriteAllText(Path.Combine(folder, "Patient.HL7"), "MSH|^~\\&|HIS|WARD|||20240304||ORM^O01|1|P|2.5.1\r\nPID|1|H-78||^^^^|Bianchi^Anna||19650310|F\r\n" +
+                "OBX|1|NM|8302-2^Body height^LN||162.5|cm\r\nOBX|2|NM|29463-7^Body weight^LN||58.4|kg\r\n");
+            using var db = new PelnoRiaDbContext(dbPath);
+            using var hl7 = new DrataRa.Services.UnitsOfWork.SinglePatient.ValneviaHl7FileSystemPatientUnitOfWork(folder, // as SetConfigurationFromAppArgs builds it
+                GaltaTia.Enums.HL7Standard.Hl7Version251, Resolve<IHL7FileService>(), db, Resolve<SyviVia.Interfaces.Repositories.ILogEntryRepository>());
+
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("it-IT");
+            try
+            {
+                var listed = Assert.Single(hl7.GetPatientsList(0, 10, new PatientSearchConfiguration { TextSearch = "" }));
+                Assert.Equal((162.5, 58.4), (listed.Model.Height, listed.Model.Weight));
+            }
+            finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+        }
+
+        [Fact]
+        public async Task WorklistPatientAddedAfterARemovalTakesTheNextPlace()
+        {
+            int[] patients = { await SavePatient(NewPatient("P-1", "Jane", "Smith")), await SavePatient(NewPatient("P-2", "John", "Doe")),
+                await SavePatient(NewPatient("P-3", "Ann", "Rossi")), await SavePatient(NewPatient("P-4", "Luca", "Neri")) };
+            using (var db = new PelnoRiaDbContext(dbPath))
+            {
+                db.Worklists.Add(new Worklist { Name = "Monday", Origin = WorklistOrigin.CREATED_BY_USER });
+                db.SaveChanges();
+            }
+            using var worklists = Resolve<IWorkListUnitOfWork>();
+            int worklistId = (await worklists.GetAllUndeleteAsync()).Single().Id;
+            foreach (int patient in patients.Take(3))
+                Assert.True(await worklists.AddPatientToWorkListAsync(worklistId, patient));
+
+            await worklists.RemovePatientFromWorkListAsync(worklistId, patients[0]);
+            Assert.True(await worklists.AddPatientToWorkListAsync(worklistId, patients[3]));
+
+            var listed = (await worklists.GetByIdAsync(worklistId)).PatientList;
+            Assert.Equal(new[] { (patients[1], 0), (patients[2], 1), (patients[3], 2) }, listed.Select(p => (p.Patient.Id, p.Order)));
         }
 
         private sealed class SilentMessageBox : IValneviaMessageBox
