@@ -319,14 +319,14 @@ namespace DrataRa.ViewModels
                 {
                     var sb = new StringBuilder();
                     var pre = HttpClientUtility.DeserializeResponse<ArtiQ01QCGResponse>(Model.ArtiQPreQcgJson);
-                    sb.Append(pre?.SessionResult.FvcGrade ?? "-");
+                    sb.Append(pre?.SessionResult?.FvcGrade ?? "-");
                     sb.Append(" / ");
-                    sb.Append(pre?.SessionResult.Fev1Grade ?? "-");
+                    sb.Append(pre?.SessionResult?.Fev1Grade ?? "-");
                     sb.Append(" / ");
                     var ost = HttpClientUtility.DeserializeResponse<ArtiQ01QCGResponse>(Model.ArtiQPostQcgJson);
-                    sb.Append(ost?.SessionResult.FvcGrade ?? "-");
+                    sb.Append(ost?.SessionResult?.FvcGrade ?? "-");
                     sb.Append(" / ");
-                    sb.Append(ost?.SessionResult.Fev1Grade ?? "-");
+                    sb.Append(ost?.SessionResult?.Fev1Grade ?? "-");
                     _artiQQualityGrade = sb.ToString();
                 }
                 return _artiQQualityGrade ?? "- / - / - / -";
