@@ -22,12 +22,12 @@ public class ArtiQ01Service : IArtiQ01Service
         request.Data.Pid = GetArtiqPid(session.Id, ArtiQ01RequestType.Interpretation);
 
         ArtiQ01QCGResponse? preQcgResponse = HttpClientUtility.DeserializeResponse<ArtiQ01QCGResponse>(session.ArtiQPreQcgJson);
-        request.Data.PreFvcGrade = preQcgResponse?.SessionResult.FvcGrade ?? "NA";
-        request.Data.PreFev1Grade = preQcgResponse?.SessionResult.Fev1Grade ?? "NA";
+        request.Data.PreFvcGrade = preQcgResponse?.SessionResult?.FvcGrade ?? "NA";
+        request.Data.PreFev1Grade = preQcgResponse?.SessionResult?.Fev1Grade ?? "NA";
 
         ArtiQ01QCGResponse? postQcgResponse = HttpClientUtility.DeserializeResponse<ArtiQ01QCGResponse>(session.ArtiQPostQcgJson);
-        request.Data.PostFvcGrade = postQcgResponse?.SessionResult.FvcGrade ?? "NA";
-        request.Data.PostFev1Grade = postQcgResponse?.SessionResult.Fev1Grade ?? "NA";
+        request.Data.PostFvcGrade = postQcgResponse?.SessionResult?.FvcGrade ?? "NA";
+        request.Data.PostFev1Grade = postQcgResponse?.SessionResult?.Fev1Grade ?? "NA";
         
         ArtiQ01InterpretationResponse response = await SendInterpretationPostRequest(request);
         
