@@ -1525,7 +1525,7 @@ public class OxiResultsViewModel : DesertViewModel
         {
             new Process
             {
-                StartInfo = { FileName = "explorer", Arguments = filename }
+                StartInfo = { FileName = "explorer", Arguments = "\"" + filename + "\"" }
             }.Start();
         }
 
