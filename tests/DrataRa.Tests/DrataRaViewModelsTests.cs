@@ -421,5 +421,34 @@ namespace DrataRa.Tests
                 SelectedPatientUtility.CurrentSelectedPatient = null;
             }
         }
+
+        private sealed class NoPopups : DrataRa.Interfaces.Views.IPopupService
+        {
+            public void ClosePopup(bool isConfirmed = false) { }
+            public void ShowNewPopup(DrataRa.Interfaces.Views.IPopupService.Control control, PopupType popupType = PopupType.GENERAL_POPUP) { }
+        }
+
+        [Fact]
+        public async Task NewHl7WebSocketConnectionIsSavedWithItsHostAndVersion()
+        {
+            var messages = new RecordingMessageBox();
+            var setup = new DrataRa.ViewModels.Interoperability.CustomInteroperabilityViewModel(Resolve<IInteroperabilityUnitOfWork>(), messages,
+                new NoPopups(), Resolve<DrataRa.Interfaces.Services.ISettingService>());
+            await setup.Load(0);
+            setup.Name = "Ward 3";
+            setup.SelectedStandard = setup.Standards.First(s => s.EnumElement == GaltaTia.Enums.InteroperabilityStandard.WebSocketHl7);
+            setup.SelectedHL7Standard = setup.HL7Standards.First(s => s.EnumElement == GaltaTia.Enums.HL7Standard.Hl7Version251);
+
+            // the host field shows 0.0.0.0:1024 and the version is chosen: the connection can be confirmed
+            Assert.True(setup.IsConfirmEnabled);
+            setup.ConfirmCommand.Execute(null);
+            for (int i = 0; i < 100 && messages.Infos.Count == 0 && messages.Errors.Count == 0; i++) await Task.Delay(100);
+            Assert.Single(messages.Infos);
+
+            using var db = new PelnoRiaDbContext(dbPath);
+            var configuration = Assert.IsType<SyviVia.AdditionalModels.ValneviaSupportedProviderInteroperabilityConfiguration>(
+                db.Set<SyviVia.AdditionalModels.InteroperabilityConnection>().Single(c => c.Name == "Ward 3").InteroperabilityConfigurations.Single(), exactMatch: false);
+            Assert.Equal(("0.0.0.0:1024", "{\"HL7Standard\":\"hl7version251\"}"), (configuration.EndpointUrl, configuration.InteroperabilitySettings));
+        }
     }
 }
