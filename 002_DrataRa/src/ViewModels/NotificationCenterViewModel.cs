@@ -232,6 +232,7 @@ public class NotificationCenterViewModel : DesertViewModel
 				AsyncUtility.DoOnMainThread(delegate
 				{
 					Notifications.Remove(nvm);
+					AppEventsNotificationCenter<DesertEvent>.UnsubscribeToEvent(DesertEvent.CHECK_NOTIFICATIONS, nvm);
 					NotifyPropertyChanged("IsThereAnyNotification");
 				});
 			});
