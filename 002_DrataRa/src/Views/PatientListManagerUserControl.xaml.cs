@@ -120,8 +120,8 @@ namespace DrataRa.Views
         {
           ViewModel.AddItemToSelection(x);
           x.IsSelected = true;
-          x.IsSelectable = new Tuple<bool, bool>(false, model.PatientsOrTests.IndexOf(model.SelectedPatient) % 2 == 1);
-          x.IsTestSelectable = new Tuple<bool, bool>(true, model.PatientsOrTests.IndexOf(model.SelectedPatient) % 2 == 1);
+          x.IsSelectable = new Tuple<bool, bool>(false, model.PatientsOrTests.IndexOf(x) % 2 == 1);
+          x.IsTestSelectable = new Tuple<bool, bool>(true, model.PatientsOrTests.IndexOf(x) % 2 == 1);
         });
 
         // - Unselected patients
