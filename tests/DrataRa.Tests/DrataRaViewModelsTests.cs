@@ -320,6 +320,14 @@ namespace DrataRa.Tests
             Assert.False(await Save(form));
 
             Assert.Equal("Errors found\n\r \n\rPatient code missing", Assert.Single(messages.Errors));
+
+            // the code given, but a birth date that does not exist: refused too, not saved with the date of the first try
+            (form.Code, form.DayOfBirth, form.MonthOfBirth) = ("G-8", "31", "02");
+            Assert.False(await Save(form));
+
+            Assert.Equal("Errors found\n\r \n\r" + AppResources.BirthDateValid, messages.Errors[1]);
+            using var db = new PelnoRiaDbContext(dbPath);
+            Assert.Empty(db.Patients);
         }
 
         [Fact]
@@ -449,6 +457,34 @@ namespace DrataRa.Tests
             var configuration = Assert.IsType<SyviVia.AdditionalModels.ValneviaSupportedProviderInteroperabilityConfiguration>(
                 db.Set<SyviVia.AdditionalModels.InteroperabilityConnection>().Single(c => c.Name == "Ward 3").InteroperabilityConfigurations.Single(), exactMatch: false);
             Assert.Equal(("0.0.0.0:1024", "{\"HL7Standard\":\"hl7version251\"}"), (configuration.EndpointUrl, configuration.InteroperabilitySettings));
+        }
+
+        [Fact]
+        public async Task BronchoChallengeFilterOfAChosenDayReachesTheTestList()
+        {
+            StoreFvcSession(); // FVC pre and post, another day
+            var bcSession = new SessionSpiro { Patient = NewPatient("B2", "Ada", "Conti"), DateAndTime = DateTime.Now };
+            bcSession.AddTrial(new TrialSpiro { TrialType = TrialTypeCode.FVC, PrePostTrial = PrePostTrialCode.BRCH, DateAndTime = bcSession.DateAndTime });
+            Store(bcSession);
+            var testList = new TestListViewModel();
+            try
+            {
+                // the filters popup: today chosen as the date, then the broncho-challenge tests, confirmed
+                var filters = new FiltersViewModel(null);
+                filters.DateFilterCommand.Execute(DateFilterType.SelectDate);
+                filters.TestFilterCommand.Execute(TestFilterType.FvcBronchoChallenge);
+                try { filters.ConfirmCommand.Execute(null); }
+                catch (TypeInitializationException) { } // closing the popup needs the WPF main window, after the filters are sent
+
+                for (int i = 0; i < 100 && testList.Tests.Count == 0; i++) await Task.Delay(100);
+                Assert.Equal(new[] { bcSession.Id }, testList.Tests.Select(t => t.Model.Id));
+            }
+            finally
+            {
+                foreach (var appEvent in new[] { DesertEvent.FilterApplied, DesertEvent.TestListTrialApproved, DesertEvent.TestDeleted, DesertEvent.PatientDeletionOngoing,
+                    DesertEvent.ApplyGlobalPatient, DesertEvent.ReleaseVersionUpdated, DesertEvent.MedicalReport, DesertEvent.ConditionsChanged, DesertEvent.StartTheSpiro })
+                    AppEventsNotificationCenter<DesertEvent>.UnsubscribeToEvent(appEvent, testList);
+            }
         }
     }
 }
