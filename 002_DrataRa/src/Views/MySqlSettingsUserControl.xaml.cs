@@ -80,7 +80,9 @@ namespace DrataRa.Views
             }
             string newText = "";
             var senderTextbox = sender as BorderedPlaceHolderUserControl;
-            newText = (senderTextbox.MainText != null) ? senderTextbox.MainText + e.Text : e.Text;
+            newText = e.OriginalSource is TextBox textBox
+                ? textBox.Text.Remove(textBox.SelectionStart, textBox.SelectionLength).Insert(textBox.SelectionStart, e.Text)
+                : (senderTextbox.MainText != null) ? senderTextbox.MainText + e.Text : e.Text;
 
             // Verificar si el texto completo es un puerto válido
             if (!int.TryParse(newText, out int port) || newText.Length > 5)
