@@ -273,5 +273,34 @@ namespace DrataRa.Tests
             using var main = new PelnoRiaDbContext(DbPath);
             Assert.True(main.Users.Single().IsSuperUser);
         }
+
+        [Fact]
+        public void DefaultStateOfAUserSettingIsReadFromTheSelectedUser()
+        {
+            PublishStartedServices();
+            // three users have each chosen their turbine
+            int[] ids;
+            using (var db = new PelnoRiaDbContext(DbPath))
+            {
+                var users = new[] { "ANN", "BOB", "CARL" }.Select(name => new SyviVia.AdditionalModels.User
+                {
+                    Username = name, Password = "", CreationDate = DateTime.Now,
+                    Settings = new() { new SyviVia.AdditionalModels.UserSetting { SettingKey = SettingKey.Selected_Turbine, Value = "1", CreationDate = DateTime.Now } }
+                }).ToList();
+                db.Users.AddRange(users);
+                db.SaveChanges();
+                ids = users.Select(u => u.Id).ToArray();
+            }
+
+            UserHelper.SelectedUserID = ids[0];
+            try
+            {
+                Assert.False(SettingService.HasDefaultValue(SettingKey.Selected_Turbine));
+            }
+            finally
+            {
+                UserHelper.SelectedUserID = 0;
+            }
+        }
     }
 }
