@@ -79,9 +79,9 @@ public partial class App : Application
         StartupCheckUtility.CheckForAdvertisement();
     }
 
-    protected override async void OnExit(ExitEventArgs e)
+    protected override void OnExit(ExitEventArgs e)
     {
-        await AppHost.StopAsync();
+        Task.Run(() => AppHost.StopAsync()).GetAwaiter().GetResult();
         base.OnExit(e);
     }
 }
