@@ -128,4 +128,16 @@ public class ValsaToTests
         Assert.Equal(result.Result.ToString(), document.Id);
         Assert.Equal(new byte[] { 0x25, 0x50, 0x44, 0x46, 0xFB, 0xFF }, document.Content[0].Attachment.Data);
     }
+
+    [Fact]
+    public async System.Threading.Tasks.Task Provider_WithRefusedTokenReturnsNoHeight()
+    {
+        using var server = StartAthena();
+        var provider = new AthenaHealthProvider(server.BaseUrl + "athena/", new AthenaServerAuthentication("expired-token"));
+
+        var heights = await provider.GetPatientMeasuredHeight("E-6", null);
+
+        Assert.Empty(heights);
+        Assert.Null(provider.PracticeId);
+    }
 }
