@@ -21,7 +21,7 @@ public static class WinFormSpiroChartUtility
         ChartImageFileFormat chartImageFileFormat = ChartImageFileFormat.PNG
     )
     {
-        var chart = WinFormChartUtility.InitializeFvcChronologyChart();
+        using var chart = WinFormChartUtility.InitializeFvcChronologyChart();
         _ = GetFvcChronologyChart(chart, chartType, trials, curvesColors);
         return WinFormChartUtility.GetImage(chart, chartImageFileFormat);
     }
@@ -47,7 +47,7 @@ public static class WinFormSpiroChartUtility
         Color? color = null
     )
     {
-        var chart = WinFormChartUtility.InitializeChart(withPost);
+        using var chart = WinFormChartUtility.InitializeChart(withPost);
         _ = GetChart(
             chart,
             chartType,
@@ -91,7 +91,7 @@ public static class WinFormSpiroChartUtility
         Color? color = null
     )
     {
-        var chart = WinFormChartUtility.InitializeAllCurvesChart(withPost);
+        using var chart = WinFormChartUtility.InitializeAllCurvesChart(withPost);
         _ = GetAllCurvesChart(
             chart,
             chartType,
@@ -225,7 +225,7 @@ public static class WinFormSpiroChartUtility
 
     public static Stream GetBronchoChallengeChartImage(SessionSpiro sessionSpiro)
     {
-        var bronchoChallengeChart = WinFormChartUtility.InitializeBronchoChallengeChart(
+        using var bronchoChallengeChart = WinFormChartUtility.InitializeBronchoChallengeChart(
             sessionSpiro
         );
 
@@ -235,7 +235,7 @@ public static class WinFormSpiroChartUtility
 
     public static Stream GetQuadrantMatrixChartImage(SessionSpiro sessionSpiro)
     {
-        var chart = new Chart
+        using var chart = new Chart
         {
             BackColor = Color.White,
             Height = 600,
