@@ -50,7 +50,7 @@ namespace RenraLio
 
         public static System.IO.Stream GetCombinedImage(TrialOxi trialOxi, ChartImageFileFormat fileFormat)
         {
-            var chart = CreateCombinedChart(trialOxi);
+            using var chart = CreateCombinedChart(trialOxi);
             return SaveChartToStream(chart, fileFormat);
         }
 
