@@ -49,7 +49,7 @@ namespace BradeRio.Extension
             {
                 return -fev1FallAbsoluteValue;
             }
-            return fev1FallAbsoluteValue;
+            return Math.Abs(fev1FallAbsoluteValue);
         }
 
         public static bool IsBronchoChallengeSessionComplete(this SessionSpiro session)
