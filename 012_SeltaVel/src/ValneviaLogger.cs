@@ -204,7 +204,8 @@ namespace SeltaVel
                 {
                     while (debugLogTaskInProgress)
                     {
-                        if (debugLogCollection.TryTake(out var logArray))
+                        int pending = debugLogCollection.Count;
+                        while (pending-- > 0 && debugLogCollection.TryTake(out var logArray))
                         {
                             try
                             {
