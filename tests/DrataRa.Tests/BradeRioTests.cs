@@ -1,4 +1,5 @@
 using BradeRio;
+using BradeRio.Extension;
 using Xunit;
 
 namespace DrataRa.Tests;
@@ -145,5 +146,34 @@ public class BradeRioTests
         Assert.Equal(0, read[1].MeasuredValuePercPred); // no predicted value
         Assert.Equal(40000, read[2].MeasuredValue, 6);
         Assert.Empty(Utils.DecompressParameters(Utils.CompressParameters(new List<Parameter>()), TrialTypeCode.FVC));
+    }
+
+    [Fact]
+    public void Pc20AndPd20InterpolateFromADoseThatRaisedFev1()
+    {
+        // PRE and diluent FEV1 2.80 L; 1 mg/mL (0.2 mg) raises it to 2.94 L (a fall of -5 %), 2 mg/mL (0.4 mg) lowers it to 2.10 L (25 %)
+        var session = new SessionSpiro(new Patient { LastName = "Rossi" }, T0);
+        foreach (var (minute, prePost, fev1, dose, concentration) in new[]
+                 { (0, PrePostTrialCode.Pre, 2.8, 0f, 0f), (10, PrePostTrialCode.BRCH, 2.8, 0f, 0f), (15, PrePostTrialCode.BRCH, 2.94, 0.2f, 1f), (20, PrePostTrialCode.BRCH, 2.1, 0.4f, 2f) })
+            session.AddTrial(new TrialSpiro
+            {
+                TrialType = TrialTypeCode.FVC, PrePostTrial = prePost, BestOrder = 1, IsAcceptable = true, DateAndTime = T0.AddMinutes(minute),
+                BcAgentDosage = dose, BcAgentConcentration = concentration, Parameters = new List<Parameter> { new ParameterSpiro(ParameterCode.FEV1, fev1) }
+            });
+
+        // 20 % lies 25/30 of the way from the -5 % to the 25 % fall on the log dose scale
+        Assert.Equal(Math.Pow(2, 25.0 / 30), session.GetPc20Value()!.Value, 3);
+        Assert.Equal(0.2 * Math.Pow(2, 25.0 / 30), session.GetPd20Value()!.Value, 3);
+        Assert.Equal(5, SessionExtensions.GetFev1FallSignedValue(2.8, 2.8, 2.94), 6);
+    }
+
+    [Fact]
+    public void VentilationKeepsItsLitresPerMinuteWhenTheTrialIsStoredAndRead()
+    {
+        var measured = new TrialSpiro { TrialType = TrialTypeCode.VC, Parameters = new List<Parameter> { new ParameterSpiro(ParameterCode.VE, 12.0) } };
+
+        var read = new TrialSpiro { TrialType = TrialTypeCode.VC, ParametersCompressed = measured.ParametersCompressed };
+
+        Assert.Equal(12, read.GetParamaterMeasuredValue(ParameterCode.VE), 6);
     }
 }
