@@ -307,4 +307,21 @@ public class MidaVikTests
         Assert.True(done.Wait(10000));
         Assert.Equal(TestEndMode.AbortedByUser, aborted);
     }
+
+    [Fact]
+    public void RealTimeVc_OnADisposableTurbineOnlyDevice_StreamsItsVolumes()
+    {
+        var usb = new AlvaRoTests.StandInUsb();
+        usb.Feed(0x40, 0x00, 0x0A, 0x20, 0x13, 0xEC, 0x20, 0x14, 0x82);
+        var device = UsbDevice(usb);
+        device.Info.TypeId = DeviceType.minispirlight;
+        var volumes = new List<double>();
+        using var done = new ManualResetEventSlim();
+        device.OnVcVolumeTime += (s, e) => { volumes.Add(e.Volume); if (volumes.Count == 2) done.Set(); };
+
+        device.StartTest(TestType.VC, TurbineType.Disposable);
+
+        Assert.True(done.Wait(10000));
+        Assert.Equal(new[] { 1.0, 2.5 }, volumes.Select(v => Math.Round(v, 2)));
+    }
 }
