@@ -380,4 +380,18 @@ public class ZalvaZaTests
         File.WriteAllText(path, content);
         return path;
     }
+
+    [Fact]
+    public void Hl7ExportIsImportedBackWithDecimalHeightAndWeightOnACommaDecimalSystem()
+    {
+        var session = MakeSession();
+        session.Patient.Height = 172.5;
+        session.Patient.Weight = 60.5;
+        var hl7 = new HL7Exporter().ExportSessions([session]);
+
+        CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("it-IT");
+        var patient = Assert.Single(new HL7Importer(hl7).ConvertToPatients(out _));
+
+        Assert.Equal((172.5, 60.5), (patient.Height, patient.Weight));
+    }
 }
