@@ -196,4 +196,45 @@ public class ObveLioTests
         Assert.Equal("L/s", ((Quantity)pefObservation.Value).Unit);
         Assert.Equal(9.6m, decimal.Round(pefObservation.ReferenceRange[0].High.Value!.Value, 6));
     }
+
+    [Fact]
+    public async System.Threading.Tasks.Task AnthropometricsGetter_ReadsMeasureTakenOverAPeriod()
+    {
+        using var server = FhirStandIn.Start();
+        var weight = FhirStandIn.Measure("p1", "3141-9", 70.5m, "kg", "2024-03-01T10:00:00+00:00");
+        weight.Effective = new Period { Start = "2024-03-01T10:00:00+00:00", End = "2024-03-01T10:05:00+00:00" };
+        await FhirStandIn.Client(server.FhirBaseUrl).CreateAsync(weight);
+
+        var weights = await new FhirPatientAnthropometricsGetter(server.FhirBaseUrl, null).GetPatientMeasuredWeight("p1", null);
+
+        var result = Assert.Single(weights).Result;
+        Assert.Equal(70.5, result.MeasuredValue);
+        Assert.Equal(new DateTimeOffset(2024, 3, 1, 10, 0, 0, TimeSpan.Zero).LocalDateTime, result.DateAndTime);
+    }
+
+    [Fact]
+    public async System.Threading.Tasks.Task DemographicsGetter_WorkListReadsAppointmentWithARoleOnlyParticipant()
+    {
+        using var server = FhirStandIn.Start();
+        var client = FhirStandIn.Client(server.FhirBaseUrl);
+        await client.UpdateAsync(FhirStandIn.Patient("p1", "Anna", "Rossi", "1980-04-12", AdministrativeGender.Female));
+        await client.CreateAsync(new Appointment
+        {
+            Status = Appointment.AppointmentStatus.Booked,
+            Start = new DateTimeOffset(2024, 5, 6, 9, 0, 0, TimeSpan.Zero),
+            Participant =
+            {
+                new Appointment.ParticipantComponent
+                {
+                    Type = { new CodeableConcept("http://terminology.hl7.org/CodeSystem/v3-ParticipationType", "ATND") },
+                    Status = ParticipationStatus.NeedsAction
+                },
+                new Appointment.ParticipantComponent { Actor = new ResourceReference("Patient/p1"), Status = ParticipationStatus.Accepted }
+            }
+        });
+
+        var patients = await new FhirPatientDemographicsGetter(server.FhirBaseUrl, null).GetPatientsWorkList(new DateTime(2024, 5, 6));
+
+        Assert.Equal("Rossi", Assert.Single(patients).Result.LastName);
+    }
 }
