@@ -108,6 +108,7 @@ public class ZalvaZaTests
         Assert.Equal(("P001", EthnicCode.Caucasian, SmokingStatus.Smoker), (xPatient.Patient.InteroperabilityId, xPatient.Patient.Ethnicity, xPatient.Patient.SmokingStatus));
         Assert.Null(xPatient.SessionDateAndTime);
         Assert.Equal(ProtocolSpecificProvider.None, xPatient.ImportProcedureNotes.SpecificProvider);
+        Assert.True(xPatient.ImportProcedureNotes.SmokerFieldPresentInPatientRepresentation);
     }
 
     [Fact]

@@ -63,6 +63,7 @@ namespace ZalvaZa.Services
 
             var procedureNotes = new ImportProcedureNotes
             {
+                SmokerFieldPresentInPatientRepresentation = patientData.Smoker != null,
                 SpecificProvider = patientData.SpecificProvider == "1c6D8e+0EgfeDOEC/I3MdQ"
                     ? ProtocolSpecificProvider.Norav : ProtocolSpecificProvider.None
             };
