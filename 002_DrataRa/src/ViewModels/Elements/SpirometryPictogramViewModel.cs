@@ -381,7 +381,8 @@ public class SpirometryPictogramViewModel : DesertViewModel<SessionSpiro>
 		int? num = base.Model?.Id;
 		if (num.HasValue)
 		{
-			DrataRaDependencyInjector.Instance.Resolve<ISessionUnitOfWork>().UpdateMedicalReport(base.Model.Id, Notes);
+			using ISessionUnitOfWork sessionUnitOfWork = DrataRaDependencyInjector.Instance.Resolve<ISessionUnitOfWork>();
+			sessionUnitOfWork.UpdateMedicalReport(base.Model.Id, Notes);
 		}
 	}
 
