@@ -58,6 +58,13 @@ internal abstract class BaseSpirometryCurveOptimizer<T>(IChart chart, bool isFvc
 
                 await Task.Delay(30);
             }
+
+            // Push the points that arrived after the last cycle.
+            var remainingPoints = ProcessPoints();
+            if (remainingPoints.Count > 0)
+            {
+                Application.Current.Dispatcher.Invoke(() => MethodToInvoke(remainingPoints));
+            }
         });
     }
 
