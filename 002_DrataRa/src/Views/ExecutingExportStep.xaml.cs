@@ -194,7 +194,7 @@ namespace DrataRa.Views
                 feViewModel.IsDownloaded = retData == DialogResult.OK || retData == DialogResult.Yes;
                 if (feViewModel.IsDownloaded)
                 {
-                    if (File.Exists(ValneviaFilePaths.ValneviaSpiroExportDatabaseFilePath))
+                    if (feViewModel.GlobalValneviaDbFileContent != null && File.Exists(ValneviaFilePaths.ValneviaSpiroExportDatabaseFilePath))
                     {
                         if (File.Exists(saveFileDialog.FileName))
                         {
