@@ -108,6 +108,7 @@ public class ZalvaZaTests
         Assert.Equal(("P001", EthnicCode.Caucasian, SmokingStatus.Smoker), (xPatient.Patient.InteroperabilityId, xPatient.Patient.Ethnicity, xPatient.Patient.SmokingStatus));
         Assert.Null(xPatient.SessionDateAndTime);
         Assert.Equal(ProtocolSpecificProvider.None, xPatient.ImportProcedureNotes.SpecificProvider);
+        Assert.True(xPatient.ImportProcedureNotes.SmokerFieldPresentInPatientRepresentation);
     }
 
     [Fact]
@@ -379,5 +380,19 @@ public class ZalvaZaTests
         var path = Path.Combine(Path.GetTempPath(), $"zalvaza-{Guid.NewGuid():N}.txt");
         File.WriteAllText(path, content);
         return path;
+    }
+
+    [Fact]
+    public void Hl7ExportIsImportedBackWithDecimalHeightAndWeightOnACommaDecimalSystem()
+    {
+        var session = MakeSession();
+        session.Patient.Height = 172.5;
+        session.Patient.Weight = 60.5;
+        var hl7 = new HL7Exporter().ExportSessions([session]);
+
+        CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("it-IT");
+        var patient = Assert.Single(new HL7Importer(hl7).ConvertToPatients(out _));
+
+        Assert.Equal((172.5, 60.5), (patient.Height, patient.Weight));
     }
 }

@@ -27,7 +27,7 @@ namespace ZalvaZa.Services
                 {
                     GetPatientInfoFromSingleLine(line, ref patientData);
                 }
-            } while (!string.IsNullOrEmpty(line));
+            } while (line != null);
 
             sr.Close();
 
@@ -63,6 +63,7 @@ namespace ZalvaZa.Services
 
             var procedureNotes = new ImportProcedureNotes
             {
+                SmokerFieldPresentInPatientRepresentation = patientData.Smoker != null,
                 SpecificProvider = patientData.SpecificProvider == "1c6D8e+0EgfeDOEC/I3MdQ"
                     ? ProtocolSpecificProvider.Norav : ProtocolSpecificProvider.None
             };
@@ -154,7 +155,7 @@ namespace ZalvaZa.Services
 
         private DateTime ConvertStringDataToDateTime(string date)
         {
-            if (string.IsNullOrWhiteSpace(date))
+            if (string.IsNullOrWhiteSpace(date) || !DateTime.TryParseExact(date, "ddMMyyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out _))
             {
                 date = DateTime.Now.ToString("ddMMyyyy");
             }

@@ -10,6 +10,7 @@ internal abstract class BaseSpirometryCurveOptimizer<T>(IChart chart, bool isFvc
 {
     protected AddPointsDelegate MethodToInvoke;
     protected bool Stopped;
+    private CancellationTokenSource _loopCts;
     protected bool IsFvcFlowVolumeRealTime = isFvcFlowVolumeRealTime;
 
     protected readonly BlockingCollection<T> Points = [];
@@ -37,10 +38,13 @@ internal abstract class BaseSpirometryCurveOptimizer<T>(IChart chart, bool isFvc
     internal virtual void SubscribeToDeviceCallback()
     {
         Stopped = false;
+        IsFirstFlow = true;
+        _loopCts?.Cancel();
+        var loopCts = _loopCts = new CancellationTokenSource();
 
         Task.Run(async () =>
         {
-            while (!Stopped)
+            while (!Stopped && !loopCts.IsCancellationRequested)
             {
                 var volumesAndTimes = ProcessPoints();
 
@@ -53,6 +57,13 @@ internal abstract class BaseSpirometryCurveOptimizer<T>(IChart chart, bool isFvc
                 }
 
                 await Task.Delay(30);
+            }
+
+            // Push the points that arrived after the last cycle.
+            var remainingPoints = ProcessPoints();
+            if (remainingPoints.Count > 0)
+            {
+                Application.Current.Dispatcher.Invoke(() => MethodToInvoke(remainingPoints));
             }
         });
     }
@@ -75,6 +86,7 @@ internal abstract class BaseSpirometryCurveOptimizer<T>(IChart chart, bool isFvc
     internal virtual void UnsubscribeToDeviceCallback()
     {
         Stopped = true;
+        _loopCts?.Cancel();
     }
 
     protected delegate void AddPointsDelegate(List<T> points);

@@ -304,7 +304,7 @@ public class SpirometryPictogramViewModel : DesertViewModel<SessionSpiro>
 			SecondOpinion secondOpinionBySessionId = secondOpinionUnitOfWork.GetSecondOpinionBySessionId(base.Model.Id);
 			if (secondOpinionBySessionId != null)
 			{
-				SecondOpinionText += string.Format(secondOpinionBySessionId.SecondOpinionText);
+				SecondOpinionText += secondOpinionBySessionId.SecondOpinionText;
 				_isSecondOpinionTextVisible = true;
 			}
 		}
@@ -381,7 +381,8 @@ public class SpirometryPictogramViewModel : DesertViewModel<SessionSpiro>
 		int? num = base.Model?.Id;
 		if (num.HasValue)
 		{
-			DrataRaDependencyInjector.Instance.Resolve<ISessionUnitOfWork>().UpdateMedicalReport(base.Model.Id, Notes);
+			using ISessionUnitOfWork sessionUnitOfWork = DrataRaDependencyInjector.Instance.Resolve<ISessionUnitOfWork>();
+			sessionUnitOfWork.UpdateMedicalReport(base.Model.Id, Notes);
 		}
 	}
 
