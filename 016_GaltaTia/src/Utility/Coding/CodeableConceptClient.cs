@@ -75,7 +75,6 @@ namespace GaltaTia.Utility.Coding
             var webClient = new WebClient();
             webClient.Headers[HttpRequestHeader.ContentType] = "application/json";
             byte[] json = Encoding.UTF8.GetBytes(namesArray.ToString());
-            File.WriteAllBytes(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\MIR\HL7v3\file", json);
             byte[] response = webClient.UploadData(CodingWebApiUrl, json);
             var jsonArray = JsonConvert.DeserializeObject(Encoding.UTF8.GetString(response)) as JArray;
             return jsonArray;
