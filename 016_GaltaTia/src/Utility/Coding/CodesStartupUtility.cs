@@ -193,7 +193,7 @@ namespace GaltaTia.Utility.Coding
 			yield return new ValneviaCodeableConcept("T88", "SpO2 % < 88", "OX-00060-MSR", "");
 			yield return new ValneviaCodeableConcept("T89", "SpO2 % < 89", "OX-00048-MSR", "");
 			yield return new ValneviaCodeableConcept("T90", "SpO2 % < 90", "OX-00047-MSR", "");
-			yield return new ValneviaCodeableConcept("TACHYCARDIA_EVENTS", "Tachycardia % of Total Time", "OX-00062-MSR", "");
+			yield return new ValneviaCodeableConcept("TACHYCARDIA_EVENTS", "Number of Tachycardia Events", "OX-00062-MSR", "");
 			yield return new ValneviaCodeableConcept("TACHYCARDIA_PERC_TOT_TIME", "Tachycardia % of Total Time", "OX-00064-MSR", "");
 			yield return new ValneviaCodeableConcept("TEST_TYPE_FVC", "Spirometry test: Forced Vital Capacity type", "SP-00116-OTH", "");
 			yield return new ValneviaCodeableConcept("TEST_TYPE_HR", "Oximetry test: Heart rate type", "OX-00119-OTH", "8889-8");
