@@ -58,6 +58,8 @@ namespace VeldaTia
 
         public async Task GetSessionsInterpretationAsync(bool shouldCalculatePredicted = true)
         {
+            SyncContext = SynchronizationContext.Current;
+
             await Task.Run(() =>
             {
                 CalculateArchiveInterpretation(shouldCalculatePredicted);

@@ -211,4 +211,22 @@ public class VeldaTiaTests
         Assert.Equal(Interpretation.NormalSpirometry, spiro.SpirometryDetails.InterpretationPre);
         Assert.Equal(95, trial.Parameters.Single(p => p.Code == ParameterCode.OXI_GENERIC_SPO2AVG).MeasuredValue);
     }
+
+    [Fact]
+    public void AsyncServiceReportsCompletion()
+    {
+        var archive = new Archive();
+        archive.Sessions.Add(GoodSession());
+        ArchiveInterpretedArgs done = null;
+        var previous = SynchronizationContext.Current;
+        SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+        try
+        {
+            new VeldaTiaService(archive, null, (s, e) => done = e, VeldaTiaConfiguration.GenerateDefault())
+                .GetSessionsInterpretationAsync(false).GetAwaiter().GetResult();
+        }
+        finally { SynchronizationContext.SetSynchronizationContext(previous); }
+
+        Assert.Equal(1, done?.NumOfRecords);
+    }
 }
