@@ -194,6 +194,15 @@ public class VeldaTiaTests
     }
 
     [Fact]
+    public void PostInterpretationGradesObstructionFromPostFev1()
+    {
+        var session = Interpret(PrePostSession(2.90));  // pre FEV1 67 % pred, post FEV1 81 % pred
+
+        Assert.Equal(Interpretation.ModerateObstruction, session.SpirometryDetails.InterpretationPre);
+        Assert.Equal(Interpretation.MildObstruction, session.SpirometryDetails.InterpretationPostBd);
+    }
+
+    [Fact]
     public void ServiceInterpretsEverySessionOfAnArchive()
     {
         var archive = new Archive();

@@ -87,7 +87,7 @@ namespace VeldaTia.Spirometry.Extensions
             postCalcEvf1 = Utils.TruncateAndRound(postCalcEvf1, 1);
 
             // FEF 25-75% POST
-            if (postFef2575 > 0 || fef2575_Theo > 0)
+            if (postFef2575 > 0 && fef2575_Theo > 0)
             {
                 postFef2575P = postFef2575 / fef2575_Theo * 100;
             }
@@ -149,7 +149,7 @@ namespace VeldaTia.Spirometry.Extensions
             else // avec BD
             {
                 Interpretation postObstrSeverityIndex;
-                postObstrSeverityIndex = AutomaticInterpretation.GetObstrSeverityIndex(preCalcEvf1);
+                postObstrSeverityIndex = AutomaticInterpretation.GetObstrSeverityIndex(postCalcEvf1);
                 if (mustInterpretPost)
                 {
                     if (postBestCvf > preBestCvf)
