@@ -70,7 +70,7 @@ namespace VeldaTia.Spirometry.Extensions
             preCalcFev1 = Utils.TruncateAndRound(preCalcFev1, 1);
 
             // Calc FEF 25-75%
-            if (session.GetBestSessionParameter(ParameterCode.FEF2575, MeasureUnitCode.L) > 0 ||
+            if (session.GetBestSessionParameter(ParameterCode.FEF2575, MeasureUnitCode.L) > 0 &&
                 session.GetPredictedParameter(ParameterCode.FEF2575, MeasureUnitCode.L) > 0)
             {
                 preFef2575P = Convert.ToDouble(session.GetBestSessionParameter(ParameterCode.FEF2575, MeasureUnitCode.L)) /
