@@ -161,7 +161,7 @@ namespace VeldaTia.Spirometry.Extensions
             {
                 session.SpirometryDetails.ATS2005QualityControlGradePRE = QualityControlGradeCode.B;
             }
-            else if (range < 0.100)
+            else if (range <= 0.100)
             {
                 if (difference_2 > 0.1)
                 {
