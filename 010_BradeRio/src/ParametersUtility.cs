@@ -53,7 +53,7 @@ namespace BradeRio
         }
         private static double Truncate(double pVal, int decimals)
         {
-            return ((int)(pVal * Math.Pow(10, decimals)) / Math.Pow(10, decimals));
+            return ((int)Math.Round(pVal * Math.Pow(10, decimals), 9) / Math.Pow(10, decimals));
         }
 
 

@@ -877,7 +877,7 @@ public class WalkTestAnalysis
 
     private double Truncate(double val, byte decimals)
     {
-        return Math.Round((int)(val * Math.Pow(10, decimals)) / Math.Pow(10, decimals));
+        return Math.Round((int)Math.Round(val * Math.Pow(10, decimals), 9) / Math.Pow(10, decimals));
     }
 
     private double TruncateAndRound(double val, byte roundDecimals)
