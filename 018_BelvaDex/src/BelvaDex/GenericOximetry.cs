@@ -118,7 +118,7 @@ namespace BelvaDex
             // let us take the first 3 minutes as baseline
             double AcumulatorTemp = 0;
             double AcumulatorForPIMean = 0;
-            byte MinSpo2Temp = 100;
+            byte MinSpo2Temp = byte.MaxValue;
             byte MaxSpo2Temp = 0;
             double PulseAcumulator = 0;
             int CountForDeltaIndex = 0;
@@ -228,16 +228,16 @@ namespace BelvaDex
             {
                 MeanSpo2 = AcumulatorTemp / AnalisisCount;
                 MinSpo2 = MinSpo2Temp;
-                if ((MinSpo2Temp == 100))
+                if ((MinSpo2Temp == byte.MaxValue))
                 {
                     MinSpo2 = 0;
                 }
                 MaxSpo2 = MaxSpo2Temp;
 
-                DeltaIndex = PulseAcumulator / CountFor12;
+                DeltaIndex = CountFor12 > 0 ? PulseAcumulator / CountFor12 : 0;
 
                 LowSpo2Events = LowSpo2Ev;
-                LowSpo2Time = ((((T5Event - 1) * Step)) + (LowSpo2Ev * 20));
+                LowSpo2Time = ((((T5Event - LowSpo2Ev) * Step)) + (LowSpo2Ev * 20));
 
                 if ((CountFor90 > 0))
                 {
@@ -463,8 +463,8 @@ namespace BelvaDex
                 if (PulsePointsBuffer.Length == 0)
                     return (0);
 
-                short minPR = PulsePointsBuffer[0];
-                short maxPR = PulsePointsBuffer[0];
+                short minPR = 0;
+                short maxPR = 0;
                 int analysisTime = 0;
                 int meanPR = 0;
                 int MeanOfBaselineTimeAcumulator = 0;
