@@ -250,4 +250,29 @@ public class BelvaDexTests
 
         Assert.Equal(641, Value(result, ParameterCode.OXI_6WT_DISTANCE_PREDICTED));   // (757 * 175 - 502 * 50 - 176 * 70 - 30900) / 100 = 641.55
     }
+
+    [Fact]
+    public void HolterRunOfNineteenHoursIsAnalysedToTheEnd()
+    {
+        // 70000 s at 96 %, 34000 s of them at 88 %, a dip and a pulse rise after point 65535
+        var spo2 = Enumerable.Repeat((byte)96, 70000).ToList();
+        for (int k = 20000; k < 54000; k++) spo2[k] = 88;
+        for (int k = 0; k <= 8; k++) spo2[66000 + k] = (byte)(96 - k);
+        for (int k = 9; k <= 18; k++) spo2[66000 + k] = 88;
+        for (int k = 19; k <= 26; k++) spo2[66000 + k] = (byte)(88 + (k - 18));
+        var trial = Curve(spo2, hr: 60);
+        var points = trial.CurvePoints.Cast<CurvePointOxi>().ToList();
+        for (int k = 0; k <= 30; k++) points[66000 + k].HeartRate = (short)(k <= 10 ? 60 + 2 * k : k <= 20 ? 80 : 80 - 2 * (k - 20));
+
+        // as the Holter results screen and the Holter report run it
+        var holter = new HolterOximetry().HolterOximetryAnalisys(trial);
+        var hr = new SleepHr().SleepHrAnalisys(trial);
+        var report = new SleepOximetry().SleepOximetryAnalisys(trial);
+
+        Assert.Equal(33999, Value(holter, ParameterCode.OXI_SLEEP_NOD89DURATION));
+        Assert.Equal(1, Value(holter, ParameterCode.OXI_SLEEP_NUMDESAT));
+        Assert.Equal(1, Value(hr, ParameterCode.OXI_SLEEP_HR_VAR_NUM));
+        Assert.Equal(33999, Value(report, ParameterCode.OXI_SLEEP_NOD89DURATION));
+        Assert.Equal(1, Value(report, ParameterCode.OXI_SLEEP_NUMDESAT));
+    }
 }

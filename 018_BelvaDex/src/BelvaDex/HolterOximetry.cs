@@ -470,15 +470,15 @@ namespace BelvaDex
                         OxiPointsBuffer[DesMIN_Pos],                  //[5]  
                         OxiPointsBuffer[m],                   //[6]  
                         OxiPointsBuffer[DesMAX1_prev],                 //[7]  
-                        System.Convert.ToByte(l >> 8),                  //[8]  Offset_MAX1pos_b1
+                        System.Convert.ToByte((l >> 8) & 255),                  //[8]  Offset_MAX1pos_b1
                         System.Convert.ToByte(l & 255),                 //[9]  Offset_MAX1pos_b2
-                        System.Convert.ToByte(CurrMDpos >> 8),                  //[10] Offset_MDpos_b1
+                        System.Convert.ToByte((CurrMDpos >> 8) & 255),                  //[10] Offset_MDpos_b1
                         System.Convert.ToByte(CurrMDpos & 255),                 //[11] Offset_MDpos_b2
-                        System.Convert.ToByte(DesMIN_Pos >> 8),                  //[12] Offset_MINpos_b1
+                        System.Convert.ToByte((DesMIN_Pos >> 8) & 255),                  //[12] Offset_MINpos_b1
                         System.Convert.ToByte(DesMIN_Pos & 255),                 //[13] Offset_MINpos_b2
-                        System.Convert.ToByte(m >> 8),                  //[14] Offset_FI1pos_b1
+                        System.Convert.ToByte((m >> 8) & 255),                  //[14] Offset_FI1pos_b1
                         System.Convert.ToByte(m & 255),                 //[15] Offset_FI1pos_b2
-                        System.Convert.ToByte(DesMAX1_prev >> 8),               //[16] Offset_MAX2pos_b1
+                        System.Convert.ToByte((DesMAX1_prev >> 8) & 255),               //[16] Offset_MAX2pos_b1
                         System.Convert.ToByte(DesMAX1_prev & 255),              //[17] Offset_MAX2pos_b2
                         System.Convert.ToByte(MDmax1_diff)               //[18] Offset_DROPval_b1
                     };
@@ -999,7 +999,7 @@ namespace BelvaDex
                             {
                                 iCountEq0++;
                                 sum += curr_spo2value;
-                                Avg_spo2 = sum / iCountEq0;
+                                Avg_spo2 = (double)sum / iCountEq0;
                                 Avg_spo2 = Math.Round(Avg_spo2);
 
                             }
@@ -1096,17 +1096,17 @@ namespace BelvaDex
 
                 if (totalNOD4_len > 0)
                 {
-                    NOD4_Duration_sec = Convert.ToInt16((totalNOD4_len - 1) * SpO2_TimeStep);
+                    NOD4_Duration_sec = Convert.ToInt32((totalNOD4_len - 1) * SpO2_TimeStep);
                 }
 
                 if (totalNOD85_len > 0)
                 {
-                    NOD85_Duration_sec = Convert.ToInt16((totalNOD85_len - 1) * SpO2_TimeStep);
+                    NOD85_Duration_sec = Convert.ToInt32((totalNOD85_len - 1) * SpO2_TimeStep);
                 }
 
                 if (totalNOD89_len > 0)
                 {
-                    NOD89_Duration_sec = Convert.ToInt16((totalNOD89_len - 1) * SpO2_TimeStep);
+                    NOD89_Duration_sec = Convert.ToInt32((totalNOD89_len - 1) * SpO2_TimeStep);
                 }
 
                 if (NOD4_Tot_Events > 0)

@@ -292,15 +292,15 @@ namespace BelvaDex
                                           						    (byte)HRPointsBuffer[HR_MAX],
 								                                    (byte)HRPointsBuffer[pFI2pos],
 								                                    (byte)HRPointsBuffer[PrevMin2pos],
-                                          						    Convert.ToByte(pFI_1pos>>8),
+                                          						    Convert.ToByte((pFI_1pos>>8)&255),
                                           						    Convert.ToByte(pFI_1pos&255),
-                                          						    Convert.ToByte(CurrHRVarpos>>8),
+                                          						    Convert.ToByte((CurrHRVarpos>>8)&255),
                                           						    Convert.ToByte(CurrHRVarpos&255),
-                                          						    Convert.ToByte(HR_MAX>>8),
+                                          						    Convert.ToByte((HR_MAX>>8)&255),
                                           						    Convert.ToByte(HR_MAX&255),
-                                          						    Convert.ToByte(pFI2pos>>8),
+                                          						    Convert.ToByte((pFI2pos>>8)&255),
                                           						    Convert.ToByte(pFI2pos&255),
-                                          						    Convert.ToByte(HR_MAX>>8),
+                                          						    Convert.ToByte((HR_MAX>>8)&255),
                                           						    Convert.ToByte(HR_MAX&255),   //Last max
 								                                    Convert.ToByte(CurrRise)
 			                                                       };

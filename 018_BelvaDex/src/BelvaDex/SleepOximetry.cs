@@ -383,7 +383,7 @@ namespace BelvaDex
                                         Convert.ToByte((OxiBuffCount) >> 8), Convert.ToByte((OxiBuffCount) & 0xFF),
                                         Convert.ToByte((CurrMAX2pos-CurrMAX1pos) * SpO2_TimeStep),
                                         OxiPointsBuffer[CurrMAX1pos], OxiPointsBuffer[CurrMDpos], OxiPointsBuffer[CurrMINpos], OxiPointsBuffer[FIpos], OxiPointsBuffer[CurrMAX2pos],
-                                        Convert.ToByte(CurrMAX1pos >> 8), Convert.ToByte(CurrMAX1pos & 0xFF), Convert.ToByte(CurrMDpos >> 8), Convert.ToByte(CurrMDpos & 0xFF), Convert.ToByte(CurrMINpos >> 8), Convert.ToByte(CurrMINpos & 0xFF), Convert.ToByte(FIpos >> 8), Convert.ToByte(FIpos & 0xFF), Convert.ToByte(CurrMAX2pos >> 8), Convert.ToByte(CurrMAX2pos & 0xFF),
+                                        Convert.ToByte((CurrMAX1pos >> 8) & 0xFF), Convert.ToByte(CurrMAX1pos & 0xFF), Convert.ToByte((CurrMDpos >> 8) & 0xFF), Convert.ToByte(CurrMDpos & 0xFF), Convert.ToByte((CurrMINpos >> 8) & 0xFF), Convert.ToByte(CurrMINpos & 0xFF), Convert.ToByte((FIpos >> 8) & 0xFF), Convert.ToByte(FIpos & 0xFF), Convert.ToByte((CurrMAX2pos >> 8) & 0xFF), Convert.ToByte(CurrMAX2pos & 0xFF),
                                         Convert.ToByte(CurrREFval)
                                 };
                                 tmpArrayes.AddRange(tmpTriggerValues);
@@ -991,15 +991,15 @@ namespace BelvaDex
                 }
                 if (duration4_sec > 0)
                 {
-                    NOD4_Duration_sec = Convert.ToInt16((duration4_sec-1) * SpO2_TimeStep);
+                    NOD4_Duration_sec = Convert.ToInt32((duration4_sec-1) * SpO2_TimeStep);
                 }
                 if (duration85_sec > 0)
                 {
-                    NOD85_Duration_sec = Convert.ToInt16((duration85_sec-1) * SpO2_TimeStep);
+                    NOD85_Duration_sec = Convert.ToInt32((duration85_sec-1) * SpO2_TimeStep);
                 }
                 if (duration89_sec > 0)
                 {
-                    NOD89_Duration_sec = Convert.ToInt16((duration89_sec-1) * SpO2_TimeStep);
+                    NOD89_Duration_sec = Convert.ToInt32((duration89_sec-1) * SpO2_TimeStep);
                 }
                 if (NOD4_Tot_Events > 0)
                 {
