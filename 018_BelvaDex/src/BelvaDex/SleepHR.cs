@@ -226,7 +226,6 @@ namespace BelvaDex
 						count = Get_HRVarMIN1(HRPointsBuffer, CurrHRVarpos, PrevMin2pos, ref blnNotFound, HR_TimeStep);
 						if (count<0)
 						{   // No data yet. break;
-							i = Math.Abs(count);
 							break;
 						}
 						if (count==0)
@@ -300,8 +299,8 @@ namespace BelvaDex
                                           						    Convert.ToByte(HR_MAX&255),
                                           						    Convert.ToByte((pFI2pos>>8)&255),
                                           						    Convert.ToByte(pFI2pos&255),
-                                          						    Convert.ToByte((HR_MAX>>8)&255),
-                                          						    Convert.ToByte(HR_MAX&255),   //Last max
+                                          						    Convert.ToByte((PrevMin2pos>>8)&255),
+                                          						    Convert.ToByte(PrevMin2pos&255),   //Last min
 								                                    Convert.ToByte(CurrRise)
 			                                                       };
                         arrTempDataSpO2.AddRange(totalArrSPO2);

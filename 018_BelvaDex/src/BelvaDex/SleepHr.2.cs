@@ -116,6 +116,7 @@ public class SleepHr
         foreach (var point in oximetryTrial.CurvePoints.Cast<CurvePointOxi>())
         {
             nPointsBuffer[nDigitalBuffer] = point.HeartRate;
+            artefactsBuffer[nDigitalBuffer] = Convert.ToByte(point.ArtefactPoint);
             nDigitalBuffer++;
         }
         var nRes = VariationHrAnalisys(nPointsBuffer, artefactsBuffer, timeStep, ref variationBuffer);
@@ -211,7 +212,6 @@ public class SleepHr
 
                     if (nMin1 < 0)
                     {
-                        i = Math.Abs(nMin1);
                         break;
                     }
                     if (nMin1 == 0)
@@ -282,8 +282,8 @@ public class SleepHr
                         Convert.ToByte(nMax & 255),
                         Convert.ToByte(nFi1 >> 8),
                         Convert.ToByte(nFi1 & 255),
-                        Convert.ToByte(nMax >> 8),
-                        Convert.ToByte(nMax & 255),
+                        Convert.ToByte(nMin2 >> 8),
+                        Convert.ToByte(nMin2 & 255),
                         Convert.ToByte(_currRise),
                     };
                     calcList.AddRange(resultArray);
@@ -312,7 +312,17 @@ public class SleepHr
     /// <param name="variationBuffer">variation buffer</param>
     /// <returns>Error code (-1 no data, 0 ok)</returns>
     private int VariationHrAnalisys(short[] oxiPointsBuffer, byte[] artefactsBuffer, byte spO2TimeStep, ref byte[] variationBuffer) =>
-        VariationHrAnalisys(oxiPointsBuffer, spO2TimeStep, ref variationBuffer);
+        VariationHrAnalisys(MaskArtefacts(oxiPointsBuffer, artefactsBuffer), spO2TimeStep, ref variationBuffer);
+
+    private short[] MaskArtefacts(short[] points, byte[] artefacts)
+    {
+        var res = (short[])points.Clone();
+        for (var i = 0; i < res.Length; i++)
+        {
+            if (artefacts[i] != 0) res[i] = 0;
+        }
+        return res;
+    }
 
     private void InitParameters()
     {
