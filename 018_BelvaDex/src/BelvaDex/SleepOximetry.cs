@@ -412,7 +412,7 @@ namespace BelvaDex
 
             if (PositionsBuffer != null)
             {
-                for (int x = 0; x < PositionsBuffer.Length - 1; x++)
+                for (int x = 0; x < PositionsBuffer.Length; x++)
                 {
                     if (PositionsBuffer[x] == 5)
                     {
@@ -446,6 +446,8 @@ namespace BelvaDex
             PAR_AVG_MIN = 0;
             PAR_ODI_SUPINE = 0;
             PAR_ODI_NON_SUPINE = 0;
+            NumOfSupine = 0;
+            NumOfNonSupine = 0;
         }
         
         private int SearchZero(byte[] MainBuffer, int pStartIndex, int pEndIndex)
@@ -908,7 +910,7 @@ namespace BelvaDex
                             {
                                 HighSatPoints += 1;
                                 HighSatTot += curBuff;
-                                curAvg = HighSatTot / HighSatPoints;
+                                curAvg = (double)HighSatTot / HighSatPoints;
                                 curAvg = Math.Round(curAvg);
                             }
                             else if (curAvg - curBuff >= PERC_DROP)
