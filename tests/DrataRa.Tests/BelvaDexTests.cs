@@ -275,4 +275,25 @@ public class BelvaDexTests
         Assert.Equal(33999, Value(report, ParameterCode.OXI_SLEEP_NOD89DURATION));
         Assert.Equal(1, Value(report, ParameterCode.OXI_SLEEP_NUMDESAT));
     }
+
+    [Fact]
+    public void WalkTestDeltaIndexComparesEachPointWithTheOneTwelveSecondsBefore()
+    {
+        var trial = WalkCurve();
+
+        var result = new ObreVan.WalkTestAnalysis().Get6MwtParams(trial, trial.TimeStep_sec, 175, 70);
+
+        Assert.Equal(0.75, Value(result, ParameterCode.OXI_6WT_WALK_DELTAINDEX), 6);   // 94-94, 94-94, 94-91, 91-91
+    }
+
+    [Fact]
+    public void WalkTestMinimumSpO2IsKeptPastAnArtefact()
+    {
+        var trial = WalkCurve();
+        trial.CurvePoints.Cast<CurvePointOxi>().ElementAt(140).ArtefactPoint = 1;
+
+        var result = new ObreVan.WalkTestAnalysis().Get6MwtParams(trial, trial.TimeStep_sec, 175, 70);
+
+        Assert.Equal(93, Value(result, ParameterCode.OXI_6WT_POSTWALK_SPO2MIN));
+    }
 }

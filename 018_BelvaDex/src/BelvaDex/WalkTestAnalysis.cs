@@ -267,7 +267,6 @@ namespace BelvaDex {
 
                 if (i == Baseline_ini_index) {
                     SetLowSpo2Events(0, Spo2, ref BaselineItemLow, ref BaselineT87, ref BaselineT88, ref BaselineT89, ref BaselineT90, Step_sec);
-                    SetDelta(Spo2, 0, ref BaselineDeltaIndex, Step_sec);
                 } else {
                     SetLowSpo2Events(CurvePointsOxi[i - 1].SpO2, Spo2, ref BaselineItemLow, ref BaselineT87, ref BaselineT88, ref BaselineT89, ref BaselineT90, Step_sec);
                 }
@@ -285,7 +284,6 @@ namespace BelvaDex {
             SetEventsT(ref BaselineT88, Step_sec);
             SetEventsT(ref BaselineT89, Step_sec);
             SetEventsT(ref BaselineT90, Step_sec);
-            SetEventsT(ref BaselineT87, Step_sec);
             if (BaselineDeltaIndex > 0) {
                 BaselineDeltaIndex = BaselineDeltaIndex / N_intervals;
             }
@@ -342,7 +340,6 @@ namespace BelvaDex {
 
                     if (i == Walk_ini_index) {
                         SetLowSpo2Events(0, Spo2, ref WalkItemLow, ref WalkT87, ref WalkT88, ref WalkT89, ref WalkT90, Step_sec);
-                        SetDelta(Spo2, 0, ref WalkDeltaIndex, Step_sec);
                     } else {
                         SetLowSpo2Events(CurvePointsOxi[i - 1].SpO2, Spo2, ref WalkItemLow, ref WalkT87, ref WalkT88, ref WalkT89, ref WalkT90, Step_sec);
                     }
@@ -356,14 +353,17 @@ namespace BelvaDex {
                     SetT40andT120Events(curHR, ref WalkT40, ref WalkT120, ref WalkBradycardiaEvents, ref WalkTachycardiaEvents, Step_sec);
                 }
 
-                WalkSpO2 = Spo2Sum / N_SpO2;
-                WalkPulseR = HRSum / N_HR;
+                if (N_SpO2 > 0) {
+                    WalkSpO2 = Spo2Sum / N_SpO2;
+                }
+                if (N_HR > 0) {
+                    WalkPulseR = HRSum / N_HR;
+                }
 
                 SetEventsT(ref WalkT87, Step_sec);
                 SetEventsT(ref WalkT88, Step_sec);
                 SetEventsT(ref WalkT89, Step_sec);
                 SetEventsT(ref WalkT90, Step_sec);
-                SetEventsT(ref WalkT87, Step_sec);
 
                 if (WalkDeltaIndex > 0) {
                     WalkDeltaIndex = WalkDeltaIndex / N_intervals;
@@ -440,7 +440,6 @@ namespace BelvaDex {
 
                     if (i == Postwalk_ini_index) {
                         SetLowSpo2Events(0, (double)Spo2, ref PostWalkItemLow, ref PostWalkT87, ref PostWalkT88, ref PostWalkT89, ref PostWalkT90, Step_sec);
-                        SetDelta(Spo2, 0, ref PostWalkDeltaIndex, Step_sec);
                     } else {
                         SetLowSpo2Events(CurvePointsOxi[i - 1].SpO2, (double)Spo2, ref PostWalkItemLow, ref PostWalkT87, ref PostWalkT88, ref PostWalkT89, ref PostWalkT90, Step_sec);
                     }
@@ -454,14 +453,17 @@ namespace BelvaDex {
                     SetT40andT120Events(curHR, ref PostWalkT40, ref PostWalkT120, ref PostWalkBradycardiaEvents, ref PostWalkTachycardiaEvents, Step_sec);
                 }
 
-                PostWalkSpO2 = Spo2Sum / N_SpO2;
-                PostWalkPulseR = HRSum / N_HR;
+                if (N_SpO2 > 0) {
+                    PostWalkSpO2 = Spo2Sum / N_SpO2;
+                }
+                if (N_HR > 0) {
+                    PostWalkPulseR = HRSum / N_HR;
+                }
 
                 SetEventsT(ref PostWalkT87, Step_sec);
                 SetEventsT(ref PostWalkT88, Step_sec);
                 SetEventsT(ref PostWalkT89, Step_sec);
                 SetEventsT(ref PostWalkT90, Step_sec);
-                SetEventsT(ref PostWalkT87, Step_sec);
 
                 if (PostWalkDeltaIndex > 0) {
                     PostWalkDeltaIndex = PostWalkDeltaIndex / N_intervals;
@@ -581,7 +583,7 @@ namespace BelvaDex {
 
         private double Get_6MWT_AUC(long[] WalkPhaseBuff, double baseline) {
             long i = 0;
-            double XLastInd = 0, YLastInd = 0;
+            double XLastInd = -1, YLastInd = -1;
             double XI = 0, YI = 0;
             double DeltaX = 0, DeltaY = 0;
             double AUC = 0;
@@ -692,6 +694,9 @@ namespace BelvaDex {
         }
 
         private void SetMinMax(double value, ref double min, ref double max) {
+            if (value <= 0) {
+                return;
+            }
             if (min == 0) {
                 min = value;
             }
@@ -799,6 +804,7 @@ namespace BelvaDex {
                     TACHYTotalPoints += TachyCounter;
                 }
                 TACHYEventFound = false;
+                TachyCounter = 0;
             }
         }
 

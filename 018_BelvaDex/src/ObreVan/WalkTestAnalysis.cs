@@ -310,8 +310,6 @@ public class WalkTestAnalysis
                     ref _baselineT88, 
                     ref _baselineT89, 
                     ref _baselineT90, stepSec);
-
-                SetDelta(spo2Curr, 0, ref _baselineDeltaIndex, stepSec);
             }
             else
             {
@@ -418,9 +416,6 @@ public class WalkTestAnalysis
                         ref _walkT88, 
                         ref _walkT89, 
                         ref _walkT90, stepSec);
-
-                    SetDelta(spo2Curr, 0, 
-                        ref _walkDeltaIndex, stepSec);
                 }
                 else
                 {
@@ -449,8 +444,11 @@ public class WalkTestAnalysis
                     ref _walkTachycardiaEvents, stepSec);
             }
 
-            _walkSpO2 = spO2Sum / spO2Count;
-            _walkPulseR = pulseRSum / pulseRCount;
+            if (spO2Count > 0)
+                _walkSpO2 = spO2Sum / spO2Count;
+
+            if (pulseRCount > 0)
+                _walkPulseR = pulseRSum / pulseRCount;
 
             SetEventsT(ref _walkT87, stepSec);
             SetEventsT(ref _walkT88, stepSec);
@@ -563,9 +561,6 @@ public class WalkTestAnalysis
                                    ref _postWalkT88, 
                                    ref _postWalkT89, 
                                    ref _postWalkT90, stepSec);
-
-                    SetDelta(spo2Curr, 0, 
-                              ref _postWalkDeltaIndex, stepSec);
                 }
                 else
                 {
@@ -594,8 +589,11 @@ public class WalkTestAnalysis
                     ref _postWalkTachycardiaEvents, stepSec);
             }
 
-            _postWalkSpO2 = spO2Sum / spO2Count;
-            _postWalkPulseR = pulseRSum / pulseRCount;
+            if (spO2Count > 0)
+                _postWalkSpO2 = spO2Sum / spO2Count;
+
+            if (pulseRCount > 0)
+                _postWalkPulseR = pulseRSum / pulseRCount;
 
             SetEventsT(ref _postWalkT87, stepSec);
             SetEventsT(ref _postWalkT88, stepSec);
@@ -799,8 +797,8 @@ public class WalkTestAnalysis
     private double Get_6MWT_AUC(long[] walkPhaseBuff, double baseline)
     {
         long index;
-        double previousX = 0;
-        double previousY = 0;
+        double previousX = -1;
+        double previousY = -1;
         double result = 0;
 
         if (walkPhaseBuff == null)
@@ -942,6 +940,9 @@ public class WalkTestAnalysis
 
     private void SetMinMax(double value, ref double min, ref double max)
     {
+        if (value <= 0)
+            return;
+
         if (min == 0)
         {
             min = value;
