@@ -296,4 +296,20 @@ public class BelvaDexTests
 
         Assert.Equal(93, Value(result, ParameterCode.OXI_6WT_POSTWALK_SPO2MIN));
     }
+
+    [Fact]
+    public void GenericRunAtOneHundredPercentGivesMinimumOfOneHundred()
+    {
+        var trial = new ObreVan.GenericOximetry().GenericOximetryAnalysis(Curve(Enumerable.Repeat((byte)100, 300).ToList()));
+
+        Assert.Equal(100, Value(trial, ParameterCode.OXI_GENERIC_SPO2MIN));
+    }
+
+    [Fact]
+    public void GenericRunShorterThanTwelveSecondsGivesDeltaIndexZero()
+    {
+        var trial = new ObreVan.GenericOximetry().GenericOximetryAnalysis(Curve(Enumerable.Repeat((byte)97, 10).ToList()));
+
+        Assert.Equal(0, Value(trial, ParameterCode.OXI_GENERIC_DELTAINDEX));
+    }
 }

@@ -227,11 +227,10 @@ namespace ObreVan
             {
                 MeanSpo2 = (sum / countPoints);
                 MinSpo2 = spO2Min;
-                if (spO2Min == 100) MinSpo2 = 0;
                 MaxSpo2 = spO2Max;
-                DeltaIndex = deltaSpO2Sum / deltaCounter;
+                DeltaIndex = deltaCounter > 0 ? deltaSpO2Sum / deltaCounter : 0;
                 LowSpo2Events = countTime;
-                LowSpo2Time = (countEvent - 1) * step + countTime * 20;
+                LowSpo2Time = (countEvent - countTime) * step + countTime * 20;
 
                 if (t90Count > 0)
                     T90 = (t90Count - 1) * step;
@@ -313,7 +312,7 @@ namespace ObreVan
             try
             {
                 if (pulsePointsBuffer.Length == 0) return;
-                Int16 prMin = pulsePointsBuffer[0], prMax = pulsePointsBuffer[0];
+                Int16 prMin = 0, prMax = 0;
                 int count = 0, sum = 0, baseLineIndex = 0, baseLineSum = 0, bradPoints = 0, tachPoints = 0;
 
                 bool braddFlag = false, tachFlag = false;
