@@ -143,6 +143,9 @@ namespace SymeTro
         {
             if (CurrDevParser != null)
             {
+                CurrDevParser.OnArchiveSessionParsed -= currDevParser_OnArchiveSessionParsed;
+                CurrDevParser.OnArchiveParsingComplete -= currDevParser_OnArchiveParsingComplete;
+                CurrDevParser.OnArchiveParsingProgress -= currDevParser_OnArchiveParsingProgress;
                 CurrDevParser.OnArchiveSessionParsed += currDevParser_OnArchiveSessionParsed;
                 CurrDevParser.OnArchiveParsingComplete += currDevParser_OnArchiveParsingComplete;
                 CurrDevParser.OnArchiveParsingProgress += currDevParser_OnArchiveParsingProgress;
