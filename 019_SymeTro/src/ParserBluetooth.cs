@@ -31,6 +31,7 @@ namespace SymeTro
 
         public ParserBluetooth(BradeRio.DeviceInfo deviceInfo) : base(deviceInfo)
         {
+            this.CurrentDevice = deviceInfo;
             this._currDevParser = getCurrParser(deviceInfo);
         }
 
@@ -198,7 +199,6 @@ namespace SymeTro
 
             newDevice.HasBluetooth = true;
             newDevice.BluetoothAddress = bluetoothAddress;
-            newDevice.Endianness = Endianness.Unknown;
 
             return newDevice;
         }
@@ -311,6 +311,7 @@ namespace SymeTro
                     capabilities.Add(DeviceCapability.FVC);
                     if (realTimeTestsEnabled == true)
                     {
+                        isSpirometerPresent = true;
                         capabilities.Add(DeviceCapability.Spirometer);
                         capabilities.Add(DeviceCapability.Synchrone);
                         if (ParserUtils.IsInCurrentBleProtocol(currentProtocol, BleProtocolVersion.ProtocolVersion_13))
@@ -358,6 +359,8 @@ namespace SymeTro
             if (_currDevParser != null)
             {
                 //bubble up events
+                _currDevParser.OnArchiveSessionParsed -= new EventHandler<ArchiveSessionParsedArgs>(this.currDevParser_OnArchiveSessionParsed);
+                _currDevParser.OnArchiveParsingComplete -= new EventHandler<ArchiveParsingCompleteArgs>(this.currDevParser_OnArchiveParsingComplete);
                 _currDevParser.OnArchiveSessionParsed += new EventHandler<ArchiveSessionParsedArgs>(this.currDevParser_OnArchiveSessionParsed);
                 _currDevParser.OnArchiveParsingComplete += new EventHandler<ArchiveParsingCompleteArgs>(this.currDevParser_OnArchiveParsingComplete);
             }
@@ -392,12 +395,12 @@ namespace SymeTro
 
         private void currDevParser_OnArchiveSessionParsed(object sender, ArchiveSessionParsedArgs e)
         {
-            OnArchiveSessionParsed(this, e);
+            OnArchiveSessionParsed?.Invoke(this, e);
         }
 
         private void currDevParser_OnArchiveParsingComplete(object sender, ArchiveParsingCompleteArgs e)
         {
-            OnArchiveParsingComplete(this, e);
+            OnArchiveParsingComplete?.Invoke(this, e);
         }
         #endregion
 
