@@ -252,9 +252,12 @@ namespace SymeTro
         /// <returns></returns>
         public static int GetIntFromBytes(byte[] bytes)
         {
-            if (BitConverter.IsLittleEndian)
-                Array.Reverse(bytes);
-            return BitConverter.ToInt16(bytes, 0);
+            int result = 0;
+            foreach (byte b in bytes)
+                result = (result << 8) | b;
+            if (bytes.Length == 2)
+                return (short)result;
+            return result;
         }
 
         /// <summary>
@@ -282,7 +285,7 @@ namespace SymeTro
             List<byte> stepPoints = new List<byte>();
             for (int i = 0; i < realTimeBuffer.Length; i = i + 3)
             {
-                if (i + 2 > realTimeBuffer.Length)
+                if (i + 2 >= realTimeBuffer.Length)
                     break; // ERROR
                 if (realTimeBuffer[i] == SEQ_CODE || realTimeBuffer[i] == NEW_SEQ_CODE)
                 {
@@ -298,7 +301,8 @@ namespace SymeTro
 
             if (points.Any())
             {
-                stepValue = stepPoints.ToArray();
+                if (stepPoints.Any())
+                    stepValue = stepPoints.ToArray();
                 return points.ToArray();
             }
             return null;
@@ -459,7 +463,8 @@ namespace SymeTro
                 */
 
                 // Bytes des courbes en question (real time)
-                allPoints.AddRange(realTimePoints);
+                if (realTimePoints != null)
+                    allPoints.AddRange(realTimePoints);
                 /*
                  * End data points
                  */
@@ -582,14 +587,16 @@ namespace SymeTro
                 */
 
                 // Bytes des courbes en question (real time)
-                allPoints.AddRange(realTimePoints);
+                if (realTimePoints != null)
+                    allPoints.AddRange(realTimePoints);
                 /*
                  * End data points
                  */
                 return allPoints.ToArray();
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Utils.writeLog("GetMvvCompressedCurvePoints " + e.Message);
                 return null;
             }
         }

@@ -129,4 +129,14 @@ public class SymeTroTests
 
         Assert.Equal("ROSSI", Assert.Single(e.Archive.Sessions).Patient.LastName);
     }
+
+    [Fact]
+    public void RealTimeVc_WithAPartTripletAtTheEnd_KeepsItsCurve()
+    {
+        var curve = new byte[] { 0x30, 0x00, 0x0A, 0x10, 0x01, 0x2C, 0x10, 0x01 };
+
+        var trial = new ParserUSB(Spirobank()).ParseRealTimeSpirometry(new byte[126], curve, TestType.VC);
+
+        Assert.Equal(new byte[] { 0x01, 0x2C }, trial.CurvePointsCompressed.Skip(15).ToArray());
+    }
 }
