@@ -60,14 +60,16 @@ namespace SymeTro
 
 
             var tmpString = new System.Text.StringBuilder();
+            byte[] tmpBytes = BinaryStream;
             if (SwapWords)
             {
-                SwapArray(BinaryStream, (byte)0);
+                tmpBytes = (byte[])BinaryStream.Clone();
+                SwapArray(tmpBytes, (byte)0);
             }
 
-            for (int i = 0; i <= BinaryStream.Length - 1; i++)
+            for (int i = 0; i <= tmpBytes.Length - 1; i++)
             {
-                byte tmpChar = BinaryStream[i];
+                byte tmpChar = tmpBytes[i];
 
                 if (tmpChar >= 32)
                 { // 0x20
