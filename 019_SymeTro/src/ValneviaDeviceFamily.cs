@@ -120,16 +120,16 @@ namespace SymeTro
                 switch(treshold.Key)
                 {
                     case CalibrationRange.Slow:
-                        calibration.SlowPif_Ls = Math.Abs(valueRangeCurvePoints.Where(flow => flow < 0).Average());
-                        calibration.SlowPef_Ls = valueRangeCurvePoints.Where(flow => flow > 0).Average();
+                        calibration.SlowPif_Ls = Math.Abs(valueRangeCurvePoints.Where(flow => flow < 0).DefaultIfEmpty().Average());
+                        calibration.SlowPef_Ls = valueRangeCurvePoints.Where(flow => flow > 0).DefaultIfEmpty().Average();
                         break;
                     case CalibrationRange.Medium:
-                        calibration.MediumPif_Ls = Math.Abs(valueRangeCurvePoints.Where(flow => flow < 0).Average());
-                        calibration.MediumPef_Ls = valueRangeCurvePoints.Where(flow => flow > 0).Average();
+                        calibration.MediumPif_Ls = Math.Abs(valueRangeCurvePoints.Where(flow => flow < 0).DefaultIfEmpty().Average());
+                        calibration.MediumPef_Ls = valueRangeCurvePoints.Where(flow => flow > 0).DefaultIfEmpty().Average();
                         break;
                     case CalibrationRange.Fast:
-                        calibration.FastPif_Ls = Math.Abs(valueRangeCurvePoints.Where(flow => flow < 0).Average());
-                        calibration.FastPef_Ls = valueRangeCurvePoints.Where(flow => flow > 0).Average();
+                        calibration.FastPif_Ls = Math.Abs(valueRangeCurvePoints.Where(flow => flow < 0).DefaultIfEmpty().Average());
+                        calibration.FastPef_Ls = valueRangeCurvePoints.Where(flow => flow > 0).DefaultIfEmpty().Average();
                         break;
                 }
             }

@@ -139,4 +139,16 @@ public class SymeTroTests
 
         Assert.Equal(new byte[] { 0x01, 0x2C }, trial.CurvePointsCompressed.Skip(15).ToArray());
     }
+
+    [Fact]
+    public void Calibration_WithNoInspirationInARange_IsParsed()
+    {
+        var curve = new byte[] { 0x30, 0x00, 0x0A, 0x10, 0x00, 0xC8, 0x10, 0x00, 0xD2 };   // 2.00 and 2.10 L/s out only
+        var ranges = new Dictionary<CalibrationRange, double[]> { [CalibrationRange.Slow] = new[] { 1.0, 4.0 } };
+
+        var calibration = new ParserUSB(Spirobank()).ParseCalibration(new byte[120], curve, ranges, 0, 0, 0, 0, 300);
+
+        Assert.Equal(2.05, calibration.SlowPef_Ls, 2);
+        Assert.Equal(0, calibration.SlowPif_Ls);
+    }
 }
