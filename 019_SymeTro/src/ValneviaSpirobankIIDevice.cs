@@ -181,6 +181,7 @@ namespace SymeTro
                     currProtocol.FVC = new ProtocolItem(36 + recordOffset, 2);
                     currProtocol.FEV1 = new ProtocolItem(38 + recordOffset, 2);
                     currProtocol.PEF = new ProtocolItem(40 + recordOffset, 2);
+                    currProtocol.FET = new ProtocolItem(46 + recordOffset, 2);
                     currProtocol.VEXT = new ProtocolItem(66 + recordOffset, 2);
                     currProtocol.PEFTIME = new ProtocolItem(96 + recordOffset, 2);
 
@@ -636,7 +637,8 @@ namespace SymeTro
                 {
                     List<byte> fev1 = resArray.GetRange(4, 2);
                     List<byte> fvc = resArray.GetRange(9, 2);
-                    byte[] VCFV1 = { (byte)ParameterCode.VCFV1, 0, 2, (byte)(fev1[0]+fvc[0]), (byte)(fev1[1]+fvc[1]) };
+                    int vcfv1Sum = (fev1[0] << 8 | fev1[1]) + (fvc[0] << 8 | fvc[1]);
+                    byte[] VCFV1 = { (byte)ParameterCode.VCFV1, 0, 2, (byte)(vcfv1Sum >> 8), (byte)vcfv1Sum };
                     resArray.AddRange(VCFV1);
                 }
             }

@@ -151,4 +151,18 @@ public class SymeTroTests
         Assert.Equal(2.05, calibration.SlowPef_Ls, 2);
         Assert.Equal(0, calibration.SlowPif_Ls);
     }
+
+    [Fact]
+    public void BleFvc_VcFev1_CarriesIntoTheHighByte()
+    {
+        var results = new byte[12 + 60];
+        Word(results, 4, 1000);              // ampli_FLUSSO_A
+        Word(results, 12, 0x00F0);           // FVC
+        Word(results, 14, 0x0020);           // FEV1
+        var device = new DeviceInfo { TypeId = DeviceType.QRK, Endianness = Endianness.BigEndian };
+
+        var trial = new ParserBluetooth(device).ParseRealTimeSpirometry(results, Array.Empty<byte>(), TestType.FVC);
+
+        Assert.Equal(new byte[] { (byte)ParameterCode.VCFV1, 0, 2, 0x01, 0x10 }, trial.ParametersCompressed.TakeLast(5).ToArray());
+    }
 }
