@@ -802,7 +802,7 @@ namespace TordaTix
                     switch (Convert.ToInt32(localpatient.Gender))
                     {
                         case 0: return 3.169;
-                        case 1: return 2.730;
+                        case 1: return 2.701;
                         default: return 0;
                     }
                 case EthnicCode.PERTO_RICAN:
