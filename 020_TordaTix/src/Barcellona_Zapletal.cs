@@ -427,12 +427,12 @@ namespace TordaTix
                             pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) * 1.645 / ((pParameter.PredictedValue) * (1 - Math.Pow(10, -0.0894)));
                         }
                     }
-                    if ((int)PatientAge >= 18 && (int)PatientAge < 70)
+                    if ((int)PatientAge >= 19 && (int)PatientAge < 70)
                     {
                         //FEV6 = -2.825 + 0.0454 x Height - 0.0211 x Age
                         pParameter.PredictedValue = -2.825 + 0.0454 * base.Patient.Height - 0.0211 * (int)PatientAge;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        pParameter.LlnValue = pParameter.PredictedValue - 0.66092;
+                        pParameter.LlnValue = pParameter.PredictedValue - 0.662935;
                         if (pParameter.MeasuredValue > 0)
                         {
                             pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.403;
@@ -1308,8 +1308,8 @@ namespace TordaTix
                         //PEF (l/h) = -5.773 + 0.0945 x Height - 0.0209 x Age
                         pParameter.PredictedValue = (-5.773 + 0.0945 * base.Patient.Height - 0.0209 * (int)PatientAge) * 60.0;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        pParameter.LlnValue = pParameter.PredictedValue - 2.41815;
-                        if (pParameter.MeasuredValue > 0) { pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.47; }
+                        pParameter.LlnValue = pParameter.PredictedValue - 2.41815 * 60.0;
+                        if (pParameter.MeasuredValue > 0) { pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (1.47 * 60.0); }
                     }
                     if ((int)PatientAge >= 70 && (int)PatientAge <= 99) { base.SecondaryPredictedProvider?.PEF60(pParameter); }
                     break;
@@ -1330,10 +1330,10 @@ namespace TordaTix
                         //PEF (l/h) = (0.35 + 0.0448 x Height - 0.0304 x Age) x 60
                         pParameter.PredictedValue = (0.35 + 0.0448 * base.Patient.Height - 0.0304 * (int)PatientAge) * 60.0;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        pParameter.LlnValue = pParameter.PredictedValue - 1.7108;
+                        pParameter.LlnValue = pParameter.PredictedValue - 1.7108 * 60.0;
                         if (pParameter.MeasuredValue > 0)
                         {
-                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.04;
+                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (1.04 * 60.0);
                         }
                     }
                     if ((int)PatientAge >= 70 && (int)PatientAge <= 99)
@@ -1365,8 +1365,8 @@ namespace TordaTix
                         //PIF (l/h) = -5.773 + 0.0945 x Height - 0.0209 x Age
                         pParameter.PredictedValue = (-5.773 + 0.0945 * base.Patient.Height - 0.0209 * (int)PatientAge) * 60.0;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        pParameter.LlnValue = pParameter.PredictedValue - 2.41815;
-                        if (pParameter.MeasuredValue > 0) { pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.47; }
+                        pParameter.LlnValue = pParameter.PredictedValue - 2.41815 * 60.0;
+                        if (pParameter.MeasuredValue > 0) { pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (1.47 * 60.0); }
                     }
                     if ((int)PatientAge >= 70 && (int)PatientAge <= 99) { base.SecondaryPredictedProvider?.PIF60(pParameter); }
                     break;
@@ -1387,10 +1387,10 @@ namespace TordaTix
                         //PIF (l/h) = (0.35 + 0.0448 x Height - 0.0304 x Age) x 60
                         pParameter.PredictedValue = (0.35 + 0.0448 * base.Patient.Height - 0.0304 * (int)PatientAge) * 60.0;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        pParameter.LlnValue = pParameter.PredictedValue - 1.7108;
+                        pParameter.LlnValue = pParameter.PredictedValue - 1.7108 * 60.0;
                         if (pParameter.MeasuredValue > 0)
                         {
-                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.04;
+                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (1.04 * 60.0);
                         }
                     }
                     if ((int)PatientAge >= 70 && (int)PatientAge <= 99) { base.SecondaryPredictedProvider?.PIF60(pParameter); }
