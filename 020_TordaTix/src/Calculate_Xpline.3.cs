@@ -80,11 +80,11 @@ internal partial class Calculate_Xpline
 			{
 				// Location and sspline for MAX value of known type and gender
 				double MaxS = FindPatientAgeValueMAX(maxAge);
-				double MaxVal = FindParameterSsplineValue(_intSplineRow, maxAge, ((int)Patient.Gender));
+				double MaxVal = FindParameterSsplineValue(_intSplineRow, MaxS, ((int)Patient.Gender));
 
 				// Location and sspline for MIN value of known type and gender
 				double MinS = FindPatientAgeValueMIN(minAge);
-				double MinVal = FindParameterSsplineValue(_intSplineRow, minAge, ((int)Patient.Gender));
+				double MinVal = FindParameterSsplineValue(_intSplineRow, MinS, ((int)Patient.Gender));
 
 				// return the interpolated value
 				return MinVal + ((MaxVal - MinVal) / (MaxS - MinS) * (PatientAge - MinS));
@@ -174,12 +174,12 @@ internal partial class Calculate_Xpline
 			{
 				// Location and sspline for MAX value of known type and gender
 				double MaxS = FindPatientAgeValueMAX(maxAge);
-				double MaxVal = FindParameterSsplineValue(_intNeutralSplineRow, maxAge, ((int)Patient.Gender));
+				double MaxVal = FindParameterSsplineValue(_intNeutralSplineRow, MaxS, ((int)Patient.Gender));
 
 				// Location and sspline for MIN value of known type and gender (Neutral sspline)
 				double MinS = FindPatientAgeValueMIN(minAge);
-				double MinVal = FindParameterNeutralSsplineValue(_intNeutralSplineRow, minAge, ((int)Patient.Gender));
-				double MinSsplineVal = FindParameterSsplineValue(_intNeutralSplineRow, minAge, ((int)Patient.Gender));
+				double MinVal = FindParameterNeutralSsplineValue(_intNeutralSplineRow, MinS, ((int)Patient.Gender));
+				double MinSsplineVal = FindParameterSsplineValue(_intNeutralSplineRow, MinS, ((int)Patient.Gender));
 
 				// return the interpolated value
 				return MinVal + ((MaxVal - MinSsplineVal) / (MaxS - MinS) * (PatientAge - MinS));

@@ -58,7 +58,7 @@ namespace TordaTix
 
                 if (EvaluateInterpolation(FindPatientAgeValueMAX(dblAgeMax), FindPatientAgeValueMIN(dblAgeMin)))
                 {
-                    return FindParameterLsplineValue(_EvalAlgo, dblAgeMin, Convert.ToInt32(Patient.Gender)) + ((FindParameterLsplineValue(_EvalAlgo, dblAgeMax, Convert.ToInt32(Patient.Gender)) - FindParameterLsplineValue(_EvalAlgo, dblAgeMin, Convert.ToInt32(Patient.Gender))) / (FindPatientAgeValueMAX(dblAgeMax) - FindPatientAgeValueMIN(dblAgeMin))) * (PatientAge - FindPatientAgeValueMIN(dblAgeMin));
+                    return FindParameterLsplineValue(_EvalAlgo, FindPatientAgeValueMIN(dblAgeMin), Convert.ToInt32(Patient.Gender)) + ((FindParameterLsplineValue(_EvalAlgo, FindPatientAgeValueMAX(dblAgeMax), Convert.ToInt32(Patient.Gender)) - FindParameterLsplineValue(_EvalAlgo, FindPatientAgeValueMIN(dblAgeMin), Convert.ToInt32(Patient.Gender))) / (FindPatientAgeValueMAX(dblAgeMax) - FindPatientAgeValueMIN(dblAgeMin))) * (PatientAge - FindPatientAgeValueMIN(dblAgeMin));
                 }
                 else
                 {
