@@ -83,7 +83,7 @@ namespace TordaTix
                     pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.37 * (0.82 - Math.Pow((PatientAge - 22), 2) / 10000) * ethnicCorrectionFactor;
 
                     if (pParameter.MeasuredValue > 0)
-                        pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) * 1.645 * 1.370 / (pParameter.PredictedValue * 0.370) * ethnicCorrectionFactor;
+                        pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) * 1.645 * 1.370 / (pParameter.PredictedValue * 0.370);
                     
                     break;
                 case GenderCode.Female:
@@ -719,7 +719,7 @@ namespace TordaTix
                     pParameter.LlnValue = -1.99045 * ethnicCorrectionFactor;
                     
                     if (pParameter.MeasuredValue > 0)
-                    pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 2.0780;
+                    pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (1.210 * 60);
                     break;
                 
                 case GenderCode.Male:
@@ -736,7 +736,7 @@ namespace TordaTix
                     pParameter.LlnValue = -0.9 * 1.645 * auxiliary2;
                     
                     if (pParameter.MeasuredValue > 0)
-                        pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.9000;
+                        pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (0.9000 * 60);
                     break;
                 
                 case GenderCode.Female:
@@ -758,7 +758,7 @@ namespace TordaTix
                     pParameter.LlnValue = -1.99045 * ethnicCorrectionFactor;
                     
                     if (pParameter.MeasuredValue > 0)
-                    pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.210;
+                    pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (1.210 * 60);
                     break;
                 
                 case GenderCode.Male:
