@@ -901,9 +901,9 @@ namespace TordaTix
                         pParameter.PredictedValue = (0.15 + (0.0614 * Patient.Height) - (0.043 * _age)) * 60;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
-                        pParameter.LlnValue = pParameter.PredictedValue - (1.21 * 1.645);
+                        pParameter.LlnValue = pParameter.PredictedValue - (1.21 * 60 * 1.645);
                         if (pParameter.MeasuredValue > 0)
-                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.21;
+                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (1.21 * 60);
                     }
                     else
                         SecondaryPredictedProvider?.PEF60(pParameter);
@@ -914,9 +914,9 @@ namespace TordaTix
                         pParameter.PredictedValue = (-1.11 + (0.055 * Patient.Height) - (0.03 * _age)) * 60;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
-                        pParameter.LlnValue = pParameter.PredictedValue - (0.9 * 1.645);
+                        pParameter.LlnValue = pParameter.PredictedValue - (0.9 * 60 * 1.645);
                         if (pParameter.MeasuredValue > 0)
-                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.9;
+                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (0.9 * 60);
                     }
                     else
                         SecondaryPredictedProvider?.PEF60(pParameter);
@@ -941,9 +941,9 @@ namespace TordaTix
                         pParameter.PredictedValue = (0.15 + (0.0614 * Patient.Height) - (0.043 * _age)) * 60;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
-                        pParameter.LlnValue = pParameter.PredictedValue - (1.21 * 1.645);
+                        pParameter.LlnValue = pParameter.PredictedValue - (1.21 * 60 * 1.645);
                         if (pParameter.MeasuredValue > 0)
-                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.21;
+                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (1.21 * 60);
                     }
                     else
                         SecondaryPredictedProvider?.PIF60(pParameter);
@@ -954,9 +954,9 @@ namespace TordaTix
                         pParameter.PredictedValue = (-1.11 + (0.055 * Patient.Height) - (0.030 * _age)) * 60;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
-                        pParameter.LlnValue = pParameter.PredictedValue - (0.90 * 1.645);
+                        pParameter.LlnValue = pParameter.PredictedValue - (0.90 * 60 * 1.645);
                         if (pParameter.MeasuredValue > 0)
-                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.90;
+                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (0.90 * 60);
                     }
                     else
                         SecondaryPredictedProvider?.PIF60(pParameter);

@@ -2050,30 +2050,30 @@ namespace TordaTix
                         // Age 10 and height 140 give 4.52 × 60 = 271.2 before correction.
                         pParameter.PredictedValue = (-8.06 + (0.078 * Patient.Height) + (0.166 * PatientAge)) * 60;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        pParameter.LlnValue = pParameter.PredictedValue -2.719185;
-                        if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.653;
+                        pParameter.LlnValue = pParameter.PredictedValue -2.719185 * 60;
+                        if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (1.653 * 60);
                     }
                     if (PatientAge >= 12 && PatientAge < 25)
                     {
                         pParameter.PredictedValue = (-8.06 + (0.078 * Patient.Height) + (0.166 * PatientAge)) * 60;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        pParameter.LlnValue = pParameter.PredictedValue -2.719185;
-                        if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.653;
+                        pParameter.LlnValue = pParameter.PredictedValue -2.719185 * 60;
+                        if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (1.653 * 60);
                     }
                     if (PatientAge >= 25 && PatientAge < 70)
                     {
                         // Age 40 and height 175 give 9.057 × 60 = 543.42.
                         pParameter.PredictedValue = (-5.993 + (0.094 * Patient.Height) - (0.035 * PatientAge)) * 60;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        pParameter.LlnValue = pParameter.PredictedValue -3.4183100;
-                        if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 2.078;
+                        pParameter.LlnValue = pParameter.PredictedValue -3.4183100 * 60;
+                        if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (2.078 * 60);
                     }
                     if (PatientAge >= 70 && PatientAge <= 99)
                     {
                         pParameter.PredictedValue = (-5.993 + (0.094 * Patient.Height) - (0.035 * PatientAge)) * 60;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        pParameter.LlnValue = pParameter.PredictedValue -3.4183100;
-                        if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 2.078;
+                        pParameter.LlnValue = pParameter.PredictedValue -3.4183100 * 60;
+                        if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (2.078 * 60);
                     }
                     break;
                 case GenderCode.Female:
@@ -2083,30 +2083,30 @@ namespace TordaTix
                         // Age 10 and height 140 give 4.514 × 60 = 270.84.
                         pParameter.PredictedValue = (-3.916 + (0.049 * Patient.Height) + (0.157 * PatientAge)) * 60;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        pParameter.LlnValue = pParameter.PredictedValue -2.2026550;
-                        if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.339;
+                        pParameter.LlnValue = pParameter.PredictedValue -2.2026550 * 60;
+                        if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (1.339 * 60);
                     }
                     if (PatientAge >= 11 && PatientAge < 20)
                     {
                         pParameter.PredictedValue = (-3.916 + (0.049 * Patient.Height) + (0.157 * PatientAge)) * 60;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        pParameter.LlnValue = pParameter.PredictedValue -2.2026550;
-                        if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.339;
+                        pParameter.LlnValue = pParameter.PredictedValue -2.2026550 * 60;
+                        if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (1.339 * 60);
                     }
                     if (PatientAge >= 20 && PatientAge < 70)
                     {
                         // Age 40 and height 160 give 6.105 × 60 = 366.3.
                         pParameter.PredictedValue = (-0.735 + (0.049 * Patient.Height) - (0.025 * PatientAge)) * 60;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        pParameter.LlnValue = pParameter.PredictedValue -2.6402250;
-                        if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.605;
+                        pParameter.LlnValue = pParameter.PredictedValue -2.6402250 * 60;
+                        if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (1.605 * 60);
                     }
                     if (PatientAge >= 70 && PatientAge <= 99)
                     {
                         pParameter.PredictedValue = (-0.735 + (0.049 * Patient.Height) - (0.025 * PatientAge)) * 60;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        pParameter.LlnValue = pParameter.PredictedValue -2.6402250;
-                        if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.605;
+                        pParameter.LlnValue = pParameter.PredictedValue -2.6402250 * 60;
+                        if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (1.605 * 60);
                     }
                     break;
             }
@@ -2129,29 +2129,29 @@ namespace TordaTix
                     {
                         pParameter.PredictedValue = (-8.06 + (0.078 * Patient.Height) + (0.166 * PatientAge)) * 60;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        pParameter.LlnValue = pParameter.PredictedValue -2.719185;
-                        if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.653;
+                        pParameter.LlnValue = pParameter.PredictedValue -2.719185 * 60;
+                        if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (1.653 * 60);
                     }
                     if (PatientAge >= 12 && PatientAge < 25)
                     {
                         pParameter.PredictedValue = (-8.06 + (0.078 * Patient.Height) + (0.166 * PatientAge)) * 60;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        pParameter.LlnValue = pParameter.PredictedValue -2.719185;
-                        if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.653;
+                        pParameter.LlnValue = pParameter.PredictedValue -2.719185 * 60;
+                        if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (1.653 * 60);
                     }
                     if (PatientAge >= 25 && PatientAge < 70)
                     {
                         pParameter.PredictedValue = (-5.993 + (0.094 * Patient.Height) - (0.035 * PatientAge)) * 60;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        pParameter.LlnValue = pParameter.PredictedValue -3.4183100;
-                        if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 2.078;
+                        pParameter.LlnValue = pParameter.PredictedValue -3.4183100 * 60;
+                        if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (2.078 * 60);
                     }
                     if (PatientAge >= 70 && PatientAge <= 99)
                     {
                         pParameter.PredictedValue = (-5.993 + (0.094 * Patient.Height) - (0.035 * PatientAge)) * 60;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        pParameter.LlnValue = pParameter.PredictedValue -3.4183100;
-                        if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 2.078;
+                        pParameter.LlnValue = pParameter.PredictedValue -3.4183100 * 60;
+                        if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (2.078 * 60);
                     }
                     break;
                 case GenderCode.Female:
@@ -2160,29 +2160,29 @@ namespace TordaTix
                     {
                         pParameter.PredictedValue = (-3.916 + (0.049 * Patient.Height) + (0.157 * PatientAge)) * 60;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        pParameter.LlnValue = pParameter.PredictedValue -2.2026550;
-                        if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.339;
+                        pParameter.LlnValue = pParameter.PredictedValue -2.2026550 * 60;
+                        if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (1.339 * 60);
                     }
                     if (PatientAge >= 11 && PatientAge < 20)
                     {
                         pParameter.PredictedValue = (-3.916 + (0.049 * Patient.Height) + (0.157 * PatientAge)) * 60;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        pParameter.LlnValue = pParameter.PredictedValue -2.2026550;
-                        if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.339;
+                        pParameter.LlnValue = pParameter.PredictedValue -2.2026550 * 60;
+                        if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (1.339 * 60);
                     }
                     if (PatientAge >= 20 && PatientAge < 70)
                     {
                         pParameter.PredictedValue = (-0.735 + (0.049 * Patient.Height) - (0.025 * PatientAge)) * 60;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        pParameter.LlnValue = pParameter.PredictedValue -2.6402250;
-                        if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.605;
+                        pParameter.LlnValue = pParameter.PredictedValue -2.6402250 * 60;
+                        if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (1.605 * 60);
                     }
                     if (PatientAge >= 70 && PatientAge <= 99)
                     {
                         pParameter.PredictedValue = (-0.735 + (0.049 * Patient.Height) - (0.025 * PatientAge)) * 60;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        pParameter.LlnValue = pParameter.PredictedValue -2.6402250;
-                        if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.605;
+                        pParameter.LlnValue = pParameter.PredictedValue -2.6402250 * 60;
+                        if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (1.605 * 60);
                     }
                     break;
             }

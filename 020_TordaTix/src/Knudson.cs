@@ -2384,20 +2384,20 @@ namespace TordaTix
                         // Height 140, age 10: 4.52 × 60 = 271.2 before correction.
                         pParameter.PredictedValue = ((-8.06 + 0.078 * Patient.Height + 0.166 * PatientAge) * 60);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        pParameter.LlnValue = pParameter.PredictedValue - 2.719185;
+                        pParameter.LlnValue = pParameter.PredictedValue - 2.719185 * 60;
                         if (pParameter.MeasuredValue > 0)
                         {
-                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.653;
+                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (1.653 * 60);
                         }
                     }
                     if (PatientAge >= 12 && PatientAge < 25)
                     {
                         pParameter.PredictedValue = ((-8.06 + 0.078 * Patient.Height + 0.166 * PatientAge) * 60);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        pParameter.LlnValue = pParameter.PredictedValue - 2.719185;
+                        pParameter.LlnValue = pParameter.PredictedValue - 2.719185 * 60;
                         if (pParameter.MeasuredValue > 0)
                         {
-                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.653;
+                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (1.653 * 60);
                         }
                     }
                     if (PatientAge >= 25 && PatientAge < 70)
@@ -2405,20 +2405,20 @@ namespace TordaTix
                         // Height 175, age 30: 9.407 × 60 = 564.42 before correction.
                         pParameter.PredictedValue = ((-5.993 + 0.094 * Patient.Height - 0.035 * PatientAge) * 60);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        pParameter.LlnValue = pParameter.PredictedValue - 3.418310;
+                        pParameter.LlnValue = pParameter.PredictedValue - 3.418310 * 60;
                         if (pParameter.MeasuredValue > 0)
                         {
-                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 2.078;
+                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (2.078 * 60);
                         }
                     }
                     if (PatientAge >= 70 && PatientAge <= 99)
                     {
                         pParameter.PredictedValue = ((-5.993 + 0.094 * Patient.Height - 0.035 * PatientAge) * 60);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        pParameter.LlnValue = pParameter.PredictedValue - 3.418310;
+                        pParameter.LlnValue = pParameter.PredictedValue - 3.418310 * 60;
                         if (pParameter.MeasuredValue > 0)
                         {
-                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 2.078;
+                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (2.078 * 60);
                         }
                     }
                     break;
@@ -2427,20 +2427,20 @@ namespace TordaTix
                     {
                         pParameter.PredictedValue = ((-3.916 + 0.049 * Patient.Height + 0.157 * PatientAge) * 60);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        pParameter.LlnValue = pParameter.PredictedValue - 2.202655;
+                        pParameter.LlnValue = pParameter.PredictedValue - 2.202655 * 60;
                         if (pParameter.MeasuredValue > 0)
                         {
-                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.339;
+                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (1.339 * 60);
                         }
                     }
                     if (PatientAge >= 11 && PatientAge < 20)
                     {
                         pParameter.PredictedValue = ((-3.916 + 0.049 * Patient.Height + 0.157 * PatientAge) * 60);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        pParameter.LlnValue = pParameter.PredictedValue - 2.202655;
+                        pParameter.LlnValue = pParameter.PredictedValue - 2.202655 * 60;
                         if (pParameter.MeasuredValue > 0)
                         {
-                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.339;
+                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (1.339 * 60);
                         }
                     }
                     if (PatientAge >= 20 && PatientAge < 70)
@@ -2448,20 +2448,20 @@ namespace TordaTix
                         // Height 165, age 40: 6.35 × 60 = 381 before correction.
                         pParameter.PredictedValue = ((-0.7350 + 0.049 * Patient.Height - 0.025 * PatientAge) * 60);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        pParameter.LlnValue = pParameter.PredictedValue - 2.640225;
+                        pParameter.LlnValue = pParameter.PredictedValue - 2.640225 * 60;
                         if (pParameter.MeasuredValue > 0)
                         {
-                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.605;
+                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (1.605 * 60);
                         }
                     }
                     if (PatientAge >= 70 && PatientAge <= 99)
                     {
                         pParameter.PredictedValue = ((-0.7350 + 0.049 * Patient.Height - 0.025 * PatientAge) * 60);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        pParameter.LlnValue = pParameter.PredictedValue - 2.640225;
+                        pParameter.LlnValue = pParameter.PredictedValue - 2.640225 * 60;
                         if (pParameter.MeasuredValue > 0)
                         {
-                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.605;
+                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (1.605 * 60);
                         }
                     }
                     break;
@@ -2480,20 +2480,20 @@ namespace TordaTix
                     {
                         pParameter.PredictedValue = ((-8.06 + 0.078 * Patient.Height + 0.166 * PatientAge) * 60);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        pParameter.LlnValue = pParameter.PredictedValue - 2.719185;
+                        pParameter.LlnValue = pParameter.PredictedValue - 2.719185 * 60;
                         if (pParameter.MeasuredValue > 0)
                         {
-                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.653;
+                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (1.653 * 60);
                         }
                     }
                     if (PatientAge >= 12 && PatientAge < 25)
                     {
                         pParameter.PredictedValue = ((-8.06 + 0.078 * Patient.Height + 0.166 * PatientAge) * 60);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        pParameter.LlnValue = pParameter.PredictedValue - 2.719185;
+                        pParameter.LlnValue = pParameter.PredictedValue - 2.719185 * 60;
                         if (pParameter.MeasuredValue > 0)
                         {
-                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.653;
+                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (1.653 * 60);
                         }
                     }
                     if (PatientAge >= 25 && PatientAge < 70)
@@ -2501,20 +2501,20 @@ namespace TordaTix
                         // Height 175, age 30 gives 564.42 before correction.
                         pParameter.PredictedValue = ((-5.993 + 0.094 * Patient.Height - 0.035 * PatientAge) * 60);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        pParameter.LlnValue = pParameter.PredictedValue - 3.418310;
+                        pParameter.LlnValue = pParameter.PredictedValue - 3.418310 * 60;
                         if (pParameter.MeasuredValue > 0)
                         {
-                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 2.078;
+                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (2.078 * 60);
                         }
                     }
                     if (PatientAge >= 70 && PatientAge <= 99)
                     {
                         pParameter.PredictedValue = ((-5.993 + 0.094 * Patient.Height - 0.035 * PatientAge) * 60);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        pParameter.LlnValue = pParameter.PredictedValue - 3.418310;
+                        pParameter.LlnValue = pParameter.PredictedValue - 3.418310 * 60;
                         if (pParameter.MeasuredValue > 0)
                         {
-                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 2.078;
+                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (2.078 * 60);
                         }
                     }
                     break;
@@ -2523,10 +2523,10 @@ namespace TordaTix
                     {
                         pParameter.PredictedValue = ((-3.916 + 0.049 * Patient.Height + 0.157 * PatientAge) * 60);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        pParameter.LlnValue = pParameter.PredictedValue - 2.202655;
+                        pParameter.LlnValue = pParameter.PredictedValue - 2.202655 * 60;
                         if (pParameter.MeasuredValue > 0)
                         {
-                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.339;
+                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (1.339 * 60);
                         }
                     }
                     if (PatientAge >= 11 && PatientAge < 20)
@@ -2534,30 +2534,30 @@ namespace TordaTix
                         // Height 160, age 15: (−3.916 + 7.84 + 2.355) × 60 = 6.279 × 60 = 376.74.
                         pParameter.PredictedValue = ((-3.916 + 0.049 * Patient.Height + 0.157 * PatientAge) * 60);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        pParameter.LlnValue = pParameter.PredictedValue - 2.202655;
+                        pParameter.LlnValue = pParameter.PredictedValue - 2.202655 * 60;
                         if (pParameter.MeasuredValue > 0)
                         {
-                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.339;
+                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (1.339 * 60);
                         }
                     }
                     if (PatientAge >= 20 && PatientAge < 70)
                     {
                         pParameter.PredictedValue = ((-0.7350 + 0.049 * Patient.Height - 0.025 * PatientAge) * 60);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        pParameter.LlnValue = pParameter.PredictedValue - 2.640225;
+                        pParameter.LlnValue = pParameter.PredictedValue - 2.640225 * 60;
                         if (pParameter.MeasuredValue > 0)
                         {
-                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.605;
+                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (1.605 * 60);
                         }
                     }
                     if (PatientAge >= 70 && PatientAge <= 99)
                     {
                         pParameter.PredictedValue = ((-0.7350 + 0.049 * Patient.Height - 0.025 * PatientAge) * 60);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        pParameter.LlnValue = pParameter.PredictedValue - 2.640225;
+                        pParameter.LlnValue = pParameter.PredictedValue - 2.640225 * 60;
                         if (pParameter.MeasuredValue > 0)
                         {
-                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.605;
+                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (1.605 * 60);
                         }
                     }
                     break;

@@ -201,4 +201,29 @@ public class TordaTixTests
         Assert.Equal(-2, withFormula.zScoreValue, 6);
         Assert.Equal(7, unmeasured.zScoreValue);
     }
+
+    [Fact]
+    public void UnknownProvider_GivesNoPredictionInsteadOfThrowing()
+    {
+        var session = Session(Man(175), 40, new ParameterSpiro(ParameterCode.FEV1) { MeasuredValue = 3.5 });
+
+        session.CalculateSessionPredicted(PredictedValuesProvider.UNKNOWN, PredictedValuesProvider.Knudson_Knudson, false);
+
+        Assert.Equal(0, ParameterCode.FVC.GetPredictedValue(Man(175), PredictedValuesProvider.UNKNOWN));
+        Assert.Equal(0, session.SpirometryDetails.BestAndPredictedValues[0].PredictedValue);
+    }
+
+    [Theory]
+    [InlineData(PredictedValuesProvider.ERS_ECCS, 1.21)]
+    [InlineData(PredictedValuesProvider.Barcelona_Zapletal, 1.47)]
+    [InlineData(PredictedValuesProvider.CECA1971, 1.21)]
+    [InlineData(PredictedValuesProvider.Knudson_Knudson, 2.078)]
+    public void Pef60_SpreadScaledToLitresPerMinute(PredictedValuesProvider provider, double sd)
+    {
+        // man, 175 cm, 40 years, measured 1 l/s (60 l/min) below the per-minute prediction
+        double predicted = Predict(provider, Man(175), 40, ParameterCode.PEF_Lm).PredictedValue;
+        var pef60 = Predict(provider, Man(175), 40, ParameterCode.PEF_Lm, measured: predicted - 60);
+
+        Assert.Equal(-1 / sd, pef60.zScoreValue, 6);
+    }
 }
