@@ -16,7 +16,7 @@ public static class ParameterExtension
             predictedReferenceDate,
             secondaryPredictedProvider);
 
-        return provider.GetPredicted(parameter, fev1MeasuredValue);
+        return provider?.GetPredicted(parameter, fev1MeasuredValue) ?? 0;
     }
 
     public static double GetPredictedValue(this ParameterCode parameterCode, Patient patient,
@@ -68,7 +68,7 @@ public static class ParameterExtension
         foreach (var param in parameters)
         {
             var parameter = new ParameterSpiro(param);
-            output.Add(param, provider.GetPredicted(parameter, fev1MeasuredValue));
+            output.Add(param, provider?.GetPredicted(parameter, fev1MeasuredValue) ?? 0);
         }
 
         return output;

@@ -30,7 +30,7 @@ public static class SessionSpiroExtension
 
         var finalPrimaryProvider = provider.GetPredictedEnumElementFromProvider(primaryPredictedProvider);
         PredictedValuesProvider? finalSecondaryPredictedProvider = secondaryPredictedProvider != null
-            ? provider.SecondaryPredictedProvider.GetPredictedEnumElementFromProvider(secondaryPredictedProvider.Value)
+            ? provider?.SecondaryPredictedProvider.GetPredictedEnumElementFromProvider(secondaryPredictedProvider.Value)
             : null;
 
         session.SpirometryDetails.PrimaryPredictedProvider = finalPrimaryProvider;
@@ -39,20 +39,20 @@ public static class SessionSpiroExtension
         double fev1MeasuredValue = GetFev1MeasuredValue(session.SpirometryDetails.BestAndPredictedValues);
         foreach (ParameterSpiro param in session.SpirometryDetails.BestAndPredictedValues)
         {
-            provider.GetPredicted(param, fev1MeasuredValue);
+            provider?.GetPredicted(param, fev1MeasuredValue);
         }
 
         fev1MeasuredValue = GetFev1MeasuredValue(session.SpirometryDetails.BestPostValues);
         foreach (ParameterSpiro param in session.SpirometryDetails.BestPostValues)
         {
-            provider.GetPredicted(param, fev1MeasuredValue);
+            provider?.GetPredicted(param, fev1MeasuredValue);
         }
 
         foreach (ParameterSpiro param in session.SpirometryDetails.BestAndPredictedValues)
         {
             if (param.Code == ParameterCode.FEV1)
             {
-                provider.GetPredicted(param, fev1MeasuredValue);
+                provider?.GetPredicted(param, fev1MeasuredValue);
             }
         }
 
@@ -85,7 +85,7 @@ public static class SessionSpiroExtension
                                      paramELA.MeasuredValue = 0;
                                      if (fev1 > 0)
                                      {
-                                         provider.ELA(paramELA, fev1);
+                                         provider?.ELA(paramELA, fev1);
                                          paramELA.MeasuredValue = double.IsNaN(paramELA.MeasuredValue) ? 0 : paramELA.MeasuredValue;
                                          if (t.BestOrder < currentBestOrder)
                                          {
