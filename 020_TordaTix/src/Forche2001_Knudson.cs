@@ -1,5 +1,6 @@
 using BradeRio;
 using System;
+using System.Globalization;
 
 namespace TordaTix
 {
@@ -726,7 +727,7 @@ namespace TordaTix
                         if (PatientAge <= 15)
                         {
                             //PIF
-                            pParameter.PredictedValue = Math.Pow(2.7183, (0.411 + 1.793 * Math.Log(Patient.Height / 100) + 0.4251 * Math.Log10(PatientAge) - 0.9100 * (Patient.Height / 100) / Math.Sqrt(Patient.Weight)));
+                            pParameter.PredictedValue = Math.Pow(2.7183, (0.411 + 1.793 * Math.Log(Patient.Height / 100) + 0.4251 * Math.Log(PatientAge) - 0.9100 * (Patient.Height / 100) / Math.Sqrt(Patient.Weight)));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else if (PatientAge <= 69)  // 69 años fijo 
@@ -1149,7 +1150,7 @@ namespace TordaTix
                     }
                 case GenderCode.Female:
                     {
-                        if (PatientAge <= 17)
+                        if (PatientAge <= 15)
                         {
                             pParameter.PredictedValue = Math.Pow(2.7183, (0.411 + 1.793 * Math.Log(Patient.Height / 100) + 0.4251 * Math.Log(PatientAge) - 0.9100 * (Patient.Height / 100) / Math.Sqrt(Patient.Weight))) * 60;
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
@@ -1228,7 +1229,7 @@ namespace TordaTix
                     {
                         if (PatientAge >= 25 && PatientAge <= 69) // de 25 a 69 años.
                         {
-                            strFormula = "( " + fev1MeasuredValue.ToString() + "- (-8.125 + 6.212 * (" + Patient.Height.ToString() + " / 100) - 0.0300 * ageVALUE * (" + Patient.Height.ToString() + " / 100))) / 0.9770";
+                            strFormula = "( " + fev1MeasuredValue.ToString(CultureInfo.InvariantCulture) + "- (-8.125 + 6.212 * (" + Patient.Height.ToString(CultureInfo.InvariantCulture) + " / 100) - 0.0300 * ageVALUE * (" + Patient.Height.ToString(CultureInfo.InvariantCulture) + " / 100))) / 0.9770";
                             pParameter.MeasuredValue = Math.Round(Calculate.CalculateELAGLI(strFormula), 0);
                         }
                         else
@@ -1242,7 +1243,7 @@ namespace TordaTix
                     {
                         if (PatientAge >= 25 && PatientAge <= 69) // de 25 a 69 años.
                         {
-                            strFormula = " (" + fev1MeasuredValue.ToString() + " - (-6.995 + 5.174 * (" + Patient.Height.ToString() + "/ 100) - 0.0314 * ageVALUE * (" + Patient.Height.ToString() + " / 100))) / 1.0251";
+                            strFormula = " (" + fev1MeasuredValue.ToString(CultureInfo.InvariantCulture) + " - (-6.995 + 5.174 * (" + Patient.Height.ToString(CultureInfo.InvariantCulture) + "/ 100) - 0.0314 * ageVALUE * (" + Patient.Height.ToString(CultureInfo.InvariantCulture) + " / 100))) / 1.0251";
                             pParameter.MeasuredValue = Math.Round(Calculate.CalculateELAGLI(strFormula), 0);
                         }
                         else

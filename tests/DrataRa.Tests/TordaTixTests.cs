@@ -226,4 +226,29 @@ public class TordaTixTests
 
         Assert.Equal(-1 / sd, pef60.zScoreValue, 6);
     }
+
+    [Theory]
+    [InlineData(PredictedValuesProvider.Hedenström_Solymar)]
+    [InlineData(PredictedValuesProvider.CECA1971)]
+    public void Ela_Fev1AbovePeak_GivesOwnAge(PredictedValuesProvider provider)
+    {
+        // man, 175 cm, 40 years: FEV1 4.6 l lies above the peak of both FEV1 equations (4.37 and 4.39 l)
+        var ela = new ParameterSpiro(ParameterCode.ELA);
+        var session = Session(Man(175), 40, ela);
+        session.AddTrial(new TrialSpiro { TrialType = TrialTypeCode.FVC, PrePostTrial = PrePostTrialCode.Pre, BestOrder = 1,
+            Parameters = new List<Parameter> { new ParameterSpiro(ParameterCode.FEV1, 4.6), new ParameterSpiro(ParameterCode.ELA) } });
+
+        session.CalculateSessionPredicted(provider, null, false);
+
+        Assert.Equal(40, ela.MeasuredValue);
+    }
+
+    [Fact]
+    public void Forche_GirlPifUsesThePefEquation()
+    {
+        var girl = new Patient(Dob, GenderCode.Female, 140, 35, EthnicCode.Caucasian);
+
+        Assert.Equal(Predict(PredictedValuesProvider.Forche2001, girl, 10, ParameterCode.PEF).PredictedValue,
+            Predict(PredictedValuesProvider.Forche2001, girl, 10, ParameterCode.PIF).PredictedValue, 6);
+    }
 }
