@@ -1,6 +1,7 @@
 using BradeRio;
 using TordaTix.Base;
 using System;
+using System.Globalization;
 
 namespace TordaTix
 {
@@ -308,7 +309,7 @@ namespace TordaTix
                     if (this.PatientAge >= 3 && this.PatientAge < 96)
                     {
                         pParameter.PredictedValue = Math.Pow(2.7183, (-11.2281 + 2.4135 * Math.Log(this.Patient.Height) + 0.0865 * Math.Log(this.PatientAge) - 0.1684 + MSPLINE)) * 0.95;
-                        pParameter.LlnValue = Math.Pow(2.7183, (Math.Log(pParameter.PredictedValue) + Math.Log(1 - 1.645 * (0.9481 + LSPLINE) * Math.Pow(2.7183, (-2.2963 + 0.0718 * Math.Log(this.PatientAge) + 0.0794 + SSPLINE))) / (0.9481 + LSPLINE))) * 0.95;
+                        pParameter.LlnValue = Math.Pow(2.7183, (Math.Log(pParameter.PredictedValue) + Math.Log(1 - 1.645 * (0.9481 + LSPLINE) * Math.Pow(2.7183, (-2.2963 + 0.0718 * Math.Log(this.PatientAge) + 0.0794 + SSPLINE))) / (0.9481 + LSPLINE)));
                         pParameter.zScoreValue = 0;
                     }
 
@@ -322,7 +323,7 @@ namespace TordaTix
                     if (this.PatientAge >= 3 && this.PatientAge < 96)
                     {
                         pParameter.PredictedValue = Math.Pow(2.7183, (-10.4030 + 2.2633 * Math.Log(this.Patient.Height) + 0.0234 * Math.Log(this.PatientAge) - 0.1555 + MSPLINE)) * 0.95;
-                        pParameter.LlnValue = Math.Pow(2.7183, (Math.Log(pParameter.PredictedValue) + Math.Log(1 - 1.645 * (0.8236 + LSPLINE) * Math.Pow(2.7183, (-2.3549 + 0.1017 * Math.Log(this.PatientAge) + 0.081 + SSPLINE))) / (0.8236 + LSPLINE))) * 0.95;
+                        pParameter.LlnValue = Math.Pow(2.7183, (Math.Log(pParameter.PredictedValue) + Math.Log(1 - 1.645 * (0.8236 + LSPLINE) * Math.Pow(2.7183, (-2.3549 + 0.1017 * Math.Log(this.PatientAge) + 0.081 + SSPLINE))) / (0.8236 + LSPLINE)));
                         pParameter.zScoreValue = 0;
                     }
                     if (this.PatientAge >= 96 && this.PatientAge <= 99 && this.SecondaryPredictedProvider != null)
@@ -884,7 +885,7 @@ namespace TordaTix
 
                     if ((int)this.PatientAge >= 25 && (int)this.PatientAge < 96)
                     {
-                        getExpression = "(" + Math.Log(fev1MeasuredValue).ToString() + " + 10.342 + 0.1589 - 2.2196 * " + Math.Log(this.Patient.Height).ToString() + " - (0.3901 - 1.0579 * (ageVALUE / 100) + 1.4743 * (ageVALUE / 100)* (ageVALUE / 100)- 2.1007 * (ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100) - 0.1215 * (ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100) + 0.8873 * (ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100)))/ 0.0574";
+                        getExpression = "(" + Math.Log(fev1MeasuredValue).ToString(CultureInfo.InvariantCulture) + " + 10.342 + 0.1589 - 2.2196 * " + Math.Log(this.Patient.Height).ToString(CultureInfo.InvariantCulture) + " - (0.3901 - 1.0579 * (ageVALUE / 100) + 1.4743 * (ageVALUE / 100)* (ageVALUE / 100)- 2.1007 * (ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100) - 0.1215 * (ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100) + 0.8873 * (ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100)))/ 0.0574";
 
                         pParameter.MeasuredValue = Math.Round(Calculate.CalculateELAGLI(getExpression), 0);
                     }
@@ -892,7 +893,7 @@ namespace TordaTix
                 case GenderCode.Female:
                     if ((int)this.PatientAge >= 25 && (int)this.PatientAge < 96)
                     {
-                        getExpression = "(" + Math.Log(fev1MeasuredValue).ToString() + " + 9.6987 + 0.1484 - 2.1211 *" + Math.Log(this.Patient.Height).ToString() + "- (0.05520 + 1.60290 * (ageVALUE / 100) - 6.48449 * (ageVALUE / 100)*(ageVALUE / 100) + 10.27228 * (ageVALUE/ 100)*(ageVALUE / 100)*(ageVALUE / 100) - 9.86298 * (ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100) + 3.88024 *(ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100))) / -0.0270";
+                        getExpression = "(" + Math.Log(fev1MeasuredValue).ToString(CultureInfo.InvariantCulture) + " + 9.6987 + 0.1484 - 2.1211 *" + Math.Log(this.Patient.Height).ToString(CultureInfo.InvariantCulture) + "- (0.05520 + 1.60290 * (ageVALUE / 100) - 6.48449 * (ageVALUE / 100)*(ageVALUE / 100) + 10.27228 * (ageVALUE/ 100)*(ageVALUE / 100)*(ageVALUE / 100) - 9.86298 * (ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100) + 3.88024 *(ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100))) / -0.0270";
 
 
                         pParameter.MeasuredValue = Math.Round(Calculate.CalculateELAGLI(getExpression), 0);

@@ -267,7 +267,7 @@ namespace TordaTix
                     if (PatientAge >= 3 && PatientAge < 96)
                     {
                         pParameter.PredictedValue = Math.Pow(2.7183, -11.2281 + 2.4135 * Math.Log(Patient.Height) + 0.0865 * Math.Log(PatientAge) + MSPLINE) * 95 / 100;
-                        pParameter.LlnValue = Math.Pow(2.7183, Math.Log(pParameter.PredictedValue) + Math.Log(1 - 1.645 * (0.9481 + LSPLINE) * Math.Pow(2.7183, -2.2963 + 0.0718 * Math.Log(PatientAge) + SSPLINE)) / (0.9481 + LSPLINE)) * 95 / 100;
+                        pParameter.LlnValue = Math.Pow(2.7183, Math.Log(pParameter.PredictedValue) + Math.Log(1 - 1.645 * (0.9481 + LSPLINE) * Math.Pow(2.7183, -2.2963 + 0.0718 * Math.Log(PatientAge) + SSPLINE)) / (0.9481 + LSPLINE));
                         pParameter.zScoreValue = 0;
                     }
                     if (PatientAge >= 96 && PatientAge <= 99)
@@ -279,7 +279,7 @@ namespace TordaTix
                     if (PatientAge >= 3 && PatientAge < 96)
                     {
                         pParameter.PredictedValue = Math.Pow(2.7183, -10.403 + 2.2633 * Math.Log(Patient.Height) + 0.0234 * Math.Log(PatientAge) + MSPLINE) * 95 / 100;
-                        pParameter.LlnValue = Math.Pow(2.7183, Math.Log(pParameter.PredictedValue) + Math.Log(1 - 1.645 * (0.8236 + LSPLINE) * Math.Pow(2.7183, -2.3549 + 0.1017 * Math.Log(PatientAge) + SSPLINE)) / (0.8236 + LSPLINE)) * 95 / 100;
+                        pParameter.LlnValue = Math.Pow(2.7183, Math.Log(pParameter.PredictedValue) + Math.Log(1 - 1.645 * (0.8236 + LSPLINE) * Math.Pow(2.7183, -2.3549 + 0.1017 * Math.Log(PatientAge) + SSPLINE)) / (0.8236 + LSPLINE));
                         pParameter.zScoreValue = 0;
                     }
                     if (PatientAge >= 96 && PatientAge <= 99)

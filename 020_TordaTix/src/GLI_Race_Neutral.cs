@@ -232,7 +232,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
                 {
                     pParameter.PredictedValue = Math.Pow(2.7183, -12.629131 + 2.727421 * Math.Log(Patient.Height) + 0.009174 * Math.Log(PatientAge) +
                                                  NEUTRALMSPLINE) * 0.95;
-                    pParameter.LlnValue = Math.Pow(2.7183, Math.Log(pParameter.PredictedValue) + Math.Log(1 - (1.537417 * Math.Pow(2.7183, (-2.195595 + 0.068466 * Math.Log(PatientAge) + NEUTRALSSPLINE)))) / 0.9346) * 0.95;
+                    pParameter.LlnValue = Math.Pow(2.7183, Math.Log(pParameter.PredictedValue) + Math.Log(1 - (1.537417 * Math.Pow(2.7183, (-2.195595 + 0.068466 * Math.Log(PatientAge) + NEUTRALSSPLINE)))) / 0.9346);
 
                     pParameter.zScoreValue = 0;
                 }
@@ -247,7 +247,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
                 {
                     pParameter.PredictedValue = Math.Pow(2.7183, -12.055901 + 2.621579 * Math.Log(Patient.Height) - 0.035975 * Math.Log(PatientAge) +
                                                  NEUTRALMSPLINE) * 0.95;
-                    pParameter.LlnValue = Math.Pow(2.7183, Math.Log(pParameter.PredictedValue) + Math.Log(1 - (1.478855 * Math.Pow(2.7183, (-2.310148 + 0.120428 * Math.Log(PatientAge) + NEUTRALSSPLINE)))) / 0.899) * 0.95;
+                    pParameter.LlnValue = Math.Pow(2.7183, Math.Log(pParameter.PredictedValue) + Math.Log(1 - (1.478855 * Math.Pow(2.7183, (-2.310148 + 0.120428 * Math.Log(PatientAge) + NEUTRALSSPLINE)))) / 0.899);
 
                     pParameter.zScoreValue = 0;
                 }

@@ -385,7 +385,7 @@ namespace TordaTix
 
                         pParameter.LlnValue = Math.Pow(
                             2.7183, (Math.Log(pParameter.PredictedValue) + Math.Log(1 - 1.645 * (0.9481 + LSPLINE) *
-                            Math.Pow(2.7183, (-2.2963 + 0.0718 * Math.Log(PatientAge) + 0.0325 + SSPLINE))) / (0.9481 + LSPLINE))) * 95 / 100;
+                            Math.Pow(2.7183, (-2.2963 + 0.0718 * Math.Log(PatientAge) + 0.0325 + SSPLINE))) / (0.9481 + LSPLINE)));
 
                         pParameter.zScoreValue = 0;
                     }
@@ -405,7 +405,7 @@ namespace TordaTix
 
                         pParameter.LlnValue = Math.Pow(
                             2.7183, (Math.Log(pParameter.PredictedValue) + Math.Log(1 - 1.645 * (0.8236 + LSPLINE)
-                            * Math.Pow(2.7183, (-2.3549 + 0.1017 * Math.Log(PatientAge) + 0.0459 + SSPLINE))) / (0.8236 + LSPLINE))) * 95 / 100;
+                            * Math.Pow(2.7183, (-2.3549 + 0.1017 * Math.Log(PatientAge) + 0.0459 + SSPLINE))) / (0.8236 + LSPLINE)));
 
                         pParameter.zScoreValue = 0;
                     }
