@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using BradeRio;
 
 namespace TordaTix
@@ -1741,7 +1742,7 @@ namespace TordaTix
                 case GenderCode.Male: 
                     if ((int)PatientAge >= 25 && (int)PatientAge < 96)
                             {
-                                expression = "(" + Math.Log(fev1MeasuredValue).ToString() + " + 10.342 +0.0351  - 2.2196 * " + Math.Log(Patient.Height).ToString() + " - (0.3901 - 1.0579 * " +
+                                expression = "(" + Math.Log(fev1MeasuredValue).ToString(CultureInfo.InvariantCulture) + " + 10.342 +0.0351  - 2.2196 * " + Math.Log(Patient.Height).ToString(CultureInfo.InvariantCulture) + " - (0.3901 - 1.0579 * " +
                                     "(ageVALUE / 100) + 1.4743 * (ageVALUE / 100)* (ageVALUE / 100)- 2.1007 * (ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100) - " +
                                     "0.1215 * (ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100) + 0.8873 * (ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100)))/ 0.0574";
 
@@ -1751,7 +1752,7 @@ namespace TordaTix
                 case GenderCode.Female: 
                     if ((int)PatientAge >= 25 && (int)PatientAge < 96)
                             {
-                                expression = "(" + Math.Log(fev1MeasuredValue).ToString() + " + 9.6987 +0.0149 - 2.1211 *" + Math.Log(Patient.Height).ToString() + "- (0.05520 + 1.60290 * " +
+                                expression = "(" + Math.Log(fev1MeasuredValue).ToString(CultureInfo.InvariantCulture) + " + 9.6987 +0.0149 - 2.1211 *" + Math.Log(Patient.Height).ToString(CultureInfo.InvariantCulture) + "- (0.05520 + 1.60290 * " +
                                     "(ageVALUE / 100) - 6.48449 * (ageVALUE / 100)*(ageVALUE / 100) + 10.27228 * (ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100) - " +
                                     "9.86298 * (ageVALUE / 100)*(ageVALUE/ 100)*(ageVALUE / 100)*(ageVALUE / 100) + 3.88024 *" +
                                     "(ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100))) / -0.0270";
