@@ -1,5 +1,6 @@
 using TordaTix.Base;
 using BradeRio;
+using System.Globalization;
 
 using static System.Math;
 
@@ -426,7 +427,7 @@ namespace TordaTix
                             // PREDICTED 
                             pParameter.PredictedValue = Pow(2.7183, -11.2281 + 2.4135 * Log(Patient.Height) + 0.0865 * Log(PatientAge) - 0.0825 + MSPLINE) * 95 / 100;
                             // LLN 
-                            pParameter.LlnValue = Pow(2.7183, Log(pParameter.PredictedValue) + Log(1 - 1.645 * (0.9481 + LSPLINE) * Pow(2.7183, -2.2963 + 0.0718 * Log(PatientAge) - 0.0503 + SSPLINE)) / (0.9481 + LSPLINE)) * 95 / 100;
+                            pParameter.LlnValue = Pow(2.7183, Log(pParameter.PredictedValue) + Log(1 - 1.645 * (0.9481 + LSPLINE) * Pow(2.7183, -2.2963 + 0.0718 * Log(PatientAge) - 0.0503 + SSPLINE)) / (0.9481 + LSPLINE));
                             // zScore
                             pParameter.zScoreValue = 0;
 
@@ -449,7 +450,7 @@ namespace TordaTix
                         // PREDICTED 
                         pParameter.PredictedValue = Pow(2.7183, -10.403 + 2.2633 * Log(Patient.Height) + 0.0234 * Log(PatientAge) - 0.0833 + MSPLINE) * 95 / 100;
                         // LLN 
-                        pParameter.LlnValue = Pow(2.7183, Log(pParameter.PredictedValue) + Log(1 - 1.645 * (0.8236 + LSPLINE) * Pow(2.7183, -2.3549 + 0.1017 * Log(PatientAge) - 0.0503 + SSPLINE)) / (0.8236 + LSPLINE)) * 95 / 100;
+                        pParameter.LlnValue = Pow(2.7183, Log(pParameter.PredictedValue) + Log(1 - 1.645 * (0.8236 + LSPLINE) * Pow(2.7183, -2.3549 + 0.1017 * Log(PatientAge) - 0.0503 + SSPLINE)) / (0.8236 + LSPLINE));
                         // zScore
                         pParameter.zScoreValue = 0;
                     }
@@ -1167,7 +1168,7 @@ namespace TordaTix
                 case GenderCode.Male:
                     if ((int)this.PatientAge >= 25 && (int)this.PatientAge <= 95)
                     {
-                        Equation = "(" + Log(fev1MeasuredValue) + " + 10.342  +0.0708 - 2.2196 * " + Log(Patient.Height) + " - " +
+                        Equation = "(" + Log(fev1MeasuredValue).ToString(CultureInfo.InvariantCulture) + " + 10.342  +0.0708 - 2.2196 * " + Log(Patient.Height).ToString(CultureInfo.InvariantCulture) + " - " +
                                    "(0.3901 - 1.0579 * (ageVALUE / 100) + 1.4743 * (ageVALUE / 100)* (ageVALUE / 100)- 2.1007 * (ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100) - 0.1215 * (ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100) + 0.8873 * " +
                                    "(ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100)))" +
                                    "/ 0.0574";
@@ -1180,7 +1181,7 @@ namespace TordaTix
                 case GenderCode.Female:
                     if ((int)this.PatientAge >= 25 && (int)this.PatientAge <= 95)
                     {
-                        Equation = "(" + Log(fev1MeasuredValue) + " + 9.6987 +0.0708 - 2.1211 *" + Log(Patient.Height) + "- (0.05520 + 1.60290 * (ageVALUE / 100) - 6.48449 * (ageVALUE / 100)*(ageVALUE / 100) + 10.27228 * (ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100) - 9.86298 * (ageVALUE / 100)*(ageVALUE" +
+                        Equation = "(" + Log(fev1MeasuredValue).ToString(CultureInfo.InvariantCulture) + " + 9.6987 +0.0708 - 2.1211 *" + Log(Patient.Height).ToString(CultureInfo.InvariantCulture) + "- (0.05520 + 1.60290 * (ageVALUE / 100) - 6.48449 * (ageVALUE / 100)*(ageVALUE / 100) + 10.27228 * (ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100) - 9.86298 * (ageVALUE / 100)*(ageVALUE" +
                                     "/ 100)*(ageVALUE / 100)*(ageVALUE / 100) + 3.88024 *(ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100)))" +
                                     " / -0.0270";
                         pParameter.MeasuredValue = Round(Calculate.CalculateELAGLI(Equation), 0);
