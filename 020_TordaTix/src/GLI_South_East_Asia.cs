@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using BradeRio;
 using TordaTix.Base;
 
@@ -1070,7 +1071,7 @@ namespace TordaTix
                 case GenderCode.Male:
                     if ((int)PatientAge >= 25 && (int)PatientAge <= 95)
                     {
-                        equation = "(" + Math.Log(fev1MeasuredValue) + " + 10.342  - 2.2196 * " + Math.Log(Patient.Height) +
+                        equation = "(" + Math.Log(fev1MeasuredValue).ToString(CultureInfo.InvariantCulture) + " + 10.342  - 2.2196 * " + Math.Log(Patient.Height).ToString(CultureInfo.InvariantCulture) +
                 " - (0.3901 - 1.0579 * (ageVALUE / 100) + 1.4743 * (ageVALUE / 100)* (ageVALUE / 100)- 2.1007 * (ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100)" +
                 " - 0.1215 * (ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100) + 0.8873 * (ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100)))/ 0.0574";
 
@@ -1081,7 +1082,7 @@ namespace TordaTix
                 case GenderCode.Female:
                     if ((int)PatientAge >= 25 && (int)PatientAge <= 95)
                     {
-                        equation = "(" + Math.Log(fev1MeasuredValue) + " + 9.6987 - 2.1211 *" + Math.Log(Patient.Height) +
+                        equation = "(" + Math.Log(fev1MeasuredValue).ToString(CultureInfo.InvariantCulture) + " + 9.6987 - 2.1211 *" + Math.Log(Patient.Height).ToString(CultureInfo.InvariantCulture) +
                     "- (0.05520 + 1.60290 * (ageVALUE / 100) - 6.48449 * (ageVALUE / 100)*(ageVALUE / 100)" +
                     " + 10.27228 * (ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100) - 9.86298 * (ageVALUE / 100)*(ageVALUE/ 100)*(ageVALUE / 100)*(ageVALUE / 100)" +
                     " + 3.88024 *(ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100)*(ageVALUE / 100))) / -0.0270";
