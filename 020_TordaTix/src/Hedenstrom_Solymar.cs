@@ -758,7 +758,7 @@ namespace TordaTix
                 case GenderCode.Male:
                     if (PatientAge >= 25 && PatientAge <= 99)
                     {
-                        pParameter.MeasuredValue = Math.Round((0.0145 + Math.Sqrt(0.00021025 + 0.001624 * (0.0509 * Patient.Height - 4.67 - fev1MeasuredValue))) / 0.000812, 0);
+                        pParameter.MeasuredValue = Math.Round((0.0145 + Math.Sqrt(Math.Max(0.0, 0.00021025 + 0.001624 * (0.0509 * Patient.Height - 4.67 - fev1MeasuredValue)))) / 0.000812, 0);
                     }
                     break;
                 case GenderCode.Female:
