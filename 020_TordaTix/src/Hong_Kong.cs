@@ -420,7 +420,7 @@ namespace TordaTix
                         pParameter.PredictedValue = Math.Pow(2.7183, -13.999 + 2.972 * Math.Log(Patient.Height)) / Math.Pow(2.7183, -13.851 + 2.964 * Math.Log(Patient.Height)) * 100;
                         if (pParameter.MeasuredValue > 0.0)
                         {
-                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0;
+                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (0.000214 * Math.Pow(Patient.Height, 2));
                         }
                     }
                     else if (PatientAge <= 80)

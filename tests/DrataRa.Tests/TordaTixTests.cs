@@ -251,4 +251,13 @@ public class TordaTixTests
         Assert.Equal(Predict(PredictedValuesProvider.Forche2001, girl, 10, ParameterCode.PEF).PredictedValue,
             Predict(PredictedValuesProvider.Forche2001, girl, 10, ParameterCode.PIF).PredictedValue, 6);
     }
+
+    [Fact]
+    public void HongKong_BoyFev1Fev6_ZScoreUsesTheRatioSpread()
+    {
+        // 12 years, 150 cm: predicted 89.7703 %, spread 0.000214 H² as in the boys' other ratios
+        var ratio = Predict(PredictedValuesProvider.HongKongThoracicSociety, Man(150), 12, ParameterCode.FEV1FEV6, measured: 80);
+
+        Assert.Equal(-2.02914, ratio.zScoreValue, 4);
+    }
 }
