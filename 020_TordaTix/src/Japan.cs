@@ -902,10 +902,10 @@ internal class Japan : BasePredicted
                 else if (PatientAge is >= 19 and <= 99)
                 {
                     pParameter.PredictedValue = 93.216 + 0.0 * Patient.Height - 0.215 * PatientAge; // ok
-                    pParameter.LlnValue = pParameter.PredictedValue - 1.0274670000000001;
+                    pParameter.LlnValue = pParameter.PredictedValue - 10.27467;
                     if (pParameter.MeasuredValue > 0.0)
                     {
-                        pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.6246;
+                        pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 6.246;
                     }
                 }
                 else
@@ -1230,10 +1230,10 @@ internal class Japan : BasePredicted
                 else if (PatientAge is >= 19 and <= 99)
                 {
                     pParameter.PredictedValue = (0.15 + 0.0614 * Patient.Height - 0.043 * PatientAge) * 60; // ok
-                    pParameter.LlnValue = pParameter.PredictedValue - 1.99045;
+                    pParameter.LlnValue = pParameter.PredictedValue - 1.99045 * 60;
                     if (pParameter.MeasuredValue > 0.0)
                     {
-                        pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.21;
+                        pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (1.21 * 60);
                     }
                 }
                 else
@@ -1279,10 +1279,10 @@ internal class Japan : BasePredicted
                 else if (PatientAge is >= 19 and <= 99)
                 {
                     pParameter.PredictedValue = (0.15 + 0.0614 * Patient.Height - 0.043 * PatientAge) * 60; // ok
-                    pParameter.LlnValue = pParameter.PredictedValue - 1.99045;
+                    pParameter.LlnValue = pParameter.PredictedValue - 1.99045 * 60;
                     if (pParameter.MeasuredValue > 0.0)
                     {
-                        pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.21;
+                        pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (1.21 * 60);
                     }
                 }
                 else

@@ -260,4 +260,17 @@ public class TordaTixTests
 
         Assert.Equal(-2.02914, ratio.zScoreValue, 4);
     }
+
+    [Theory]
+    [InlineData(PredictedValuesProvider.JapanRespiratotySociety, GenderCode.Male)]
+    public void PifPerMinute_IsPifTimes60WithItsZScore(PredictedValuesProvider provider, GenderCode gender)
+    {
+        var patient = new Patient(Dob, gender, 170, 70, EthnicCode.Caucasian);
+        var perSecond = Predict(provider, patient, 40, ParameterCode.PIF, measured: 5);
+        var perMinute = Predict(provider, patient, 40, ParameterCode.PIF_Lm, measured: 300);
+
+        Assert.Equal(perSecond.PredictedValue * 60, perMinute.PredictedValue, 6);
+        Assert.Equal(perSecond.LlnValue * 60, perMinute.LlnValue, 6);
+        Assert.Equal(perSecond.zScoreValue, perMinute.zScoreValue, 6);
+    }
 }
