@@ -218,7 +218,7 @@ namespace TordaTix
                         // 0.00010846 − 0.00008546, the same gap as the adult female band.
                         pParameter.PredictedValue = -0.963 + 0.05799 * PatientAge + 0.00010846 * Math.Pow(Patient.Height, 2);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, this.Patient);
-                        pParameter.LlnValue = -0.963 + 0.05799 * PatientAge + 0.00010846 * Math.Pow(Patient.Height, 2);
+                        pParameter.LlnValue = -0.963 + 0.05799 * PatientAge + 0.00008546 * Math.Pow(Patient.Height, 2);
                         if (pParameter.MeasuredValue > 0)
                             pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / ((0.00010846 - 0.00008546) / 1.645 * Math.Pow(Patient.Height, 2));
                     }
@@ -891,7 +891,7 @@ namespace TordaTix
                         // Same female under-6 equation and divisor as FEV1.
                         pParameter.PredictedValue = -0.963 + 0.05799 * PatientAge + 0.00010846 * Math.Pow(Patient.Height, 2);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, this.Patient);
-                        pParameter.LlnValue = -0.963 + 0.05799 * PatientAge + 0.00010846 * Math.Pow(Patient.Height, 2);
+                        pParameter.LlnValue = -0.963 + 0.05799 * PatientAge + 0.00008546 * Math.Pow(Patient.Height, 2);
                         if (pParameter.MeasuredValue > 0)
                             pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / ((0.00010846 - 0.00008546) / 1.645 * Math.Pow(Patient.Height, 2));
                     }
@@ -1475,7 +1475,7 @@ namespace TordaTix
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, this.Patient);
                         pParameter.LlnValue = (-1.2398 + 0.16375 * PatientAge + 0.0001216 * Math.Pow(Patient.Height, 2)) * 60;
                         if (pParameter.MeasuredValue > 0)
-                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 60 / ((0.00027333 - 0.00018938) / 1.645 * Math.Pow(Patient.Height, 2));
+                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 60 / ((0.00019746 - 0.0001216) / 1.645 * Math.Pow(Patient.Height, 2));
                     }
                     else
                     {
@@ -1483,7 +1483,7 @@ namespace TordaTix
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, this.Patient);
                         pParameter.LlnValue = (1.3597 + 0.03458 * PatientAge - 0.000847 * Math.Pow(PatientAge, 2) + 0.0001216 * Math.Pow(Patient.Height, 2)) * 60;
                         if (pParameter.MeasuredValue > 0)
-                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 60 / ((0.00027333 - 0.00018938) / 1.645 * Math.Pow(Patient.Height, 2));
+                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 60 / ((0.00019746 - 0.0001216) / 1.645 * Math.Pow(Patient.Height, 2));
                     }
                     break;
             }
