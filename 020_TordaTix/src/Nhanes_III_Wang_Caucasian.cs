@@ -794,11 +794,11 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     var ratioETNIA = pParameter.PredictedValue / oldValue;
                     pParameter.LlnValue = (-0.3119 - 0.18612 * PatientAge + 0.009717 *
-                        Math.Pow((int)PatientAge, 2) + 0.00015695 * Math.Pow(Patient.Height, 2)) *
+                        Math.Pow((int)PatientAge, 2) + 0.00015323 * Math.Pow(Patient.Height, 2)) *
                                           ratioETNIA;
                     if (pParameter.MeasuredValue > 0)
                     {
-                        pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (0.00001515501519756839 *
+                        pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (0.00001741641337386018 *
                                                                      Math.Pow(Patient.Height, 2));
                     }
                 }
@@ -1934,6 +1934,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                     pParameter.PredictedValue = Math.Pow(2.718, Wang_table.ReadALFA(pParameter, Patient, PatientAge) +
                         Wang_table.ReadBETA(pParameter, Patient, PatientAge) * Math.Log(Patient.Height / 100)) -
                         (Math.Pow(Patient.Height, 3.298) / 7974482 - Math.Pow(Patient.Height, 3.099) / 6172840);
+                    pParameter.PredictedValue =  VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                 }
                 else if ((int)PatientAge > 11 && (int)PatientAge <= 18)
                 {
@@ -2183,7 +2184,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
             case (int)GenderCode.Male:
                 if ((int)PatientAge < 20)
                 {
-                    pParameter.PredictedValue = 0.5962 - 0.12357 * PatientAge + 0.013135 *
+                    pParameter.PredictedValue = -0.5962 - 0.12357 * PatientAge + 0.013135 *
                         Math.Pow((int)PatientAge, 2) + 0.00024962 * Math.Pow(Patient.Height, 2) * 60;
                     // Holds the uncorrected flow so the same ratio can be applied to the lower
                     // limit two lines down.
@@ -2276,7 +2277,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                 // band.
                 if ((int)PatientAge < 20)
                 {
-                    pParameter.PredictedValue = 0.5962 - 0.12357 * PatientAge + 0.013135 *
+                    pParameter.PredictedValue = -0.5962 - 0.12357 * PatientAge + 0.013135 *
                         Math.Pow((int)PatientAge, 2) + 0.00024962 * Math.Pow(Patient.Height, 2) * 60;
                     var oldValue = pParameter.PredictedValue;
                     pParameter.PredictedValue =  VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
@@ -2326,7 +2327,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                     {
                         pParameter.zScoreValue =
                             (pParameter.MeasuredValue - pParameter.PredictedValue) / (0.0000364741641337386 *
-                                                                                      Math.Pow(Patient.Height, 2)) * 60;
+                                                                                      Math.Pow(Patient.Height, 2) * 60);
                     }
                 }
                 else
@@ -2342,7 +2343,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                     if (pParameter.MeasuredValue > 0)
                     {
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (0.00003936170212765957 *
-                                                                     Math.Pow(Patient.Height, 2)) * 60;
+                                                                     Math.Pow(Patient.Height, 2) * 60);
                     }
                 }
 
