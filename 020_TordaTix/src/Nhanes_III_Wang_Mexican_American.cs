@@ -710,9 +710,9 @@ namespace TordaTix
                         pParameter.LlnValue = (-0.7571 - (0.0952 * PatientAge) + (0.006619 * Math.Pow((int)PatientAge, 2)) + (0.00014947 * Math.Pow(Patient.Height, 2))) * 0.95;
                         if (pParameter.MeasuredValue > 0)
                         {
-                            // At age 19 the difference is divided by 1.05 before the FVC SD,
-                            // whereas the other male formula bands multiply by 1.05.
-                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 1.05 / (1.7483282674772036e-05 * Math.Pow(Patient.Height, 2));
+                            // At age 19 the difference is multiplied by 1.05 before the FVC SD,
+                            // as in the other male formula bands.
+                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) * 1.05 / (1.7483282674772036e-05 * Math.Pow(Patient.Height, 2));
                         }
                     }
                     else
@@ -1628,9 +1628,8 @@ namespace TordaTix
                         pParameter.LlnValue = (-0.9537 - (0.19602 * PatientAge) + (0.014497 * Math.Pow((int)PatientAge, 2)) + (0.00021833 * Math.Pow(Patient.Height, 2))) * 60;
                         if (pParameter.MeasuredValue > 0)
                         {
-                            // For males the difference is divided by the PEF SD without the factor
-                            // 60, so the scaled difference is set against an unscaled SD.
-                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (5.112462006079027e-05 * Math.Pow(Patient.Height, 2));
+                            // The difference is divided by 60 before the PEF SD, as for females.
+                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 60 / (5.112462006079027e-05 * Math.Pow(Patient.Height, 2));
                         }
                     }
                     else
@@ -1640,7 +1639,7 @@ namespace TordaTix
                         pParameter.LlnValue = (0.087 + (0.0658 * PatientAge) - (0.001195 * Math.Pow((int)PatientAge, 2)) + (0.00021833 * Math.Pow(Patient.Height, 2))) * 60;
                         if (pParameter.MeasuredValue > 0)
                         {
-                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (5.112462006079027e-05 * Math.Pow(Patient.Height, 2));
+                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 60 / (5.112462006079027e-05 * Math.Pow(Patient.Height, 2));
                         }
                     }
 
@@ -1653,9 +1652,9 @@ namespace TordaTix
                         pParameter.LlnValue = (-3.2549 + (0.47495 * PatientAge) - (0.013193 * Math.Pow((int)PatientAge, 2)) + (0.00014611 * Math.Pow(Patient.Height, 2))) * 60;
                         if (pParameter.MeasuredValue > 0)
                         {
-                            // For females the difference is multiplied by 60 before the unscaled
+                            // For females the difference is divided by 60 before the unscaled
                             // SD is applied.
-                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) * 60 / (4.615197568389058e-05 * Math.Pow(Patient.Height, 2));
+                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 60 / (4.615197568389058e-05 * Math.Pow(Patient.Height, 2));
                         }
                     }
                     else
@@ -1665,7 +1664,7 @@ namespace TordaTix
                         pParameter.LlnValue = (0.2401 + (0.06174 * PatientAge) - (0.001023 * Math.Pow((int)PatientAge, 2)) + (0.00014611 * Math.Pow(Patient.Height, 2))) * 60;
                         if (pParameter.MeasuredValue > 0)
                         {
-                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) * 60 / (4.615197568389058e-05 * Math.Pow(Patient.Height, 2));
+                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 60 / (4.615197568389058e-05 * Math.Pow(Patient.Height, 2));
                         }
                     }
 
@@ -1674,8 +1673,8 @@ namespace TordaTix
         }
 
         /// <summary>
-        /// Same ×60 equations as PEF60. In the z-score, the male under-20 band omits the extra
-        /// factor 60, while the male adult and both female bands multiply by it.
+        /// Same ×60 equations as PEF60, and the same z-score: the difference divided by 60
+        /// before the per-second SD.
         /// </summary>
         internal override void PIF60(ParameterSpiro pParameter)
         {
@@ -1689,7 +1688,7 @@ namespace TordaTix
                         pParameter.LlnValue = (-0.9537 - (0.19602 * PatientAge) + (0.014497 * Math.Pow((int)PatientAge, 2)) + (0.00021833 * Math.Pow(Patient.Height, 2))) * 60;
                         if (pParameter.MeasuredValue > 0)
                         {
-                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (5.112462006079027e-05 * Math.Pow(Patient.Height, 2));
+                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 60 / (5.112462006079027e-05 * Math.Pow(Patient.Height, 2));
                         }
                     }
                     else
@@ -1699,9 +1698,9 @@ namespace TordaTix
                         pParameter.LlnValue = (0.087 + (0.0658 * PatientAge) - (0.001195 * Math.Pow((int)PatientAge, 2)) + (0.00021833 * Math.Pow(Patient.Height, 2))) * 60;
                         if (pParameter.MeasuredValue > 0)
                         {
-                            // The male adult z-score multiplies the difference by 60, unlike the
-                            // male adult branch of PEF60.
-                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) * 60 / (5.112462006079027e-05 * Math.Pow(Patient.Height, 2));
+                            // The male adult z-score divides the difference by 60, like the male
+                            // adult branch of PEF60.
+                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 60 / (5.112462006079027e-05 * Math.Pow(Patient.Height, 2));
                         }
                     }
 
@@ -1714,7 +1713,7 @@ namespace TordaTix
                         pParameter.LlnValue = (-3.2549 + (0.47495 * PatientAge) - (0.013193 * Math.Pow((int)PatientAge, 2)) + (0.00014611 * Math.Pow(Patient.Height, 2))) * 60;
                         if (pParameter.MeasuredValue > 0)
                         {
-                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) * 60 / (4.615197568389058e-05 * Math.Pow(Patient.Height, 2));
+                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 60 / (4.615197568389058e-05 * Math.Pow(Patient.Height, 2));
                         }
                     }
                     else
@@ -1724,7 +1723,7 @@ namespace TordaTix
                         pParameter.LlnValue = (0.2401 + (0.06174 * PatientAge) - (0.001023 * Math.Pow((int)PatientAge, 2)) + (0.00014611 * Math.Pow(Patient.Height, 2))) * 60;
                         if (pParameter.MeasuredValue > 0)
                         {
-                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) * 60 / (4.615197568389058e-05 * Math.Pow(Patient.Height, 2));
+                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 60 / (4.615197568389058e-05 * Math.Pow(Patient.Height, 2));
                         }
                     }
 

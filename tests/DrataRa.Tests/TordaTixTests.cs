@@ -263,6 +263,8 @@ public class TordaTixTests
 
     [Theory]
     [InlineData(PredictedValuesProvider.JapanRespiratotySociety, GenderCode.Male)]
+    [InlineData(PredictedValuesProvider.NHANESIII_MexicanAmerican, GenderCode.Male)]
+    [InlineData(PredictedValuesProvider.NHANESIII_MexicanAmerican, GenderCode.Female)]
     public void PifPerMinute_IsPifTimes60WithItsZScore(PredictedValuesProvider provider, GenderCode gender)
     {
         var patient = new Patient(Dob, gender, 170, 70, EthnicCode.Caucasian);
