@@ -2184,15 +2184,15 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
             case (int)GenderCode.Male:
                 if ((int)PatientAge < 20)
                 {
-                    pParameter.PredictedValue = -0.5962 - 0.12357 * PatientAge + 0.013135 *
-                        Math.Pow((int)PatientAge, 2) + 0.00024962 * Math.Pow(Patient.Height, 2) * 60;
+                    pParameter.PredictedValue = (-0.5962 - 0.12357 * PatientAge + 0.013135 *
+                        Math.Pow((int)PatientAge, 2) + 0.00024962 * Math.Pow(Patient.Height, 2)) * 60;
                     // Holds the uncorrected flow so the same ratio can be applied to the lower
                     // limit two lines down.
                     var oldValue = pParameter.PredictedValue;
                     pParameter.PredictedValue =  VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     var ratioETNIA = pParameter.PredictedValue / oldValue;
                     pParameter.LlnValue = (-0.5962 - 0.12357 * PatientAge + 0.013135 *
-                        Math.Pow((int)PatientAge, 2) + 0.00017635 * Math.Pow(Patient.Height, 2) * 60) *
+                        Math.Pow((int)PatientAge, 2) + 0.00017635 * Math.Pow(Patient.Height, 2)) * 60 *
                                           ratioETNIA;
                     if (pParameter.MeasuredValue > 0)
                     {
@@ -2204,13 +2204,13 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                 else
                 {
                     // The adult male branch keeps PEF's age terms unchanged.
-                    pParameter.PredictedValue = 1.0523 + 0.08272 * PatientAge - 0.001301 *
-                        Math.Pow((int)PatientAge, 2) + 0.00024962 * Math.Pow(Patient.Height, 2) * 60;
+                    pParameter.PredictedValue = (1.0523 + 0.08272 * PatientAge - 0.001301 *
+                        Math.Pow((int)PatientAge, 2) + 0.00024962 * Math.Pow(Patient.Height, 2)) * 60;
                     var oldValue = pParameter.PredictedValue;
                     pParameter.PredictedValue =  VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     var ratioETNIA = pParameter.PredictedValue / oldValue;
                     pParameter.LlnValue = (1.0523 + 0.08272 * PatientAge - 0.001301 *
-                        Math.Pow((int)PatientAge, 2) + 0.00017635 * Math.Pow(Patient.Height, 2) * 60) *
+                        Math.Pow((int)PatientAge, 2) + 0.00017635 * Math.Pow(Patient.Height, 2)) * 60 *
                                           ratioETNIA;
                     if (pParameter.MeasuredValue > 0)
                     {
@@ -2226,14 +2226,14 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                 // The female threshold is 18, as in PEF.
                 if ((int)PatientAge < 18)
                 {
-                    pParameter.PredictedValue = -3.6181 + 0.60644 * PatientAge - 0.016846 *
-                        Math.Pow((int)PatientAge, 2) + 0.00018623 * Math.Pow(Patient.Height, 2) * 60;
+                    pParameter.PredictedValue = (-3.6181 + 0.60644 * PatientAge - 0.016846 *
+                        Math.Pow((int)PatientAge, 2) + 0.00018623 * Math.Pow(Patient.Height, 2)) * 60;
                     var oldValue = pParameter.PredictedValue;
                     pParameter.PredictedValue =  VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     var ratioETNIA = pParameter.PredictedValue / oldValue;
                     pParameter.LlnValue = (-3.6181 + 0.60644 * PatientAge -
                                            0.016846 * Math.Pow((int)PatientAge,
-                                               2) + 0.00012148 * Math.Pow(Patient.Height, 2) * 60) *
+                                               2) + 0.00012148 * Math.Pow(Patient.Height, 2)) * 60 *
                                           ratioETNIA;
                     if (pParameter.MeasuredValue > 0)
                     {
@@ -2244,13 +2244,13 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                 }
                 else
                 {
-                    pParameter.PredictedValue = 0.9267 + 0.06929 * PatientAge - 0.001031 *
-                        Math.Pow((int)PatientAge, 2) + 0.00018623 * Math.Pow(Patient.Height, 2) * 60;
+                    pParameter.PredictedValue = (0.9267 + 0.06929 * PatientAge - 0.001031 *
+                        Math.Pow((int)PatientAge, 2) + 0.00018623 * Math.Pow(Patient.Height, 2)) * 60;
                     var oldValue = pParameter.PredictedValue;
                     pParameter.PredictedValue =  VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     var ratioETNIA = pParameter.PredictedValue / oldValue;
                     pParameter.LlnValue = (0.9267 + 0.06929 * PatientAge - 0.001031 *
-                        Math.Pow((int)PatientAge, 2) + 0.00012148 * Math.Pow(Patient.Height, 2) * 60) *
+                        Math.Pow((int)PatientAge, 2) + 0.00012148 * Math.Pow(Patient.Height, 2)) * 60 *
                                           ratioETNIA;
                     if (pParameter.MeasuredValue > 0)
                     {
@@ -2277,13 +2277,13 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                 // band.
                 if ((int)PatientAge < 20)
                 {
-                    pParameter.PredictedValue = -0.5962 - 0.12357 * PatientAge + 0.013135 *
-                        Math.Pow((int)PatientAge, 2) + 0.00024962 * Math.Pow(Patient.Height, 2) * 60;
+                    pParameter.PredictedValue = (-0.5962 - 0.12357 * PatientAge + 0.013135 *
+                        Math.Pow((int)PatientAge, 2) + 0.00024962 * Math.Pow(Patient.Height, 2)) * 60;
                     var oldValue = pParameter.PredictedValue;
                     pParameter.PredictedValue =  VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     var ratioETNIA = pParameter.PredictedValue / oldValue;
                     pParameter.LlnValue = (-0.5962 - 0.12357 * PatientAge + 0.013135 *
-                        Math.Pow((int)PatientAge, 2) + 0.00017635 * Math.Pow(Patient.Height, 2) * 60) *
+                        Math.Pow((int)PatientAge, 2) + 0.00017635 * Math.Pow(Patient.Height, 2)) * 60 *
                                           ratioETNIA;
                     if (pParameter.MeasuredValue > 0)
                     {
@@ -2293,13 +2293,13 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                 }
                 else
                 {
-                    pParameter.PredictedValue = 1.0523 + 0.08272 * PatientAge - 0.001301 *
-                        Math.Pow((int)PatientAge, 2) + 0.00024962 * Math.Pow(Patient.Height, 2) * 60;
+                    pParameter.PredictedValue = (1.0523 + 0.08272 * PatientAge - 0.001301 *
+                        Math.Pow((int)PatientAge, 2) + 0.00024962 * Math.Pow(Patient.Height, 2)) * 60;
                     var oldValue = pParameter.PredictedValue;
                     pParameter.PredictedValue =  VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     var ratioETNIA = pParameter.PredictedValue / oldValue;
                     pParameter.LlnValue = (1.0523 + 0.08272 * PatientAge - 0.001301 *
-                        Math.Pow((int)PatientAge, 2) + 0.00017635 * Math.Pow(Patient.Height, 2) * 60) *
+                        Math.Pow((int)PatientAge, 2) + 0.00017635 * Math.Pow(Patient.Height, 2)) * 60 *
                                           ratioETNIA;
                     if (pParameter.MeasuredValue > 0)
                     {
@@ -2314,14 +2314,14 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                 // Females under 18 use this branch; the adult branch below starts at 18.
                 if ((int)PatientAge < 18)
                 {
-                    pParameter.PredictedValue = -3.6181 + 0.60644 * PatientAge - 0.016846 *
-                        Math.Pow((int)PatientAge, 2) + 0.00018623 * Math.Pow(Patient.Height, 2) * 60;
+                    pParameter.PredictedValue = (-3.6181 + 0.60644 * PatientAge - 0.016846 *
+                        Math.Pow((int)PatientAge, 2) + 0.00018623 * Math.Pow(Patient.Height, 2)) * 60;
                     var oldValue = pParameter.PredictedValue;
                     pParameter.PredictedValue =  VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     var ratioETNIA = pParameter.PredictedValue / oldValue;
                     pParameter.LlnValue = (-3.6181 + 0.60644 * PatientAge -
                                            0.016846 * Math.Pow((int)PatientAge,
-                                               2) + 0.00012148 * Math.Pow(Patient.Height, 2) * 60) *
+                                               2) + 0.00012148 * Math.Pow(Patient.Height, 2)) * 60 *
                                           ratioETNIA;
                     if (pParameter.MeasuredValue > 0)
                     {
@@ -2332,13 +2332,13 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                 }
                 else
                 {
-                    pParameter.PredictedValue = 0.9267 + 0.06929 * PatientAge - 0.001031 *
-                        Math.Pow((int)PatientAge, 2) + 0.00018623 * Math.Pow(Patient.Height, 2) * 60;
+                    pParameter.PredictedValue = (0.9267 + 0.06929 * PatientAge - 0.001031 *
+                        Math.Pow((int)PatientAge, 2) + 0.00018623 * Math.Pow(Patient.Height, 2)) * 60;
                     var oldValue = pParameter.PredictedValue;
                     pParameter.PredictedValue =  VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     var ratioETNIA = pParameter.PredictedValue / oldValue;
                     pParameter.LlnValue = (0.9267 + 0.06929 * PatientAge - 0.001031 *
-                        Math.Pow((int)PatientAge, 2) + 0.00012148 * Math.Pow(Patient.Height, 2) * 60) *
+                        Math.Pow((int)PatientAge, 2) + 0.00012148 * Math.Pow(Patient.Height, 2)) * 60 *
                                           ratioETNIA;
                     if (pParameter.MeasuredValue > 0)
                     {

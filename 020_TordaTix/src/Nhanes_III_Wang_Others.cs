@@ -224,7 +224,7 @@ namespace TordaTix
                     else if ((int)PatientAge > (int)PredAgeEnum.ANOS18 && (int)PatientAge < (int)PredAgeEnum.ANOS20)
                     {
                         //Regra de transiçao interpalo 18 - 20 anos
-                        pParameter.PredictedValue = -0.7453 - (0.04106 * PatientAge) + (0.004477 * Math.Pow((PatientAge), 2)) + (0.00014098 * Math.Pow(Patient.Height, 2));
+                        pParameter.PredictedValue = -0.7453 - (0.04106 * PatientAge) + (0.004477 * Math.Pow(((int)PatientAge), 2)) + (0.00014098 * Math.Pow(Patient.Height, 2));
                         // The raw equation value is stored on pParameter before the call, because
                         // the correction receives pParameter and its return value replaces
                         // PredictedValue.
@@ -693,7 +693,7 @@ namespace TordaTix
                         //Regra de transiçao interpalo 18 - 20 anos
                         pParameter.PredictedValue = -0.3119 - (0.18612 * PatientAge) + (0.009717 * Math.Pow(((int)PatientAge), 2)) + (0.00018188 * Math.Pow(Patient.Height, 2));
 
-                        pParameter.LlnValue = -0.2584 - (0.20415 * PatientAge) + (0.010133 * Math.Pow(((int)PatientAge), 2)) + (0.00015695 * Math.Pow(Patient.Height, 2));
+                        pParameter.LlnValue = -0.3119 - (0.18612 * PatientAge) + (0.009717 * Math.Pow(((int)PatientAge), 2)) + (0.00015323 * Math.Pow(Patient.Height, 2));
 
                         if (pParameter.MeasuredValue > 0)
                         {
@@ -2022,9 +2022,9 @@ namespace TordaTix
                     // this band.
                     if (PatientAge < (int)PredAgeEnum.ANOS20)
                     {
-                        pParameter.PredictedValue = 0.5962 - (0.12357 * PatientAge) + (0.013135 * Math.Pow(((int)PatientAge), 2)) + (0.00024962 * Math.Pow(Patient.Height, 2)) * 60;
+                        pParameter.PredictedValue = (-0.5962 - (0.12357 * PatientAge) + (0.013135 * Math.Pow(((int)PatientAge), 2)) + (0.00024962 * Math.Pow(Patient.Height, 2))) * 60;
 
-                        pParameter.LlnValue = -0.5962 - (0.12357 * PatientAge) + (0.013135 * Math.Pow(((int)PatientAge), 2)) + (0.00017635 * Math.Pow(Patient.Height, 2)) * 60;
+                        pParameter.LlnValue = (-0.5962 - (0.12357 * PatientAge) + (0.013135 * Math.Pow(((int)PatientAge), 2)) + (0.00017635 * Math.Pow(Patient.Height, 2))) * 60;
 
                         if (pParameter.MeasuredValue > 0)
                         {
@@ -2035,9 +2035,9 @@ namespace TordaTix
                     else
                     {
                         // This is the adult male branch, sharing its age terms with PEF.
-                        pParameter.PredictedValue = 1.0523 + (0.08272 * PatientAge) - (0.001301 * Math.Pow(((int)PatientAge), 2)) + (0.00024962 * Math.Pow(Patient.Height, 2)) * 60;
+                        pParameter.PredictedValue = (1.0523 + (0.08272 * PatientAge) - (0.001301 * Math.Pow(((int)PatientAge), 2)) + (0.00024962 * Math.Pow(Patient.Height, 2))) * 60;
 
-                        pParameter.LlnValue = 1.0523 + (0.08272 * PatientAge) - (0.001301 * Math.Pow(((int)PatientAge), 2)) + (0.00017635 * Math.Pow(Patient.Height, 2)) * 60;
+                        pParameter.LlnValue = (1.0523 + (0.08272 * PatientAge) - (0.001301 * Math.Pow(((int)PatientAge), 2)) + (0.00017635 * Math.Pow(Patient.Height, 2))) * 60;
 
                         if (pParameter.MeasuredValue > 0)
                         {
@@ -2053,9 +2053,9 @@ namespace TordaTix
                     // this band.
                     if (PatientAge < (int)PredAgeEnum.ANOS18)
                     {
-                        pParameter.PredictedValue = -3.6181 + (0.60644 * PatientAge) - (0.016846 * Math.Pow(((int)PatientAge), 2)) + (0.00018623 * Math.Pow(Patient.Height, 2)) * 60;
+                        pParameter.PredictedValue = (-3.6181 + (0.60644 * PatientAge) - (0.016846 * Math.Pow(((int)PatientAge), 2)) + (0.00018623 * Math.Pow(Patient.Height, 2))) * 60;
 
-                        pParameter.LlnValue = -3.6181 + (0.60644 * PatientAge) - (0.016846 * Math.Pow(((int)PatientAge), 2)) + (0.00012148 * Math.Pow(Patient.Height, 2)) * 60;
+                        pParameter.LlnValue = (-3.6181 + (0.60644 * PatientAge) - (0.016846 * Math.Pow(((int)PatientAge), 2)) + (0.00012148 * Math.Pow(Patient.Height, 2))) * 60;
 
                         if (pParameter.MeasuredValue > 0)
                         {
@@ -2065,9 +2065,9 @@ namespace TordaTix
                     else
                     {
                         // This is the adult female branch with the PEF age terms.
-                        pParameter.PredictedValue = 0.9267 + (0.06929 * PatientAge) - (0.001031 * Math.Pow(((int)PatientAge), 2)) + (0.00018623 * Math.Pow(Patient.Height, 2)) * 60;
+                        pParameter.PredictedValue = (0.9267 + (0.06929 * PatientAge) - (0.001031 * Math.Pow(((int)PatientAge), 2)) + (0.00018623 * Math.Pow(Patient.Height, 2))) * 60;
 
-                        pParameter.LlnValue = 0.9267 + (0.06929 * PatientAge) - (0.001031 * Math.Pow(((int)PatientAge), 2)) + (0.00012148 * Math.Pow(Patient.Height, 2)) * 60;
+                        pParameter.LlnValue = (0.9267 + (0.06929 * PatientAge) - (0.001031 * Math.Pow(((int)PatientAge), 2)) + (0.00012148 * Math.Pow(Patient.Height, 2))) * 60;
                         
                         if (pParameter.MeasuredValue > 0)
                         {
@@ -2093,9 +2093,9 @@ namespace TordaTix
                     // this band.
                     if (PatientAge < (int)PredAgeEnum.ANOS20)
                     {
-                        pParameter.PredictedValue = 0.5962 - (0.12357 * PatientAge) + (0.013135 * Math.Pow(((int)PatientAge), 2)) + (0.00024962 * Math.Pow(Patient.Height, 2)) * 60;
+                        pParameter.PredictedValue = (-0.5962 - (0.12357 * PatientAge) + (0.013135 * Math.Pow(((int)PatientAge), 2)) + (0.00024962 * Math.Pow(Patient.Height, 2))) * 60;
 
-                        pParameter.LlnValue = -0.5962 - (0.12357 * PatientAge) + (0.013135 * Math.Pow(((int)PatientAge), 2)) + (0.00017635 * Math.Pow(Patient.Height, 2)) * 60;
+                        pParameter.LlnValue = (-0.5962 - (0.12357 * PatientAge) + (0.013135 * Math.Pow(((int)PatientAge), 2)) + (0.00017635 * Math.Pow(Patient.Height, 2))) * 60;
 
                         if (pParameter.MeasuredValue > 0)
                         {
@@ -2106,9 +2106,9 @@ namespace TordaTix
                     }
                     else
                     {
-                        pParameter.PredictedValue = 1.0523 + (0.08272 * PatientAge) - (0.001301 * Math.Pow(((int)PatientAge), 2)) + (0.00024962 * Math.Pow(Patient.Height, 2)) * 60;
+                        pParameter.PredictedValue = (1.0523 + (0.08272 * PatientAge) - (0.001301 * Math.Pow(((int)PatientAge), 2)) + (0.00024962 * Math.Pow(Patient.Height, 2))) * 60;
 
-                        pParameter.LlnValue = 1.0523 + (0.08272 * PatientAge) - (0.001301 * Math.Pow(((int)PatientAge), 2)) + (0.00017635 * Math.Pow(Patient.Height, 2)) * 60;
+                        pParameter.LlnValue = (1.0523 + (0.08272 * PatientAge) - (0.001301 * Math.Pow(((int)PatientAge), 2)) + (0.00017635 * Math.Pow(Patient.Height, 2))) * 60;
 
                         if (pParameter.MeasuredValue > 0)
                         {
@@ -2125,27 +2125,27 @@ namespace TordaTix
                     // this band.
                     if (PatientAge < (int)PredAgeEnum.ANOS18)
                     {
-                        pParameter.PredictedValue = -3.6181 + (0.60644 * PatientAge) - (0.016846 * Math.Pow(((int)PatientAge), 2)) + (0.00018623 * Math.Pow(Patient.Height, 2)) * 60;
+                        pParameter.PredictedValue = (-3.6181 + (0.60644 * PatientAge) - (0.016846 * Math.Pow(((int)PatientAge), 2)) + (0.00018623 * Math.Pow(Patient.Height, 2))) * 60;
 
-                        pParameter.LlnValue = -3.6181 + (0.60644 * PatientAge) - (0.016846 * Math.Pow(((int)PatientAge), 2)) + (0.00012148 * Math.Pow(Patient.Height, 2)) * 60;
+                        pParameter.LlnValue = (-3.6181 + (0.60644 * PatientAge) - (0.016846 * Math.Pow(((int)PatientAge), 2)) + (0.00012148 * Math.Pow(Patient.Height, 2))) * 60;
 
                         if (pParameter.MeasuredValue > 0)
                         {
-                            // The difference is divided by the female PEF spread, and the quotient
-                            // is then multiplied by 60.
-                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (0.00003936170212765957 * Math.Pow(Patient.Height, 2)) * 60D;
+                            // The difference is divided by the female PEF spread multiplied by
+                            // 60.
+                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (0.00003936170212765957 * Math.Pow(Patient.Height, 2) * 60D);
                         }
                     }
                     else
                     {
-                        pParameter.PredictedValue = 0.9267 + (0.06929 * PatientAge) - (0.001031 * Math.Pow(((int)PatientAge), 2)) + (0.00018623 * Math.Pow(Patient.Height, 2)) * 60;
+                        pParameter.PredictedValue = (0.9267 + (0.06929 * PatientAge) - (0.001031 * Math.Pow(((int)PatientAge), 2)) + (0.00018623 * Math.Pow(Patient.Height, 2))) * 60;
 
-                        pParameter.LlnValue = 0.9267 + (0.06929 * PatientAge) - (0.001031 * Math.Pow(((int)PatientAge), 2)) + (0.00012148 * Math.Pow(Patient.Height, 2)) * 60;
+                        pParameter.LlnValue = (0.9267 + (0.06929 * PatientAge) - (0.001031 * Math.Pow(((int)PatientAge), 2)) + (0.00012148 * Math.Pow(Patient.Height, 2))) * 60;
 
                         if (pParameter.MeasuredValue > 0)
                         {
                             // This is the same z-score form as the younger female band.
-                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (0.00003936170212765957 * Math.Pow(Patient.Height, 2)) * 60D;
+                            pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (0.00003936170212765957 * Math.Pow(Patient.Height, 2) * 60D);
                         }
                     }
 

@@ -265,6 +265,8 @@ public class TordaTixTests
     [InlineData(PredictedValuesProvider.JapanRespiratotySociety, GenderCode.Male)]
     [InlineData(PredictedValuesProvider.NHANESIII_MexicanAmerican, GenderCode.Male)]
     [InlineData(PredictedValuesProvider.NHANESIII_MexicanAmerican, GenderCode.Female)]
+    [InlineData(PredictedValuesProvider.NHANESIII_Others, GenderCode.Female)]
+    [InlineData(PredictedValuesProvider.NHANESIII, GenderCode.Female)]
     public void PifPerMinute_IsPifTimes60WithItsZScore(PredictedValuesProvider provider, GenderCode gender)
     {
         var patient = new Patient(Dob, gender, 170, 70, EthnicCode.Caucasian);
