@@ -862,10 +862,10 @@ namespace TordaTix
                         }
                     }
                     else
-                    if (PatientAge <= 85)
+                    if (PatientAge <= 86)
                     {
-                        // Adult men: the adult FVC line times 0.95. This band ends at 85, so men
-                        // above 85 are delegated one year earlier than in FVC. Height 175, age 40:
+                        // Adult men: the adult FVC line times 0.95. This band ends at 86, as in
+                        // FVC, so men above 86 are delegated. Height 175, age 40:
                         // 5.0395·0.95 ≈ 4.7875.
                         pParameter.PredictedValue = (-3.18 + 0.0517 * Patient.Height - 0.0207 * (double)PatientAge) * 0.95;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
