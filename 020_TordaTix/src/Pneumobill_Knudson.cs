@@ -212,6 +212,7 @@ namespace TordaTix
                     {
                         pParameter.PredictedValue = 93;
                         pParameter.PredictedValue = Math.Pow(2.7183, (4.854 - (Math.Log(PatientAge) * 0.1198)));
+                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         return;
                     }
                     else // 70 <= Age
@@ -552,6 +553,7 @@ namespace TordaTix
                     {
                         pParameter.PredictedValue = 93;
                         pParameter.PredictedValue = Math.Pow(2.7183, (4.854 - (Math.Log(PatientAge) * 0.1198)));
+                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         return;
                     }
                     else // 70 <= Age
