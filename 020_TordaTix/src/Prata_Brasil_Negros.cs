@@ -609,7 +609,7 @@ namespace TordaTix
                     }
                 case GenderCode.Female:
                     {
-                        if (PatientAge >= 25 && PatientAge <= 82)
+                        if (PatientAge >= 20 && PatientAge <= 83)
                         {
                             pParameter.PredictedValue = 8.134 - 0.029 * (PatientAge + 0);
                             pParameter.LlnValue = pParameter.PredictedValue - 1.77;
@@ -749,7 +749,7 @@ namespace TordaTix
                     }
                 case GenderCode.Female:
                     {
-                        if (PatientAge >= 25 && PatientAge <= 82)
+                        if (PatientAge >= 20 && PatientAge <= 83)
                         {
                             pParameter.PredictedValue = -1.83 + 0.035 * Patient.Height - 0.013 * (PatientAge + 0);
                             pParameter.LlnValue = pParameter.PredictedValue - 0.660;
