@@ -816,8 +816,8 @@ namespace TordaTix
         }
 
         /// <summary>
-        /// FEV3 takes each FVC equation and multiplies it by 0.95. The LLN factor or offset is then
-        /// also multiplied by 0.95, applied to a prediction that already carries the first 0.95.
+        /// FEV3 takes each FVC equation and multiplies it by 0.95. An LLN offset is multiplied by
+        /// 0.95 too; an LLN factor applies to the prediction, which already carries the 0.95.
         /// </summary>
         internal override void FEV3(BradeRio.ParameterSpiro pParameter)
         {
@@ -835,15 +835,15 @@ namespace TordaTix
                         // about 2.047.
                         pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 2.7093 - 12.6205) * 0.95;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        // LLN is 0.8·0.95 = 0.76 of the already scaled prediction, about 1.556 for
-                        // the example.
-                        pParameter.LlnValue = pParameter.PredictedValue * (1 - 0.2) * 0.95;
+                        // LLN is 0.8 of the already scaled prediction, about 1.638 for the
+                        // example.
+                        pParameter.LlnValue = pParameter.PredictedValue * (1 - 0.2);
 
                         if (pParameter.MeasuredValue > 0)
                         {
-                            // The divisor pred·(1 − 0.76) is exactly the gap to that LLN, so a
+                            // The divisor pred·(1 − 0.8) is exactly the gap to that LLN, so a
                             // measurement on the LLN still scores −1.645.
-                            pParameter.zScoreValue = ((pParameter.MeasuredValue - pParameter.PredictedValue) * 1.645) / (pParameter.PredictedValue * (1 - 0.8 * 0.95));
+                            pParameter.zScoreValue = ((pParameter.MeasuredValue - pParameter.PredictedValue) * 1.645) / (pParameter.PredictedValue * (1 - 0.8));
                         }
                     }
                     else
@@ -852,13 +852,13 @@ namespace TordaTix
                         // Males 15–24: the FVC power law in height, age and weight, times 0.95.
                         pParameter.PredictedValue = (Math.Pow(2.7183, Math.Log(Patient.Height) * 1.31 + Math.Log(PatientAge) * 0.317 + Math.Log(Patient.Weight) * 0.3529 - 7.6487)) * 0.95;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        // LLN is 0.81·0.95 = 0.7695 of the scaled prediction, and the divisor
-                        // below is the matching 0.2305.
-                        pParameter.LlnValue = (pParameter.PredictedValue * (1 - 0.19) * 0.95);
+                        // LLN is 0.81 of the scaled prediction, and the divisor below is the
+                        // matching 0.19.
+                        pParameter.LlnValue = (pParameter.PredictedValue * (1 - 0.19));
 
                         if (pParameter.MeasuredValue > 0)
                         {
-                            pParameter.zScoreValue = ((pParameter.MeasuredValue - pParameter.PredictedValue) * 1.645) / (pParameter.PredictedValue * (1 - 0.81 * 0.95));
+                            pParameter.zScoreValue = ((pParameter.MeasuredValue - pParameter.PredictedValue) * 1.645) / (pParameter.PredictedValue * (1 - 0.81));
                         }
                     }
                     else
@@ -913,13 +913,12 @@ namespace TordaTix
                         // Girls 15–19: FVC power law times 0.95.
                         pParameter.PredictedValue = (Math.Pow(2.7183, Math.Log(Patient.Height) * 1.7374 + Math.Log(PatientAge) * 0.2823 + Math.Log(Patient.Weight) * 0.1491 - 9.0562)) * 0.95;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                        // LLN is 0.87·0.95 = 0.8265 of the scaled prediction; the divisor below
-                        // uses 1 − 0.8265.
-                        pParameter.LlnValue = (pParameter.PredictedValue * (1 - 0.13) * 0.95);
+                        // LLN is 0.87 of the scaled prediction; the divisor below uses 1 − 0.87.
+                        pParameter.LlnValue = (pParameter.PredictedValue * (1 - 0.13));
 
                         if (pParameter.MeasuredValue > 0)
                         {
-                            pParameter.zScoreValue = ((pParameter.MeasuredValue - pParameter.PredictedValue) * 1.645) / (pParameter.PredictedValue * (1 - 0.87 * 0.95));
+                            pParameter.zScoreValue = ((pParameter.MeasuredValue - pParameter.PredictedValue) * 1.645) / (pParameter.PredictedValue * (1 - 0.87));
                         }
 
                     }

@@ -424,12 +424,12 @@ namespace TordaTix
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
                         /*https://www.air.go.kr/download/ggs2016_lblfvc1.jsp (Table 2 + Table 1) 2018.11.05*/
-                        pParameter.LlnValue = pParameter.PredictedValue * 0.835 * 0.95;
+                        pParameter.LlnValue = pParameter.PredictedValue * 0.835;
 
                         if (pParameter.MeasuredValue > 0)
                         {
                             pParameter.zScoreValue =
-                                ((pParameter.MeasuredValue - pParameter.PredictedValue * 0.95) * 1.645) / (pParameter.PredictedValue * 0.95 * (1 - 0.835));
+                                ((pParameter.MeasuredValue - pParameter.PredictedValue) * 1.645) / (pParameter.PredictedValue * (1 - 0.835));
                         }
                     }
                     else
@@ -450,12 +450,12 @@ namespace TordaTix
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
                         /*https://www.air.go.kr/download/ggs2016_lblfvc1.jsp (Table 2 + Table 1) 2018.11.05*/
-                        pParameter.LlnValue = pParameter.PredictedValue * 0.816 * 0.95;
+                        pParameter.LlnValue = pParameter.PredictedValue * 0.816;
 
                         if (pParameter.MeasuredValue > 0)
                         {
                             pParameter.zScoreValue =
-                                ((pParameter.MeasuredValue - pParameter.PredictedValue * 0.95) * 1.645) / (pParameter.PredictedValue * 0.95 * (1 - 0.816)); 
+                                ((pParameter.MeasuredValue - pParameter.PredictedValue) * 1.645) / (pParameter.PredictedValue * (1 - 0.816)); 
                         }
                     }
                     else
@@ -1370,7 +1370,7 @@ namespace TordaTix
                 case GenderCode.Male:
                     if (PatientAge >= 25 && PatientAge <= 69)
                     {
-                        pParameter.MeasuredValue = Math.Round(Math.Sqrt(-(VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) + (0.04578 * Patient.Height) - 3.4132) / (0.0002484)), 0);
+                        pParameter.MeasuredValue = Math.Round(Math.Sqrt(-(VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) - (0.04578 * Patient.Height) + 3.4132) / (0.0002484)), 0);
                     }
                     else
                     {
@@ -1381,7 +1381,7 @@ namespace TordaTix
                 case GenderCode.Female:
                     if (PatientAge >= 25 && PatientAge <= 69)
                     {
-                        pParameter.MeasuredValue = Math.Round(Math.Sqrt(-(VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) + (0.03558 * Patient.Height) - 2.4114) / (0.000192)), 0);
+                        pParameter.MeasuredValue = Math.Round(Math.Sqrt(-(VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) - (0.03558 * Patient.Height) + 2.4114) / (0.000192)), 0);
                     }
                     else
                     {

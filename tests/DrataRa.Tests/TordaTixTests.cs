@@ -277,4 +277,18 @@ public class TordaTixTests
         Assert.Equal(perSecond.LlnValue * 60, perMinute.LlnValue, 6);
         Assert.Equal(perSecond.zScoreValue, perMinute.zScoreValue, 6);
     }
+
+    [Fact]
+    public void SouthKorean_LungAgeSolvesTheFev1Equation()
+    {
+        // -3.4132 - 0.0002484 A² + 0.04578 H gives 3.9773 L at 175 cm and 50 years: that FEV1 is lung age 50
+        var ela = new ParameterSpiro(ParameterCode.ELA);
+        var session = Session(Man(175), 40, ela);
+        session.AddTrial(new TrialSpiro { TrialType = TrialTypeCode.FVC, PrePostTrial = PrePostTrialCode.Pre, BestOrder = 1,
+            Parameters = new List<Parameter> { new ParameterSpiro(ParameterCode.FEV1, 3.9773), new ParameterSpiro(ParameterCode.ELA) } });
+
+        session.CalculateSessionPredicted(PredictedValuesProvider.SouthKorean, null, false);
+
+        Assert.Equal(50, ela.MeasuredValue);
+    }
 }
