@@ -229,7 +229,7 @@ namespace TordaTix
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 0.9204597499999999;
                     if (pParameter.MeasuredValue > 0.0)
-                        pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) * 1.05 / 0.575;
+                        pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) * 1.05 / 0.589;
                     break;
                 case 1:
                     if ((int) PatientAge <= 9)
