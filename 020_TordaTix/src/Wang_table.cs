@@ -753,7 +753,7 @@ public static class Wang_table
                             zzz = -0.079;
                             break;
                         case 9:
-                            zzz = 0.084;
+                            zzz = -0.084;
                             break;
                         case 10:
                             zzz = -0.092;
