@@ -129,7 +129,7 @@ namespace MileLix
             }
             else
             {
-                DrawPictogramStandard(1, yPos, PictogramParam1Name, PictogramParam1PREvalue, PictogramParam1POSTvalue);
+                DrawPictogramStandard(xStartPos, yPos, PictogramParam1Name, PictogramParam1PREvalue, PictogramParam1POSTvalue);
                 DrawPictogramStandard(xStartPos + 3.2, yPos, PictogramParam2Name, PictogramParam2PREvalue, PictogramParam2POSTvalue);
                 DrawPictogramStandard(xStartPos + 6.4, yPos, PictogramParam3Name, PictogramParam3PREvalue, PictogramParam3POSTvalue);
             }
@@ -342,7 +342,7 @@ namespace MileLix
                     if (ShowZscore)
                     {
                         PutText(strings.ZscorePost, posX, yOffset, withPOST ? 1.44 : 1.85, 0.3, fontHeaderGray8, alignCenter);
-                        posX += withPOST ? 1.4 : 1.95;
+                        posX += withPOST ? 1.44 : 1.95;
                     }
                     PutText(strings.PercChg, posX, yOffset, withPOST ? 1.44 : 1.85, 0.3, fontHeaderGray8, alignCenter);
                 }
