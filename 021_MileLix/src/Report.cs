@@ -188,8 +188,8 @@ abstract class Report
         tf = new XTextFormatter(gfx);
         PutText(RenteVel.strings.InstrumentUsed + Environment.NewLine + InstrumentUsed, 11.5, yOffsetInstrumentUsed, 8.6, 1.5, fontSmall9, alignRight);
 
-        Bitmap img1 = new Bitmap(ManufacturerLogo?.Image ?? RenteVel.Properties.Resources.ValneviaLogo);
-        Stream streamLogo = new MemoryStream();
+        using Bitmap img1 = new Bitmap(ManufacturerLogo?.Image ?? RenteVel.Properties.Resources.ValneviaLogo);
+        using Stream streamLogo = new MemoryStream();
         img1.Save(streamLogo, ImageFormat.Png);
 
 
@@ -352,9 +352,30 @@ abstract class Report
 
     private static string ReverseRtlText(string text)
     {
-        char[] charArray = text.ToCharArray();
-        Array.Reverse(charArray);
-        return new string(charArray);
+        string[] lines = text.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None);
+        for (int l = 0; l < lines.Length; l++)
+        {
+            char[] charArray = lines[l].ToCharArray();
+            Array.Reverse(charArray);
+            int i = 0;
+            while (i < charArray.Length)
+            {
+                if (!char.IsLetterOrDigit(charArray[i]) || IsRightToLeftText(charArray[i].ToString()))
+                {
+                    i++;
+                    continue;
+                }
+                int end = i;
+                for (int j = i; j < charArray.Length && !IsRightToLeftText(charArray[j].ToString()); j++)
+                {
+                    if (char.IsLetterOrDigit(charArray[j])) end = j;
+                }
+                Array.Reverse(charArray, i, end - i + 1);
+                i = end + 1;
+            }
+            lines[l] = new string(charArray);
+        }
+        return string.Join(Environment.NewLine, lines);
     }
 
     protected void PutHeaderText(string text, double xCm, double yCm, double widthCm, double heightCm, 

@@ -150,8 +150,8 @@ namespace MileLix
         private void PrintFooter(int currentPage)
         {
             // Valnevia footer logo
-            Bitmap bitmap = new Bitmap(RenteVel.Properties.Resources.ValneviaLogo);
-            Stream stream = new MemoryStream();
+            using Bitmap bitmap = new Bitmap(RenteVel.Properties.Resources.ValneviaLogo);
+            using Stream stream = new MemoryStream();
             bitmap.Save(stream, ImageFormat.Png);
 
             // Footer items are placed relative to the bottom edge of the first page; every page
