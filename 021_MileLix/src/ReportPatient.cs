@@ -552,7 +552,7 @@ namespace MileLix
 
                 // force stays true only when a full pass finished without overflowing, which is
                 // when the size is accepted.
-                if (force || fontSize == 1)
+                if (force || fontSize <= 1)
                 {
                     fit = true;
                     global_dic["TextFormatted"] = string.Join(" ", _lines);
