@@ -53,7 +53,7 @@ namespace MileLix
             double curY = 0;
             double maxY = (PageHeightCm - 2);
             int pageNr = 1;
-            bool withPost = Rows[0].Post != " ";
+            bool withPost = Rows.Count > 0 && Rows[0].Post != " " && Rows[0].Post != "";
             curY = 16.7;
             PutTableHeaderStandard(curY, withPost);
             curY += 0.5;

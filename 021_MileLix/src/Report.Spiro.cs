@@ -121,7 +121,7 @@ namespace MileLix
         }
         internal void DrawPictogram(double xStartPos, double yPos)
         {
-            if (Rows[0].Post == " ")
+            if (Rows.Count == 0 || Rows[0].Post == " " || Rows[0].Post == "")
             {
                 DrawPictogramStandard(xStartPos, yPos, PictogramParam1Name, PictogramParam1PREvalue);
                 DrawPictogramStandard(xStartPos + 3.2, yPos, PictogramParam2Name, PictogramParam2PREvalue);

@@ -28,7 +28,7 @@ namespace MileLix
             DrawLineHorizontal(0.4, yOffset, 19.1);
 
             yOffset += 0.75;
-            if (Rows[0].Post == " ")
+            if (Rows.Count == 0 || Rows[0].Post == " " || Rows[0].Post == "")
             {
                 DrawZscorePictograms(0.4, yOffset, PictogramParam1Name, PictogramParam1Zscore,
                     PictogramParam2Name, PictogramParam2Zscore, PictogramParam3Name, PictogramParam3Zscore);
@@ -48,7 +48,7 @@ namespace MileLix
             drawImage(ChartVolumeTime, 5, Rows.Count < 12 ? 17.2 : 21, 16.2, 5.1);
             PutCurvesLegend(PreCurvesNumber, PostCurvesNumber, 19, 5.4, 19, 17.7);
 
-            bool withPOST = Rows[0].Post != " ";
+            bool withPOST = Rows.Count > 0 && Rows[0].Post != " " && Rows[0].Post != "";
             yOffset += 0.5;
 
             PutTableHeader(yOffset, withPOST);

@@ -54,7 +54,7 @@ namespace MileLix
             var pageNumber = 1;
             
 
-            bool withPOST = !(Rows[0].Post == " ");
+            bool withPOST = Rows.Count > 0 && !(Rows[0].Post == " " || Rows[0].Post == "");
             yOffset = 16.7;
             putTableHeader(yOffset, withPOST);
             yOffset += 0.5;

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using BradeRio;
 using SymeTro.DataTypes.Enums.Spiro;
 
@@ -81,7 +82,7 @@ namespace MileLix
 
             yOffset = yOffset + 0.25;
 
-            var withPost = Rows[0].Post != " "; // i don't know why but sometimes is " " and sometimes is ""
+            var withPost = Rows.Any() && !string.IsNullOrWhiteSpace(Rows[0].Post); // i don't know why but sometimes is " " and sometimes is ""
 
             putTableHeader(yOffset, withPost, ShowZscore);
 

@@ -239,6 +239,19 @@ public class MileLixTests
         Assert.Contains("Rossi", text);
         Assert.DoesNotContain("POST", text);
     }
+
+    [Theory]
+    [InlineData(PrintType.FVC_NIOSH_OSHA_STAGGERED)]
+    [InlineData(PrintType.FVC_ATS_STANDARD)]
+    [InlineData(PrintType.FVC_WINSPIROPRO_CLASSIC)]
+    [InlineData(PrintType.SA_FVC_WINSPIROPRO_CLASSIC)]
+    public void SpirometryReportWithNoParameterChosenIsMade(PrintType printType)
+    {
+        var configuration = Config(printType);
+        configuration.ParametersCodeToPrintOrdered = Array.Empty<ParameterCode>();
+
+        Assert.Contains("Rossi", Text(Print.CreatePdfReportFromSession(SpiroSession(), configuration)));
+    }
 }
 
 /// <summary>
