@@ -34,7 +34,7 @@ namespace MileLix
                     PutText(RenteVel.strings.PRE, 6.2, 6.85, 1.4, 0.3,
                             fontSmallGreen8, alignLeft);
 
-                if (Rows[0].Post != " " && AddPostStringToChart) 
+                if (Rows.Count > 0 && Rows[0].Post != " " && Rows[0].Post != "" && AddPostStringToChart) 
                     PutText(RenteVel.strings.POST, 6.2, 7.15, 1.4, 0.3,
                             fontSmallAquamarine8, alignLeft);
             }
@@ -51,7 +51,7 @@ namespace MileLix
             var pageCounter = 1;
 
             //Table
-            var withPost = Rows[0].Post != " "; // i don't know why but sometimes is " " and sometimes is ""
+            var withPost = Rows.Count > 0 && Rows[0].Post != " " && Rows[0].Post != ""; // i don't know why but sometimes is " " and sometimes is ""
 
             yOffset = yOffset + 0.25; // VALNEVIA_1064 reduces the distance from the header line to the name of the columns
 
