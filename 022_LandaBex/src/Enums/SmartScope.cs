@@ -19,6 +19,7 @@ namespace LandaBex.Enums
             switch (scope)
             {
                 case SmartScope.LAUNCH: return "launch";
+                case SmartScope.LAUNCH_PATIENT: return "launch/patient";
                 case SmartScope.PROFILE: return "profile";
                 case SmartScope.ONLINE_ACCESS: return "online_access";
                 case SmartScope.OPEN_ID: return "openid";
