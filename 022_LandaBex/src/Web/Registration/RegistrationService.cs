@@ -61,7 +61,7 @@ namespace LandaBex.Web.Registration
 
         private static async Task<string> GetRegisterResponse(string registrationUrl, JObject registrationObject)
         {
-            var wc = new System.Net.WebClient
+            using var wc = new System.Net.WebClient
             {
                 Headers =
                 {
