@@ -93,4 +93,14 @@ public class LandaBexTests
         Assert.Null(result.Result);
         Assert.Equal(HttpStatusCode.Unauthorized, result.HttpStatus);
     }
+
+    [Fact]
+    public async System.Threading.Tasks.Task TokenFlow_TokenCarriesRegisteredClientId()
+    {
+        using var server = FhirStandIn.Start();
+
+        var result = await Login(new SmartTokenManager(server.FhirBaseUrl));
+
+        Assert.False(string.IsNullOrEmpty(result.Result.ClientId));
+    }
 }

@@ -95,7 +95,7 @@ namespace LandaBex.Web
 
             var now = DateTime.Now;
             smartOauthToken.TokenExpiration = now.AddSeconds(responseJsonObject.GetIntOrNull("expires_in") ?? 0);
-            smartOauthToken.ClientId = ClientId;
+            smartOauthToken.ClientId = RegistrationResult?.ClientId ?? ClientId;
             smartOauthToken.SinglePatientId = responseJsonObject.GetStringOrNull("patient");
 
             return new(smartOauthToken);
