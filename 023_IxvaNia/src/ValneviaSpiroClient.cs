@@ -57,12 +57,12 @@ public class ValneviaSpiroClient : HttpClient
     {
         try
         {
-            var url = $"{BaseUrl}version/?version={request.Version}&email={request.UserEmail}";
-            var responseMsg = await this.GetAsync(url);
+            var url = $"{BaseUrl}version/?version={request.Version}&email={Uri.EscapeDataString(request.UserEmail ?? string.Empty)}";
+            using var responseMsg = await this.GetAsync(url);
 
             if (responseMsg.StatusCode == HttpStatusCode.OK)
             {
-                var fileStream = await responseMsg.Content.ReadAsStreamAsync();
+                await using var fileStream = await responseMsg.Content.ReadAsStreamAsync();
 
                 await using var ms = new MemoryStream();
                 await fileStream.CopyToAsync(ms);
@@ -70,21 +70,22 @@ public class ValneviaSpiroClient : HttpClient
                 return new ValneviaSpiroProVersionResponse(ms.ToArray());
             }
         }
-        catch (Exception)
+        catch (Exception e)
         {
+            ValneviaLogger.WriteErrorLog(e);
         }
 
         return new ValneviaSpiroProVersionResponse();
     }
 
-    public Task<Stream> DownloadSetupFile()
+    public async Task<Stream> DownloadSetupFile()
     {
         try
         {
             var urlString = BaseUrl + "version/download/";
 
             ValneviaLogger.WriteDebugLog(" Download path: " + urlString);
-            return GetStreamAsync(urlString);
+            return await GetStreamAsync(urlString);
         }
         catch (Exception exception)
         {

@@ -300,4 +300,12 @@ public class IxvaNiaTests : IClassFixture<ValneviaWebApiServer>
         Assert.Equal(LoginResult.Server_Error, (await client.SendLoginRequestAsync(new LoginRequest("a", "b"))).LoginResult);
         Assert.False(string.IsNullOrEmpty((await legacy.CheckVersion(ValneviaSpiroClientApplication.ValneviaSpiro)).Error));
     }
+
+    [Fact]
+    public async Task SetupDownloadWithNoSetupGivesNoStream()
+    {
+        var client = new ValneviaSpiroClient(new ValneviaSpiroTokenManager(_server.Host + "/identityauth", "spiro", "s3cret", "mirspiro"), _server.Host + "/corewebapi/v1");
+
+        Assert.Null(await client.DownloadSetupFile());
+    }
 }
