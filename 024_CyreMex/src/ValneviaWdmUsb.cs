@@ -185,15 +185,13 @@ namespace CyreMex
                 return valneviaDeviceFound;
 
             //Register for notification of USB device attachment/removal.
-            if (midaVik.RegisterForDeviceNotifications(valneviaDevicePathName, formHandle, classGuid, ref deviceNotificationHandle))
+            midaVik.RegisterForDeviceNotifications(valneviaDevicePathName, formHandle, classGuid, ref deviceNotificationHandle);
+            if (p != null)
             {
-                if (p != null)
-                {
-                    ActualPid = valneviaDevice.GetPIDFromDevicename(valneviaDevicePathName, p.Item2);
-                    Revision = p.Item2;
-                }
-                valneviaDevice.Inizialize_WDM(valneviaDevicePathName, ActualPid);
+                ActualPid = valneviaDevice.GetPIDFromDevicename(valneviaDevicePathName, p.Item2);
+                Revision = p.Item2;
             }
+            valneviaDevice.Inizialize_WDM(valneviaDevicePathName, ActualPid);
 
             return valneviaDeviceFound;
         }
