@@ -129,4 +129,40 @@ public class SymeTroTests
 
         Assert.Equal("ROSSI", Assert.Single(e.Archive.Sessions).Patient.LastName);
     }
+
+    [Fact]
+    public void RealTimeVc_WithAPartTripletAtTheEnd_KeepsItsCurve()
+    {
+        var curve = new byte[] { 0x30, 0x00, 0x0A, 0x10, 0x01, 0x2C, 0x10, 0x01 };
+
+        var trial = new ParserUSB(Spirobank()).ParseRealTimeSpirometry(new byte[126], curve, TestType.VC);
+
+        Assert.Equal(new byte[] { 0x01, 0x2C }, trial.CurvePointsCompressed.Skip(15).ToArray());
+    }
+
+    [Fact]
+    public void Calibration_WithNoInspirationInARange_IsParsed()
+    {
+        var curve = new byte[] { 0x30, 0x00, 0x0A, 0x10, 0x00, 0xC8, 0x10, 0x00, 0xD2 };   // 2.00 and 2.10 L/s out only
+        var ranges = new Dictionary<CalibrationRange, double[]> { [CalibrationRange.Slow] = new[] { 1.0, 4.0 } };
+
+        var calibration = new ParserUSB(Spirobank()).ParseCalibration(new byte[120], curve, ranges, 0, 0, 0, 0, 300);
+
+        Assert.Equal(2.05, calibration.SlowPef_Ls, 2);
+        Assert.Equal(0, calibration.SlowPif_Ls);
+    }
+
+    [Fact]
+    public void BleFvc_VcFev1_CarriesIntoTheHighByte()
+    {
+        var results = new byte[12 + 60];
+        Word(results, 4, 1000);              // ampli_FLUSSO_A
+        Word(results, 12, 0x00F0);           // FVC
+        Word(results, 14, 0x0020);           // FEV1
+        var device = new DeviceInfo { TypeId = DeviceType.QRK, Endianness = Endianness.BigEndian };
+
+        var trial = new ParserBluetooth(device).ParseRealTimeSpirometry(results, Array.Empty<byte>(), TestType.FVC);
+
+        Assert.Equal(new byte[] { (byte)ParameterCode.VCFV1, 0, 2, 0x01, 0x10 }, trial.ParametersCompressed.TakeLast(5).ToArray());
+    }
 }

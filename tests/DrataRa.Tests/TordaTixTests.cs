@@ -201,4 +201,94 @@ public class TordaTixTests
         Assert.Equal(-2, withFormula.zScoreValue, 6);
         Assert.Equal(7, unmeasured.zScoreValue);
     }
+
+    [Fact]
+    public void UnknownProvider_GivesNoPredictionInsteadOfThrowing()
+    {
+        var session = Session(Man(175), 40, new ParameterSpiro(ParameterCode.FEV1) { MeasuredValue = 3.5 });
+
+        session.CalculateSessionPredicted(PredictedValuesProvider.UNKNOWN, PredictedValuesProvider.Knudson_Knudson, false);
+
+        Assert.Equal(0, ParameterCode.FVC.GetPredictedValue(Man(175), PredictedValuesProvider.UNKNOWN));
+        Assert.Equal(0, session.SpirometryDetails.BestAndPredictedValues[0].PredictedValue);
+    }
+
+    [Theory]
+    [InlineData(PredictedValuesProvider.ERS_ECCS, 1.21)]
+    [InlineData(PredictedValuesProvider.Barcelona_Zapletal, 1.47)]
+    [InlineData(PredictedValuesProvider.CECA1971, 1.21)]
+    [InlineData(PredictedValuesProvider.Knudson_Knudson, 2.078)]
+    public void Pef60_SpreadScaledToLitresPerMinute(PredictedValuesProvider provider, double sd)
+    {
+        // man, 175 cm, 40 years, measured 1 l/s (60 l/min) below the per-minute prediction
+        double predicted = Predict(provider, Man(175), 40, ParameterCode.PEF_Lm).PredictedValue;
+        var pef60 = Predict(provider, Man(175), 40, ParameterCode.PEF_Lm, measured: predicted - 60);
+
+        Assert.Equal(-1 / sd, pef60.zScoreValue, 6);
+    }
+
+    [Theory]
+    [InlineData(PredictedValuesProvider.Hedenström_Solymar)]
+    [InlineData(PredictedValuesProvider.CECA1971)]
+    public void Ela_Fev1AbovePeak_GivesOwnAge(PredictedValuesProvider provider)
+    {
+        // man, 175 cm, 40 years: FEV1 4.6 l lies above the peak of both FEV1 equations (4.37 and 4.39 l)
+        var ela = new ParameterSpiro(ParameterCode.ELA);
+        var session = Session(Man(175), 40, ela);
+        session.AddTrial(new TrialSpiro { TrialType = TrialTypeCode.FVC, PrePostTrial = PrePostTrialCode.Pre, BestOrder = 1,
+            Parameters = new List<Parameter> { new ParameterSpiro(ParameterCode.FEV1, 4.6), new ParameterSpiro(ParameterCode.ELA) } });
+
+        session.CalculateSessionPredicted(provider, null, false);
+
+        Assert.Equal(40, ela.MeasuredValue);
+    }
+
+    [Fact]
+    public void Forche_GirlPifUsesThePefEquation()
+    {
+        var girl = new Patient(Dob, GenderCode.Female, 140, 35, EthnicCode.Caucasian);
+
+        Assert.Equal(Predict(PredictedValuesProvider.Forche2001, girl, 10, ParameterCode.PEF).PredictedValue,
+            Predict(PredictedValuesProvider.Forche2001, girl, 10, ParameterCode.PIF).PredictedValue, 6);
+    }
+
+    [Fact]
+    public void HongKong_BoyFev1Fev6_ZScoreUsesTheRatioSpread()
+    {
+        // 12 years, 150 cm: predicted 89.7703 %, spread 0.000214 H² as in the boys' other ratios
+        var ratio = Predict(PredictedValuesProvider.HongKongThoracicSociety, Man(150), 12, ParameterCode.FEV1FEV6, measured: 80);
+
+        Assert.Equal(-2.02914, ratio.zScoreValue, 4);
+    }
+
+    [Theory]
+    [InlineData(PredictedValuesProvider.JapanRespiratotySociety, GenderCode.Male)]
+    [InlineData(PredictedValuesProvider.NHANESIII_MexicanAmerican, GenderCode.Male)]
+    [InlineData(PredictedValuesProvider.NHANESIII_MexicanAmerican, GenderCode.Female)]
+    [InlineData(PredictedValuesProvider.NHANESIII_Others, GenderCode.Female)]
+    [InlineData(PredictedValuesProvider.NHANESIII, GenderCode.Female)]
+    public void PifPerMinute_IsPifTimes60WithItsZScore(PredictedValuesProvider provider, GenderCode gender)
+    {
+        var patient = new Patient(Dob, gender, 170, 70, EthnicCode.Caucasian);
+        var perSecond = Predict(provider, patient, 40, ParameterCode.PIF, measured: 5);
+        var perMinute = Predict(provider, patient, 40, ParameterCode.PIF_Lm, measured: 300);
+
+        Assert.Equal(perSecond.PredictedValue * 60, perMinute.PredictedValue, 6);
+        Assert.Equal(perSecond.LlnValue * 60, perMinute.LlnValue, 6);
+        Assert.Equal(perSecond.zScoreValue, perMinute.zScoreValue, 6);
+    }
+
+    [Fact]
+    public void SouthKorean_LungAgeSolvesTheFev1Equation()
+    {
+        // -3.4132 - 0.0002484 A² + 0.04578 H gives 3.9773 L at 175 cm and 50 years: that FEV1 is lung age 50
+        var ela = new ParameterSpiro(ParameterCode.ELA);
+        var session = Session(Man(175), 40, ela);
+        session.AddTrial(new TrialSpiro { TrialType = TrialTypeCode.FVC, PrePostTrial = PrePostTrialCode.Pre, BestOrder = 1,
+            Parameters = new List<Parameter> { new ParameterSpiro(ParameterCode.FEV1, 3.9773), new ParameterSpiro(ParameterCode.ELA) } });
+
+        session.CalculateSessionPredicted(PredictedValuesProvider.SouthKorean, null, false);
+
+        Assert.Equal(50, ela.MeasuredValue);
+    }
 }

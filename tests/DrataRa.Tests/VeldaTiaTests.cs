@@ -194,6 +194,15 @@ public class VeldaTiaTests
     }
 
     [Fact]
+    public void PostInterpretationGradesObstructionFromPostFev1()
+    {
+        var session = Interpret(PrePostSession(2.90));  // pre FEV1 67 % pred, post FEV1 81 % pred
+
+        Assert.Equal(Interpretation.ModerateObstruction, session.SpirometryDetails.InterpretationPre);
+        Assert.Equal(Interpretation.MildObstruction, session.SpirometryDetails.InterpretationPostBd);
+    }
+
+    [Fact]
     public void ServiceInterpretsEverySessionOfAnArchive()
     {
         var archive = new Archive();
@@ -210,5 +219,23 @@ public class VeldaTiaTests
 
         Assert.Equal(Interpretation.NormalSpirometry, spiro.SpirometryDetails.InterpretationPre);
         Assert.Equal(95, trial.Parameters.Single(p => p.Code == ParameterCode.OXI_GENERIC_SPO2AVG).MeasuredValue);
+    }
+
+    [Fact]
+    public void AsyncServiceReportsCompletion()
+    {
+        var archive = new Archive();
+        archive.Sessions.Add(GoodSession());
+        ArchiveInterpretedArgs done = null;
+        var previous = SynchronizationContext.Current;
+        SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+        try
+        {
+            new VeldaTiaService(archive, null, (s, e) => done = e, VeldaTiaConfiguration.GenerateDefault())
+                .GetSessionsInterpretationAsync(false).GetAwaiter().GetResult();
+        }
+        finally { SynchronizationContext.SetSynchronizationContext(previous); }
+
+        Assert.Equal(1, done?.NumOfRecords);
     }
 }
