@@ -9,7 +9,6 @@ namespace DrataRa.Views.Converters
     /// <para>b) TurbinDatetest 1. SubControl and all of the children      DarkBlue</para>
     /// <para>c)  PRcurvetest   1. PerformanceCurve (Tap Control)          Blue (also on datagrid)</para>
     /// <para>d) TesterWin      1. testControl Test(left textbox)          DarkBlue (foreGround in testresult control)</para>
-    /// <para>PC2-2112</para>
     /// </summary>
     public enum BrushingControl
     {

@@ -18,7 +18,6 @@ public class TurbineNameLocalizeedConverter : BaseConverter
 
 public class ValueToAbsConverter : IValueConverter
 {
-    // PC2-3329 
     public object Convert(object value, Type targetType, object parameter,
         CultureInfo culture)
     {
