@@ -416,7 +416,7 @@ namespace DrataRa.ViewModels {
             if (this.AllItems.Count() == 0)
                 return;
             BaseModel first = this.AllItems.First();
-            List<ElementsManagementListElementViewModel> tmpList = new List<ElementsManagementListElementViewModel>();
+            List<ElementsManagementListElementViewModel> listElements = new List<ElementsManagementListElementViewModel>();
 
             Type type = first.GetType();
 
@@ -424,7 +424,7 @@ namespace DrataRa.ViewModels {
                 this.AllItems.Where(item => ((item as Group).Description.StartsWith(filter, StringComparison.InvariantCultureIgnoreCase) || this.SelectedItems.Any(i => i.Id == (item as Group).Id)))
                     .OrderBy(i => (i as Group).Description)
                     .ForEach(item => {
-                        tmpList.Add(new ElementsManagementListElementViewModel {
+                        listElements.Add(new ElementsManagementListElementViewModel {
                             Model = item,
                             IsChecked = this.SelectedItems.Any(i => i.Id == (item as Group).Id),
                             Description = (item as Group).Description,
@@ -437,7 +437,7 @@ namespace DrataRa.ViewModels {
                 this.AllItems.Where(item => ((item as RiskFactor).Description.StartsWith(filter, StringComparison.InvariantCultureIgnoreCase) || this.SelectedItems.Any(i => i.Id == (item as RiskFactor).Id)))
                     .OrderBy(i => (i as RiskFactor).Description)
                     .ForEach(item => {
-                        tmpList.Add(new ElementsManagementListElementViewModel {
+                        listElements.Add(new ElementsManagementListElementViewModel {
                             Model = item,
                             IsChecked = this.SelectedItems.Any(i => i.Id == (item as RiskFactor).Id),
                             Description = (item as RiskFactor).Description,
@@ -450,7 +450,7 @@ namespace DrataRa.ViewModels {
                 this.AllItems.Where(item => ((item as Symptom).Description.StartsWith(filter, StringComparison.InvariantCultureIgnoreCase) || this.SelectedItems.Any(i => i.Id == (item as Symptom).Id)))
                     .OrderBy(i => (i as Symptom).Description)
                     .ForEach(item => {
-                        tmpList.Add(new ElementsManagementListElementViewModel {
+                        listElements.Add(new ElementsManagementListElementViewModel {
                             Model = item,
                             IsChecked = this.SelectedItems.Any(i => i.Id == (item as Symptom).Id),
                             Description = (item as Symptom).Description,
@@ -460,9 +460,9 @@ namespace DrataRa.ViewModels {
             }
 
             // Sorting checked items first (alphabetically), then unchecked ones (alphabetically)
-            tmpList = tmpList.OrderByDescending(i => i.IsChecked).ThenBy(i => i.Description).ToList();
+            listElements = listElements.OrderByDescending(i => i.IsChecked).ThenBy(i => i.Description).ToList();
 
-            tmpList.ForEach(item => {
+            listElements.ForEach(item => {
                 this.ObjectList.Add(item);
             });
         }

@@ -105,10 +105,10 @@ public class NotificationCenterViewModel : DesertViewModel
 		{
 		case DesertEvent.NOTIFICATION_CENTER_ON_OFF:
 		{
-			bool num = (bool)parameter;
-			if (NotificationCenterVisible != num)
+			bool visible = (bool)parameter;
+			if (NotificationCenterVisible != visible)
 			{
-				NotificationCenterVisible = num;
+				NotificationCenterVisible = visible;
 				if (NotificationCenterVisible)
 				{
 					PopupUtility.ShowNewPopup(null, PopupType.GENERAL_POPUP);
@@ -131,8 +131,8 @@ public class NotificationCenterViewModel : DesertViewModel
 		case DesertEvent.REMOVE_NOTIFICATION:
 			if (parameter != null)
 			{
-				NotificationListItemViewModel obj = parameter as NotificationListItemViewModel;
-				RemoveNotification(obj, removeFromList: true);
+				NotificationListItemViewModel notification = parameter as NotificationListItemViewModel;
+				RemoveNotification(notification, removeFromList: true);
 			}
 			break;
 		case DesertEvent.SOFTWARE_UPDATES_DOWNLOADED:
@@ -307,8 +307,8 @@ public class NotificationCenterViewModel : DesertViewModel
 		{
 			Thread.Sleep(10000);
 			int notificationUpdatePeriod = 5000;
-			int num = 300000;
-			int updateIndexThreshold = num / notificationUpdatePeriod;
+			int statusCheckPeriod = 300000;
+			int updateIndexThreshold = statusCheckPeriod / notificationUpdatePeriod;
 			int currentIndex = 0;
 			while (!_stopped)
 			{
@@ -433,19 +433,19 @@ public class NotificationCenterViewModel : DesertViewModel
 		using ISecondOpinionUnitOfWork secondOpinionUnitOfWork = DrataRaDependencyInjector.Instance.Resolve<ISecondOpinionUnitOfWork>();
 		DateTime lastSecondOpinionStatusCheckDateTime = (await SetupLastSecondOpinionStatusCheckDateTime(secondOpinionUnitOfWork)).Date;
 		_lastSecondOpinionStatusRequestDateTime = DateTime.Now.Date;
-		var (array, secondOpinionConnectionStatus) = await _secondOpinionService.GetAllSessionStatus(lastSecondOpinionStatusCheckDateTime);
-		if (secondOpinionConnectionStatus != 0 || array == null)
+		var (sessionStatuses, secondOpinionConnectionStatus) = await _secondOpinionService.GetAllSessionStatus(lastSecondOpinionStatusCheckDateTime);
+		if (secondOpinionConnectionStatus != 0 || sessionStatuses == null)
 		{
 			return;
 		}
-		SecondOpinionSessionStatus[] array2 = array;
+		SecondOpinionSessionStatus[] array2 = sessionStatuses;
 		foreach (SecondOpinionSessionStatus soRequest in array2)
 		{
-			if (!int.TryParse(soRequest.Id, out var result))
+			if (!int.TryParse(soRequest.Id, out var requestId))
 			{
 				continue;
 			}
-			SyviVia.AdditionalModels.SecondOpinion savedSecondOpinion = await secondOpinionUnitOfWork.GetSecondOpinionByRequestId(result);
+			SyviVia.AdditionalModels.SecondOpinion savedSecondOpinion = await secondOpinionUnitOfWork.GetSecondOpinionByRequestId(requestId);
 			if (savedSecondOpinion != null && savedSecondOpinion.Status != soRequest.Status)
 			{
 				savedSecondOpinion.Status = soRequest.Status;

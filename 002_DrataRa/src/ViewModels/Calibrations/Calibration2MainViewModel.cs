@@ -259,30 +259,30 @@ namespace DrataRa.ViewModels.Calibrations
 
             if (ValneviaMessageBox.Instance.AskForConfirmationDialog(RealTimeTestResources.CalibrationWantFactoryReset))
             {
-                bool hasRfidInfo = false;
+                bool resetSucceeded = false;
 
                 if (MainUserControlViewModel.Instance.ConnectedDevice != null && MainUserControlViewModel.Instance.ConnectedDevice.Info.Family == DeviceFamily.SpiroPalm)
                 {
-                    bool? flag = !MainUserControlViewModel.Instance.ConnectedDevice?.GetRfidData()?.IsRfidTurbineInserted;
+                    bool? turbineMissing = !MainUserControlViewModel.Instance.ConnectedDevice?.GetRfidData()?.IsRfidTurbineInserted;
 
-                    if (flag.GetValueOrDefault())
+                    if (turbineMissing.GetValueOrDefault())
                     {
                         ValneviaMessageBox.Instance.ShowErrorMessage(AppResources4.RFIDTurbineCalibrationNoTurbine);
                         return;
                     }
                 }
 
-                bool? flag2 = MainUserControlViewModel.Instance.ConnectedDevice?.SendCalibrationFactoryReset();
+                bool? resetSent = MainUserControlViewModel.Instance.ConnectedDevice?.SendCalibrationFactoryReset();
 
-                if (flag2.HasValue && flag2.GetValueOrDefault() == true)
+                if (resetSent.HasValue && resetSent.GetValueOrDefault() == true)
                 {
                     DeviceGridViewModel?.SetActualCalibrationCorrectionProp(0f, 0f);
 
-                    (float item, float item2) = MainUserControlViewModel.Instance.ConnectedDevice.GetSimpleCurrentCalibrationErrors();
-                    hasRfidInfo = (int)item2 == 0 && (int)item == 0;
+                    (float expError, float insError) = MainUserControlViewModel.Instance.ConnectedDevice.GetSimpleCurrentCalibrationErrors();
+                    resetSucceeded = (int)insError == 0 && (int)expError == 0;
                 }
 
-                if (hasRfidInfo)
+                if (resetSucceeded)
                 {
                     OnCalibrationFactoryReset?.Invoke(this, EventArgs.Empty);
 

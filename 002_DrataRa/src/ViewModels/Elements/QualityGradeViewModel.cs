@@ -80,28 +80,28 @@ internal class QualityGradeViewModel : DesertViewModel<SessionSpiro>
 
     private void InitFields()
     {
-        bool flag = base.Model.IsPre(TrialTypeCode.FVC);
-        bool flag2 = base.Model.IsPost(TrialTypeCode.FVC);
+        bool isPre = base.Model.IsPre(TrialTypeCode.FVC);
+        bool isPost = base.Model.IsPost(TrialTypeCode.FVC);
         SpirometryDetails spirometryDetails = base.Model.SpirometryDetails;
         if (spirometryDetails.QualityControlGradeVersion != QualityControlGradeVersion.ATS_2021)
         {
-            QualityControlFVCPre = ((spirometryDetails.ATS2005QualityControlGradePRE != 0 && flag) ? spirometryDetails.ATS2005QualityControlGradePRE.ToCustomString() : "-");
-            QualityControlFEV1Pre = ((spirometryDetails.ATS2005QualityControlGradePOST != 0 && flag2) ? spirometryDetails.ATS2005QualityControlGradePOST.ToCustomString() : "-");
+            QualityControlFVCPre = ((spirometryDetails.ATS2005QualityControlGradePRE != 0 && isPre) ? spirometryDetails.ATS2005QualityControlGradePRE.ToCustomString() : "-");
+            QualityControlFEV1Pre = ((spirometryDetails.ATS2005QualityControlGradePOST != 0 && isPost) ? spirometryDetails.ATS2005QualityControlGradePOST.ToCustomString() : "-");
             return;
         }
-        string GetGrade(QualityControlGradeCode qualityCode, bool corrector)
+        string GetGrade(QualityControlGradeCode qualityCode, bool hide)
         {
-            if (!(qualityCode == 0 | corrector))
+            if (!(qualityCode == 0 | hide))
             {
                 return qualityCode.ToString();
             }
             return "-";
         }
 
-        QualityControlFVCPre = GetGrade(spirometryDetails.FvcQualityControlGrade, !flag);
-        QualityControlFEV1Pre = GetGrade(spirometryDetails.Fev1QualityControlGrade, !flag);
-        QualityControlFVCPost = GetGrade(spirometryDetails.FvcQualityControlGradePOST, !flag2);
-        QualityControlFEV1Post = GetGrade(spirometryDetails.Fev1QualityControlGradePOST, !flag2);
+        QualityControlFVCPre = GetGrade(spirometryDetails.FvcQualityControlGrade, !isPre);
+        QualityControlFEV1Pre = GetGrade(spirometryDetails.Fev1QualityControlGrade, !isPre);
+        QualityControlFVCPost = GetGrade(spirometryDetails.FvcQualityControlGradePOST, !isPost);
+        QualityControlFEV1Post = GetGrade(spirometryDetails.Fev1QualityControlGradePOST, !isPost);
     }
 
     private void InitArtiQFields()

@@ -310,9 +310,9 @@ public class SpirometryPictogramViewModel : DesertViewModel<SessionSpiro>
 		}
 		List<TrialSpiro> source = ((Session)base.Model).GetUndeletedTrials().OrderByDescending((Trial t) => t.DateAndTime).Cast<TrialSpiro>()
 			.ToList();
-		string GetGrade(QualityControlGradeCode qualityCode, bool corrector)
+		string GetGrade(QualityControlGradeCode qualityCode, bool hide)
 		{
-			if (!(qualityCode == 0 | corrector))
+			if (!(qualityCode == 0 | hide))
 			{
 				return qualityCode.ToString();
 			}
@@ -323,11 +323,11 @@ public class SpirometryPictogramViewModel : DesertViewModel<SessionSpiro>
 		{
 			return;
 		}
-		TrialSpiro trialSpiro = source.FirstOrDefault((TrialSpiro t) => t.TrialType == TrialTypeCode.FVC);
-		_hasAtLeastOneFvcTrial = trialSpiro != null;
-		TrialSpiro trialSpiro2 = ((!_hasAtLeastOneFvcTrial) ? source.First() : trialSpiro);
-		BTPS = new Decimals(DecimalToTextType.BTPS, decimal.Parse(trialSpiro2.Btps.ToString()));
-		Temperature = new Decimals(DecimalToTextType.Temperature, (decimal)trialSpiro2.TempCelsius, (decimal)trialSpiro2.TempFahrenheit);
+		TrialSpiro latestFvcTrial = source.FirstOrDefault((TrialSpiro t) => t.TrialType == TrialTypeCode.FVC);
+		_hasAtLeastOneFvcTrial = latestFvcTrial != null;
+		TrialSpiro shownTrial = ((!_hasAtLeastOneFvcTrial) ? source.First() : latestFvcTrial);
+		BTPS = new Decimals(DecimalToTextType.BTPS, decimal.Parse(shownTrial.Btps.ToString()));
+		Temperature = new Decimals(DecimalToTextType.Temperature, (decimal)shownTrial.TempCelsius, (decimal)shownTrial.TempFahrenheit);
 		SpirometryDetails spirometryDetails = base.Model.SpirometryDetails;
 		if (spirometryDetails == null)
 		{
@@ -340,15 +340,15 @@ public class SpirometryPictogramViewModel : DesertViewModel<SessionSpiro>
 		}
 		Fev1 = ((spirometryDetails.VariabilityFev1 != -1.0) ? new Decimals(DecimalToTextType.Fev1, decimal.Parse(spirometryDetails.VariabilityFev1.ToString()), decimal.Parse(spirometryDetails.VariabilityFev1Perc.ToString())) : null);
 		Fvc = ((spirometryDetails.VariabilityFvc != -1.0) ? new Decimals(DecimalToTextType.Fvc, decimal.Parse(spirometryDetails.VariabilityFvc.ToString()), decimal.Parse(spirometryDetails.VariabilityFvcPerc.ToString())) : null);
-		bool num = base.Model.IsPre(TrialTypeCode.FVC);
-		bool flag = base.Model.IsPost(TrialTypeCode.FVC);
-		if (num && spirometryDetails.BestAndPredictedValues != null)
+		bool isPre = base.Model.IsPre(TrialTypeCode.FVC);
+		bool isPost = base.Model.IsPost(TrialTypeCode.FVC);
+		if (isPre && spirometryDetails.BestAndPredictedValues != null)
 		{
 			ZScoreFVCPre = spirometryDetails.BestAndPredictedValues.SingleOrDefault((ParameterSpiro x) => x.Code == ParameterCode.FVC)?.zScoreValue;
 			ZScoreFEV1Pre = spirometryDetails.BestAndPredictedValues.SingleOrDefault((ParameterSpiro x) => x.Code == ParameterCode.FEV1)?.zScoreValue;
 			ZScoreFEV1FVCPre = spirometryDetails.BestAndPredictedValues.SingleOrDefault((ParameterSpiro x) => x.Code == ParameterCode.FEV1FVC)?.zScoreValue;
 		}
-		if (flag && spirometryDetails.BestPostValues != null)
+		if (isPost && spirometryDetails.BestPostValues != null)
 		{
 			ZScoreFVCPost = spirometryDetails.BestPostValues.SingleOrDefault((ParameterSpiro x) => x.Code == ParameterCode.FVC)?.zScoreValue;
 			ZScoreFEV1Post = spirometryDetails.BestPostValues.SingleOrDefault((ParameterSpiro x) => x.Code == ParameterCode.FEV1)?.zScoreValue;
@@ -356,19 +356,19 @@ public class SpirometryPictogramViewModel : DesertViewModel<SessionSpiro>
 		}
 		if (spirometryDetails.QualityControlGradeVersion != QualityControlGradeVersion.ATS_2021)
 		{
-			QualityGrade = ((spirometryDetails.ATS2005QualityControlGradePRE != 0 && num) ? spirometryDetails.ATS2005QualityControlGradePRE.ToCustomString() : "-");
+			QualityGrade = ((spirometryDetails.ATS2005QualityControlGradePRE != 0 && isPre) ? spirometryDetails.ATS2005QualityControlGradePRE.ToCustomString() : "-");
 			QualityGrade += " / ";
-			QualityGrade += ((spirometryDetails.ATS2005QualityControlGradePOST != 0 && flag) ? spirometryDetails.ATS2005QualityControlGradePOST.ToCustomString() : "-");
+			QualityGrade += ((spirometryDetails.ATS2005QualityControlGradePOST != 0 && isPost) ? spirometryDetails.ATS2005QualityControlGradePOST.ToCustomString() : "-");
 		}
 		else
 		{
-			string grade = GetGrade(spirometryDetails.FvcQualityControlGrade, !num);
-			string grade2 = GetGrade(spirometryDetails.Fev1QualityControlGrade, !num);
-			string grade3 = GetGrade(spirometryDetails.FvcQualityControlGradePOST, !flag);
-			string grade4 = GetGrade(spirometryDetails.Fev1QualityControlGradePOST, !flag);
-			QualityGrade = $"{grade} / {grade2} / {grade3} / {grade4}";
+			string fvcPreGrade = GetGrade(spirometryDetails.FvcQualityControlGrade, !isPre);
+			string fev1PreGrade = GetGrade(spirometryDetails.Fev1QualityControlGrade, !isPre);
+			string fvcPostGrade = GetGrade(spirometryDetails.FvcQualityControlGradePOST, !isPost);
+			string fev1PostGrade = GetGrade(spirometryDetails.Fev1QualityControlGradePOST, !isPost);
+			QualityGrade = $"{fvcPreGrade} / {fev1PreGrade} / {fvcPostGrade} / {fev1PostGrade}";
 		}
-		BronchoDilationResult = (flag ? spirometryDetails.BronchoDilatationAnalysis.ToCustomString() : string.Empty);
+		BronchoDilationResult = (isPost ? spirometryDetails.BronchoDilatationAnalysis.ToCustomString() : string.Empty);
 	}
 
 	public override async void OnEventChanged(DesertEvent appEvent, object parameter)
@@ -378,8 +378,8 @@ public class SpirometryPictogramViewModel : DesertViewModel<SessionSpiro>
 		{
 			return;
 		}
-		int? num = base.Model?.Id;
-		if (num.HasValue)
+		int? sessionId = base.Model?.Id;
+		if (sessionId.HasValue)
 		{
 			using ISessionUnitOfWork sessionUnitOfWork = DrataRaDependencyInjector.Instance.Resolve<ISessionUnitOfWork>();
 			sessionUnitOfWork.UpdateMedicalReport(base.Model.Id, Notes);
