@@ -21,7 +21,7 @@ namespace DrataRa.ViewModels
         private BackgroundWorker _exportingBackgroundWorker;
         private bool _downloaded;
         private bool _warningErrorsIntercepted;
-        private bool _fatatErrorIntercepted;
+        private bool _fatalErrorIntercepted;
 
         public bool IsDownloaded
         {
@@ -155,7 +155,7 @@ namespace DrataRa.ViewModels
         {
             get
             {
-                if (!_fatatErrorIntercepted)
+                if (!_fatalErrorIntercepted)
                 {
                     return null;
                 }
@@ -214,7 +214,7 @@ namespace DrataRa.ViewModels
             {
                 Console.WriteLine($"Erreur : {ex.Message}");
                 SeltaVel.ValneviaLogger.WriteDebugLog($"Export error: {ex}");
-                _fatatErrorIntercepted = true;
+                _fatalErrorIntercepted = true;
             }
         }
 
@@ -693,7 +693,7 @@ namespace DrataRa.ViewModels
             if (e.FatalError != null)
             {
                 SeltaVel.ValneviaLogger.WriteErrorLog(e.FatalError);
-                _fatatErrorIntercepted = true;
+                _fatalErrorIntercepted = true;
             }
             if (e.Errors != null && e.Errors.Count > 0)
             {

@@ -26,7 +26,7 @@ namespace DrataRa.ViewModels
         private Lazy<bool> _loaded;
         private string _titleValue;
         private string _exportingStats;
-        private int _esportingTrialsCount;
+        private int _exportingTrialsCount;
         private WizardStep _currentStep;
         private ExportInfoViewModel _info;
         /// <summary>
@@ -209,8 +209,8 @@ namespace DrataRa.ViewModels
         }
         public int ExportingTrialsCount
         {
-            get { return _esportingTrialsCount; }
-            set { ChangeProperty(ref _esportingTrialsCount, value, "ExportingTrialsCount"); }
+            get { return _exportingTrialsCount; }
+            set { ChangeProperty(ref _exportingTrialsCount, value, "ExportingTrialsCount"); }
         }
         public string ExportingStats
         {

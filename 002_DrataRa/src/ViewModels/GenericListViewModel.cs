@@ -39,7 +39,7 @@ namespace DrataRa.ViewModels {
         private bool _isBcAgentRisksPopupVisible;
         private string overlayTitle = "Overlay Title";
         private string fullName;
-        private string overlaySearchPlaceholer;
+        private string overlaySearchPlaceholder;
         private string createNewListItemButtonText;
         private string confirmButtonText = AppResources.Confirmation;
 
@@ -139,8 +139,8 @@ namespace DrataRa.ViewModels {
         }
 
         public string OverlaySearchPlacehoder {
-            get => this.overlaySearchPlaceholer;
-            set => this.ChangeProperty(ref this.overlaySearchPlaceholer, value);
+            get => this.overlaySearchPlaceholder;
+            set => this.ChangeProperty(ref this.overlaySearchPlaceholder, value);
         }
 
         public string CreateNewListItemButtonText {

@@ -95,7 +95,7 @@ public class NotificationCenterViewModel : DesertViewModel
 		AppEventsNotificationCenter<DesertEvent>.SubscribeToEvent(DesertEvent.NEW_FTP_MANUAL_AVAILABLE, this);
 		AppEventsNotificationCenter<DesertEvent>.SubscribeToEvent(DesertEvent.NEW_FTP_FIRMWARE_AVAILABLE, this);
 		StartNotificationDaemonThread();
-		ApplicationNotificationCenter.AddOnApplicationClosingAsyncTask(InterruptNotificationDeamonThread);
+		ApplicationNotificationCenter.AddOnApplicationClosingAsyncTask(InterruptNotificationDaemonThread);
 	}
 
 	public override async void OnEventChanged(DesertEvent appEvent, object parameter)
@@ -156,7 +156,7 @@ public class NotificationCenterViewModel : DesertViewModel
 		}
 	}
 
-	private Task InterruptNotificationDeamonThread()
+	private Task InterruptNotificationDaemonThread()
 	{
 		_stopped = true;
 		Application.Current.Dispatcher.Invoke(() => waitHandle?.Set());

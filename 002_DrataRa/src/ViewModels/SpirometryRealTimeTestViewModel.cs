@@ -43,7 +43,7 @@ namespace DrataRa.ViewModels
 
         private bool _isRFIDTurbine = false;
 
-        private bool _timitExceeded = false;
+        private bool _limitExceeded = false;
 
         public SpirometryRealTimeTestViewModel()
         {
@@ -212,8 +212,8 @@ namespace DrataRa.ViewModels
 
         public bool LimitExceeded
         {
-            get { return _timitExceeded; }
-            set { ChangeProperty(ref _timitExceeded, value); }
+            get { return _limitExceeded; }
+            set { ChangeProperty(ref _limitExceeded, value); }
         }
 
         public string TurbineRFIDmessage

@@ -800,7 +800,7 @@ namespace DrataRa.ViewModels
             VariationFromPreDescription = GetVariationFromPreFev1(bestPreTest, bestBcTest);
             VariationFromLastBronchoDescription = GetLastBcVariation(session, testFev1);
 
-            if (IsFev1VariationGraterThanLimit(session, BC_TEST_MAX_FEV1_VARIATION))
+            if (IsFev1VariationGreaterThanLimit(session, BC_TEST_MAX_FEV1_VARIATION))
             {
                 CalculateProvocationValues(session);
                 BcPanelBackgroundColor = ResourcesUtility.FirstRedBrush;
@@ -812,7 +812,7 @@ namespace DrataRa.ViewModels
             }
             else if (IsReachedTheBcAgentLimit(bestBcTest))
             {
-                if (IsFev1VariationGraterThanLimit(session, BC_LAST_TEST_MAX_FEV1_VARIATION))
+                if (IsFev1VariationGreaterThanLimit(session, BC_LAST_TEST_MAX_FEV1_VARIATION))
                 {
                     BcPanelBackgroundColor = ResourcesUtility.FirstRedBrush;
 
@@ -867,7 +867,7 @@ namespace DrataRa.ViewModels
 
         private bool IsReachedTheBcAgentLimit(TrialSpiro trial) => trial.BcAgentConcentration >= trial.BcAgent?.DosageLimit;
 
-        private bool IsFev1VariationGraterThanLimit(SessionSpiro session, double maxVariationAllowed)
+        private bool IsFev1VariationGreaterThanLimit(SessionSpiro session, double maxVariationAllowed)
         {
             var bcTrials = session
                 .GetEnabledAndUndeletedTrials()

@@ -52,7 +52,7 @@ namespace DrataRa.ViewModels
     #region Commands
     public RelayCommand ChangeAccountCommand
     {
-      get { return new RelayCommand(ChangeAccont); }
+      get { return new RelayCommand(ChangeAccount); }
     }
 
     public SimpleCommand InteroperabilityCommand
@@ -177,7 +177,7 @@ namespace DrataRa.ViewModels
 
     #region Actions
 
-    private void ChangeAccont(object param)
+    private void ChangeAccount(object param)
     {
       CloseMenu?.Invoke();
 

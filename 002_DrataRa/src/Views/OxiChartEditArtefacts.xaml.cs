@@ -38,7 +38,7 @@ namespace DrataRa.Views
         public EventHandler OnSaveData;
 
         /// <summary>
-        /// -1 means no position; a value above zero is used by RicalculateTheScrollBarPosition as
+        /// -1 means no position; a value above zero is used by RecalculateTheScrollBarPosition as
         /// the new offset. Every zoom method resets it to -1.
         /// </summary>
         private double MouseToolPosition = -1;
@@ -280,7 +280,7 @@ namespace DrataRa.Views
         /// Recalculates scroll bar position for a new zoom.
         /// </summary>
         /// <param name="newZoom">Zoom to recalculate.</param>
-        private void RicalculateTheScrollBarPosition(int newZoom)
+        private void RecalculateTheScrollBarPosition(int newZoom)
         {
             // A stored mouse position takes priority over the current offset.
             if (MouseToolPosition > 0)
@@ -313,7 +313,7 @@ namespace DrataRa.Views
             var scrollBarMaxValue = this.sessionOxi.TrialOxi.Duration.TotalMinutes / this.ZoomMin - 1;
             this.ChartScrollBar.Minimum = 0;
 
-            this.RicalculateTheScrollBarPosition(this.ZoomMin);
+            this.RecalculateTheScrollBarPosition(this.ZoomMin);
 
             this.ChartScrollBar.Maximum = scrollBarMaxValue;
             this.ChartScrollBar.Visibility = this.ChartScrollBar.Maximum > 0 ? Visibility.Visible : Visibility.Hidden;
@@ -361,7 +361,7 @@ namespace DrataRa.Views
             // position before clearing it.
             if (MouseToolPosition > 0)
             {
-                this.RicalculateTheScrollBarPosition(this.ZoomMin);
+                this.RecalculateTheScrollBarPosition(this.ZoomMin);
             }
             MouseToolPosition = -1;
         }
@@ -384,7 +384,7 @@ namespace DrataRa.Views
 
             if (MouseToolPosition > 0)
             {
-                this.RicalculateTheScrollBarPosition(this.ZoomMin);
+                this.RecalculateTheScrollBarPosition(this.ZoomMin);
             }
             MouseToolPosition = -1;
         }
@@ -408,7 +408,7 @@ namespace DrataRa.Views
 
             if (MouseToolPosition > 0)
             {
-                this.RicalculateTheScrollBarPosition(this.ZoomMin);
+                this.RecalculateTheScrollBarPosition(this.ZoomMin);
             }
             MouseToolPosition = -1;
         }    
@@ -418,7 +418,7 @@ namespace DrataRa.Views
         /// </summary>
         private void SlideChart()
         {    
-            // Inverse of RicalculateTheScrollBarPosition: 300 points per step × value 3 = 900. In
+            // Inverse of RecalculateTheScrollBarPosition: 300 points per step × value 3 = 900. In
             // the full view ZoomMin is 0, so the offset is 0.
             var minutesExam = this.sessionOxi.TrialOxi.CurvePoints.Count * this.ZoomMin / this.sessionOxi.TrialOxi.Duration.TotalMinutes;
             this.ActualOffset = minutesExam * this.ChartScrollBar.Value;

@@ -9,7 +9,7 @@ namespace DrataRa.Views
     /// </summary>
     public partial class PatientRiskAndFactorUserControl : DesertUserControl
     {
-        private readonly int MinListViewHeignt = 2;
+        private readonly int MinListViewHeight = 2;
 
         public PatientRiskAndFactorUserControl() 
         {
@@ -24,10 +24,10 @@ namespace DrataRa.Views
                 return;
 
             if((sender as ItemCollection) == listViewRisk.Items)
-                listViewRisk.Height = (listViewRisk.Items.Count * 71) + MinListViewHeignt;
+                listViewRisk.Height = (listViewRisk.Items.Count * 71) + MinListViewHeight;
 
             if ((sender as ItemCollection) == listViewSymptom.Items)
-                listViewSymptom.Height = (listViewSymptom.Items.Count * 71) + MinListViewHeignt;
+                listViewSymptom.Height = (listViewSymptom.Items.Count * 71) + MinListViewHeight;
         }
 
         private void TextBox_GotFocus(object sender, RoutedEventArgs e)

@@ -19,17 +19,17 @@ namespace DrataRa.Views
             set
             {
                 _areDatesChoicesEnabled = value;
-                UpdateDatesChoises(value);
+                UpdateDatesChoices(value);
             }
         }
 
         public PatientsAndTestsChoiceStep()
         {
             InitializeComponent();
-            UpdateDatesChoises(false);
+            UpdateDatesChoices(false);
         }
 
-        private void UpdateDatesChoises(bool visible)
+        private void UpdateDatesChoices(bool visible)
         {
             var vis = visible ? Visibility.Visible : Visibility.Collapsed;
             brdDateFrom.Visibility = vis;

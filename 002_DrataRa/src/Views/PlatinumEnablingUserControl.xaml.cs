@@ -13,11 +13,11 @@ namespace DrataRa.Views
 
             var viewModel = DrataRaDependencyInjector.Instance.Resolve<PlatinumEnablingViewModel>();
             this.DataContext = viewModel;
-            viewModel.OnErrors += ShowMessagge;
+            viewModel.OnErrors += ShowMessage;
             localContentControl.Content = new InsertLicenseUserControl();
         }
 
-        private void ShowMessagge(string message)
+        private void ShowMessage(string message)
         {
             ValneviaMessageBox.Instance.ShowErrorMessage(message, null);
         }

@@ -15,7 +15,7 @@ namespace DrataRa.Views
 {
     public partial class ValneviaMessageBox : DesertUserControl, Interfaces.Views.IValneviaMessageBox
     {
-        private const int HEIGHT_ADJUSTMENT_EVERY_CICLE = 5;
+        private const int HEIGHT_ADJUSTMENT_EVERY_CYCLE = 5;
 
         private static readonly Brush ERROR_MESSAGE_BRUSH = ResourcesUtility.SecondStatusBrush;
         private static readonly Brush WARNING_MESSAGE_BRUSH = ResourcesUtility.ThirdStatusBrush;
@@ -306,10 +306,10 @@ namespace DrataRa.Views
             MAX_HEIGHT = Math.Round(lines * LINE_HEIGHT) + MIN_HEIGHT - 100;
 
             // If the height is not a number divisible by 5 (it should, as it grows by 5 px evn time), we need to make it grow again
-            if (Height % HEIGHT_ADJUSTMENT_EVERY_CICLE > 0)
+            if (Height % HEIGHT_ADJUSTMENT_EVERY_CYCLE > 0)
             {
-                int desiredCycles = (int)(Height / HEIGHT_ADJUSTMENT_EVERY_CICLE) + 1;
-                MAX_HEIGHT = desiredCycles * HEIGHT_ADJUSTMENT_EVERY_CICLE;
+                int desiredCycles = (int)(Height / HEIGHT_ADJUSTMENT_EVERY_CYCLE) + 1;
+                MAX_HEIGHT = desiredCycles * HEIGHT_ADJUSTMENT_EVERY_CYCLE;
             }
         }
 
@@ -325,7 +325,7 @@ namespace DrataRa.Views
 
                 while (Height < MAX_HEIGHT && isShowing)
                 {
-                    Height += HEIGHT_ADJUSTMENT_EVERY_CICLE;
+                    Height += HEIGHT_ADJUSTMENT_EVERY_CYCLE;
                     await Task.Delay(AWAIT_TIME_DURING_ANIMATION);
                 }
             }
@@ -350,7 +350,7 @@ namespace DrataRa.Views
 
                 while (Height > 0 && !isShowing)
                 {
-                    Height -= HEIGHT_ADJUSTMENT_EVERY_CICLE;
+                    Height -= HEIGHT_ADJUSTMENT_EVERY_CYCLE;
 
                     await Task.Delay(AWAIT_TIME_DURING_ANIMATION);
                 }

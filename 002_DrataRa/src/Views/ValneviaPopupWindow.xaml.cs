@@ -8,7 +8,7 @@ namespace DrataRa.Views;
 
 public partial class ValneviaPopupWindow : Window
 {
-    private const int HeightAdjustmentEveryCicle = 5;
+    private const int HeightAdjustmentEveryCycle = 5;
 
     public ValneviaPopupWindow(string text, string leftButtonText = null, string rightButtonText = null)
     {

@@ -55,7 +55,7 @@ namespace DrataRa.ViewModels.Calibrations
 
         private string _turbineRFIDmessage = string.Empty;
 
-        private bool _timitExceeded;
+        private bool _limitExceeded;
 
         public CalibrationDeviceGridViewModel() : base(DesertEvent.SelectedDeviceInfoChanged, DesertEvent.TechnicianRoleChanged)
         {
@@ -156,8 +156,8 @@ namespace DrataRa.ViewModels.Calibrations
 
         public bool LimitExceeded
         {
-            get { return _timitExceeded; }
-            set { ChangeProperty(ref _timitExceeded, value); }
+            get { return _limitExceeded; }
+            set { ChangeProperty(ref _limitExceeded, value); }
         }
 
         public string TurbineRFIDCalibrationInfo

@@ -215,7 +215,7 @@ namespace DrataRa.ViewModels.Device
             set => ChangeProperty(ref _showRfidInfoButton, value);
         }
 
-        private bool isUnknowDevice;
+        private bool isUnknownDevice;
 
         public bool IsUnknowDevice
         {
@@ -226,9 +226,9 @@ namespace DrataRa.ViewModels.Device
                     IsUnknowDevice = true;
                 }
 
-                return isUnknowDevice;
+                return isUnknownDevice;
             }
-            set => ChangeProperty(ref isUnknowDevice, value);
+            set => ChangeProperty(ref isUnknownDevice, value);
         }
 
         public bool IsDeviceInBoot => Device?.IsInBoot ?? true;

@@ -182,7 +182,7 @@ namespace DrataRa.ViewModels.PatientList
                 {
                     // Get the value truncated after 1 decimal
                     value = Math.Floor(value * 10) / 10;
-                    UpdateWeigthLog();
+                    UpdateWeightLog();
                     base.ChangeProperty(ref _weight, value, "Weight");
                     HandleCriticalPropertyChanged(_weight, value, "_weight", "Weight", SessionRecalculationRequest.Opened_Only);
                     SetBmi(Height, Weight, Feet, Inches);
@@ -687,13 +687,13 @@ namespace DrataRa.ViewModels.PatientList
             }
         }
 
-        private void UpdateWeigthLog()
+        private void UpdateWeightLog()
         {
             var weight = ConvertToMetricUnit(Height, Weight, Feet, Inches).Item2;
 
-            if (originalWeigth == -1)
+            if (originalWeight == -1)
             {
-                originalWeigth = weight;
+                originalWeight = weight;
             }
         }
 

@@ -45,7 +45,7 @@ namespace DrataRa.ViewModels.PatientList
         /// <summary>
         /// Original Weight.
         /// </summary>
-        protected double originalWeigth = -1;
+        protected double originalWeight = -1;
 
         /// <summary>
         /// Original Height.
@@ -875,9 +875,9 @@ namespace DrataRa.ViewModels.PatientList
             {
                 FormatValues(AppResources.Height, originalHeight.ToString(), height.ToString());
             }
-            if (originalWeigth != -1 && originalWeigth != weight)
+            if (originalWeight != -1 && originalWeight != weight)
             {
-                FormatValues(AppResources.Weight, originalWeigth.ToString(), weight.ToString());
+                FormatValues(AppResources.Weight, originalWeight.ToString(), weight.ToString());
             }
 
             return logDescription;
@@ -950,7 +950,7 @@ namespace DrataRa.ViewModels.PatientList
             }
             else if (viewType == ViewTypes.Symtomps)
             {
-                LoadSyntompsForListView();
+                LoadSymptomsForListView();
                 ObjectList.ForEach(item => completeList.Add(item as Symptom));
                 PatientSymptom.ForEach(item =>
                 {
@@ -1002,7 +1002,7 @@ namespace DrataRa.ViewModels.PatientList
             });
         }
 
-        private void LoadSyntompsForListView(string filter = "")
+        private void LoadSymptomsForListView(string filter = "")
         {
             List<Symptom> universeList = _symptomUnitOfWork.GetAllSymptoms();
 

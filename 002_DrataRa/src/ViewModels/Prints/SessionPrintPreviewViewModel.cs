@@ -805,7 +805,7 @@ namespace DrataRa.ViewModels.Prints
                 {
                     if (session.DateAndTime >= DateTime.Now.AddHours(-2))
                     {
-                        await AssingSignaturesIfNeededAsync(session);
+                        await AssignSignaturesIfNeededAsync(session);
                     }
                 }
 
@@ -817,7 +817,7 @@ namespace DrataRa.ViewModels.Prints
             }
         }
 
-        private async Task AssingSignaturesIfNeededAsync(Session session)
+        private async Task AssignSignaturesIfNeededAsync(Session session)
         {
             if (session.DoctorSignatureId != null || session.TechnicianSignatureId != null)
                 return;

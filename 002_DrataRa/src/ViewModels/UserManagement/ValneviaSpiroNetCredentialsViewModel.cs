@@ -169,7 +169,7 @@ namespace DrataRa.ViewModels.UserManagement
             {
                 UserHelper.SelectedUserID = loginResult.Item2;
             }
-            MangeLoginResultMessage(loginResult.Item1);
+            ManageLoginResultMessage(loginResult.Item1);
             return loginResult.Item1 == NetUserLoginResult.AccessGranted;
         }
 
@@ -178,7 +178,7 @@ namespace DrataRa.ViewModels.UserManagement
             return await DrataRaDependencyInjector.Instance.Resolve<INetLoginUserUnitOfWork>().GetPasswordHintByUserName(NetUsername);
         }
 
-        private void MangeLoginResultMessage(NetUserLoginResult loginResult)
+        private void ManageLoginResultMessage(NetUserLoginResult loginResult)
         {
             string message = null;
             switch (loginResult)

@@ -14,13 +14,13 @@ namespace DrataRa.Views.Login;
 
 public partial class LoginNewPasswordWindow : Window
 {
-    private readonly bool IsLogginIn;
-    public LoginNewPasswordWindow(bool isLogginIn = true)
+    private readonly bool IsLoggingIn;
+    public LoginNewPasswordWindow(bool isLoggingIn = true)
     {
         InitializeComponent();
         Owner = MainWindow.Instance;
         hintPasswordText.Visibility = Visibility.Collapsed;
-        IsLogginIn = isLogginIn;
+        IsLoggingIn = isLoggingIn;
         Loaded += (a, b) => { PasswordHidden.Focus();  };
     }
 
@@ -115,7 +115,7 @@ public partial class LoginNewPasswordWindow : Window
         {
             if (string.IsNullOrEmpty(PasswordUnmask.Text))
             {
-                if (IsLogginIn)
+                if (IsLoggingIn)
                     return LoginEmptyPasswordAccepted();
                 else
                 {
@@ -198,7 +198,7 @@ public partial class LoginNewPasswordWindow : Window
 
     private void CancelSavePassword_MouseUp(object sender, MouseButtonEventArgs e)
     {
-        if (IsLogginIn)
+        if (IsLoggingIn)
         {
             if (LoginEmptyPasswordAccepted())
             {

@@ -69,7 +69,7 @@ public class OximetryParameterViewModel : DesertViewModel
     private string _fatigueStart = string.Empty;
     private string _fatigueEnd = string.Empty;
     private string _fatigueCHG = string.Empty;
-    private string _distanceCalcolated = string.Empty;
+    private string _distanceCalculated = string.Empty;
 
     public string BaselineSpO2Value
     {
@@ -350,8 +350,8 @@ public class OximetryParameterViewModel : DesertViewModel
 
     public string DistanceCalcolated
     {
-        get => _distanceCalcolated;
-        set => ChangeProperty(ref _distanceCalcolated, value, nameof(DistanceCalcolated));
+        get => _distanceCalculated;
+        set => ChangeProperty(ref _distanceCalculated, value, nameof(DistanceCalcolated));
     }
 
     public string MeanSpO2Header => AppResources1.Mean + " SpO2";
