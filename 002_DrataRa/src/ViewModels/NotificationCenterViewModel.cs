@@ -438,8 +438,7 @@ public class NotificationCenterViewModel : DesertViewModel
 		{
 			return;
 		}
-		SecondOpinionSessionStatus[] array2 = sessionStatuses;
-		foreach (SecondOpinionSessionStatus soRequest in array2)
+		foreach (SecondOpinionSessionStatus soRequest in sessionStatuses)
 		{
 			if (!int.TryParse(soRequest.Id, out var requestId))
 			{

@@ -660,15 +660,13 @@ namespace DrataRa.ViewModels
         private static SessionSpiro GetTemporarySession(Session session)
         {
             using var sessionSpiroUnitOfWork = DrataRaDependencyInjector.Instance.Resolve<ISpirometryUnitOfWork>();
-            var session1 = sessionSpiroUnitOfWork.GetCompleteSessionSpiroById(session.Id);
-            return session1;
+            return sessionSpiroUnitOfWork.GetCompleteSessionSpiroById(session.Id);
         }
 
         private static SessionOxi GetTemporarySessionOxi(Session session)
         {
             using var sessionOximetryUnitOfWork = DrataRaDependencyInjector.Instance.Resolve<IOximetryUnitOfWork>();
-            var session1 = sessionOximetryUnitOfWork.GetByIdNoTracked(session.Id);
-            return session1;
+            return sessionOximetryUnitOfWork.GetByIdNoTracked(session.Id);
         }
 
         public SimpleCommand PrintCommand => new SimpleCommand(Print);

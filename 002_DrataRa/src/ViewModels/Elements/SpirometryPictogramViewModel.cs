@@ -160,7 +160,7 @@ public class SpirometryPictogramViewModel : DesertViewModel<SessionSpiro>
 			_notes = value;
 			if (base.Model != null)
 			{
-				((Session)base.Model).MedicalReport = value;
+				base.Model.MedicalReport = value;
 			}
 		}
 	}
@@ -296,7 +296,7 @@ public class SpirometryPictogramViewModel : DesertViewModel<SessionSpiro>
 
 	protected void InitializeProperties()
 	{
-		Notes = ((Session)base.Model).MedicalReport ?? string.Empty;
+		Notes = base.Model.MedicalReport ?? string.Empty;
 		AppEventsNotificationCenter<DesertEvent>.SubscribeToEvent(DesertEvent.NotesChanged, this);
 		if (CultureConfiguration.IsInFrance())
 		{
@@ -308,7 +308,7 @@ public class SpirometryPictogramViewModel : DesertViewModel<SessionSpiro>
 				_isSecondOpinionTextVisible = true;
 			}
 		}
-		List<TrialSpiro> source = ((Session)base.Model).GetUndeletedTrials().OrderByDescending((Trial t) => t.DateAndTime).Cast<TrialSpiro>()
+		List<TrialSpiro> source = base.Model.GetUndeletedTrials().OrderByDescending((Trial t) => t.DateAndTime).Cast<TrialSpiro>()
 			.ToList();
 		string GetGrade(QualityControlGradeCode qualityCode, bool hide)
 		{
