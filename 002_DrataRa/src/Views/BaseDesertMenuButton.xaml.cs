@@ -204,8 +204,8 @@ namespace DrataRa.Views
                 // otherwise diable it visually
                 if(e.NewValue is bool)
                 {
-                    bool val = (bool)e.NewValue;
-                    if(val == true)
+                    bool isEnabled = (bool)e.NewValue;
+                    if(isEnabled == true)
                     {
                         menuButton.Opacity = 1;
                         menuButton.Cursor = Cursors.Hand;

@@ -91,9 +91,9 @@ namespace DrataRa.Views
         private void SaveButton_MouseUp(object sender, MouseButtonEventArgs e)
         {
             var mode = PulseDoseOption.IsSelected ? OxygenPhaseType.Pulse : OxygenPhaseType.Continuos;
-            if (float.TryParse(BolusValue.SelectedItem?.ToString(), out float val))
+            if (float.TryParse(BolusValue.SelectedItem?.ToString(), out float bolus))
             {
-                OnSave?.Invoke(this, new AddOxygenStepResult(mode, val));
+                OnSave?.Invoke(this, new AddOxygenStepResult(mode, bolus));
             }
             Close();
         }

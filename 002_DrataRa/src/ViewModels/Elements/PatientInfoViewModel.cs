@@ -43,9 +43,9 @@ public class PatientInfoViewModel : DesertViewModel
 		}
 		else
 		{
-			int num = MeasurementUnitConverter.MetricToImperial_Length(heightCm)[0];
-			int num2 = MeasurementUnitConverter.MetricToImperial_Length(heightCm)[1];
-			HeightCm = $"{num} {AppResources.Feet_Short} {num2} {AppResources.Inches_Short}";
+			int feet = MeasurementUnitConverter.MetricToImperial_Length(heightCm)[0];
+			int inches = MeasurementUnitConverter.MetricToImperial_Length(heightCm)[1];
+			HeightCm = $"{feet} {AppResources.Feet_Short} {inches} {AppResources.Inches_Short}";
 		}
 		if (CultureConfiguration.IsMetric)
 		{
@@ -122,9 +122,9 @@ public class PatientInfoViewModel : DesertViewModel
 			}
 			else
 			{
-				int num = MeasurementUnitConverter.MetricToImperial_Length(SelectedPatientUtility.CurrentSelectedPatient.Height)[0];
-				int num2 = MeasurementUnitConverter.MetricToImperial_Length(SelectedPatientUtility.CurrentSelectedPatient.Height)[1];
-				HeightCm = $"{num} {AppResources.Feet_Short} {num2} {AppResources.Inches_Short}";
+				int feet = MeasurementUnitConverter.MetricToImperial_Length(SelectedPatientUtility.CurrentSelectedPatient.Height)[0];
+				int inches = MeasurementUnitConverter.MetricToImperial_Length(SelectedPatientUtility.CurrentSelectedPatient.Height)[1];
+				HeightCm = $"{feet} {AppResources.Feet_Short} {inches} {AppResources.Inches_Short}";
 			}
 			NotifyPropertyChanged("WeightKg");
 			NotifyPropertyChanged("HeightCm");
