@@ -27,9 +27,9 @@ public partial class ValneviaPopupWindow : Window
         int lineCount = ((PopupText.LineCount == -1) ? 1 : PopupText.LineCount);
         double lineHeight = PopupText.FontSize * PopupText.FontFamily.LineSpacing;
         double height = Math.Round(lineCount * lineHeight) + 120.0;
-        if (height % 5.0 > 0.0)
+        if (height % HeightAdjustmentEveryCycle > 0.0)
         {
-            height = ((int)height / 5 + 1) * 5;
+            height = ((int)height / HeightAdjustmentEveryCycle + 1) * HeightAdjustmentEveryCycle;
         }
         base.Height = height;
     }
