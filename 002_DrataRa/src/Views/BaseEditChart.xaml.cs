@@ -26,9 +26,9 @@ namespace DrataRa.Views
 		{
 			Loaded += (a, b) =>
 			{
-				if (MainWindow.Instance.Width > 1477)
+				if (MainWindow.Instance.Width > ViewConstants.WINDOW_WIDTH)
 				{
-					double ratio = MainWindow.Instance.ActualWidth / 1477;
+					double ratio = MainWindow.Instance.ActualWidth / ViewConstants.WINDOW_WIDTH;
 					if (this.Width * ratio > SystemParameters.PrimaryScreenWidth ||
 						this.Height * ratio > SystemParameters.PrimaryScreenHeight)
 					{

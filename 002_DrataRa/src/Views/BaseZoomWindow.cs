@@ -35,9 +35,9 @@ namespace DrataRa.Views
         {
             Loaded += (a, b) =>
             {
-                if (MainWindow.Instance.Width > 1477)
+                if (MainWindow.Instance.Width > ViewConstants.WINDOW_WIDTH)
                 {
-                    var ratio = MainWindow.Instance.ActualWidth / 1477;
+                    var ratio = MainWindow.Instance.ActualWidth / ViewConstants.WINDOW_WIDTH;
                     if (Width * ratio > SystemParameters.PrimaryScreenWidth || Height * ratio > SystemParameters.PrimaryScreenHeight)
                     {
                         MaximizeZoomWindow();
