@@ -346,10 +346,10 @@ namespace DrataRa.ViewModels
             var trial = await SpirometryUnitOfWork.GetById<TrialSpiro>(Id);
             var qualityIndex = trial.QualityIndex;
             var result = string.Empty;
-            var str = Convert.ToString(qualityIndex, 2).PadLeft(16, '0');
-            for (int i = 0; i < str.Length / 4; i++)
+            var bits = Convert.ToString(qualityIndex, 2).PadLeft(16, '0');
+            for (int i = 0; i < bits.Length / 4; i++)
             {
-                result += str.Substring(i * 4, 4) + " ";
+                result += bits.Substring(i * 4, 4) + " ";
             }
             var rawDataString = $"Quality code: {qualityIndex} - {result} - ";
             rawDataString += string.Join(" ", BitConverter.GetBytes(qualityIndex).Select(b => $"0x{b:X2}")); ;

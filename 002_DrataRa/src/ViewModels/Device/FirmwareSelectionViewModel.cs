@@ -475,8 +475,8 @@ namespace DrataRa.ViewModels.Device
                 }
                 else
                 {
-                    var str = AppResources4.DeviceNotSupportedOpsButUsb;
-                    ValneviaMessageBox.Instance.ShowErrorMessage(str);
+                    var message = AppResources4.DeviceNotSupportedOpsButUsb;
+                    ValneviaMessageBox.Instance.ShowErrorMessage(message);
                 }
             });
 
