@@ -80,7 +80,7 @@ namespace SylaFen
         }
 
 
-        //this event is necessary to avoid if valnevia is blocked at startup (PC2-1031)
+        //this event is necessary to avoid if valnevia is blocked at startup
         private void MainWindow_OnLoaded(object sender, RoutedEventArgs e)
         {
             _isContentLoaded = true;

@@ -61,7 +61,7 @@ namespace DrataRa.Services.DataServices
                     patientsQuery = patientsQuery.Where(p => p.Sessions.Any(s => s.Trials.Any(t => t.DateAndTime >= fromDate && t.DateAndTime <= toDate)));
                 }
 
-                // #4103 Filter by IDs
+                // Filter by IDs
                 if (searchConfiguration.InteroperabilityIds.Count > 0)
                     patientsQuery = patientsQuery.Where(p => searchConfiguration.InteroperabilityIds.Contains(p.InteroperabilityId));
 
@@ -128,7 +128,7 @@ namespace DrataRa.Services.DataServices
                 List<Patient> pList;
 
                 if (txt.Contains(' ') && !isSuggestions)
-                    pList = patientsQuery.Include(p => p.Sessions).AsEnumerable().Skip(page * quantityPerPage).Take(quantityPerPage).ToList(); // 12/07/2022 - Change to AsEnumerable for fix #4734
+                    pList = patientsQuery.Include(p => p.Sessions).AsEnumerable().Skip(page * quantityPerPage).Take(quantityPerPage).ToList(); // Change to AsEnumerable
                 else
                     pList = patientsQuery.Skip(page * quantityPerPage).Take(quantityPerPage).Include(p => p.Sessions).ToList();
 
@@ -211,7 +211,7 @@ namespace DrataRa.Services.DataServices
 
         #region Public transactions methods
 
-        // 30/05/18, PROD-1547, new check if a patient with the same Code is already exist in the data base
+        // new check if a patient with the same Code is already exist in the data base
         public virtual Patient ExistingPatientByCode(string code)
         {
             return Set<Patient>().Where(item => item.Code.Equals(code) && !item.Deleted).AsNoTracking().FirstOrDefault();
@@ -232,7 +232,7 @@ namespace DrataRa.Services.DataServices
             return Set<Session>().Where(s => s.PatientId == patientId).ToList();
         }
 
-        // #5223 - Remove new session from export list
+        // Remove new session from export list
         public void AddSessionToExport(int sessionId)
         {
             if (!NewSessionsNotSentYet.Contains(sessionId))
@@ -246,7 +246,7 @@ namespace DrataRa.Services.DataServices
             return NewSessionsNotSentYet.Contains(sessionId);
         }
 
-        // #5223 - Remove new session from export list
+        // Remove new session from export list
         public void RemoveSessionToExport(int sessionId)
         {
             NewSessionsNotSentYet.Remove(sessionId);

@@ -35,7 +35,7 @@ namespace DrataRa.Services.UnitsOfWork
                 calibration.Device = GetDevice(calibration.Device);
 
                 #region Calibrates RFID Implementation
-                // #4342 Calibration & devices: Save CalibrationTurbine
+                // Calibration & devices: Save CalibrationTurbine
 
                 var device = MainUserControlViewModel.Instance.ConnectedDevice;
                 var rfid = device?.GetRfidData();
@@ -75,7 +75,7 @@ namespace DrataRa.Services.UnitsOfWork
 
         public async Task<IEnumerable<CalibrationListItemViewModel>> GetCalibrationsPaged(int page, int quantity, bool isRFIDDeviceFilterActive, string serialRfid)
         {
-            // #4342 Calibration & devices: serialRFID parameter used for filtering.
+            // Calibration & devices: serialRFID parameter used for filtering.
             IQueryable<Calibration> q = Set<Calibration>().OrderByDescending(c => c.DateAndTime);
 
             if (isRFIDDeviceFilterActive)
