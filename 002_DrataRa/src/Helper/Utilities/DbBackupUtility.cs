@@ -27,8 +27,7 @@ internal static class DbBackupUtility
         var backupDbSummary = await DatabaseSummaryCreator.CreateSummary(backupDatabase);
         backupDbSummary.IsCurrentDatabase = false;
 
-        var comparer = new[] { currentDbSummary, backupDbSummary };
-        return comparer;
+        return new[] { currentDbSummary, backupDbSummary };
     }
 
     internal static async Task<bool> BackupCurrentDatabase(string backupPath)

@@ -85,9 +85,7 @@ namespace DrataRa.Helpers.Services
 
         internal string GetStringSetting(SettingKey settingKey, bool forceGetDefault = false)
         {
-            var value = GetValue(settingKey, forceGetDefault);
-
-            return value;
+            return GetValue(settingKey, forceGetDefault);
         }
 
         internal int GetSingleIntegerSetting(SettingKey settingKey, bool forceGetDefault = false)

@@ -15,9 +15,7 @@ namespace DrataRa.Helpers.Utilities
 
             if (param is null || param.MeasuredValue == 0) return showEvenIfZero ? "0" : VALUE_ABSENT_STRING;
 
-            var s = param.MeasuredValue.ToString("0" + (numberOfZeroes == 0 ? "" : "." + new string('#', numberOfZeroes)));
-
-            return s;
+            return param.MeasuredValue.ToString("0" + (numberOfZeroes == 0 ? "" : "." + new string('#', numberOfZeroes)));
         }
 
         public static string GetPercString(TrialOxi trial, ParameterCode code)

@@ -69,9 +69,7 @@ namespace DrataRa.Services.Omnidoc
             };
             
             dbContext.OmnidocSessions.Add(omnidocSession);
-            var result = dbContext.SaveChanges() > 0;
-            
-            return result;
+            return dbContext.SaveChanges() > 0;
         }
     }
 }

@@ -41,9 +41,7 @@ namespace DrataRa.Services.UnitsOfWork;
                 }
             }
 
-            var result = SaveEntity(interoperabilityConnection, true, LogAction.UPDATED_INTEROPERABILITY_CONNECTION);
-
-            return result;
+            return SaveEntity(interoperabilityConnection, true, LogAction.UPDATED_INTEROPERABILITY_CONNECTION);
         }
 
         public async Task<SaveActionResult> DeleteConnection(InteroperabilityConnection interoperabilityConnection)

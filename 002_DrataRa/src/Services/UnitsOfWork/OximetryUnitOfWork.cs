@@ -102,9 +102,7 @@ public class OximetryUnitOfWork : BaseDesertUnitOfWork, IOximetryUnitOfWork
 
         Set<TrialOxi>().Update(trialOxiDb);
 
-        var result = await dbContext.SaveChangesAsync();
-
-        return result;
+        return await dbContext.SaveChangesAsync();
     }
 
     public async Task<int> UpdateCurvePoints(int trialOxiID, List<CurvePointOxi> NewCurvePointsOxi)
@@ -238,8 +236,7 @@ public class OximetryUnitOfWork : BaseDesertUnitOfWork, IOximetryUnitOfWork
 
             if (rowsAffected > 0)
             {
-                var result = await GetOxiTrialByIdNoTrackAsync(trialOxiInDb.Id);
-                return result;
+                return await GetOxiTrialByIdNoTrackAsync(trialOxiInDb.Id);
             }
         }
         catch (Exception ex)

@@ -217,8 +217,7 @@ namespace DrataRa.Services.UnitsOfWork
         {
             DeviceInfo? trialDevice = trial.Device;
             DeviceInfo? deviceFound = session.SpiroTrials.FirstOrDefault(t => t.Id > 0 && t.Device.TypeId == trialDevice.TypeId && t.Device.SerialNumber == trialDevice.SerialNumber && t.Device.FirmwareVersion == trialDevice.FirmwareVersion)?.Device;
-            DeviceInfo? result = deviceFound ?? GetDevice(trialDevice);
-            return result;
+            return deviceFound ?? GetDevice(trialDevice);
         }
 
         public async Task<PostStep?> GetBronchodilatorAsync(int postStepId)

@@ -36,9 +36,7 @@ namespace DrataRa.Services.UnitsOfWork {
         /// <returns></returns>
         public bool DescriptionSymptomAlreadyExists(int symptomId, string description) {
 
-            bool exists = GetUndeleted<Symptom>().Where(sym => sym.Id != symptomId && sym.Description.ToLower() == description.ToLower()).Any();
-
-            return exists;
+            return GetUndeleted<Symptom>().Where(sym => sym.Id != symptomId && sym.Description.ToLower() == description.ToLower()).Any();
         }
 
         public Symptom FindSymptom(Symptom symptom) {
