@@ -360,9 +360,7 @@ namespace DrataRa.Helpers.Services
 
             var errorRequest = new ApplicationErrorRequest(e, email, programId);
 
-            var response = await SendErrorToWebApi(errorRequest);
-
-            return response;
+            return await SendErrorToWebApi(errorRequest);
         }
         /// <summary>
         /// Send error traces to Web API cfrom requests
@@ -719,7 +717,7 @@ namespace DrataRa.Helpers.Services
 
             if (Is2xVersion)
             {
-                var request5 = new IxvaNia.V3.FeedbackRequestV3((int)mainEnum, true, feedbackText, "-----", "-----", rating, softwareVersion, os, systemModel, (int)0);
+                var request5 = new IxvaNia.V3.FeedbackRequestV3((int)mainEnum, true, feedbackText, "-----", "-----", rating, softwareVersion, os, systemModel, 0);
                 return await ExecuteWithTokenRefresh(async () =>
                 {
                     if (_httpClientProxyV6 != null)
@@ -733,7 +731,7 @@ namespace DrataRa.Helpers.Services
                 }, TryToRefreshToken);
             }
 
-            var request = new IxvaNia.V3.NET.FeedbackRequestV3((int)mainEnum, true, feedbackText, "-----", "-----", rating, softwareVersion, os, systemModel, (int)0);
+            var request = new IxvaNia.V3.NET.FeedbackRequestV3((int)mainEnum, true, feedbackText, "-----", "-----", rating, softwareVersion, os, systemModel, 0);
             var responseNet = await HttpClientV3.SendFeedback(request);
 
             var response = new FeedbackResponse();
@@ -1283,9 +1281,8 @@ namespace DrataRa.Helpers.Services
             }
             else
             {
-                var _property = typeof(T).GetProperty("NeedRefreshToken");
-                var _importStatus = _property != null && _property.PropertyType == typeof(bool) && (bool)_property.GetValue(result);
-                return _importStatus;
+                var property = typeof(T).GetProperty("NeedRefreshToken");
+                return property != null && property.PropertyType == typeof(bool) && (bool)property.GetValue(result);
             }
         }
 
