@@ -17,7 +17,7 @@ namespace DrataRa.Helpers
     public static class CultureConfiguration
     {
         private static readonly ValneviaCultureInfo Italian = new("it-IT", true);
-        private static readonly ValneviaCultureInfo EnglisUS = new("en-US", true);
+        private static readonly ValneviaCultureInfo EnglishUS = new("en-US", true);
         private static readonly ValneviaCultureInfo EnglishGB = new("en-GB", true);
         private static readonly ValneviaCultureInfo French = new("fr-FR", true);
         private static readonly ValneviaCultureInfo FrenchBE = new("fr-BE", true);
@@ -33,7 +33,7 @@ namespace DrataRa.Helpers
         private static readonly ValneviaCultureInfo Swedish = new("sv-SE", true);
         private static readonly ValneviaCultureInfo Czech = new("cs-CZ", true);
         private static readonly ValneviaCultureInfo Hungarian = new("hu-HU", true);
-        private static readonly ValneviaCultureInfo Lievitan = new("lv-LV", true);
+        private static readonly ValneviaCultureInfo Latvian = new("lv-LV", true);
         private static readonly ValneviaCultureInfo Romanian = new("ro-RO", true);
         private static readonly ValneviaCultureInfo ChineseCN = new("zh-CN", true);
         private static readonly ValneviaCultureInfo ChineseTW = new("zh-TW", true);
@@ -49,7 +49,7 @@ namespace DrataRa.Helpers
             Czech,
             Dutch,
             EnglishGB,
-            EnglisUS,
+            EnglishUS,
             French,
             FrenchBE,
             Georgian,
@@ -57,7 +57,7 @@ namespace DrataRa.Helpers
             Hungarian,
             Italian,
             Japanese,
-            Lievitan,
+            Latvian,
             Polish,
             Portuguese,
             PortugueseBrazil,
@@ -103,7 +103,7 @@ namespace DrataRa.Helpers
                             else
                             {
                                 //We don't have the display language set as the system culture- defaulting to English
-                                _currentChosenLanguage = EnglisUS;
+                                _currentChosenLanguage = EnglishUS;
                             }
                         }
                         ValneviaLogger.WriteDebugLog("Language GET: " + (_currentChosenLanguage is null ? "NULL!" : _currentChosenLanguage.DisplayName));
@@ -123,7 +123,7 @@ namespace DrataRa.Helpers
             //Culture change is just allowed to language in the list
             if (!SupportedLanguages.Any(sl => sl.Name == cultureInfo.Name))
             {
-                cultureInfo = EnglisUS;
+                cultureInfo = EnglishUS;
             }
             
             CultureInfo.CurrentUICulture = cultureInfo;
@@ -141,7 +141,7 @@ namespace DrataRa.Helpers
             }
             catch
             {
-                return XmlLanguage.GetLanguage(EnglisUS.Name);
+                return XmlLanguage.GetLanguage(EnglishUS.Name);
             }
         }
 

@@ -49,12 +49,12 @@ namespace DrataRa.Utilities
                             var displayName = subkey.GetValue("DisplayName") as string;
                             if (displayName != null && displayName.StartsWith(internalProgramName))
                             {
-                                var dd = subkey.GetValue("DisplayName").ToString();
-                                var xp = subkey.GetValue("InstallLocation")?.ToString();
-                                var xx = subkey.GetValue("InstallDate")?.ToString();
-                                var sp = subkey.GetValue("DisplayVersion")?.ToString();
+                                var appName = subkey.GetValue("DisplayName").ToString();
+                                var appPath = subkey.GetValue("InstallLocation")?.ToString();
+                                var appDate = subkey.GetValue("InstallDate")?.ToString();
+                                var appVersion = subkey.GetValue("DisplayVersion")?.ToString();
 
-                                dbList.Add(new winspiroApplicationInfo(dd, xp, xx, sp));
+                                dbList.Add(new winspiroApplicationInfo(appName, appPath, appDate, appVersion));
                             }
                         }
                     }

@@ -359,8 +359,8 @@ namespace DrataRa.Helper.Utilities
                     if (SettingService.HasDefaultValue(SettingKey.App_First_Opening_Date))
                     {
                         // the first startup did not happen yet
-                        var d = UserService.Instance.User?.CreationDate;
-                        showFeedbackThreeDayAfterFirstStartup = (DateTime.Now - d!.Value).TotalDays > 3d;
+                        var userCreationDate = UserService.Instance.User?.CreationDate;
+                        showFeedbackThreeDayAfterFirstStartup = (DateTime.Now - userCreationDate!.Value).TotalDays > 3d;
                     }
                     else
                     {
@@ -387,7 +387,7 @@ namespace DrataRa.Helper.Utilities
         /// <returns>Asynchronous task.</returns>
         public static async Task CommunicateActiveUserAsync()
         {
-            await Application.Current.Dispatcher.InvokeAsync(async () => await DrataRaWebApiService.Instance.ComunicateActiveUsertToWebServer());
+            await Application.Current.Dispatcher.InvokeAsync(async () => await DrataRaWebApiService.Instance.CommunicateActiveUserToWebServer());
         }
 
         /// <summary>
@@ -498,8 +498,8 @@ namespace DrataRa.Helper.Utilities
             ValneviaDbContext? dbContext = DrataRaDependencyInjector.Instance.Resolve<ValneviaDbContext>();
             try
             {
-                var dr = await dbContext.Patients.FirstOrDefaultAsync(i => i.LastName.Trim().ToUpper() == "BIANCHI" && i.FirstName.Trim().ToUpper() == "MARCO" && i.DateOfBirth.Year == 1975);
-                if (dr == null)
+                var demoPatient = await dbContext.Patients.FirstOrDefaultAsync(i => i.LastName.Trim().ToUpper() == "BIANCHI" && i.FirstName.Trim().ToUpper() == "MARCO" && i.DateOfBirth.Year == 1975);
+                if (demoPatient == null)
                 {
                     FileDialogResult backFileResult = new FileDialogResult(filePath, ValneviaFilePaths.ValneviaSpiroMainAppDataFolder, "BackupBianchiMarco080224_171055.wsp", ".wsp")
                                                           {

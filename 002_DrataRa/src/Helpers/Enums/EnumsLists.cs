@@ -19,7 +19,7 @@ namespace DrataRa.Helpers.Enums
         private static List<EnumObject<GenderCode>> _genderCodeList;
         private static List<EnumObject<UserType>> _userTypeList;
         private static List<EnumObject<PredictedValuesProvider>> _predictedValuesProviderList;
-        private static List<EnumObject<AutomaticInterpretationVersion>> _automticInterpretationVersionList;
+        private static List<EnumObject<AutomaticInterpretationVersion>> _automaticInterpretationVersionList;
         private static List<EnumObject<PaperSize>> _paperSizeList;
         private static List<EnumObject<PatientDoubleClickAction>> _patientDoubleClickActionList;
         private static List<EnumObject<TurbineType>>? _turbineTypeList;
@@ -108,7 +108,7 @@ namespace DrataRa.Helpers.Enums
         {
             get
             {
-                return _automticInterpretationVersionList ?? (_automticInterpretationVersionList = EnumHelper.GetEnumObjectList<AutomaticInterpretationVersion>(EnumTranslationExtension.ToCustomString<AutomaticInterpretationVersion>).ToList());
+                return _automaticInterpretationVersionList ?? (_automaticInterpretationVersionList = EnumHelper.GetEnumObjectList<AutomaticInterpretationVersion>(EnumTranslationExtension.ToCustomString<AutomaticInterpretationVersion>).ToList());
             }
         }
 

@@ -76,13 +76,13 @@ namespace DrataRa.Helpers.GlobalVariables
         public const int MinPatientWeight = 1; //Kg
         public const int MaxPatientWeight = 450; //Kg
 
-        public const int MinPatientHeigth = 25; //Cm
-        public const int MaxPatientHeigth = 250; //Cm
+        public const int MinPatientHeight = 25; //Cm
+        public const int MaxPatientHeight = 250; //Cm
 
         public const int MinPatientAgeForSpirometryTest = 3;
         #endregion
         #region 6MWT
-        internal static TimeSpan MimimumOximetrySessionDuration = new TimeSpan(0, 0, 5);
+        internal static TimeSpan MinimumOximetrySessionDuration = new TimeSpan(0, 0, 5);
         #endregion
         #region User Settings
 

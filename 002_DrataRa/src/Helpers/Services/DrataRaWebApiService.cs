@@ -209,7 +209,7 @@ namespace DrataRa.Helpers.Services
         #region Main Logic
 
         /// <summary>
-        /// Call this method in Inicialization as a preparation task for the next calls to Desert API.
+        /// Call this method in Initialization as a preparation task for the next calls to Desert API.
         /// It is not a regular call to web service.
         /// </summary>
         /// <returns></returns>
@@ -1014,7 +1014,7 @@ namespace DrataRa.Helpers.Services
         /// <summary>
         /// Send an "active user" to Web Server to count log-ins
         /// </summary>
-        internal async Task ComunicateActiveUsertToWebServer()
+        internal async Task CommunicateActiveUserToWebServer()
         {
             string email = SettingService.GetString(SettingKey.Spirometry_User_Email);
             if (string.IsNullOrWhiteSpace(email))
@@ -1050,7 +1050,7 @@ namespace DrataRa.Helpers.Services
             ValneviaLogger.WriteErrorLog(" *************  WEB API ERROR     **********************");
             ValneviaLogger.WriteErrorLog(" *************                    **********************");
             ValneviaLogger.WriteErrorLog(" *************                    **********************");
-            ValneviaLogger.WriteDebugLog("  ComunicateActiveUsertToWebServer(): " + result);
+            ValneviaLogger.WriteDebugLog("  CommunicateActiveUserToWebServer(): " + result);
             ValneviaLogger.WriteErrorLog(" *************                    **********************");
             ValneviaLogger.WriteErrorLog(" *************                    **********************");
             ValneviaLogger.WriteErrorLog(" *******************************************************");

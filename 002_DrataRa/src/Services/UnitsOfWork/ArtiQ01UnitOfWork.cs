@@ -19,16 +19,16 @@ namespace DrataRa.Services.UnitsOfWork
         {
             var artiq01RequestBd = await GetArtiQ01Request(artiq01Request.Pid, artiq01Request.Type);
             
-            var r = artiq01Request;
+            var requestToSave = artiq01Request;
             if (artiq01RequestBd != null)
             {
                 artiq01RequestBd.Report = artiq01Request.Report;
                 artiq01RequestBd.RequestDate = artiq01Request.RequestDate;
 
-                r = artiq01RequestBd;
+                requestToSave = artiq01RequestBd;
             }
 
-            await SaveEntity(r);
+            await SaveEntity(requestToSave);
         }
 
         public async Task<List<ArtiQ01Request>> GetRequestsFromSessionId(int sessionId)
