@@ -6,6 +6,7 @@ using DrataRa.Enums;
 using DrataRa.Exceptions;
 using DrataRa.Helper.Utilities;
 using DrataRa.Helpers.Enums;
+using DrataRa.Helpers.GlobalVariables;
 using DrataRa.Helpers.Services;
 using DrataRa.Interfaces.UnitsOfWork;
 using DrataRa.Models;
@@ -88,7 +89,7 @@ namespace DrataRa.Helper.Services
             var errorMessage = string.Empty;
 
             // attention on default age fort calculus
-            if (currentPatient.Age < 3)
+            if (currentPatient.Age < MiscellaneousVariables.MinPatientAgeForSpirometryTest)
             {
                 errorMessage = AppResources1.SpirometryMinPatientAgeError;
             }
@@ -110,7 +111,7 @@ namespace DrataRa.Helper.Services
                     {
                         ethnicForAts2021NotValid = true;
 
-                        errorMessage = currentPatient.Age < 3
+                        errorMessage = currentPatient.Age < MiscellaneousVariables.MinPatientAgeForSpirometryTest
                             ? AppResources1.SpirometryMinPatientAgeError + Environment.NewLine + Environment.NewLine + AppResources4.InvalidEthnicGroupForAts2021
                             : AppResources4.InvalidEthnicGroupForAts2021;
                     }
@@ -124,7 +125,7 @@ namespace DrataRa.Helper.Services
                             {
                                 ethnicForAts2021NotValid = true;
 
-                                errorMessage = currentPatient.Age < 3
+                                errorMessage = currentPatient.Age < MiscellaneousVariables.MinPatientAgeForSpirometryTest
                                     ? AppResources1.SpirometryMinPatientAgeError + Environment.NewLine + Environment.NewLine + AppResources4.InvalidEthnicGroupForAts2021
                                     : AppResources4.InvalidEthnicGroupForAts2021;
                             }
@@ -136,8 +137,8 @@ namespace DrataRa.Helper.Services
             #endregion
 
             if (ethnicForAts2021NotValid ||
-                currentPatient.Weight < 1 || currentPatient.Weight > 450
-                || currentPatient.Height < 25 || currentPatient.Height > 250)
+                currentPatient.Weight < MiscellaneousVariables.MinPatientWeight || currentPatient.Weight > MiscellaneousVariables.MaxPatientWeight
+                || currentPatient.Height < MiscellaneousVariables.MinPatientHeight || currentPatient.Height > MiscellaneousVariables.MaxPatientHeight)
             {
                 if (!string.IsNullOrEmpty(errorMessage))
                 {
