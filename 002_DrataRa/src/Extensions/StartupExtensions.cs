@@ -398,8 +398,8 @@ namespace DrataRa.Extensions
                 dbContext.Update(oxiTrial);
             }
             
-            var setting2 = new GlobalSetting { SettingKey = SettingKey.OximetryTestUpdated, Value = "1" };
-            dbContext.Update(setting2);
+            var updatedSetting = new GlobalSetting { SettingKey = SettingKey.OximetryTestUpdated, Value = "1" };
+            dbContext.Update(updatedSetting);
             await dbContext.SaveChangesAsync();
         }
 

@@ -38,9 +38,9 @@ namespace DrataRa.Helpers
             return new int[2] { feet, inch };
         }
 
-        public static long DateTimeToCarbonTimeStamp(DateTime dateToCovert)
+        public static long DateTimeToCarbonTimeStamp(DateTime dateToConvert)
         {
-            return (long)(dateToCovert.ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds;
+            return (long)(dateToConvert.ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds;
         }
 
         private static DateTime CarbonTimeStampToDateTime(long value)

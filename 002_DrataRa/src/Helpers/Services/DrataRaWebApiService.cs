@@ -1151,7 +1151,7 @@ namespace DrataRa.Helpers.Services
                         return false;
 
                     using (sourceStream)
-                    using (var ouputStream = File.Create(destinationTemporaryFileName))
+                    using (var outputStream = File.Create(destinationTemporaryFileName))
                     {
                         var bufferSize = 10 * 1024 * 1024; //10MB. Data from web is read in blocks of this size
                         var buffer = new byte[bufferSize];
@@ -1160,10 +1160,10 @@ namespace DrataRa.Helpers.Services
                         int readDataWithLength;
                         while ((readDataWithLength = sourceStream.Read(buffer, 0, buffer.Length)) > 0)
                         {
-                            ouputStream.Write(buffer, 0, readDataWithLength); //Writes to temporary file
+                            outputStream.Write(buffer, 0, readDataWithLength); //Writes to temporary file
                             bytesRead += readDataWithLength;
                         }
-                        ouputStream.Close();
+                        outputStream.Close();
 
                         if (bytesRead != fileSize ||
                             !File.Exists(destinationTemporaryFileName))

@@ -42,7 +42,7 @@ namespace DrataRa.Helpers.Services
                 if (_user == null || _selectedUserId != UserHelper.SelectedUserID)
                 {
                     _selectedUserId = UserHelper.SelectedUserID;
-                    var user = GetTmpUser();
+                    var user = GetLoggedInUser();
 
                     var userViewModel = new UserViewModel
                     {
@@ -71,7 +71,7 @@ namespace DrataRa.Helpers.Services
         /// Gets user logged directly from context without timestamp saving.
         /// </summary>
         /// <returns>Returns <see cref="User"/> logged in user, creating the super administrator if none is found.</returns>
-        SyviVia.AdditionalModels.User GetTmpUser()
+        SyviVia.AdditionalModels.User GetLoggedInUser()
         {
             SyviVia.AdditionalModels.User user;
 

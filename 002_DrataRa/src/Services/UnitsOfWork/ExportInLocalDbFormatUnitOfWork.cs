@@ -64,9 +64,9 @@ namespace DrataRa.Services.UnitsOfWork
                 this.OnProgress(new ExportEventArgs(50));
 
                 //Delete spirometry details
-                List<int> spirometryDetaisOfSessionsIds = sessions.OfType<SessionSpiro>().Select((s) => s.SpirometryDetails.Id).ToList();
+                List<int> spirometryDetailsOfSessionsIds = sessions.OfType<SessionSpiro>().Select((s) => s.SpirometryDetails.Id).ToList();
                 List<int> allSpirometryDetailsIds = this.GetAll<SpirometryDetails>().Result.Select((s) => s.Id).ToList();
-                this.PersistentDelete<SpirometryDetails>(allSpirometryDetailsIds.Except(spirometryDetaisOfSessionsIds), false);
+                this.PersistentDelete<SpirometryDetails>(allSpirometryDetailsIds.Except(spirometryDetailsOfSessionsIds), false);
                 this.OnProgress(new ExportEventArgs(60));
 
                 //Delete sessions
@@ -84,8 +84,8 @@ namespace DrataRa.Services.UnitsOfWork
 
                 //Delete patient but not details that may be used in other sessions
                 List<int> patientOfSessionsIds = sessions.Select((s) => s.Patient.Id).ToList();
-                List<int> allPatiensIds = this.GetAll<Patient>().Result.Select((p) => p.Id).ToList();
-                this.PersistentDelete<Patient>(allPatiensIds.Except(patientOfSessionsIds), false);
+                List<int> allPatientsIds = this.GetAll<Patient>().Result.Select((p) => p.Id).ToList();
+                this.PersistentDelete<Patient>(allPatientsIds.Except(patientOfSessionsIds), false);
 
                 if (isAnonymized)
                 {

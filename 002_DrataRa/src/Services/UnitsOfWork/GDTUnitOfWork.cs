@@ -195,8 +195,8 @@ namespace DrataRa.Services.UnitsOfWork
 
                         if (sessionSpiro.GetEnabledAndUndeletedTrials().Any())
                         {
-                            var removedRets = sessionSpiro.Trials.OfType<TrialSpiro>().Where(t => t.PrePostTrial == PrePostTrialCode.Post).ToList();
-                            foreach (var ret in removedRets) sessionSpiro!.Trials.Remove(ret);
+                            var removedPostTrials = sessionSpiro.Trials.OfType<TrialSpiro>().Where(t => t.PrePostTrial == PrePostTrialCode.Post).ToList();
+                            foreach (var postTrial in removedPostTrials) sessionSpiro!.Trials.Remove(postTrial);
                             
                             //Send FVC image
                             var fvcChartStream = RenraLio.WinFormChartUtility.GetImage(ChartType.FVC_FlowVolume, sessionSpiro);
@@ -206,7 +206,7 @@ namespace DrataRa.Services.UnitsOfWork
                             var fvcVTChartStream = RenraLio.WinFormChartUtility.GetImage(ChartType.FVC_VolumeTime, sessionSpiro);
                             WriteStreamToFile(_exchangeFolderImagesOut, FvcVtImageFileName, fvcVTChartStream);
 
-                            sessionSpiro!.Trials.AddRange(removedRets);
+                            sessionSpiro!.Trials.AddRange(removedPostTrials);
 
                             // Send POST FVC image
 

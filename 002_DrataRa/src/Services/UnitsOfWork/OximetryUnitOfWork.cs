@@ -107,7 +107,7 @@ public class OximetryUnitOfWork : BaseDesertUnitOfWork, IOximetryUnitOfWork
 
     public async Task<int> UpdateCurvePoints(int trialOxiID, List<CurvePointOxi> NewCurvePointsOxi)
     {
-        int res = 0;
+        int rowsAffected = 0;
         var trialOxiDb = await Set<TrialOxi>().FindAsync(trialOxiID);
 
         if (trialOxiDb == null)
@@ -126,10 +126,10 @@ public class OximetryUnitOfWork : BaseDesertUnitOfWork, IOximetryUnitOfWork
             Set<TrialOxi>().Update(trialOxiDb);
 
             // Atualizar o banco de Dados
-            res = await dbContext.SaveChangesAsync();
+            rowsAffected = await dbContext.SaveChangesAsync();
         }
         
-        return res;
+        return rowsAffected;
     }
 
     public async Task<SaveActionResult> SaveNewSession(Session session, bool writeLog, LogAction? action)
@@ -169,15 +169,15 @@ public class OximetryUnitOfWork : BaseDesertUnitOfWork, IOximetryUnitOfWork
         // Copiar os trials do session para o newSession
         newSession.Trials.AddRange(session.Trials);
 
-        var res = await Set<SessionOxi>().AddAsync(newSession);
+        var newSessionEntry = await Set<SessionOxi>().AddAsync(newSession);
         var rowsAffected = await dbContext.SaveChangesAsync();
 
         if (writeLog && rowsAffected > 0)
         {
-            AddLogEntry(res.Entity, LogSubCategory.UPDATE, action);
+            AddLogEntry(newSessionEntry.Entity, LogSubCategory.UPDATE, action);
         }
 
-        return new SaveActionResult(res.Entity.Id, rowsAffected);
+        return new SaveActionResult(newSessionEntry.Entity.Id, rowsAffected);
     }
 
     public SessionOxi GetByIdNoTracked(int id)

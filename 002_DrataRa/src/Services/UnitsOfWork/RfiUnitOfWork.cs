@@ -242,19 +242,19 @@ namespace DrataRa.Services.UnitsOfWork
                     fullPath = Path.Combine(directory, fileName);
                     _patientSrvDirectory = directory;
                     _patientSrvFile = fileName;
-                    var fileContnet = await File.ReadAllTextAsync(fullPath);
+                    var fileContent = await File.ReadAllTextAsync(fullPath);
 
                     // Get the ID from the file name "Patient_(.+)\.srv$" -- (.+) is the ID
                     var idFromFileName = match.Groups[1].Value;
 
                     // Get ID number from file content from the "ID=(.+)" line inside the file
-                    var idMatch = Regex.Match(fileContnet, @"\bID=(.+)", RegexOptions.IgnoreCase);
+                    var idMatch = Regex.Match(fileContent, @"\bID=(.+)", RegexOptions.IgnoreCase);
                     if (idMatch.Success)
                     {
                         var idFromFile = idMatch.Groups[1].Value.Trim();
                         if (string.Equals(idFromFileName, idFromFile, StringComparison.OrdinalIgnoreCase))
                         {
-                            return fileContnet;
+                            return fileContent;
                         }
                     }
                 }
