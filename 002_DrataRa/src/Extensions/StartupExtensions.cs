@@ -406,9 +406,9 @@ namespace DrataRa.Extensions
         
         private static Task UpgradeO2Steps(TrialOxi oxiTrial)
         {
-            DateTime? startOxigenPhase = null;
-            DateTime? endOxigenPhase = null;
-            var targetOxigen = 0f;
+            DateTime? startOxygenPhase = null;
+            DateTime? endOxygenPhase = null;
+            var targetOxygen = 0f;
             var oxyPhaseType = OxygenPhaseType.Continuos;
             oxiTrial.O2Steps.Clear();
             
@@ -416,36 +416,36 @@ namespace DrataRa.Extensions
             {
                 if (p.Oxygen == 0)
                 {
-                    if (startOxigenPhase.HasValue)
+                    if (startOxygenPhase.HasValue)
                     {
                         var oxiStep = new TrialOxiO2Step
                         {
-                            StartTime = startOxigenPhase.Value,
-                            EndTime = endOxigenPhase.Value,
-                            Amount = targetOxigen, 
+                            StartTime = startOxygenPhase.Value,
+                            EndTime = endOxygenPhase.Value,
+                            Amount = targetOxygen, 
                             OxygenPhaseType = oxyPhaseType,
                         };
                     
                         oxiTrial.O2Steps.Add(oxiStep);
-                        startOxigenPhase = null;
-                        endOxigenPhase = null;
+                        startOxygenPhase = null;
+                        endOxygenPhase = null;
                     }
                 }
                 else if (p.Oxygen > 0)
                 {
-                    startOxigenPhase ??= p.TimeStamp;
-                    endOxigenPhase = p.TimeStamp;
-                    (targetOxigen, oxyPhaseType) = ParseOldOxygenPointValues(p.Oxygen);
+                    startOxygenPhase ??= p.TimeStamp;
+                    endOxygenPhase = p.TimeStamp;
+                    (targetOxygen, oxyPhaseType) = ParseOldOxygenPointValues(p.Oxygen);
                 }
             }
             
-            if (startOxigenPhase.HasValue)
+            if (startOxygenPhase.HasValue)
             {
                 var oxiStep = new TrialOxiO2Step
                 {
-                    StartTime = startOxigenPhase.Value,
-                    EndTime = endOxigenPhase.Value,
-                    Amount = targetOxigen, 
+                    StartTime = startOxygenPhase.Value,
+                    EndTime = endOxygenPhase.Value,
+                    Amount = targetOxygen, 
                     OxygenPhaseType = oxyPhaseType,
                 };
                     
@@ -472,40 +472,40 @@ namespace DrataRa.Extensions
 
         private static Task UpgradeArtifacts(TrialOxi oxiTrial)
         {
-            DateTime? startOxigenPhase = null;
-            DateTime? endOxigenPhase = null;
+            DateTime? artifactStart = null;
+            DateTime? artifactEnd = null;
             oxiTrial.Artifacts.Clear();
             
             foreach (var p in oxiTrial.CurvePoints.Cast<CurvePointOxi>())
             {
                 if (p.ArtefactPoint == 0)
                 {
-                    if (startOxigenPhase.HasValue)
+                    if (artifactStart.HasValue)
                     {
                         var artifact = new TrialOxiArtifact
                         {
-                            StartTime = startOxigenPhase.Value,
-                            EndTime = endOxigenPhase.Value,
+                            StartTime = artifactStart.Value,
+                            EndTime = artifactEnd.Value,
                         };
                     
                         oxiTrial.Artifacts.Add(artifact);
-                        startOxigenPhase = null;
-                        endOxigenPhase = null;
+                        artifactStart = null;
+                        artifactEnd = null;
                     }
                 }
                 else if (p.ArtefactPoint == 1)
                 {
-                    startOxigenPhase ??= p.TimeStamp;
-                    endOxigenPhase = p.TimeStamp;
+                    artifactStart ??= p.TimeStamp;
+                    artifactEnd = p.TimeStamp;
                 }
             }
             
-            if (startOxigenPhase.HasValue)
+            if (artifactStart.HasValue)
             {
                 var artifact = new TrialOxiArtifact
                 {
-                    StartTime = startOxigenPhase.Value,
-                    EndTime = endOxigenPhase.Value,
+                    StartTime = artifactStart.Value,
+                    EndTime = artifactEnd.Value,
                 };
                     
                 oxiTrial.Artifacts.Add(artifact);
