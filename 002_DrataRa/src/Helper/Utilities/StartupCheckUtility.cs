@@ -560,14 +560,14 @@ namespace DrataRa.Helper.Utilities
                     return;
                 }
 
-                bool checkForUpdates = SettingService.GetBoolean(SettingKey.Automatic_Download_Available_Updates, false);
+                bool downloadUpdatesAutomatically = SettingService.GetBoolean(SettingKey.Automatic_Download_Available_Updates, false);
                 if (!VersionUtility.IsUpdateNeeded(versionResponse.LatestVersion))
                 {
                     // no need to update
                     return;
                 }
 
-                if (!checkForUpdates && !versionResponse.IsCritical)
+                if (!downloadUpdatesAutomatically && !versionResponse.IsCritical)
                 {
                     return;
                 }
@@ -586,9 +586,9 @@ namespace DrataRa.Helper.Utilities
                 filePath = Path.Combine(MiscellaneousVariables.GetVALNEVIADownloadPath(), MiscellaneousVariables.SetupFileName);
                 var drive = Path.GetPathRoot(filePath);
                 bool enoughDiskSpace = false;
-                foreach (DriveInfo dry in DriveInfo.GetDrives())
+                foreach (DriveInfo driveInfo in DriveInfo.GetDrives())
                 {
-                    if (dry.Name == drive && dry.TotalFreeSpace > versionResponse.FileSize)
+                    if (driveInfo.Name == drive && driveInfo.TotalFreeSpace > versionResponse.FileSize)
                     {
                         enoughDiskSpace = true;
                     }
