@@ -1016,10 +1016,10 @@ namespace DrataRa.Extensions
 
         private static async Task SeedSettingKeysIfNotExist(ValneviaDbContext dbContext, int superUserId)
         {
-            var key = await dbContext.GlobalSettings.FirstOrDefaultAsync(s => s.SettingKey == SettingKey.WebApi_Config);
-            if(key != null) return;
+            var webApiConfigSetting = await dbContext.GlobalSettings.FirstOrDefaultAsync(s => s.SettingKey == SettingKey.WebApi_Config);
+            if(webApiConfigSetting != null) return;
 
-            key = new GlobalSetting
+            webApiConfigSetting = new GlobalSetting
             {
                 SettingKey = SettingKey.WebApi_Config,
                 Value = WebApiConfigCode,
@@ -1027,7 +1027,7 @@ namespace DrataRa.Extensions
                 UserId = superUserId,
             };
             
-            dbContext.Add(key);
+            dbContext.Add(webApiConfigSetting);
             await dbContext.SaveChangesAsync();
         }
         

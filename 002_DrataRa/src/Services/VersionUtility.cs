@@ -155,15 +155,15 @@ namespace DrataRa.Services
 
         public static string ProductVersionComplete(bool withBuild = false, bool withVerboseEdition = true)
         {
-            var isNetExt = string.Empty;
+            var netEditionSuffix = string.Empty;
             if (IsNetVersion)
-                isNetExt = "NET";
+                netEditionSuffix = "NET";
 
             var fullversion = "";
             if (SpiroVersionType == ValneviaSpiroVersionType.Platinum)
             {
                 var edition = withVerboseEdition ? "Platinum" : PlatinumVersionCode;
-                fullversion = ProductVersionNumber(withBuild) + " - " + edition + " " + isNetExt;
+                fullversion = ProductVersionNumber(withBuild) + " - " + edition + " " + netEditionSuffix;
             }
             else
                 fullversion = ProductVersionNumber(withBuild) ?? "";

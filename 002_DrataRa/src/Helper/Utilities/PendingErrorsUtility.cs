@@ -92,10 +92,10 @@ namespace DrataRa.Helper.Utilities
 
                 if (response.IsSuccessStatusCode)
                 {
-                    var operationRes = JsonConvert.DeserializeObject<ApplicationErrorResponse>(response.Content.ReadAsStringAsync().Result);
+                    var applicationErrorResponse = JsonConvert.DeserializeObject<ApplicationErrorResponse>(response.Content.ReadAsStringAsync().Result);
                     // Only an explicit Saved value of true marks a report for removal; a null body
                     // or Saved false keeps it queued.
-                    if (operationRes?.Saved == true) errorToDelete.Add(error);
+                    if (applicationErrorResponse?.Saved == true) errorToDelete.Add(error);
                 }
             }
 

@@ -310,14 +310,14 @@ namespace DrataRa.Helper.Utilities
             }
 
             // check last time survey showed
-            bool checkLastSurveyDone = SettingService.HasDefaultValue(SettingKey.LastSurveyDate);
-            if (!checkLastSurveyDone)
+            bool isSurveyDue = SettingService.HasDefaultValue(SettingKey.LastSurveyDate);
+            if (!isSurveyDue)
             {
                 var lastSurveyDate = SettingService.GetDateTime(SettingKey.LastSurveyDate, false);
-                checkLastSurveyDone = DateTime.Now.Date - lastSurveyDate.Date > new TimeSpan(21, 0, 0, 0);
+                isSurveyDue = DateTime.Now.Date - lastSurveyDate.Date > new TimeSpan(21, 0, 0, 0);
             }
 
-            if (checkLastSurveyDone)
+            if (isSurveyDue)
             {
                 await Application.Current.Dispatcher.InvokeAsync(async () =>
                 {

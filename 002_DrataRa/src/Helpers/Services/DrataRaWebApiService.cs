@@ -457,17 +457,17 @@ namespace DrataRa.Helpers.Services
         {
             await TokenExists();
 
-            var apiURl = $"{ApiHost}/api/apps/desktop/2.x/artiq/quality-control";
+            var apiUrl = $"{ApiHost}/api/apps/desktop/2.x/artiq/quality-control";
 
             return await ExecuteWithTokenRefresh(async () =>
             {
                 if (_httpClientProxyV5 != null)
                 {
-                    return await _httpClientProxyV5.SendArtiqQualityRequestAsync(apiURl, request);
+                    return await _httpClientProxyV5.SendArtiqQualityRequestAsync(apiUrl, request);
                 }
                 else
                 {
-                    return await HttpClientV5.SendArtiqQualityRequestAsync(apiURl, request);
+                    return await HttpClientV5.SendArtiqQualityRequestAsync(apiUrl, request);
                 }
             }, TryToRefreshToken);
         }
@@ -481,17 +481,17 @@ namespace DrataRa.Helpers.Services
         {
             await TokenExists();
 
-            var apiURl = $"{ApiHost}/api/apps/desktop/2.x/artiq/pft-report";
+            var apiUrl = $"{ApiHost}/api/apps/desktop/2.x/artiq/pft-report";
 
             return await ExecuteWithTokenRefresh(async () =>
             {
                 if (_httpClientProxyV5 != null)
                 {
-                    return await _httpClientProxyV5.SendArtiqInterpretationRequestAsync(apiURl, request);
+                    return await _httpClientProxyV5.SendArtiqInterpretationRequestAsync(apiUrl, request);
                 }
                 else
                 {
-                    return await HttpClientV5.SendArtiqInterpretationRequestAsync(apiURl, request);
+                    return await HttpClientV5.SendArtiqInterpretationRequestAsync(apiUrl, request);
                 }
             }, TryToRefreshToken);
         }

@@ -274,31 +274,31 @@ namespace DrataRa.Services.UnitsOfWork
 
         private static Stream? GenerateVcImageStream(SessionSpiro sessionSpiro, bool isPost = false)
         {
-            var vctrials = new List<TrialSpiro>(sessionSpiro.Trials
+            var vcTrials = new List<TrialSpiro>(sessionSpiro.Trials
                     .FindAll(t => t.TrialType == TrialTypeCode.VC && !t.Deleted)
                     .ConvertAll(t => (TrialSpiro)t)
                     .FindAll(t => t.PrePostTrial == PrePostTrialCode.Pre)
                     .OrderBy(t => t.BestOrder));
 
-            if (vctrials.Count == 0) return null;
+            if (vcTrials.Count == 0) return null;
 
             if (isPost)
             {
                 if (!sessionSpiro.IsPost(TrialTypeCode.VC)) return null;
-                var vc_post_Trial = sessionSpiro.GetEnabledAndUndeletedTrials(TrialTypeCode.VC)
+                var vcPostTrial = sessionSpiro.GetEnabledAndUndeletedTrials(TrialTypeCode.VC)
                     .FindAll(t => t.PrePostTrial == PrePostTrialCode.Post)
                     .OrderBy(t => t.BestOrder)
                     .ElementAtOrDefault(0);
                 return RenraLio.WinFormSpiroChartUtility.GetImage(ChartType.VC_VolumeTime,
-                    vctrials[0].CurvePoints,
-                    vc_post_Trial?.CurvePoints,
+                    vcTrials[0].CurvePoints,
+                    vcPostTrial?.CurvePoints,
                     null, 0, 0, 0, 0, 0, 0, 0, 0, 0, true);
             }
 
             return RenraLio.WinFormSpiroChartUtility.GetImage(ChartType.VC_VolumeTime,
-                vctrials[0].CurvePoints,
-                vctrials.ElementAtOrDefault(1)?.CurvePoints,
-                vctrials.ElementAtOrDefault(2)?.CurvePoints, 0, 0, 0, 0, 0, 0, 0, 0, 0);
+                vcTrials[0].CurvePoints,
+                vcTrials.ElementAtOrDefault(1)?.CurvePoints,
+                vcTrials.ElementAtOrDefault(2)?.CurvePoints, 0, 0, 0, 0, 0, 0, 0, 0, 0);
         }
 
         private void WriteStreamToFile(string directory, string fileName, Stream stream)

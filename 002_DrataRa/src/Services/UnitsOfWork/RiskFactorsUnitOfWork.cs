@@ -20,11 +20,11 @@ namespace DrataRa.Services.UnitsOfWork
 
         public bool UpdateRiskFactor(RiskFactor riskFactor)
         {
-            var rf = FindRiskFactor(riskFactor);
-            if (rf is null) { return false; }
-            rf.Description = riskFactor.Description;
+            var riskFactorInDb = FindRiskFactor(riskFactor);
+            if (riskFactorInDb is null) { return false; }
+            riskFactorInDb.Description = riskFactor.Description;
 
-            Set<RiskFactor>().Update(rf);
+            Set<RiskFactor>().Update(riskFactorInDb);
             return SaveDbContext() > 0;
         }
 

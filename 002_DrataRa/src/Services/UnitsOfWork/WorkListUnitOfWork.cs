@@ -141,7 +141,7 @@ public class WorkListUnitOfWork : BaseDesertUnitOfWork, IWorkListUnitOfWork
 
     private IQueryable<Worklist> GetIQueryableAllUndelete(PatientSearchConfiguration searchConfiguration)
     {
-        var worklList = dbContext
+        var worklists = dbContext
             .Worklists
             .AsNoTracking()
             .Include(w => w.PatientList)
@@ -149,24 +149,24 @@ public class WorkListUnitOfWork : BaseDesertUnitOfWork, IWorkListUnitOfWork
         if (searchConfiguration != null)
         {
             if (!string.IsNullOrWhiteSpace(searchConfiguration.TextSearch))
-                worklList = worklList.Where(w => w.Name
+                worklists = worklists.Where(w => w.Name
                     .ToLower()
                     .Contains(searchConfiguration.TextSearch.Trim().ToLower()));
 
             switch (searchConfiguration.OrderBy)
             {
                 case PatientSearchConfiguration.OrderType.BY_NAME:
-                    worklList = searchConfiguration.IsAscendingOrder ?
-                        worklList.OrderBy(w => w.Name) :
-                        worklList.OrderByDescending(w => w.Name);
+                    worklists = searchConfiguration.IsAscendingOrder ?
+                        worklists.OrderBy(w => w.Name) :
+                        worklists.OrderByDescending(w => w.Name);
                     break;
                 case PatientSearchConfiguration.OrderType.BY_CREATION_DATE:
-                    worklList = searchConfiguration.IsAscendingOrder ?
-                         worklList.OrderBy(w => w.CreationDate) :
-                         worklList.OrderByDescending(w => w.CreationDate);
+                    worklists = searchConfiguration.IsAscendingOrder ?
+                         worklists.OrderBy(w => w.CreationDate) :
+                         worklists.OrderByDescending(w => w.CreationDate);
                     break;
             }
         }
-        return worklList;
+        return worklists;
     }
 }
