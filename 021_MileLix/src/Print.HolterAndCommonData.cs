@@ -170,8 +170,8 @@ namespace MileLix
             // Local Method //
             string GetParameterValueString(Parameter parameter)
             {
-                string strValue2 = Math.Round(parameter?.MeasuredValue ?? 0, 1).ToString();
-                return strValue2 == "NaN" || strValue2 == "0" ? "--" : strValue2;
+                string valueStr = Math.Round(parameter?.MeasuredValue ?? 0, 1).ToString();
+                return valueStr == "NaN" || valueStr == "0" ? "--" : valueStr;
             }
         }
 
@@ -256,9 +256,9 @@ namespace MileLix
             }
             // Technician
             report.TestConditions = session.TestConditions == null ? "" : session.TestConditions;
-            string auxString = session.MedicalReport ?? string.Empty;
-            report.MedicalReport = session.Status == SessionStatus.RECALC_FOR_PATIENT_DATA_CHANGE ? strings.ModifiedPatientSession + Environment.NewLine + auxString :
-                auxString;
+            string medicalReport = session.MedicalReport ?? string.Empty;
+            report.MedicalReport = session.Status == SessionStatus.RECALC_FOR_PATIENT_DATA_CHANGE ? strings.ModifiedPatientSession + Environment.NewLine + medicalReport :
+                medicalReport;
             if (!string.IsNullOrEmpty(printConfiguration.AdditionalReport))
             {
                 report.MedicalReport += string.IsNullOrEmpty(report.MedicalReport) ? printConfiguration.AdditionalReport :
@@ -304,9 +304,9 @@ namespace MileLix
             else
             {
                 var heightInches = (int)Math.Round(MeasureUnitConverter.ConvertMeasureUnit(MeasureUnitCode.cm, patientDetails.Height, MeasureUnitCode.inch));
-                var heightFoots = (int)(heightInches / 12.0);
-                heightInches -= heightFoots * 12;
-                heightStr = heightFoots.ToString() + " / " + heightInches.ToString() + " ft/in";
+                var heightFeet = (int)(heightInches / 12.0);
+                heightInches -= heightFeet * 12;
+                heightStr = heightFeet.ToString() + " / " + heightInches.ToString() + " ft/in";
             }
             report.PatientHeight = heightStr;
             if (patient.StudyID != null || !ShowPatientDemographics)

@@ -277,10 +277,10 @@ namespace MileLix
                         var value = bestPost.MeasuredValue;
                         var percValue = bestPost.MeasuredValuePercPred;
 
-                        var apeA = bestAndPredictedValues[i].MeasuredValue;
+                        var preValue = bestAndPredictedValues[i].MeasuredValue;
                         rows[i].Post = value == 0 ? "-" : value.ToString("N0");
                         rows[i].PostPercPred = percValue == 0 ? "-" : percValue.ToString("N2");
-                        rows[i].PostChg = apeA == 0 || value == 0 ? "-" : Math.Round((value - apeA) / apeA * 100, 1).ToString("N2");
+                        rows[i].PostChg = preValue == 0 || value == 0 ? "-" : Math.Round((value - preValue) / preValue * 100, 1).ToString("N2");
                     }
                     else
                     {

@@ -342,24 +342,24 @@ namespace MileLix
                 printConfiguration.ParametersCodeToPrintOrdered
             ).ConvertAll(p => (ParameterSpiro)p);
 
-            var perdVC = sessionSpiro
+            var predFvc = sessionSpiro
                 .SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.FVC)?.PredictedValue ?? 0;
-            var perdFEV1 = sessionSpiro
+            var predPef = sessionSpiro
                 .SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.PEF)?.PredictedValue ?? 0;
-            var perdFEV1pc = sessionSpiro
+            var predFev1 = sessionSpiro
                 .SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.FEV1)?.PredictedValue ?? 0;
-            var perdFEF25212 = sessionSpiro
+            var predFef2575 = sessionSpiro
                 .SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.FEF2575)?.PredictedValue ?? 0;
-            var perdEF850 = sessionSpiro
+            var predFef75 = sessionSpiro
                 .SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.FEF75)?.PredictedValue ?? 0;
-            var perdEF850Perc = sessionSpiro
+            var predFef50 = sessionSpiro
                 .SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.FEF50)?.PredictedValue ?? 0;
 
-            var perdLLNVC = sessionSpiro
+            var llnFvc = sessionSpiro
                 .SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.FVC)?.LlnValue ?? 0;
-            var perdLLNFEV1 = sessionSpiro
+            var llnPef = sessionSpiro
                 .SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.PEF)?.LlnValue ?? 0;
-            var perdLLNFEV1PC = sessionSpiro
+            var llnFev1 = sessionSpiro
                 .SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.FEV1)?.LlnValue ?? 0;
 
             PredictedValuesProvider provider = sessionSpiro.SpirometryDetails.PrimaryPredictedProvider;
@@ -385,7 +385,7 @@ namespace MileLix
                 GetChartImage(FVchartType, 
                     curvesF,
                     curvesFPost,
-                    perdVC, perdFEV1, perdFEV1pc, perdLLNVC, perdLLNFEV1, perdLLNFEV1PC, perdEF850, perdEF850Perc, perdFEF25212, 
+                    predFvc, predPef, predFev1, llnFvc, llnPef, llnFev1, predFef75, predFef50, predFef2575, 
                     true, printConfiguration.ShowPredictedArea, 
                     chartImageFileFormat: ChartImageFileFormat.PNG,
                     provider: provider);
@@ -394,7 +394,7 @@ namespace MileLix
                 GetChartImage(VTchartType, 
                     curvesF,
                     curvesFPost,
-                    perdVC, perdFEV1, perdFEV1pc, perdLLNVC, perdLLNFEV1, perdLLNFEV1PC, perdEF850, perdEF850Perc, perdFEF25212, 
+                    predFvc, predPef, predFev1, llnFvc, llnPef, llnFev1, predFef75, predFef50, predFef2575, 
                     true, false);
             
             reportSpiro = AddQuadrantMatrixIfJapanese(reportSpiro, sessionSpiro, printConfiguration);
