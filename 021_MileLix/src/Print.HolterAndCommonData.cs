@@ -416,8 +416,8 @@ namespace MileLix
 
         private static string GetCHG(int start, int end)
         {
-            float c_start = ((float)start) * 0.1f;
-            float c_end = ((float)end) * 0.1f;
+            float c_start = start * 0.1f;
+            float c_end = end * 0.1f;
             return (c_end - c_start).ToString();
         }
 

@@ -46,8 +46,8 @@ namespace MileLix
 
 			if(firstValidBpmPoint != null)
 			{
-				rep.BpmBase = Math.Round((double)trial.CurvePoints.ConvertAll(cp => (CurvePointOxi)cp).Where(cp => cp.HeartRate > 0 && cp.TimeStamp >= firstValidBpmPoint.TimeStamp && cp.TimeStamp <= firstValidBpmPoint.TimeStamp.AddMinutes(3)).Average(cp => cp.HeartRate), 1).ToString();
-				rep.BpmMean = Math.Round((double)trial.CurvePoints.ConvertAll(cp => (CurvePointOxi)cp).FindAll(cp => cp.HeartRate > 0).Average(cp => cp.HeartRate), 1).ToString();
+				rep.BpmBase = Math.Round(trial.CurvePoints.ConvertAll(cp => (CurvePointOxi)cp).Where(cp => cp.HeartRate > 0 && cp.TimeStamp >= firstValidBpmPoint.TimeStamp && cp.TimeStamp <= firstValidBpmPoint.TimeStamp.AddMinutes(3)).Average(cp => cp.HeartRate), 1).ToString();
+				rep.BpmMean = Math.Round(trial.CurvePoints.ConvertAll(cp => (CurvePointOxi)cp).FindAll(cp => cp.HeartRate > 0).Average(cp => cp.HeartRate), 1).ToString();
 			}
 			else
 			{
@@ -104,8 +104,7 @@ namespace MileLix
 			string GetParameterValueString(Parameter parameter)
 			{
 				string valueStr = Math.Round((parameter?.MeasuredValue ?? 0), 1).ToString();
-				string result = valueStr == "NaN" || valueStr == "0" ? "--" : valueStr;
-				return result;
+				return valueStr == "NaN" || valueStr == "0" ? "--" : valueStr;
 			}
 		}
 	}
