@@ -531,10 +531,10 @@ abstract class Report
     {
         XGraphicsPath path = new XGraphicsPath();
 
-        path.AddArc((x) * cf, (y) * cf, (double)radius, (double)radius, 180, 90);
-        path.AddArc((x) * cf + width * cf - radius, (y) * cf, (double)radius, (double)radius, 270, 90);
-        path.AddArc((x) * cf + width * cf - radius, (y) * cf + height * cf - radius, (double)radius, (double)radius, 0, 90);
-        path.AddArc((x) * cf, (y) * cf + height * cf - radius, (double)radius, (double)radius, 90, 90);
+        path.AddArc((x) * cf, (y) * cf, radius, radius, 180, 90);
+        path.AddArc((x) * cf + width * cf - radius, (y) * cf, radius, radius, 270, 90);
+        path.AddArc((x) * cf + width * cf - radius, (y) * cf + height * cf - radius, radius, radius, 0, 90);
+        path.AddArc((x) * cf, (y) * cf + height * cf - radius, radius, radius, 90, 90);
         path.CloseFigure();
         XSolidBrush brush = new XSolidBrush(XColor.FromKnownColor(XKnownColor.Transparent));
 
@@ -545,10 +545,10 @@ abstract class Report
     {
         XGraphicsPath path = new XGraphicsPath();
 
-        path.AddArc((x) * cf, (y) * cf, (double)radius, (double)radius, 180, 90);
-        path.AddArc((x) * cf + width * cf - radius, (y) * cf, (double)radius, (double)radius, 270, 90);
-        path.AddArc((x) * cf + width * cf - radius, (y) * cf + height * cf - radius, (double)radius, (double)radius, 0, 90);
-        path.AddArc((x) * cf, (y) * cf + height * cf - radius, (double)radius, (double)radius, 90, 90);
+        path.AddArc((x) * cf, (y) * cf, radius, radius, 180, 90);
+        path.AddArc((x) * cf + width * cf - radius, (y) * cf, radius, radius, 270, 90);
+        path.AddArc((x) * cf + width * cf - radius, (y) * cf + height * cf - radius, radius, radius, 0, 90);
+        path.AddArc((x) * cf, (y) * cf + height * cf - radius, radius, radius, 90, 90);
         path.CloseFigure();
         XSolidBrush brush = new XSolidBrush(XColor.FromKnownColor(XKnownColor.Transparent));
 
