@@ -18,7 +18,7 @@ namespace MileLix
         public bool ShowTestQualityGrade { get; set; } = true;
         public List<ReportSpiroRow> Rows { get; } = new List<ReportSpiroRow>();
         public ReportSpiro(PaperSize paperSize) : base(paperSize) { }
-        public ReportSpiro(PaperSize paperSize, PageOrientation pageOrienttion = PageOrientation.Portrait) : base(paperSize, pageOrienttion) { }
+        public ReportSpiro(PaperSize paperSize, PageOrientation pageOrientation = PageOrientation.Portrait) : base(paperSize, pageOrientation) { }
         public AtsStandard DeviceAtsStandard { get; set; }
         public bool CalibrationInfoWithPressureTemperatureHumidity { get; set; }
         public DeviceType DeviceType { get; set; }

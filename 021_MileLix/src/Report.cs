@@ -188,9 +188,9 @@ abstract class Report
         tf = new XTextFormatter(gfx);
         PutText(RenteVel.strings.InstrumentUsed + Environment.NewLine + InstrumentUsed, 11.5, yOffsetInstrumentUsed, 8.6, 1.5, fontSmall9, alignRight);
 
-        using Bitmap img1 = new Bitmap(ManufacturerLogo?.Image ?? RenteVel.Properties.Resources.ValneviaLogo);
+        using Bitmap logoImage = new Bitmap(ManufacturerLogo?.Image ?? RenteVel.Properties.Resources.ValneviaLogo);
         using Stream streamLogo = new MemoryStream();
-        img1.Save(streamLogo, ImageFormat.Png);
+        logoImage.Save(streamLogo, ImageFormat.Png);
 
 
         for (int pageIndex = 0; pageIndex < pages.Count; pageIndex++)

@@ -158,20 +158,20 @@ namespace MileLix
             }
             string etnico = ShowPatientEthnicity ? PatientEthnicGroup : "- - - ";
 
-            string tmp = $"{PatientGender} | {PatientHeight} | {PatientWeight} | {RenteVel.strings.BMI}: {PatientBMI} | {etnico} ";
+            string patientInfoLine = $"{PatientGender} | {PatientHeight} | {PatientWeight} | {RenteVel.strings.BMI}: {PatientBMI} | {etnico} ";
 
-            PutText(tmp, 10.8, yTmp, secondColWidth, 0.3, fontSmall9, alignLeft);
+            PutText(patientInfoLine, 10.8, yTmp, secondColWidth, 0.3, fontSmall9, alignLeft);
 
             yTmp += 0.4;
-            tmp = $"{PatientDateOfBirth} ({PatientAge} {RenteVel.strings.Years})";
+            patientInfoLine = $"{PatientDateOfBirth} ({PatientAge} {RenteVel.strings.Years})";
             // A non-null StudyID adds its segment even when empty; smoking status and pack-years
             // are always appended, even when blank.
             if (StudyID != null)
             {
-                tmp += " | " + RenteVel.strings.StudyNumber + ": " + StudyID;
+                patientInfoLine += " | " + RenteVel.strings.StudyNumber + ": " + StudyID;
             }
-            tmp += $" | {PatientSmoke} | {RenteVel.strings.PackYear}: {PatientPackYear}";
-            PutText(tmp, 10.8, yTmp, 10, 0.3, fontSmall9, alignLeft);
+            patientInfoLine += $" | {PatientSmoke} | {RenteVel.strings.PackYear}: {PatientPackYear}";
+            PutText(patientInfoLine, 10.8, yTmp, 10, 0.3, fontSmall9, alignLeft);
         }
 
         /// <summary>

@@ -30,7 +30,7 @@ namespace MileLix
         /// Ids of the session trials whose BestOrder is 3000; a trial column whose Id is in this
         /// list gets a "V" in the first table row.
         /// </summary>
-        List<int> checkededTrialsIds = new List<int>();
+        List<int> checkedTrialsIds = new List<int>();
         /// <summary>
         /// One table row is printed per code, in array order.
         /// </summary>
@@ -52,7 +52,7 @@ namespace MileLix
                 }
             }
             this.parameterCodes = parameterCodes;
-            checkededTrialsIds = session.Trials.Cast<TrialSpiro>().Where(t => t.BestOrder == 3000).Select(t => t.Id).ToList();
+            checkedTrialsIds = session.Trials.Cast<TrialSpiro>().Where(t => t.BestOrder == 3000).Select(t => t.Id).ToList();
         }
         
 
@@ -224,7 +224,7 @@ namespace MileLix
             values.Add("");
             foreach (var trial in trials.SkipLast(check))
             {
-                if (checkededTrialsIds.Contains(trial.Id))
+                if (checkedTrialsIds.Contains(trial.Id))
                 {
                     values.Add("V");
                 }
@@ -352,7 +352,7 @@ namespace MileLix
 
         void PutTableRow(List<string> values, List<double> colWidth, double xOffset, double yOffset)
         {
-            double offsetMarging = 0.1;
+            double offsetMargin = 0.1;
             var xOffsetInc = xOffset;
 
             XParagraphAlignment align = XParagraphAlignment.Right;
@@ -373,7 +373,7 @@ namespace MileLix
 
                 font = fontExtraSmall7;
                 // Text is inset 0.1 cm on both sides of its cell and 0.1 cm below the row's top.
-                PutText(values[h], xOffsetInc + offsetMarging, yOffset + 0.1, colWidth[h] - offsetMarging * 2, 0.5, font, align);
+                PutText(values[h], xOffsetInc + offsetMargin, yOffset + 0.1, colWidth[h] - offsetMargin * 2, 0.5, font, align);
                 xOffsetInc += colWidth[h];
             }
 
