@@ -113,7 +113,7 @@ namespace RenraLio
         private double _newPhaseBandStartAdd;
         private double _newPhaseBandEndAdd;
         private List<string> labelsAxe;
-        private const int tollerance = 1;
+        private const int tolerance = 1;
 
 
         // Offsets for band text
@@ -2108,13 +2108,13 @@ namespace RenraLio
             var mid = (min + max) / 2;
 
             var valueBandStart = listBand[mid].Item2 * fixDeltaCalc;
-            if (valueBandStart - tollerance < keyAux && valueBandStart + tollerance > keyAux) //if key is in the band start
+            if (valueBandStart - tolerance < keyAux && valueBandStart + tolerance > keyAux) //if key is in the band start
             {
                 return new Tuple<Tuple<int, int>, Tuple<bool, bool>>(new Tuple<int, int>(listBand[mid].Item1.Item1, (int)listBand[mid].Item1.Item2), new Tuple<bool, bool>(true, false));
             }
 
             var valueBandEnd = listBand[mid].Item3 * fixDeltaCalc;
-            if (valueBandEnd - tollerance < keyAux && valueBandEnd + tollerance > keyAux) //if key is in the band end
+            if (valueBandEnd - tolerance < keyAux && valueBandEnd + tolerance > keyAux) //if key is in the band end
             {
                 return new Tuple<Tuple<int, int>, Tuple<bool, bool>>(new Tuple<int, int>(listBand[mid].Item1.Item1, (int)listBand[mid].Item1.Item2), new Tuple<bool, bool>(false, true));
             }
@@ -2150,7 +2150,7 @@ namespace RenraLio
             var mid = (min + max) / 2;
 
             var valueBandStart = listBand[mid].Item2 * fixDeltaCalc;
-            if (valueBandStart - tollerance < keyAux && valueBandStart + tollerance > keyAux)
+            if (valueBandStart - tolerance < keyAux && valueBandStart + tolerance > keyAux)
                 //if key is in the band start
             {
                 return new Tuple<Tuple<int, int>, Tuple<bool, bool>>(
@@ -2159,7 +2159,7 @@ namespace RenraLio
             }
 
             var valueBandEnd = listBand[mid].Item3 * fixDeltaCalc;
-            if (valueBandEnd - tollerance < keyAux && valueBandEnd + tollerance > keyAux) //if key is in the band end
+            if (valueBandEnd - tolerance < keyAux && valueBandEnd + tolerance > keyAux) //if key is in the band end
             {
                 return new Tuple<Tuple<int, int>, Tuple<bool, bool>>(
                     new Tuple<int, int>(listBand[mid].Item1.Item1, (int)listBand[mid].Item1.Item2),
@@ -2204,13 +2204,13 @@ namespace RenraLio
             var mid = (min + max) / 2;
 
             var valueBandStart = listBand[mid].Item2 * 10000;
-            if (valueBandStart - tollerance < keyAux && valueBandStart + tollerance > keyAux) //if key is in the band start
+            if (valueBandStart - tolerance < keyAux && valueBandStart + tolerance > keyAux) //if key is in the band start
             {
                 return new Tuple<int, Tuple<bool, bool>>(listBand[mid].Item1.Item1, new Tuple<bool, bool>(true, false));
             }
 
             var valueBandEnd = listBand[mid].Item3 * 10000;
-            if (valueBandEnd - tollerance < keyAux && valueBandEnd + tollerance > keyAux) //if key is in the band end
+            if (valueBandEnd - tolerance < keyAux && valueBandEnd + tolerance > keyAux) //if key is in the band end
             {
                 return new Tuple<int, Tuple<bool, bool>>(listBand[mid].Item1.Item1, new Tuple<bool, bool>(false, true));
             }
@@ -2237,13 +2237,13 @@ namespace RenraLio
             var mid = (min + max) / 2;
 
             var valueGanttStart = listGantt[mid].Item2.Item1 * 10000;
-            if (valueGanttStart - tollerance < keyAux && valueGanttStart + tollerance > keyAux) //if key is in the band start
+            if (valueGanttStart - tolerance < keyAux && valueGanttStart + tolerance > keyAux) //if key is in the band start
             {
                 return new Tuple<int, Tuple<bool, bool>>(listGantt[mid].Item1, new Tuple<bool, bool>(true, false));
             }
 
             var valueGanttEnd = listGantt[mid].Item2.Item2 * 10000;
-            if (valueGanttEnd - tollerance < keyAux && valueGanttEnd + tollerance > keyAux) //if key is in the band end
+            if (valueGanttEnd - tolerance < keyAux && valueGanttEnd + tolerance > keyAux) //if key is in the band end
             {
                 return new Tuple<int, Tuple<bool, bool>>(listGantt[mid].Item1, new Tuple<bool, bool>(false, true));
             }
@@ -2268,7 +2268,7 @@ namespace RenraLio
         
         private void SetBandArtefactValue(Tuple<Tuple<int, int>, Tuple<bool, bool>> ArtefactsTag, double NewValue)
         {
-            var contador = 0;
+            var toolIndex = 0;
             foreach (var item in Chart.Tools)
             {
                 if (item is ColorBand)
@@ -2280,18 +2280,18 @@ namespace RenraLio
                     {
                         if (ArtefactsTag.Item2.Item1)  // Start
                         {
-                            (Chart.Tools[contador] as ColorBand).Start = NewValue;
+                            (Chart.Tools[toolIndex] as ColorBand).Start = NewValue;
                             break;
                         }
                         if (ArtefactsTag.Item2.Item2)  // Finish
                         {
-                            (Chart.Tools[contador] as ColorBand).End = NewValue;
+                            (Chart.Tools[toolIndex] as ColorBand).End = NewValue;
                             break;
                         }
                     }
                 }
 
-                contador++;
+                toolIndex++;
             }
         }
         

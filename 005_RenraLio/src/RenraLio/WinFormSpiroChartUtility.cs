@@ -1458,8 +1458,8 @@ public static class WinFormSpiroChartUtility
         }
 
         var maximumDosage = 0.0; // percent Pred le agregare un X%
-        var maximumCalculado = 0.0;
-        var minimunCalculado = 0.0;
+        var calculatedMaximum = 0.0;
+        var calculatedMinimum = 0.0;
 
         foreach (var worstTrial in worstTrials)
         {
@@ -1469,18 +1469,18 @@ public static class WinFormSpiroChartUtility
                 worstTrial.GetParamaterMeasuredValue(ParameterCode.FEV1)
             );
             //busco el maximo y el minimo
-            if (maximumCalculado == 0.0 && minimunCalculado == 0.0)
+            if (calculatedMaximum == 0.0 && calculatedMinimum == 0.0)
             {
-                maximumCalculado = fev1FallValue;
-                minimunCalculado = fev1FallValue;
+                calculatedMaximum = fev1FallValue;
+                calculatedMinimum = fev1FallValue;
             }
-            else if (fev1FallValue < minimunCalculado)
+            else if (fev1FallValue < calculatedMinimum)
             {
-                minimunCalculado = fev1FallValue;
+                calculatedMinimum = fev1FallValue;
             }
-            else if (fev1FallValue > maximumCalculado)
+            else if (fev1FallValue > calculatedMaximum)
             {
-                maximumCalculado = fev1FallValue;
+                calculatedMaximum = fev1FallValue;
             }
 
             //busco la dosis mas alta
@@ -1500,20 +1500,20 @@ public static class WinFormSpiroChartUtility
         maximumDosage += maximumDosage / 10;
 
         //busco un respiro para el maximo y le agrego 10 (mas que el maximo)
-        maximumCalculado += 10;
+        calculatedMaximum += 10;
 
-        if (maximumCalculado < 0)
-            maximumCalculado = 20; // si es menor a 0 le doy un maximo de 20
-        if (minimunCalculado > -20)
-            minimunCalculado = -30; //si es mayor a -20 le doy un minimo de -30
+        if (calculatedMaximum < 0)
+            calculatedMaximum = 20; // si es menor a 0 le doy un maximo de 20
+        if (calculatedMinimum > -20)
+            calculatedMinimum = -30; //si es mayor a -20 le doy un minimo de -30
 
         // stableciendo los maximos y minimos en relacion a cada uno
         bronchoChallengeChart.ChartAreas[0].AxisX.Minimum = 0.0;
         bronchoChallengeChart.ChartAreas[0].AxisX.Maximum = maximumDosage;
 
         bronchoChallengeChart.ChartAreas[0].AxisY.Minimum =
-            Math.Round(minimunCalculado) - 20;
-        bronchoChallengeChart.ChartAreas[0].AxisY.Maximum = Math.Round(maximumCalculado);
+            Math.Round(calculatedMinimum) - 20;
+        bronchoChallengeChart.ChartAreas[0].AxisY.Maximum = Math.Round(calculatedMaximum);
 
         //agrego el punto que va marcando el -20%
         fall20Percent.Points.AddXY(0.0, -20d);

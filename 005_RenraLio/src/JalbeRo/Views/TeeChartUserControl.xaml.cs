@@ -1639,10 +1639,10 @@ namespace JalbeRo.Views
         private void ChartBandPhaseSleep_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             var position = e.GetPosition(sender as TChart);
-            var calulateMousePosition = CalcXValueFromMouse(position.X);
+            var calculatedMousePosition = CalcXValueFromMouse(position.X);
 
             var listGantt = GetPhaseBands();
-            var bandInCursor = GetBandInCursor(listGantt, calulateMousePosition);
+            var bandInCursor = GetBandInCursor(listGantt, calculatedMousePosition);
             if (bandInCursor.Item1 != -1)
             {
                 // Delete band
@@ -1650,7 +1650,7 @@ namespace JalbeRo.Views
                 return;
             }
 
-            var newBandPosition = GetLimitsForNewBandByPosition(calulateMousePosition);
+            var newBandPosition = GetLimitsForNewBandByPosition(calculatedMousePosition);
             _newPhaseBandStartAdd = newBandPosition.Start;
             _newPhaseBandEndAdd = newBandPosition.End;
 
@@ -1968,22 +1968,22 @@ namespace JalbeRo.Views
         private void ChartBand_MouseMove(object sender, MouseEventArgs e)
         {
             var position = e.GetPosition(sender as TChart);
-            var calulateMousePosition = CalcXValueFromMouse(position.X);
+            var calculatedMousePosition = CalcXValueFromMouse(position.X);
 
             if (_isDragging)
             {
                 Chart.AutoRepaint = true;
                 Chart.Cursor = Cursors.SizeWE;
                 this.Cursor.Cursor = Cursors.SizeWE;
-                if (calulateMousePosition >= _limitDragMin && calulateMousePosition <= _limitDragMax)
+                if (calculatedMousePosition >= _limitDragMin && calculatedMousePosition <= _limitDragMax)
                 {
-                    SetBandValue(_phaseDrag, calulateMousePosition);
+                    SetBandValue(_phaseDrag, calculatedMousePosition);
                 }
             }
             else
             {
                 var listBand = GetBands();
-                var searchPosition = SearchBandWithCursor(listBand, calulateMousePosition, 0, _bands.Count - 1);
+                var searchPosition = SearchBandWithCursor(listBand, calculatedMousePosition, 0, _bands.Count - 1);
                 if (searchPosition.Item1 != -1)
                 {
                     if ((searchPosition.Item1 == BaselineTag) && searchPosition.Item2.Item2)
@@ -2075,23 +2075,23 @@ namespace JalbeRo.Views
         private void ChartBandPhaseSleep_MouseMove(object sender, MouseEventArgs e)
         {
             var position = e.GetPosition(sender as TChart);
-            var calulateMousePosition = CalcXValueFromMouse(position.X);
+            var calculatedMousePosition = CalcXValueFromMouse(position.X);
 
             if (_isDragging)
             {
                 Chart.AutoRepaint = true;
                 Chart.Cursor = Cursors.SizeWE;
                 this.Cursor.Cursor = Cursors.SizeWE;
-                if (calulateMousePosition >= _limitDragMin && calulateMousePosition <= _limitDragMax && !ValueOverlapsOtherBand(_sleepPhaseDrag, calulateMousePosition))
+                if (calculatedMousePosition >= _limitDragMin && calculatedMousePosition <= _limitDragMax && !ValueOverlapsOtherBand(_sleepPhaseDrag, calculatedMousePosition))
                 {
-                    SetBandPhaseValue(_sleepPhaseDrag, calulateMousePosition);
+                    SetBandPhaseValue(_sleepPhaseDrag, calculatedMousePosition);
                 }
             }
             else
             {
                 var listBand = GetPhaseBands();
 
-                var searchPosition = SearchBandPhasesWithCursor(listBand, calulateMousePosition, 0, listBand.Count - 1);
+                var searchPosition = SearchBandPhasesWithCursor(listBand, calculatedMousePosition, 0, listBand.Count - 1);
                 if (searchPosition.Item1.Item1 != -1)
                 {
                     var totalCount = Chart.Series[0].XValues.Value.Length;
@@ -2280,10 +2280,10 @@ namespace JalbeRo.Views
             if (e.ChangedButton == MouseButton.Right)
             {
                 var position = e.GetPosition(sender as TChart);
-                var calulateMousePosition = CalcXValueFromMouse(position.X);
+                var calculatedMousePosition = CalcXValueFromMouse(position.X);
 
                 var listGantt = GetPhaseBands();
-                var bandInCursor = GetBandInCursor(listGantt, calulateMousePosition);
+                var bandInCursor = GetBandInCursor(listGantt, calculatedMousePosition);
                 if (bandInCursor.Item1 != -1)
                 {
                     ContextMenu cm = new ContextMenu();
@@ -2420,10 +2420,10 @@ namespace JalbeRo.Views
         private void ChartBandArtefacts_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             var position = e.GetPosition(sender as TChart);
-            var calulateMousePosition = CalcXValueFromMouse(position.X);
-            var seriesValueRange = GetSeriesValueRange(calulateMousePosition);
+            var calculatedMousePosition = CalcXValueFromMouse(position.X);
+            var seriesValueRange = GetSeriesValueRange(calculatedMousePosition);
             var listGantt = GetArtefactsBands();
-            var bandInCursor = GetBandInCursor(listGantt, calulateMousePosition);
+            var bandInCursor = GetBandInCursor(listGantt, calculatedMousePosition);
             if (bandInCursor.Item1 != -1)
             {
                 // Delete band
@@ -2475,23 +2475,23 @@ namespace JalbeRo.Views
         private void ChartBandArtefacts_MouseMove(object sender, MouseEventArgs e)
         {
             var position = e.GetPosition(sender as TChart);
-            var calulateMousePosition = CalcXValueFromMouse(position.X);
+            var calculatedMousePosition = CalcXValueFromMouse(position.X);
 
             if (_isDragging)
             {
                 Chart.AutoRepaint = true;
                 Chart.Cursor = Cursors.SizeWE;
                 this.Cursor.Cursor = Cursors.SizeWE;
-                if (calulateMousePosition >= _limitDragMin && calulateMousePosition <= _limitDragMax &&
-                    !ValueOverlapsOtherBand(_artefactsDrag, calulateMousePosition))
+                if (calculatedMousePosition >= _limitDragMin && calculatedMousePosition <= _limitDragMax &&
+                    !ValueOverlapsOtherBand(_artefactsDrag, calculatedMousePosition))
                 {
-                    SetBandArtefactValue(_artefactsDrag, calulateMousePosition);
+                    SetBandArtefactValue(_artefactsDrag, calculatedMousePosition);
                 }
             }
             else
             {
                 var listArtifacts = GetArtefactsBands();
-                var overPhase = SearchBandArtefactsWithCursor(listArtifacts, calulateMousePosition, 0, listArtifacts.Count - 1);
+                var overPhase = SearchBandArtefactsWithCursor(listArtifacts, calculatedMousePosition, 0, listArtifacts.Count - 1);
                 if (overPhase.Item1 != null)
                 {
                     if (overPhase.Item1.Item1 != -1)
@@ -2533,10 +2533,10 @@ namespace JalbeRo.Views
             if (e.ChangedButton == MouseButton.Right)
             {
                 var position = e.GetPosition(sender as TChart);
-                var calulateMousePosition = CalcXValueFromMouse(position.X);
+                var calculatedMousePosition = CalcXValueFromMouse(position.X);
 
                 var listGantt = GetArtefactsBands();
-                var bandInCursor = GetBandInCursor(listGantt, calulateMousePosition);
+                var bandInCursor = GetBandInCursor(listGantt, calculatedMousePosition);
                 if (bandInCursor.Item1 != -1)
                 {
                     ContextMenu cm = new ContextMenu();
@@ -2657,9 +2657,9 @@ namespace JalbeRo.Views
             if (e.ChangedButton == MouseButton.Right)
             {
                 var position = e.GetPosition(sender as TChart);
-                var calulateMousePosition = CalcXValueFromMouse(position.X);
+                var calculatedMousePosition = CalcXValueFromMouse(position.X);
 
-                var ganttTag = GetTagGanttFromValue(calulateMousePosition);
+                var ganttTag = GetTagGanttFromValue(calculatedMousePosition);
                 if (ganttTag != -1)
                 {
                     if (string.IsNullOrWhiteSpace(_deleteResources))
@@ -2802,7 +2802,7 @@ namespace JalbeRo.Views
         private void ChartGantt_MouseMove(object sender, MouseEventArgs e)
         {
             var position = e.GetPosition(sender as TChart);
-            var calulateMousePosition = CalcXValueFromMouse(position.X);
+            var calculatedMousePosition = CalcXValueFromMouse(position.X);
             if (_tagGanttToBeRemove != -1)
             {
                 return;
@@ -2814,9 +2814,9 @@ namespace JalbeRo.Views
                 Chart.Cursor = Cursors.Hand;
                 Cursor.Cursor = Cursors.Hand;
                 if (e.RightButton != MouseButtonState.Pressed && e.LeftButton == MouseButtonState.Pressed)
-                    if (calulateMousePosition >= _limitDragMinOxygen && calulateMousePosition <= _limitDragMaxOxygen)
+                    if (calculatedMousePosition >= _limitDragMinOxygen && calculatedMousePosition <= _limitDragMaxOxygen)
                     {
-                        SetGanttNewValue(_ganttShiftTag, calulateMousePosition);
+                        SetGanttNewValue(_ganttShiftTag, calculatedMousePosition);
                         Chart.AutoRepaint = true;
                     }
             }
@@ -2825,9 +2825,9 @@ namespace JalbeRo.Views
                 Chart.AutoRepaint = true;
                 Chart.Cursor = Cursors.SizeWE;
                 Cursor.Cursor = Cursors.SizeWE;
-                if (calulateMousePosition >= _limitDragMinOxygen && calulateMousePosition <= _limitDragMaxOxygen)
+                if (calculatedMousePosition >= _limitDragMinOxygen && calculatedMousePosition <= _limitDragMaxOxygen)
                 {
-                    SetGanttValue(_ganttDrag, calulateMousePosition);
+                    SetGanttValue(_ganttDrag, calculatedMousePosition);
                     Chart.AutoRepaint = true;
                 }
             }
@@ -2835,7 +2835,7 @@ namespace JalbeRo.Views
             {
                 var listGantt = GetGanttBands();
                 var searchGantt =
-                    SearchGanttWithCursor(listGantt, calulateMousePosition, 0, listGantt.Count - 1);
+                    SearchGanttWithCursor(listGantt, calculatedMousePosition, 0, listGantt.Count - 1);
                 if (searchGantt.Item1 != -1)
                 {
                     Chart.Cursor = Cursors.SizeWE;
@@ -2848,7 +2848,7 @@ namespace JalbeRo.Views
                 }
                 else
                 {
-                    var tag = GetTagGanttFromValue(calulateMousePosition);
+                    var tag = GetTagGanttFromValue(calculatedMousePosition);
                     if (tag != -1)
                     {
                         _limitDragMinOxygen = Chart.Axes.Bottom.Minimum;
@@ -2856,7 +2856,7 @@ namespace JalbeRo.Views
                         Chart.Cursor = Cursors.Hand;
                         Cursor.Cursor = Cursors.Hand;
                         _ganttShiftTag = tag;
-                        _mousePositionShift = calulateMousePosition;
+                        _mousePositionShift = calculatedMousePosition;
 
                         _allowShiftOxygen = true;
                         _allowDragOxygen = false;

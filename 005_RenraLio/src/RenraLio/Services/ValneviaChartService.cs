@@ -411,7 +411,7 @@ namespace RenraLio.Services
 
             var preFev1Post = sessionSpiro.GetTrialsOrderedByDateAsc(TrialTypeCode.FVC, PrePostTrialCode.BRCH, false);
             var postPreBcAgent = preFev1Post.FirstOrDefault(t => t.BcAgentDosage == 0);
-            double magicNum = 0;
+            double diluentFev1Fall = 0;
 
             if (postPreBcAgent != null)
             {
@@ -421,7 +421,7 @@ namespace RenraLio.Services
                 preFev1PreBcAgent = postPreBcAgent.GetParamaterMeasuredValue(ParameterCode.FEV1);
 
                 // Fev1Fall
-                magicNum = SessionExtensions.GetFev1FallSignedValue(fev1PreTest, null, preFev1PreBcAgent.Value);
+                diluentFev1Fall = SessionExtensions.GetFev1FallSignedValue(fev1PreTest, null, preFev1PreBcAgent.Value);
 
                 Chart.SetLineColor(secondaryLineChartIndex, new ColorWrapper(Color.Violet));
 
@@ -467,8 +467,8 @@ namespace RenraLio.Services
 
             if (postPreBcAgent != null)
             {
-                Chart.AddPoint(1, 0, (float)magicNum);
-                Chart.AddPoint(1, (float)maxX, (float)magicNum);
+                Chart.AddPoint(1, 0, (float)diluentFev1Fall);
+                Chart.AddPoint(1, (float)maxX, (float)diluentFev1Fall);
             }
 
             Chart.SetAxisMinMax(ChartAxis.AXIS_X, 0.0, maxX);
