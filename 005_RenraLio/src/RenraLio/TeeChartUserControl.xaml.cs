@@ -2633,8 +2633,7 @@ namespace RenraLio
         {
             // Limitation based on the duration
             var duration = Chart.Series[indexSeries].XValues.Count;
-            var count = (int)(duration * 0.025);
-            return count;
+            return (int)(duration * 0.025);
         }
 
         private double GetSeriesValueLimitX(double value, int offsetIndex, int indexSeries = 0)

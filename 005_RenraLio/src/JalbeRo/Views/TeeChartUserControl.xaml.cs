@@ -1210,8 +1210,7 @@ namespace JalbeRo.Views
 
             Chart.AutoRepaint = false;
 
-            var range = (startDate, endDate, windowIncrement);
-            return range;
+            return (startDate, endDate, windowIncrement);
         }
 
         private double LastPointValid()
@@ -1245,9 +1244,7 @@ namespace JalbeRo.Views
 
                 Chart.AutoRepaint = false;
 
-                var ret = (startDate, endDate);
-
-                return ret;
+                return (startDate, endDate);
             }
 
             return null;

@@ -135,9 +135,7 @@ internal static class SessionOxiExtension
     {
         foreach (int value in values)
         {
-            var mTotal = (double)value;
-
-            yield return mTotal;
+            yield return value;
         }
     }
 }
