@@ -37,19 +37,19 @@ internal class ZendeRioParserFamily
         _zendeRioDeviceFamily.SendCod_ON(ref outputBuffer);
     }
 
-    public void SendFVC(bool turbineReausable, ref byte[] outputBuffer)
+    public void SendFVC(bool turbineReusable, ref byte[] outputBuffer)
     {
-        _zendeRioDeviceFamily.SendCod_FVC(turbineReausable, ref outputBuffer);
+        _zendeRioDeviceFamily.SendCod_FVC(turbineReusable, ref outputBuffer);
     }
 
-    public void SendVC(bool turbineReausable, ref byte[] outputBuffer)
+    public void SendVC(bool turbineReusable, ref byte[] outputBuffer)
     {
-        _zendeRioDeviceFamily.SendCod_VC(turbineReausable, ref outputBuffer);
+        _zendeRioDeviceFamily.SendCod_VC(turbineReusable, ref outputBuffer);
     }
 
-    public void SendMVV(bool turbineReausable, ref byte[] outputBuffer)
+    public void SendMVV(bool turbineReusable, ref byte[] outputBuffer)
     {
-        _zendeRioDeviceFamily.SendCod_MVV(turbineReausable, ref outputBuffer);
+        _zendeRioDeviceFamily.SendCod_MVV(turbineReusable, ref outputBuffer);
     }
 
     public void SendOXY(bool plethysmographic, ref byte[] outputBuffer)
@@ -57,9 +57,9 @@ internal class ZendeRioParserFamily
         _zendeRioDeviceFamily.SendCod_OXY(plethysmographic, ref outputBuffer);
     }
 
-    public void SendCalibration(bool turbineReausable, ref byte[] outputBuffer)
+    public void SendCalibration(bool turbineReusable, ref byte[] outputBuffer)
     {
-        _zendeRioDeviceFamily.SendCod_Calibration(turbineReausable, ref outputBuffer);
+        _zendeRioDeviceFamily.SendCod_Calibration(turbineReusable, ref outputBuffer);
     }
 
     public void SendTxCalibration(byte msb_Fvc, byte lsb_Fvc, byte msb_Fivc, byte lsb_Fivc, ref byte[] outputBuffer)
@@ -196,15 +196,15 @@ internal class ZendeRioSpirobankDevice : ZendeRioDeviceFamily
 {
     public override BLEDeviceStatus getDeviceStatus(int status)
     {
-        var tmp = base.getDeviceStatus(status);
-        tmp.IsDeviceEnabled = BLEUtility.GetBooleanFromInt(status, 1);
-        tmp.IsSpo2Enabled = BLEUtility.GetBooleanFromInt(status, 4);
-        tmp.IsSpo2CardInstalled = BLEUtility.GetBooleanFromInt(status, 8);
-        tmp.IsRealTimeTestEnabled = BLEUtility.GetBooleanFromInt(status, 16);
-        tmp.IsDoctorMode = BLEUtility.GetBooleanFromInt(status, 32);
-        tmp.LastCommandSuccesfully = BLEUtility.GetBooleanFromInt(status, 64);
-        tmp.IsReady = BLEUtility.GetBooleanFromInt(status, 128);
-        return tmp;
+        var deviceStatus = base.getDeviceStatus(status);
+        deviceStatus.IsDeviceEnabled = BLEUtility.GetBooleanFromInt(status, 1);
+        deviceStatus.IsSpo2Enabled = BLEUtility.GetBooleanFromInt(status, 4);
+        deviceStatus.IsSpo2CardInstalled = BLEUtility.GetBooleanFromInt(status, 8);
+        deviceStatus.IsRealTimeTestEnabled = BLEUtility.GetBooleanFromInt(status, 16);
+        deviceStatus.IsDoctorMode = BLEUtility.GetBooleanFromInt(status, 32);
+        deviceStatus.LastCommandSuccesfully = BLEUtility.GetBooleanFromInt(status, 64);
+        deviceStatus.IsReady = BLEUtility.GetBooleanFromInt(status, 128);
+        return deviceStatus;
     }
 
     #region "Send Commands"
@@ -233,38 +233,38 @@ internal class ZendeRioSpirobankDevice : ZendeRioDeviceFamily
         outputBuffer[17] = ZendeRioDevice.CalculateCheckSum(outputBuffer);
     }
 
-    public override void SendCod_FVC(bool turbineReausable, ref byte[] outputBuffer)
+    public override void SendCod_FVC(bool turbineReusable, ref byte[] outputBuffer)
     {
         outputBuffer = emptyPacket;
         outputBuffer[1] = 0x08;
         outputBuffer[2] = outputBuffer[3] = 0xFF;
         outputBuffer[4] = 0x01;
         outputBuffer[5] = 0x01;
-        if (turbineReausable)
+        if (turbineReusable)
             outputBuffer[5] = 0x00;
         outputBuffer[17] = ZendeRioDevice.CalculateCheckSum(outputBuffer);
     }
 
-    public override void SendCod_VC(bool turbineReausable, ref byte[] outputBuffer)
+    public override void SendCod_VC(bool turbineReusable, ref byte[] outputBuffer)
     {
         outputBuffer = emptyPacket;
         outputBuffer[1] = 0x02;
         outputBuffer[2] = outputBuffer[3] = 0xFF;
         outputBuffer[4] = 0x01;
         outputBuffer[5] = 0x01;
-        if (turbineReausable)
+        if (turbineReusable)
             outputBuffer[5] = 0x00;
         outputBuffer[17] = ZendeRioDevice.CalculateCheckSum(outputBuffer);
     }
 
-    public override void SendCod_MVV(bool turbineReausable, ref byte[] outputBuffer)
+    public override void SendCod_MVV(bool turbineReusable, ref byte[] outputBuffer)
     {
         outputBuffer = emptyPacket;
         outputBuffer[1] = 0x04;
         outputBuffer[2] = outputBuffer[3] = 0xFF;
         outputBuffer[4] = 0x01;
         outputBuffer[5] = 0x01;
-        if (turbineReausable)
+        if (turbineReusable)
             outputBuffer[5] = 0x00;
         outputBuffer[17] = ZendeRioDevice.CalculateCheckSum(outputBuffer);
     }
@@ -281,14 +281,14 @@ internal class ZendeRioSpirobankDevice : ZendeRioDeviceFamily
         outputBuffer[17] = ZendeRioDevice.CalculateCheckSum(outputBuffer);
     }
 
-    public override void SendCod_Calibration(bool turbineReausable, ref byte[] outputBuffer)
+    public override void SendCod_Calibration(bool turbineReusable, ref byte[] outputBuffer)
     {
         outputBuffer = emptyPacket;
         outputBuffer[1] = 0x86;
         outputBuffer[2] = outputBuffer[3] = 0xFF;
         outputBuffer[4] = 0x01;
         outputBuffer[5] = 0x01;
-        if (turbineReausable)
+        if (turbineReusable)
             outputBuffer[5] = 0x00;
         outputBuffer[17] = ZendeRioDevice.CalculateCheckSum(outputBuffer);
     }
@@ -351,7 +351,7 @@ internal class ZendeRioSpirobankDevice : ZendeRioDeviceFamily
 
     #endregion
 
-    #region "Receibed Commands"
+    #region "Received Commands"
 
     public override void ReceivedCod_SPIRO_LAST_RT_VT(byte[] input, ref byte[] buffer)
     {

@@ -25,15 +25,15 @@ internal class ZendeRioDeviceFamily
             //nothing for this type of turbine
         }
 
-        public virtual void SendCod_FVC(bool turbineReausable, ref byte[] buffer)
+        public virtual void SendCod_FVC(bool turbineReusable, ref byte[] buffer)
         {
             //nothing for this type of turbine
         }
-        public virtual void SendCod_VC(bool turbineReausable, ref byte[] buffer)
+        public virtual void SendCod_VC(bool turbineReusable, ref byte[] buffer)
         {
             //nothing for this type of turbine
         }
-        public virtual void SendCod_MVV(bool turbineReausable, ref byte[] buffer)
+        public virtual void SendCod_MVV(bool turbineReusable, ref byte[] buffer)
         {
             //nothing for this type of turbine
         }
@@ -42,7 +42,7 @@ internal class ZendeRioDeviceFamily
 
         }
 
-        public virtual void SendCod_Calibration(bool turbineReausable, ref byte[] buffer)
+        public virtual void SendCod_Calibration(bool turbineReusable, ref byte[] buffer)
         {
             //nothing for this type of turbine
         }
