@@ -7,8 +7,7 @@ internal class ZendeRioDeviceFamily
 
         public virtual BLEDeviceStatus getDeviceStatus(int status)
         {
-            BLEDeviceStatus devStatus = new BLEDeviceStatus();
-            return devStatus;
+            return new BLEDeviceStatus();
         }
 
         public virtual void SendCod_ON(ref byte[] outputBuffer)
