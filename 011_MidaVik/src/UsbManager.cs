@@ -50,9 +50,9 @@ namespace MidaVik
         /// </summary>
         public static UsbManager GetInstance()
         {
-            var intan = _instance ?? new UsbManager();
-            _instance = intan;
-            return intan;
+            var instance = _instance ?? new UsbManager();
+            _instance = instance;
+            return instance;
         }
 
 
@@ -101,12 +101,12 @@ namespace MidaVik
                 // Info and status are both parsed from the same raw bytes and pid, and RawInfo is
                 // kept alongside them.
                 var deviceInfo = ParserFile.GetDeviceInfo(rawInfo, pid);
-                var devicesStatus = ParserFile.GetDeviceStatus(rawInfo, pid);
+                var deviceStatus = ParserFile.GetDeviceStatus(rawInfo, pid);
 
                 _ConnectedDevice = new ValneviaDevice(CommunicationType.USB)
                 {
                     Info = deviceInfo,
-                    Status = devicesStatus,
+                    Status = deviceStatus,
                     RawInfo = rawInfo
                 };
                 return _ConnectedDevice;

@@ -590,8 +590,8 @@ namespace MidaVik
 
         private void OnCalibrationVolumePacketReceived(object sender, CalibrationVolumePacketArgs e)
         {
-            var calibrationChangePhase = new CalibrationVolumeArgs(e);
-            OnCalibrationVolumeReceived?.Invoke(this, calibrationChangePhase);
+            var calibrationVolumeArgs = new CalibrationVolumeArgs(e);
+            OnCalibrationVolumeReceived?.Invoke(this, calibrationVolumeArgs);
         }
 
         private void ValneviaComm_OnCalibrationAborted(object sender, TestEndMode e)
@@ -1196,8 +1196,8 @@ namespace MidaVik
 
         private void OnFvcCurvePoint(object sender, FV_CurvePointArgs e)
         {
-            var test = new FlowAndVolumeArgs(e.Flow, e.Volume);
-            OnFvcFlowVolume?.Invoke(this, test);
+            var flowAndVolumeArgs = new FlowAndVolumeArgs(e.Flow, e.Volume);
+            OnFvcFlowVolume?.Invoke(this, flowAndVolumeArgs);
             if (IncentiveConfiguration != null)
             {
                 IncentiveConfiguration.OnFlowVolumeReceived(e);
@@ -1495,10 +1495,10 @@ namespace MidaVik
                 Parser.OnArchiveParsingComplete -= OnArchiveParsingComplete;
                 Parser.OnArchiveParsingProgress -= OnArchiveParsingProgress;
 
-                var realEArgs = new ArchiveParsingCompleteArgs(e.Archive, e.NumOfRecords, e.Exception);
+                var parsingArgs = new ArchiveParsingCompleteArgs(e.Archive, e.NumOfRecords, e.Exception);
                 if (InterpretationConfiguration != null)
                 {
-                    InterpretationService = new VeldaTiaService(realEArgs.Archive, OnInterpretationProgress, OnInterpretationComplete, InterpretationConfiguration);
+                    InterpretationService = new VeldaTiaService(parsingArgs.Archive, OnInterpretationProgress, OnInterpretationComplete, InterpretationConfiguration);
                     InterpretationService.GetSessionsInterpretation(true);
                 }
                 else

@@ -10,7 +10,7 @@ public static class ValneviaDeviceExtensions
     /// <param name="capability">La capacidad a testear.</param>
     /// <returns>true si la soporta. false en caso contrario.</returns>
     public static bool IsCapabilitySupported(this ValneviaDevice valneviaDevice, DeviceCapability capability) {
-        var ret = true;
+        var isSupported = true;
 
         var deviceInfo = valneviaDevice.Info;
         var deviceStatus = valneviaDevice.Status;
@@ -24,14 +24,14 @@ public static class ValneviaDeviceExtensions
         if (deviceInfo is not null) {
             // Entonces, podemos preguntar si el dispositivo tiene la capacidad:
             if (deviceStatus.Capabilities is not null && capability != DeviceCapability.None) {
-                ret = deviceStatus.Capabilities.Contains(capability);
+                isSupported = deviceStatus.Capabilities.Contains(capability);
 
                 if (deviceInfo.TypeId == DeviceType.minispirlight_MBC && capability == DeviceCapability.SpiroWindowing)
-                    ret = false;
+                    isSupported = false;
 
                 // El pulsioxímetro podría requerir comprobaciones especiales:
                 if (capability == DeviceCapability.Spo2 || capability == DeviceCapability.Spo2Stream) {
-                    ret &= (deviceStatus.SpO2Enabled && deviceStatus.OxiCardOnBoard);
+                    isSupported &= (deviceStatus.SpO2Enabled && deviceStatus.OxiCardOnBoard);
                 }
             }
             else {
@@ -44,14 +44,14 @@ public static class ValneviaDeviceExtensions
 
                     case DeviceCapability.RequestFwVersion:
                         if (deviceInfo.TypeId == DeviceType.spirolab_wifi_dp_commands) {
-                            ret = false;
+                            isSupported = false;
                         }
 
                         break;
 
                     case DeviceCapability.RequestFwVersion2:
                         if (deviceInfo.TypeId == DeviceType.spirolab_wifi_dp_commands) {
-                            ret = false;
+                            isSupported = false;
                         }
 
                         break;
@@ -60,41 +60,41 @@ public static class ValneviaDeviceExtensions
                         if (deviceInfo.TypeId is DeviceType.spirolab_wifi_dp_commands or DeviceType.spirotel_v3_usb or
                             DeviceType.minispirlight_oxi ||
                             (DeviceType.minispir_wifi_new == deviceInfo.TypeId && deviceInfo.CodProt == 2)) {
-                            ret = false;
+                            isSupported = false;
                         }
 
                         break;
 
                     case DeviceCapability.Spo2 or DeviceCapability.Spo2Stream:
-                        ret = deviceStatus.SpO2Enabled && deviceStatus.OxiCardOnBoard;
+                        isSupported = deviceStatus.SpO2Enabled && deviceStatus.OxiCardOnBoard;
 
                         break;
 
                     case DeviceCapability.IntermediateData or DeviceCapability.IntermediateData2:
                         if (deviceInfo.TypeId is DeviceType.minispir_sensormex or DeviceType.minispir_dp
                             or DeviceType.minispirlight or DeviceType.minispirlight_oxi) {
-                            ret = false;
+                            isSupported = false;
                         }
 
                         break;
 
                     case DeviceCapability.WirelessAdjustment or DeviceCapability.WirelessEnabled:
                         if (deviceInfo.TypeId != DeviceType.spirodoc) {
-                            ret = false;
+                            isSupported = false;
                         }
 
                         break;
 
                     case DeviceCapability.ExtendedFwVersion:
                         if (deviceInfo.TypeId == DeviceType.spirolab_wifi_dp_commands)
-                            ret = false;
+                            isSupported = false;
 
                         break;
                 }
             }
         }
 
-        return ret;
+        return isSupported;
     }
 
     /// <summary>

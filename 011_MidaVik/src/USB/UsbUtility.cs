@@ -21,15 +21,15 @@ namespace MidaVik.USB
                 {
                     return null;
                 }
-                string s = new string(Marshal.PtrToStructure<DEV_BROADCAST_DEVICEINTERFACE>(ptrToData).dbcc_name);
-                s = s.ToUpper();
+                string deviceName = new string(Marshal.PtrToStructure<DEV_BROADCAST_DEVICEINTERFACE>(ptrToData).dbcc_name);
+                deviceName = deviceName.ToUpper();
                 // Cutting at the first brace drops the class guid and the array's null padding.
                 // Any missing marker throws and ends in null; a PID_00A1 segment gives 161.
-                s = s.Substring(0, s.IndexOf('{'));
+                deviceName = deviceName.Substring(0, deviceName.IndexOf('{'));
 
-                if (s.Substring(s.IndexOf("VID_"), 8).Substring(4, 4) == ValneviaVendorId)
+                if (deviceName.Substring(deviceName.IndexOf("VID_"), 8).Substring(4, 4) == ValneviaVendorId)
                 {
-                    int pid = Convert.ToInt32(s.Substring(s.IndexOf("PID_"), 8).Substring(4, 4), 16);
+                    int pid = Convert.ToInt32(deviceName.Substring(deviceName.IndexOf("PID_"), 8).Substring(4, 4), 16);
                     return pid;
                 }
                 else
