@@ -29,8 +29,7 @@ namespace MidaVik.USB
 
                 if (deviceName.Substring(deviceName.IndexOf("VID_"), 8).Substring(4, 4) == ValneviaVendorId)
                 {
-                    int pid = Convert.ToInt32(deviceName.Substring(deviceName.IndexOf("PID_"), 8).Substring(4, 4), 16);
-                    return pid;
+                    return Convert.ToInt32(deviceName.Substring(deviceName.IndexOf("PID_"), 8).Substring(4, 4), 16);
                 }
                 else
                 {
