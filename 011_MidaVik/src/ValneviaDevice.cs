@@ -349,7 +349,7 @@ namespace MidaVik
             {
                 if (IsInBoot)
                 {
-                    deviceStatusFirmware = (FwUpdateDeviceStatus)(-1);
+                    deviceStatusFirmware = FwUpdateDeviceStatus.IN_BOOT;
                     FwUpdateUserStatus _userStatus = (userStatus == (FwUpdateUserStatus)(-2)) ? (FwUpdateUserStatus)(-1) : userStatus;
                     _updateConfiguration.UserStatus = _userStatus;
                     StartCheckFirmwareUpdateOnConnectedDevice(_updateConfiguration);
