@@ -40,20 +40,20 @@ namespace AlvaRo
         /// <returns></returns>
         internal static byte[] GetBytesForSize(int value, int arraySize)
         {
-            var tmp = BitConverter.GetBytes(value);
+            var bytes = BitConverter.GetBytes(value);
             if (BitConverter.IsLittleEndian)
             {
-                Array.Resize(ref tmp, arraySize);
-                Array.Reverse(tmp);
+                Array.Resize(ref bytes, arraySize);
+                Array.Reverse(bytes);
             }
             else
             {
-                Array.Reverse(tmp);
-                Array.Resize(ref tmp, arraySize);
-                Array.Reverse(tmp);
+                Array.Reverse(bytes);
+                Array.Resize(ref bytes, arraySize);
+                Array.Reverse(bytes);
             }
 
-            return tmp;
+            return bytes;
         }
 
         /// <summary>

@@ -39,12 +39,12 @@ namespace AlvaRo
         public int Pressure { get; }
         public int Humidity { get; }
 
-        private static int GetValueIntegerFromValueBuffer(byte[] errorBuffer, Endianness endianness)
+        private static int GetValueIntegerFromValueBuffer(byte[] valueBuffer, Endianness endianness)
         {
             var bufferCopy = new[]
             {
-                errorBuffer[1],
-                errorBuffer[2]
+                valueBuffer[1],
+                valueBuffer[2]
             };
 
             if (endianness == Endianness.LittleEndian) Array.Reverse(bufferCopy);
@@ -54,15 +54,15 @@ namespace AlvaRo
             return value;
         }
 
-        private static byte[] GetValueBufferFromValue(int error)
+        private static byte[] GetValueBufferFromValue(int value)
         {
-            error = Math.Abs(error);
-            var r = (byte) (error / 256);
-            var rem = (byte) (error % 256);
+            value = Math.Abs(value);
+            var highByte = (byte) (value / 256);
+            var lowByte = (byte) (value % 256);
 
             return new[]
             {
-                r, rem
+                highByte, lowByte
             };
         }
 
@@ -202,12 +202,12 @@ namespace AlvaRo
                 error = 65536 - error;
 
             error = Math.Abs(error);
-            var r = (byte) (error / 256);
-            var rem = (byte) (error % 256);
+            var highByte = (byte) (error / 256);
+            var lowByte = (byte) (error % 256);
 
             return new[]
             {
-                r, rem
+                highByte, lowByte
             };
         }
 
