@@ -49,9 +49,7 @@ namespace AlvaRo
 
             if (endianness == Endianness.LittleEndian) Array.Reverse(bufferCopy);
 
-            var value = bufferCopy[0] * 256 + bufferCopy[1];
-
-            return value;
+            return bufferCopy[0] * 256 + bufferCopy[1];
         }
 
         private static byte[] GetValueBufferFromValue(int value)
