@@ -11,11 +11,11 @@ namespace CyreMex
         private bool valneviaDeviceFound = false;
         private IntPtr deviceNotificationHandle;
         private const string GuidClassCp3000Bulk = "{FE87448C-1B70-4200-922E-9A3E5C5AD4CF}";
-        private readonly DeviceManager midaVik = new();
+        private readonly DeviceManager deviceManager = new();
         private readonly ValneviaUsbComm valneviaDevice = new();
         public ushort ActualPid;
         public int? Revision = null;
-        private List<Tuple<string, int>> privateDevicePahtNamesAndRevisions = [];
+        private List<Tuple<string, int>> knownDevicePathNamesAndRevisions = [];
 
         /// <summary>
         /// Method that tells us if we have found a ValneVia USB device
@@ -51,7 +51,7 @@ namespace CyreMex
         /// <returns></returns>
         public virtual int GetConnectedUsbDeviceNumber()
         {
-            return privateDevicePahtNamesAndRevisions.Count;
+            return knownDevicePathNamesAndRevisions.Count;
         }
 
         #endregion
@@ -165,7 +165,7 @@ namespace CyreMex
                 return valneviaDeviceFound;
 
             Guid classGuid = new(GuidClassCp3000Bulk);
-            Tuple<string, int>? p = midaVik.GetDeviceNamesAndRevisionsFromGuid(classGuid).FirstOrDefault();
+            Tuple<string, int>? p = deviceManager.GetDeviceNamesAndRevisionsFromGuid(classGuid).FirstOrDefault();
             if (p != null)
             {
                 string devPathName = p.Item1; // Get the first available device.
@@ -185,7 +185,7 @@ namespace CyreMex
                 return valneviaDeviceFound;
 
             //Register for notification of USB device attachment/removal.
-            midaVik.RegisterForDeviceNotifications(valneviaDevicePathName, formHandle, classGuid, ref deviceNotificationHandle);
+            deviceManager.RegisterForDeviceNotifications(valneviaDevicePathName, formHandle, classGuid, ref deviceNotificationHandle);
             if (p != null)
             {
                 ActualPid = valneviaDevice.GetPIDFromDevicename(valneviaDevicePathName, p.Item2);
@@ -211,11 +211,11 @@ namespace CyreMex
             switch (wParam.ToInt32())
             {
                 case UsbConstants.DEVICE_ARRIVAL:
-                    if (midaVik.DeviceNameMatch(lParam, valneviaDevicePathName))
+                    if (deviceManager.DeviceNameMatch(lParam, valneviaDevicePathName))
                         isConnected = true;
                     break;
                 case UsbConstants.DEVICE_REMOVECOMPLETE:
-                    if (midaVik.DeviceNameMatch(lParam, valneviaDevicePathName))
+                    if (deviceManager.DeviceNameMatch(lParam, valneviaDevicePathName))
                     {
                         isConnected = false;
                         valneviaDeviceFound = false;
@@ -228,7 +228,7 @@ namespace CyreMex
         /// </summary>
         public virtual bool FindMyDevice()
         {
-            string devPN = "";
+            string devicePathName = "";
             if (valneviaDeviceFound)
                 return valneviaDeviceFound;
 
@@ -236,21 +236,21 @@ namespace CyreMex
             bool newDeviceFound = false;
 
             Guid classGuid = new(GuidClassCp3000Bulk);
-            List<Tuple<string, int>> devicePathNames = midaVik.GetDeviceNamesAndRevisionsFromGuid(classGuid);
-            List<Tuple<string, int>> auxPathNames = [];
+            List<Tuple<string, int>> devicePathNames = deviceManager.GetDeviceNamesAndRevisionsFromGuid(classGuid);
+            List<Tuple<string, int>> newPathNames = [];
 
             // Search in all the available paths
             foreach (var p in devicePathNames)
             {
-                if (!privateDevicePahtNamesAndRevisions.Contains(p))
-                    auxPathNames.Add(p);
+                if (!knownDevicePathNamesAndRevisions.Contains(p))
+                    newPathNames.Add(p);
             }
 
             // Select new device connected
-            if (auxPathNames.Count >= 1)
+            if (newPathNames.Count >= 1)
             {
-                devPN = auxPathNames[0].Item1;
-                revision = auxPathNames[0].Item2;
+                devicePathName = newPathNames[0].Item1;
+                revision = newPathNames[0].Item2;
                 newDeviceFound = true;
             }
             else if (devicePathNames.Count != 0)
@@ -261,19 +261,19 @@ namespace CyreMex
                 if (newDeviceFound)
                 {
 
-                    devPN = valneviaDevicePathName;
+                    devicePathName = valneviaDevicePathName;
                     revision = selectedDevice.Item2;
                 }
             }
 
-            privateDevicePahtNamesAndRevisions = new List<Tuple<string, int>>(devicePathNames);
+            knownDevicePathNamesAndRevisions = new List<Tuple<string, int>>(devicePathNames);
             if (!newDeviceFound)
                 return valneviaDeviceFound;
 
-            if (valneviaDevice.GetDeviceHandle(devPN))
+            if (valneviaDevice.GetDeviceHandle(devicePathName))
             {
                 valneviaDeviceFound = true;
-                valneviaDevicePathName = devPN;
+                valneviaDevicePathName = devicePathName;
                 ActualPid = valneviaDevice.GetPIDFromDevicename(valneviaDevicePathName, revision);
                 Revision = revision;
                 valneviaDevice.Inizialize_WDM(valneviaDevicePathName, ActualPid);
@@ -301,7 +301,7 @@ namespace CyreMex
         {
             valneviaDeviceFound = false;
             valneviaDevice.CloseDeviceHandle();
-            midaVik.StopReceivingDeviceNotifications(deviceNotificationHandle);
+            deviceManager.StopReceivingDeviceNotifications(deviceNotificationHandle);
         }
 
         /// <summary>
