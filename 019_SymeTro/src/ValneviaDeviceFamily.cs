@@ -55,8 +55,8 @@ namespace SymeTro
                     var flow = currProtocol.ampli_FLUSSO_A.Value / elongationFactor;
 
                     double divisorBase = 253;
-                    if ((byte)(ThisDevice.Family) == 192 || (int)ThisDevice.TypeId == 213 || (int)ThisDevice.TypeId == 197 || (int)ThisDevice.TypeId == 200 ||
-                        ((byte)(ThisDevice.Family) == 240 && (int)ThisDevice.TypeId != 241 && (int)ThisDevice.TypeId != 246 && (int)ThisDevice.TypeId != 247 && (int)ThisDevice.TypeId != 242 && (int)ThisDevice.TypeId != 250))
+                    if ((byte)(ThisDevice.Family) == 192 || ThisDevice.TypeId == DeviceType.MINISPIR_S || ThisDevice.TypeId == DeviceType.SPIROBANK_II_NEW || ThisDevice.TypeId == DeviceType.SPIROBANK_II_BLE ||
+                        ((byte)(ThisDevice.Family) == 240 && ThisDevice.TypeId != DeviceType.SPIROLAB_NEW_19 && ThisDevice.TypeId != DeviceType.SPIROLAB_LITE_19 && ThisDevice.TypeId != DeviceType.SPIROLAB_SUPER_19 && ThisDevice.TypeId != DeviceType.SPIROLAB_UK_19 && ThisDevice.TypeId != DeviceType.SPIROLAB_KOREA))
                         divisorBase = 253;
                     else
                         divisorBase = 100;
@@ -160,7 +160,7 @@ namespace SymeTro
                     case 0:
                         data.AddRange(realTimeTestResult);
                         currProtocol.StructureID = 2;
-                        if ((int)ThisDevice.TypeId == 197 || (int)ThisDevice.TypeId == 200)
+                        if (ThisDevice.TypeId == DeviceType.SPIROBANK_II_NEW || ThisDevice.TypeId == DeviceType.SPIROBANK_II_BLE)
                             currProtocol.StructureVersion = 2;
                         else
                             currProtocol.StructureVersion = 1;
