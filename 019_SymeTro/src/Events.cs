@@ -8,15 +8,15 @@ namespace SymeTro
         {
             this._archive = archive;
             this._numOfRecords = NumOfRecords;
-            this._e = e;
+            this._exception = e;
         }
         private Archive _archive;
         public Archive Archive { get { return this._archive; } }
         private int _numOfRecords;
         public int NumOfRecords { get { return this._numOfRecords; } }
 
-        private Exception _e;
-        public Exception Exception { get { return this._e; } }
+        private Exception _exception;
+        public Exception Exception { get { return this._exception; } }
 
     }
 
@@ -25,13 +25,13 @@ namespace SymeTro
         public ArchiveSessionParsedArgs(Session session, Exception e)
         {
             this._session = session;
-            this._e = e;
+            this._exception = e;
         }
         private Session _session;
         public Session Session { get { return this._session; } }
 
-        private Exception _e;
-        public Exception exception { get { return this._e; } }
+        private Exception _exception;
+        public Exception exception { get { return this._exception; } }
 
 
     }

@@ -468,14 +468,14 @@ namespace SymeTro
             ushort? inspCalFactor = null;
             List<DeviceCapability> capabilities = null;
             byte batteryLevelByte = 0;
-            byte bit6Array = 0;
+            byte deviceAndOximeterOptionsByte = 0;
 
             if (ParserUtils.GetDeviceProtocol(deviceRawInfo) == 0)
             {
                 DeviceType deviceType = GetDeviceType(deviceRawInfo, devicePid);
                 if ((int)deviceType >= 1 && (int)deviceType <= 10)
                 {
-                    bit6Array = deviceRawInfo[13];
+                    deviceAndOximeterOptionsByte = deviceRawInfo[13];
                     batteryLevelByte = deviceRawInfo[23];
                     originalFirmware = deviceRawInfo[24] == 0x01;
                     percFreeMem = deviceRawInfo[25];
@@ -519,10 +519,10 @@ namespace SymeTro
                 }
             }
 
-            deviceEnabled = Convert.ToBoolean((bit6Array & 1));
-            spO2Enabled = Convert.ToBoolean((bit6Array & 4));
-            oxiCardPresent = Convert.ToBoolean((bit6Array & 8));
-            realTimeTestsEnabled = ParserUtils.IsBitSetTo1(bit6Array, 4);
+            deviceEnabled = Convert.ToBoolean((deviceAndOximeterOptionsByte & 1));
+            spO2Enabled = Convert.ToBoolean((deviceAndOximeterOptionsByte & 4));
+            oxiCardPresent = Convert.ToBoolean((deviceAndOximeterOptionsByte & 8));
+            realTimeTestsEnabled = ParserUtils.IsBitSetTo1(deviceAndOximeterOptionsByte, 4);
             isOximeterPresent = ParserUtils.IsBitSetTo1(batteryLevelByte, 1);
             isSpirometerPresent = ParserUtils.IsBitSetTo1(batteryLevelByte, 2);
             var deviceStatus = new DeviceStatus

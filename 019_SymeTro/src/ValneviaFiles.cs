@@ -7,20 +7,20 @@ namespace SymeTro
 
         public static byte[] createValneviaXfileFromArchive(byte[] archive, byte[] deviceRawInfo, int version = 0, UInt16 devicePid = 0)
         {
-            byte hedearLength;
+            byte headerLength;
 
 
             List<byte> data = new();
             DateTime now = System.DateTime.Now;
 
             if (version == 2)
-                hedearLength = 25;
+                headerLength = 25;
             else
-                hedearLength = 22;
+                headerLength = 22;
 
             //Header
             data.Add((byte)version);
-            data.Add((byte)(hedearLength - 1));
+            data.Add((byte)(headerLength - 1));
             data.Add(0);
             data.Add(deviceRawInfo[4]);//family
             data.Add(deviceRawInfo[5]);//typeId
@@ -30,10 +30,10 @@ namespace SymeTro
             data.Add((byte)now.Hour);
             data.Add((byte)now.Minute);
             data.Add((byte)now.Second);
-            data.AddRange(ParserUtils.GetBytesForSize(hedearLength, 2));
-            data.AddRange(ParserUtils.GetBytesForSize(hedearLength + deviceRawInfo.Length - 1, 2));//deviceRawInfoEndAddress
-            data.AddRange(ParserUtils.GetBytesForSize(hedearLength + deviceRawInfo.Length, 2));//deviceRawArchiveStartAddress
-            data.AddRange(ParserUtils.GetBytesForSize(hedearLength + deviceRawInfo.Length + archive.Length - 1, 4));//deviceRawArchiveEndAddress
+            data.AddRange(ParserUtils.GetBytesForSize(headerLength, 2));
+            data.AddRange(ParserUtils.GetBytesForSize(headerLength + deviceRawInfo.Length - 1, 2));//deviceRawInfoEndAddress
+            data.AddRange(ParserUtils.GetBytesForSize(headerLength + deviceRawInfo.Length, 2));//deviceRawArchiveStartAddress
+            data.AddRange(ParserUtils.GetBytesForSize(headerLength + deviceRawInfo.Length + archive.Length - 1, 4));//deviceRawArchiveEndAddress
             if (version == 2)
             {
                 data.Add((byte)devicePid);//devicePID
