@@ -470,7 +470,7 @@ namespace SymeTro
             byte batteryLevelByte = 0;
             byte deviceAndOximeterOptionsByte = 0;
 
-            if (ParserUtils.GetDeviceProtocol(deviceRawInfo) == 0)
+            if (ParserUtils.GetDeviceProtocol(deviceRawInfo) == (byte)DeviceProtocol.Ats2004)
             {
                 DeviceType deviceType = GetDeviceType(deviceRawInfo, devicePid);
                 if ((int)deviceType >= 1 && (int)deviceType <= 10)
