@@ -54,16 +54,16 @@ namespace SymeTro
                     var vol = currProtocol.step_FV_base_A.Value / elongationFactor;
                     var flow = currProtocol.ampli_FLUSSO_A.Value / elongationFactor;
 
-                    double divisorBase = 253;
+                    double divisorBase = ParserUtils.AMPLI_VOLUME_SPIRODOC_FAMILY;
                     if ((byte)(ThisDevice.Family) == 192 || ThisDevice.TypeId == DeviceType.MINISPIR_S || ThisDevice.TypeId == DeviceType.SPIROBANK_II_NEW || ThisDevice.TypeId == DeviceType.SPIROBANK_II_BLE ||
                         ((byte)(ThisDevice.Family) == 240 && ThisDevice.TypeId != DeviceType.SPIROLAB_NEW_19 && ThisDevice.TypeId != DeviceType.SPIROLAB_LITE_19 && ThisDevice.TypeId != DeviceType.SPIROLAB_SUPER_19 && ThisDevice.TypeId != DeviceType.SPIROLAB_UK_19 && ThisDevice.TypeId != DeviceType.SPIROLAB_KOREA))
-                        divisorBase = 253;
+                        divisorBase = ParserUtils.AMPLI_VOLUME_SPIRODOC_FAMILY;
                     else
-                        divisorBase = 100;
+                        divisorBase = ParserUtils.AMPLI_VOLUME_SPIROLAB_FAMILY;
 
                     //Tronco di base ->> v==100
                     if (ThisDevice.Family == DeviceFamily.TroncoDiBase)
-                        divisorBase = 100;
+                        divisorBase = ParserUtils.AMPLI_VOLUME_SPIROLAB_FAMILY;
 
                     if (currProtocol.CURVE_FVC_EX != null && currProtocol.CURVE_FVC_IN != null)
                     {

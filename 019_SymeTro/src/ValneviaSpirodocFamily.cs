@@ -350,7 +350,7 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
                             ParserUtils.GetFvcCompressedCurvePoints(1,
                                 currProtocol.CURVE_FVC_EX.BinaryStream,
                                 currProtocol.CURVE_FVC_IN.BinaryStream, currProtocol.CURVE_VT.BinaryStream, stepFV,
-                                ampli_Flu, 253, fs_10000to20000);
+                                ampli_Flu, ParserUtils.AMPLI_VOLUME_SPIRODOC_FAMILY, fs_10000to20000);
                         // fine curve points array
 
                         var currSession =
