@@ -99,7 +99,7 @@ namespace SymeTro
                 }
                 else
                 {
-                    string chr = Char.ConvertFromUtf32((int)0x30);
+                    string chr = Char.ConvertFromUtf32(0x30);
                     stringBuilder.Append(chr);
                 }
             }
