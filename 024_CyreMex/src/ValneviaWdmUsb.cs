@@ -191,7 +191,7 @@ namespace CyreMex
                 ActualPid = valneviaDevice.GetPIDFromDevicename(valneviaDevicePathName, p.Item2);
                 Revision = p.Item2;
             }
-            valneviaDevice.Inizialize_WDM(valneviaDevicePathName, ActualPid);
+            valneviaDevice.Initialize_WDM(valneviaDevicePathName, ActualPid);
 
             return valneviaDeviceFound;
         }
@@ -276,7 +276,7 @@ namespace CyreMex
                 valneviaDevicePathName = devicePathName;
                 ActualPid = valneviaDevice.GetPIDFromDevicename(valneviaDevicePathName, revision);
                 Revision = revision;
-                valneviaDevice.Inizialize_WDM(valneviaDevicePathName, ActualPid);
+                valneviaDevice.Initialize_WDM(valneviaDevicePathName, ActualPid);
             }
             else
             {
