@@ -128,12 +128,12 @@ namespace SymeTro
                     currProtocol.NUMEXP = new ProtocolItem(288 + recordOffset, 2);
                     currProtocol.NUMINS = new ProtocolItem(290 + recordOffset, 2);
 
-                    int lenghts1 = 2 * currProtocol.GetIntValue(Archive, currProtocol.NUMEXP.offset, currProtocol.NUMEXP.Lenght, currEndianess);
-                    currProtocol.CURVE_FVC_EX = new ProtocolItem(292 + recordOffset, lenghts1);
-                    int lenghts2 = 2 * currProtocol.GetIntValue(Archive, currProtocol.NUMINS.offset, currProtocol.NUMINS.Lenght, currEndianess);
-                    currProtocol.CURVE_FVC_IN = new ProtocolItem(currProtocol.CURVE_FVC_EX.offset + currProtocol.CURVE_FVC_EX.Lenght, lenghts2);
-                    int lenghts3 = 2 * currProtocol.GetIntValue(Archive, currProtocol.NUMVT.offset, currProtocol.NUMVT.Lenght, currEndianess);
-                    currProtocol.CURVE_VT = new ProtocolItem(currProtocol.CURVE_FVC_IN.offset + currProtocol.CURVE_FVC_IN.Lenght, lenghts3);
+                    int expCurveLength = 2 * currProtocol.GetIntValue(Archive, currProtocol.NUMEXP.offset, currProtocol.NUMEXP.Lenght, currEndianess);
+                    currProtocol.CURVE_FVC_EX = new ProtocolItem(292 + recordOffset, expCurveLength);
+                    int insCurveLength = 2 * currProtocol.GetIntValue(Archive, currProtocol.NUMINS.offset, currProtocol.NUMINS.Lenght, currEndianess);
+                    currProtocol.CURVE_FVC_IN = new ProtocolItem(currProtocol.CURVE_FVC_EX.offset + currProtocol.CURVE_FVC_EX.Lenght, insCurveLength);
+                    int vtCurveLength = 2 * currProtocol.GetIntValue(Archive, currProtocol.NUMVT.offset, currProtocol.NUMVT.Lenght, currEndianess);
+                    currProtocol.CURVE_VT = new ProtocolItem(currProtocol.CURVE_FVC_IN.offset + currProtocol.CURVE_FVC_IN.Lenght, vtCurveLength);
                 }
                 else
                 {
@@ -150,8 +150,8 @@ namespace SymeTro
 
                     currProtocol.PAR_OXI = new ProtocolItem(182 + recordOffset, 30);
 
-                    int lenghts4 = 4 * currProtocol.GetIntValue(Archive, currProtocol.NUM_OSS.offset, currProtocol.NUM_OSS.Lenght, currEndianess);
-                    currProtocol.CURVE_OSS = new ProtocolItem(222 + recordOffset, lenghts4);
+                    int oxyCurveLength = 4 * currProtocol.GetIntValue(Archive, currProtocol.NUM_OSS.offset, currProtocol.NUM_OSS.Lenght, currEndianess);
+                    currProtocol.CURVE_OSS = new ProtocolItem(222 + recordOffset, oxyCurveLength);
                 }
 
             }
@@ -189,12 +189,12 @@ namespace SymeTro
                     currProtocol.NUMEXP = new ProtocolItem(164 + recordOffset, 2);
                     currProtocol.NUMINS = new ProtocolItem(166 + recordOffset, 2);
 
-                    int lenghts1 = 2 * currProtocol.GetIntValue(Archive, currProtocol.NUMEXP.offset, currProtocol.NUMEXP.Lenght, currEndianess);
-                    currProtocol.CURVE_FVC_EX = new ProtocolItem(168 + recordOffset, lenghts1);
-                    int lenghts2 = 2 * currProtocol.GetIntValue(Archive, currProtocol.NUMINS.offset, currProtocol.NUMINS.Lenght, currEndianess);
-                    currProtocol.CURVE_FVC_IN = new ProtocolItem(currProtocol.CURVE_FVC_EX.offset + currProtocol.CURVE_FVC_EX.Lenght, lenghts2);
-                    int lenghts3 = 2 * currProtocol.GetIntValue(Archive, currProtocol.NUMVT.offset, currProtocol.NUMVT.Lenght, currEndianess);
-                    currProtocol.CURVE_VT = new ProtocolItem(currProtocol.CURVE_FVC_IN.offset + currProtocol.CURVE_FVC_IN.Lenght, lenghts3);
+                    int expCurveLength = 2 * currProtocol.GetIntValue(Archive, currProtocol.NUMEXP.offset, currProtocol.NUMEXP.Lenght, currEndianess);
+                    currProtocol.CURVE_FVC_EX = new ProtocolItem(168 + recordOffset, expCurveLength);
+                    int insCurveLength = 2 * currProtocol.GetIntValue(Archive, currProtocol.NUMINS.offset, currProtocol.NUMINS.Lenght, currEndianess);
+                    currProtocol.CURVE_FVC_IN = new ProtocolItem(currProtocol.CURVE_FVC_EX.offset + currProtocol.CURVE_FVC_EX.Lenght, insCurveLength);
+                    int vtCurveLength = 2 * currProtocol.GetIntValue(Archive, currProtocol.NUMVT.offset, currProtocol.NUMVT.Lenght, currEndianess);
+                    currProtocol.CURVE_VT = new ProtocolItem(currProtocol.CURVE_FVC_IN.offset + currProtocol.CURVE_FVC_IN.Lenght, vtCurveLength);
                 }
                 else
                 {
@@ -211,8 +211,8 @@ namespace SymeTro
 
                     currProtocol.PAR_OXI = new ProtocolItem(58 + recordOffset, 30);
 
-                    int lenghts4 = 4 * currProtocol.GetIntValue(Archive, currProtocol.NUM_OSS.offset, currProtocol.NUM_OSS.Lenght, currEndianess);
-                    currProtocol.CURVE_OSS = new ProtocolItem(98 + recordOffset, lenghts4);
+                    int oxyCurveLength = 4 * currProtocol.GetIntValue(Archive, currProtocol.NUM_OSS.offset, currProtocol.NUM_OSS.Lenght, currEndianess);
+                    currProtocol.CURVE_OSS = new ProtocolItem(98 + recordOffset, oxyCurveLength);
                 }
 
             }
@@ -356,12 +356,12 @@ namespace SymeTro
             currProtocol.NUMEXP = new ProtocolItem(142, 2);
             currProtocol.NUMINS = new ProtocolItem(144, 2);
 
-            int lenghts1 = 2 * currProtocol.GetIntValue(archive, currProtocol.NUMEXP.offset, currProtocol.NUMEXP.Lenght, currEndianess);
-            currProtocol.CURVE_FVC_EX = new ProtocolItem(146, lenghts1);
-            int lenghts2 = 2 * currProtocol.GetIntValue(archive, currProtocol.NUMINS.offset, currProtocol.NUMINS.Lenght, currEndianess);
-            currProtocol.CURVE_FVC_IN = new ProtocolItem(currProtocol.CURVE_FVC_EX.offset + currProtocol.CURVE_FVC_EX.Lenght, lenghts2);
-            int lenghts3 = 2 * currProtocol.GetIntValue(archive, currProtocol.NUMVT.offset, currProtocol.NUMVT.Lenght, currEndianess);
-            currProtocol.CURVE_VT = new ProtocolItem(currProtocol.CURVE_FVC_IN.offset + currProtocol.CURVE_FVC_IN.Lenght, lenghts3);
+            int expCurveLength = 2 * currProtocol.GetIntValue(archive, currProtocol.NUMEXP.offset, currProtocol.NUMEXP.Lenght, currEndianess);
+            currProtocol.CURVE_FVC_EX = new ProtocolItem(146, expCurveLength);
+            int insCurveLength = 2 * currProtocol.GetIntValue(archive, currProtocol.NUMINS.offset, currProtocol.NUMINS.Lenght, currEndianess);
+            currProtocol.CURVE_FVC_IN = new ProtocolItem(currProtocol.CURVE_FVC_EX.offset + currProtocol.CURVE_FVC_EX.Lenght, insCurveLength);
+            int vtCurveLength = 2 * currProtocol.GetIntValue(archive, currProtocol.NUMVT.offset, currProtocol.NUMVT.Lenght, currEndianess);
+            currProtocol.CURVE_VT = new ProtocolItem(currProtocol.CURVE_FVC_IN.offset + currProtocol.CURVE_FVC_IN.Lenght, vtCurveLength);
         }
 
         internal static void GetBleAreaLastStructure(Protocol currProtocol, TestType testType, DeviceInfo deviceInfo)

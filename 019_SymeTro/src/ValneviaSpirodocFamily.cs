@@ -658,10 +658,10 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
                     archive.AddSession(currSession);
 
                 }
-                var precentCompl = (int)((double)n / (double)ListOfRecordsOffset.Count * 100);
+                var percentComplete = (int)((double)n / (double)ListOfRecordsOffset.Count * 100);
                 try
                 {
-                    mContext.Send(Raise_OnParsingProgess, precentCompl);
+                    mContext.Send(Raise_OnParsingProgress, percentComplete);
                 }
                 catch (InvalidAsynchronousStateException e)
                 {
@@ -678,11 +678,11 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
             }
         }
 
-        mContext.Send(Raise_OnParsingProgess, 100);
+        mContext.Send(Raise_OnParsingProgress, 100);
         mContext.Send(Raise_OnArchiveParsingComplete, archive);
     }
 
-    private void Raise_OnParsingProgess(object? state)
+    private void Raise_OnParsingProgress(object? state)
     {
         OnArchiveParsingProgress?.Invoke(this, new ArchiveParsingProgressArgs((int)state));
     }
