@@ -6,15 +6,15 @@ namespace SymeTro
     internal class ProtocolItem
     {
         private int _offset;
-        private int _lenght;
+        private int _length;
 
         /// <summary>
         /// Constructor
         /// </summary>
-        internal ProtocolItem(int offset, int lenght)
+        internal ProtocolItem(int offset, int length)
         {
             _offset = offset;
-            _lenght = lenght;
+            _length = length;
         }
 
         /// <summary>
@@ -27,12 +27,12 @@ namespace SymeTro
         }
 
         /// <summary>
-        /// Lenght within the current buffer
+        /// Length within the current buffer
         /// </summary>
-        internal int Lenght
+        internal int Length
         {
-            get { return _lenght; }
-            set { _lenght = value; }
+            get { return _length; }
+            set { _length = value; }
         }
 
         /// <summary>

@@ -225,19 +225,19 @@ namespace SymeTro
 				currProtocol.NUM_MVV = ParserUtils.CreateProtocolItem(ref localoffset, 2);
 
 				// curves of FVC
-				int curveSize = 2 * currProtocol.GetIntValue(Archive, currProtocol.NUMEXP.offset, currProtocol.NUMEXP.Lenght, currEndianess);
+				int curveSize = 2 * currProtocol.GetIntValue(Archive, currProtocol.NUMEXP.offset, currProtocol.NUMEXP.Length, currEndianess);
 				currProtocol.CURVE_FVC_EX = new ProtocolItem(localoffset, curveSize);
 
-				curveSize = 2 * currProtocol.GetIntValue(Archive, currProtocol.NUMINS.offset, currProtocol.NUMINS.Lenght, currEndianess);
-				currProtocol.CURVE_FVC_IN = new ProtocolItem(currProtocol.CURVE_FVC_EX.offset + currProtocol.CURVE_FVC_EX.Lenght, curveSize);
+				curveSize = 2 * currProtocol.GetIntValue(Archive, currProtocol.NUMINS.offset, currProtocol.NUMINS.Length, currEndianess);
+				currProtocol.CURVE_FVC_IN = new ProtocolItem(currProtocol.CURVE_FVC_EX.offset + currProtocol.CURVE_FVC_EX.Length, curveSize);
 
-				curveSize = 2 * currProtocol.GetIntValue(Archive, currProtocol.NUMVT.offset, currProtocol.NUMVT.Lenght, currEndianess);
-				currProtocol.CURVE_VT = new ProtocolItem(currProtocol.CURVE_FVC_IN.offset + currProtocol.CURVE_FVC_IN.Lenght, curveSize);
+				curveSize = 2 * currProtocol.GetIntValue(Archive, currProtocol.NUMVT.offset, currProtocol.NUMVT.Length, currEndianess);
+				currProtocol.CURVE_VT = new ProtocolItem(currProtocol.CURVE_FVC_IN.offset + currProtocol.CURVE_FVC_IN.Length, curveSize);
 
 				// parameters  of MVVT test
 				curveSize = 16; // setted with a trick because the MVVT parameter array contains: num samples (5) x 3 bytes + 2 results x 2 bytes (result MVVT value, lenght)
 				curveSize *= Archive[currProtocol.NUM_MVV.offset + 1];
-				currProtocol.PAR_MVV = new ProtocolItem(currProtocol.CURVE_VT.offset + currProtocol.CURVE_VT.Lenght, curveSize);
+				currProtocol.PAR_MVV = new ProtocolItem(currProtocol.CURVE_VT.offset + currProtocol.CURVE_VT.Length, curveSize);
 			}
 			else
 			{
@@ -255,7 +255,7 @@ namespace SymeTro
 				localoffset += 10; // skip OXI params: (3 bytes)ArtefactiPulse_1_3 + Lunghezza_di_banda2_After (4 bytes) +  TipoEchogr_supplementaryTest (2 bytes)
 
 				// oximetry curve Value length
-				int curveSize = 4 * currProtocol.GetIntValue(Archive, currProtocol.NUM_OSS.offset, currProtocol.NUM_OSS.Lenght, currEndianess);
+				int curveSize = 4 * currProtocol.GetIntValue(Archive, currProtocol.NUM_OSS.offset, currProtocol.NUM_OSS.Length, currEndianess);
 
 				// curves of OXI
 				currProtocol.CURVE_OSS = new ProtocolItem(localoffset, curveSize);
@@ -268,124 +268,124 @@ namespace SymeTro
 			uint CurrStrucVer = currProtocol.StructureVersion;
 
 			// Ambient temperature value
-			currProtocol.temperature.Value = currProtocol.GetIntValue(currArchive, currProtocol.temperature.offset, currProtocol.temperature.Lenght, currEndianess);
+			currProtocol.temperature.Value = currProtocol.GetIntValue(currArchive, currProtocol.temperature.offset, currProtocol.temperature.Length, currEndianess);
 
 			// Registration date of the record
-			currProtocol.DATAVISIT_g.Value = currProtocol.GetIntValue(currArchive, currProtocol.DATAVISIT_g.offset, currProtocol.DATAVISIT_g.Lenght, currEndianess);
-			currProtocol.DATAVISIT_m.Value = currProtocol.GetIntValue(currArchive, currProtocol.DATAVISIT_m.offset, currProtocol.DATAVISIT_m.Lenght, currEndianess);
-			currProtocol.DATAVISIT_a.Value = currProtocol.GetIntValue(currArchive, currProtocol.DATAVISIT_a.offset, currProtocol.DATAVISIT_a.Lenght, currEndianess);
-			currProtocol.ORE_TEST.Value = currProtocol.GetIntValue(currArchive, currProtocol.ORE_TEST.offset, currProtocol.ORE_TEST.Lenght, currEndianess);
-			currProtocol.MIN_TEST.Value = currProtocol.GetIntValue(currArchive, currProtocol.MIN_TEST.offset, currProtocol.MIN_TEST.Lenght, currEndianess);
-			currProtocol.SEC_TEST.Value = currProtocol.GetIntValue(currArchive, currProtocol.SEC_TEST.offset, currProtocol.SEC_TEST.Lenght, currEndianess);
+			currProtocol.DATAVISIT_g.Value = currProtocol.GetIntValue(currArchive, currProtocol.DATAVISIT_g.offset, currProtocol.DATAVISIT_g.Length, currEndianess);
+			currProtocol.DATAVISIT_m.Value = currProtocol.GetIntValue(currArchive, currProtocol.DATAVISIT_m.offset, currProtocol.DATAVISIT_m.Length, currEndianess);
+			currProtocol.DATAVISIT_a.Value = currProtocol.GetIntValue(currArchive, currProtocol.DATAVISIT_a.offset, currProtocol.DATAVISIT_a.Length, currEndianess);
+			currProtocol.ORE_TEST.Value = currProtocol.GetIntValue(currArchive, currProtocol.ORE_TEST.offset, currProtocol.ORE_TEST.Length, currEndianess);
+			currProtocol.MIN_TEST.Value = currProtocol.GetIntValue(currArchive, currProtocol.MIN_TEST.offset, currProtocol.MIN_TEST.Length, currEndianess);
+			currProtocol.SEC_TEST.Value = currProtocol.GetIntValue(currArchive, currProtocol.SEC_TEST.offset, currProtocol.SEC_TEST.Length, currEndianess);
 
 			if (currProtocol.RecordType == RecordType.MainRecord)
 			{
 				// patient's etnic origin
-				currProtocol.ETNIC_VAL.Value = currProtocol.GetIntValue(currArchive, currProtocol.ETNIC_VAL.offset, currProtocol.ETNIC_VAL.Lenght, currEndianess);
+				currProtocol.ETNIC_VAL.Value = currProtocol.GetIntValue(currArchive, currProtocol.ETNIC_VAL.offset, currProtocol.ETNIC_VAL.Length, currEndianess);
 
 				// patient's gender
-				currProtocol.sesso.Value = (Int32)currProtocol.GetIntValue(currArchive, currProtocol.sesso.offset, currProtocol.sesso.Lenght, currEndianess);
+				currProtocol.sesso.Value = (Int32)currProtocol.GetIntValue(currArchive, currProtocol.sesso.offset, currProtocol.sesso.Length, currEndianess);
 
 				// patient's age
-				currProtocol.eta.Value = (Int32)currProtocol.GetIntValue(currArchive, currProtocol.eta.offset, currProtocol.eta.Lenght, currEndianess);
+				currProtocol.eta.Value = (Int32)currProtocol.GetIntValue(currArchive, currProtocol.eta.offset, currProtocol.eta.Length, currEndianess);
 
 				// patient's birthday
-				currProtocol.DATA_NASC_g.Value = (Int32)currProtocol.GetIntValue(currArchive, currProtocol.DATA_NASC_g.offset, currProtocol.DATA_NASC_g.Lenght, currEndianess);
-				currProtocol.DATA_NASC_m.Value = (Int32)currProtocol.GetIntValue(currArchive, currProtocol.DATA_NASC_m.offset, currProtocol.DATA_NASC_m.Lenght, currEndianess);
-				currProtocol.DATA_NASC_a.Value = (Int32)currProtocol.GetIntValue(currArchive, currProtocol.DATA_NASC_a.offset, currProtocol.DATA_NASC_a.Lenght, currEndianess);
+				currProtocol.DATA_NASC_g.Value = (Int32)currProtocol.GetIntValue(currArchive, currProtocol.DATA_NASC_g.offset, currProtocol.DATA_NASC_g.Length, currEndianess);
+				currProtocol.DATA_NASC_m.Value = (Int32)currProtocol.GetIntValue(currArchive, currProtocol.DATA_NASC_m.offset, currProtocol.DATA_NASC_m.Length, currEndianess);
+				currProtocol.DATA_NASC_a.Value = (Int32)currProtocol.GetIntValue(currArchive, currProtocol.DATA_NASC_a.offset, currProtocol.DATA_NASC_a.Length, currEndianess);
 
 				// patient's height and weight
-				var patientHeight = (Int32)currProtocol.GetIntValue(currArchive, currProtocol.statura.offset, currProtocol.statura.Lenght, currEndianess);
+				var patientHeight = (Int32)currProtocol.GetIntValue(currArchive, currProtocol.statura.offset, currProtocol.statura.Length, currEndianess);
 				currProtocol.statura.Value = (patientHeight == 0) ? 180 : patientHeight; // if 0 then fixed on default height value
-				var patientWeight = (Int32)currProtocol.GetIntValue(currArchive, currProtocol.peso.offset, currProtocol.peso.Lenght, currEndianess);
+				var patientWeight = (Int32)currProtocol.GetIntValue(currArchive, currProtocol.peso.offset, currProtocol.peso.Length, currEndianess);
 				currProtocol.peso.Value = (patientWeight == 0) ? 70 : patientWeight; // if 0 then fixed on default weight value
 
 				// patient's archive  etnic origin
-				currProtocol.etnic_arc.Value = (Int32)currProtocol.GetIntValue(currArchive, currProtocol.etnic_arc.offset, currProtocol.etnic_arc.Lenght, currEndianess);
+				currProtocol.etnic_arc.Value = (Int32)currProtocol.GetIntValue(currArchive, currProtocol.etnic_arc.offset, currProtocol.etnic_arc.Length, currEndianess);
 
 				// patient's VALNEVIA internal identification code (0...99999)
-				currProtocol.cod_ID_VALNEVIA.Value = (Int32)currProtocol.GetIntValue(currArchive, currProtocol.cod_ID_VALNEVIA.offset, currProtocol.cod_ID_VALNEVIA.Lenght, currEndianess);
+				currProtocol.cod_ID_VALNEVIA.Value = (Int32)currProtocol.GetIntValue(currArchive, currProtocol.cod_ID_VALNEVIA.offset, currProtocol.cod_ID_VALNEVIA.Length, currEndianess);
 
 				// patient's external identification code (10 chars max.)
-				currProtocol.cod_ID.BinaryStream = new Byte[(int)currProtocol.cod_ID.Lenght];
-				Array.Copy(currArchive, currProtocol.cod_ID.offset, currProtocol.cod_ID.BinaryStream, 0, currProtocol.cod_ID.Lenght);
+				currProtocol.cod_ID.BinaryStream = new Byte[(int)currProtocol.cod_ID.Length];
+				Array.Copy(currArchive, currProtocol.cod_ID.offset, currProtocol.cod_ID.BinaryStream, 0, currProtocol.cod_ID.Length);
 
 				// patient's internal identification code (0...999999)
-				currProtocol.flag_REC.Value = (Int32)currProtocol.GetIntValue(currArchive, currProtocol.flag_REC.offset, currProtocol.flag_REC.Lenght, currEndianess);
+				currProtocol.flag_REC.Value = (Int32)currProtocol.GetIntValue(currArchive, currProtocol.flag_REC.offset, currProtocol.flag_REC.Length, currEndianess);
 
 				// firmware version
-				currProtocol.FW_ver.Value = currProtocol.GetIntValue(currArchive, currProtocol.FW_ver.offset, currProtocol.FW_ver.Lenght, currEndianess);
+				currProtocol.FW_ver.Value = currProtocol.GetIntValue(currArchive, currProtocol.FW_ver.offset, currProtocol.FW_ver.Length, currEndianess);
 
 				// patient's surname and name, as 40 chars string  (seem unaligned)
-				currProtocol.cognome.BinaryStream = new Byte[(int)currProtocol.cognome.Lenght];
-				Array.Copy(currArchive, currProtocol.cognome.offset, currProtocol.cognome.BinaryStream, 0, currProtocol.cognome.Lenght);
+				currProtocol.cognome.BinaryStream = new Byte[(int)currProtocol.cognome.Length];
+				Array.Copy(currArchive, currProtocol.cognome.offset, currProtocol.cognome.BinaryStream, 0, currProtocol.cognome.Length);
 
-				currProtocol.nome.BinaryStream = new Byte[(int)currProtocol.nome.Lenght];
-				Array.Copy(currArchive, currProtocol.nome.offset, currProtocol.nome.BinaryStream, 0, currProtocol.nome.Lenght);
+				currProtocol.nome.BinaryStream = new Byte[(int)currProtocol.nome.Length];
+				Array.Copy(currArchive, currProtocol.nome.offset, currProtocol.nome.BinaryStream, 0, currProtocol.nome.Length);
 
 				// smokes? (0=not recorded; 1=No; 3=yes)
-				currProtocol.FUMO.Value = currProtocol.GetIntValue(currArchive, currProtocol.FUMO.offset, currProtocol.FUMO.Lenght, currEndianess);
+				currProtocol.FUMO.Value = currProtocol.GetIntValue(currArchive, currProtocol.FUMO.offset, currProtocol.FUMO.Length, currEndianess);
 
 				// Type of echograph (1=CMS600B; 2=Biopac; 3= Spirolab II)
-				currProtocol.SIGARETTE.Value = currProtocol.GetIntValue(currArchive, currProtocol.SIGARETTE.offset, currProtocol.SIGARETTE.Lenght, currEndianess);
+				currProtocol.SIGARETTE.Value = currProtocol.GetIntValue(currArchive, currProtocol.SIGARETTE.offset, currProtocol.SIGARETTE.Length, currEndianess);
 
 				// metric units formatting (0=ours; 1=US)
-				currProtocol.unit_format.Value = currProtocol.GetIntValue(currArchive, currProtocol.unit_format.offset, currProtocol.unit_format.Lenght, currEndianess);
+				currProtocol.unit_format.Value = currProtocol.GetIntValue(currArchive, currProtocol.unit_format.offset, currProtocol.unit_format.Length, currEndianess);
 
 				// name of perfomer
-				currProtocol.autore.Value = currProtocol.GetIntValue(currArchive, currProtocol.autore.offset, currProtocol.autore.Lenght, currEndianess);
+				currProtocol.autore.Value = currProtocol.GetIntValue(currArchive, currProtocol.autore.offset, currProtocol.autore.Length, currEndianess);
 
 				// correction for +/- 6% on FVC value (0=disabled; 1=enabled)
-				currProtocol.CORR_FVC.Value = currProtocol.GetIntValue(currArchive, currProtocol.CORR_FVC.offset, currProtocol.CORR_FVC.Lenght, currEndianess);
+				currProtocol.CORR_FVC.Value = currProtocol.GetIntValue(currArchive, currProtocol.CORR_FVC.offset, currProtocol.CORR_FVC.Length, currEndianess);
 
 				// correction for +/- 6% on FIVC value (0=disabled; 1=enabled)
-				currProtocol.CORR_FIVC.Value = currProtocol.GetIntValue(currArchive, currProtocol.CORR_FIVC.offset, currProtocol.CORR_FIVC.Lenght, currEndianess);
+				currProtocol.CORR_FIVC.Value = currProtocol.GetIntValue(currArchive, currProtocol.CORR_FIVC.offset, currProtocol.CORR_FIVC.Length, currEndianess);
 
 				// Project and Device ID values
-				currProtocol.AAMMGG.Value = currProtocol.GetIntValue(currArchive, currProtocol.AAMMGG.offset, currProtocol.AAMMGG.Lenght, currEndianess);
-				currProtocol.OOMM.Value = currProtocol.GetIntValue(currArchive, currProtocol.OOMM.offset, currProtocol.OOMM.Lenght, currEndianess);
+				currProtocol.AAMMGG.Value = currProtocol.GetIntValue(currArchive, currProtocol.AAMMGG.offset, currProtocol.AAMMGG.Length, currEndianess);
+				currProtocol.OOMM.Value = currProtocol.GetIntValue(currArchive, currProtocol.OOMM.offset, currProtocol.OOMM.Length, currEndianess);
 
 				if (ThisDevice.Family == DeviceFamily.Consumer)
 				{
 					// Turbine type
-					currProtocol.TurbineType.Value = currProtocol.GetIntValue(currArchive, currProtocol.TurbineType.offset, currProtocol.TurbineType.Lenght, currEndianess);
+					currProtocol.TurbineType.Value = currProtocol.GetIntValue(currArchive, currProtocol.TurbineType.offset, currProtocol.TurbineType.Length, currEndianess);
 
 					// Number of tests executed with this turbine
-					currProtocol.ExecutedTests.Value = currProtocol.GetIntValue(currArchive, currProtocol.ExecutedTests.offset, currProtocol.ExecutedTests.Lenght, currEndianess);
+					currProtocol.ExecutedTests.Value = currProtocol.GetIntValue(currArchive, currProtocol.ExecutedTests.offset, currProtocol.ExecutedTests.Length, currEndianess);
 
 					// Turbine batch
-					currProtocol.TurbineBatch.Value = currProtocol.GetIntValue(currArchive, currProtocol.TurbineBatch.offset, currProtocol.TurbineBatch.Lenght, currEndianess);
+					currProtocol.TurbineBatch.Value = currProtocol.GetIntValue(currArchive, currProtocol.TurbineBatch.offset, currProtocol.TurbineBatch.Length, currEndianess);
 
 					// Delta flow in L/mm
-					currProtocol.DeltaFlow.Value = currProtocol.GetIntValue(currArchive, currProtocol.DeltaFlow.offset, currProtocol.DeltaFlow.Lenght, currEndianess);
+					currProtocol.DeltaFlow.Value = currProtocol.GetIntValue(currArchive, currProtocol.DeltaFlow.offset, currProtocol.DeltaFlow.Length, currEndianess);
 
 					// Turbine serial number
-					currProtocol.TurbineSerialNumber.Value = currProtocol.GetIntValue(currArchive, currProtocol.TurbineSerialNumber.offset, currProtocol.TurbineSerialNumber.Lenght, currEndianess);
+					currProtocol.TurbineSerialNumber.Value = currProtocol.GetIntValue(currArchive, currProtocol.TurbineSerialNumber.offset, currProtocol.TurbineSerialNumber.Length, currEndianess);
 
 					// Expiration tag correction factor
-					currProtocol.ExpirationTagCorrection.Value = currProtocol.GetIntValue(currArchive, currProtocol.ExpirationTagCorrection.offset, currProtocol.ExpirationTagCorrection.Lenght, currEndianess);
+					currProtocol.ExpirationTagCorrection.Value = currProtocol.GetIntValue(currArchive, currProtocol.ExpirationTagCorrection.offset, currProtocol.ExpirationTagCorrection.Length, currEndianess);
 
 					// Inspiration tag correction factor
-					currProtocol.InspirationTagCorrection.Value = currProtocol.GetIntValue(currArchive, currProtocol.InspirationTagCorrection.offset, currProtocol.InspirationTagCorrection.Lenght, currEndianess);
+					currProtocol.InspirationTagCorrection.Value = currProtocol.GetIntValue(currArchive, currProtocol.InspirationTagCorrection.offset, currProtocol.InspirationTagCorrection.Length, currEndianess);
 
 					// Calibration date
-					currProtocol.CalibrationTagDate.Value = currProtocol.GetIntValue(currArchive, currProtocol.CalibrationTagDate.offset, currProtocol.CalibrationTagDate.Lenght, currEndianess);
+					currProtocol.CalibrationTagDate.Value = currProtocol.GetIntValue(currArchive, currProtocol.CalibrationTagDate.offset, currProtocol.CalibrationTagDate.Length, currEndianess);
 
 					// Calibration hour
-					currProtocol.CalibrationTagHour.Value = currProtocol.GetIntValue(currArchive, currProtocol.CalibrationTagHour.offset, currProtocol.CalibrationTagHour.Lenght, currEndianess);
+					currProtocol.CalibrationTagHour.Value = currProtocol.GetIntValue(currArchive, currProtocol.CalibrationTagHour.offset, currProtocol.CalibrationTagHour.Length, currEndianess);
 				}
 
 				// resource area reserved for calibration values
 				if (ThisDevice.TypeId == DeviceType.typeSpirolabPlus)
 				{
 					// resource area reserved for calibration temperature value
-					currProtocol.CALIB_TEMPERATURE.Value = currProtocol.GetIntValue(currArchive, currProtocol.CALIB_TEMPERATURE.offset, currProtocol.CALIB_TEMPERATURE.Lenght, currEndianess);
+					currProtocol.CALIB_TEMPERATURE.Value = currProtocol.GetIntValue(currArchive, currProtocol.CALIB_TEMPERATURE.offset, currProtocol.CALIB_TEMPERATURE.Length, currEndianess);
 
 					// resource area reserved for calibration pressure value
-					currProtocol.CALIB_PRESSURE.Value = currProtocol.GetIntValue(currArchive, currProtocol.CALIB_PRESSURE.offset, currProtocol.CALIB_PRESSURE.Lenght, currEndianess);
+					currProtocol.CALIB_PRESSURE.Value = currProtocol.GetIntValue(currArchive, currProtocol.CALIB_PRESSURE.offset, currProtocol.CALIB_PRESSURE.Length, currEndianess);
 
 					// resource area reserved for calibration humidity value
-					currProtocol.CALIB_HUMIDITY.Value = currProtocol.GetIntValue(currArchive, currProtocol.CALIB_HUMIDITY.offset, currProtocol.CALIB_HUMIDITY.Lenght, currEndianess);
+					currProtocol.CALIB_HUMIDITY.Value = currProtocol.GetIntValue(currArchive, currProtocol.CALIB_HUMIDITY.offset, currProtocol.CALIB_HUMIDITY.Length, currEndianess);
 
 					// adjust value if not valid
 					if(currProtocol.CALIB_TEMPERATURE.Value == 0xff)
@@ -404,87 +404,87 @@ namespace SymeTro
 			}
 
 			// Eventual drugs assumed before test (0=none; 1=bronchodilators)
-			currProtocol.FARMACO.Value = currProtocol.GetIntValue(currArchive, currProtocol.FARMACO.offset, currProtocol.FARMACO.Lenght, currEndianess);
+			currProtocol.FARMACO.Value = currProtocol.GetIntValue(currArchive, currProtocol.FARMACO.offset, currProtocol.FARMACO.Length, currEndianess);
 
 			// time after bronchodilating therapy intake (minutes)
-			currProtocol.TIMEPOST.Value = currProtocol.GetIntValue(currArchive, currProtocol.TIMEPOST.offset, currProtocol.TIMEPOST.Lenght, currEndianess);
+			currProtocol.TIMEPOST.Value = currProtocol.GetIntValue(currArchive, currProtocol.TIMEPOST.offset, currProtocol.TIMEPOST.Length, currEndianess);
 
 			// save info test
-			currProtocol.FLTEST.Value = currProtocol.GetIntValue(currArchive, currProtocol.FLTEST.offset, currProtocol.FLTEST.Lenght, currEndianess);
-			currProtocol.FLTEST_2.Value = currProtocol.GetIntValue(currArchive, currProtocol.FLTEST_2.offset, currProtocol.FLTEST_2.Lenght, currEndianess);
-			currProtocol.QUALITY.Value = currProtocol.GetIntValue(currArchive, currProtocol.QUALITY.offset, currProtocol.QUALITY.Lenght, currEndianess);
-			currProtocol.VARIABILITY.Value = currProtocol.GetIntValue(currArchive, currProtocol.VARIABILITY.offset, currProtocol.VARIABILITY.Lenght, currEndianess);
+			currProtocol.FLTEST.Value = currProtocol.GetIntValue(currArchive, currProtocol.FLTEST.offset, currProtocol.FLTEST.Length, currEndianess);
+			currProtocol.FLTEST_2.Value = currProtocol.GetIntValue(currArchive, currProtocol.FLTEST_2.offset, currProtocol.FLTEST_2.Length, currEndianess);
+			currProtocol.QUALITY.Value = currProtocol.GetIntValue(currArchive, currProtocol.QUALITY.offset, currProtocol.QUALITY.Length, currEndianess);
+			currProtocol.VARIABILITY.Value = currProtocol.GetIntValue(currArchive, currProtocol.VARIABILITY.offset, currProtocol.VARIABILITY.Length, currEndianess);
 
 			if (currProtocol.RecordTestType == RecordTestType.Spirometry)
 			{
 				// spirometry parameters array (skipping some parameters values)
-				currProtocol.PAR_FVC.BinaryStream = GetFormattedParameterArray(1, currArchive, currProtocol.PAR_FVC.offset, currProtocol.PAR_FVC.Lenght, currEndianess, TrialTypeCode.FVC);
-				currProtocol.PAR_VC.BinaryStream = GetFormattedParameterArray(1, currArchive, currProtocol.PAR_VC.offset, currProtocol.PAR_VC.Lenght, currEndianess, TrialTypeCode.VC);
+				currProtocol.PAR_FVC.BinaryStream = GetFormattedParameterArray(1, currArchive, currProtocol.PAR_FVC.offset, currProtocol.PAR_FVC.Length, currEndianess, TrialTypeCode.FVC);
+				currProtocol.PAR_VC.BinaryStream = GetFormattedParameterArray(1, currArchive, currProtocol.PAR_VC.offset, currProtocol.PAR_VC.Length, currEndianess, TrialTypeCode.VC);
 
 				// numbers of samples of all curves
-				currProtocol.NUMEXP.Value = currProtocol.GetIntValue(currArchive, currProtocol.NUMEXP.offset, currProtocol.NUMEXP.Lenght, currEndianess);
-				currProtocol.NUMINS.Value = currProtocol.GetIntValue(currArchive, currProtocol.NUMINS.offset, currProtocol.NUMINS.Lenght, currEndianess);
-				currProtocol.NUMVT.Value = currProtocol.GetIntValue(currArchive, currProtocol.NUMVT.offset, currProtocol.NUMVT.Lenght, currEndianess);
+				currProtocol.NUMEXP.Value = currProtocol.GetIntValue(currArchive, currProtocol.NUMEXP.offset, currProtocol.NUMEXP.Length, currEndianess);
+				currProtocol.NUMINS.Value = currProtocol.GetIntValue(currArchive, currProtocol.NUMINS.offset, currProtocol.NUMINS.Length, currEndianess);
+				currProtocol.NUMVT.Value = currProtocol.GetIntValue(currArchive, currProtocol.NUMVT.offset, currProtocol.NUMVT.Length, currEndianess);
 				currProtocol.NUM_MVV.Value = currArchive[currProtocol.NUM_MVV.offset + 1];
 
 				if (currProtocol.isFVCTest(currProtocol.FLTEST.Value, currProtocol))
 				{
 					// curves in result
-					if (currProtocol.CURVE_FVC_EX.Lenght > 0)
+					if (currProtocol.CURVE_FVC_EX.Length > 0)
 					{
-						currProtocol.CURVE_FVC_EX.BinaryStream = new Byte[(int)currProtocol.CURVE_FVC_EX.Lenght];
-						Array.Copy(currArchive, currProtocol.CURVE_FVC_EX.offset, currProtocol.CURVE_FVC_EX.BinaryStream, 0, currProtocol.CURVE_FVC_EX.Lenght);
+						currProtocol.CURVE_FVC_EX.BinaryStream = new Byte[(int)currProtocol.CURVE_FVC_EX.Length];
+						Array.Copy(currArchive, currProtocol.CURVE_FVC_EX.offset, currProtocol.CURVE_FVC_EX.BinaryStream, 0, currProtocol.CURVE_FVC_EX.Length);
 					}
-					if (currProtocol.CURVE_FVC_IN.Lenght > 0)
+					if (currProtocol.CURVE_FVC_IN.Length > 0)
 					{
-						currProtocol.CURVE_FVC_IN.BinaryStream = new Byte[(int)currProtocol.CURVE_FVC_IN.Lenght];
-						Array.Copy(currArchive, currProtocol.CURVE_FVC_IN.offset, currProtocol.CURVE_FVC_IN.BinaryStream, 0, currProtocol.CURVE_FVC_IN.Lenght);
+						currProtocol.CURVE_FVC_IN.BinaryStream = new Byte[(int)currProtocol.CURVE_FVC_IN.Length];
+						Array.Copy(currArchive, currProtocol.CURVE_FVC_IN.offset, currProtocol.CURVE_FVC_IN.BinaryStream, 0, currProtocol.CURVE_FVC_IN.Length);
 					}
-					if (currProtocol.CURVE_VT.Lenght > 0)
+					if (currProtocol.CURVE_VT.Length > 0)
 					{
-						currProtocol.CURVE_VT.BinaryStream = new Byte[(int)currProtocol.CURVE_VT.Lenght];
-						Array.Copy(currArchive, currProtocol.CURVE_VT.offset, currProtocol.CURVE_VT.BinaryStream, 0, currProtocol.CURVE_VT.Lenght);
+						currProtocol.CURVE_VT.BinaryStream = new Byte[(int)currProtocol.CURVE_VT.Length];
+						Array.Copy(currArchive, currProtocol.CURVE_VT.offset, currProtocol.CURVE_VT.BinaryStream, 0, currProtocol.CURVE_VT.Length);
 					}
 				}
 				else if (currProtocol.isVCTest(currProtocol.FLTEST.Value, currProtocol))
 				{
 					// curves in result
-					var IN = currProtocol.CURVE_FVC_EX.Lenght != 0 ? currProtocol.CURVE_FVC_EX : currProtocol.CURVE_FVC_IN;
-					if (IN.Lenght > 0)
+					var IN = currProtocol.CURVE_FVC_EX.Length != 0 ? currProtocol.CURVE_FVC_EX : currProtocol.CURVE_FVC_IN;
+					if (IN.Length > 0)
 					{
-						currProtocol.CURVE_VT.BinaryStream = new Byte[IN.Lenght];
-						Array.Copy(currArchive, IN.offset, currProtocol.CURVE_VT.BinaryStream, 0, IN.Lenght);
+						currProtocol.CURVE_VT.BinaryStream = new Byte[IN.Length];
+						Array.Copy(currArchive, IN.offset, currProtocol.CURVE_VT.BinaryStream, 0, IN.Length);
 					}
 				}
 
 				// MVVT parameters array
-				if (currProtocol.PAR_MVV.Lenght > 0)
+				if (currProtocol.PAR_MVV.Length > 0)
 				{
-					currProtocol.PAR_MVV.BinaryStream = new Byte[(int)currProtocol.PAR_MVV.Lenght];
-					Array.Copy(currArchive, currProtocol.PAR_MVV.offset, currProtocol.PAR_MVV.BinaryStream, 0, currProtocol.PAR_MVV.Lenght);
+					currProtocol.PAR_MVV.BinaryStream = new Byte[(int)currProtocol.PAR_MVV.Length];
+					Array.Copy(currArchive, currProtocol.PAR_MVV.offset, currProtocol.PAR_MVV.BinaryStream, 0, currProtocol.PAR_MVV.Length);
 				}
 			}
 			if (currProtocol.RecordTestType == RecordTestType.Oximetry)
 			{
-				currProtocol.NUM_OSS.Value = currProtocol.GetIntValue(currArchive, currProtocol.NUM_OSS.offset, currProtocol.NUM_OSS.Lenght, currEndianess);
-				currProtocol.STEP_T_OSS.Value = (int)(0.1 * currProtocol.GetIntValue(currArchive, currProtocol.STEP_T_OSS.offset, currProtocol.STEP_T_OSS.Lenght, currEndianess));
-				currProtocol.FIBR_ATRIALE.Value = (int)(currProtocol.GetIntValue(currArchive, currProtocol.FIBR_ATRIALE.offset, currProtocol.FIBR_ATRIALE.Lenght, currEndianess));
-				currProtocol.INFO_OSSI.Value = (int)(currProtocol.GetIntValue(currArchive, currProtocol.INFO_OSSI.offset, currProtocol.INFO_OSSI.Lenght, currEndianess));
-				currProtocol.DURATA_TEST.Value = (int)(currProtocol.GetIntValue(currArchive, currProtocol.DURATA_TEST.offset, currProtocol.DURATA_TEST.Lenght, currEndianess));
-				currProtocol.TEMPO_ANALISI.Value = (int)(currProtocol.GetIntValue(currArchive, currProtocol.TEMPO_ANALISI.offset, currProtocol.TEMPO_ANALISI.Lenght, currEndianess));
+				currProtocol.NUM_OSS.Value = currProtocol.GetIntValue(currArchive, currProtocol.NUM_OSS.offset, currProtocol.NUM_OSS.Length, currEndianess);
+				currProtocol.STEP_T_OSS.Value = (int)(0.1 * currProtocol.GetIntValue(currArchive, currProtocol.STEP_T_OSS.offset, currProtocol.STEP_T_OSS.Length, currEndianess));
+				currProtocol.FIBR_ATRIALE.Value = (int)(currProtocol.GetIntValue(currArchive, currProtocol.FIBR_ATRIALE.offset, currProtocol.FIBR_ATRIALE.Length, currEndianess));
+				currProtocol.INFO_OSSI.Value = (int)(currProtocol.GetIntValue(currArchive, currProtocol.INFO_OSSI.offset, currProtocol.INFO_OSSI.Length, currEndianess));
+				currProtocol.DURATA_TEST.Value = (int)(currProtocol.GetIntValue(currArchive, currProtocol.DURATA_TEST.offset, currProtocol.DURATA_TEST.Length, currEndianess));
+				currProtocol.TEMPO_ANALISI.Value = (int)(currProtocol.GetIntValue(currArchive, currProtocol.TEMPO_ANALISI.offset, currProtocol.TEMPO_ANALISI.Length, currEndianess));
 
 				currProtocol.PAR_OXI.BinaryStream = GetFormattedParameterArray(
 					1,
 					currArchive,
 					currProtocol.PAR_OXI.offset,
-					currProtocol.PAR_OXI.Lenght,
+					currProtocol.PAR_OXI.Length,
 					currEndianess,
 					TrialTypeCode.Oximetry);
 
-				if (currProtocol.CURVE_OSS.Lenght > 0)
+				if (currProtocol.CURVE_OSS.Length > 0)
 				{
-					currProtocol.CURVE_OSS.BinaryStream = new Byte[(int)currProtocol.CURVE_OSS.Lenght];
-					Array.Copy(currArchive, currProtocol.CURVE_OSS.offset, currProtocol.CURVE_OSS.BinaryStream, 0, currProtocol.CURVE_OSS.Lenght);
+					currProtocol.CURVE_OSS.BinaryStream = new Byte[(int)currProtocol.CURVE_OSS.Length];
+					Array.Copy(currArchive, currProtocol.CURVE_OSS.offset, currProtocol.CURVE_OSS.BinaryStream, 0, currProtocol.CURVE_OSS.Length);
 				}
 			}
 		}
@@ -533,14 +533,14 @@ namespace SymeTro
 				localoffset += 2; // skip NUM_MVV
 
 				// curves of FVC
-				int curveSize = 2 * currProtocol.GetIntValue(archive, currProtocol.NUMEXP.offset, currProtocol.NUMEXP.Lenght, currEndianess);
+				int curveSize = 2 * currProtocol.GetIntValue(archive, currProtocol.NUMEXP.offset, currProtocol.NUMEXP.Length, currEndianess);
 				currProtocol.CURVE_FVC_EX = new ProtocolItem(localoffset, curveSize);
 
-				curveSize = 2 * currProtocol.GetIntValue(archive, currProtocol.NUMINS.offset, currProtocol.NUMINS.Lenght, currEndianess);
-				currProtocol.CURVE_FVC_IN = new ProtocolItem(currProtocol.CURVE_FVC_EX.offset + currProtocol.CURVE_FVC_EX.Lenght, curveSize);
+				curveSize = 2 * currProtocol.GetIntValue(archive, currProtocol.NUMINS.offset, currProtocol.NUMINS.Length, currEndianess);
+				currProtocol.CURVE_FVC_IN = new ProtocolItem(currProtocol.CURVE_FVC_EX.offset + currProtocol.CURVE_FVC_EX.Length, curveSize);
 
-				curveSize = 2 * currProtocol.GetIntValue(archive, currProtocol.NUMVT.offset, currProtocol.NUMVT.Lenght, currEndianess);
-				currProtocol.CURVE_VT = new ProtocolItem(currProtocol.CURVE_FVC_IN.offset + currProtocol.CURVE_FVC_IN.Lenght, curveSize);
+				curveSize = 2 * currProtocol.GetIntValue(archive, currProtocol.NUMVT.offset, currProtocol.NUMVT.Length, currEndianess);
+				currProtocol.CURVE_VT = new ProtocolItem(currProtocol.CURVE_FVC_IN.offset + currProtocol.CURVE_FVC_IN.Length, curveSize);
 			}
 		}
 
@@ -560,37 +560,37 @@ namespace SymeTro
 			currProtocol.VARIABILITY.Value = currProtocol.GetIntValue(buffer[currProtocol.VARIABILITY.offset], buffer[currProtocol.VARIABILITY.offset + 1], currEndianess);
 
 			// spirometry parameters array (skipping some parameters values)
-			currProtocol.PAR_FVC.BinaryStream = GetFormattedParameterArray(1, buffer, currProtocol.PAR_FVC.offset, currProtocol.PAR_FVC.Lenght, currEndianess, TrialTypeCode.FVC);
-			currProtocol.PAR_VC.BinaryStream = GetFormattedParameterArray(1, buffer, currProtocol.PAR_VC.offset, currProtocol.PAR_VC.Lenght, currEndianess, TrialTypeCode.VC);
-			currProtocol.PAR_MVV.BinaryStream = GetFormattedParameterArray(1, buffer, currProtocol.PAR_MVV.offset, currProtocol.PAR_MVV.Lenght, currEndianess, TrialTypeCode.MVV);
+			currProtocol.PAR_FVC.BinaryStream = GetFormattedParameterArray(1, buffer, currProtocol.PAR_FVC.offset, currProtocol.PAR_FVC.Length, currEndianess, TrialTypeCode.FVC);
+			currProtocol.PAR_VC.BinaryStream = GetFormattedParameterArray(1, buffer, currProtocol.PAR_VC.offset, currProtocol.PAR_VC.Length, currEndianess, TrialTypeCode.VC);
+			currProtocol.PAR_MVV.BinaryStream = GetFormattedParameterArray(1, buffer, currProtocol.PAR_MVV.offset, currProtocol.PAR_MVV.Length, currEndianess, TrialTypeCode.MVV);
 
 			// best results of test
 			currProtocol.FVC.Value = currProtocol.GetIntValue(buffer[currProtocol.FVC.offset], buffer[currProtocol.FVC.offset + 1], currEndianess);
 			currProtocol.FEV1.Value = currProtocol.GetIntValue(buffer[currProtocol.FEV1.offset], buffer[currProtocol.FEV1.offset + 1], currEndianess);
 			currProtocol.PEF.Value = currProtocol.GetIntValue(buffer[currProtocol.PEF.offset], buffer[currProtocol.PEF.offset + 1], currEndianess);
-			currProtocol.PEFTIME.Value = (int)(currProtocol.GetIntValue(buffer, currProtocol.PEFTIME.offset, currProtocol.PEFTIME.Lenght, currEndianess));
+			currProtocol.PEFTIME.Value = (int)(currProtocol.GetIntValue(buffer, currProtocol.PEFTIME.offset, currProtocol.PEFTIME.Length, currEndianess));
 
 			// numbers of samples of all curves
 			if (currProtocol.isFVCTest(currProtocol.FLTEST.Value, currProtocol))
 			{
-				currProtocol.NUMEXP.Value = currProtocol.GetIntValue(buffer, currProtocol.NUMEXP.offset, currProtocol.NUMEXP.Lenght, currEndianess);
-				currProtocol.NUMINS.Value = currProtocol.GetIntValue(buffer, currProtocol.NUMINS.offset, currProtocol.NUMINS.Lenght, currEndianess);
+				currProtocol.NUMEXP.Value = currProtocol.GetIntValue(buffer, currProtocol.NUMEXP.offset, currProtocol.NUMEXP.Length, currEndianess);
+				currProtocol.NUMINS.Value = currProtocol.GetIntValue(buffer, currProtocol.NUMINS.offset, currProtocol.NUMINS.Length, currEndianess);
 
 				// curves in result
-				if (currProtocol.CURVE_FVC_EX.Lenght > 0)
+				if (currProtocol.CURVE_FVC_EX.Length > 0)
 				{
-					currProtocol.CURVE_FVC_EX.BinaryStream = new Byte[(int)currProtocol.CURVE_FVC_EX.Lenght];
-					Array.Copy(buffer, currProtocol.CURVE_FVC_EX.offset, currProtocol.CURVE_FVC_EX.BinaryStream, 0, currProtocol.CURVE_FVC_EX.Lenght);
+					currProtocol.CURVE_FVC_EX.BinaryStream = new Byte[(int)currProtocol.CURVE_FVC_EX.Length];
+					Array.Copy(buffer, currProtocol.CURVE_FVC_EX.offset, currProtocol.CURVE_FVC_EX.BinaryStream, 0, currProtocol.CURVE_FVC_EX.Length);
 				}
-				if (currProtocol.CURVE_FVC_IN.Lenght > 0)
+				if (currProtocol.CURVE_FVC_IN.Length > 0)
 				{
-					currProtocol.CURVE_FVC_IN.BinaryStream = new Byte[(int)currProtocol.CURVE_FVC_IN.Lenght];
-					Array.Copy(buffer, currProtocol.CURVE_FVC_IN.offset, currProtocol.CURVE_FVC_IN.BinaryStream, 0, currProtocol.CURVE_FVC_IN.Lenght);
+					currProtocol.CURVE_FVC_IN.BinaryStream = new Byte[(int)currProtocol.CURVE_FVC_IN.Length];
+					Array.Copy(buffer, currProtocol.CURVE_FVC_IN.offset, currProtocol.CURVE_FVC_IN.BinaryStream, 0, currProtocol.CURVE_FVC_IN.Length);
 				}
-				if (currProtocol.CURVE_VT.Lenght > 0)
+				if (currProtocol.CURVE_VT.Length > 0)
 				{
-					currProtocol.CURVE_VT.BinaryStream = new Byte[(int)currProtocol.CURVE_VT.Lenght];
-					Array.Copy(buffer, currProtocol.CURVE_VT.offset, currProtocol.CURVE_VT.BinaryStream, 0, currProtocol.CURVE_VT.Lenght);
+					currProtocol.CURVE_VT.BinaryStream = new Byte[(int)currProtocol.CURVE_VT.Length];
+					Array.Copy(buffer, currProtocol.CURVE_VT.offset, currProtocol.CURVE_VT.BinaryStream, 0, currProtocol.CURVE_VT.Length);
 				}
 			}
 		}

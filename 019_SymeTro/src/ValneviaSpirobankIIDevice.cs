@@ -128,12 +128,12 @@ namespace SymeTro
                     currProtocol.NUMEXP = new ProtocolItem(288 + recordOffset, 2);
                     currProtocol.NUMINS = new ProtocolItem(290 + recordOffset, 2);
 
-                    int expCurveLength = 2 * currProtocol.GetIntValue(Archive, currProtocol.NUMEXP.offset, currProtocol.NUMEXP.Lenght, currEndianess);
+                    int expCurveLength = 2 * currProtocol.GetIntValue(Archive, currProtocol.NUMEXP.offset, currProtocol.NUMEXP.Length, currEndianess);
                     currProtocol.CURVE_FVC_EX = new ProtocolItem(292 + recordOffset, expCurveLength);
-                    int insCurveLength = 2 * currProtocol.GetIntValue(Archive, currProtocol.NUMINS.offset, currProtocol.NUMINS.Lenght, currEndianess);
-                    currProtocol.CURVE_FVC_IN = new ProtocolItem(currProtocol.CURVE_FVC_EX.offset + currProtocol.CURVE_FVC_EX.Lenght, insCurveLength);
-                    int vtCurveLength = 2 * currProtocol.GetIntValue(Archive, currProtocol.NUMVT.offset, currProtocol.NUMVT.Lenght, currEndianess);
-                    currProtocol.CURVE_VT = new ProtocolItem(currProtocol.CURVE_FVC_IN.offset + currProtocol.CURVE_FVC_IN.Lenght, vtCurveLength);
+                    int insCurveLength = 2 * currProtocol.GetIntValue(Archive, currProtocol.NUMINS.offset, currProtocol.NUMINS.Length, currEndianess);
+                    currProtocol.CURVE_FVC_IN = new ProtocolItem(currProtocol.CURVE_FVC_EX.offset + currProtocol.CURVE_FVC_EX.Length, insCurveLength);
+                    int vtCurveLength = 2 * currProtocol.GetIntValue(Archive, currProtocol.NUMVT.offset, currProtocol.NUMVT.Length, currEndianess);
+                    currProtocol.CURVE_VT = new ProtocolItem(currProtocol.CURVE_FVC_IN.offset + currProtocol.CURVE_FVC_IN.Length, vtCurveLength);
                 }
                 else
                 {
@@ -150,7 +150,7 @@ namespace SymeTro
 
                     currProtocol.PAR_OXI = new ProtocolItem(182 + recordOffset, 30);
 
-                    int oxyCurveLength = 4 * currProtocol.GetIntValue(Archive, currProtocol.NUM_OSS.offset, currProtocol.NUM_OSS.Lenght, currEndianess);
+                    int oxyCurveLength = 4 * currProtocol.GetIntValue(Archive, currProtocol.NUM_OSS.offset, currProtocol.NUM_OSS.Length, currEndianess);
                     currProtocol.CURVE_OSS = new ProtocolItem(222 + recordOffset, oxyCurveLength);
                 }
 
@@ -189,12 +189,12 @@ namespace SymeTro
                     currProtocol.NUMEXP = new ProtocolItem(164 + recordOffset, 2);
                     currProtocol.NUMINS = new ProtocolItem(166 + recordOffset, 2);
 
-                    int expCurveLength = 2 * currProtocol.GetIntValue(Archive, currProtocol.NUMEXP.offset, currProtocol.NUMEXP.Lenght, currEndianess);
+                    int expCurveLength = 2 * currProtocol.GetIntValue(Archive, currProtocol.NUMEXP.offset, currProtocol.NUMEXP.Length, currEndianess);
                     currProtocol.CURVE_FVC_EX = new ProtocolItem(168 + recordOffset, expCurveLength);
-                    int insCurveLength = 2 * currProtocol.GetIntValue(Archive, currProtocol.NUMINS.offset, currProtocol.NUMINS.Lenght, currEndianess);
-                    currProtocol.CURVE_FVC_IN = new ProtocolItem(currProtocol.CURVE_FVC_EX.offset + currProtocol.CURVE_FVC_EX.Lenght, insCurveLength);
-                    int vtCurveLength = 2 * currProtocol.GetIntValue(Archive, currProtocol.NUMVT.offset, currProtocol.NUMVT.Lenght, currEndianess);
-                    currProtocol.CURVE_VT = new ProtocolItem(currProtocol.CURVE_FVC_IN.offset + currProtocol.CURVE_FVC_IN.Lenght, vtCurveLength);
+                    int insCurveLength = 2 * currProtocol.GetIntValue(Archive, currProtocol.NUMINS.offset, currProtocol.NUMINS.Length, currEndianess);
+                    currProtocol.CURVE_FVC_IN = new ProtocolItem(currProtocol.CURVE_FVC_EX.offset + currProtocol.CURVE_FVC_EX.Length, insCurveLength);
+                    int vtCurveLength = 2 * currProtocol.GetIntValue(Archive, currProtocol.NUMVT.offset, currProtocol.NUMVT.Length, currEndianess);
+                    currProtocol.CURVE_VT = new ProtocolItem(currProtocol.CURVE_FVC_IN.offset + currProtocol.CURVE_FVC_IN.Length, vtCurveLength);
                 }
                 else
                 {
@@ -211,7 +211,7 @@ namespace SymeTro
 
                     currProtocol.PAR_OXI = new ProtocolItem(58 + recordOffset, 30);
 
-                    int oxyCurveLength = 4 * currProtocol.GetIntValue(Archive, currProtocol.NUM_OSS.offset, currProtocol.NUM_OSS.Lenght, currEndianess);
+                    int oxyCurveLength = 4 * currProtocol.GetIntValue(Archive, currProtocol.NUM_OSS.offset, currProtocol.NUM_OSS.Length, currEndianess);
                     currProtocol.CURVE_OSS = new ProtocolItem(98 + recordOffset, oxyCurveLength);
                 }
 
@@ -220,113 +220,113 @@ namespace SymeTro
 
         internal static void GetUsbArchiveRawValues(byte[] currArchive, Protocol currProtocol, Endianness currEndianess)
         {
-            currProtocol.temperature.Value = currProtocol.GetIntValue(currArchive, currProtocol.temperature.offset, currProtocol.temperature.Lenght, currEndianess);
-            currProtocol.DATAVISIT_g.Value = currProtocol.GetIntValue(currArchive, currProtocol.DATAVISIT_g.offset, currProtocol.DATAVISIT_g.Lenght, currEndianess);
-            currProtocol.DATAVISIT_m.Value = currProtocol.GetIntValue(currArchive, currProtocol.DATAVISIT_m.offset, currProtocol.DATAVISIT_m.Lenght, currEndianess);
-            currProtocol.DATAVISIT_a.Value = currProtocol.GetIntValue(currArchive, currProtocol.DATAVISIT_a.offset, currProtocol.DATAVISIT_a.Lenght, currEndianess);
-            currProtocol.ORE_TEST.Value = currProtocol.GetIntValue(currArchive, currProtocol.ORE_TEST.offset, currProtocol.ORE_TEST.Lenght, currEndianess);
-            currProtocol.MIN_TEST.Value = currProtocol.GetIntValue(currArchive, currProtocol.MIN_TEST.offset, currProtocol.MIN_TEST.Lenght, currEndianess);
-            currProtocol.SEC_TEST.Value = currProtocol.GetIntValue(currArchive, currProtocol.SEC_TEST.offset, currProtocol.SEC_TEST.Lenght, currEndianess);
+            currProtocol.temperature.Value = currProtocol.GetIntValue(currArchive, currProtocol.temperature.offset, currProtocol.temperature.Length, currEndianess);
+            currProtocol.DATAVISIT_g.Value = currProtocol.GetIntValue(currArchive, currProtocol.DATAVISIT_g.offset, currProtocol.DATAVISIT_g.Length, currEndianess);
+            currProtocol.DATAVISIT_m.Value = currProtocol.GetIntValue(currArchive, currProtocol.DATAVISIT_m.offset, currProtocol.DATAVISIT_m.Length, currEndianess);
+            currProtocol.DATAVISIT_a.Value = currProtocol.GetIntValue(currArchive, currProtocol.DATAVISIT_a.offset, currProtocol.DATAVISIT_a.Length, currEndianess);
+            currProtocol.ORE_TEST.Value = currProtocol.GetIntValue(currArchive, currProtocol.ORE_TEST.offset, currProtocol.ORE_TEST.Length, currEndianess);
+            currProtocol.MIN_TEST.Value = currProtocol.GetIntValue(currArchive, currProtocol.MIN_TEST.offset, currProtocol.MIN_TEST.Length, currEndianess);
+            currProtocol.SEC_TEST.Value = currProtocol.GetIntValue(currArchive, currProtocol.SEC_TEST.offset, currProtocol.SEC_TEST.Length, currEndianess);
 
             if (currProtocol.RecordType == RecordType.MainRecord)
             {
-                currProtocol.ETNIC_VAL.Value = currProtocol.GetIntValue(currArchive, currProtocol.ETNIC_VAL.offset, currProtocol.ETNIC_VAL.Lenght, currEndianess);
-                currProtocol.sesso.Value = currProtocol.GetIntValue(currArchive, currProtocol.sesso.offset, currProtocol.sesso.Lenght, currEndianess);
-                currProtocol.eta.Value = currProtocol.GetIntValue(currArchive, currProtocol.eta.offset, currProtocol.eta.Lenght, currEndianess);
-                currProtocol.DATA_NASC_g.Value = currProtocol.GetIntValue(currArchive, currProtocol.DATA_NASC_g.offset, currProtocol.DATA_NASC_g.Lenght, currEndianess);
-                currProtocol.DATA_NASC_m.Value = currProtocol.GetIntValue(currArchive, currProtocol.DATA_NASC_m.offset, currProtocol.DATA_NASC_m.Lenght, currEndianess);
-                currProtocol.DATA_NASC_a.Value = currProtocol.GetIntValue(currArchive, currProtocol.DATA_NASC_a.offset, currProtocol.DATA_NASC_a.Lenght, currEndianess);
-                int statura = currProtocol.GetIntValue(currArchive, currProtocol.statura.offset, currProtocol.statura.Lenght, currEndianess);
+                currProtocol.ETNIC_VAL.Value = currProtocol.GetIntValue(currArchive, currProtocol.ETNIC_VAL.offset, currProtocol.ETNIC_VAL.Length, currEndianess);
+                currProtocol.sesso.Value = currProtocol.GetIntValue(currArchive, currProtocol.sesso.offset, currProtocol.sesso.Length, currEndianess);
+                currProtocol.eta.Value = currProtocol.GetIntValue(currArchive, currProtocol.eta.offset, currProtocol.eta.Length, currEndianess);
+                currProtocol.DATA_NASC_g.Value = currProtocol.GetIntValue(currArchive, currProtocol.DATA_NASC_g.offset, currProtocol.DATA_NASC_g.Length, currEndianess);
+                currProtocol.DATA_NASC_m.Value = currProtocol.GetIntValue(currArchive, currProtocol.DATA_NASC_m.offset, currProtocol.DATA_NASC_m.Length, currEndianess);
+                currProtocol.DATA_NASC_a.Value = currProtocol.GetIntValue(currArchive, currProtocol.DATA_NASC_a.offset, currProtocol.DATA_NASC_a.Length, currEndianess);
+                int statura = currProtocol.GetIntValue(currArchive, currProtocol.statura.offset, currProtocol.statura.Length, currEndianess);
                 currProtocol.statura.Value = statura == 0 ? 180 : statura;
-                int peso = currProtocol.GetIntValue(currArchive, currProtocol.peso.offset, currProtocol.peso.Lenght, currEndianess);
+                int peso = currProtocol.GetIntValue(currArchive, currProtocol.peso.offset, currProtocol.peso.Length, currEndianess);
                 currProtocol.peso.Value = peso == 0 ? 70 : peso;
-                currProtocol.etnic_arc.Value = currProtocol.GetIntValue(currArchive, currProtocol.etnic_arc.offset, currProtocol.etnic_arc.Lenght, currEndianess);
-                currProtocol.cod_ID.Value = currProtocol.GetIntValue(currArchive, currProtocol.cod_ID.offset, currProtocol.cod_ID.Lenght, currEndianess);
-                currProtocol.cod_ID_PC.BinaryStream = new byte[currProtocol.cod_ID_PC.Lenght];
-                Array.Copy(currArchive, currProtocol.cod_ID_PC.offset, currProtocol.cod_ID_PC.BinaryStream, 0, currProtocol.cod_ID_PC.Lenght);
-                currProtocol.flag_REC.Value = currProtocol.GetIntValue(currArchive, currProtocol.flag_REC.offset, currProtocol.flag_REC.Lenght, currEndianess);
-                currProtocol.SINTOMI.Value = currProtocol.GetIntValue(currArchive, currProtocol.SINTOMI.offset, currProtocol.SINTOMI.Lenght, currEndianess);
-                currProtocol.RISPOSTE.Value = currProtocol.GetIntValue(currArchive, currProtocol.RISPOSTE.offset, currProtocol.RISPOSTE.Lenght, currEndianess);
-                currProtocol.MMRC_DISPNEA.Value = currProtocol.GetIntValue(currArchive, currProtocol.MMRC_DISPNEA.offset, currProtocol.MMRC_DISPNEA.Lenght, currEndianess);
-                currProtocol.cognome.BinaryStream = new byte[currProtocol.cognome.Lenght];
-                Array.Copy(currArchive, currProtocol.cognome.offset, currProtocol.cognome.BinaryStream, 0, currProtocol.cognome.Lenght);
-                currProtocol.nome.BinaryStream = new byte[currProtocol.nome.Lenght];
-                Array.Copy(currArchive, currProtocol.nome.offset, currProtocol.nome.BinaryStream, 0, currProtocol.nome.Lenght);
-                currProtocol.FUMO.Value = currProtocol.GetIntValue(currArchive, currProtocol.FUMO.offset, currProtocol.FUMO.Lenght, currEndianess);
-                currProtocol.SIGARETTE.Value = currProtocol.GetIntValue(currArchive, currProtocol.SIGARETTE.offset, currProtocol.SIGARETTE.Lenght, currEndianess);
+                currProtocol.etnic_arc.Value = currProtocol.GetIntValue(currArchive, currProtocol.etnic_arc.offset, currProtocol.etnic_arc.Length, currEndianess);
+                currProtocol.cod_ID.Value = currProtocol.GetIntValue(currArchive, currProtocol.cod_ID.offset, currProtocol.cod_ID.Length, currEndianess);
+                currProtocol.cod_ID_PC.BinaryStream = new byte[currProtocol.cod_ID_PC.Length];
+                Array.Copy(currArchive, currProtocol.cod_ID_PC.offset, currProtocol.cod_ID_PC.BinaryStream, 0, currProtocol.cod_ID_PC.Length);
+                currProtocol.flag_REC.Value = currProtocol.GetIntValue(currArchive, currProtocol.flag_REC.offset, currProtocol.flag_REC.Length, currEndianess);
+                currProtocol.SINTOMI.Value = currProtocol.GetIntValue(currArchive, currProtocol.SINTOMI.offset, currProtocol.SINTOMI.Length, currEndianess);
+                currProtocol.RISPOSTE.Value = currProtocol.GetIntValue(currArchive, currProtocol.RISPOSTE.offset, currProtocol.RISPOSTE.Length, currEndianess);
+                currProtocol.MMRC_DISPNEA.Value = currProtocol.GetIntValue(currArchive, currProtocol.MMRC_DISPNEA.offset, currProtocol.MMRC_DISPNEA.Length, currEndianess);
+                currProtocol.cognome.BinaryStream = new byte[currProtocol.cognome.Length];
+                Array.Copy(currArchive, currProtocol.cognome.offset, currProtocol.cognome.BinaryStream, 0, currProtocol.cognome.Length);
+                currProtocol.nome.BinaryStream = new byte[currProtocol.nome.Length];
+                Array.Copy(currArchive, currProtocol.nome.offset, currProtocol.nome.BinaryStream, 0, currProtocol.nome.Length);
+                currProtocol.FUMO.Value = currProtocol.GetIntValue(currArchive, currProtocol.FUMO.offset, currProtocol.FUMO.Length, currEndianess);
+                currProtocol.SIGARETTE.Value = currProtocol.GetIntValue(currArchive, currProtocol.SIGARETTE.offset, currProtocol.SIGARETTE.Length, currEndianess);
             }
 
-            currProtocol.FARMACO.Value = currProtocol.GetIntValue(currArchive, currProtocol.FARMACO.offset, currProtocol.FARMACO.Lenght, currEndianess);
-            currProtocol.TIMEPOST.Value = currProtocol.GetIntValue(currArchive, currProtocol.TIMEPOST.offset, currProtocol.TIMEPOST.Lenght, currEndianess);
+            currProtocol.FARMACO.Value = currProtocol.GetIntValue(currArchive, currProtocol.FARMACO.offset, currProtocol.FARMACO.Length, currEndianess);
+            currProtocol.TIMEPOST.Value = currProtocol.GetIntValue(currArchive, currProtocol.TIMEPOST.offset, currProtocol.TIMEPOST.Length, currEndianess);
 
             if (currProtocol.RecordType == RecordType.MainRecord)
             {
-                currProtocol.unit_format.Value = currProtocol.GetIntValue(currArchive, currProtocol.unit_format.offset, currProtocol.unit_format.Lenght, currEndianess);
-                currProtocol.autore.Value = currProtocol.GetIntValue(currArchive, currProtocol.autore.offset, currProtocol.autore.Lenght, currEndianess);
-                currProtocol.CORR_FVC.Value = currProtocol.GetIntValue(currArchive, currProtocol.CORR_FVC.offset, currProtocol.CORR_FVC.Lenght, currEndianess);
-                currProtocol.CORR_FIVC.Value = currProtocol.GetIntValue(currArchive, currProtocol.CORR_FIVC.offset, currProtocol.CORR_FIVC.Lenght, currEndianess);
-                currProtocol.AAMMGG.Value = currProtocol.GetIntValue(currArchive, currProtocol.AAMMGG.offset, currProtocol.AAMMGG.Lenght, currEndianess);
-                currProtocol.OOMM.Value = currProtocol.GetIntValue(currArchive, currProtocol.OOMM.offset, currProtocol.OOMM.Lenght, currEndianess);
+                currProtocol.unit_format.Value = currProtocol.GetIntValue(currArchive, currProtocol.unit_format.offset, currProtocol.unit_format.Length, currEndianess);
+                currProtocol.autore.Value = currProtocol.GetIntValue(currArchive, currProtocol.autore.offset, currProtocol.autore.Length, currEndianess);
+                currProtocol.CORR_FVC.Value = currProtocol.GetIntValue(currArchive, currProtocol.CORR_FVC.offset, currProtocol.CORR_FVC.Length, currEndianess);
+                currProtocol.CORR_FIVC.Value = currProtocol.GetIntValue(currArchive, currProtocol.CORR_FIVC.offset, currProtocol.CORR_FIVC.Length, currEndianess);
+                currProtocol.AAMMGG.Value = currProtocol.GetIntValue(currArchive, currProtocol.AAMMGG.offset, currProtocol.AAMMGG.Length, currEndianess);
+                currProtocol.OOMM.Value = currProtocol.GetIntValue(currArchive, currProtocol.OOMM.offset, currProtocol.OOMM.Length, currEndianess);
             }
 
-            currProtocol.FLTEST.Value = currProtocol.GetIntValue(currArchive, currProtocol.FLTEST.offset, currProtocol.FLTEST.Lenght, currEndianess);
-            currProtocol.FLTEST_2.Value = currProtocol.GetIntValue(currArchive, currProtocol.FLTEST_2.offset, currProtocol.FLTEST_2.Lenght, currEndianess);
-            currProtocol.QUALITY.Value = currProtocol.GetIntValue(currArchive, currProtocol.QUALITY.offset, currProtocol.QUALITY.Lenght, currEndianess);
-            currProtocol.VARIABILITY.Value = currProtocol.GetIntValue(currArchive, currProtocol.VARIABILITY.offset, currProtocol.VARIABILITY.Lenght, currEndianess);
+            currProtocol.FLTEST.Value = currProtocol.GetIntValue(currArchive, currProtocol.FLTEST.offset, currProtocol.FLTEST.Length, currEndianess);
+            currProtocol.FLTEST_2.Value = currProtocol.GetIntValue(currArchive, currProtocol.FLTEST_2.offset, currProtocol.FLTEST_2.Length, currEndianess);
+            currProtocol.QUALITY.Value = currProtocol.GetIntValue(currArchive, currProtocol.QUALITY.offset, currProtocol.QUALITY.Length, currEndianess);
+            currProtocol.VARIABILITY.Value = currProtocol.GetIntValue(currArchive, currProtocol.VARIABILITY.offset, currProtocol.VARIABILITY.Length, currEndianess);
 
             if (currProtocol.RecordTestType == RecordTestType.Spirometry)
             {
-                currProtocol.PAR_FVC.BinaryStream = GetFormattedParameterArray(1, currArchive, currProtocol.PAR_FVC.offset, currProtocol.PAR_FVC.Lenght, currEndianess, TrialTypeCode.FVC);
-                currProtocol.PAR_VC.BinaryStream = GetFormattedParameterArray(1, currArchive, currProtocol.PAR_VC.offset, currProtocol.PAR_VC.Lenght, currEndianess, TrialTypeCode.VC);
-                currProtocol.PAR_MVV.BinaryStream = GetFormattedParameterArray(1, currArchive, currProtocol.PAR_MVV.offset, currProtocol.PAR_MVV.Lenght, currEndianess, TrialTypeCode.MVV);
+                currProtocol.PAR_FVC.BinaryStream = GetFormattedParameterArray(1, currArchive, currProtocol.PAR_FVC.offset, currProtocol.PAR_FVC.Length, currEndianess, TrialTypeCode.FVC);
+                currProtocol.PAR_VC.BinaryStream = GetFormattedParameterArray(1, currArchive, currProtocol.PAR_VC.offset, currProtocol.PAR_VC.Length, currEndianess, TrialTypeCode.VC);
+                currProtocol.PAR_MVV.BinaryStream = GetFormattedParameterArray(1, currArchive, currProtocol.PAR_MVV.offset, currProtocol.PAR_MVV.Length, currEndianess, TrialTypeCode.MVV);
 
-                currProtocol.FVC.Value = currProtocol.GetIntValue(currArchive, currProtocol.FVC.offset, currProtocol.FVC.Lenght, currEndianess);
-                currProtocol.FEV1.Value = currProtocol.GetIntValue(currArchive, currProtocol.FEV1.offset, currProtocol.FEV1.Lenght, currEndianess);
-                currProtocol.PEF.Value = currProtocol.GetIntValue(currArchive, currProtocol.PEF.offset, currProtocol.PEF.Lenght, currEndianess);
-                currProtocol.FET.Value = currProtocol.GetIntValue(currArchive, currProtocol.FET.offset, currProtocol.FET.Lenght, currEndianess);
-                currProtocol.VEXT.Value = currProtocol.GetIntValue(currArchive, currProtocol.VEXT.offset, currProtocol.VEXT.Lenght, currEndianess);
-                currProtocol.PEFTIME.Value = currProtocol.GetIntValue(currArchive, currProtocol.PEFTIME.offset, currProtocol.PEFTIME.Lenght, currEndianess);
+                currProtocol.FVC.Value = currProtocol.GetIntValue(currArchive, currProtocol.FVC.offset, currProtocol.FVC.Length, currEndianess);
+                currProtocol.FEV1.Value = currProtocol.GetIntValue(currArchive, currProtocol.FEV1.offset, currProtocol.FEV1.Length, currEndianess);
+                currProtocol.PEF.Value = currProtocol.GetIntValue(currArchive, currProtocol.PEF.offset, currProtocol.PEF.Length, currEndianess);
+                currProtocol.FET.Value = currProtocol.GetIntValue(currArchive, currProtocol.FET.offset, currProtocol.FET.Length, currEndianess);
+                currProtocol.VEXT.Value = currProtocol.GetIntValue(currArchive, currProtocol.VEXT.offset, currProtocol.VEXT.Length, currEndianess);
+                currProtocol.PEFTIME.Value = currProtocol.GetIntValue(currArchive, currProtocol.PEFTIME.offset, currProtocol.PEFTIME.Length, currEndianess);
 
-                currProtocol.NUMVT.Value = currProtocol.GetIntValue(currArchive, currProtocol.NUMVT.offset, currProtocol.NUMVT.Lenght, currEndianess);
-                currProtocol.NUMEXP.Value = currProtocol.GetIntValue(currArchive, currProtocol.NUMEXP.offset, currProtocol.NUMEXP.Lenght, currEndianess);
-                currProtocol.NUMINS.Value = currProtocol.GetIntValue(currArchive, currProtocol.NUMINS.offset, currProtocol.NUMINS.Lenght, currEndianess);
+                currProtocol.NUMVT.Value = currProtocol.GetIntValue(currArchive, currProtocol.NUMVT.offset, currProtocol.NUMVT.Length, currEndianess);
+                currProtocol.NUMEXP.Value = currProtocol.GetIntValue(currArchive, currProtocol.NUMEXP.offset, currProtocol.NUMEXP.Length, currEndianess);
+                currProtocol.NUMINS.Value = currProtocol.GetIntValue(currArchive, currProtocol.NUMINS.offset, currProtocol.NUMINS.Length, currEndianess);
 
-                if (currProtocol.CURVE_FVC_EX.Lenght > 0)
+                if (currProtocol.CURVE_FVC_EX.Length > 0)
                 {
-                    currProtocol.CURVE_FVC_EX.BinaryStream = new byte[currProtocol.CURVE_FVC_EX.Lenght];
-                    Array.Copy(currArchive, currProtocol.CURVE_FVC_EX.offset, currProtocol.CURVE_FVC_EX.BinaryStream, 0, currProtocol.CURVE_FVC_EX.Lenght);
+                    currProtocol.CURVE_FVC_EX.BinaryStream = new byte[currProtocol.CURVE_FVC_EX.Length];
+                    Array.Copy(currArchive, currProtocol.CURVE_FVC_EX.offset, currProtocol.CURVE_FVC_EX.BinaryStream, 0, currProtocol.CURVE_FVC_EX.Length);
                 }
 
-                if (currProtocol.CURVE_FVC_IN.Lenght > 0)
+                if (currProtocol.CURVE_FVC_IN.Length > 0)
                 {
-                    currProtocol.CURVE_FVC_IN.BinaryStream = new byte[currProtocol.CURVE_FVC_IN.Lenght];
-                    Array.Copy(currArchive, currProtocol.CURVE_FVC_IN.offset, currProtocol.CURVE_FVC_IN.BinaryStream, 0, currProtocol.CURVE_FVC_IN.Lenght);
+                    currProtocol.CURVE_FVC_IN.BinaryStream = new byte[currProtocol.CURVE_FVC_IN.Length];
+                    Array.Copy(currArchive, currProtocol.CURVE_FVC_IN.offset, currProtocol.CURVE_FVC_IN.BinaryStream, 0, currProtocol.CURVE_FVC_IN.Length);
                 }
 
-                if (currProtocol.CURVE_VT.Lenght > 0)
+                if (currProtocol.CURVE_VT.Length > 0)
                 {
-                    currProtocol.CURVE_VT.BinaryStream = new byte[currProtocol.CURVE_VT.Lenght];
-                    Array.Copy(currArchive, currProtocol.CURVE_VT.offset, currProtocol.CURVE_VT.BinaryStream, 0, currProtocol.CURVE_VT.Lenght);
+                    currProtocol.CURVE_VT.BinaryStream = new byte[currProtocol.CURVE_VT.Length];
+                    Array.Copy(currArchive, currProtocol.CURVE_VT.offset, currProtocol.CURVE_VT.BinaryStream, 0, currProtocol.CURVE_VT.Length);
                 }
             }
 
             if (currProtocol.RecordTestType == RecordTestType.Oximetry)
             {
-                currProtocol.NUM_OSS.Value = currProtocol.GetIntValue(currArchive, currProtocol.NUM_OSS.offset, currProtocol.NUM_OSS.Lenght, currEndianess);
-                currProtocol.STEP_T_OSS.Value = currProtocol.GetIntValue(currArchive, currProtocol.STEP_T_OSS.offset, currProtocol.STEP_T_OSS.Lenght, currEndianess);
-                currProtocol.FIBR_ATRIALE.Value = currProtocol.GetIntValue(currArchive, currProtocol.FIBR_ATRIALE.offset, currProtocol.FIBR_ATRIALE.Lenght, currEndianess);
-                currProtocol.FREE1.Value = currProtocol.GetIntValue(currArchive, currProtocol.FREE1.offset, currProtocol.FREE1.Lenght, currEndianess);
-                currProtocol.INFO_OSSI.Value = currProtocol.GetIntValue(currArchive, currProtocol.INFO_OSSI.offset, currProtocol.INFO_OSSI.Lenght, currEndianess);
-                currProtocol.DURATA_TEST.Value = currProtocol.GetIntValue(currArchive, currProtocol.DURATA_TEST.offset, currProtocol.DURATA_TEST.Lenght, currEndianess);
-                currProtocol.TEMPO_ANALISI.Value = currProtocol.GetIntValue(currArchive, currProtocol.TEMPO_ANALISI.offset, currProtocol.TEMPO_ANALISI.Lenght, currEndianess);
+                currProtocol.NUM_OSS.Value = currProtocol.GetIntValue(currArchive, currProtocol.NUM_OSS.offset, currProtocol.NUM_OSS.Length, currEndianess);
+                currProtocol.STEP_T_OSS.Value = currProtocol.GetIntValue(currArchive, currProtocol.STEP_T_OSS.offset, currProtocol.STEP_T_OSS.Length, currEndianess);
+                currProtocol.FIBR_ATRIALE.Value = currProtocol.GetIntValue(currArchive, currProtocol.FIBR_ATRIALE.offset, currProtocol.FIBR_ATRIALE.Length, currEndianess);
+                currProtocol.FREE1.Value = currProtocol.GetIntValue(currArchive, currProtocol.FREE1.offset, currProtocol.FREE1.Length, currEndianess);
+                currProtocol.INFO_OSSI.Value = currProtocol.GetIntValue(currArchive, currProtocol.INFO_OSSI.offset, currProtocol.INFO_OSSI.Length, currEndianess);
+                currProtocol.DURATA_TEST.Value = currProtocol.GetIntValue(currArchive, currProtocol.DURATA_TEST.offset, currProtocol.DURATA_TEST.Length, currEndianess);
+                currProtocol.TEMPO_ANALISI.Value = currProtocol.GetIntValue(currArchive, currProtocol.TEMPO_ANALISI.offset, currProtocol.TEMPO_ANALISI.Length, currEndianess);
 
                 
-                currProtocol.PAR_OXI.BinaryStream = GetFormattedParameterArray(1, currArchive, currProtocol.PAR_OXI.offset, currProtocol.PAR_OXI.Lenght, currEndianess, TrialTypeCode.Oximetry);
+                currProtocol.PAR_OXI.BinaryStream = GetFormattedParameterArray(1, currArchive, currProtocol.PAR_OXI.offset, currProtocol.PAR_OXI.Length, currEndianess, TrialTypeCode.Oximetry);
 
-                if (currProtocol.CURVE_OSS.Lenght > 0)
+                if (currProtocol.CURVE_OSS.Length > 0)
                 {
-                    currProtocol.CURVE_OSS.BinaryStream = new byte[currProtocol.CURVE_OSS.Lenght];
-                    Array.Copy(currArchive, currProtocol.CURVE_OSS.offset, currProtocol.CURVE_OSS.BinaryStream, 0, currProtocol.CURVE_OSS.Lenght);
+                    currProtocol.CURVE_OSS.BinaryStream = new byte[currProtocol.CURVE_OSS.Length];
+                    Array.Copy(currArchive, currProtocol.CURVE_OSS.offset, currProtocol.CURVE_OSS.BinaryStream, 0, currProtocol.CURVE_OSS.Length);
                 }
             }
 
@@ -356,12 +356,12 @@ namespace SymeTro
             currProtocol.NUMEXP = new ProtocolItem(142, 2);
             currProtocol.NUMINS = new ProtocolItem(144, 2);
 
-            int expCurveLength = 2 * currProtocol.GetIntValue(archive, currProtocol.NUMEXP.offset, currProtocol.NUMEXP.Lenght, currEndianess);
+            int expCurveLength = 2 * currProtocol.GetIntValue(archive, currProtocol.NUMEXP.offset, currProtocol.NUMEXP.Length, currEndianess);
             currProtocol.CURVE_FVC_EX = new ProtocolItem(146, expCurveLength);
-            int insCurveLength = 2 * currProtocol.GetIntValue(archive, currProtocol.NUMINS.offset, currProtocol.NUMINS.Lenght, currEndianess);
-            currProtocol.CURVE_FVC_IN = new ProtocolItem(currProtocol.CURVE_FVC_EX.offset + currProtocol.CURVE_FVC_EX.Lenght, insCurveLength);
-            int vtCurveLength = 2 * currProtocol.GetIntValue(archive, currProtocol.NUMVT.offset, currProtocol.NUMVT.Lenght, currEndianess);
-            currProtocol.CURVE_VT = new ProtocolItem(currProtocol.CURVE_FVC_IN.offset + currProtocol.CURVE_FVC_IN.Lenght, vtCurveLength);
+            int insCurveLength = 2 * currProtocol.GetIntValue(archive, currProtocol.NUMINS.offset, currProtocol.NUMINS.Length, currEndianess);
+            currProtocol.CURVE_FVC_IN = new ProtocolItem(currProtocol.CURVE_FVC_EX.offset + currProtocol.CURVE_FVC_EX.Length, insCurveLength);
+            int vtCurveLength = 2 * currProtocol.GetIntValue(archive, currProtocol.NUMVT.offset, currProtocol.NUMVT.Length, currEndianess);
+            currProtocol.CURVE_VT = new ProtocolItem(currProtocol.CURVE_FVC_IN.offset + currProtocol.CURVE_FVC_IN.Length, vtCurveLength);
         }
 
         internal static void GetBleAreaLastStructure(Protocol currProtocol, TestType testType, DeviceInfo deviceInfo)
@@ -473,7 +473,7 @@ namespace SymeTro
                         currProtocol.VARIABILITY.Value = currProtocol.GetIntValue(bufferInfo[currProtocol.VARIABILITY.offset],
                                                                    bufferInfo[currProtocol.VARIABILITY.offset + 1], currEndianess);
 
-                        currProtocol.PAR_FVC.BinaryStream = GetFormattedParameterArray(1, bufferInfo, currProtocol.PAR_FVC.offset, currProtocol.PAR_FVC.Lenght, currEndianess, TrialTypeCode.FVC, true);
+                        currProtocol.PAR_FVC.BinaryStream = GetFormattedParameterArray(1, bufferInfo, currProtocol.PAR_FVC.offset, currProtocol.PAR_FVC.Length, currEndianess, TrialTypeCode.FVC, true);
 
                         #region Evaluate FVC curves
                         List<byte> listaVCex = new List<byte>();
@@ -514,7 +514,7 @@ namespace SymeTro
                         }
 
                         currProtocol.CURVE_FVC_EX = new ProtocolItem(0, listaFVex.Count);
-                        if (currProtocol.CURVE_FVC_EX.Lenght > 0)
+                        if (currProtocol.CURVE_FVC_EX.Length > 0)
                         {
                             currProtocol.CURVE_FVC_EX.BinaryStream = new byte[listaFVex.Count];
                             var list = listaFVex.ToArray();
@@ -522,11 +522,11 @@ namespace SymeTro
                                 currProtocol.CURVE_FVC_EX.offset, 
                                 currProtocol.CURVE_FVC_EX.BinaryStream, 
                                 0, 
-                                currProtocol.CURVE_FVC_EX.Lenght);
+                                currProtocol.CURVE_FVC_EX.Length);
                         }
 
                         currProtocol.CURVE_FVC_IN = new ProtocolItem(0, listaFVin.Count);
-                        if (currProtocol.CURVE_FVC_IN.Lenght > 0)
+                        if (currProtocol.CURVE_FVC_IN.Length > 0)
                         {
                             currProtocol.CURVE_FVC_IN.BinaryStream = new byte[listaFVin.Count];
                             var list = listaFVin.ToArray();
@@ -534,19 +534,19 @@ namespace SymeTro
                                 currProtocol.CURVE_FVC_IN.offset, 
                                 currProtocol.CURVE_FVC_IN.BinaryStream, 
                                 0, 
-                                currProtocol.CURVE_FVC_IN.Lenght);
+                                currProtocol.CURVE_FVC_IN.Length);
                         }
 
                         currProtocol.CURVE_VT = new ProtocolItem(0, listaVCex.Count);
-                        if (currProtocol.CURVE_VT.Lenght > 0)
+                        if (currProtocol.CURVE_VT.Length > 0)
                         {
-                            currProtocol.CURVE_VT.BinaryStream = new byte[currProtocol.CURVE_VT.Lenght];
+                            currProtocol.CURVE_VT.BinaryStream = new byte[currProtocol.CURVE_VT.Length];
                             var list = listaVCex.ToArray();
                             Array.Copy(list, 
                                 currProtocol.CURVE_VT.offset, 
                                 currProtocol.CURVE_VT.BinaryStream, 
                                 0, 
-                                currProtocol.CURVE_VT.Lenght);
+                                currProtocol.CURVE_VT.Length);
                         }
                         #endregion
 
@@ -560,11 +560,11 @@ namespace SymeTro
                         }
 
                         currProtocol.PAR_VC.BinaryStream = GetFormattedParameterArray(1, bufferInfo, currProtocol.PAR_VC.offset,
-                                                                   currProtocol.PAR_VC.Lenght, currEndianess, TrialTypeCode.VC, true);
+                                                                   currProtocol.PAR_VC.Length, currEndianess, TrialTypeCode.VC, true);
                         break;
                     case TestType.MVV:
                         currProtocol.PAR_MVV.BinaryStream = GetFormattedParameterArray(1, bufferInfo, currProtocol.PAR_MVV.offset,
-                                                                      currProtocol.PAR_MVV.Lenght, currEndianess, TrialTypeCode.MVV, true);
+                                                                      currProtocol.PAR_MVV.Length, currEndianess, TrialTypeCode.MVV, true);
                         break;
 
                     case TestType.Oximetry:
@@ -587,7 +587,7 @@ namespace SymeTro
 
             int Increment = 0;
 
-            byte Lenght = 0;//parameter Length
+            byte Length = 0;//parameter Length
 
             byte[] Par;
 
@@ -599,21 +599,21 @@ namespace SymeTro
                 ParameterCode ActualCode;
                 if (!isBLE)
                 {
-                    ActualCode = GetParameterCode(trialType, Increment, ref Lenght);
+                    ActualCode = GetParameterCode(trialType, Increment, ref Length);
                 }
                 else
                 {
-                    ActualCode = GetParameterCodeBLE(trialType, Increment, ref Lenght);
+                    ActualCode = GetParameterCodeBLE(trialType, Increment, ref Length);
                 }
 
                 // the compressed format holds a code in one byte: a code past it would stand for another parameter
                 if (ActualCode != ParameterCode.NoParam && (int)ActualCode <= byte.MaxValue)
                 {
-                    Par = new byte[Lenght];
-                    Array.Copy(archive, position, Par, 0, Lenght);
+                    Par = new byte[Length];
+                    Array.Copy(archive, position, Par, 0, Length);
                     resArray.Add((byte)ActualCode);
                     resArray.Add(0);//1? byte parametro superiore
-                    resArray.Add(Lenght);//2? byte lunghezza parametro
+                    resArray.Add(Length);//2? byte lunghezza parametro
                     if (activeEndianess == Endianness.BigEndian)
                     {
                         Array.Reverse(Par);
@@ -621,7 +621,7 @@ namespace SymeTro
 
                     resArray.AddRange(Par);
                 }
-                position += Lenght;
+                position += Length;
             } while (position < StartPosition + ArrayLength);
 
             #region BleProtocolV1 Correction
@@ -857,7 +857,7 @@ namespace SymeTro
             List<byte> SatVal = new List<byte>();
             List<byte> puls = new List<byte>();
             List<byte> perf = new List<byte>();
-            for (int cnt = 0; cnt < currProtocol.CURVE_OSS.Lenght; cnt = cnt + 4)
+            for (int cnt = 0; cnt < currProtocol.CURVE_OSS.Length; cnt = cnt + 4)
             {
                 SatVal.Add(currProtocol.CURVE_OSS.BinaryStream[cnt]);
 

@@ -201,15 +201,15 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
         var structVersion = currProtocol.StructureVersion;
 
         currProtocol.PUNTA_ARCHIVIO.Value = currProtocol.GetIntValue(currArchive,
-            currProtocol.PUNTA_ARCHIVIO.offset, currProtocol.PUNTA_ARCHIVIO.Lenght, currEndianess);
+            currProtocol.PUNTA_ARCHIVIO.offset, currProtocol.PUNTA_ARCHIVIO.Length, currEndianess);
         currProtocol.OFFSET_ARC.Value = currProtocol.GetIntValue(currArchive, currProtocol.OFFSET_ARC.offset,
-            currProtocol.OFFSET_ARC.Lenght, currEndianess);
+            currProtocol.OFFSET_ARC.Length, currEndianess);
         currProtocol.flag_ARCHIVIO.Value = currProtocol.GetIntValue(currArchive,
-            currProtocol.flag_ARCHIVIO.offset, currProtocol.flag_ARCHIVIO.Lenght, currEndianess);
+            currProtocol.flag_ARCHIVIO.offset, currProtocol.flag_ARCHIVIO.Length, currEndianess);
         currProtocol.step_FV_base_A.Value = currProtocol.GetIntValue(currArchive,
-            currProtocol.step_FV_base_A.offset, currProtocol.step_FV_base_A.Lenght, currEndianess);
+            currProtocol.step_FV_base_A.offset, currProtocol.step_FV_base_A.Length, currEndianess);
         currProtocol.ampli_FLUSSO_A.Value = currProtocol.GetIntValue(currArchive,
-            currProtocol.ampli_FLUSSO_A.offset, currProtocol.ampli_FLUSSO_A.Lenght, currEndianess);
+            currProtocol.ampli_FLUSSO_A.offset, currProtocol.ampli_FLUSSO_A.Length, currEndianess);
 
         for (var n = 0; n < ListOfRecordsOffset.Count; n++)
         {
@@ -523,7 +523,7 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
 
                             var powerOff_num = 0;
 
-                            for (var i = 0; i < currProtocol.CURVE_OSS.Lenght; i += 12)
+                            for (var i = 0; i < currProtocol.CURVE_OSS.Length; i += 12)
                             {
                                 if (i + 11 >= currProtocol.CURVE_OSS.BinaryStream.Length)
                                     //non ci sono abbastanza elementi nell'array
@@ -791,20 +791,20 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
 
                 // ==> Curva FVC Espirazioni Maxime
                 var num_bytesFVC = 2 * currProtocol.GetIntValue(Archive, currProtocol.NUMEXP.offset,
-                    currProtocol.NUMEXP.Lenght, currEndianess);
+                    currProtocol.NUMEXP.Length, currEndianess);
                 currProtocol.CURVE_FVC_EX = new ProtocolItem(262 + recordOffset,
                     GetAvailableLength(Archive, 262 + recordOffset, num_bytesFVC));
 
                 // ==> Curva FVC Inspirazioni Maxime
                 var num_bytesFV = 2 * currProtocol.GetIntValue(Archive, currProtocol.NUMINS.offset,
-                    currProtocol.NUMINS.Lenght, currEndianess);
-                var offsetFV = currProtocol.CURVE_FVC_EX.offset + currProtocol.CURVE_FVC_EX.Lenght;
+                    currProtocol.NUMINS.Length, currEndianess);
+                var offsetFV = currProtocol.CURVE_FVC_EX.offset + currProtocol.CURVE_FVC_EX.Length;
                 currProtocol.CURVE_FVC_IN = new ProtocolItem(offsetFV,
                     GetAvailableLength(Archive, offsetFV, num_bytesFV));
 
                 // ==> Curva Volumetrica Compelta
-                var num_bytesVT = 2 * currProtocol.GetIntValue(Archive, currProtocol.NUMVT.offset, currProtocol.NUMVT.Lenght, currEndianess);
-                var offsetVT = currProtocol.CURVE_FVC_IN.offset + currProtocol.CURVE_FVC_IN.Lenght;
+                var num_bytesVT = 2 * currProtocol.GetIntValue(Archive, currProtocol.NUMVT.offset, currProtocol.NUMVT.Length, currEndianess);
+                var offsetVT = currProtocol.CURVE_FVC_IN.offset + currProtocol.CURVE_FVC_IN.Length;
                 currProtocol.CURVE_VT = new ProtocolItem(offsetVT, GetAvailableLength(Archive, offsetVT, num_bytesVT));
             }
             else
@@ -823,7 +823,7 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
 
                 // ==> Curva di Ossimetria  000 - 65500
                 var num_bytes_oss = 12 * currProtocol.GetIntValue(Archive, currProtocol.NUM_OSS.offset,
-                    currProtocol.NUM_OSS.Lenght, currEndianess);
+                    currProtocol.NUM_OSS.Length, currEndianess);
                 currProtocol.CURVE_OSS = new ProtocolItem(218 + recordOffset,
                     GetAvailableLength(Archive, 218 + recordOffset, num_bytes_oss));
             }
@@ -874,20 +874,20 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
                 // ==> Curva FVC Espirazioni Maxime   000/500 Punti
                 // ==> (500 punti= 128 x (8 punti/secondo + 8 punti picco F.IN. + 8 punti interruzione FVC
                 var num_bytesFVC = 2 * currProtocol.GetIntValue(Archive, currProtocol.NUMEXP.offset,
-                    currProtocol.NUMEXP.Lenght, currEndianess);
+                    currProtocol.NUMEXP.Length, currEndianess);
                 currProtocol.CURVE_FVC_EX = new ProtocolItem(142 + recordOffset,
                     GetAvailableLength(Archive, 142 + recordOffset, num_bytesFVC));
 
                 // ==> Curva FVC Inspirazioni Maxime  000/500 Punti
                 var num_bytesFV = 2 * currProtocol.GetIntValue(Archive, currProtocol.NUMINS.offset,
-                    currProtocol.NUMINS.Lenght, currEndianess);
-                var offsetFV = currProtocol.CURVE_FVC_EX.offset + currProtocol.CURVE_FVC_EX.Lenght;
+                    currProtocol.NUMINS.Length, currEndianess);
+                var offsetFV = currProtocol.CURVE_FVC_EX.offset + currProtocol.CURVE_FVC_EX.Length;
                 currProtocol.CURVE_FVC_IN = new ProtocolItem(offsetFV,
                     GetAvailableLength(Archive, offsetFV, num_bytesFV));
 
                 // ==> Curva Volumetrica Compelta  Max Flussi  1000-2000
-                var num_bytesVT = 2 * currProtocol.GetIntValue(Archive, currProtocol.NUMVT.offset, currProtocol.NUMVT.Lenght, currEndianess);
-                var offsetVT = currProtocol.CURVE_FVC_IN.offset + currProtocol.CURVE_FVC_IN.Lenght;
+                var num_bytesVT = 2 * currProtocol.GetIntValue(Archive, currProtocol.NUMVT.offset, currProtocol.NUMVT.Length, currEndianess);
+                var offsetVT = currProtocol.CURVE_FVC_IN.offset + currProtocol.CURVE_FVC_IN.Length;
                 currProtocol.CURVE_VT = new ProtocolItem(offsetVT, GetAvailableLength(Archive, offsetVT, num_bytesVT));
 
                 // IMPORTANTE: Per info supplementari su dati F.V.C. : C++ Libreria Protocol.h
@@ -908,7 +908,7 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
 
                 // ==> Curva di Ossimetria  000 - 65500
                 var num_bytes_oss = 12 * currProtocol.GetIntValue(Archive, currProtocol.NUM_OSS.offset,
-                    currProtocol.NUM_OSS.Lenght, currEndianess);
+                    currProtocol.NUM_OSS.Length, currEndianess);
                 currProtocol.CURVE_OSS = new ProtocolItem(98 + recordOffset,
                     GetAvailableLength(Archive, 98 + recordOffset, num_bytes_oss));
             }
@@ -928,200 +928,200 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
         }
 
         currProtocol.temperature.Value = currProtocol.GetIntValue(currArchive, currProtocol.temperature.offset,
-            currProtocol.temperature.Lenght, currEndianess);
+            currProtocol.temperature.Length, currEndianess);
         currProtocol.DATAVISIT_g.Value = currProtocol.GetIntValue(currArchive, currProtocol.DATAVISIT_g.offset,
-            currProtocol.DATAVISIT_g.Lenght, currEndianess);
+            currProtocol.DATAVISIT_g.Length, currEndianess);
         currProtocol.DATAVISIT_m.Value = currProtocol.GetIntValue(currArchive, currProtocol.DATAVISIT_m.offset,
-            currProtocol.DATAVISIT_m.Lenght, currEndianess);
+            currProtocol.DATAVISIT_m.Length, currEndianess);
         currProtocol.DATAVISIT_a.Value = currProtocol.GetIntValue(currArchive, currProtocol.DATAVISIT_a.offset,
-            currProtocol.DATAVISIT_a.Lenght, currEndianess);
+            currProtocol.DATAVISIT_a.Length, currEndianess);
         currProtocol.ORE_TEST.Value = currProtocol.GetIntValue(currArchive, currProtocol.ORE_TEST.offset,
-            currProtocol.ORE_TEST.Lenght, currEndianess);
+            currProtocol.ORE_TEST.Length, currEndianess);
         currProtocol.MIN_TEST.Value = currProtocol.GetIntValue(currArchive, currProtocol.MIN_TEST.offset,
-            currProtocol.MIN_TEST.Lenght, currEndianess);
+            currProtocol.MIN_TEST.Length, currEndianess);
         currProtocol.SEC_TEST.Value = currProtocol.GetIntValue(currArchive, currProtocol.SEC_TEST.offset,
-            currProtocol.SEC_TEST.Lenght, currEndianess);
+            currProtocol.SEC_TEST.Length, currEndianess);
 
         if (currProtocol.RecordType == RecordType.MainRecord)
         {
             currProtocol.ETNIC_VAL.Value = currProtocol.GetIntValue(currArchive, currProtocol.ETNIC_VAL.offset,
-                currProtocol.ETNIC_VAL.Lenght, currEndianess);
+                currProtocol.ETNIC_VAL.Length, currEndianess);
             currProtocol.sesso.Value = currProtocol.GetIntValue(currArchive, currProtocol.sesso.offset,
-                currProtocol.sesso.Lenght, currEndianess);
+                currProtocol.sesso.Length, currEndianess);
             currProtocol.eta.Value = currProtocol.GetIntValue(currArchive, currProtocol.eta.offset,
-                currProtocol.eta.Lenght, currEndianess);
+                currProtocol.eta.Length, currEndianess);
             currProtocol.DATA_NASC_g.Value = currProtocol.GetIntValue(currArchive, currProtocol.DATA_NASC_g.offset,
-                currProtocol.DATA_NASC_g.Lenght, currEndianess);
+                currProtocol.DATA_NASC_g.Length, currEndianess);
             currProtocol.DATA_NASC_m.Value = currProtocol.GetIntValue(currArchive, currProtocol.DATA_NASC_m.offset,
-                currProtocol.DATA_NASC_m.Lenght, currEndianess);
+                currProtocol.DATA_NASC_m.Length, currEndianess);
             currProtocol.DATA_NASC_a.Value = currProtocol.GetIntValue(currArchive, currProtocol.DATA_NASC_a.offset,
-                currProtocol.DATA_NASC_a.Lenght, currEndianess);
+                currProtocol.DATA_NASC_a.Length, currEndianess);
 
             var statura = currProtocol.GetIntValue(currArchive, currProtocol.statura.offset,
-                currProtocol.statura.Lenght, currEndianess);
+                currProtocol.statura.Length, currEndianess);
             currProtocol.statura.Value = statura == 0 ? 180 : statura;
-            var peso = currProtocol.GetIntValue(currArchive, currProtocol.peso.offset, currProtocol.peso.Lenght,
+            var peso = currProtocol.GetIntValue(currArchive, currProtocol.peso.offset, currProtocol.peso.Length,
                 currEndianess);
             currProtocol.peso.Value = statura == 0 ? 70 : peso;
             currProtocol.etnic_arc.Value = currProtocol.GetIntValue(currArchive, currProtocol.etnic_arc.offset,
-                currProtocol.etnic_arc.Lenght, currEndianess);
+                currProtocol.etnic_arc.Length, currEndianess);
             currProtocol.cod_ID.Value = currProtocol.GetIntValue(currArchive, currProtocol.cod_ID.offset,
-                currProtocol.cod_ID.Lenght, currEndianess);
+                currProtocol.cod_ID.Length, currEndianess);
             currProtocol.flag_REC.Value = currProtocol.GetIntValue(currArchive, currProtocol.flag_REC.offset,
-                currProtocol.flag_REC.Lenght, currEndianess);
+                currProtocol.flag_REC.Length, currEndianess);
             currProtocol.SINTOMI.Value = currProtocol.GetIntValue(currArchive, currProtocol.SINTOMI.offset,
-                currProtocol.SINTOMI.Lenght, currEndianess);
+                currProtocol.SINTOMI.Length, currEndianess);
             currProtocol.RISPOSTE.Value = currProtocol.GetIntValue(currArchive, currProtocol.RISPOSTE.offset,
-                currProtocol.RISPOSTE.Lenght, currEndianess);
+                currProtocol.RISPOSTE.Length, currEndianess);
             currProtocol.MMRC_DISPNEA.Value = currProtocol.GetIntValue(currArchive, currProtocol.MMRC_DISPNEA.offset,
-                currProtocol.MMRC_DISPNEA.Lenght, currEndianess);
+                currProtocol.MMRC_DISPNEA.Length, currEndianess);
 
-            currProtocol.cognome.BinaryStream = new byte[currProtocol.cognome.Lenght];
+            currProtocol.cognome.BinaryStream = new byte[currProtocol.cognome.Length];
             Array.Copy(currArchive, currProtocol.cognome.offset, currProtocol.cognome.BinaryStream, 0,
-                currProtocol.cognome.Lenght);
-            currProtocol.nome.BinaryStream = new byte[currProtocol.nome.Lenght];
+                currProtocol.cognome.Length);
+            currProtocol.nome.BinaryStream = new byte[currProtocol.nome.Length];
             Array.Copy(currArchive, currProtocol.nome.offset, currProtocol.nome.BinaryStream, 0,
-                currProtocol.nome.Lenght);
+                currProtocol.nome.Length);
 
             currProtocol.FUMO.Value = currProtocol.GetIntValue(currArchive, currProtocol.FUMO.offset,
-                currProtocol.FUMO.Lenght, currEndianess);
+                currProtocol.FUMO.Length, currEndianess);
             currProtocol.SIGARETTE.Value = currProtocol.GetIntValue(currArchive, currProtocol.SIGARETTE.offset,
-                currProtocol.SIGARETTE.Lenght, currEndianess);
+                currProtocol.SIGARETTE.Length, currEndianess);
         }
 
         currProtocol.FARMACO.Value = currProtocol.GetIntValue(currArchive, currProtocol.FARMACO.offset,
-            currProtocol.FARMACO.Lenght, currEndianess);
+            currProtocol.FARMACO.Length, currEndianess);
         currProtocol.TIMEPOST.Value = currProtocol.GetIntValue(currArchive, currProtocol.TIMEPOST.offset,
-            currProtocol.TIMEPOST.Lenght, currEndianess);
+            currProtocol.TIMEPOST.Length, currEndianess);
 
         if (currProtocol.RecordType == RecordType.MainRecord)
         {
             currProtocol.unit_format.Value = currProtocol.GetIntValue(currArchive, currProtocol.unit_format.offset,
-                currProtocol.unit_format.Lenght, currEndianess);
+                currProtocol.unit_format.Length, currEndianess);
             currProtocol.autore.Value = currProtocol.GetIntValue(currArchive, currProtocol.autore.offset,
-                currProtocol.autore.Lenght, currEndianess);
+                currProtocol.autore.Length, currEndianess);
             currProtocol.OXYGEN.Value = currProtocol.GetIntValue(currArchive, currProtocol.OXYGEN.offset,
-                currProtocol.OXYGEN.Lenght, currEndianess);
+                currProtocol.OXYGEN.Length, currEndianess);
 
             currProtocol.DISPNEA.Value = currProtocol.GetIntValue(currArchive, currProtocol.DISPNEA.offset,
-                currProtocol.DISPNEA.Lenght, currEndianess);
-            currProtocol.DISPNEA.BinaryStream = new byte[currProtocol.DISPNEA.Lenght];
+                currProtocol.DISPNEA.Length, currEndianess);
+            currProtocol.DISPNEA.BinaryStream = new byte[currProtocol.DISPNEA.Length];
             Array.Copy(currArchive, currProtocol.DISPNEA.offset, currProtocol.DISPNEA.BinaryStream, 0,
-                currProtocol.DISPNEA.Lenght);
+                currProtocol.DISPNEA.Length);
 
             currProtocol.FATIGUE.Value = currProtocol.GetIntValue(currArchive, currProtocol.FATIGUE.offset,
-                currProtocol.FATIGUE.Lenght, currEndianess);
-            currProtocol.FATIGUE.BinaryStream = new byte[currProtocol.FATIGUE.Lenght];
+                currProtocol.FATIGUE.Length, currEndianess);
+            currProtocol.FATIGUE.BinaryStream = new byte[currProtocol.FATIGUE.Length];
             Array.Copy(currArchive, currProtocol.FATIGUE.offset, currProtocol.FATIGUE.BinaryStream, 0,
-                currProtocol.FATIGUE.Lenght);
+                currProtocol.FATIGUE.Length);
 
             var offsetByteCorrectionMask = currEndianess == Endianness.LittleEndian ? currProtocol.MT_PERCORSI.offset + 1 : currProtocol.MT_PERCORSI.offset;
             currArchive[offsetByteCorrectionMask] = (byte)(currArchive[offsetByteCorrectionMask] & 0x7F); //eliminazione flag sul campo e riparazione valore
 
             currProtocol.MT_PERCORSI.Value = currProtocol.GetIntValue(currArchive, currProtocol.MT_PERCORSI.offset,
-                currProtocol.MT_PERCORSI.Lenght, currEndianess);
+                currProtocol.MT_PERCORSI.Length, currEndianess);
 
             currProtocol.BP_MINIMA_INIZIALE.Value = currProtocol.GetIntValue(currArchive,
                 currProtocol.BP_MINIMA_INIZIALE.offset,
-                currProtocol.BP_MINIMA_INIZIALE.Lenght, currEndianess);
+                currProtocol.BP_MINIMA_INIZIALE.Length, currEndianess);
             currProtocol.BP_MINIMA_FINALE.Value = currProtocol.GetIntValue(currArchive,
                 currProtocol.BP_MINIMA_FINALE.offset,
-                currProtocol.BP_MINIMA_FINALE.Lenght, currEndianess);
+                currProtocol.BP_MINIMA_FINALE.Length, currEndianess);
             currProtocol.BP_MASSIMA_INIZIALE.Value = currProtocol.GetIntValue(currArchive,
                 currProtocol.BP_MASSIMA_INIZIALE.offset,
-                currProtocol.BP_MASSIMA_INIZIALE.Lenght, currEndianess);
+                currProtocol.BP_MASSIMA_INIZIALE.Length, currEndianess);
             currProtocol.BP_MASSIMA_FINALE.Value = currProtocol.GetIntValue(currArchive,
                 currProtocol.BP_MASSIMA_FINALE.offset,
-                currProtocol.BP_MASSIMA_FINALE.Lenght, currEndianess);
+                currProtocol.BP_MASSIMA_FINALE.Length, currEndianess);
             currProtocol.CORR_FVC.Value = currProtocol.GetIntValue(currArchive, currProtocol.CORR_FVC.offset,
-                currProtocol.CORR_FVC.Lenght, currEndianess);
+                currProtocol.CORR_FVC.Length, currEndianess);
             currProtocol.CORR_FIVC.Value = currProtocol.GetIntValue(currArchive, currProtocol.CORR_FIVC.offset,
-                currProtocol.CORR_FIVC.Lenght, currEndianess);
+                currProtocol.CORR_FIVC.Length, currEndianess);
             currProtocol.AAMMGG.Value = currProtocol.GetIntValue(currArchive, currProtocol.AAMMGG.offset,
-                currProtocol.AAMMGG.Lenght, currEndianess);
+                currProtocol.AAMMGG.Length, currEndianess);
             currProtocol.OOMM.Value = currProtocol.GetIntValue(currArchive, currProtocol.OOMM.offset,
-                currProtocol.OOMM.Lenght, currEndianess);
+                currProtocol.OOMM.Length, currEndianess);
         }
 
         currProtocol.FLTEST.Value = currProtocol.GetIntValue(currArchive, currProtocol.FLTEST.offset,
-            currProtocol.FLTEST.Lenght, currEndianess);
+            currProtocol.FLTEST.Length, currEndianess);
 
         currProtocol.FLTEST_2.Value = currProtocol.GetIntValue(currArchive, currProtocol.FLTEST_2.offset,
-            currProtocol.FLTEST_2.Lenght, currEndianess);
+            currProtocol.FLTEST_2.Length, currEndianess);
 
         currProtocol.QUALITY.Value = currProtocol.GetIntValue(currArchive, currProtocol.QUALITY.offset,
-            currProtocol.QUALITY.Lenght, currEndianess);
+            currProtocol.QUALITY.Length, currEndianess);
         currProtocol.VARIABILITY.Value = currProtocol.GetIntValue(currArchive, currProtocol.VARIABILITY.offset,
-            currProtocol.VARIABILITY.Lenght, currEndianess);
+            currProtocol.VARIABILITY.Length, currEndianess);
 
         if (currProtocol.RecordTestType == RecordTestType.Spirometry)
         {
             currProtocol.PAR_FVC.BinaryStream = GetFormattedParameterArray(1, currArchive, currProtocol.PAR_FVC.offset,
-                currProtocol.PAR_FVC.Lenght,
+                currProtocol.PAR_FVC.Length,
                 currEndianess, TrialTypeCode.FVC);
             currProtocol.PAR_VC.BinaryStream = GetFormattedParameterArray(1, currArchive, currProtocol.PAR_VC.offset,
-                currProtocol.PAR_VC.Lenght, currEndianess,
+                currProtocol.PAR_VC.Length, currEndianess,
                 TrialTypeCode.VC);
             currProtocol.PAR_MVV.BinaryStream = GetFormattedParameterArray(1, currArchive, currProtocol.PAR_MVV.offset,
-                currProtocol.PAR_MVV.Lenght,
+                currProtocol.PAR_MVV.Length,
                 currEndianess, TrialTypeCode.MVV);
 
             currProtocol.NUMVT.Value = currProtocol.GetIntValue(currArchive, currProtocol.NUMVT.offset,
-                currProtocol.NUMVT.Lenght, currEndianess);
+                currProtocol.NUMVT.Length, currEndianess);
             currProtocol.NUMEXP.Value = currProtocol.GetIntValue(currArchive, currProtocol.NUMEXP.offset,
-                currProtocol.NUMEXP.Lenght, currEndianess);
+                currProtocol.NUMEXP.Length, currEndianess);
             currProtocol.NUMINS.Value = currProtocol.GetIntValue(currArchive, currProtocol.NUMINS.offset,
-                currProtocol.NUMINS.Lenght, currEndianess);
+                currProtocol.NUMINS.Length, currEndianess);
 
-            if (currProtocol.CURVE_FVC_EX.Lenght > 0)
+            if (currProtocol.CURVE_FVC_EX.Length > 0)
             {
-                currProtocol.CURVE_FVC_EX.BinaryStream = new byte[currProtocol.CURVE_FVC_EX.Lenght];
+                currProtocol.CURVE_FVC_EX.BinaryStream = new byte[currProtocol.CURVE_FVC_EX.Length];
                 Array.Copy(currArchive, currProtocol.CURVE_FVC_EX.offset, currProtocol.CURVE_FVC_EX.BinaryStream, 0,
-                    currProtocol.CURVE_FVC_EX.Lenght);
+                    currProtocol.CURVE_FVC_EX.Length);
             }
 
-            if (currProtocol.CURVE_FVC_IN.Lenght > 0)
+            if (currProtocol.CURVE_FVC_IN.Length > 0)
             {
-                currProtocol.CURVE_FVC_IN.BinaryStream = new byte[currProtocol.CURVE_FVC_IN.Lenght];
+                currProtocol.CURVE_FVC_IN.BinaryStream = new byte[currProtocol.CURVE_FVC_IN.Length];
                 Array.Copy(currArchive, currProtocol.CURVE_FVC_IN.offset, currProtocol.CURVE_FVC_IN.BinaryStream, 0,
-                    currProtocol.CURVE_FVC_IN.Lenght);
+                    currProtocol.CURVE_FVC_IN.Length);
             }
 
-            if (currProtocol.CURVE_VT.Lenght > 0)
+            if (currProtocol.CURVE_VT.Length > 0)
             {
-                currProtocol.CURVE_VT.BinaryStream = new byte[currProtocol.CURVE_VT.Lenght];
+                currProtocol.CURVE_VT.BinaryStream = new byte[currProtocol.CURVE_VT.Length];
                 Array.Copy(currArchive, currProtocol.CURVE_VT.offset, currProtocol.CURVE_VT.BinaryStream, 0,
-                    currProtocol.CURVE_VT.Lenght);
+                    currProtocol.CURVE_VT.Length);
             }
         }
 
         if (currProtocol.RecordTestType == RecordTestType.Oximetry)
         {
             currProtocol.NUM_OSS.Value = currProtocol.GetIntValue(currArchive, currProtocol.NUM_OSS.offset,
-                currProtocol.NUM_OSS.Lenght, currEndianess);
+                currProtocol.NUM_OSS.Length, currEndianess);
             currProtocol.STEP_T_OSS.Value = currProtocol.GetIntValue(currArchive, currProtocol.STEP_T_OSS.offset,
-                currProtocol.STEP_T_OSS.Lenght, currEndianess);
+                currProtocol.STEP_T_OSS.Length, currEndianess);
             currProtocol.FIBR_ATRIALE.Value = currProtocol.GetIntValue(currArchive, currProtocol.FIBR_ATRIALE.offset,
-                currProtocol.FIBR_ATRIALE.Lenght, currEndianess);
+                currProtocol.FIBR_ATRIALE.Length, currEndianess);
             currProtocol.FREE1.Value = currProtocol.GetIntValue(currArchive, currProtocol.FREE1.offset,
-                currProtocol.FREE1.Lenght, currEndianess);
+                currProtocol.FREE1.Length, currEndianess);
             currProtocol.INFO_OSSI.Value = currProtocol.GetIntValue(currArchive, currProtocol.INFO_OSSI.offset,
-                currProtocol.INFO_OSSI.Lenght, currEndianess);
+                currProtocol.INFO_OSSI.Length, currEndianess);
             currProtocol.PASSI.Value = currProtocol.GetIntValue(currArchive, currProtocol.PASSI.offset,
-                currProtocol.PASSI.Lenght, currEndianess);
+                currProtocol.PASSI.Length, currEndianess);
             currProtocol.DURATA_TEST.Value = currProtocol.GetIntValue(currArchive, currProtocol.DURATA_TEST.offset,
-                currProtocol.DURATA_TEST.Lenght, currEndianess);
+                currProtocol.DURATA_TEST.Length, currEndianess);
             currProtocol.TEMPO_ANALISI.Value = currProtocol.GetIntValue(currArchive, currProtocol.TEMPO_ANALISI.offset,
-                currProtocol.TEMPO_ANALISI.Lenght, currEndianess);
+                currProtocol.TEMPO_ANALISI.Length, currEndianess);
             currProtocol.PAR_OXI.BinaryStream = GetFormattedParameterArray(1, currArchive, currProtocol.PAR_OXI.offset,
-                currProtocol.PAR_OXI.Lenght,
+                currProtocol.PAR_OXI.Length,
                 currEndianess, TrialTypeCode.Oximetry);
 
-            if (currProtocol.CURVE_OSS.Lenght > 0)
+            if (currProtocol.CURVE_OSS.Length > 0)
             {
-                currProtocol.CURVE_OSS.BinaryStream = new byte[currProtocol.CURVE_OSS.Lenght];
+                currProtocol.CURVE_OSS.BinaryStream = new byte[currProtocol.CURVE_OSS.Length];
                 Array.Copy(currArchive, currProtocol.CURVE_OSS.offset, currProtocol.CURVE_OSS.BinaryStream, 0,
-                    currProtocol.CURVE_OSS.Lenght);
+                    currProtocol.CURVE_OSS.Length);
             }
             else
             {
@@ -1321,18 +1321,18 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
         currProtocol.NUMINS = new ProtocolItem(118, 2);
 
         var num_bytesFVC = 2 * currProtocol.GetIntValue(archive, currProtocol.NUMEXP.offset,
-            currProtocol.NUMEXP.Lenght, currEndianess);
+            currProtocol.NUMEXP.Length, currEndianess);
         currProtocol.CURVE_FVC_EX = new ProtocolItem(120, GetAvailableLength(archive, 120, num_bytesFVC));
 
         var num_bytesFV = 2 * currProtocol.GetIntValue(archive, currProtocol.NUMINS.offset,
-            currProtocol.NUMINS.Lenght, currEndianess);
-        var offsetFV = currProtocol.CURVE_FVC_EX.offset + currProtocol.CURVE_FVC_EX.Lenght;
+            currProtocol.NUMINS.Length, currEndianess);
+        var offsetFV = currProtocol.CURVE_FVC_EX.offset + currProtocol.CURVE_FVC_EX.Length;
         currProtocol.CURVE_FVC_IN = new ProtocolItem(offsetFV,
             GetAvailableLength(archive, offsetFV, num_bytesFV));
 
         var num_bytesVT = 2 * currProtocol.GetIntValue(archive, currProtocol.NUMVT.offset,
-            currProtocol.NUMVT.Lenght, currEndianess);
-        var offsetVT = currProtocol.CURVE_FVC_IN.offset + currProtocol.CURVE_FVC_IN.Lenght;
+            currProtocol.NUMVT.Length, currEndianess);
+        var offsetVT = currProtocol.CURVE_FVC_IN.offset + currProtocol.CURVE_FVC_IN.Length;
         currProtocol.CURVE_VT = new ProtocolItem(offsetVT,
             GetAvailableLength(archive, offsetVT, num_bytesVT));
     }
@@ -1366,23 +1366,23 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
         if (currProtocol.StructureVersion == 2)
         {
             currProtocol.PAR_FVC.BinaryStream = ValneviaSpirobankIIDevice.GetFormattedParameterArray(1, buffer, currProtocol.PAR_FVC.offset,
-                currProtocol.PAR_FVC.Lenght,
+                currProtocol.PAR_FVC.Length,
                 currEndianess, TrialTypeCode.FVC, false);
             currProtocol.PAR_VC.BinaryStream = ValneviaSpirobankIIDevice.GetFormattedParameterArray(1, buffer, currProtocol.PAR_VC.offset,
-                currProtocol.PAR_VC.Lenght, currEndianess,
+                currProtocol.PAR_VC.Length, currEndianess,
                 TrialTypeCode.VC, false);
             currProtocol.PAR_MVV.BinaryStream = ValneviaSpirobankIIDevice.GetFormattedParameterArray(1, buffer, currProtocol.PAR_MVV.offset,
-                currProtocol.PAR_MVV.Lenght,
+                currProtocol.PAR_MVV.Length,
                 currEndianess, TrialTypeCode.MVV, false);
         }
         else
         {
-            currProtocol.PAR_FVC.BinaryStream = GetFormattedParameterArray(1, buffer, currProtocol.PAR_FVC.offset, currProtocol.PAR_FVC.Lenght,
+            currProtocol.PAR_FVC.BinaryStream = GetFormattedParameterArray(1, buffer, currProtocol.PAR_FVC.offset, currProtocol.PAR_FVC.Length,
                 currEndianess, TrialTypeCode.FVC);
 
-            currProtocol.PAR_VC.BinaryStream = GetFormattedParameterArray(1, buffer, currProtocol.PAR_VC.offset, currProtocol.PAR_VC.Lenght, currEndianess, TrialTypeCode.VC);
+            currProtocol.PAR_VC.BinaryStream = GetFormattedParameterArray(1, buffer, currProtocol.PAR_VC.offset, currProtocol.PAR_VC.Length, currEndianess, TrialTypeCode.VC);
 
-            currProtocol.PAR_MVV.BinaryStream = GetFormattedParameterArray(1, buffer, currProtocol.PAR_MVV.offset, currProtocol.PAR_MVV.Lenght,
+            currProtocol.PAR_MVV.BinaryStream = GetFormattedParameterArray(1, buffer, currProtocol.PAR_MVV.offset, currProtocol.PAR_MVV.Length,
                 currEndianess, TrialTypeCode.MVV);
         }
 
@@ -1403,27 +1403,27 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
         currProtocol.NUMINS.Value = currProtocol.GetIntValue(buffer[currProtocol.NUMINS.offset],
             buffer[currProtocol.NUMINS.offset + 1], currEndianess);
 
-        if (currProtocol.CURVE_FVC_EX.Lenght > 0)
+        if (currProtocol.CURVE_FVC_EX.Length > 0)
         {
             var num_bytesFVC = 2 * currProtocol.GetIntValue(buffer, currProtocol.NUMEXP.offset,
-                currProtocol.NUMEXP.Lenght, currEndianess);
+                currProtocol.NUMEXP.Length, currEndianess);
             currProtocol.CURVE_FVC_EX.BinaryStream = new byte[num_bytesFVC];
             Array.Copy(buffer, currProtocol.CURVE_FVC_EX.offset, currProtocol.CURVE_FVC_EX.BinaryStream, 0,
-                currProtocol.CURVE_FVC_EX.Lenght);
+                currProtocol.CURVE_FVC_EX.Length);
         }
 
-        if (currProtocol.CURVE_FVC_IN.Lenght > 0)
+        if (currProtocol.CURVE_FVC_IN.Length > 0)
         {
-            currProtocol.CURVE_FVC_IN.BinaryStream = new byte[currProtocol.CURVE_FVC_IN.Lenght];
+            currProtocol.CURVE_FVC_IN.BinaryStream = new byte[currProtocol.CURVE_FVC_IN.Length];
             Array.Copy(buffer, currProtocol.CURVE_FVC_IN.offset, currProtocol.CURVE_FVC_IN.BinaryStream, 0,
-                currProtocol.CURVE_FVC_IN.Lenght);
+                currProtocol.CURVE_FVC_IN.Length);
         }
 
-        if (currProtocol.CURVE_VT.Lenght > 0)
+        if (currProtocol.CURVE_VT.Length > 0)
         {
-            currProtocol.CURVE_VT.BinaryStream = new byte[currProtocol.CURVE_VT.Lenght];
+            currProtocol.CURVE_VT.BinaryStream = new byte[currProtocol.CURVE_VT.Length];
             Array.Copy(buffer, currProtocol.CURVE_VT.offset, currProtocol.CURVE_VT.BinaryStream, 0,
-                currProtocol.CURVE_VT.Lenght);
+                currProtocol.CURVE_VT.Length);
         }
     }
 
