@@ -307,7 +307,7 @@ namespace SymeTro
 				currProtocol.cod_ID_VALNEVIA.Value = (Int32)currProtocol.GetIntValue(currArchive, currProtocol.cod_ID_VALNEVIA.offset, currProtocol.cod_ID_VALNEVIA.Length, currEndianess);
 
 				// patient's external identification code (10 chars max.)
-				currProtocol.cod_ID.BinaryStream = new Byte[(int)currProtocol.cod_ID.Length];
+				currProtocol.cod_ID.BinaryStream = new Byte[currProtocol.cod_ID.Length];
 				Array.Copy(currArchive, currProtocol.cod_ID.offset, currProtocol.cod_ID.BinaryStream, 0, currProtocol.cod_ID.Length);
 
 				// patient's internal identification code (0...999999)
@@ -317,10 +317,10 @@ namespace SymeTro
 				currProtocol.FW_ver.Value = currProtocol.GetIntValue(currArchive, currProtocol.FW_ver.offset, currProtocol.FW_ver.Length, currEndianess);
 
 				// patient's surname and name, as 40 chars string  (seem unaligned)
-				currProtocol.cognome.BinaryStream = new Byte[(int)currProtocol.cognome.Length];
+				currProtocol.cognome.BinaryStream = new Byte[currProtocol.cognome.Length];
 				Array.Copy(currArchive, currProtocol.cognome.offset, currProtocol.cognome.BinaryStream, 0, currProtocol.cognome.Length);
 
-				currProtocol.nome.BinaryStream = new Byte[(int)currProtocol.nome.Length];
+				currProtocol.nome.BinaryStream = new Byte[currProtocol.nome.Length];
 				Array.Copy(currArchive, currProtocol.nome.offset, currProtocol.nome.BinaryStream, 0, currProtocol.nome.Length);
 
 				// smokes? (0=not recorded; 1=No; 3=yes)
@@ -432,17 +432,17 @@ namespace SymeTro
 					// curves in result
 					if (currProtocol.CURVE_FVC_EX.Length > 0)
 					{
-						currProtocol.CURVE_FVC_EX.BinaryStream = new Byte[(int)currProtocol.CURVE_FVC_EX.Length];
+						currProtocol.CURVE_FVC_EX.BinaryStream = new Byte[currProtocol.CURVE_FVC_EX.Length];
 						Array.Copy(currArchive, currProtocol.CURVE_FVC_EX.offset, currProtocol.CURVE_FVC_EX.BinaryStream, 0, currProtocol.CURVE_FVC_EX.Length);
 					}
 					if (currProtocol.CURVE_FVC_IN.Length > 0)
 					{
-						currProtocol.CURVE_FVC_IN.BinaryStream = new Byte[(int)currProtocol.CURVE_FVC_IN.Length];
+						currProtocol.CURVE_FVC_IN.BinaryStream = new Byte[currProtocol.CURVE_FVC_IN.Length];
 						Array.Copy(currArchive, currProtocol.CURVE_FVC_IN.offset, currProtocol.CURVE_FVC_IN.BinaryStream, 0, currProtocol.CURVE_FVC_IN.Length);
 					}
 					if (currProtocol.CURVE_VT.Length > 0)
 					{
-						currProtocol.CURVE_VT.BinaryStream = new Byte[(int)currProtocol.CURVE_VT.Length];
+						currProtocol.CURVE_VT.BinaryStream = new Byte[currProtocol.CURVE_VT.Length];
 						Array.Copy(currArchive, currProtocol.CURVE_VT.offset, currProtocol.CURVE_VT.BinaryStream, 0, currProtocol.CURVE_VT.Length);
 					}
 				}
@@ -460,7 +460,7 @@ namespace SymeTro
 				// MVVT parameters array
 				if (currProtocol.PAR_MVV.Length > 0)
 				{
-					currProtocol.PAR_MVV.BinaryStream = new Byte[(int)currProtocol.PAR_MVV.Length];
+					currProtocol.PAR_MVV.BinaryStream = new Byte[currProtocol.PAR_MVV.Length];
 					Array.Copy(currArchive, currProtocol.PAR_MVV.offset, currProtocol.PAR_MVV.BinaryStream, 0, currProtocol.PAR_MVV.Length);
 				}
 			}
@@ -483,7 +483,7 @@ namespace SymeTro
 
 				if (currProtocol.CURVE_OSS.Length > 0)
 				{
-					currProtocol.CURVE_OSS.BinaryStream = new Byte[(int)currProtocol.CURVE_OSS.Length];
+					currProtocol.CURVE_OSS.BinaryStream = new Byte[currProtocol.CURVE_OSS.Length];
 					Array.Copy(currArchive, currProtocol.CURVE_OSS.offset, currProtocol.CURVE_OSS.BinaryStream, 0, currProtocol.CURVE_OSS.Length);
 				}
 			}
@@ -579,17 +579,17 @@ namespace SymeTro
 				// curves in result
 				if (currProtocol.CURVE_FVC_EX.Length > 0)
 				{
-					currProtocol.CURVE_FVC_EX.BinaryStream = new Byte[(int)currProtocol.CURVE_FVC_EX.Length];
+					currProtocol.CURVE_FVC_EX.BinaryStream = new Byte[currProtocol.CURVE_FVC_EX.Length];
 					Array.Copy(buffer, currProtocol.CURVE_FVC_EX.offset, currProtocol.CURVE_FVC_EX.BinaryStream, 0, currProtocol.CURVE_FVC_EX.Length);
 				}
 				if (currProtocol.CURVE_FVC_IN.Length > 0)
 				{
-					currProtocol.CURVE_FVC_IN.BinaryStream = new Byte[(int)currProtocol.CURVE_FVC_IN.Length];
+					currProtocol.CURVE_FVC_IN.BinaryStream = new Byte[currProtocol.CURVE_FVC_IN.Length];
 					Array.Copy(buffer, currProtocol.CURVE_FVC_IN.offset, currProtocol.CURVE_FVC_IN.BinaryStream, 0, currProtocol.CURVE_FVC_IN.Length);
 				}
 				if (currProtocol.CURVE_VT.Length > 0)
 				{
-					currProtocol.CURVE_VT.BinaryStream = new Byte[(int)currProtocol.CURVE_VT.Length];
+					currProtocol.CURVE_VT.BinaryStream = new Byte[currProtocol.CURVE_VT.Length];
 					Array.Copy(buffer, currProtocol.CURVE_VT.offset, currProtocol.CURVE_VT.BinaryStream, 0, currProtocol.CURVE_VT.Length);
 				}
 			}
