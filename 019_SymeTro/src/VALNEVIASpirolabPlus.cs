@@ -284,34 +284,34 @@ namespace SymeTro
 				currProtocol.ETNIC_VAL.Value = currProtocol.GetIntValue(currArchive, currProtocol.ETNIC_VAL.offset, currProtocol.ETNIC_VAL.Length, currEndianess);
 
 				// patient's gender
-				currProtocol.sesso.Value = (Int32)currProtocol.GetIntValue(currArchive, currProtocol.sesso.offset, currProtocol.sesso.Length, currEndianess);
+				currProtocol.sesso.Value = currProtocol.GetIntValue(currArchive, currProtocol.sesso.offset, currProtocol.sesso.Length, currEndianess);
 
 				// patient's age
-				currProtocol.eta.Value = (Int32)currProtocol.GetIntValue(currArchive, currProtocol.eta.offset, currProtocol.eta.Length, currEndianess);
+				currProtocol.eta.Value = currProtocol.GetIntValue(currArchive, currProtocol.eta.offset, currProtocol.eta.Length, currEndianess);
 
 				// patient's birthday
-				currProtocol.DATA_NASC_g.Value = (Int32)currProtocol.GetIntValue(currArchive, currProtocol.DATA_NASC_g.offset, currProtocol.DATA_NASC_g.Length, currEndianess);
-				currProtocol.DATA_NASC_m.Value = (Int32)currProtocol.GetIntValue(currArchive, currProtocol.DATA_NASC_m.offset, currProtocol.DATA_NASC_m.Length, currEndianess);
-				currProtocol.DATA_NASC_a.Value = (Int32)currProtocol.GetIntValue(currArchive, currProtocol.DATA_NASC_a.offset, currProtocol.DATA_NASC_a.Length, currEndianess);
+				currProtocol.DATA_NASC_g.Value = currProtocol.GetIntValue(currArchive, currProtocol.DATA_NASC_g.offset, currProtocol.DATA_NASC_g.Length, currEndianess);
+				currProtocol.DATA_NASC_m.Value = currProtocol.GetIntValue(currArchive, currProtocol.DATA_NASC_m.offset, currProtocol.DATA_NASC_m.Length, currEndianess);
+				currProtocol.DATA_NASC_a.Value = currProtocol.GetIntValue(currArchive, currProtocol.DATA_NASC_a.offset, currProtocol.DATA_NASC_a.Length, currEndianess);
 
 				// patient's height and weight
-				var patientHeight = (Int32)currProtocol.GetIntValue(currArchive, currProtocol.statura.offset, currProtocol.statura.Length, currEndianess);
+				var patientHeight = currProtocol.GetIntValue(currArchive, currProtocol.statura.offset, currProtocol.statura.Length, currEndianess);
 				currProtocol.statura.Value = (patientHeight == 0) ? 180 : patientHeight; // if 0 then fixed on default height value
-				var patientWeight = (Int32)currProtocol.GetIntValue(currArchive, currProtocol.peso.offset, currProtocol.peso.Length, currEndianess);
+				var patientWeight = currProtocol.GetIntValue(currArchive, currProtocol.peso.offset, currProtocol.peso.Length, currEndianess);
 				currProtocol.peso.Value = (patientWeight == 0) ? 70 : patientWeight; // if 0 then fixed on default weight value
 
 				// patient's archive  etnic origin
-				currProtocol.etnic_arc.Value = (Int32)currProtocol.GetIntValue(currArchive, currProtocol.etnic_arc.offset, currProtocol.etnic_arc.Length, currEndianess);
+				currProtocol.etnic_arc.Value = currProtocol.GetIntValue(currArchive, currProtocol.etnic_arc.offset, currProtocol.etnic_arc.Length, currEndianess);
 
 				// patient's VALNEVIA internal identification code (0...99999)
-				currProtocol.cod_ID_VALNEVIA.Value = (Int32)currProtocol.GetIntValue(currArchive, currProtocol.cod_ID_VALNEVIA.offset, currProtocol.cod_ID_VALNEVIA.Length, currEndianess);
+				currProtocol.cod_ID_VALNEVIA.Value = currProtocol.GetIntValue(currArchive, currProtocol.cod_ID_VALNEVIA.offset, currProtocol.cod_ID_VALNEVIA.Length, currEndianess);
 
 				// patient's external identification code (10 chars max.)
 				currProtocol.cod_ID.BinaryStream = new Byte[currProtocol.cod_ID.Length];
 				Array.Copy(currArchive, currProtocol.cod_ID.offset, currProtocol.cod_ID.BinaryStream, 0, currProtocol.cod_ID.Length);
 
 				// patient's internal identification code (0...999999)
-				currProtocol.flag_REC.Value = (Int32)currProtocol.GetIntValue(currArchive, currProtocol.flag_REC.offset, currProtocol.flag_REC.Length, currEndianess);
+				currProtocol.flag_REC.Value = currProtocol.GetIntValue(currArchive, currProtocol.flag_REC.offset, currProtocol.flag_REC.Length, currEndianess);
 
 				// firmware version
 				currProtocol.FW_ver.Value = currProtocol.GetIntValue(currArchive, currProtocol.FW_ver.offset, currProtocol.FW_ver.Length, currEndianess);
