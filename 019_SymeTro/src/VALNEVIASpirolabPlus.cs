@@ -468,10 +468,10 @@ namespace SymeTro
 			{
 				currProtocol.NUM_OSS.Value = currProtocol.GetIntValue(currArchive, currProtocol.NUM_OSS.offset, currProtocol.NUM_OSS.Length, currEndianess);
 				currProtocol.STEP_T_OSS.Value = (int)(0.1 * currProtocol.GetIntValue(currArchive, currProtocol.STEP_T_OSS.offset, currProtocol.STEP_T_OSS.Length, currEndianess));
-				currProtocol.FIBR_ATRIALE.Value = (int)(currProtocol.GetIntValue(currArchive, currProtocol.FIBR_ATRIALE.offset, currProtocol.FIBR_ATRIALE.Length, currEndianess));
-				currProtocol.INFO_OSSI.Value = (int)(currProtocol.GetIntValue(currArchive, currProtocol.INFO_OSSI.offset, currProtocol.INFO_OSSI.Length, currEndianess));
-				currProtocol.DURATA_TEST.Value = (int)(currProtocol.GetIntValue(currArchive, currProtocol.DURATA_TEST.offset, currProtocol.DURATA_TEST.Length, currEndianess));
-				currProtocol.TEMPO_ANALISI.Value = (int)(currProtocol.GetIntValue(currArchive, currProtocol.TEMPO_ANALISI.offset, currProtocol.TEMPO_ANALISI.Length, currEndianess));
+				currProtocol.FIBR_ATRIALE.Value = currProtocol.GetIntValue(currArchive, currProtocol.FIBR_ATRIALE.offset, currProtocol.FIBR_ATRIALE.Length, currEndianess);
+				currProtocol.INFO_OSSI.Value = currProtocol.GetIntValue(currArchive, currProtocol.INFO_OSSI.offset, currProtocol.INFO_OSSI.Length, currEndianess);
+				currProtocol.DURATA_TEST.Value = currProtocol.GetIntValue(currArchive, currProtocol.DURATA_TEST.offset, currProtocol.DURATA_TEST.Length, currEndianess);
+				currProtocol.TEMPO_ANALISI.Value = currProtocol.GetIntValue(currArchive, currProtocol.TEMPO_ANALISI.offset, currProtocol.TEMPO_ANALISI.Length, currEndianess);
 
 				currProtocol.PAR_OXI.BinaryStream = GetFormattedParameterArray(
 					1,
@@ -568,7 +568,7 @@ namespace SymeTro
 			currProtocol.FVC.Value = currProtocol.GetIntValue(buffer[currProtocol.FVC.offset], buffer[currProtocol.FVC.offset + 1], currEndianess);
 			currProtocol.FEV1.Value = currProtocol.GetIntValue(buffer[currProtocol.FEV1.offset], buffer[currProtocol.FEV1.offset + 1], currEndianess);
 			currProtocol.PEF.Value = currProtocol.GetIntValue(buffer[currProtocol.PEF.offset], buffer[currProtocol.PEF.offset + 1], currEndianess);
-			currProtocol.PEFTIME.Value = (int)(currProtocol.GetIntValue(buffer, currProtocol.PEFTIME.offset, currProtocol.PEFTIME.Length, currEndianess));
+			currProtocol.PEFTIME.Value = currProtocol.GetIntValue(buffer, currProtocol.PEFTIME.offset, currProtocol.PEFTIME.Length, currEndianess);
 
 			// numbers of samples of all curves
 			if (currProtocol.isFVCTest(currProtocol.FLTEST.Value, currProtocol))
