@@ -31,8 +31,8 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
         base.ParseArchive(archive);
         mContext = SynchronizationContext.Current ?? new SynchronizationContext();
 
-        var t = new Thread(ParseArchiveOnOtherThread);
-        t.Start(archive);
+        var parsingThread = new Thread(ParseArchiveOnOtherThread);
+        parsingThread.Start(archive);
     }
 
     private void ParseArchiveOnOtherThread(object? o)
@@ -703,14 +703,14 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
         currProtocol.PROGPRE = new ProtocolItem(6 + recordOffset, 2); // ==> Numero Progressivo
         currProtocol.INFOREC = new ProtocolItem(8 + recordOffset, 2); // ==> Informazioni sul Record
 
-        var tempRecordType =
+        var recordType =
             currProtocol.GetRecordType(
                 currProtocol.GetIntValue(Archive[currProtocol.INFOREC.offset],
                     Archive[currProtocol.INFOREC.offset + 1],
                     currEndianess), ThisDevice.Family, ThisDevice.TypeId);
 
 
-        if (tempRecordType == RecordType.MainRecord)
+        if (recordType == RecordType.MainRecord)
         {
             currProtocol.RecordType = RecordType.MainRecord;
 
@@ -828,7 +828,7 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
                     GetAvailableLength(Archive, 218 + recordOffset, num_bytes_oss));
             }
         }
-        else if (tempRecordType == RecordType.SubRecord)
+        else if (recordType == RecordType.SubRecord)
         {
             currProtocol.RecordType = RecordType.SubRecord;
             //------> LSB + MSB
@@ -915,7 +915,7 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
         }
         else
         {
-            currProtocol.RecordType = tempRecordType;
+            currProtocol.RecordType = recordType;
         }
     }
 
@@ -1194,93 +1194,93 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
             testDateTime = testDateTime.AddSeconds(-1 * ((pDec1.Count - 1) * OXI_TIME_STEP_SEC));
             NewTrial.DateAndTime = testDateTime;
 
-            var tempCompressedPoints = new List<byte>();
+            var compressedPoints = new List<byte>();
 
-            tempCompressedPoints.Add(1); // protocol version
-            tempCompressedPoints.Add((byte)TrialTypeCode.Oximetry);
-            tempCompressedPoints.Add(0);
+            compressedPoints.Add(1); // protocol version
+            compressedPoints.Add((byte)TrialTypeCode.Oximetry);
+            compressedPoints.Add(0);
             if (CommunicationType == CommunicationType.BluetoothLowEnergy)
-                tempCompressedPoints.Add(20);
+                compressedPoints.Add(20);
             else
-                tempCompressedPoints.Add(10);
+                compressedPoints.Add(10);
 
-            tempCompressedPoints.AddRange(ParserUtils.GetBytesForSize(10573, 2));
-            tempCompressedPoints.AddRange(ParserUtils.GetBytesForSize(pDec1.Count, 3));
+            compressedPoints.AddRange(ParserUtils.GetBytesForSize(10573, 2));
+            compressedPoints.AddRange(ParserUtils.GetBytesForSize(pDec1.Count, 3));
 
             var offs_pDec1 = 60;
             if (pDec1.Count > 0)
-                tempCompressedPoints.AddRange(ParserUtils.GetBytesForSize(offs_pDec1, 3));
+                compressedPoints.AddRange(ParserUtils.GetBytesForSize(offs_pDec1, 3));
             else
-                tempCompressedPoints.AddRange(ParserUtils.GetBytesForSize(0, 3));
+                compressedPoints.AddRange(ParserUtils.GetBytesForSize(0, 3));
 
 
-            tempCompressedPoints.AddRange(ParserUtils.GetBytesForSize(pDec2.Count, 3));
+            compressedPoints.AddRange(ParserUtils.GetBytesForSize(pDec2.Count, 3));
             var offs_pDec2 = offs_pDec1 + pDec1.Count;
             if (pDec2.Count > 0)
-                tempCompressedPoints.AddRange(ParserUtils.GetBytesForSize(offs_pDec2, 3));
+                compressedPoints.AddRange(ParserUtils.GetBytesForSize(offs_pDec2, 3));
             else
-                tempCompressedPoints.AddRange(ParserUtils.GetBytesForSize(0, 3));
+                compressedPoints.AddRange(ParserUtils.GetBytesForSize(0, 3));
 
             // pDec3 non c è lo setto 3 byte a 0
-            tempCompressedPoints.Add(0);
-            tempCompressedPoints.Add(0);
-            tempCompressedPoints.Add(0);
+            compressedPoints.Add(0);
+            compressedPoints.Add(0);
+            compressedPoints.Add(0);
 
             // pDec4 non c è lo setto 3 byte a 0
-            tempCompressedPoints.Add(0);
-            tempCompressedPoints.Add(0);
-            tempCompressedPoints.Add(0);
+            compressedPoints.Add(0);
+            compressedPoints.Add(0);
+            compressedPoints.Add(0);
 
-            tempCompressedPoints.AddRange(ParserUtils.GetBytesForSize(pDec7.Count, 3));
+            compressedPoints.AddRange(ParserUtils.GetBytesForSize(pDec7.Count, 3));
             var offs_pDec7 = offs_pDec1 + pDec1.Count + pDec2.Count;
-            tempCompressedPoints.AddRange(ParserUtils.GetBytesForSize(offs_pDec7, 3));
+            compressedPoints.AddRange(ParserUtils.GetBytesForSize(offs_pDec7, 3));
 
-            tempCompressedPoints.Add(0);
-            tempCompressedPoints.Add(0);
-            tempCompressedPoints.Add(0);
+            compressedPoints.Add(0);
+            compressedPoints.Add(0);
+            compressedPoints.Add(0);
 
-            tempCompressedPoints.Add(0);
-            tempCompressedPoints.Add(0);
-            tempCompressedPoints.Add(0);
+            compressedPoints.Add(0);
+            compressedPoints.Add(0);
+            compressedPoints.Add(0);
 
-            tempCompressedPoints.Add(0);
-            tempCompressedPoints.Add(0);
-            tempCompressedPoints.Add(0);
+            compressedPoints.Add(0);
+            compressedPoints.Add(0);
+            compressedPoints.Add(0);
 
-            tempCompressedPoints.Add(0);
-            tempCompressedPoints.Add(0);
-            tempCompressedPoints.Add(0);
+            compressedPoints.Add(0);
+            compressedPoints.Add(0);
+            compressedPoints.Add(0);
 
-            tempCompressedPoints.Add(0);
-            tempCompressedPoints.Add(0);
-            tempCompressedPoints.Add(0);
+            compressedPoints.Add(0);
+            compressedPoints.Add(0);
+            compressedPoints.Add(0);
 
-            tempCompressedPoints.Add(0);
-            tempCompressedPoints.Add(0);
-            tempCompressedPoints.Add(0);
+            compressedPoints.Add(0);
+            compressedPoints.Add(0);
+            compressedPoints.Add(0);
 
-            tempCompressedPoints.Add(0);
-            tempCompressedPoints.Add(0);
-            tempCompressedPoints.Add(0);
+            compressedPoints.Add(0);
+            compressedPoints.Add(0);
+            compressedPoints.Add(0);
 
-            tempCompressedPoints.Add(0);
-            tempCompressedPoints.Add(0);
-            tempCompressedPoints.Add(0);
+            compressedPoints.Add(0);
+            compressedPoints.Add(0);
+            compressedPoints.Add(0);
 
-            tempCompressedPoints.Add(0);
-            tempCompressedPoints.Add(0);
-            tempCompressedPoints.Add(0);
+            compressedPoints.Add(0);
+            compressedPoints.Add(0);
+            compressedPoints.Add(0);
 
-            tempCompressedPoints.Add(0);
-            tempCompressedPoints.Add(0);
-            tempCompressedPoints.Add(0);
+            compressedPoints.Add(0);
+            compressedPoints.Add(0);
+            compressedPoints.Add(0);
 
             // da qui lo voglio uguale a quello creato sul desktop
-            tempCompressedPoints.AddRange(pDec1);
-            tempCompressedPoints.AddRange(pDec2);
-            tempCompressedPoints.AddRange(pDec7);
+            compressedPoints.AddRange(pDec1);
+            compressedPoints.AddRange(pDec2);
+            compressedPoints.AddRange(pDec7);
 
-            NewTrial.CurvePointsCompressed = tempCompressedPoints.ToArray();
+            NewTrial.CurvePointsCompressed = compressedPoints.ToArray();
 
             return NewTrial;
         }
@@ -1510,15 +1510,15 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
     protected byte[] GetFormattedParameterArray(byte CompressedParamsProtocolVersion, byte[] archive, int StartPosition,
         int ArrayLength, Endianness activeEndianess, TrialTypeCode trialType)
     {
-        var tempParams = new List<byte>();
+        var compressedParams = new List<byte>();
 
-        tempParams.Add(CompressedParamsProtocolVersion);
+        compressedParams.Add(CompressedParamsProtocolVersion);
 
         var positionInArray = 0;
         byte paramLength = 0;
 
         byte[] values;
-        var runnigStream = StartPosition;
+        var readPosition = StartPosition;
 
         do
         {
@@ -1529,20 +1529,20 @@ internal class ValneviaSpirodocFamily : ValneviaDeviceFamily
             if (newCode != ParameterCode.Invalid && (int)newCode <= byte.MaxValue)
             {
                 values = new byte[paramLength];
-                Array.Copy(archive, runnigStream, values, 0, paramLength);
+                Array.Copy(archive, readPosition, values, 0, paramLength);
 
-                tempParams.Add((byte)newCode);
-                tempParams.Add(0);
-                tempParams.Add(paramLength);
+                compressedParams.Add((byte)newCode);
+                compressedParams.Add(0);
+                compressedParams.Add(paramLength);
 
                 if (activeEndianess == Endianness.BigEndian) Array.Reverse(values);
-                tempParams.AddRange(values);
+                compressedParams.AddRange(values);
             }
 
-            runnigStream += paramLength;
-        } while (runnigStream < StartPosition + ArrayLength);
+            readPosition += paramLength;
+        } while (readPosition < StartPosition + ArrayLength);
 
-        return tempParams.ToArray();
+        return compressedParams.ToArray();
     }
 
     protected virtual ParameterCode GetParameterCode(TrialTypeCode Ttype, int PositionInArray, ref byte ParameterLength)
