@@ -382,7 +382,7 @@ namespace SymeTro
                         curveRecordGarbage = 8;
                     } 
                     
-                    int Rlen = 60+curveRecordGarbage;
+                    int fvcParametersLength = 60+curveRecordGarbage;
 
                     ///Versione 5.17 BLE
                     currProtocol.temperature = new ProtocolItem(0 , 2);           
@@ -391,7 +391,7 @@ namespace SymeTro
                     currProtocol.FLTEST = new ProtocolItem(6 , 2);  
                     currProtocol.QUALITY = new ProtocolItem(8 , 2);             
                     currProtocol.VARIABILITY = new ProtocolItem(10 , 2);               
-                    currProtocol.PAR_FVC = new ProtocolItem(12 , Rlen);  
+                    currProtocol.PAR_FVC = new ProtocolItem(12 , fvcParametersLength);  
                     currProtocol.FVC = new ProtocolItem(12 , 2);               
                     currProtocol.FEV1 = new ProtocolItem(14 , 2);                  
                     currProtocol.PEF = new ProtocolItem(16 , 2);                 
@@ -582,14 +582,14 @@ namespace SymeTro
         
         internal static byte[] GetFormattedParameterArray(byte CompressedParamsProtocolVersion, byte[] archive, int StartPosition, int ArrayLength, Endianness activeEndianess, TrialTypeCode trialType, bool isBLE = false)
         {
-            List<byte> resArray = new List<byte>();
-            resArray.Add(CompressedParamsProtocolVersion);
+            List<byte> compressedParams = new List<byte>();
+            compressedParams.Add(CompressedParamsProtocolVersion);
 
             int Increment = 0;
 
             byte Length = 0;//parameter Length
 
-            byte[] Par;
+            byte[] values;
 
             int position = StartPosition;
 
@@ -609,17 +609,17 @@ namespace SymeTro
                 // the compressed format holds a code in one byte: a code past it would stand for another parameter
                 if (ActualCode != ParameterCode.NoParam && (int)ActualCode <= byte.MaxValue)
                 {
-                    Par = new byte[Length];
-                    Array.Copy(archive, position, Par, 0, Length);
-                    resArray.Add((byte)ActualCode);
-                    resArray.Add(0);//1? byte parametro superiore
-                    resArray.Add(Length);//2? byte lunghezza parametro
+                    values = new byte[Length];
+                    Array.Copy(archive, position, values, 0, Length);
+                    compressedParams.Add((byte)ActualCode);
+                    compressedParams.Add(0);//1? byte parametro superiore
+                    compressedParams.Add(Length);//2? byte lunghezza parametro
                     if (activeEndianess == Endianness.BigEndian)
                     {
-                        Array.Reverse(Par);
+                        Array.Reverse(values);
                     }
 
-                    resArray.AddRange(Par);
+                    compressedParams.AddRange(values);
                 }
                 position += Length;
             } while (position < StartPosition + ArrayLength);
@@ -627,24 +627,24 @@ namespace SymeTro
             #region BleProtocolV1 Correction
             if (isBLE)
             {
-                if (trialType == TrialTypeCode.FVC && ParametersCheck(resArray, ParameterCode.VCex) == true)
+                if (trialType == TrialTypeCode.FVC && ParametersCheck(compressedParams, ParameterCode.VCex) == true)
                 {
                     byte[] vcex = { (byte)ParameterCode.VCex, 0, 2, 0, 0 };
-                    resArray.AddRange(vcex);
+                    compressedParams.AddRange(vcex);
                 }
 
-                if (trialType == TrialTypeCode.FVC && ParametersCheck(resArray, ParameterCode.VCFV1) == true)
+                if (trialType == TrialTypeCode.FVC && ParametersCheck(compressedParams, ParameterCode.VCFV1) == true)
                 {
-                    List<byte> fev1 = resArray.GetRange(4, 2);
-                    List<byte> fvc = resArray.GetRange(9, 2);
+                    List<byte> fev1 = compressedParams.GetRange(4, 2);
+                    List<byte> fvc = compressedParams.GetRange(9, 2);
                     int vcfv1Sum = (fev1[0] << 8 | fev1[1]) + (fvc[0] << 8 | fvc[1]);
                     byte[] VCFV1 = { (byte)ParameterCode.VCFV1, 0, 2, (byte)(vcfv1Sum >> 8), (byte)vcfv1Sum };
-                    resArray.AddRange(VCFV1);
+                    compressedParams.AddRange(VCFV1);
                 }
             }
             #endregion
 
-            return resArray.ToArray();
+            return compressedParams.ToArray();
         }
 
         private static ParameterCode GetParameterCode(TrialTypeCode Ttype, int PositionInArray, ref byte ParameterLength)
