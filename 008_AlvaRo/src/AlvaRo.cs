@@ -99,7 +99,7 @@ namespace AlvaRo
         Task<CompleteHrBytesEventArgs> GetHrPoints(bool isAnStm32Device);
         void StartCalibration(TurbineType turbine, int syringeVolumeL,
             Dictionary<CalibrationRange, double[]> rangeTresholdsLs,
-            int volumeChgPercentTreshold, int maxNumOfManeuvers, float calibrationCheckErrrorTreshold,
+            int volumeChgPercentTreshold, int maxNumOfManeuvers, float calibrationCheckErrorTreshold,
             float calibrationCorrectionErrorTreshold, bool isAnStm32Device, bool isCalibrationCheck = false, bool isCalibration2 = false, float slowFlowWeight = 1, float mediumFlowWeight = 1, float fastFlowWeight = 1);
         void StopCalibration(bool withoutResults, bool resetDeviceCorrections, bool isAnStm32Device);
         double GetBtps();

@@ -416,7 +416,7 @@ namespace AlvaRo
         /// </summary>
         public void StartCalibration(TurbineType turbine, int syringeVolumeL,
             Dictionary<CalibrationRange, double[]> rangeTresholdsLs,
-            int volumeChgPercentTreshold, int maxNumOfManeuvers, float calibrationCheckErrrorTreshold,
+            int volumeChgPercentTreshold, int maxNumOfManeuvers, float calibrationCheckErrorTreshold,
             float calibrationCorrectionErrorTreshold, bool isAnStm32Device, bool isCalibrationCheck = false, bool isCalibration2 = false, float slowFlowWeight = 1, float mediumFlowWeight = 1, float fastFlowWeight = 1)
         {
             _stopWithoutResults = false;
@@ -428,7 +428,7 @@ namespace AlvaRo
                 RangeTresholds_L = rangeTresholdsLs,
                 MaxNumOfManeuvers = maxNumOfManeuvers,
                 VolumeChgTreshold = volumeChgPercentTreshold,
-                CheckErrorTreshold = calibrationCheckErrrorTreshold,
+                CheckErrorTreshold = calibrationCheckErrorTreshold,
                 CorrectionErrorTreshold = calibrationCorrectionErrorTreshold,
                 Endianness = Endianness,
                 IsCalibration2 = isCalibration2,
