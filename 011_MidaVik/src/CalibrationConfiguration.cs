@@ -13,16 +13,16 @@ namespace MidaVik {
     public class CalibrationConfiguration {
         public CalibrationConfiguration(TurbineType turbineType, int syringeVolumeInLiters) : this(turbineType, syringeVolumeInLiters, 15, 20) { }
         public CalibrationConfiguration(TurbineType turbineType, int syringeVolumeInLiters, int volumeChgPercentTreshold) : this(turbineType, syringeVolumeInLiters, volumeChgPercentTreshold, 20) { }
-        public CalibrationConfiguration(TurbineType turbineType, int syringeVolumeInLiters, int volumeChgPercentTreshold, int maxNumOfManouvers) : this(turbineType, syringeVolumeInLiters, volumeChgPercentTreshold, maxNumOfManouvers, 3f, 9f) { }
+        public CalibrationConfiguration(TurbineType turbineType, int syringeVolumeInLiters, int volumeChgPercentTreshold, int maxNumOfManeuvers) : this(turbineType, syringeVolumeInLiters, volumeChgPercentTreshold, maxNumOfManeuvers, 3f, 9f) { }
         /// <summary>
         /// Chains to the seven-argument constructor to get the default range table. Its body then
         /// assigns the supplied error thresholds over the values that call set.
         /// </summary>
-        public CalibrationConfiguration(TurbineType turbineType, int syringeVolumeInLiters, int volumeChgPercentTreshold, int maxNumOfManouvers, float calibrationCheckErrorTreshold, float calibrationCorrectionErrorTreshold) : this(turbineType, syringeVolumeInLiters, volumeChgPercentTreshold, maxNumOfManouvers, 3f, 9f, null) {
+        public CalibrationConfiguration(TurbineType turbineType, int syringeVolumeInLiters, int volumeChgPercentTreshold, int maxNumOfManeuvers, float calibrationCheckErrorTreshold, float calibrationCorrectionErrorTreshold) : this(turbineType, syringeVolumeInLiters, volumeChgPercentTreshold, maxNumOfManeuvers, 3f, 9f, null) {
             TurbineType = turbineType;
             SyringeVolumeInLiters = syringeVolumeInLiters;
             VolumeChgPercentTreshold = volumeChgPercentTreshold;
-            MaxNumOfManeuvers = maxNumOfManouvers;
+            MaxNumOfManeuvers = maxNumOfManeuvers;
             CalibrationCheckErrorTreshold = calibrationCheckErrorTreshold;
             CalibrationCorrectionErrorTreshold = calibrationCorrectionErrorTreshold;
         }
