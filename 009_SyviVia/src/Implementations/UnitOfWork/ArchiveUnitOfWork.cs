@@ -70,7 +70,7 @@ namespace SyviVia.Implementations.UnitOfWork
         private SessionSyncStatus CompareSession(Session sessionFromArchive, List<string> existingPatientCodes, List<Patient> addedPatientsFromArchive, out Session session, out List<Trial> newTrials, Archive? archive = null)
         {
             newTrials = new List<Trial>();
-            var archiveSessions = GetUndeleted<Session>();
+            var storedSessions = GetUndeleted<Session>();
             Session? sessionFromDb = null;
             Patient? existentPatient = null;
             // An archive without unique criteria falls back to the fixed name, birth date and
@@ -91,7 +91,7 @@ namespace SyviVia.Implementations.UnitOfWork
                 sessionFromArchive.PatientId = existentPatient.Id;
                 // A stored session counts as the same only if both its start time and its patient
                 // match; the same time for another patient is a different session.
-                sessionFromDb = archiveSessions.FirstOrDefault(sess => sess.DateAndTime == sessionFromArchive.DateAndTime && sess.PatientId == sessionFromArchive.PatientId);
+                sessionFromDb = storedSessions.FirstOrDefault(sess => sess.DateAndTime == sessionFromArchive.DateAndTime && sess.PatientId == sessionFromArchive.PatientId);
                 if (sessionFromDb != null)
                 {
                     session = sessionFromDb;
@@ -103,8 +103,8 @@ namespace SyviVia.Implementations.UnitOfWork
                         // A trial is already stored when the stored session has one with the same
                         // timestamp and trial type, so trials of different types at the same
                         // instant are both kept.
-                        var trialWithSameDateAndTooltype = sessionFromDb.Trials.FirstOrDefault(tDb => tDb.DateAndTime == trialFromDevice.DateAndTime && tDb.TrialType == trialFromDevice.TrialType);
-                        if (trialWithSameDateAndTooltype == null)
+                        var trialWithSameDateAndType = sessionFromDb.Trials.FirstOrDefault(tDb => tDb.DateAndTime == trialFromDevice.DateAndTime && tDb.TrialType == trialFromDevice.TrialType);
+                        if (trialWithSameDateAndType == null)
                         {
                             // New trials are bound to the stored session by key because they are
                             // staged on their own, not through the session.
@@ -256,45 +256,45 @@ namespace SyviVia.Implementations.UnitOfWork
                         {
                             sanitizerUnitOfWork.SanitizeTrial(trial);
                         }
-                        if (sessionFromDb is SessionSpiro spiroSessionFromDb3)
+                        if (sessionFromDb is SessionSpiro storedSpiroSession)
                         {
                             // The stored spirometry summary is overwritten with the device
                             // session's values, including best and predicted values, quality
                             // grades, repeatability, variability, predicted-value providers,
                             // interpretations and condition, whatever it held before.
                             var spirometryDetailsDevice = (session as SessionSpiro).SpirometryDetails;
-                            spiroSessionFromDb3.SpirometryDetails.BestAndPredictedValuesCompressed = spirometryDetailsDevice.BestAndPredictedValuesCompressed;
-                            spiroSessionFromDb3.SpirometryDetails.BestPostValuesCompressed = spirometryDetailsDevice.BestPostValuesCompressed;
-                            spiroSessionFromDb3.SpirometryDetails.ATS2005QualityControlGradePRE = spirometryDetailsDevice.ATS2005QualityControlGradePRE;
-                            spiroSessionFromDb3.SpirometryDetails.ATS2005QualityControlGradePOST = spirometryDetailsDevice.ATS2005QualityControlGradePOST;
-                            spiroSessionFromDb3.SpirometryDetails.Fev1QualityControlGrade = spirometryDetailsDevice.Fev1QualityControlGrade;
-                            spiroSessionFromDb3.SpirometryDetails.Fev1QualityControlGradePOST = spirometryDetailsDevice.Fev1QualityControlGradePOST;
-                            spiroSessionFromDb3.SpirometryDetails.FvcQualityControlGrade = spirometryDetailsDevice.FvcQualityControlGrade;
-                            spiroSessionFromDb3.SpirometryDetails.FvcQualityControlGradePOST = spirometryDetailsDevice.FvcQualityControlGradePOST;
-                            spiroSessionFromDb3.SpirometryDetails.QualityControlGradeVersion = spirometryDetailsDevice.QualityControlGradeVersion;
-                            spiroSessionFromDb3.SpirometryDetails.BronchoDilatationAnalysis = spirometryDetailsDevice.BronchoDilatationAnalysis;
-                            spiroSessionFromDb3.SpirometryDetails.InterpretationPre = spirometryDetailsDevice.InterpretationPre;
-                            spiroSessionFromDb3.SpirometryDetails.InterpretationPostBd = spirometryDetailsDevice.InterpretationPostBd;
+                            storedSpiroSession.SpirometryDetails.BestAndPredictedValuesCompressed = spirometryDetailsDevice.BestAndPredictedValuesCompressed;
+                            storedSpiroSession.SpirometryDetails.BestPostValuesCompressed = spirometryDetailsDevice.BestPostValuesCompressed;
+                            storedSpiroSession.SpirometryDetails.ATS2005QualityControlGradePRE = spirometryDetailsDevice.ATS2005QualityControlGradePRE;
+                            storedSpiroSession.SpirometryDetails.ATS2005QualityControlGradePOST = spirometryDetailsDevice.ATS2005QualityControlGradePOST;
+                            storedSpiroSession.SpirometryDetails.Fev1QualityControlGrade = spirometryDetailsDevice.Fev1QualityControlGrade;
+                            storedSpiroSession.SpirometryDetails.Fev1QualityControlGradePOST = spirometryDetailsDevice.Fev1QualityControlGradePOST;
+                            storedSpiroSession.SpirometryDetails.FvcQualityControlGrade = spirometryDetailsDevice.FvcQualityControlGrade;
+                            storedSpiroSession.SpirometryDetails.FvcQualityControlGradePOST = spirometryDetailsDevice.FvcQualityControlGradePOST;
+                            storedSpiroSession.SpirometryDetails.QualityControlGradeVersion = spirometryDetailsDevice.QualityControlGradeVersion;
+                            storedSpiroSession.SpirometryDetails.BronchoDilatationAnalysis = spirometryDetailsDevice.BronchoDilatationAnalysis;
+                            storedSpiroSession.SpirometryDetails.InterpretationPre = spirometryDetailsDevice.InterpretationPre;
+                            storedSpiroSession.SpirometryDetails.InterpretationPostBd = spirometryDetailsDevice.InterpretationPostBd;
 
-                            spiroSessionFromDb3.SpirometryDetails.Fev1PreRepeatability = spirometryDetailsDevice.Fev1PreRepeatability;
-                            spiroSessionFromDb3.SpirometryDetails.Fev1PostRepeatability = spirometryDetailsDevice.Fev1PostRepeatability;
-                            spiroSessionFromDb3.SpirometryDetails.FvcPreRepeatability = spirometryDetailsDevice.FvcPreRepeatability;
-                            spiroSessionFromDb3.SpirometryDetails.FvcPostRepeatability = spirometryDetailsDevice.FvcPostRepeatability;
-                            spiroSessionFromDb3.SpirometryDetails.PefPreRepeatability = spirometryDetailsDevice.PefPreRepeatability;
-                            spiroSessionFromDb3.SpirometryDetails.PefPostRepeatability = spirometryDetailsDevice.PefPostRepeatability;
-                            spiroSessionFromDb3.SpirometryDetails.VcPreRepeatability = spirometryDetailsDevice.VcPreRepeatability;
-                            spiroSessionFromDb3.SpirometryDetails.VcPostRepeatability = spirometryDetailsDevice.VcPostRepeatability;
+                            storedSpiroSession.SpirometryDetails.Fev1PreRepeatability = spirometryDetailsDevice.Fev1PreRepeatability;
+                            storedSpiroSession.SpirometryDetails.Fev1PostRepeatability = spirometryDetailsDevice.Fev1PostRepeatability;
+                            storedSpiroSession.SpirometryDetails.FvcPreRepeatability = spirometryDetailsDevice.FvcPreRepeatability;
+                            storedSpiroSession.SpirometryDetails.FvcPostRepeatability = spirometryDetailsDevice.FvcPostRepeatability;
+                            storedSpiroSession.SpirometryDetails.PefPreRepeatability = spirometryDetailsDevice.PefPreRepeatability;
+                            storedSpiroSession.SpirometryDetails.PefPostRepeatability = spirometryDetailsDevice.PefPostRepeatability;
+                            storedSpiroSession.SpirometryDetails.VcPreRepeatability = spirometryDetailsDevice.VcPreRepeatability;
+                            storedSpiroSession.SpirometryDetails.VcPostRepeatability = spirometryDetailsDevice.VcPostRepeatability;
 
-                            spiroSessionFromDb3.SpirometryDetails.VariabilityFev1 = spirometryDetailsDevice.VariabilityFev1;
-                            spiroSessionFromDb3.SpirometryDetails.VariabilityFev1Perc = spirometryDetailsDevice.VariabilityFev1Perc;
-                            spiroSessionFromDb3.SpirometryDetails.VariabilityFvc = spirometryDetailsDevice.VariabilityFvc;
-                            spiroSessionFromDb3.SpirometryDetails.VariabilityFvcPerc = spirometryDetailsDevice.VariabilityFvcPerc;
+                            storedSpiroSession.SpirometryDetails.VariabilityFev1 = spirometryDetailsDevice.VariabilityFev1;
+                            storedSpiroSession.SpirometryDetails.VariabilityFev1Perc = spirometryDetailsDevice.VariabilityFev1Perc;
+                            storedSpiroSession.SpirometryDetails.VariabilityFvc = spirometryDetailsDevice.VariabilityFvc;
+                            storedSpiroSession.SpirometryDetails.VariabilityFvcPerc = spirometryDetailsDevice.VariabilityFvcPerc;
 
-                            spiroSessionFromDb3.SpirometryDetails.PrimaryPredictedProvider = spirometryDetailsDevice.PrimaryPredictedProvider;
-                            spiroSessionFromDb3.SpirometryDetails.SecondaryPredictedProvider = spirometryDetailsDevice.SecondaryPredictedProvider;
-                            spiroSessionFromDb3.SpirometryDetails.DevicePredictedProvider = spirometryDetailsDevice.DevicePredictedProvider;
+                            storedSpiroSession.SpirometryDetails.PrimaryPredictedProvider = spirometryDetailsDevice.PrimaryPredictedProvider;
+                            storedSpiroSession.SpirometryDetails.SecondaryPredictedProvider = spirometryDetailsDevice.SecondaryPredictedProvider;
+                            storedSpiroSession.SpirometryDetails.DevicePredictedProvider = spirometryDetailsDevice.DevicePredictedProvider;
 
-                            spiroSessionFromDb3.SpirometryDetails.PhysiopatologicalCondition = spirometryDetailsDevice.PhysiopatologicalCondition;
+                            storedSpiroSession.SpirometryDetails.PhysiopatologicalCondition = spirometryDetailsDevice.PhysiopatologicalCondition;
 
                             // Only spirometry sessions are queued for update; other stored
                             // sessions gain their trials without being marked modified.

@@ -381,9 +381,9 @@ namespace SyviVia.Implementations.UnitOfWork
 
             // A single SaveDbContext call commits the add or update. Its row count decides whether
             // a log entry is written and is returned to the caller.
-            int sufectedRows = SaveDbContext();
+            int affectedRows = SaveDbContext();
 
-            if (writeLog && sufectedRows > 0)
+            if (writeLog && affectedRows > 0)
             {
                 // Audit entries are skipped when nothing was saved, even if writeLog is true.
                 AddLogEntry(entity, isNew ? LogSubCategory.CREATE : LogSubCategory.UPDATE, action);
@@ -391,7 +391,7 @@ namespace SyviVia.Implementations.UnitOfWork
 
             // entity.Id is read after saving, so for an insert it carries whatever key the entity
             // holds once the save completes.
-            return new SaveActionResult(entity.Id, sufectedRows);
+            return new SaveActionResult(entity.Id, affectedRows);
         }
 
 
@@ -423,9 +423,9 @@ namespace SyviVia.Implementations.UnitOfWork
 
 
             // All adds and updates in the batch are committed together by one SaveDbContext call.
-            int sufectedRows = SaveDbContext();
+            int affectedRows = SaveDbContext();
 
-            if (writeLog && sufectedRows > 0)
+            if (writeLog && affectedRows > 0)
             {
                 // Once the batch has saved at least one row, every entity in the batch gets its
                 // own CREATE or UPDATE entry.
@@ -444,7 +444,7 @@ namespace SyviVia.Implementations.UnitOfWork
 
             // The id slot is 0 because a batch has no single id; only the total affected-row count
             // is meaningful.
-            return new SaveActionResult(0, sufectedRows);
+            return new SaveActionResult(0, affectedRows);
         }
         #endregion Save
 

@@ -261,9 +261,9 @@ namespace SyviVia.Implementations.UnitOfWork
                 return Task.FromResult(UserLoginResult.User_Not_Found);
             }
 
-            var res = string.IsNullOrEmpty(user.Password) ? string.IsNullOrEmpty(password) : ValneviaEncrypter.GetSHA256(password, "<PASSWORD_SALT>") == user.Password;
+            var passwordMatches = string.IsNullOrEmpty(user.Password) ? string.IsNullOrEmpty(password) : ValneviaEncrypter.GetSHA256(password, "<PASSWORD_SALT>") == user.Password;
 
-            if (res)
+            if (passwordMatches)
             {
                 AddLogEntry(user, LogSubCategory.USER_LOGGED_IN);
 
@@ -292,20 +292,20 @@ namespace SyviVia.Implementations.UnitOfWork
 
         public async Task<SaveActionResult> ChangeUserPassword(int userId, string password, string? passwordHint, bool setShouldChangePasswordToFalse)
         {
-            var doc = Set<User>().Single(u => u.Id == userId);
+            var user = Set<User>().Single(u => u.Id == userId);
 
-            doc.Password = ValneviaEncrypter.GetSHA256(password, "<PASSWORD_SALT>");
+            user.Password = ValneviaEncrypter.GetSHA256(password, "<PASSWORD_SALT>");
 
-            doc.PasswordHint = passwordHint;
+            user.PasswordHint = passwordHint;
 
             if (setShouldChangePasswordToFalse)
             {
-                doc.MustChangePassword = false;
+                user.MustChangePassword = false;
             }
 
-            dbContext.Update(doc);
+            dbContext.Update(user);
 
-            return await SaveAndGetResult(doc);
+            return await SaveAndGetResult(user);
         }
 
         public Task<User?> GetSuperUser()
@@ -327,20 +327,20 @@ namespace SyviVia.Implementations.UnitOfWork
 
         public User GetVALNEVIAAdmin()
         {
-            User? doc = dbContext.Users.Where(u => u.Username.Contains("MIRSPIRO")).FirstOrDefault();
+            User? admin = dbContext.Users.Where(u => u.Username.Contains("MIRSPIRO")).FirstOrDefault();
 
-            if (doc == null)
+            if (admin == null)
             {
                 User miradmn = new() { UserType = UserType.Admin, Username = "MIRSPIRO", IsSuperUser = true };
 
-                var tmp = dbContext.Users.Add(miradmn);
+                var adminEntry = dbContext.Users.Add(miradmn);
 
                 dbContext.SaveChanges();
 
-                return dbContext.Users.Where(u => u.Id == tmp.Entity.Id).FirstOrDefault()!;
+                return dbContext.Users.Where(u => u.Id == adminEntry.Entity.Id).FirstOrDefault()!;
             }
 
-            return doc;
+            return admin;
         }
 
         public async Task UpdateChildrenUserToNewCreator(int oldCreatorId, int newCreatorId)
