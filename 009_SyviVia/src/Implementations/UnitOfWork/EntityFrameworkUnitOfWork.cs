@@ -276,10 +276,8 @@ namespace SyviVia.Implementations.UnitOfWork
 
             // Restores the caller's order in memory. For example, ids [7, 3, 9] returned as 3, 7,
             // 9 are sorted by their index in idsList (1, 0, 2) into 7, 3, 9.
-            var orderedResult = searchResult.OrderBy(x => idsList.IndexOf(x.Id))
-                                            .ToList();
-
-            return orderedResult;
+            return searchResult.OrderBy(x => idsList.IndexOf(x.Id))
+                               .ToList();
         }
 
 
