@@ -47,8 +47,7 @@ namespace ELLERA
                     builder.Append(str.Trim());
                 }
             }
-            string str2 = builder.ToString();
-            return str2.Trim();
+            return builder.ToString().Trim();
         }
 
         internal static void ShowMsg(string Msg, MessageBoxIcon Icon)
