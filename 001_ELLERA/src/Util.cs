@@ -148,9 +148,9 @@ namespace ELLERA
                             pageId = dp.DOCUMENTPAGEID;
                         }
                     }
-                    catch (Exception eSavingDoucmentPages)
+                    catch (Exception eSavingDocumentPages)
                     {
-                        throw new Exception("Error saving clinical image to DoucmentPages. " + eSavingDoucmentPages.Message);
+                        throw new Exception("Error saving clinical image to DoucmentPages. " + eSavingDocumentPages.Message);
                     }
                 }
 
