@@ -476,7 +476,7 @@ namespace ELLERA
 
                     var smoking = (from t in context.TOBACCO where t.INTERNALID == patientId select t).SingleOrDefault();
                     if (smoking != null) 
-                        patient.Smoking = (Smoking)Convert.ToInt32(smoking.SMOKINGCODE);
+                        patient.Smoking = (Smoking)smoking.SMOKINGCODE;
                 }
             }
 
