@@ -6,7 +6,7 @@ namespace DrataRaMySql.DbContexts
     public class DrataRaMySqlDbContext : ValneviaDbContext
     {
         public DrataRaMySqlDbContext() { }
-        public DrataRaMySqlDbContext(DbContextOptions<ValneviaDbContext> optionsBuilder) : base(optionsBuilder) { }
+        public DrataRaMySqlDbContext(DbContextOptions<ValneviaDbContext> options) : base(options) { }
 
         protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
         {
