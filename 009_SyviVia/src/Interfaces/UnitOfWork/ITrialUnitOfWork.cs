@@ -6,5 +6,5 @@ using System.Threading.Tasks;
 namespace SyviVia.Interfaces.UnitOfWork;
 public interface ITrialUnitOfWork : IUnitOfWork
 {
-    Task<List<Trial>> GetAllTrials(int quantity, int page);
+    Task<List<Trial>> GetAllTrials(int page, int quantity);
 }
