@@ -7,9 +7,9 @@ namespace VeldaTia.Oximetry
     {
         public static SessionOxi CalculateSessionInterpretation(this SessionOxi session)
         {
-            var ootrials = session.Trials.FindAll(t => t.TrialType == TrialTypeCode.Oximetry);
+            var oximetryTrials = session.Trials.FindAll(t => t.TrialType == TrialTypeCode.Oximetry);
 
-            foreach (TrialOxi trial in ootrials)
+            foreach (TrialOxi trial in oximetryTrials)
             {
                 new GenericOximetry().GenericOximetryAnalysis(trial);
             }

@@ -224,25 +224,25 @@ namespace VeldaTia.Spirometry
         {
             double post = 0;
             double pre = 0;
-            double fIPost = 0;
-            double fIPre = 0;
+            double fvcPost = 0;
+            double fvcPre = 0;
             double deltaAbs = 0;
-            double deltaAbsFI = 0;
+            double deltaAbsFvc = 0;
             double dPredicted = 0;
 
             pre = session.GetBestSessionParameter(ParameterCode.FEV1, MeasureUnitCode.L);
             post = session.GetBestPostSessionParameter(ParameterCode.FEV1, MeasureUnitCode.L);
             dPredicted = session.GetPredictedParameter(ParameterCode.FEV1, MeasureUnitCode.L);
 
-            fIPre = session.GetBestSessionParameter(ParameterCode.FVC, MeasureUnitCode.L);
-            fIPost = session.GetBestPostSessionParameter(ParameterCode.FVC, MeasureUnitCode.L);
+            fvcPre = session.GetBestSessionParameter(ParameterCode.FVC, MeasureUnitCode.L);
+            fvcPost = session.GetBestPostSessionParameter(ParameterCode.FVC, MeasureUnitCode.L);
 
             deltaAbs = 100 * ((post - pre) / pre);
-            deltaAbsFI = 100 * ((fIPost - fIPre) / fIPre);
+            deltaAbsFvc = 100 * ((fvcPost - fvcPre) / fvcPre);
             deltaAbs = Utils.TruncateAndRound(deltaAbs, 2);
-            deltaAbsFI = Utils.TruncateAndRound(deltaAbsFI, 2);
+            deltaAbsFvc = Utils.TruncateAndRound(deltaAbsFvc, 2);
 
-            if (((post - pre) > 0.2 && deltaAbs > 12) || ((fIPost - fIPre) > 0.2 && deltaAbsFI > 12))
+            if (((post - pre) > 0.2 && deltaAbs > 12) || ((fvcPost - fvcPre) > 0.2 && deltaAbsFvc > 12))
             {
                 if (post / dPredicted * 100 >= 80)
                 {

@@ -26,10 +26,10 @@ namespace VeldaTia.Spirometry.Extensions
 
         public static double GetPredictedParameter(this SessionSpiro session, ParameterCode ParamCode, MeasureUnitCode MeasureUnit)
         {
-            ParameterSpiro postPred = session.SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParamCode);
-            if (postPred is null) return 0;
-            double result = postPred.PredictedValue;
-            MeasureUnitCode unit = postPred.MeasureUnit;
+            ParameterSpiro predicted = session.SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParamCode);
+            if (predicted is null) return 0;
+            double result = predicted.PredictedValue;
+            MeasureUnitCode unit = predicted.MeasureUnit;
             if (unit != MeasureUnit) result = MeasureUnitConverter.ConvertMeasureUnit(unit, result, MeasureUnit);
             return result;
         }

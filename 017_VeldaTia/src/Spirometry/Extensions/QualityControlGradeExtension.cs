@@ -357,10 +357,10 @@ namespace VeldaTia.Spirometry.Extensions
                 range = HighestValueThreshold * max;
             }
 
-            double tmp = max - range;
+            double lowestValueInRange = max - range;
             foreach (var val in values)
             {
-                if (val < tmp)
+                if (val < lowestValueInRange)
                 {
                     return false;
                 }

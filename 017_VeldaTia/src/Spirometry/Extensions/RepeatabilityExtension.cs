@@ -232,18 +232,18 @@ namespace VeldaTia.Spirometry.Extensions
 		{
 			var threshold = 0.67;
 
-			List<TrialSpiro> vcSortedBasedOnParameter = spiroTrials.FindAll(
+			List<TrialSpiro> pefSortedBasedOnParameter = spiroTrials.FindAll(
 				t =>
 					t.TrialType == TrialTypeCode.FVC && t.PrePostTrial == preOrPost &&
 					t.Parameters.Any(p => p.Code == ParameterCode.PEF)).OrderByDescending(
 						t => t.Parameters.Find(p => p.Code == ParameterCode.PEF).MeasuredValue).ToList();
 			// Evaluation
-			if (vcSortedBasedOnParameter.Count >= 2)
+			if (pefSortedBasedOnParameter.Count >= 2)
 			{
-				var bestVcValue = vcSortedBasedOnParameter[0].Parameters.Find(p => p.Code == ParameterCode.PEF).MeasuredValue;
-				var secondVcValue = vcSortedBasedOnParameter[1].Parameters.Find(p => p.Code == ParameterCode.PEF).MeasuredValue;
+				var bestPefValue = pefSortedBasedOnParameter[0].Parameters.Find(p => p.Code == ParameterCode.PEF).MeasuredValue;
+				var secondPefValue = pefSortedBasedOnParameter[1].Parameters.Find(p => p.Code == ParameterCode.PEF).MeasuredValue;
 
-				var repeatability = bestVcValue - secondVcValue <= threshold;
+				var repeatability = bestPefValue - secondPefValue <= threshold;
 
 				if (preOrPost == PrePostTrialCode.Pre)
 					session.SpirometryDetails.PefPreRepeatability = repeatability;
