@@ -27,14 +27,14 @@ namespace VeldaTia.Spirometry.Extensions
             bool mustInterpretPre, mustInterpretPost;
             mustInterpretPre = mustInterpretPost = false;
 
-            double preCalcEvf1 = 0, postCalcEvf1 = 0, postCalcFvc = 0, postFef2575P = 0;
+            double preCalcFev1 = 0, postCalcFev1 = 0, postCalcFvc = 0, postFef2575P = 0;
 
             Interpretation postAutomaticInterpretation;
 
-            // EVF1
-            double preEvf1 = session.GetBestSessionParameter(ParameterCode.FEV1, MeasureUnitCode.L);
-            double postEvf1 = session.GetBestPostSessionParameter(ParameterCode.FEV1, MeasureUnitCode.L);
-            double evf1_Theo = session.GetPredictedParameter(ParameterCode.FEV1, MeasureUnitCode.L);
+            // FEV1
+            double preFev1 = session.GetBestSessionParameter(ParameterCode.FEV1, MeasureUnitCode.L);
+            double postFev1 = session.GetBestPostSessionParameter(ParameterCode.FEV1, MeasureUnitCode.L);
+            double fev1_Theo = session.GetPredictedParameter(ParameterCode.FEV1, MeasureUnitCode.L);
 
             // CVF
             double preCvf = session.GetBestSessionParameter(ParameterCode.FVC, MeasureUnitCode.L);
@@ -76,15 +76,15 @@ namespace VeldaTia.Spirometry.Extensions
             postCalcFvc = postBestCvf / cvf_Theo * 100;
 
             // Calcul du VEMS PRE
-            preCalcEvf1 = preEvf1 / evf1_Theo * 100;
+            preCalcFev1 = preFev1 / fev1_Theo * 100;
 
             // Calcul du VEMS POST
-            postCalcEvf1 = postEvf1 / evf1_Theo * 100;
+            postCalcFev1 = postFev1 / fev1_Theo * 100;
 
             // Troncature et arrondi des valeurs
             postCalcFvc = Utils.TruncateAndRound(postCalcFvc, 1);
-            preCalcEvf1 = Utils.TruncateAndRound(preCalcEvf1, 1);
-            postCalcEvf1 = Utils.TruncateAndRound(postCalcEvf1, 1);
+            preCalcFev1 = Utils.TruncateAndRound(preCalcFev1, 1);
+            postCalcFev1 = Utils.TruncateAndRound(postCalcFev1, 1);
 
             // FEF 25-75% POST
             if (postFef2575 > 0 && fef2575_Theo > 0)
@@ -149,7 +149,7 @@ namespace VeldaTia.Spirometry.Extensions
             else // avec BD
             {
                 Interpretation postObstrSeverityIndex;
-                postObstrSeverityIndex = AutomaticInterpretation.GetObstrSeverityIndex(postCalcEvf1);
+                postObstrSeverityIndex = AutomaticInterpretation.GetObstrSeverityIndex(postCalcFev1);
                 if (mustInterpretPost)
                 {
                     if (postBestCvf > preBestCvf)
@@ -175,7 +175,7 @@ namespace VeldaTia.Spirometry.Extensions
                 }
             }
 
-            session.AddWarnings(AutomaticInterpretation.DiscordanceAnalysisPost(session.Warnings, session.SpirometryDetails.BronchoDilatationAnalysis, postFef2575P, preFef2575, postCalcEvf1, postFef2575));
+            session.AddWarnings(AutomaticInterpretation.DiscordanceAnalysisPost(session.Warnings, session.SpirometryDetails.BronchoDilatationAnalysis, postFef2575P, preFef2575, postCalcFev1, postFef2575));
             // Set POST interpretation
             session.SpirometryDetails.InterpretationPostBd = postAutomaticInterpretation;
 
@@ -189,35 +189,35 @@ namespace VeldaTia.Spirometry.Extensions
             BronchoDilatationResult result = BronchoDilatationResult.NoSignificant;
             double preFev1 = session.GetBestSessionParameter(ParameterCode.FEV1, MeasureUnitCode.L);
             double postFev1 = session.GetBestPostSessionParameter(ParameterCode.FEV1, MeasureUnitCode.L);
-            double evf1Theo = session.GetPredictedParameter(ParameterCode.FEV1, MeasureUnitCode.L);
+            double fev1Theo = session.GetPredictedParameter(ParameterCode.FEV1, MeasureUnitCode.L);
 
             double preFvc = session.GetBestSessionParameter(ParameterCode.FVC, MeasureUnitCode.L);
             double postFvc = session.GetBestPostSessionParameter(ParameterCode.FVC, MeasureUnitCode.L);
             double fvcTheo = session.GetPredictedParameter(ParameterCode.FVC, MeasureUnitCode.L);
 
-            double absDeltaFev1 = (postFev1 - preFev1) * 100 / evf1Theo;
+            double absDeltaFev1 = (postFev1 - preFev1) * 100 / fev1Theo;
             double absDeltaFvc = (postFvc - preFvc) * 100 / fvcTheo;
 
             absDeltaFev1 = Utils.TruncateAndRound(absDeltaFev1, 2);
             absDeltaFvc = Utils.TruncateAndRound(absDeltaFvc, 2);
             if (absDeltaFev1 > 10 || absDeltaFvc > 10)
             {
-                result = postFev1 / evf1Theo * 100 >= 80 ? BronchoDilatationResult.Reversible : BronchoDilatationResult.NonReversible;
+                result = postFev1 / fev1Theo * 100 >= 80 ? BronchoDilatationResult.Reversible : BronchoDilatationResult.NonReversible;
             }
             return result;
         }
         private static BronchoDilatationResult GetBronchoDilatationResult(this SessionSpiro session)
         {
-            // EVF1
-            double preEvf1 = 0;
-            double postEvf1 = 0;
-            double evf1Dif = 0;
+            // FEV1
+            double preFev1 = 0;
+            double postFev1 = 0;
+            double fev1Dif = 0;
             double cvfDif = 0;
-            double evf1Theo = 0;
+            double fev1Theo = 0;
 
-            preEvf1 = session.GetBestSessionParameter(ParameterCode.FEV1, MeasureUnitCode.L);
-            postEvf1 = session.GetBestPostSessionParameter(ParameterCode.FEV1, MeasureUnitCode.L);
-            evf1Theo = session.GetPredictedParameter(ParameterCode.FEV1, MeasureUnitCode.L);
+            preFev1 = session.GetBestSessionParameter(ParameterCode.FEV1, MeasureUnitCode.L);
+            postFev1 = session.GetBestPostSessionParameter(ParameterCode.FEV1, MeasureUnitCode.L);
+            fev1Theo = session.GetPredictedParameter(ParameterCode.FEV1, MeasureUnitCode.L);
 
             // CVF
             double preCvf = 0;
@@ -225,16 +225,16 @@ namespace VeldaTia.Spirometry.Extensions
             preCvf = session.GetBestSessionParameter(ParameterCode.FVC, MeasureUnitCode.L);
             postCvf = session.GetBestPostSessionParameter(ParameterCode.FVC, MeasureUnitCode.L);
 
-            evf1Dif = 100 * ((postEvf1 - preEvf1) / preEvf1);
+            fev1Dif = 100 * ((postFev1 - preFev1) / preFev1);
             cvfDif = 100 * ((postCvf - preCvf) / preCvf);
 
-            evf1Dif = Utils.TruncateAndRound(evf1Dif, 2);
+            fev1Dif = Utils.TruncateAndRound(fev1Dif, 2);
             cvfDif = Utils.TruncateAndRound(cvfDif, 2);
 
             // Gain de plus de 200 ml et de plus de 12% sur le VEMS ou la CVF
-            if (((postEvf1 - preEvf1) > 0.2 && evf1Dif > 12) || ((postCvf - preCvf) > 0.2 && cvfDif > 12))
+            if (((postFev1 - preFev1) > 0.2 && fev1Dif > 12) || ((postCvf - preCvf) > 0.2 && cvfDif > 12))
             {
-                if (postEvf1 / evf1Theo * 100 >= 80)
+                if (postFev1 / fev1Theo * 100 >= 80)
                 {
                     return BronchoDilatationResult.Reversible;
                 }

@@ -67,10 +67,10 @@ namespace VeldaTia.Spirometry.Extensions
                 .FindAll(t => t.PrePostTrial == PrePostTrialCode.Pre);
             var acceptableFvcTrial = acceptableTrial.FindAll(t => t.FvcAcceptability is AcceptabilityStatus.Acceptable or AcceptabilityStatus.NotAcceptableAndUsable);
             var acceptableFev1Trial = acceptableTrial.FindAll(t => t.Fev1Acceptability is AcceptabilityStatus.Acceptable or AcceptabilityStatus.NotAcceptableAndUsable);
-            var orderdFvcTrials = GetListOrderedByParameter(acceptableFvcTrial, ParameterCode.FVC);
-            var orderdFev1Trials = GetListOrderedByParameter(acceptableFev1Trial, ParameterCode.FEV1);
-            session.SpirometryDetails.FvcQualityControlGrade = GetParameterGradeAts2019(ParameterCode.FVC, orderdFvcTrials, hasLessThanSixYears);
-            session.SpirometryDetails.Fev1QualityControlGrade = GetParameterGradeAts2019(ParameterCode.FEV1, orderdFev1Trials, hasLessThanSixYears);
+            var orderedFvcTrials = GetListOrderedByParameter(acceptableFvcTrial, ParameterCode.FVC);
+            var orderedFev1Trials = GetListOrderedByParameter(acceptableFev1Trial, ParameterCode.FEV1);
+            session.SpirometryDetails.FvcQualityControlGrade = GetParameterGradeAts2019(ParameterCode.FVC, orderedFvcTrials, hasLessThanSixYears);
+            session.SpirometryDetails.Fev1QualityControlGrade = GetParameterGradeAts2019(ParameterCode.FEV1, orderedFev1Trials, hasLessThanSixYears);
             return session;
         }
 
@@ -87,10 +87,10 @@ namespace VeldaTia.Spirometry.Extensions
                 .FindAll(t => t.PrePostTrial == PrePostTrialCode.Post);
             var acceptableFvcTrial = acceptableTrial.FindAll(t => t.FvcAcceptability is AcceptabilityStatus.Acceptable or AcceptabilityStatus.NotAcceptableAndUsable);
             var acceptableFev1Trial = acceptableTrial.FindAll(t => t.Fev1Acceptability is AcceptabilityStatus.Acceptable or AcceptabilityStatus.NotAcceptableAndUsable);
-            var orderdFvcTrials = GetListOrderedByParameter(acceptableFvcTrial, ParameterCode.FVC);
-            var orderdFev1Trials = GetListOrderedByParameter(acceptableFev1Trial, ParameterCode.FEV1);
-            session.SpirometryDetails.FvcQualityControlGradePOST = GetParameterGradeAts2019(ParameterCode.FVC, orderdFvcTrials, hasLessThanSixYears);
-            session.SpirometryDetails.Fev1QualityControlGradePOST = GetParameterGradeAts2019(ParameterCode.FEV1, orderdFev1Trials, hasLessThanSixYears);
+            var orderedFvcTrials = GetListOrderedByParameter(acceptableFvcTrial, ParameterCode.FVC);
+            var orderedFev1Trials = GetListOrderedByParameter(acceptableFev1Trial, ParameterCode.FEV1);
+            session.SpirometryDetails.FvcQualityControlGradePOST = GetParameterGradeAts2019(ParameterCode.FVC, orderedFvcTrials, hasLessThanSixYears);
+            session.SpirometryDetails.Fev1QualityControlGradePOST = GetParameterGradeAts2019(ParameterCode.FEV1, orderedFev1Trials, hasLessThanSixYears);
             return session;
         }
 
@@ -139,12 +139,12 @@ namespace VeldaTia.Spirometry.Extensions
             double difference_2 = 1;
             if (acceptableTrial.FindAll(t => t.Parameters.FindAll(p => p.Code == ParameterCode.FEF2575).Count > 0).Count > 0)
             {
-                var fevc25_75ListOrderedByFevc25_75MeasuredValue = GetListOrderedByParameter(acceptableTrial, ParameterCode.FEF2575);
-                if (fevc25_75ListOrderedByFevc25_75MeasuredValue.Count >= 2)
+                var fef2575ListOrderedByFef2575MeasuredValue = GetListOrderedByParameter(acceptableTrial, ParameterCode.FEF2575);
+                if (fef2575ListOrderedByFef2575MeasuredValue.Count >= 2)
                 {
                     difference_2 =
-                        fevc25_75ListOrderedByFevc25_75MeasuredValue[0].Parameters.Find(p => p.Code == ParameterCode.FEF2575).MeasuredValue -
-                        fevc25_75ListOrderedByFevc25_75MeasuredValue[1].Parameters.Find(p => p.Code == ParameterCode.FEF2575).MeasuredValue;
+                        fef2575ListOrderedByFef2575MeasuredValue[0].Parameters.Find(p => p.Code == ParameterCode.FEF2575).MeasuredValue -
+                        fef2575ListOrderedByFef2575MeasuredValue[1].Parameters.Find(p => p.Code == ParameterCode.FEF2575).MeasuredValue;
                 }
             }
 

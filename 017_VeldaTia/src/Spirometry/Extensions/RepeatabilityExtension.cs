@@ -33,12 +33,12 @@ namespace VeldaTia.Spirometry.Extensions
 
 			if (qualityCGVersion == QualityControlGradeVersion.ATS_2019)
 			{
-				session.SetFvcRepetabilityAts19(spiroTrials, prePostTrialCode);
+				session.SetFvcRepeatabilityAts19(spiroTrials, prePostTrialCode);
 				session.SetVcRepeatabilityAts19(spiroTrials, prePostTrialCode);
 			}
 			else
 			{
-				session.SetFvcRepetability(spiroTrials, prePostTrialCode);
+				session.SetFvcRepeatability(spiroTrials, prePostTrialCode);
 				session.SetVcRepeatability(spiroTrials, prePostTrialCode);
 			}
 			session.SetPefRepeatability(spiroTrials, prePostTrialCode);
@@ -51,7 +51,7 @@ namespace VeldaTia.Spirometry.Extensions
 		/// <param name="session"></param>
 		/// <param name="spiroTrials"></param>
 		/// <param name="preOrPost"></param>
-		private static void SetFvcRepetabilityAts19(this SessionSpiro session, List<TrialSpiro> spiroTrials, PrePostTrialCode preOrPost)
+		private static void SetFvcRepeatabilityAts19(this SessionSpiro session, List<TrialSpiro> spiroTrials, PrePostTrialCode preOrPost)
 		{
 			var isPatientAdult = session.Patient.CalculateAge(session.DateAndTime) > 6.0;
 
@@ -134,7 +134,7 @@ namespace VeldaTia.Spirometry.Extensions
 		/// <param name="session"></param>
 		/// <param name="spiroTrials"></param>
 		/// <param name="preOrPost"></param>
-		private static void SetFvcRepetability(this SessionSpiro session, List<TrialSpiro> spiroTrials, PrePostTrialCode preOrPost)
+		private static void SetFvcRepeatability(this SessionSpiro session, List<TrialSpiro> spiroTrials, PrePostTrialCode preOrPost)
 		{
 			// Filter.
 			List<TrialSpiro> filteredTrials = spiroTrials.FindAll(t => t.PrePostTrial == preOrPost &&
