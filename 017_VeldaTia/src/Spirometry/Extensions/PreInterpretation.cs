@@ -128,7 +128,7 @@ namespace VeldaTia.Spirometry.Extensions
                 bool isFvcZScoreInfLimit90 = fvcZScore < LIMIT_90_PERCENT_Z_SCORE;
 
                 // VEMS > -1,645
-                if (fev1ZScore > -1.645)
+                if (fev1ZScore > LIMIT_90_PERCENT_Z_SCORE)
                 {
                     interpretationResult = isFvcZScoreInfLimit90
                         ? Interpretation.PossibleObstructionAndPossibleRestriction
