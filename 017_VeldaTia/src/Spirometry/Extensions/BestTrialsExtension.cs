@@ -6,7 +6,7 @@ public static class BestTrialsExtension
 {
     private static BestSelectionCriteria BestSelectionCriteria;
 
-    private static int i;
+    private static int nextBestOrder;
 
     public static void CalculateBestTrials(this SessionSpiro session, VeldaTiaConfiguration interpretationConfiguration, ForcedBestTrialConfiguration forcedBestTrialConfiguration)
     {
@@ -313,29 +313,29 @@ public static class BestTrialsExtension
                 }
             }
 
-            i = 0;
+            nextBestOrder = 0;
             // Criterion to select "Best" one in every loop
             switch (BestSelectionCriteria)
             {
                 case BestSelectionCriteria.AcceptableFirst:
                     spirometryTrials.OrderByDescending(t => t.IsAcceptable).ThenByDescending(t => t.Parameters.Find(p => p.Code == firstCode)?.MeasuredValue + (secondCode.HasValue ? t.Parameters.Find(p => p.Code == secondCode)?.MeasuredValue : 0)).ForEach(t =>
                     {
-                        t.BestOrder = i;
-                        i++;
+                        t.BestOrder = nextBestOrder;
+                        nextBestOrder++;
                     });
                     break;
                 case BestSelectionCriteria.AllTrials:
                     spirometryTrials.OrderByDescending(t => t.Parameters.Find(p => p.Code == firstCode)?.MeasuredValue + (secondCode.HasValue ? t.Parameters.Find(p => p.Code == secondCode)?.MeasuredValue : 0)).ForEach(t =>
                     {
-                        t.BestOrder = i;
-                        i++;
+                        t.BestOrder = nextBestOrder;
+                        nextBestOrder++;
                     });
                     break;
                 case BestSelectionCriteria.OnlyAcceptable:
                     spirometryTrials.FindAll(t => t.IsAcceptable).OrderByDescending(t => t.Parameters.Find(p => p.Code == firstCode)?.MeasuredValue + (secondCode.HasValue ? t.Parameters.Find(p => p.Code == secondCode)?.MeasuredValue : 0)).ForEach(t =>
                     {
-                        t.BestOrder = i;
-                        i++;
+                        t.BestOrder = nextBestOrder;
+                        nextBestOrder++;
                     });
                     break;
             }
@@ -458,7 +458,7 @@ public static class BestTrialsExtension
                 }
             }
 
-            i = 0;
+            nextBestOrder = 0;
 
             Predicate<TrialSpiro> isAcceptable = t => t.IsAcceptable;
             Func<TrialSpiro, bool> orderByCondition = t => t.IsAcceptable;
@@ -484,8 +484,8 @@ public static class BestTrialsExtension
 
             foreach (var rankedTrialByBestSelectionCriteria in trialsWithBestOrder)
             {
-                rankedTrialByBestSelectionCriteria.BestOrder = i;
-                i++;
+                rankedTrialByBestSelectionCriteria.BestOrder = nextBestOrder;
+                nextBestOrder++;
             }
 
             // Select best trial if it's not forced
@@ -636,8 +636,8 @@ public static class BestTrialsExtension
 
     private static void LoadBevFvcPre(SessionSpiro session, List<TrialSpiro> spirometryTrials)
     {
-        var ft = session.SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.VEXT);
-        if (ft != null)
+        var vext = session.SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.VEXT);
+        if (vext != null)
         {
             var firstTrial = spirometryTrials.OrderBy(t => t.BestOrder).First();
             if (firstTrial.Parameters.Find(p => p.Code == ParameterCode.VEXT) != null)
@@ -651,7 +651,7 @@ public static class BestTrialsExtension
                     if (fvc.MeasuredValue != 0)
                     {
                         // BEV/FVC = BEV / FVC / 10.
-                        ParameterSpiro bev = new(ParameterCode.VEXT_P, Math.Round(ft.MeasuredValue / fvc.MeasuredValue / 10, 2));
+                        ParameterSpiro bev = new(ParameterCode.VEXT_P, Math.Round(vext.MeasuredValue / fvc.MeasuredValue / 10, 2));
                         session.SpirometryDetails.AddBestAndPredictedValue((ParameterSpiro) bev.Clone());
                     }
                 }
@@ -672,8 +672,8 @@ public static class BestTrialsExtension
 
     private static void LoadBevFvcPost(SessionSpiro session, List<TrialSpiro> spirometryTrials)
     {
-        var ft = session.SpirometryDetails.BestPostValues.Find(p => p.Code == ParameterCode.VEXT);
-        if (ft != null)
+        var vext = session.SpirometryDetails.BestPostValues.Find(p => p.Code == ParameterCode.VEXT);
+        if (vext != null)
         {
             var firstTrial = spirometryTrials.OrderBy(t => t.BestOrder).First();
             if (firstTrial.Parameters.Find(p => p.Code == ParameterCode.VEXT) != null)
@@ -686,7 +686,7 @@ public static class BestTrialsExtension
                     // Avoid division by 0.
                     if (fvc.MeasuredValue != 0)
                     {
-                        ParameterSpiro bev = new(ParameterCode.VEXT_P, Math.Round(ft.MeasuredValue / fvc.MeasuredValue / 10, 2));
+                        ParameterSpiro bev = new(ParameterCode.VEXT_P, Math.Round(vext.MeasuredValue / fvc.MeasuredValue / 10, 2));
                         session.SpirometryDetails.AddBestPostValue((ParameterSpiro) bev.Clone());
                     }
                 }
@@ -711,12 +711,12 @@ public static class BestTrialsExtension
         {
             if (t.TrialType == TrialTypeCode.FVC)
             {
-                var ft = t.Parameters.Find(p => p.Code == ParameterCode.VEXT);
+                var vext = t.Parameters.Find(p => p.Code == ParameterCode.VEXT);
 
                 var fvc = t.Parameters.Find(p => p.Code == ParameterCode.FVC);
-                if (ft != null && fvc != null && fvc.MeasuredValue != 0)
+                if (vext != null && fvc != null && fvc.MeasuredValue != 0)
                 {
-                    var value = Math.Round(ft.MeasuredValue / fvc.MeasuredValue / 10, 2);
+                    var value = Math.Round(vext.MeasuredValue / fvc.MeasuredValue / 10, 2);
                     var bevFvcValue = t.Parameters.Find(p => p.Code == ParameterCode.VEXT_P);
                     if (bevFvcValue == null)
                     {
@@ -755,16 +755,16 @@ public static class BestTrialsExtension
                 if (fev1 != null)
                 {
                     // FEV1/VC.
-                    ParameterSpiro fevT1Vc = new(ParameterCode.FEV1VC, fev1.MeasuredValue / vc.MeasuredValue * 100);
-                    session.SpirometryDetails.AddBestAndPredictedValue((ParameterSpiro) fevT1Vc.Clone());
+                    ParameterSpiro fev1Vc = new(ParameterCode.FEV1VC, fev1.MeasuredValue / vc.MeasuredValue * 100);
+                    session.SpirometryDetails.AddBestAndPredictedValue((ParameterSpiro) fev1Vc.Clone());
                 }
             }
             else
             {
-                var fevT1Vc = session.SpirometryDetails.BestAndPredictedValues.FirstOrDefault(p => p.Code == ParameterCode.FEV1VC);
-                if (fevT1Vc != null)
+                var fev1Vc = session.SpirometryDetails.BestAndPredictedValues.FirstOrDefault(p => p.Code == ParameterCode.FEV1VC);
+                if (fev1Vc != null)
                 {
-                    session.SpirometryDetails.BestAndPredictedValues.Remove(fevT1Vc);
+                    session.SpirometryDetails.BestAndPredictedValues.Remove(fev1Vc);
                 }
             }
 
@@ -784,16 +784,16 @@ public static class BestTrialsExtension
                 if (fev1 != null)
                 {
                     // FEV1/VC.
-                    ParameterSpiro fevT1Vc = new(ParameterCode.FEV1VC, fev1.MeasuredValue / vc.MeasuredValue * 100);
-                    session.SpirometryDetails.AddBestPostValue((ParameterSpiro) fevT1Vc.Clone());
+                    ParameterSpiro fev1Vc = new(ParameterCode.FEV1VC, fev1.MeasuredValue / vc.MeasuredValue * 100);
+                    session.SpirometryDetails.AddBestPostValue((ParameterSpiro) fev1Vc.Clone());
                 }
             }
             else
             {
-                var fevT1Vc = session.SpirometryDetails.BestPostValues.FirstOrDefault(p => p.Code == ParameterCode.FEV1VC);
-                if (fevT1Vc != null)
+                var fev1Vc = session.SpirometryDetails.BestPostValues.FirstOrDefault(p => p.Code == ParameterCode.FEV1VC);
+                if (fev1Vc != null)
                 {
-                    session.SpirometryDetails.BestPostValues.Remove(fevT1Vc);
+                    session.SpirometryDetails.BestPostValues.Remove(fev1Vc);
                 }
             }
 
