@@ -145,7 +145,7 @@ namespace ObreVan
             double deltaSpO2Sum = 0;
             int deltaCounter = 0;
             int dCount = 0, t90Count = 0, t89Count = 0, t88Count = 0, t87Count = 0, t5Count = 0;
-            int tenSecFiltered = 0;
+            int t5Points = 0;
             int countEvent = 0, countTime = 0, countPoints = 0, baselineCount = 0;
 
             int limitlevel = 0;
@@ -220,7 +220,7 @@ namespace ObreVan
                 if (oxiPointsBuffer[k] > 0 && artefactsBuffer[k] == 0)
                 {
                     if (oxiPointsBuffer[k] <= spO2BaseLineSum * 95 / 100)
-                        tenSecFiltered++;
+                        t5Points++;
                 }
             }
             if (countPoints > 0)
@@ -240,8 +240,8 @@ namespace ObreVan
                     T88 = (t88Count - 1) * step;
                 if (t87Count > 0)
                     T87 = (t87Count - 1) * step;
-                if (tenSecFiltered > 0)
-                    T5 = (tenSecFiltered - 1) * step;
+                if (t5Points > 0)
+                    T5 = (t5Points - 1) * step;
             }
             else
             {
@@ -315,9 +315,9 @@ namespace ObreVan
                 Int16 prMin = 0, prMax = 0;
                 int count = 0, sum = 0, baseLineIndex = 0, baseLineSum = 0, bradPoints = 0, tachPoints = 0;
 
-                bool braddFlag = false, tachFlag = false;
-                int bradTemp = 0, bradCount = 0;
-                int baseL = 0, tachTemp = 0, tachCount = 0;
+                bool bradFlag = false, tachFlag = false;
+                int bradEventPoints = 0, bradCount = 0;
+                int baseL = 0, tachEventPoints = 0, tachCount = 0;
 
                 for (int i = 0; i < pulsePointsBuffer.Length; i++)
                 {
@@ -342,13 +342,13 @@ namespace ObreVan
                             if (bradCount == (20 / stepS))
                             {
                                 BradycardiaEvents = BradycardiaEvents + 1;
-                                braddFlag = true;
+                                bradFlag = true;
                             }
                         }
                         else
                         {
-                            if (braddFlag == true) bradTemp = bradTemp + bradCount;
-                            braddFlag = false;
+                            if (bradFlag == true) bradEventPoints = bradEventPoints + bradCount;
+                            bradFlag = false;
                             bradCount = 0;
                         }
                         if (pulsePointsBuffer[i] > 120)
@@ -363,32 +363,32 @@ namespace ObreVan
                         }
                         else
                         {
-                            if (tachFlag == true) tachTemp = tachTemp + tachCount;
+                            if (tachFlag == true) tachEventPoints = tachEventPoints + tachCount;
                             tachFlag = false;
                             tachCount = 0;
                         }
                     }
                     else
                     {
-                        if (braddFlag == true) bradTemp = bradTemp + bradCount;
-                        braddFlag = false;
+                        if (bradFlag == true) bradEventPoints = bradEventPoints + bradCount;
+                        bradFlag = false;
                         bradCount = 0;
-                        if (tachFlag == true) tachTemp = tachTemp + tachCount;
+                        if (tachFlag == true) tachEventPoints = tachEventPoints + tachCount;
                         tachFlag = false;
                         tachCount = 0;
                     }
                 }
                 AnalysisTimepulseRate = (count) * stepS;
-                if (braddFlag == true) bradTemp = bradTemp + bradCount;
-                if (tachFlag == true) tachTemp = tachTemp + tachCount;
+                if (bradFlag == true) bradEventPoints = bradEventPoints + bradCount;
+                if (tachFlag == true) tachEventPoints = tachEventPoints + tachCount;
                 if (TachycardiaEvents > 0)
                 {
-                    TachycardiaTimeSec = (tachTemp - 1) * stepS;
+                    TachycardiaTimeSec = (tachEventPoints - 1) * stepS;
                 }
                 else
                     TachycardiaTimeSec = 0;
                 if (BradycardiaEvents > 0)
-                    BradycardiaTimeSec = (bradTemp - 1) * stepS;
+                    BradycardiaTimeSec = (bradEventPoints - 1) * stepS;
                 else
                     BradycardiaTimeSec = 0;
 
