@@ -514,10 +514,10 @@ public class WalkTestAnalysis
         pulseRCount = 0;
         pulseRSum = 0;
 
-        var qFound = false;
-        double aInitialPointFoundInWtPvx = -1;
-        double tPinc = _baselineSpO2 * .990;
-        tPinc = Math.Round(tPinc * 10) / 10;//Convert to decimal 1
+        var recoveryPointFound = false;
+        double firstRecoveryPointCount = -1;
+        double recoverySpO2Threshold = _baselineSpO2 * .990;
+        recoverySpO2Threshold = Math.Round(recoverySpO2Threshold * 10) / 10;//Convert to decimal 1
 
         if (RecoveryPhaseInitIndex != -1)
         {
@@ -531,17 +531,17 @@ public class WalkTestAnalysis
                     spO2Count++;
                     spO2Sum += spo2Curr;
 
-                    if (spo2Curr >= tPinc)
+                    if (spo2Curr >= recoverySpO2Threshold)
                     {
                         _recoveryPointIndex = i;
 
-                        if (!qFound)
+                        if (!recoveryPointFound)
                         {
                             PostWalkRecoveryIndex = i;
-                            aInitialPointFoundInWtPvx = spO2Count;
+                            firstRecoveryPointCount = spO2Count;
                         }
 
-                        qFound = true;
+                        recoveryPointFound = true;
                     }
                 }
 
@@ -624,8 +624,8 @@ public class WalkTestAnalysis
 
             if (spO2Count == 0)
                 _postWalkTime = 0;
-            else if (qFound)
-                _postWalkTime = (long)((aInitialPointFoundInWtPvx - 1) * stepSec);
+            else if (recoveryPointFound)
+                _postWalkTime = (long)((firstRecoveryPointCount - 1) * stepSec);
             else
                 _postWalkTime = (long)((spO2Count - 1) * stepSec);
 
@@ -702,28 +702,28 @@ public class WalkTestAnalysis
         var recoveryPhaseStartTimestamp = recoveryPhase?.StartTime;
         var recoveryPhaseEndTimestamp = recoveryPhase?.EndTime;
 
-        var magicWandCurvePoints = trialOxi.CurvePoints.Cast<CurvePointOxi>().ToList();
+        var oxiCurvePoints = trialOxi.CurvePoints.Cast<CurvePointOxi>().ToList();
 
-        for (var index = 0; index < magicWandCurvePoints.Count; index++)
+        for (var index = 0; index < oxiCurvePoints.Count; index++)
         {
-            if (baselinePhaseStartTimestamp != null && magicWandCurvePoints[index].TimeStamp <= baselinePhaseStartTimestamp)
+            if (baselinePhaseStartTimestamp != null && oxiCurvePoints[index].TimeStamp <= baselinePhaseStartTimestamp)
             {
                 BaselinePhaseInitIndex = index;
             }
 
-            if (baselinePhaseEndTimestamp != null && magicWandCurvePoints[index].TimeStamp >= baselinePhaseEndTimestamp && BaselinePhaseEndIndex == -1)
+            if (baselinePhaseEndTimestamp != null && oxiCurvePoints[index].TimeStamp >= baselinePhaseEndTimestamp && BaselinePhaseEndIndex == -1)
             {
                 BaselinePhaseEndIndex = index - 1;
                 _walkPhaseInitIndex = index;
             }
 
-            if (recoveryPhaseStartTimestamp != null && magicWandCurvePoints[index].TimeStamp <= recoveryPhaseStartTimestamp)
+            if (recoveryPhaseStartTimestamp != null && oxiCurvePoints[index].TimeStamp <= recoveryPhaseStartTimestamp)
             {
                 RecoveryPhaseInitIndex = index;
                 _walkPhaseEndIndex = index - 1;
             }
 
-            if (recoveryPhaseEndTimestamp != null && magicWandCurvePoints[index].TimeStamp >= recoveryPhaseEndTimestamp && RecoveryPhaseEndIndex == -1)
+            if (recoveryPhaseEndTimestamp != null && oxiCurvePoints[index].TimeStamp >= recoveryPhaseEndTimestamp && RecoveryPhaseEndIndex == -1)
             {
                 RecoveryPhaseEndIndex = index - 1;
             }
@@ -731,24 +731,24 @@ public class WalkTestAnalysis
 
         if (RecoveryPhaseEndIndex == -1 && recoveryPhaseEndTimestamp != null)
         {
-            RecoveryPhaseEndIndex = magicWandCurvePoints.Count - 1;
+            RecoveryPhaseEndIndex = oxiCurvePoints.Count - 1;
         }
 
-        if (RecoveryPhaseEndIndex >= magicWandCurvePoints.Count)
+        if (RecoveryPhaseEndIndex >= oxiCurvePoints.Count)
         {
-            RecoveryPhaseEndIndex = magicWandCurvePoints.Count - 1;
+            RecoveryPhaseEndIndex = oxiCurvePoints.Count - 1;
         }
     }
 
     private byte[] SubArrayOxiPoint(List<CurvePointOxi> curveOxiPoints, int first, int last)
     {
-        int ret = 0;
+        int length = 0;
         if (last - first > 0)
         {
-            ret = (last - first) + 1;
+            length = (last - first) + 1;
         }
 
-        byte[] target = new byte[ret];
+        byte[] target = new byte[length];
 
         if (first < 0)
             first = 0;
@@ -889,7 +889,7 @@ public class WalkTestAnalysis
     {
         _distance = distance;
 
-        var dtAux = patient.Gender;
+        var gender = patient.Gender;
         var height = patient.Height;
         var weight = patient.Weight;
         var age = (int)patient.Age;
@@ -897,7 +897,7 @@ public class WalkTestAnalysis
         height = TruncateAndRound(height, 0);
         weight = TruncateAndRound(weight, 0);
 
-        if (dtAux == GenderCode.Male)
+        if (gender == GenderCode.Male)
         {
             _predDistance = Truncate((757 * height - 502 * age - 176 * weight - 30900) / 100f, 0);
             _predDistanceLln = _predDistance - 153;
@@ -915,7 +915,7 @@ public class WalkTestAnalysis
     {
         _distance = distance;
 
-        var dtAux = patient.Gender;
+        var gender = patient.Gender;
         var height = patient.Height;
         var weight = patient.Weight;
         var age = (int)patient.CalculateAge(sessionDate);
@@ -923,7 +923,7 @@ public class WalkTestAnalysis
         height = TruncateAndRound(height, 0);
         weight = TruncateAndRound(weight, 0);
 
-        if (dtAux == GenderCode.Male)
+        if (gender == GenderCode.Male)
         {
             _predDistance = Truncate((757 * height - 502 * age - 176 * weight - 30900) / 100f, 0);
             _predDistanceLln = _predDistance - 153;
