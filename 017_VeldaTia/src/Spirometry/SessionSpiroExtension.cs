@@ -45,7 +45,7 @@ namespace VeldaTia.Spirometry
         {
             session.CalculateAcceptability();
             session.CalculateBestTrials(interpretationConfiguration, forcedBestTrialConfiguration);
-            session.SetvariabilityPRE(interpretationConfiguration.QualityControlGradeVersion);
+            session.SetVariabilityPRE(interpretationConfiguration.QualityControlGradeVersion);
             session.SetQualityControlGradePRE(interpretationConfiguration.QualityControlGradeVersion);
             if (session.IsPost())
             {
@@ -73,7 +73,7 @@ namespace VeldaTia.Spirometry
                     session.GetPreInterpretation(interpretationConfiguration.AtsStandard);
                 }
             }
-            session.SetRepeatibility(interpretationConfiguration.QualityControlGradeVersion);
+            session.SetRepeatability(interpretationConfiguration.QualityControlGradeVersion);
             session.PhysiopatologicalCondition = session.GetSpirometryPhysiopatologicalCondition(interpretationConfiguration.AtsStandard);
             return session;
         }

@@ -14,10 +14,10 @@ namespace VeldaTia.Spirometry.Extensions
 		/// </summary>
 		/// <param name="session">the session object</param>
 		/// <returns>session object</returns>
-		public static Session SetRepeatibility(this SessionSpiro session, QualityControlGradeVersion qualityCGVersion = QualityControlGradeVersion.ATS_2019)
+		public static Session SetRepeatability(this SessionSpiro session, QualityControlGradeVersion qualityCGVersion = QualityControlGradeVersion.ATS_2019)
 		{
-			SetRepeatibility(session, PrePostTrialCode.Pre, qualityCGVersion);
-			SetRepeatibility(session, PrePostTrialCode.Post, qualityCGVersion);
+			SetRepeatability(session, PrePostTrialCode.Pre, qualityCGVersion);
+			SetRepeatability(session, PrePostTrialCode.Post, qualityCGVersion);
 			return session;
 		}
 
@@ -27,7 +27,7 @@ namespace VeldaTia.Spirometry.Extensions
 		/// <param name="session">the session object</param>
 		/// <param name="prePostTrialCode">Pre/Post trial code</param>
 		/// <returns>session object</returns>
-		public static Session SetRepeatibility(this SessionSpiro session, PrePostTrialCode prePostTrialCode, QualityControlGradeVersion qualityCGVersion = QualityControlGradeVersion.ATS_2019)
+		public static Session SetRepeatability(this SessionSpiro session, PrePostTrialCode prePostTrialCode, QualityControlGradeVersion qualityCGVersion = QualityControlGradeVersion.ATS_2019)
 		{
 			var spiroTrials = session.GetEnabledAndUndeletedTrials();
 

@@ -7,7 +7,7 @@ namespace VeldaTia.Spirometry.Extensions
     public static class VariabilityExtension
     {
         // ATS standards 2005 & 2021
-        public static Session SetvariabilityPRE(this SessionSpiro session, QualityControlGradeVersion qualityCGVersion = QualityControlGradeVersion.ATS_ERS_2005, BestSelectionCriteria CriteriaToSelectBestTrial = BestSelectionCriteria.AcceptableFirst)
+        public static Session SetVariabilityPRE(this SessionSpiro session, QualityControlGradeVersion qualityCGVersion = QualityControlGradeVersion.ATS_ERS_2005, BestSelectionCriteria CriteriaToSelectBestTrial = BestSelectionCriteria.AcceptableFirst)
         {
             var trials = session.GetEnabledAndUndeletedTrials(TrialTypeCode.FVC).FindAll(t => t.PrePostTrial == PrePostTrialCode.Pre);
             if (trials == null || trials.Count <= 1)
