@@ -885,7 +885,7 @@ public class WalkTestAnalysis
 
         return RoundCustom(Truncate(val, (byte)(roundDecimals + 1)), roundDecimals);
     }
-    public void WalkTestPredictedDistance_feets(Patient patient, int distance)
+    public void WalkTestPredictedDistanceFeet(Patient patient, int distance)
     {
         _distance = distance;
 
