@@ -124,7 +124,7 @@ namespace BelvaDex
                 counter++;
             }
         	
-            int iRes = VariationHRAnalisys(hrPoints,ArtefactsPoints,TimeStep, ref arrSHR);
+            int iRes = VariationHRAnalysis(hrPoints,ArtefactsPoints,TimeStep, ref arrSHR);
 			var oximetryAnalisysTrial = new TrialOxi();
 			if (iRes >= 0)
 			{
@@ -165,11 +165,11 @@ namespace BelvaDex
         /// <param name="HR_TimeStep"></param>
         /// <param name="VariationBuffer"></param>
         /// <returns></returns>
-        public int VariationHRAnalisys(short[] HRPointsBuffer, byte[] ArtefactsBuffer, byte[] PositionsBuffer,
+        public int VariationHRAnalysis(short[] HRPointsBuffer, byte[] ArtefactsBuffer, byte[] PositionsBuffer,
                                           byte HR_TimeStep, ref byte[] VariationBuffer)
         {
 			int Currvarpos = -1;
-			int Hr_arr_len=0;
+			int hrRise=0;
             int pFI_1pos=0;
 			int pFI_2pos=0;
 			int	PrevMin2pos=0;
@@ -185,12 +185,12 @@ namespace BelvaDex
 			byte bTR_HR_min = Convert.ToByte(sn_TR_HR_min);
 			byte bTR_HR_max = Convert.ToByte(tr_hr_max);
 			int pEndTime = 0;
-            List<byte> arrTempDataSpO2 = new List<byte>();
+            List<byte> variationRecords = new List<byte>();
             byte[] buffer = new byte[2];
 			bool blnNotFound;
 			
 			//Добавляем в массив первые 2 байта, чтобы зачем добавлять в конец отдельными командами		
-			arrTempDataSpO2.AddRange(buffer);   
+			variationRecords.AddRange(buffer);   
 
 			double Timeout=0;
 			for (int i=0; i<HRPointsBuffer.Length; i++)
@@ -216,12 +216,12 @@ namespace BelvaDex
 						{   		// no data
 							break;
 						}
-						Hr_arr_len = HRPointsBuffer[j]-currHRPoint;
-						if (Hr_arr_len<HR_rate)
+						hrRise = HRPointsBuffer[j]-currHRPoint;
+						if (hrRise<HR_rate)
 							continue;
 		
 						CurrHRVarpos = j;   			// Начало -inkrement	
-						CurrRise = Hr_arr_len;    
+						CurrRise = hrRise;    
 						blnNotFound=false;
 						count = Get_HRVarMIN1(HRPointsBuffer, CurrHRVarpos, PrevMin2pos, ref blnNotFound, HR_TimeStep);
 						if (count<0)
@@ -283,7 +283,7 @@ namespace BelvaDex
 						Currvarpos++;
 						if (VariationBuffer==null)
                             System.Array.Resize(ref VariationBuffer, HRPointsBuffer.Length);
-                        byte[] totalArrSPO2 = new byte[]{Convert.ToByte(Currvarpos>>8),           // (0,1) Variation data index								    				
+                        byte[] variationRecord = new byte[]{Convert.ToByte(Currvarpos>>8),           // (0,1) Variation data index								    				
                                           						    Convert.ToByte(Currvarpos&255),	 // Variation data index
 								                                    Convert.ToByte((PrevMin2pos-pFI_1pos)*HR_TimeStep),
                                           						    (byte)HRPointsBuffer[pFI_1pos],
@@ -303,7 +303,7 @@ namespace BelvaDex
                                           						    Convert.ToByte(PrevMin2pos&255),   //Last min
 								                                    Convert.ToByte(CurrRise)
 			                                                       };
-                        arrTempDataSpO2.AddRange(totalArrSPO2);
+                        variationRecords.AddRange(variationRecord);
 						i = PrevMin2pos-1;
 						break;
 					}//end for j
@@ -315,10 +315,10 @@ namespace BelvaDex
             }
 						
 			// Write variation count	
-			arrTempDataSpO2[0]=Convert.ToByte((Currvarpos+1)>>8);
-			arrTempDataSpO2[1]=Convert.ToByte((Currvarpos+1)&255);
+			variationRecords[0]=Convert.ToByte((Currvarpos+1)>>8);
+			variationRecords[1]=Convert.ToByte((Currvarpos+1)&255);
 			HR_ValidPoints = GetValidPoints(HRPointsBuffer);
-            CalculateVarParameters(arrTempDataSpO2, HR_TimeStep, 0);		
+            CalculateVarParameters(variationRecords, HR_TimeStep, 0);		
 		    return 0;
         }
 		
@@ -330,11 +330,11 @@ namespace BelvaDex
         /// <param name="SpO2_TimeStep"></param>
         /// <param name="VariationBuffer"></param>
         /// <returns></returns>
-        public int VariationHRAnalisys(short[] OxiPointsBuffer, byte[] ArtefactsBuffer,
+        public int VariationHRAnalysis(short[] OxiPointsBuffer, byte[] ArtefactsBuffer,
                                           byte SpO2_TimeStep, ref byte[] VariationBuffer)
         {
 			byte[] PositionsBuffer=null;
-			return VariationHRAnalisys(OxiPointsBuffer, ArtefactsBuffer, PositionsBuffer, SpO2_TimeStep, ref VariationBuffer);
+			return VariationHRAnalysis(OxiPointsBuffer, ArtefactsBuffer, PositionsBuffer, SpO2_TimeStep, ref VariationBuffer);
         }
 		
 		private void initParameters()
