@@ -187,17 +187,17 @@ namespace BelvaDex
             }
             else
             {
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_ODI, (double)PAR_ODI));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_AVGDESATLEN, (double)PAR_AVG_DES_LEN));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_AVGDROPS, (double)PAR_AVG_DROPS));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_MAXDESATLEN, (double)PAR_MAX_DES_LEN));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_ODI, PAR_ODI));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_AVGDESATLEN, PAR_AVG_DES_LEN));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_AVGDROPS, PAR_AVG_DROPS));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_MAXDESATLEN, PAR_MAX_DES_LEN));
                 oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_MAXDROP, (double)PAR_MAX_DROP));
                 oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_MINSATUR, (double)PAR_MIN_SATUR));
                 oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NUMDESAT, (double)PAR_NUM_DESAT));
 
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_SUPINE_ODI, (double)PAR_ODI_SUPINE));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NON_SUPINE_ODI, (double)PAR_ODI_NON_SUPINE));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_DESAT_AVG, (double)PAR_AVG_MIN));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_SUPINE_ODI, PAR_ODI_SUPINE));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NON_SUPINE_ODI, PAR_ODI_NON_SUPINE));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_DESAT_AVG, PAR_AVG_MIN));
             }
 
             if (Get_NOD(SpO2_buffer, SpO2_TimeStep, 300, 180) < 0)
@@ -216,13 +216,13 @@ namespace BelvaDex
             {
                 oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD4DURATION, (double)NOD4_Duration_sec));
                 oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD4EVENTS, (double)NOD4_Tot_Events));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD4PERCENTOFTIME, (double)NOD4_PercTime));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD4PERCENTOFTIME, NOD4_PercTime));
                 oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD85DURATION, (double)NOD85_Duration_sec));
                 oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD85EVENTS, (double)NOD85_Tot_Events));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD85PERCENTOFTIME, (double)NOD85_PercTime));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD85PERCENTOFTIME, NOD85_PercTime));
                 oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD89DURATION, (double)NOD89_Duration_sec));
                 oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD89EVENTS, (double)NOD89_Tot_Events));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD89PERCENTOFTIME, (double)NOD89_PercTime));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD89PERCENTOFTIME, NOD89_PercTime));
             }
             #endregion
 
