@@ -450,7 +450,7 @@ namespace BelvaDex
 
                     if (PositionsBuffer != null && l < PositionsBuffer.Length)
                     {
-                        if (PositionsBuffer[l] == 5) // supine
+                        if (PositionsBuffer[l] == (byte)PositionCode.Back) // supine
                         {
                             NumOfSupine++;
                         }
@@ -505,7 +505,7 @@ namespace BelvaDex
                 for (var pos = 0; pos < PositionsBuffer.Length - 1; pos++)
                 {
                     var position = PositionsBuffer[pos];
-                    if (position == 5) // supine
+                    if (position == (byte)PositionCode.Back) // supine
                     {
                         ++supineRecordingOffsetPoints;
                     }

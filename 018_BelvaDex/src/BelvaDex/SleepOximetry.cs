@@ -373,7 +373,7 @@ namespace BelvaDex
                                 {
                                     if (CurrMAX1pos < PositionsBuffer.Length)
                                     {
-                                        if (PositionsBuffer[CurrMAX1pos] == 5)
+                                        if (PositionsBuffer[CurrMAX1pos] == (byte)PositionCode.Back)
                                             NumOfSupine++;
                                         else
                                             NumOfNonSupine++;
@@ -414,7 +414,7 @@ namespace BelvaDex
             {
                 for (int x = 0; x < PositionsBuffer.Length; x++)
                 {
-                    if (PositionsBuffer[x] == 5)
+                    if (PositionsBuffer[x] == (byte)PositionCode.Back)
                     {
                         SpO2_SupinePoints++;
                     }
