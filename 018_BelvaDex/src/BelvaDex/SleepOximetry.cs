@@ -268,9 +268,9 @@ namespace BelvaDex
             tmpMDmax = Math.Truncate(tmpMDmax);
             L_TR_MD_min = Convert.ToByte(tmpMDmin);
             L_TR_MD_max = Convert.ToByte(tmpMDmax);
-            List<byte> tmpArrayes = new();
+            List<byte> desaturationRecords = new();
             byte[] tmpArray = new byte[2];
-            tmpArrayes.AddRange(tmpArray);
+            desaturationRecords.AddRange(tmpArray);
             Get_DesFile_Offset();
             #endregion
 
@@ -386,7 +386,7 @@ namespace BelvaDex
                                         Convert.ToByte((CurrMAX1pos >> 8) & 0xFF), Convert.ToByte(CurrMAX1pos & 0xFF), Convert.ToByte((CurrMDpos >> 8) & 0xFF), Convert.ToByte(CurrMDpos & 0xFF), Convert.ToByte((CurrMINpos >> 8) & 0xFF), Convert.ToByte(CurrMINpos & 0xFF), Convert.ToByte((FIpos >> 8) & 0xFF), Convert.ToByte(FIpos & 0xFF), Convert.ToByte((CurrMAX2pos >> 8) & 0xFF), Convert.ToByte(CurrMAX2pos & 0xFF),
                                         Convert.ToByte(CurrREFval)
                                 };
-                                tmpArrayes.AddRange(tmpTriggerValues);
+                                desaturationRecords.AddRange(tmpTriggerValues);
                                 #endregion
 
                                 i = CurrMAX2pos - 1;
@@ -405,8 +405,8 @@ namespace BelvaDex
                 return -1;
             }
 
-            tmpArrayes[0] = Convert.ToByte((OxiBuffCount + 1) >> 8);
-            tmpArrayes[1] = Convert.ToByte((OxiBuffCount + 1) & 0xFF);
+            desaturationRecords[0] = Convert.ToByte((OxiBuffCount + 1) >> 8);
+            desaturationRecords[1] = Convert.ToByte((OxiBuffCount + 1) & 0xFF);
             SpO2_ValidPoints = GetValidPoints(OxiPointsBuffer);
             int SpO2_SupinePoints = 0;
 
@@ -421,7 +421,7 @@ namespace BelvaDex
                 }
             }
 
-            CalculateDesParameters(tmpArrayes, SpO2_TimeStep, SpO2_SupinePoints);
+            CalculateDesParameters(desaturationRecords, SpO2_TimeStep, SpO2_SupinePoints);
             #endregion
             return 0;
         }
