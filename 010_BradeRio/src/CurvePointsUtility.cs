@@ -236,10 +236,10 @@ namespace BradeRio
                                     curvePointsDecompressed.Add(new CurvePointSpiro(val, currStepVolume, dateAndTime));
                                 }
 
-                                double fvc = ParametersUtility.GetParamaterMeasuredValue(parameters, ParameterCode.FIVC, MeasureUnitCode.L);
-                                double fvi = ParametersUtility.GetParamaterMeasuredValue(parameters, ParameterCode.FVC, MeasureUnitCode.L);
+                                double fivc = ParametersUtility.GetParamaterMeasuredValue(parameters, ParameterCode.FIVC, MeasureUnitCode.L);
+                                double fvc = ParametersUtility.GetParamaterMeasuredValue(parameters, ParameterCode.FVC, MeasureUnitCode.L);
 
-                                double f1 = Math.Min(fvi - fvc, currStepVolume);
+                                double f1 = Math.Min(fvc - fivc, currStepVolume);
                                 curvePointsDecompressed.Add(new CurvePointSpiro(0, f1, dateAndTime));
 
                             }
@@ -519,16 +519,16 @@ namespace BradeRio
         internal static byte[] CompressHrCurvePoints(List<HrCurvePointSpiro> hrCurvePoints)
         {
             List<byte> compressedHrCurvePoints = new List<byte>();
-            int hrCurvePointsMoltiplicationFactor = 100;
-            compressedHrCurvePoints.AddRange(Utils.GetBytesForSize(hrCurvePointsMoltiplicationFactor, 2));
+            int hrCurvePointsMultiplicationFactor = 100;
+            compressedHrCurvePoints.AddRange(Utils.GetBytesForSize(hrCurvePointsMultiplicationFactor, 2));
             hrCurvePoints.ForEach((HrCurvePointSpiro p) =>
             {
                 compressedHrCurvePoints.AddRange(
-                    Utils.GetBytesForSize((int)(p.Flow_Ls * hrCurvePointsMoltiplicationFactor), 2));
+                    Utils.GetBytesForSize((int)(p.Flow_Ls * hrCurvePointsMultiplicationFactor), 2));
                 compressedHrCurvePoints.AddRange(
-                    Utils.GetBytesForSize((int)(p.Volume_L * hrCurvePointsMoltiplicationFactor), 2));
+                    Utils.GetBytesForSize((int)(p.Volume_L * hrCurvePointsMultiplicationFactor), 2));
                 compressedHrCurvePoints.AddRange(
-                    Utils.GetBytesForSize((int)(p.Time_s * hrCurvePointsMoltiplicationFactor), 2));
+                    Utils.GetBytesForSize((int)(p.Time_s * hrCurvePointsMultiplicationFactor), 2));
             });
 
             return compressedHrCurvePoints.ToArray();
@@ -539,12 +539,12 @@ namespace BradeRio
             var hrCurvePointsDecompressed = new List<HrCurvePointSpiro>();
             if (curvePointsCompressed.Any())
             {
-                double hrCurvePointsMoltiplicationFactor = Utils.GetIntFromBytes(curvePointsCompressed, 0, 2);
+                double hrCurvePointsMultiplicationFactor = Utils.GetIntFromBytes(curvePointsCompressed, 0, 2);
                 for (var i = 2; i < curvePointsCompressed.Length; i += 6)
                 {
-                    double flow = Utils.GetIntFromBytes(curvePointsCompressed, i, 2) / hrCurvePointsMoltiplicationFactor;
-                    double volume = Utils.GetIntFromBytes(curvePointsCompressed, i + 2, 2) / hrCurvePointsMoltiplicationFactor;
-                    double time = Utils.GetIntFromBytes(curvePointsCompressed, i + 4, 2) / hrCurvePointsMoltiplicationFactor;
+                    double flow = Utils.GetIntFromBytes(curvePointsCompressed, i, 2) / hrCurvePointsMultiplicationFactor;
+                    double volume = Utils.GetIntFromBytes(curvePointsCompressed, i + 2, 2) / hrCurvePointsMultiplicationFactor;
+                    double time = Utils.GetIntFromBytes(curvePointsCompressed, i + 4, 2) / hrCurvePointsMultiplicationFactor;
                     hrCurvePointsDecompressed.Add(new HrCurvePointSpiro(flow, volume, time));
                 }
             }
