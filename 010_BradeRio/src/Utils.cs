@@ -80,22 +80,22 @@ namespace BradeRio
                 return parameters;
             if (parametersCompressed[0] == 1)
             {
-                ParameterCode p;
-                ParameterValueType m;
+                ParameterCode code;
+                ParameterValueType valueType;
                 int valueLen = 0;
-                byte[] parTemp;
+                byte[] valueBytes;
 
                 if (trialType == TrialTypeCode.Oximetry)
                 {
                     int i = 1;
                     do
                     {
-                        p = (ParameterCode)parametersCompressed[i];
-                        m = (ParameterValueType)parametersCompressed[i + 1];
+                        code = (ParameterCode)parametersCompressed[i];
+                        valueType = (ParameterValueType)parametersCompressed[i + 1];
                         valueLen = parametersCompressed[i + 2];
-                        parTemp = new byte[valueLen];
-                        Array.Copy(parametersCompressed, i + 3, parTemp, 0, valueLen);
-                        parameters.Add(new ParameterOxi(p, GetIntFromBytes(parTemp)));
+                        valueBytes = new byte[valueLen];
+                        Array.Copy(parametersCompressed, i + 3, valueBytes, 0, valueLen);
+                        parameters.Add(new ParameterOxi(code, GetIntFromBytes(valueBytes)));
                         i += 3 + valueLen;
                     } while (i < parametersCompressed.Length);
                 }
@@ -106,12 +106,12 @@ namespace BradeRio
                     List<ParameterRaw> tempParameters = new List<ParameterRaw>();
                     do
                     {
-                        p = (ParameterCode)parametersCompressed[i];
-                        m = (ParameterValueType)parametersCompressed[i + 1];
+                        code = (ParameterCode)parametersCompressed[i];
+                        valueType = (ParameterValueType)parametersCompressed[i + 1];
                         valueLen = parametersCompressed[i + 2];
-                        parTemp = new byte[valueLen];
-                        Array.Copy(parametersCompressed, i + 3, parTemp, 0, valueLen);
-                        tempParameters.Add(new ParameterRaw(p, m, GetIntFromBytes(parTemp)));
+                        valueBytes = new byte[valueLen];
+                        Array.Copy(parametersCompressed, i + 3, valueBytes, 0, valueLen);
+                        tempParameters.Add(new ParameterRaw(code, valueType, GetIntFromBytes(valueBytes)));
                         i += 3 + valueLen;
                     } while (i < parametersCompressed.Length);
 
