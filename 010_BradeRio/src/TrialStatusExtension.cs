@@ -16,11 +16,11 @@ namespace BradeRio
                 }
                 else if (trial.TrialType == TrialTypeCode.VC)
                 {
-                    ok = trial.GetParamaterMeasuredValue((ParameterCode)26, null) != 0
-                         || trial.GetParamaterMeasuredValue((ParameterCode)24, null) != 0
-                         || trial.GetParamaterMeasuredValue((ParameterCode)23, null) != 0;
+                    ok = trial.GetParamaterMeasuredValue(ParameterCode.VC, null) != 0
+                         || trial.GetParamaterMeasuredValue(ParameterCode.IVC, null) != 0
+                         || trial.GetParamaterMeasuredValue(ParameterCode.EVC, null) != 0;
                 }
-                else if (trial.TrialType == TrialTypeCode.MVV && trial.GetParamaterMeasuredValue((ParameterCode)35, null) != 0)
+                else if (trial.TrialType == TrialTypeCode.MVV && trial.GetParamaterMeasuredValue(ParameterCode.MVV, null) != 0)
                 {
                     ok = true;
                 }
@@ -33,12 +33,12 @@ namespace BradeRio
             }
             else if (trial is TrialOxi)
             {
-                if (trial.GetParamaterMeasuredValue((ParameterCode)42, null) != 0
-                    && trial.GetParamaterMeasuredValue((ParameterCode)40, null) != 0
-                    && trial.GetParamaterMeasuredValue((ParameterCode)41, null) != 0
-                    && trial.GetParamaterMeasuredValue((ParameterCode)45, null) != 0
-                    && trial.GetParamaterMeasuredValue((ParameterCode)43, null) != 0
-                    && trial.GetParamaterMeasuredValue((ParameterCode)44, null) != 0
+                if (trial.GetParamaterMeasuredValue(ParameterCode.OXI_GENERIC_SPO2AVG, null) != 0
+                    && trial.GetParamaterMeasuredValue(ParameterCode.OXI_GENERIC_SPO2MAX, null) != 0
+                    && trial.GetParamaterMeasuredValue(ParameterCode.OXI_GENERIC_SPO2MIN, null) != 0
+                    && trial.GetParamaterMeasuredValue(ParameterCode.OXI_GENERIC_HRAVG, null) != 0
+                    && trial.GetParamaterMeasuredValue(ParameterCode.OXI_GENERIC_HRMAX, null) != 0
+                    && trial.GetParamaterMeasuredValue(ParameterCode.OXI_GENERIC_HRMIN, null) != 0
                     && trial.CurvePoints.Count > 0)
                 {
                     trial.Status = TrialStatus.Valid;
