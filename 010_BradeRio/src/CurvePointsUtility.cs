@@ -336,34 +336,34 @@ namespace BradeRio
 
         internal static byte[] CompressCurvePointsOxi(List<CurvePointOxi> curvePointsOxi)
         {
-            List<byte> compressedCurvesPointscompressedCurvesPoints = new List<byte>();
+            List<byte> compressedCurvePoints = new List<byte>();
             if (curvePointsOxi != null && curvePointsOxi.Count() >= 2)
             {
                 // header
-                compressedCurvesPointscompressedCurvesPoints.Add(1);
+                compressedCurvePoints.Add(1);
 
                 // compression type (oximetry)
-                compressedCurvesPointscompressedCurvesPoints.Add(5);
+                compressedCurvePoints.Add(5);
 
                 // time step between points in tenths of a second
                 TimeSpan ts = curvePointsOxi[1].TimeStamp - curvePointsOxi[0].TimeStamp;
                 int timeStepScaled = (int)Math.Round(ts.TotalSeconds * 10);
-                compressedCurvesPointscompressedCurvesPoints.AddRange(Utils.GetBytesForSize(timeStepScaled, 2));
+                compressedCurvePoints.AddRange(Utils.GetBytesForSize(timeStepScaled, 2));
 
                 // device code on 2 bytes
-                compressedCurvesPointscompressedCurvesPoints.AddRange(Utils.GetBytesForSize(10573, 2));
+                compressedCurvePoints.AddRange(Utils.GetBytesForSize(10573, 2));
 
                 // length for SpO2 on 3 bytes
                 int lenSpO2 = curvePointsOxi.Count();
-                compressedCurvesPointscompressedCurvesPoints.AddRange(Utils.GetBytesForSize(lenSpO2, 3));
+                compressedCurvePoints.AddRange(Utils.GetBytesForSize(lenSpO2, 3));
 
                 //offset to starting point, it is position of 1-st measurement for encoded SpO2. 3 bytes
                 int startSpO2 = 60;
-                compressedCurvesPointscompressedCurvesPoints.AddRange(Utils.GetBytesForSize(startSpO2, 3));
+                compressedCurvePoints.AddRange(Utils.GetBytesForSize(startSpO2, 3));
 
                 // write HR len and start offset
-                compressedCurvesPointscompressedCurvesPoints.AddRange(Utils.GetBytesForSize((lenSpO2) * 2, 3));
-                compressedCurvesPointscompressedCurvesPoints.AddRange(Utils.GetBytesForSize((startSpO2 + lenSpO2), 3));
+                compressedCurvePoints.AddRange(Utils.GetBytesForSize((lenSpO2) * 2, 3));
+                compressedCurvePoints.AddRange(Utils.GetBytesForSize((startSpO2 + lenSpO2), 3));
 
                 // write Len and start offset for major beat error data
                 int lenArtefact = lenSpO2;
@@ -373,14 +373,14 @@ namespace BradeRio
                     lenArtefact = 0;
                     startArtefact = 0;
                 }
-                compressedCurvesPointscompressedCurvesPoints.AddRange(Utils.GetBytesForSize(lenArtefact, 3));
-                compressedCurvesPointscompressedCurvesPoints.AddRange(Utils.GetBytesForSize(startArtefact, 3));
+                compressedCurvePoints.AddRange(Utils.GetBytesForSize(lenArtefact, 3));
+                compressedCurvePoints.AddRange(Utils.GetBytesForSize(startArtefact, 3));
 
                 // write Len and start offset signal level data
                 int lenSignal = lenSpO2;
                 int startSignal = startSpO2 + lenSpO2 + lenSpO2 * 2 + lenArtefact;
-                compressedCurvesPointscompressedCurvesPoints.AddRange(Utils.GetBytesForSize(lenSignal, 3));
-                compressedCurvesPointscompressedCurvesPoints.AddRange(Utils.GetBytesForSize(startSignal, 3));
+                compressedCurvePoints.AddRange(Utils.GetBytesForSize(lenSignal, 3));
+                compressedCurvePoints.AddRange(Utils.GetBytesForSize(startSignal, 3));
 
                 // write Len and start offset for VMU data
                 int lenVmu = lenSpO2;
@@ -390,8 +390,8 @@ namespace BradeRio
                     lenVmu = 0;
                     startVmu = 0;
                 }
-                compressedCurvesPointscompressedCurvesPoints.AddRange(Utils.GetBytesForSize(lenVmu, 3));
-                compressedCurvesPointscompressedCurvesPoints.AddRange(Utils.GetBytesForSize(startVmu, 3));
+                compressedCurvePoints.AddRange(Utils.GetBytesForSize(lenVmu, 3));
+                compressedCurvePoints.AddRange(Utils.GetBytesForSize(startVmu, 3));
 
                 // write Len and start offset for POSITION data
                 int lenPosition = lenSpO2;
@@ -401,8 +401,8 @@ namespace BradeRio
                     lenPosition = 0;
                     startPosition = 0;
                 }
-                compressedCurvesPointscompressedCurvesPoints.AddRange(Utils.GetBytesForSize(lenPosition, 3));
-                compressedCurvesPointscompressedCurvesPoints.AddRange(Utils.GetBytesForSize(startPosition, 3));
+                compressedCurvePoints.AddRange(Utils.GetBytesForSize(lenPosition, 3));
+                compressedCurvePoints.AddRange(Utils.GetBytesForSize(startPosition, 3));
 
                 // write Len and start offset for PEDO INCR data
                 int lenWalkStepIncrement = lenSpO2;
@@ -412,8 +412,8 @@ namespace BradeRio
                     lenWalkStepIncrement = 0;
                     startWalkStepIncrement = 0;
                 }
-                compressedCurvesPointscompressedCurvesPoints.AddRange(Utils.GetBytesForSize(lenWalkStepIncrement, 3));
-                compressedCurvesPointscompressedCurvesPoints.AddRange(Utils.GetBytesForSize(startWalkStepIncrement, 3));
+                compressedCurvePoints.AddRange(Utils.GetBytesForSize(lenWalkStepIncrement, 3));
+                compressedCurvePoints.AddRange(Utils.GetBytesForSize(startWalkStepIncrement, 3));
 
                 // write Len and offset start for PHASE - ACTIVITY data
                 int lenPhase = lenSpO2;
@@ -423,8 +423,8 @@ namespace BradeRio
                     lenPhase = 0;
                     startPhase = 0;
                 }
-                compressedCurvesPointscompressedCurvesPoints.AddRange(Utils.GetBytesForSize(lenPhase, 3));
-                compressedCurvesPointscompressedCurvesPoints.AddRange(Utils.GetBytesForSize(startPhase, 3));
+                compressedCurvePoints.AddRange(Utils.GetBytesForSize(lenPhase, 3));
+                compressedCurvePoints.AddRange(Utils.GetBytesForSize(startPhase, 3));
 
                 // write Len and offset start for OXYGEN data
                 int lenOxygen = lenSpO2;
@@ -435,19 +435,19 @@ namespace BradeRio
                     startOxygen = 0;
                 }
 
-                compressedCurvesPointscompressedCurvesPoints.AddRange(Utils.GetBytesForSize(lenOxygen, 3));
-                compressedCurvesPointscompressedCurvesPoints.AddRange(Utils.GetBytesForSize(startOxygen, 3));
+                compressedCurvePoints.AddRange(Utils.GetBytesForSize(lenOxygen, 3));
+                compressedCurvePoints.AddRange(Utils.GetBytesForSize(startOxygen, 3));
 
                 /* SpO2 uncompressed */
                 foreach (CurvePointOxi point in curvePointsOxi)
                 {
-                    compressedCurvesPointscompressedCurvesPoints.Add(point.SpO2);
+                    compressedCurvePoints.Add(point.SpO2);
                 }
 
                 /* Heart rate uncompressed */
                 foreach (CurvePointOxi point in curvePointsOxi)
                 {
-                    compressedCurvesPointscompressedCurvesPoints.AddRange(Utils.GetBytesForSize(point.HeartRate, 2));
+                    compressedCurvePoints.AddRange(Utils.GetBytesForSize(point.HeartRate, 2));
                 }
 
                 /* MBE uncompressed */
@@ -455,14 +455,14 @@ namespace BradeRio
                 {
                     foreach (CurvePointOxi point in curvePointsOxi)
                     {
-                        compressedCurvesPointscompressedCurvesPoints.Add(point.ArtefactPoint);
+                        compressedCurvePoints.Add(point.ArtefactPoint);
                     }
                 }
 
                 /* Signal uncompressed */
                 foreach (CurvePointOxi point in curvePointsOxi)
                 {
-                    compressedCurvesPointscompressedCurvesPoints.Add(point.SignalLevel);
+                    compressedCurvePoints.Add(point.SignalLevel);
                 }
 
                 /* VMU uncompressed */
@@ -470,7 +470,7 @@ namespace BradeRio
                 {
                     foreach (CurvePointOxi point in curvePointsOxi)
                     {
-                        compressedCurvesPointscompressedCurvesPoints.Add((byte)(point.VMU / 10.573));
+                        compressedCurvePoints.Add((byte)(point.VMU / 10.573));
                     }
                 }
 
@@ -479,7 +479,7 @@ namespace BradeRio
                 {
                     foreach (CurvePointOxi point in curvePointsOxi)
                     {
-                        compressedCurvesPointscompressedCurvesPoints.Add((byte)point.Position);
+                        compressedCurvePoints.Add((byte)point.Position);
                     }
                 }
 
@@ -488,7 +488,7 @@ namespace BradeRio
                 {
                     foreach (CurvePointOxi point in curvePointsOxi)
                     {
-                        compressedCurvesPointscompressedCurvesPoints.Add(point.WalkStepIncrement);
+                        compressedCurvePoints.Add(point.WalkStepIncrement);
                     }
                 }
 
@@ -497,7 +497,7 @@ namespace BradeRio
                 {
                     foreach (CurvePointOxi point in curvePointsOxi)
                     {
-                        compressedCurvesPointscompressedCurvesPoints.Add((byte)point.PhaseType);
+                        compressedCurvePoints.Add((byte)point.PhaseType);
                     }
                 }
 
@@ -506,11 +506,11 @@ namespace BradeRio
                 {
                     foreach (CurvePointOxi point in curvePointsOxi)
                     {
-                        compressedCurvesPointscompressedCurvesPoints.Add((byte)point.Oxygen);
+                        compressedCurvePoints.Add((byte)point.Oxygen);
                     }
                 }
 
-                return compressedCurvesPointscompressedCurvesPoints.ToArray();
+                return compressedCurvePoints.ToArray();
             }
             return null!;
         }
