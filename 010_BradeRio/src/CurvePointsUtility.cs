@@ -470,7 +470,7 @@ namespace BradeRio
                 {
                     foreach (CurvePointOxi point in curvePointsOxi)
                     {
-                        compressedCurvePoints.Add((byte)(point.VMU / 10.573));
+                        compressedCurvePoints.Add((byte)(point.VMU / Utils.ACCELERATION_CONSTANT_DEFAULT));
                     }
                 }
 
@@ -648,7 +648,7 @@ namespace BradeRio
             lenOxygen = Utils.GetIntFromBytes(curvePointsCompressed, 54, 3);
             startOxygen = Utils.GetIntFromBytes(curvePointsCompressed, 57, 3);
 
-            accelerationK = 10.573;
+            accelerationK = Utils.ACCELERATION_CONSTANT_DEFAULT;
 
             for (int i = 0; i < lenSpO2; i++)
             {
