@@ -295,7 +295,7 @@ namespace ObreVan
                 if (count > 0)
                 {
                     sumVmu = sumVmu / count;
-                    if ((sumVmu / 10.573) >= 2) sumVmu = Math.Round(sumVmu, 0);
+                    if ((sumVmu / Utils.ACCELERATION_CONSTANT_DEFAULT) >= 2) sumVmu = Math.Round(sumVmu, 0);
                     else sumVmu = 0;
                 }
 
