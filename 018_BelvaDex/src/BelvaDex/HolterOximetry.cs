@@ -312,9 +312,9 @@ namespace BelvaDex
             initParameters();
             int i;
             int j;
-            int k;
-            int l;
-            int m;
+            int fi2Pos;
+            int max1Pos;
+            int fi1Pos;
             bool NotFoundFlag;
             double TmpCalc;
             TmpCalc = TR_MD_min / SpO2_TimeStep;
@@ -366,25 +366,25 @@ namespace BelvaDex
                         break;
                     }
 
-                    int petr;
-                    petr = DesMAX1 - OxiPointsBuffer[i]; //First of all we have to calculate difference between the 1-st max and current point. If it is less then MD rate use next point
-                    if (petr < MD_rate)
+                    int max1Drop;
+                    max1Drop = DesMAX1 - OxiPointsBuffer[i]; //First of all we have to calculate difference between the 1-st max and current point. If it is less then MD rate use next point
+                    if (max1Drop < MD_rate)
                     {
                         continue;
                     }
                     CurrMDpos = i; //Minimum can't be within Artefact sign or Zero
-                    int MDmax1_diff = petr;
+                    int MDmax1_diff = max1Drop;
 
                     // find the MAX1 index
                     NotFoundFlag = false;
-                    l = Get_DesMAX1(OxiPointsBuffer, CurrMDpos, DesMAX1_prev, ref NotFoundFlag, SpO2_TimeStep);
-                    if (l < 0)
+                    max1Pos = Get_DesMAX1(OxiPointsBuffer, CurrMDpos, DesMAX1_prev, ref NotFoundFlag, SpO2_TimeStep);
+                    if (max1Pos < 0)
                     {
                         // if the index is negative - abort search
-                        ind_i = Math.Abs(l);
+                        ind_i = Math.Abs(max1Pos);
                         break;
                     }
-                    if (l == 0)
+                    if (max1Pos == 0)
                     {
                         if (NotFoundFlag)
                         {
@@ -394,7 +394,7 @@ namespace BelvaDex
                     double dtmp1;
                     dtmp1 = DES_RESEARCH_TIMEOUT / SpO2_TimeStep;
                     dtmp1 = Math.Truncate(dtmp1);
-                    j = l + System.Convert.ToInt16(dtmp1); //Timeout (i.e. total lenth of research)
+                    j = max1Pos + System.Convert.ToInt16(dtmp1); //Timeout (i.e. total lenth of research)
                     if (j > OxiPointsBuffer.Length - 1)
                     {
                         //If Timeout point is outside the desaturation range use lenth of the range to avoid out of range error
@@ -402,20 +402,20 @@ namespace BelvaDex
                     }
 
                     // Get desaturatin minimum positions
-                    m = Get_FlowInversion(1, OxiPointsBuffer, CurrMDpos, j, SpO2_TimeStep);
-                    if (m < 0)
+                    fi1Pos = Get_FlowInversion(1, OxiPointsBuffer, CurrMDpos, j, SpO2_TimeStep);
+                    if (fi1Pos < 0)
                     {
                         // if the index is negative - abort search
-                        ind_i = Math.Abs(m);
+                        ind_i = Math.Abs(fi1Pos);
                         break;
                     }
 
-                    if (m == 0)
+                    if (fi1Pos == 0)
                     {
                         break;
                     }
 
-                    DesMIN_Pos = Get_DesMIN(OxiPointsBuffer, CurrMDpos, m, j, SpO2_TimeStep);
+                    DesMIN_Pos = Get_DesMIN(OxiPointsBuffer, CurrMDpos, fi1Pos, j, SpO2_TimeStep);
                     if (DesMIN_Pos < 0)
                     {
                         // if the index is negative - abort search
@@ -425,9 +425,9 @@ namespace BelvaDex
 
                     // Get desaturatin second flow inversion 
 
-                    k = Get_FlowInversion(-1, OxiPointsBuffer, m, j, SpO2_TimeStep);
+                    fi2Pos = Get_FlowInversion(-1, OxiPointsBuffer, fi1Pos, j, SpO2_TimeStep);
 
-                    DesMAX1_prev = Get_DesMAX2(OxiPointsBuffer, m, k, j, SpO2_TimeStep);
+                    DesMAX1_prev = Get_DesMAX2(OxiPointsBuffer, fi1Pos, fi2Pos, j, SpO2_TimeStep);
                     if (DesMAX1_prev < 0)
                     {
                         // if the index is negative - abort search
@@ -443,14 +443,14 @@ namespace BelvaDex
                         Array.Resize(ref DesaturationBuffer, OxiPointsBuffer.Length);
                     }
 
-                    for (int DesSpan = l; DesSpan <= DesMAX1_prev; DesSpan++)
+                    for (int DesSpan = max1Pos; DesSpan <= DesMAX1_prev; DesSpan++)
                     {
                         DesaturationBuffer[DesSpan] = 1; // "Mark" the desaturation as occured
                     }
 
-                    if (PositionsBuffer != null && l < PositionsBuffer.Length)
+                    if (PositionsBuffer != null && max1Pos < PositionsBuffer.Length)
                     {
-                        if (PositionsBuffer[l] == (byte)PositionCode.Back) // supine
+                        if (PositionsBuffer[max1Pos] == (byte)PositionCode.Back) // supine
                         {
                             NumOfSupine++;
                         }
@@ -464,20 +464,20 @@ namespace BelvaDex
                     byte[] desbuff_BIN = {
                         System.Convert.ToByte(DesaturationsCount >> 8),  //[0]  Offset_ID_b1
                         System.Convert.ToByte(DesaturationsCount & 255), //[1]  Offset_ID_b2
-                        System.Convert.ToByte((DesMAX1_prev - l) * SpO2_TimeStep), //[2]  Offset_DESlen_b1
-                        OxiPointsBuffer[l],                   //[3]  
+                        System.Convert.ToByte((DesMAX1_prev - max1Pos) * SpO2_TimeStep), //[2]  Offset_DESlen_b1
+                        OxiPointsBuffer[max1Pos],                   //[3]  
                         OxiPointsBuffer[CurrMDpos],                  //[4]  
                         OxiPointsBuffer[DesMIN_Pos],                  //[5]  
-                        OxiPointsBuffer[m],                   //[6]  
+                        OxiPointsBuffer[fi1Pos],                   //[6]  
                         OxiPointsBuffer[DesMAX1_prev],                 //[7]  
-                        System.Convert.ToByte((l >> 8) & 255),                  //[8]  Offset_MAX1pos_b1
-                        System.Convert.ToByte(l & 255),                 //[9]  Offset_MAX1pos_b2
+                        System.Convert.ToByte((max1Pos >> 8) & 255),                  //[8]  Offset_MAX1pos_b1
+                        System.Convert.ToByte(max1Pos & 255),                 //[9]  Offset_MAX1pos_b2
                         System.Convert.ToByte((CurrMDpos >> 8) & 255),                  //[10] Offset_MDpos_b1
                         System.Convert.ToByte(CurrMDpos & 255),                 //[11] Offset_MDpos_b2
                         System.Convert.ToByte((DesMIN_Pos >> 8) & 255),                  //[12] Offset_MINpos_b1
                         System.Convert.ToByte(DesMIN_Pos & 255),                 //[13] Offset_MINpos_b2
-                        System.Convert.ToByte((m >> 8) & 255),                  //[14] Offset_FI1pos_b1
-                        System.Convert.ToByte(m & 255),                 //[15] Offset_FI1pos_b2
+                        System.Convert.ToByte((fi1Pos >> 8) & 255),                  //[14] Offset_FI1pos_b1
+                        System.Convert.ToByte(fi1Pos & 255),                 //[15] Offset_FI1pos_b2
                         System.Convert.ToByte((DesMAX1_prev >> 8) & 255),               //[16] Offset_MAX2pos_b1
                         System.Convert.ToByte(DesMAX1_prev & 255),              //[17] Offset_MAX2pos_b2
                         System.Convert.ToByte(MDmax1_diff)               //[18] Offset_DROPval_b1
@@ -499,7 +499,7 @@ namespace BelvaDex
 
             SpO2_ValidPoints = GetValidPoints(OxiPointsBuffer);
 
-            int supineRecordingOffsetPoints = 0;
+            int supinePoints = 0;
             if (PositionsBuffer != null)
             {
                 for (var pos = 0; pos < PositionsBuffer.Length - 1; pos++)
@@ -507,12 +507,12 @@ namespace BelvaDex
                     var position = PositionsBuffer[pos];
                     if (position == (byte)PositionCode.Back) // supine
                     {
-                        ++supineRecordingOffsetPoints;
+                        ++supinePoints;
                     }
                 }
             }
 
-            CalculateDesParameters(MainArr, SpO2_TimeStep, supineRecordingOffsetPoints);
+            CalculateDesParameters(MainArr, SpO2_TimeStep, supinePoints);
             return 0;
         }
 
