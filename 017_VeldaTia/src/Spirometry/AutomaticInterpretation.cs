@@ -10,7 +10,7 @@ namespace VeldaTia.Spirometry
             double FEF2575pre, double FEV1postPercPred, double FEF2575post)
         {
             List<Warning> warningsResult = new List<Warning>();
-            int increment = 0;
+            int lowPreFef2575WarningFound = 0;
 
             if ( (FEF2575pre == 0) || (FEF2575post == 0))
             {
@@ -27,11 +27,11 @@ namespace VeldaTia.Spirometry
                     break;
                 }
 
-                increment = 1;
+                lowPreFef2575WarningFound = 1;
                 break;
             }
 
-            if (increment == 1)
+            if (lowPreFef2575WarningFound == 1)
             {
                 if (retBDResult != BronchoDilatationResult.NoSignificant)
                 {
