@@ -33,27 +33,27 @@ namespace VeldaTia.Spirometry.Extensions
 
             if (preTrials.Count > 2)
             {
-                var firstTrialFvc = preTrials[0].GetParamaterMeasuredValue(ParameterCode.FEV1, MeasureUnitCode.L);
-                var twentyPercentOfFirstTrialFvc = firstTrialFvc * 0.8f;
-                var previousTrialFvc = firstTrialFvc;
+                var firstTrialFev1 = preTrials[0].GetParamaterMeasuredValue(ParameterCode.FEV1, MeasureUnitCode.L);
+                var twentyPercentFallFromFirstTrialFev1 = firstTrialFev1 * 0.8f;
+                var previousTrialFev1 = firstTrialFev1;
                 foreach (var trial in preTrials)
                 {
-                    var trialFvc = trial.GetParamaterMeasuredValue(ParameterCode.FEV1, MeasureUnitCode.L);
+                    var trialFev1 = trial.GetParamaterMeasuredValue(ParameterCode.FEV1, MeasureUnitCode.L);
                     if (trial.IsAcceptable)
                     {
                         allPreTrialsAcceptable = false;
                     }
 
-                    if (trialFvc > previousTrialFvc)
+                    if (trialFev1 > previousTrialFev1)
                     {
                         isDescendingSequenceAndBestPreExhaled = false;
                         break;
                     }
-                    else if (trialFvc <= twentyPercentOfFirstTrialFvc)
+                    else if (trialFev1 <= twentyPercentFallFromFirstTrialFev1)
                     {
                         isDescendingSequenceAndBestPreExhaled = true;
                     }
-                    previousTrialFvc = trialFvc;
+                    previousTrialFev1 = trialFev1;
                 }
 
                 if (session.IsPost() && isDescendingSequenceAndBestPreExhaled)
@@ -63,18 +63,18 @@ namespace VeldaTia.Spirometry.Extensions
 
                     foreach (var trial in postTrials)
                     {
-                        var trialFvc = trial.GetParamaterMeasuredValue(ParameterCode.FEV1, MeasureUnitCode.L);
+                        var trialFev1 = trial.GetParamaterMeasuredValue(ParameterCode.FEV1, MeasureUnitCode.L);
                         if (trial.IsAcceptable)
                         {
                             allPostTrialsAcceptable = false;
                         }
 
-                        if (trialFvc > previousTrialFvc)
+                        if (trialFev1 > previousTrialFev1)
                         {
                             isDescendingSequenceAndBestPostExhaled = false;
                             break;
                         }
-                        previousTrialFvc = trialFvc;
+                        previousTrialFev1 = trialFev1;
                     }
                 }
             }
