@@ -177,7 +177,7 @@ namespace BelvaDex
 			initParameters();
 			int HR_MAX=0;
 			int pFI2pos=0;
-            int slash=0;
+            int searchEnd=0;
 			double sn_TR_HR_min = (TR_HR_min)/HR_TimeStep;
 			double sn_TR_HR_max = (TR_HR_max)/HR_TimeStep;  
             sn_TR_HR_min = Math.Truncate(sn_TR_HR_min);
@@ -259,7 +259,7 @@ namespace BelvaDex
 						}
 						
 						//MAX2
-						slash = pEndTime;										
+						searchEnd = pEndTime;										
                         HR_MAX = Get_HRVarMAX(HRPointsBuffer, CurrHRVarpos, pFI2pos, pEndTime, HR_TimeStep);
 						if (HR_MAX<0)
 						{ // No data yet. break;
@@ -271,8 +271,8 @@ namespace BelvaDex
 						pFI_2pos = Get_FlowInversion(1,HRPointsBuffer,pFI2pos, pEndTime, HR_TimeStep);
 
 						//MIN2
-						slash = pEndTime;
-						PrevMin2pos = Get_HRVarMIN2(HRPointsBuffer, pFI2pos, pFI_2pos, slash, HR_TimeStep);
+						searchEnd = pEndTime;
+						PrevMin2pos = Get_HRVarMIN2(HRPointsBuffer, pFI2pos, pFI_2pos, searchEnd, HR_TimeStep);
 						if (PrevMin2pos<0)
 						{ // No data yet. break;
 							i = Math.Abs(PrevMin2pos);
@@ -397,13 +397,13 @@ namespace BelvaDex
         {
 			int HR_MIN = pBuffer[pMDindex]; 
 			byte sDelta = Convert.ToByte(Math.Truncate(Convert.ToDouble(TR_MIN1/HR_TimeStep)));
-			int slash = pMDindex -sDelta;
+			int searchStart = pMDindex -sDelta;
 			int pindex = -1;
-			if (slash<prevMin2pos)
-                slash = prevMin2pos;
-			if (slash<0)
-				slash=0;
-			for (int i=pMDindex; i>=slash; i--)
+			if (searchStart<prevMin2pos)
+                searchStart = prevMin2pos;
+			if (searchStart<0)
+				searchStart=0;
+			for (int i=pMDindex; i>=searchStart; i--)
             {
             	if (pBuffer[i] > 0 && pBuffer[i] < HR_MIN)
                 {
@@ -432,27 +432,27 @@ namespace BelvaDex
         private int Get_FlowInversion(int pInversionType, short[] pBuffer, int pStartIndex, 
 										int pCurrResearchTimeoutIndex, byte HR_TimeStep)
         {
-			int big_slash = pCurrResearchTimeoutIndex;
-			int prew_step=0;
-			int smart_pos = pStartIndex;
-			long prew_val=0;
-			long rez_2=0;
+			int lastPossiblePos = pCurrResearchTimeoutIndex;
+			int windowPoints=0;
+			int inversionPos = pStartIndex;
+			long startValue=0;
+			long difference=0;
 			int curr_index=0;
-            prew_step =Convert.ToInt16( Math.Truncate( Convert.ToDouble(TR_FI/HR_TimeStep)) );
+            windowPoints =Convert.ToInt16( Math.Truncate( Convert.ToDouble(TR_FI/HR_TimeStep)) );
 
-            for (int i = pStartIndex; i <= big_slash; i++)
+            for (int i = pStartIndex; i <= lastPossiblePos; i++)
             {  
-               if (smart_pos>pStartIndex)  // Если мы уже нашли экстремум - выходим
+               if (inversionPos>pStartIndex)  // Если мы уже нашли экстремум - выходим
                   break;               // Потому что смотреть за ним не имеет смысла
-               prew_val = pBuffer[i];	
-               if (prew_val == 0)     // Если точка в буфере отсутствует  - то следует вернуть
+               startValue = pBuffer[i];	
+               if (startValue == 0)     // Если точка в буфере отсутствует  - то следует вернуть
                  return -i;           // индекс этой точки со знаком минус,
 									    // чтобы поиск было с этой точки продолжить         
-               if ((i+prew_step)>big_slash)    // если в оставшемся массиве не хватает пространства для поиска,
+               if ((i+windowPoints)>lastPossiblePos)    // если в оставшемся массиве не хватает пространства для поиска,
                  return 0; 	           // отбрасываем  попытку.
 
                curr_index = i;
-               while (curr_index<=i+prew_step)
+               while (curr_index<=i+windowPoints)
                { // Устанавливаем каретку на первый шаг и проверяем, не надо ли двинуться дальше
                  if (pBuffer[curr_index] == 0)   // Если в пределах первого шага есть 
                     return -curr_index;                       // нулевая точка - абортим попытку
@@ -460,22 +460,22 @@ namespace BelvaDex
                  { // ищем рост на расстоянии первого шага справа
                     if (pInversionType==1)
                     {
-			            rez_2 = pBuffer[curr_index] - prew_val;
-                        if (rez_2 >= FI_rate)           // рост не меньше FI_rate
+			            difference = pBuffer[curr_index] - startValue;
+                        if (difference >= FI_rate)           // рост не меньше FI_rate
 						    return curr_index;
                     }
                  } 
 				 else 
 				 {
 					// ищем снижение на расстоянии первого шага справа
-			     	rez_2 = prew_val - pBuffer[curr_index];
-                    if (rez_2 >= FI_rate)           // снижение не меньше FI_rate
+			     	difference = startValue - pBuffer[curr_index];
+                    if (difference >= FI_rate)           // снижение не меньше FI_rate
 						return curr_index;
 				 }   
                  curr_index++;
                } // while
             } //for
-            return smart_pos;
+            return inversionPos;
         }
 		
 		/// <summary>
@@ -494,7 +494,7 @@ namespace BelvaDex
                                                       // определенный CurrentResearch, то отбрасываем
                                                       // измерение, просто не возвращая значения
 
-			int smart_pos = pMDindex;
+			int maxPos = pMDindex;
 
             for (i = pMDindex; i <= (pMDindex + MAX_StopWOffset); i++)
             {
@@ -503,10 +503,10 @@ namespace BelvaDex
                if (pBuffer[i] > HR_MAX)      // Если текущая точка больше той, что запомнена, как бо'льшая,
                {                          		// что была до сих пор, заменяем значение максимума и индекс.
                   HR_MAX = pBuffer[i];
-                  smart_pos = i;              	// Это позиция ЭКСТРЕМУМА 
+                  maxPos = i;              	// Это позиция ЭКСТРЕМУМА 
                }
             }
-            return smart_pos;                 	// вернем позицию
+            return maxPos;                 	// вернем позицию
         }
 		
 		/// <summary>
@@ -515,9 +515,9 @@ namespace BelvaDex
         private int Get_HRVarMIN2(short[] pBuffer, int pFI_1pos, int pFI_2pos, int pCurrResearchTimeoutIndex, byte HR_TimeStep)
         {
 			short HR_Min;
-            int smart_pos = 0;
+            int minPos = 0;
 			
-			smart_pos = pFI_1pos;
+			minPos = pFI_1pos;
 			HR_Min = pBuffer[pFI_1pos];
             MIN2_StopWOffset = TR_MIN2/HR_TimeStep;
 			if (pFI_2pos>0 && pFI_2pos < pFI_1pos+MIN2_StopWOffset)
@@ -531,7 +531,7 @@ namespace BelvaDex
                 if (i>pBuffer.Length-1)
                 {
                     HR_Min = pBuffer[pBuffer.Length-1];
-					smart_pos = pBuffer.Length-1;
+					minPos = pBuffer.Length-1;
 					break;
                 }
                 var currPoint = pBuffer[i];
@@ -542,10 +542,10 @@ namespace BelvaDex
         	    if (currPoint < HR_Min)
         	    {
 					HR_Min = currPoint;
-					smart_pos = i;
+					minPos = i;
 				}
         	}
-		return smart_pos;
+		return minPos;
         }
 
 
