@@ -511,13 +511,13 @@ namespace BelvaDex
         private int Get_FlowInversion(int pInversionType, byte[] pBuffer, int pStartIndex, int pCurrResearchTimeoutIndex, byte SpO2_TimeStep)
         {
             int currResearchTimeoutIndex = pCurrResearchTimeoutIndex;
-            int TmpVarLng = 0;
+            int windowPoints = 0;
             int return_value = pStartIndex;
             int scBuff = pStartIndex;
             int refVal = 0;
             int i = 0;
 
-            TmpVarLng = Convert.ToInt16(Math.Round(Convert.ToDouble(TR_FI / SpO2_TimeStep), 1));
+            windowPoints = Convert.ToInt16(Math.Round(Convert.ToDouble(TR_FI / SpO2_TimeStep), 1));
 
             for (int FItmp = pStartIndex; FItmp <= currResearchTimeoutIndex; FItmp++)
             {
@@ -531,12 +531,12 @@ namespace BelvaDex
                     return (-FItmp);
                 }
 
-                if (FItmp + TmpVarLng > currResearchTimeoutIndex)
+                if (FItmp + windowPoints > currResearchTimeoutIndex)
                 {
                     return (0);
                 }
 
-                for (i = FItmp; i <= FItmp + TmpVarLng; i++)
+                for (i = FItmp; i <= FItmp + windowPoints; i++)
                 {
                     if (pBuffer[i] == 0)
                     {
@@ -597,10 +597,10 @@ namespace BelvaDex
 
         private int Get_DesMAX2(byte[] pBuffer, int pFI_1pos, int pFI_2pos, int pCurrResearchTimeoutIndex, byte SpO2_TimeStep)
         {
-            byte currMAX2val, scBuff;
-            int ret_pos;
-            scBuff = pBuffer[pFI_1pos];
-            ret_pos = pFI_1pos;
+            byte currMAX2val, max2Val;
+            int max2Pos;
+            max2Val = pBuffer[pFI_1pos];
+            max2Pos = pFI_1pos;
 
             MAX2_StopWOffset = TR_MAX2 / SpO2_TimeStep;
             if (pFI_2pos > 0 && pFI_2pos < (pFI_1pos + MAX2_StopWOffset))
@@ -613,8 +613,8 @@ namespace BelvaDex
             {
                 if (i > (pBuffer.Length - 1))
                 {
-                    scBuff = pBuffer[(pBuffer.Length - 1)];
-                    ret_pos = pBuffer.Length - 1;
+                    max2Val = pBuffer[(pBuffer.Length - 1)];
+                    max2Pos = pBuffer.Length - 1;
                     break;
                 }
 
@@ -624,14 +624,14 @@ namespace BelvaDex
                     break;
                 }
 
-                if (currMAX2val > scBuff)
+                if (currMAX2val > max2Val)
                 {
-                    scBuff = currMAX2val;
-                    ret_pos = i;
+                    max2Val = currMAX2val;
+                    max2Pos = i;
                 }
             }
 
-            return ret_pos;
+            return max2Pos;
         }
 
         private void Get_DesFile_Offset()
