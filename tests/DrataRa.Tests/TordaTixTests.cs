@@ -30,7 +30,7 @@ public class TordaTixTests
     [Fact]
     public void GliRaceNeutral_PredictsFev1FvcSetFromNeutralSplines()
     {
-        // man, 175 cm, 40 years: neutral M/S splines of age 40 (Calculate_Xpline .2 and .4)
+        // man, 175 cm, 40 years: neutral M/S splines of age 40 (Calculate_Xpline.NeutralMsplineTable and .NeutralSsplineTable)
         var values = Man(175).GetPredictedValues(PredictedValuesProvider.GLI_Race_Neutral, null, AtAge(40),
             ParameterCode.FVC, ParameterCode.FEV1, ParameterCode.FEV1FVC);
 
