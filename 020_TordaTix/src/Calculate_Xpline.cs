@@ -26,7 +26,7 @@ internal partial class Calculate_Xpline
         // (parameter, ageValue, gender)
 
         int calcValue = 0;
-        switch ((int)((Parameter)localParameter).Code)
+        switch ((int)localParameter.Code)
         {
             case 1:
                 calcValue = 1;
@@ -145,7 +145,7 @@ internal partial class Calculate_Xpline
         // (parameter, ageValue, gender)
 
         int calcValue = 0;
-        switch ((int)((Parameter)localParameter).Code)
+        switch ((int)localParameter.Code)
         {
             case 1:
                 calcValue = 1;
