@@ -33,7 +33,7 @@ namespace TordaTix
         {
             DataTable dt = new DataTable();
             string actualFormula = "";
-            double temp = 0;
+            double difference = 0;
             double minValue = 1000000;
             double minValueAge = 0;
             for (double age = 25; age <= 100; age = age + 0.1)
@@ -41,10 +41,10 @@ namespace TordaTix
                 actualFormula = "";
                 actualFormula = formula.Replace("ageVALUE", Convert.ToString(age));
                 actualFormula = actualFormula.Replace(",", ".");
-                temp = Math.Abs(Math.Log(age) - Convert.ToDouble(dt.Compute(actualFormula, string.Empty)));
-                if (temp < minValue)
+                difference = Math.Abs(Math.Log(age) - Convert.ToDouble(dt.Compute(actualFormula, string.Empty)));
+                if (difference < minValue)
                 {
-                    minValue = temp;
+                    minValue = difference;
                     minValueAge = age;
                 }
             }

@@ -13,7 +13,7 @@ namespace TordaTix
                 PatientAge = 95;
             }
 
-            int _EvalAlgo = 0;
+            int splineRow = 0;
             switch ((int)LocalParameter.Code)
             {
                 case 1:
@@ -25,31 +25,31 @@ namespace TordaTix
                 case 11:
                 case 22:
                 case 25:
-                    _EvalAlgo = 1;
+                    splineRow = 1;
                     break;
                 case 2:
                 case 18:
-                    _EvalAlgo = 2;
+                    splineRow = 2;
                     break;
                 case 4:
-                    _EvalAlgo = 5;
+                    splineRow = 5;
                     break;
                 case 5:
-                    _EvalAlgo = 4;
+                    splineRow = 4;
                     break;
                 case 10:
                 case 19:
                 case 21:
                 case 13:
-                    _EvalAlgo = 3;
+                    splineRow = 3;
                     break;
             }
 
-            int wholeNumberPatentAge;
+            int wholeNumberPatientAge;
 
-            if (int.TryParse(Convert.ToString(PatientAge), out wholeNumberPatentAge))
+            if (int.TryParse(Convert.ToString(PatientAge), out wholeNumberPatientAge))
             {
-                return FindParameterLsplineValue(_EvalAlgo, PatientAge, Convert.ToInt32(Patient.Gender));
+                return FindParameterLsplineValue(splineRow, PatientAge, Convert.ToInt32(Patient.Gender));
             }
             else
             {
@@ -58,11 +58,11 @@ namespace TordaTix
 
                 if (EvaluateInterpolation(FindPatientAgeValueMAX(dblAgeMax), FindPatientAgeValueMIN(dblAgeMin)))
                 {
-                    return FindParameterLsplineValue(_EvalAlgo, FindPatientAgeValueMIN(dblAgeMin), Convert.ToInt32(Patient.Gender)) + ((FindParameterLsplineValue(_EvalAlgo, FindPatientAgeValueMAX(dblAgeMax), Convert.ToInt32(Patient.Gender)) - FindParameterLsplineValue(_EvalAlgo, FindPatientAgeValueMIN(dblAgeMin), Convert.ToInt32(Patient.Gender))) / (FindPatientAgeValueMAX(dblAgeMax) - FindPatientAgeValueMIN(dblAgeMin))) * (PatientAge - FindPatientAgeValueMIN(dblAgeMin));
+                    return FindParameterLsplineValue(splineRow, FindPatientAgeValueMIN(dblAgeMin), Convert.ToInt32(Patient.Gender)) + ((FindParameterLsplineValue(splineRow, FindPatientAgeValueMAX(dblAgeMax), Convert.ToInt32(Patient.Gender)) - FindParameterLsplineValue(splineRow, FindPatientAgeValueMIN(dblAgeMin), Convert.ToInt32(Patient.Gender))) / (FindPatientAgeValueMAX(dblAgeMax) - FindPatientAgeValueMIN(dblAgeMin))) * (PatientAge - FindPatientAgeValueMIN(dblAgeMin));
                 }
                 else
                 {
-                    return FindParameterLsplineValue(_EvalAlgo, PatientAge, Convert.ToInt32(Patient.Gender));
+                    return FindParameterLsplineValue(splineRow, PatientAge, Convert.ToInt32(Patient.Gender));
                 }
             }
         }

@@ -25,62 +25,62 @@ internal partial class Calculate_Xpline
         }
         // (parameter, ageValue, gender)
 
-        int calcValue = 0;
+        int splineRow = 0;
         switch ((int)localParameter.Code)
         {
             case 1:
-                calcValue = 1;
+                splineRow = 1;
                 break;
             case 12:
-                calcValue = 1;
+                splineRow = 1;
                 break;
             case 23:
-                calcValue = 26;
+                splineRow = 26;
                 break;
             case 26:
-                calcValue = 26;
+                splineRow = 26;
                 break;
             case 24:
-                calcValue = 26;
+                splineRow = 26;
                 break;
             case 17:
-                calcValue = 1;
+                splineRow = 1;
                 break;
             case 11:
-                calcValue = 1;
+                splineRow = 1;
                 break;
             case 22:
-                calcValue = 1;
+                splineRow = 1;
                 break;
             case 25:
-                calcValue = 25;
+                splineRow = 25;
                 break;
             case 27:
-                calcValue = 27;
+                splineRow = 27;
                 break;
             case 2:
-                calcValue = 2;
+                splineRow = 2;
                 break;
             case 18:
-                calcValue = 2;
+                splineRow = 2;
                 break;
             case 4:
-                calcValue = 5;
+                splineRow = 5;
                 break;
             case 5:
-                calcValue = 4;
+                splineRow = 4;
                 break;
             case 10:
-                calcValue = 3;
+                splineRow = 3;
                 break;
             case 19:
-                calcValue = 3;
+                splineRow = 3;
                 break;
             case 21:
-                calcValue = 3;
+                splineRow = 3;
                 break;
             case 13:
-                calcValue = 3;
+                splineRow = 3;
                 break;
             case 38:
                 break;
@@ -110,7 +110,7 @@ internal partial class Calculate_Xpline
         if (int.TryParse(Convert.ToString(this.PatientAge), out int _))
         {
             return FindParameterMsplineValue(
-                calcValue,
+                splineRow,
                 this.PatientAge,
                 (int)this.Patient.Gender);
         }
@@ -123,15 +123,15 @@ internal partial class Calculate_Xpline
             ) == false)
         {
             return FindParameterMsplineValue(
-                calcValue,
+                splineRow,
             this.PatientAge,
                 (int)this.Patient.Gender);
         }
 
-        return FindParameterMsplineValue(calcValue, FindPatientAgeValueMIN(minAge),
+        return FindParameterMsplineValue(splineRow, FindPatientAgeValueMIN(minAge),
             (int)this.Patient.Gender) +
-            ((FindParameterMsplineValue(calcValue, FindPatientAgeValueMAX(maxAge),
-            (int)this.Patient.Gender) - FindParameterMsplineValue(calcValue, FindPatientAgeValueMIN(minAge),
+            ((FindParameterMsplineValue(splineRow, FindPatientAgeValueMAX(maxAge),
+            (int)this.Patient.Gender) - FindParameterMsplineValue(splineRow, FindPatientAgeValueMIN(minAge),
             (int)this.Patient.Gender)) / (FindPatientAgeValueMAX(maxAge) - FindPatientAgeValueMIN(minAge)))
             * (this.PatientAge - FindPatientAgeValueMIN(minAge));
 
@@ -144,65 +144,65 @@ internal partial class Calculate_Xpline
         }
         // (parameter, ageValue, gender)
 
-        int calcValue = 0;
+        int splineRow = 0;
         switch ((int)localParameter.Code)
         {
             case 1:
-                calcValue = 1;
+                splineRow = 1;
                 break;
             case 12:
-                calcValue = 1;
+                splineRow = 1;
                 break;
             case 23:
-                calcValue = 1;
+                splineRow = 1;
                 break;
             case 26:
-                calcValue = 1;
+                splineRow = 1;
                 break;
             case 24:
-                calcValue = 1;
+                splineRow = 1;
                 break;
             case 17:
-                calcValue = 1;
+                splineRow = 1;
                 break;
             case 11:
-                calcValue = 1;
+                splineRow = 1;
                 break;
             case 22:
-                calcValue = 1;
+                splineRow = 1;
                 break;
             case 25:
-                calcValue = 25;
+                splineRow = 25;
                 break;
             case 27:
-                calcValue = 27;
+                splineRow = 27;
                 break;
             case 2:
-                calcValue = 2;
+                splineRow = 2;
                 break;
             case 18:
-                calcValue = 2;
+                splineRow = 2;
                 break;
             case 4:
-                calcValue = 5;
+                splineRow = 5;
                 break;
             case 5:
-                calcValue = 4;
+                splineRow = 4;
                 break;
             case 10:
-                calcValue = 3;
+                splineRow = 3;
                 break;
             case 19:
-                calcValue = 3;
+                splineRow = 3;
                 break;
             case 21:
-                calcValue = 3;
+                splineRow = 3;
                 break;
             case 13:
-                calcValue = 3;
+                splineRow = 3;
                 break;
             case 38:
-                calcValue = 1;
+                splineRow = 1;
                 break;
             case 3:
                 break;
@@ -230,7 +230,7 @@ internal partial class Calculate_Xpline
         if (int.TryParse(Convert.ToString(this.PatientAge), out int _))
         {
             return FindParameterNeutralMsplineValue(
-                calcValue,
+                splineRow,
                 this.PatientAge,
                 (int)this.Patient.Gender);
         }
@@ -243,15 +243,15 @@ internal partial class Calculate_Xpline
             ) == false)
         {
             return FindParameterNeutralMsplineValue(
-                calcValue,
+                splineRow,
             this.PatientAge,
                 (int)this.Patient.Gender);
         }
 
-        return FindParameterNeutralMsplineValue(calcValue, FindPatientAgeValueMIN(minAge),
+        return FindParameterNeutralMsplineValue(splineRow, FindPatientAgeValueMIN(minAge),
             (int)this.Patient.Gender) +
-            ((FindParameterNeutralMsplineValue(calcValue, FindPatientAgeValueMAX(maxAge),
-            (int)this.Patient.Gender) - FindParameterNeutralMsplineValue(calcValue, FindPatientAgeValueMIN(minAge),
+            ((FindParameterNeutralMsplineValue(splineRow, FindPatientAgeValueMAX(maxAge),
+            (int)this.Patient.Gender) - FindParameterNeutralMsplineValue(splineRow, FindPatientAgeValueMIN(minAge),
             (int)this.Patient.Gender)) / (FindPatientAgeValueMAX(maxAge) - FindPatientAgeValueMIN(minAge)))
             * (this.PatientAge - FindPatientAgeValueMIN(minAge));
     }
