@@ -5,7 +5,7 @@ namespace TordaTix
 {
     class ATSEthnicCorrection
     {
-        internal double ethniGroupCorrectionHispanic(ParameterSpiro LocalParameter, Patient localpatient)
+        internal double ethnicGroupCorrectionHispanic(ParameterSpiro LocalParameter, Patient localpatient)
         {
             double localPredictedValue = LocalParameter.PredictedValue;
             int codeParameter = (int)LocalParameter.Code;
@@ -734,7 +734,7 @@ namespace TordaTix
             }
         }
 
-        internal double ethniGroupCorrectionELA(double FEV1, Patient localpatient)
+        internal double ethnicGroupCorrectionELA(double FEV1, Patient localpatient)
         {
 
             switch ((int)localpatient.Ethnicity)
@@ -764,7 +764,7 @@ namespace TordaTix
             }
         }
 
-        internal double ethniGroupCorrectionELAHispanic(Patient localpatient)
+        internal double ethnicGroupCorrectionELAHispanic(Patient localpatient)
         {
             switch (localpatient.Ethnicity)
             {

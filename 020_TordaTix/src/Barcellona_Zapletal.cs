@@ -1406,7 +1406,7 @@ namespace TordaTix
                     if ((int)PatientAge >= 19 && (int)PatientAge < 70)
                     {
                         //"ela = R ( -(etnhicGroupCorrection(fev1) + m) ÷ q ); 0 )
-                        pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) + 3.837 - 0.0499 * Patient.Height) / 0.0211, 0);
+                        pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) + 3.837 - 0.0499 * Patient.Height) / 0.0211, 0);
                         pParameter.MeasuredValue = (pParameter.MeasuredValue < (int)PatientAge)? (int)PatientAge: pParameter.MeasuredValue;
                         pParameter.MeasuredValue = (pParameter.MeasuredValue > 95) ? 95: pParameter.MeasuredValue;
                         
@@ -1414,7 +1414,7 @@ namespace TordaTix
                     if ((int)PatientAge >= 70 && (int)PatientAge <= 99)
                     {
                         // "ela = R ( -(etnhicGroupCorrection(fev1) + m) ÷ q ); 0 )
-                        pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) + 6.5147 - 0.0665 * Patient.Height) / 0.0292, 0);
+                        pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) + 6.5147 - 0.0665 * Patient.Height) / 0.0292, 0);
                         pParameter.MeasuredValue = (pParameter.MeasuredValue < (int)PatientAge) ? (int)PatientAge : pParameter.MeasuredValue;
                         pParameter.MeasuredValue = (pParameter.MeasuredValue > 95) ? 95 : pParameter.MeasuredValue;
                     }
@@ -1423,12 +1423,12 @@ namespace TordaTix
                     if ((int)PatientAge >= 19 && (int)PatientAge < 70)
                     {
                         // "ela = R ( -(etnhicGroupCorrection(fev1) + m) ÷ q ); 0 )
-                        pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) + 1.232 - 0.0317 * Patient.Height) / 0.025, 0);
+                        pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) + 1.232 - 0.0317 * Patient.Height) / 0.025, 0);
                     }
                     if ((int)PatientAge >= 70 && (int)PatientAge <= 99)
                     {
                         // "ela = R ( -(etnhicGroupCorrection(fev1) + m) ÷ q ); 0 )
-                        pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) - 2.654 - 0.0143 * Patient.Height) / 0.0397, 0);
+                        pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) - 2.654 - 0.0143 * Patient.Height) / 0.0397, 0);
                     }
                 break;
             }

@@ -776,7 +776,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 case GenderCode.Male when PatientAge is >= 25 and <= 99:
-                    pParameter.MeasuredValue = Math.Round(22 + 100 * Math.Sqrt(Math.Max(0.0, 0.82 - VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) * (Math.Pow(100, 3)) / Math.Pow(Patient.Height, 3))), 0);
+                    pParameter.MeasuredValue = Math.Round(22 + 100 * Math.Sqrt(Math.Max(0.0, 0.82 - VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) * (Math.Pow(100, 3)) / Math.Pow(Patient.Height, 3))), 0);
                     break;
 
                 case GenderCode.Male:
@@ -784,7 +784,7 @@ namespace TordaTix
                     break;
 
                 case GenderCode.Female when PatientAge is >= 20 and <= 69:
-                    pParameter.MeasuredValue = Math.Round(22 + 100 * Math.Sqrt(Math.Max(0.0, 0.82 - VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) * (Math.Pow(100, 3)) / Math.Pow(Patient.Height, 3))), 0);
+                    pParameter.MeasuredValue = Math.Round(22 + 100 * Math.Sqrt(Math.Max(0.0, 0.82 - VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) * (Math.Pow(100, 3)) / Math.Pow(Patient.Height, 3))), 0);
                     break;
 
                 case GenderCode.Female:

@@ -1095,11 +1095,11 @@ namespace TordaTix
                 // patients aged 19 to 24 are estimated by the secondary set.
                 case (int)GenderCode.Male when (int)this.PatientAge >= 25 && (int)this.PatientAge <= 84:
                     // The male FEV1 equation solved for age: age = -(FEV1 + 2.728 - 0.0461 *
-                    // Height) / 0.0299, with the value returned by ethniGroupCorrectionELA
+                    // Height) / 0.0299, with the value returned by ethnicGroupCorrectionELA
                     // standing in for FEV1. Example: 3.5 at Height 175 gives 1.8395 / 0.0299,
                     // about 61.5, rounded to 62. Math.Round with zero digits rounds exact halves
                     // to the even whole number.
-                    pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) + 2.728 - (Patient.Height * 0.0461)) / 0.0299, 0);
+                    pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) + 2.728 - (Patient.Height * 0.0461)) / 0.0299, 0);
 
                     break;
                 // Women are computed from 25 to 94 inclusive, matching the upper bound of their
@@ -1108,7 +1108,7 @@ namespace TordaTix
                     // Inverse of the female FEV1 equation: age = -(FEV1 + 0.912 - 0.0301 * Height)
                     // / 0.0236. Example: 2.5 at Height 160 gives 1.404 / 0.0236, about 59.5,
                     // rounded to 59 because exact halves go to the even number.
-                    pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) + 0.912 - (0.0301 * Patient.Height)) / 0.0236, 0);
+                    pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) + 0.912 - (0.0301 * Patient.Height)) / 0.0236, 0);
                     break;
                 // Both unguarded labels share one body, so any sex outside its computed range is
                 // passed to the secondary set together with the raw FEV1.

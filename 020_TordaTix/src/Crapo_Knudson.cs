@@ -694,14 +694,14 @@ namespace TordaTix
             {
                 case GenderCode.Male:
                     if ((int)PatientAge >= 25 && (int)PatientAge <= 69)
-                        pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) 
+                        pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) 
                             + 2.19 - 0.0414 * Patient.Height) / 0.0244, 0); //PatientAge
                     else
                         SecondaryPredictedProvider?.ELA(pParameter, fev1MeasuredValue);
                     break;
                 case GenderCode.Female:
                     if ((int)PatientAge >= 20 && (int)PatientAge <= 69)
-                        pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) 
+                        pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) 
                             + 1.578 - 0.0342 * Patient.Height) / 0.0255, 0); //PatientAge
                     else
                         SecondaryPredictedProvider?.ELA(pParameter, fev1MeasuredValue);

@@ -970,7 +970,7 @@ namespace TordaTix
                 case GenderCode.Male:
                     if ((int)PatientAge >= 18 && (int)PatientAge <= 69)
                         pParameter.MeasuredValue =
-                            (Math.Round(-((VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) +
+                            (Math.Round(-((VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) +
                                            2.49 - 0.043 * Patient.Height) / 0.029), 0));
                     else
                         SecondaryPredictedProvider?.ELA(pParameter, fev1MeasuredValue);
@@ -979,7 +979,7 @@ namespace TordaTix
                     if (((int)PatientAge >= 18) && (int)PatientAge <= 69)
                         pParameter.MeasuredValue =
                             (Math.Round(
-                                -((VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) + 2.6 -
+                                -((VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) + 2.6 -
                                    0.0395 * Patient.Height) / 0.025), 0));
                     else
                         SecondaryPredictedProvider?.ELA(pParameter, fev1MeasuredValue);

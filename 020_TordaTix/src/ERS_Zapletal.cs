@@ -1048,22 +1048,22 @@ namespace TordaTix
                 case GenderCode.Male:
                     if (PatientAge >= 18 && PatientAge < 70)
                     {
-                        pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, this.Patient) + 2.49 - 0.043 * this.Patient.Height) / 0.029, 0);
+                        pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, this.Patient) + 2.49 - 0.043 * this.Patient.Height) / 0.029, 0);
                     }
                     else if (PatientAge >= 70 && PatientAge <= 99)
                     {
-                        pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, this.Patient) + 6.5147 - 0.0665 * this.Patient.Height) / 0.0292, 0);
+                        pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, this.Patient) + 6.5147 - 0.0665 * this.Patient.Height) / 0.0292, 0);
                     }
 
                     break;
                 case GenderCode.Female:
                     if (PatientAge >= 18 && PatientAge < 70)
                     {
-                        pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, this.Patient) + 2.60 - 0.0395 * this.Patient.Height) / 0.025, 0);
+                        pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, this.Patient) + 2.60 - 0.0395 * this.Patient.Height) / 0.025, 0);
                     }
                     else if (PatientAge >= 70 && PatientAge <= 99)
                     {
-                        pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, this.Patient) - 2.654 - 0.0143 * this.Patient.Height) / 0.0397, 0);
+                        pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, this.Patient) - 2.654 - 0.0143 * this.Patient.Height) / 0.0397, 0);
                     }
 
                     break;

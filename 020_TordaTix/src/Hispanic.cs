@@ -91,9 +91,9 @@ namespace TordaTix
                         // call on the next line.
                         pParameter.PredictedValue = -0.021 * (PatientAge - 45) - 0.0002 * Math.Pow((PatientAge - 45), 2) + 0.0552 * (Patient.Height - 160);
                         // Only the 18–74 bands in this method go through
-                        // ethniGroupCorrectionHispanic. The child, adolescent and elderly bands
+                        // ethnicGroupCorrectionHispanic. The child, adolescent and elderly bands
                         // use EthnicGroupCorrection.
-                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionHispanic(pParameter, Patient);
+                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionHispanic(pParameter, Patient);
                         // The offset here is 1.64 × 0.5438 rather than the 1.645 factor used in
                         // the surrounding bands, so the adult LLN corresponds to z = −1.64.
                         pParameter.LlnValue = pParameter.PredictedValue - 0.8918320;
@@ -143,7 +143,7 @@ namespace TordaTix
                         // age 30 and height 160 the raw value is −0.019 × (−15) − 0.0003 × 225 =
                         // 0.285 − 0.0675 = 0.2175, because the height term is zero at 160.
                         pParameter.PredictedValue = -0.019 * (PatientAge - 45) - 0.0003 * Math.Pow((PatientAge - 45), 2) + 0.0382 * (Patient.Height - 160);
-                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionHispanic(pParameter, Patient);
+                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionHispanic(pParameter, Patient);
                         // 0.648292 is 1.64 × 0.3953. A measurement that far below the corrected
                         // prediction scores z = −1.64.
                         pParameter.LlnValue = pParameter.PredictedValue - 0.648292;
@@ -170,7 +170,7 @@ namespace TordaTix
 
         /// <summary>
         /// Same four-band layout and the same split of correction calls as FVC, with
-        /// ethniGroupCorrectionHispanic only for 18–74, but with FEV1 coefficients. Offsets again
+        /// ethnicGroupCorrectionHispanic only for 18–74, but with FEV1 coefficients. Offsets again
         /// equal 1.645 × divisor outside adulthood (0.2734 × 1.645 = 0.449743) and 1.64 × divisor
         /// inside it. ELA solves several of these bands back for age, so their coefficients and
         /// ELA's must stay in step.
@@ -208,7 +208,7 @@ namespace TordaTix
                         // male 25–74 branch solves a polynomial with these same three coefficients
                         // for age.
                         pParameter.PredictedValue = -0.0236 * (PatientAge - 45) - 0.00001 * Math.Pow((PatientAge - 45), 2) + 0.0422 * (Patient.Height - 160);
-                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionHispanic(pParameter, Patient);
+                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionHispanic(pParameter, Patient);
                         // 0.7216 = 1.64 × 0.44, so the adult LLN sits at z = −1.64.
                         pParameter.LlnValue = pParameter.PredictedValue - 0.72160;
                         if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.44;
@@ -250,9 +250,9 @@ namespace TordaTix
                     {
                         // Centred like the other adult bands. Age 30 and height 160 give −0.0214 ×
                         // (−15) − 0.0001 × 225 = 0.321 − 0.0225 = 0.2985 before
-                        // ethniGroupCorrectionHispanic.
+                        // ethnicGroupCorrectionHispanic.
                         pParameter.PredictedValue = -0.0214 * (PatientAge - 45) - 0.0001 * Math.Pow((PatientAge - 45), 2) + 0.0289 * (Patient.Height - 160);
-                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionHispanic(pParameter, Patient);
+                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionHispanic(pParameter, Patient);
                         // 0.53956 = 1.64 × 0.329.
                         pParameter.LlnValue = pParameter.PredictedValue - 0.53956;
                         if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.329;
@@ -567,7 +567,7 @@ namespace TordaTix
         /// <summary>
         /// Predicted values here sit on a scale near 100 rather than in litres. The child and
         /// adolescent bands share one equation per sex, so nothing changes at 12 for males or 11
-        /// for females. The 18–74 band uses the centred form and ethniGroupCorrectionHispanic;
+        /// for females. The 18–74 band uses the centred form and ethnicGroupCorrectionHispanic;
         /// offsets are 1.645 × divisor outside it and 1.64 × divisor inside.
         /// </summary>
         internal override void FEV1_FVC(ParameterSpiro pParameter)
@@ -601,7 +601,7 @@ namespace TordaTix
                         // 74.5) and keeps falling across the whole band. At age 45 and height 170
                         // the raw value is −0.714.
                         pParameter.PredictedValue = -0.1476 * (PatientAge - 45) + 0.0025 * Math.Pow((PatientAge - 45), 2) - 0.0714 * (Patient.Height - 160);
-                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionHispanic(pParameter, Patient);
+                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionHispanic(pParameter, Patient);
                         // 8.064536 = 1.64 × 4.9174.
                         pParameter.LlnValue = pParameter.PredictedValue - 8.0645360;
                         if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 4.9174;
@@ -640,7 +640,7 @@ namespace TordaTix
                         // Age 30 and height 160 give −0.1858 × (−15) + 0.0024 × 225 = 2.787 + 0.54
                         // = 3.327 before the Hispanic-specific correction.
                         pParameter.PredictedValue = -0.1858 * (PatientAge - 45) + 0.0024 * Math.Pow((PatientAge - 45), 2) - 0.0868 * (Patient.Height - 160);
-                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionHispanic(pParameter, Patient);
+                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionHispanic(pParameter, Patient);
                         // 7.180084 = 1.64 × 4.3781.
                         pParameter.LlnValue = pParameter.PredictedValue - 7.1800840;
                         if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 4.3781;
@@ -689,9 +689,9 @@ namespace TordaTix
                     if (PatientAge >= 18 && PatientAge < 75)
                     {
                         // Adult centred form identical to FVC's. At age 60 and height 170 it
-                        // yields 0.192 before ethniGroupCorrectionHispanic.
+                        // yields 0.192 before ethnicGroupCorrectionHispanic.
                         pParameter.PredictedValue = -0.021 * (PatientAge - 45) - 0.0002 * Math.Pow((PatientAge - 45), 2) + 0.0552 * (Patient.Height - 160);
-                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionHispanic(pParameter, Patient);
+                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionHispanic(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue - 0.8918320; //FVC
                         if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.5438;
                     }
@@ -722,7 +722,7 @@ namespace TordaTix
                     if (PatientAge >= 18 && PatientAge < 75)
                     {
                         pParameter.PredictedValue = -0.019 * (PatientAge - 45) - 0.0003 * Math.Pow((PatientAge - 45), 2) + 0.0382 * (Patient.Height - 160);
-                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionHispanic(pParameter, Patient);
+                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionHispanic(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue - 0.648292;
                         if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.3953;
                     }
@@ -1088,7 +1088,7 @@ namespace TordaTix
 
         /// <summary>
         /// Coefficients, offsets, divisors and correction calls repeat FVC's band for band,
-        /// including ethniGroupCorrectionHispanic for 18–74. An edit to FVC's equations has to be
+        /// including ethnicGroupCorrectionHispanic for 18–74. An edit to FVC's equations has to be
         /// made here separately.
         /// </summary>
         internal override void FIVC(ParameterSpiro pParameter)
@@ -1117,7 +1117,7 @@ namespace TordaTix
                         // is 0, and the stored prediction is whatever the Hispanic-specific
                         // correction returns.
                         pParameter.PredictedValue = -0.021 * (PatientAge - 45) - 0.0002 * Math.Pow((PatientAge - 45), 2) + 0.0552 * (Patient.Height - 160);
-                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionHispanic(pParameter, Patient);
+                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionHispanic(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue - 0.8918320;
                         if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.5438;
                     }
@@ -1148,7 +1148,7 @@ namespace TordaTix
                     if (PatientAge >= 18 && PatientAge < 75)
                     {
                         pParameter.PredictedValue = -0.019 * (PatientAge - 45) - 0.0003 * Math.Pow((PatientAge - 45), 2) + 0.0382 * (Patient.Height - 160);
-                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionHispanic(pParameter, Patient);
+                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionHispanic(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue - 0.648292;
                         if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.3953;
                     }
@@ -1169,7 +1169,7 @@ namespace TordaTix
 
         /// <summary>
         /// Mirrors FEV1 band for band, with the same coefficients, offsets, divisors and correction
-        /// calls. The 18–74 bands again go through ethniGroupCorrectionHispanic.
+        /// calls. The 18–74 bands again go through ethnicGroupCorrectionHispanic.
         /// </summary>
         internal override void FIV1(ParameterSpiro pParameter)
         {
@@ -1196,7 +1196,7 @@ namespace TordaTix
                         // Nearly linear adult curve. Age 65 and height 175 give 0.157 before
                         // correction, as in FEV1.
                         pParameter.PredictedValue = -0.0236 * (PatientAge - 45) - 0.00001 * Math.Pow((PatientAge - 45), 2) + 0.0422 * (Patient.Height - 160);
-                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionHispanic(pParameter, Patient);
+                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionHispanic(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue - 0.7216;
                         if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.44;
                     }
@@ -1227,7 +1227,7 @@ namespace TordaTix
                     if (PatientAge >= 18 && PatientAge < 75)
                     {
                         pParameter.PredictedValue = -0.0214 * (PatientAge - 45) - 0.0001 * Math.Pow((PatientAge - 45), 2) + 0.0289 * (Patient.Height - 160);
-                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionHispanic(pParameter, Patient);
+                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionHispanic(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue - 0.5395600;
                         if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.329;
                     }
@@ -1277,7 +1277,7 @@ namespace TordaTix
                         // height 170 give −0.1476 × 20 − 0.0025 × 400 − 0.0714 × 10 = −2.952 − 1.0
                         // − 0.714 = −4.666 before correction.
                         pParameter.PredictedValue = -0.1476 * (PatientAge - 45) - 0.0025 * Math.Pow((PatientAge - 45), 2) - 0.0714 * (Patient.Height - 160);
-                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionHispanic(pParameter, Patient);
+                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionHispanic(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue - 8.0645360;
                         if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 4.9174;
                     }
@@ -1310,7 +1310,7 @@ namespace TordaTix
                         // Here the squared term is added. Age 30 and height 160 give 2.787 + 0.54
                         // = 3.327 before correction.
                         pParameter.PredictedValue = -0.1858 * (PatientAge - 45) + 0.0024 * Math.Pow((PatientAge - 45), 2) - 0.0868 * (Patient.Height - 160);
-                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionHispanic(pParameter, Patient);
+                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionHispanic(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue - 7.1800840;
                         if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 4.3781;
                     }
@@ -1438,9 +1438,9 @@ namespace TordaTix
                     if (PatientAge >= 18 && PatientAge < 75)
                     {
                         // The male adult band subtracts the squared-age term. Age 65 and height
-                        // 170 give −4.666 before ethniGroupCorrectionHispanic.
+                        // 170 give −4.666 before ethnicGroupCorrectionHispanic.
                         pParameter.PredictedValue = -0.1476 * (PatientAge - 45) - 0.0025 * Math.Pow((PatientAge - 45), 2) - 0.0714 * (Patient.Height - 160);
-                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionHispanic(pParameter, Patient);
+                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionHispanic(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue - 8.0645360;
                         if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 4.9174;
                     }
@@ -1473,7 +1473,7 @@ namespace TordaTix
                         // The female adult band adds the squared term. Age 30 and height 160 give
                         // 3.327 before correction.
                         pParameter.PredictedValue = -0.1858 * (PatientAge - 45) + 0.0024 * Math.Pow((PatientAge - 45), 2) - 0.0868 * (Patient.Height - 160);
-                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionHispanic(pParameter, Patient);
+                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionHispanic(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue - 7.1800840;
                         if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 4.3781;
                     }
@@ -1598,7 +1598,7 @@ namespace TordaTix
                     if (PatientAge >= 18 && PatientAge < 75)
                     {
                         pParameter.PredictedValue = -0.021 * (PatientAge - 45) - 0.0002 * Math.Pow((PatientAge - 45), 2) + 0.0552 * (Patient.Height - 160);
-                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionHispanic(pParameter, Patient);
+                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionHispanic(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue - 0.8918320;
                         if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.5438;
                     }
@@ -1629,7 +1629,7 @@ namespace TordaTix
                     if (PatientAge >= 18 && PatientAge < 75)
                     {
                         pParameter.PredictedValue = -0.019 * (PatientAge - 45) - 0.0003 * Math.Pow((PatientAge - 45), 2) + 0.0382 * (Patient.Height - 160);
-                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionHispanic(pParameter, Patient);
+                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionHispanic(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue - 0.648292;
                         if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.3953;
                     }
@@ -1675,7 +1675,7 @@ namespace TordaTix
                     if (PatientAge >= 18 && PatientAge < 75)
                     {
                         pParameter.PredictedValue = -0.021 * (PatientAge - 45) - 0.0002 * Math.Pow((PatientAge - 45), 2) + 0.0552 * (Patient.Height - 160);
-                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionHispanic(pParameter, Patient);
+                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionHispanic(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue - 0.8918320;
                         if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.5438;
                     }
@@ -1706,7 +1706,7 @@ namespace TordaTix
                     if (PatientAge >= 18 && PatientAge < 75)
                     {
                         pParameter.PredictedValue = -0.019 * (PatientAge - 45) - 0.0003 * Math.Pow((PatientAge - 45), 2) + 0.0382 * (Patient.Height - 160);
-                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionHispanic(pParameter, Patient);
+                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionHispanic(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue - 0.648292;
                         if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.3953;
                     }
@@ -1832,7 +1832,7 @@ namespace TordaTix
                         // Centred adult form again. At age 60 and height 170 the raw value is
                         // 0.192 before the Hispanic-specific correction.
                         pParameter.PredictedValue = -0.021 * (PatientAge - 45) - 0.0002 * Math.Pow((PatientAge - 45), 2) + 0.0552 * (Patient.Height - 160);
-                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionHispanic(pParameter, Patient);
+                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionHispanic(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue - 0.8918320;
                         if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.5438;
                     }
@@ -1863,7 +1863,7 @@ namespace TordaTix
                     if (PatientAge >= 18 && PatientAge < 75)
                     {
                         pParameter.PredictedValue = -0.019 * (PatientAge - 45) - 0.0003 * Math.Pow((PatientAge - 45), 2) + 0.0382 * (Patient.Height - 160);
-                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionHispanic(pParameter, Patient);
+                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionHispanic(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue - 0.648292;
                         if (pParameter.MeasuredValue > 0) pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.3953;
                     }
@@ -2196,7 +2196,7 @@ namespace TordaTix
         /// Turns a measured FEV1 into an age by solving an FEV1-style equation for age from sex,
         /// age band and height. The result lands in pParameter.MeasuredValue and the real age in
         /// PredictedValue, so after the call MeasuredValue holds an age, not a flow or volume.
-        /// Linear bands feed fev1MeasuredValue through ethniGroupCorrectionELA first. Quadratic
+        /// Linear bands feed fev1MeasuredValue through ethnicGroupCorrectionELA first. Quadratic
         /// bands use it raw and add a patient-only term to the constant. Males under 12 and females
         /// under 11 have no branch.
         /// </summary>
@@ -2212,7 +2212,7 @@ namespace TordaTix
                         // Rearranges −6.1181 + 0.0519H + 0.0636A = FEV1 for A and rounds to a
                         // whole number, midpoint to even. If the corrected FEV1 is 3.9 at height
                         // 170: (3.9 + 6.1181 − 8.823) / 0.0636 = 18.79, stored as 19.
-                        pParameter.MeasuredValue = Math.Round((VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) + 6.1181 - 0.0519 * Patient.Height) / 0.0636, 0);
+                        pParameter.MeasuredValue = Math.Round((VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) + 6.1181 - 0.0519 * Patient.Height) / 0.0636, 0);
                     }
                     if (PatientAge >= 25 && PatientAge < 75)
                     {
@@ -2221,14 +2221,14 @@ namespace TordaTix
                         // discriminant is 0.00056496 and its root about 0.023769, so x ≈ 8.45 and
                         // A ≈ 53.45. This branch is not rounded. If C drops below about −13.9,
                         // Math.Sqrt returns NaN.
-                        pParameter.MeasuredValue = (0.0236 - Math.Sqrt(0.00055696 - 4 * (((Patient.Height - 160) * 0.0422 - fev1MeasuredValue + VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELAHispanic(Patient)) * (-0.00001)))) / ((-0.00002)) + 45;
+                        pParameter.MeasuredValue = (0.0236 - Math.Sqrt(0.00055696 - 4 * (((Patient.Height - 160) * 0.0422 - fev1MeasuredValue + VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELAHispanic(Patient)) * (-0.00001)))) / ((-0.00002)) + 45;
                     }
                     if (PatientAge >= 75 && PatientAge <= 99)
                     {
                         // Rearranges −6.5147 + 0.0665H − 0.0292A = FEV1 for A. A corrected FEV1 of
                         // 2.4543 at height 170 returns −(2.4543 + 6.5147 − 11.305) / 0.0292 = 80,
                         // matching the FEV1 example.
-                        pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) + 6.5147 - 0.0665 * Patient.Height) / 0.0292, 0);
+                        pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) + 6.5147 - 0.0665 * Patient.Height) / 0.0292, 0);
                     }
                     break;
                 case GenderCode.Female:
@@ -2236,7 +2236,7 @@ namespace TordaTix
                     {
                         // Rearranges the girls' adolescent FEV1 line for A. A corrected FEV1 of
                         // 2.8254 at height 160 gives (2.8254 + 3.7622 − 5.616) / 0.0694 = 14.
-                        pParameter.MeasuredValue = Math.Round((VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) + 3.7622 - 0.0351 * Patient.Height) / 0.0694, 0);
+                        pParameter.MeasuredValue = Math.Round((VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) + 3.7622 - 0.0351 * Patient.Height) / 0.0694, 0);
                     }
                     if (PatientAge >= 20 && PatientAge < 75)
                     {
@@ -2244,13 +2244,13 @@ namespace TordaTix
                         // 0.0289 and −0.00001 as the squared coefficient. As in the male branch,
                         // the result is unrounded and becomes NaN when the value under the root is
                         // negative.
-                        pParameter.MeasuredValue = (0.0214 - Math.Sqrt(0.00045796 - 4 * (((Patient.Height - 160) * 0.0289 - fev1MeasuredValue + VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELAHispanic(Patient)) * (-0.00001)))) / ((-0.00002)) + 45;
+                        pParameter.MeasuredValue = (0.0214 - Math.Sqrt(0.00045796 - 4 * (((Patient.Height - 160) * 0.0289 - fev1MeasuredValue + VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELAHispanic(Patient)) * (-0.00001)))) / ((-0.00002)) + 45;
                     }
                     if (PatientAge >= 75 && PatientAge <= 99)
                     {
                         // Rearranges 2.654 + 0.0143H − 0.0397A = FEV1 for A. A corrected FEV1 of
                         // 1.6945 at height 155 gives −(1.6945 − 2.654 − 2.2165) / 0.0397 = 80.
-                        pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) - 2.6540 - 0.0143 * Patient.Height) / 0.0397, 0);
+                        pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) - 2.6540 - 0.0143 * Patient.Height) / 0.0397, 0);
                     }
                     break;
             }

@@ -1106,7 +1106,7 @@ namespace TordaTix
                     if (this.PatientAge >= 25 && this.PatientAge <= 80)
                     {
                         pParameter.MeasuredValue =
-                            Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, this.Patient) + 2.404 - 0.03978 * this.Patient.Height) / 0.0254);
+                            Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, this.Patient) + 2.404 - 0.03978 * this.Patient.Height) / 0.0254);
                     }
                     else
                     {
@@ -1117,7 +1117,7 @@ namespace TordaTix
                     if (this.PatientAge >= 20 && this.PatientAge <= 80)
                     {
                         pParameter.MeasuredValue =
-                            Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, this.Patient) + 1.272 - 0.02825 * this.Patient.Height) / 0.0199);
+                            Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, this.Patient) + 1.272 - 0.02825 * this.Patient.Height) / 0.0199);
                     }
                     else
                     {

@@ -1323,7 +1323,7 @@ internal class Japan : BasePredicted
             case GenderCode.Male:
                 if (PatientAge >= 25)
                 {
-                    pParameter.MeasuredValue = Math.Round((-VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) + 0.036 * Patient.Height - 1.178) / 0.028);
+                    pParameter.MeasuredValue = Math.Round((-VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) + 0.036 * Patient.Height - 1.178) / 0.028);
                 }
 
                 break;
@@ -1332,7 +1332,7 @@ internal class Japan : BasePredicted
 
                 if (PatientAge >= 25)
                 {
-                    pParameter.MeasuredValue = Math.Round((-VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) + 0.022 * Patient.Height - 0.005) / 0.022);
+                    pParameter.MeasuredValue = Math.Round((-VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) + 0.022 * Patient.Height - 0.005) / 0.022);
                 }
 
                 break;

@@ -2570,7 +2570,7 @@ namespace TordaTix
         {
             // Estimates a lung age by solving the matching FEV1 regression for age. With FEV1 = a
             // + b × height + c × age, age = (FEV1 − a − b × height) / c, where the measured FEV1
-            // is first passed through ethniGroupCorrectionELA. Boys under 12 and girls under 11
+            // is first passed through ethnicGroupCorrectionELA. Boys under 12 and girls under 11
             // have no branch, so MeasuredValue is not recomputed for them.
             switch (Patient.Gender)
             {
@@ -2581,20 +2581,20 @@ namespace TordaTix
                         // Math.Round with 0 digits gives whole years with midpoints to even.
                         // Height 175, age 18, corrected FEV1 4.0: (4.0 + 6.1181 − 9.0825) / 0.0636
                         // ≈ 16.28, which rounds to 16 and is later raised to 18 by the clamp.
-                        pParameter.MeasuredValue = Math.Round(((VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) + 6.1181 - 0.0519 * Patient.Height) / 0.0636), 0);
+                        pParameter.MeasuredValue = Math.Round(((VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) + 6.1181 - 0.0519 * Patient.Height) / 0.0636), 0);
                     }
                     if (PatientAge >= 25 && PatientAge < 70)
                     {
                         // The slope −0.0292 is negative, so the quotient by 0.0292 is negated.
                         // Height 175, age 30, FEV1 3.5: 3.5 + 6.5147 − 11.6375 = −1.6228, and
                         // −1.6228 / 0.0292 ≈ −55.58, which negated and rounded gives 56.
-                        pParameter.MeasuredValue = Math.Round(-((VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) + 6.5147 - 0.0665 * Patient.Height) / 0.0292), 0);
+                        pParameter.MeasuredValue = Math.Round(-((VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) + 6.5147 - 0.0665 * Patient.Height) / 0.0292), 0);
                     }
                     if (PatientAge >= 70 && PatientAge <= 99)
                     {
                         // This is the same inversion as for 25 to under 70, since FEV1 uses one
                         // formula for all males from 25.
-                        pParameter.MeasuredValue = Math.Round(-((VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) + 6.5147 - 0.0665 * Patient.Height) / 0.0292), 0);
+                        pParameter.MeasuredValue = Math.Round(-((VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) + 6.5147 - 0.0665 * Patient.Height) / 0.0292), 0);
                     }
                     break;
                 case GenderCode.Female:
@@ -2602,20 +2602,20 @@ namespace TordaTix
                     {
                         // Height 160, age 15, FEV1 3.2: (3.2 + 3.7622 − 5.616) / 0.0694 ≈ 19.40,
                         // which rounds to 19.
-                        pParameter.MeasuredValue = Math.Round(((VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) + 3.7622 - 0.0351 * Patient.Height) / 0.0694), 0);
+                        pParameter.MeasuredValue = Math.Round(((VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) + 3.7622 - 0.0351 * Patient.Height) / 0.0694), 0);
                     }
                     if (PatientAge >= 20 && PatientAge < 70)
                     {
                         // Height 165, age 40, FEV1 2.5: 2.5 + 1.821 − 5.478 = −1.157, and −1.157 /
                         // 0.019 ≈ −60.89, which negated and rounded gives 61.
-                        pParameter.MeasuredValue = Math.Round(-((VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) + 1.821 - 0.0332 * Patient.Height) / 0.019), 0);
+                        pParameter.MeasuredValue = Math.Round(-((VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) + 1.821 - 0.0332 * Patient.Height) / 0.019), 0);
                     }
                     if (PatientAge >= 70 && PatientAge <= 99)
                     {
                         // The FEV1 intercept 2.654 is positive, so it is subtracted here. Height
                         // 160, age 75, FEV1 1.5: (1.5 − 2.654 − 2.288) / 0.0397 ≈ −86.70, which
                         // negated and rounded gives 87.
-                        pParameter.MeasuredValue = Math.Round(-((VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) - 2.654 - 0.0143 * Patient.Height) / 0.0397), 0);
+                        pParameter.MeasuredValue = Math.Round(-((VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) - 2.654 - 0.0143 * Patient.Height) / 0.0397), 0);
                     }
                     break;
             }

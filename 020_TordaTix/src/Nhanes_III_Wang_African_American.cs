@@ -1543,7 +1543,7 @@ namespace TordaTix
 
         /// <summary>
         /// Estimates lung age by solving the adult FEV1 equation for age, using a measured FEV1
-        /// passed through ethniGroupCorrectionELA. The estimate goes into MeasuredValue and the
+        /// passed through ethnicGroupCorrectionELA. The estimate goes into MeasuredValue and the
         /// patient's real age into PredictedValue. Only patients aged 25 or more get a computed
         /// value.
         /// </summary>
@@ -1561,7 +1561,7 @@ namespace TordaTix
                     {
                         // Math.Round with no mode rounds halves to the nearest even whole number,
                         // so 59.5 and 60.5 both give 60.
-                        pParameter.MeasuredValue = Math.Round((0.00013194 * Math.Pow(Patient.Height, 2) + 0.3411 - VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient)) / 0.02309);
+                        pParameter.MeasuredValue = Math.Round((0.00013194 * Math.Pow(Patient.Height, 2) + 0.3411 - VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient)) / 0.02309);
                     }
                     break;
 
@@ -1576,7 +1576,7 @@ namespace TordaTix
                         // Example, 165 cm with corrected FEV1 2.5: c ≈ 0.7961, root ≈
                         // sqrt(0.0001646 + 0.0003089) ≈ 0.02176, age ≈ (0.01283 − 0.02176) /
                         // −0.000194 ≈ 46. Feeding 46 back into the FEV1 equation gives ≈ 2.50.
-                        pParameter.MeasuredValue = Math.Round((0.01283 - Math.Sqrt(Math.Pow(0.01283, 2) - -0.000388 * (-VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, this.Patient) + 0.3433 + 0.00010846 * Math.Pow(Patient.Height, 2)))) / -0.000194);
+                        pParameter.MeasuredValue = Math.Round((0.01283 - Math.Sqrt(Math.Pow(0.01283, 2) - -0.000388 * (-VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, this.Patient) + 0.3433 + 0.00010846 * Math.Pow(Patient.Height, 2)))) / -0.000194);
                     }
                     break;
             }

@@ -2379,7 +2379,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                     pParameter.MeasuredValue = Math.Round((0.01303 - Math.Sqrt(Math.Pow(0.01303, 2) -
                                                                                -0.000688 *
                                                                                (-VALNEVIA_ATS_EtnhicCorrection
-                                                                                    .ethniGroupCorrectionELA(
+                                                                                    .ethnicGroupCorrectionELA(
                                                                                         fev1MeasuredValue, Patient) +
                                                                                 0.5536 + 0.00014098 *
                                                                                 Math.Pow(Patient.Height, 2)))) / -0.000344);
@@ -2395,7 +2395,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                     pParameter.MeasuredValue = Math.Round((0.00361 - Math.Sqrt(Math.Pow(0.00361, 2) -
                                                                                -0.000776 *
                                                                                (-VALNEVIA_ATS_EtnhicCorrection
-                                                                                    .ethniGroupCorrectionELA(
+                                                                                    .ethnicGroupCorrectionELA(
                                                                                         fev1MeasuredValue, Patient) +
                                                                                 0.4333 + 0.00011496 *
                                                                                 Math.Pow(Patient.Height, 2)))) / -0.000388);

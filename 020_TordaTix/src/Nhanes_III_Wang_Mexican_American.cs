@@ -1748,7 +1748,7 @@ namespace TordaTix
                         // height 170 and corrected FEV1 3.5: 4.9956 − 3.5 = 1.4956, divided by
                         // 0.02928 gives 51.08, rounded to 51. A very large FEV1 can give a
                         // negative age, which the clamp below raises.
-                        pParameter.MeasuredValue = Math.Round((0.00015104 * Math.Pow(Patient.Height, 2) + 0.6306 - VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient)) / 0.02928);
+                        pParameter.MeasuredValue = Math.Round((0.00015104 * Math.Pow(Patient.Height, 2) + 0.6306 - VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient)) / 0.02928);
                     }
 
                     break;
@@ -1760,7 +1760,7 @@ namespace TordaTix
                         // constant is 0.7643, the radicand 0.000484, the root 0.0220, and (0.01178
                         // − 0.0220) / −0.000226 gives 45.2, rounded to 45. A negative radicand
                         // makes Math.Sqrt return NaN.
-                        pParameter.MeasuredValue = Math.Round((0.01178 - Math.Sqrt(Math.Pow(0.01178, 2) - (-0.000452 * (-VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) + 0.4529 + (0.00012154 * Math.Pow(Patient.Height, 2)))))) / -0.000226);
+                        pParameter.MeasuredValue = Math.Round((0.01178 - Math.Sqrt(Math.Pow(0.01178, 2) - (-0.000452 * (-VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) + 0.4529 + (0.00012154 * Math.Pow(Patient.Height, 2)))))) / -0.000226);
                     }
                     break;
             }

@@ -2174,7 +2174,7 @@ namespace TordaTix
                     {
                         //atencao! pegando o fev1 medido, e nao fvc!
 
-                        pParameter.MeasuredValue = Math.Round((0.01303 - Math.Sqrt(Math.Pow(0.01303, 2D) - (-0.000688 * (-VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) + 0.5536 + (0.00014098 * Math.Pow(Patient.Height, 2D)))))) / -0.000344, 2);
+                        pParameter.MeasuredValue = Math.Round((0.01303 - Math.Sqrt(Math.Pow(0.01303, 2D) - (-0.000688 * (-VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) + 0.5536 + (0.00014098 * Math.Pow(Patient.Height, 2D)))))) / -0.000344, 2);
                     }
 
                     // With 0.000172a² + 0.01303a + (F − 0.5536 − 0.00014098h²) = 0, the expression
@@ -2191,7 +2191,7 @@ namespace TordaTix
                     {
                         //atencao! pegando o fev1 medido, e nao fvc!
 
-                        pParameter.MeasuredValue = Math.Round((0.00361 - Math.Sqrt(Math.Pow(0.00361, 2D) - (-0.000776 * (-VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) + 0.4333 + (0.00011496 * Math.Pow(Patient.Height, 2D)))))) / -0.000388, 2);
+                        pParameter.MeasuredValue = Math.Round((0.00361 - Math.Sqrt(Math.Pow(0.00361, 2D) - (-0.000776 * (-VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) + 0.4333 + (0.00011496 * Math.Pow(Patient.Height, 2D)))))) / -0.000388, 2);
                     }
 
                     // Here a = 0.000194, b = 0.00361 and c = F − 0.4333 − 0.00011496h², with

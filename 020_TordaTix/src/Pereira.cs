@@ -2278,7 +2278,7 @@ namespace TordaTix
                         // 0.0338·H) / 0.0252. Height 175, corrected FEV1 3.5: (−3.5 − 0.789 +
                         // 5.915) / 0.0252 = 1.626 / 0.0252 ≈ 64.5, rounded to 65. Math.Round's
                         // default sends exact .5 to the even neighbour.
-                        pParameter.MeasuredValue = Math.Round(((-VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) - 0.789 + 0.0338 * Patient.Height) / 0.0252), 0);
+                        pParameter.MeasuredValue = Math.Round(((-VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) - 0.789 + 0.0338 * Patient.Height) / 0.0252), 0);
                     }
                     else
                     {
@@ -2297,7 +2297,7 @@ namespace TordaTix
                         // The same inversion of the adult female FEV1 line. Height 165, corrected
                         // FEV1 2.5: (−2.5 − 1.353 + 5.181) / 0.0203 = 1.328 / 0.0203 ≈ 65.4,
                         // rounded to 65.
-                        pParameter.MeasuredValue = Math.Round(((-VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) - 1.353 + 0.0314 * Patient.Height) / 0.0203), 0);
+                        pParameter.MeasuredValue = Math.Round(((-VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) - 1.353 + 0.0314 * Patient.Height) / 0.0203), 0);
                     }
                     else
                     {

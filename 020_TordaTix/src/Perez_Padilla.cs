@@ -851,7 +851,7 @@ namespace TordaTix
                     }
                     else
                     {
-                        pParameter.MeasuredValue = Math.Round((-2.0483434 + 0.04116371 * Patient.Height - VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient)) / 0.0291673, 0);
+                        pParameter.MeasuredValue = Math.Round((-2.0483434 + 0.04116371 * Patient.Height - VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient)) / 0.0291673, 0);
                     }
 
                     break;
@@ -862,7 +862,7 @@ namespace TordaTix
                     }
                     else
                     {
-                        pParameter.MeasuredValue =  Math.Round((-0.513699779 + 0.02699089 * Patient.Height - VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient)) / 0.02398873, 0);
+                        pParameter.MeasuredValue =  Math.Round((-0.513699779 + 0.02699089 * Patient.Height - VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient)) / 0.02398873, 0);
                     }
 
                     break;

@@ -939,7 +939,7 @@ namespace TordaTix
                 case GenderCode.Male:
                     if (PatientAge >= 25 && PatientAge <= 69)
                     {
-                        pParameter.MeasuredValue = Math.Round((-((VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) + 3.145) - (0.0473 * Patient.Height))) / 0.0281, 0);
+                        pParameter.MeasuredValue = Math.Round((-((VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) + 3.145) - (0.0473 * Patient.Height))) / 0.0281, 0);
                     }
                     else
                         SecondaryPredictedProvider?.ELA(pParameter, fev1MeasuredValue);
@@ -949,7 +949,7 @@ namespace TordaTix
                 case GenderCode.Female:
                     if (PatientAge >= 20 && PatientAge <= 69)
                     {
-                        pParameter.MeasuredValue = Math.Round((-((VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) - 0.0338 * Patient.Height) + 1.782)) / 0.0210, 0);
+                        pParameter.MeasuredValue = Math.Round((-((VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) - 0.0338 * Patient.Height) + 1.782)) / 0.0210, 0);
                     }
                     else
                         SecondaryPredictedProvider?.ELA(pParameter, fev1MeasuredValue);

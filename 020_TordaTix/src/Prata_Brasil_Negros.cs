@@ -1122,17 +1122,17 @@ namespace TordaTix
                     {
                         if (PatientAge >= 12 && PatientAge < 25)
                         {
-                            pParameter.MeasuredValue = Math.Round((VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) + 6.1181 - 0.0519 * Patient.Height) / 0.0636, 0);
+                            pParameter.MeasuredValue = Math.Round((VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) + 6.1181 - 0.0519 * Patient.Height) / 0.0636, 0);
                         }
 
                         if (PatientAge >= 25 && PatientAge <= 82)
                         {
-                            pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) + 0.989 - 0.033 * Patient.Height) / 0.024, 0);
+                            pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) + 0.989 - 0.033 * Patient.Height) / 0.024, 0);
                         }
 
                         if (PatientAge > 82 && PatientAge <= 99)
                         {
-                            pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) + 6.5147 - 0.0665 * Patient.Height) / 0.0292, 0);
+                            pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) + 6.5147 - 0.0665 * Patient.Height) / 0.0292, 0);
                         }
 
                         break;
@@ -1141,17 +1141,17 @@ namespace TordaTix
                     {
                         if (PatientAge >= 11 && PatientAge < 20)
                         {
-                            pParameter.MeasuredValue = Math.Round((VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) + 3.7622 - 0.0351 * Patient.Height) / 0.0694, 0);
+                            pParameter.MeasuredValue = Math.Round((VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) + 3.7622 - 0.0351 * Patient.Height) / 0.0694, 0);
                         }
 
                         if (PatientAge >= 20 && PatientAge <= 83)
                         {
-                            pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) + 0.69 - 0.025 * Patient.Height) / 0.017, 0);
+                            pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) + 0.69 - 0.025 * Patient.Height) / 0.017, 0);
                         }
 
                         if (PatientAge > 83 && PatientAge <= 99)
                         {
-                            pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) - 2.654 - 0.0143 * Patient.Height) / 0.0397, 0);
+                            pParameter.MeasuredValue = Math.Round(-(VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) - 2.654 - 0.0143 * Patient.Height) / 0.0397, 0);
                         }
 
                         break;

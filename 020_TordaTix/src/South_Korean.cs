@@ -1370,7 +1370,7 @@ namespace TordaTix
                 case GenderCode.Male:
                     if (PatientAge >= 25 && PatientAge <= 69)
                     {
-                        pParameter.MeasuredValue = Math.Round(Math.Sqrt(-(VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) - (0.04578 * Patient.Height) + 3.4132) / (0.0002484)), 0);
+                        pParameter.MeasuredValue = Math.Round(Math.Sqrt(-(VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) - (0.04578 * Patient.Height) + 3.4132) / (0.0002484)), 0);
                     }
                     else
                     {
@@ -1381,7 +1381,7 @@ namespace TordaTix
                 case GenderCode.Female:
                     if (PatientAge >= 25 && PatientAge <= 69)
                     {
-                        pParameter.MeasuredValue = Math.Round(Math.Sqrt(-(VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient) - (0.03558 * Patient.Height) + 2.4114) / (0.000192)), 0);
+                        pParameter.MeasuredValue = Math.Round(Math.Sqrt(-(VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient) - (0.03558 * Patient.Height) + 2.4114) / (0.000192)), 0);
                     }
                     else
                     {

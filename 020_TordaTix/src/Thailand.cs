@@ -684,14 +684,14 @@ namespace TordaTix
                 case 0:
                     if ((int) PatientAge >= 25)
                     {
-                        pParameter.MeasuredValue = Math.Round((-(0.123 - 0.0007 * (double) Patient.Height) - Math.Sqrt(Math.Pow(0.123 - 0.0007 * (double) Patient.Height, 2) - -0.00136 * (-7.697 + 0.067 * (double) Patient.Height - VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient)))) / -0.00068);
+                        pParameter.MeasuredValue = Math.Round((-(0.123 - 0.0007 * (double) Patient.Height) - Math.Sqrt(Math.Pow(0.123 - 0.0007 * (double) Patient.Height, 2) - -0.00136 * (-7.697 + 0.067 * (double) Patient.Height - VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient)))) / -0.00068);
                         break;
                     }
                     break;
                 case 1:
                     if ((int) PatientAge >= 25)
                     {
-                        pParameter.MeasuredValue = (-(-0.00056 * (double) Patient.Height + 0.085) - Math.Sqrt(Math.Pow(-0.00056 * (double) Patient.Height + 0.085, 2) - -0.00076 * (-0.00022 * Math.Pow(Patient.Height, 2) + 0.12 * (double) Patient.Height - 10.603 - VALNEVIA_ATS_EtnhicCorrection.ethniGroupCorrectionELA(fev1MeasuredValue, Patient)))) / -0.00038;
+                        pParameter.MeasuredValue = (-(-0.00056 * (double) Patient.Height + 0.085) - Math.Sqrt(Math.Pow(-0.00056 * (double) Patient.Height + 0.085, 2) - -0.00076 * (-0.00022 * Math.Pow(Patient.Height, 2) + 0.12 * (double) Patient.Height - 10.603 - VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient)))) / -0.00038;
                         break;
                     }
                     break;
