@@ -56,12 +56,12 @@ public static class SessionSpiroExtension
             }
         }
 
-        ManageTrialsMeasureadELA(session, provider);
+        ManageTrialsMeasuredELA(session, provider);
 
         return session;
     }
 
-    private static void ManageTrialsMeasureadELA(SessionSpiro session, BasePredicted provider)
+    private static void ManageTrialsMeasuredELA(SessionSpiro session, BasePredicted provider)
     {
         foreach (PrePostTrialCode preOrPostCode in Enum.GetValues(typeof(PrePostTrialCode)))
         {
