@@ -18,12 +18,12 @@ namespace TordaTix
                     {
                         if (PatientAge <= 17)
                         {
-                            pParameter.PredictedValue = Math.Pow(2.7183, (-1.142 + 1.259 * (Patient.Height / 100) + 0.00407 * (double)PatientAge * Math.Sqrt(Patient.Weight)));
+                            pParameter.PredictedValue = Math.Pow(2.7183, (-1.142 + 1.259 * (Patient.Height / 100) + 0.00407 * PatientAge * Math.Sqrt(Patient.Weight)));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else if (PatientAge <= 69)   // 69 años fijo
                         {
-                            pParameter.PredictedValue = (-11.606 + 8.172 * (Patient.Height / 100) - 0.0339 * (double)PatientAge * (Patient.Height / 100) + 1.2869 * Math.Log((double)PatientAge));
+                            pParameter.PredictedValue = (-11.606 + 8.172 * (Patient.Height / 100) - 0.0339 * PatientAge * (Patient.Height / 100) + 1.2869 * Math.Log(PatientAge));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else
@@ -37,12 +37,12 @@ namespace TordaTix
                     {
                         if (PatientAge <= 15)
                         {
-                            pParameter.PredictedValue = Math.Pow(2.7183, -3.842 + 4.1632 * (Math.Sqrt(Patient.Height / 100)) + 0.1341 * Math.Sqrt((double)PatientAge) - 1.614 * (Patient.Height / 100) / Math.Sqrt(Patient.Weight));
+                            pParameter.PredictedValue = Math.Pow(2.7183, -3.842 + 4.1632 * (Math.Sqrt(Patient.Height / 100)) + 0.1341 * Math.Sqrt(PatientAge) - 1.614 * (Patient.Height / 100) / Math.Sqrt(Patient.Weight));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else if (PatientAge <= 69)   // 69 años fijo
                         {
-                            pParameter.PredictedValue = (-10.851 + 6.64 * (Patient.Height / 100) - 0.0408 * (double)PatientAge * (Patient.Height / 100) + 1.7293 * Math.Log(PatientAge));
+                            pParameter.PredictedValue = (-10.851 + 6.64 * (Patient.Height / 100) - 0.0408 * PatientAge * (Patient.Height / 100) + 1.7293 * Math.Log(PatientAge));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else
@@ -64,12 +64,12 @@ namespace TordaTix
                     {
                         if (PatientAge <= 17)
                         {
-                            pParameter.PredictedValue = Math.Pow(2.7183, (-1.178 + 1.221 * (Patient.Height / 100) + 0.003841 * (double)PatientAge * Math.Sqrt(Patient.Weight)));
+                            pParameter.PredictedValue = Math.Pow(2.7183, (-1.178 + 1.221 * (Patient.Height / 100) + 0.003841 * PatientAge * Math.Sqrt(Patient.Weight)));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else if (PatientAge <= 69)//69 años fijo
                         {
-                            pParameter.PredictedValue = (-8.125 + 6.212 * (Patient.Height / 100) - 0.030 * (double)PatientAge * (Patient.Height / 100) + 0.977 * Math.Log((double)PatientAge));
+                            pParameter.PredictedValue = (-8.125 + 6.212 * (Patient.Height / 100) - 0.030 * PatientAge * (Patient.Height / 100) + 0.977 * Math.Log(PatientAge));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
                         }
@@ -86,12 +86,12 @@ namespace TordaTix
 
                         if (PatientAge <= 15)
                         {
-                            pParameter.PredictedValue = Math.Pow(2.7183, -3.877 + 3.9809 * (Math.Sqrt(Patient.Height / 100)) + 0.1485 * Math.Sqrt((double)PatientAge) - 1.322 * (Patient.Height / 100) / Math.Sqrt(Patient.Weight));
+                            pParameter.PredictedValue = Math.Pow(2.7183, -3.877 + 3.9809 * (Math.Sqrt(Patient.Height / 100)) + 0.1485 * Math.Sqrt(PatientAge) - 1.322 * (Patient.Height / 100) / Math.Sqrt(Patient.Weight));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else if (PatientAge <= 69)  // 69 años fijo
                         {
-                            pParameter.PredictedValue = (-6.995 + 5.174 * (Patient.Height / 100) - 0.0314 * (double)PatientAge * (Patient.Height / 100) + 1.0251 * Math.Log((double)PatientAge));
+                            pParameter.PredictedValue = (-6.995 + 5.174 * (Patient.Height / 100) - 0.0314 * PatientAge * (Patient.Height / 100) + 1.0251 * Math.Log(PatientAge));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
                         }
@@ -116,12 +116,12 @@ namespace TordaTix
                     {
                         if (PatientAge <= 17)
                         {
-                            pParameter.PredictedValue = Math.Pow(2.7183, (-0.214 + 0.921 * (Patient.Height / 100) + 0.0467 * (double)PatientAge + 0.0020 * Patient.Weight));
+                            pParameter.PredictedValue = Math.Pow(2.7183, (-0.214 + 0.921 * (Patient.Height / 100) + 0.0467 * PatientAge + 0.0020 * Patient.Weight));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else if (PatientAge <= 69)  // 69 años fijo
                         {
-                            pParameter.PredictedValue = Math.Pow((1.798 + 2.311 * Math.Log(Patient.Height / 100) + 0.0159 * (double)PatientAge - 0.000248 * Math.Pow(PatientAge, 2)), 2);
+                            pParameter.PredictedValue = Math.Pow((1.798 + 2.311 * Math.Log(Patient.Height / 100) + 0.0159 * PatientAge - 0.000248 * Math.Pow(PatientAge, 2)), 2);
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
                         }
@@ -145,7 +145,7 @@ namespace TordaTix
                         }
                         else if (PatientAge <= 69)   // 69 años fijo
                         {
-                            pParameter.PredictedValue = Math.Pow((1.832 + 1.838 * Math.Log(Patient.Height / 100) + 0.0078 * (double)PatientAge - 0.000172 * Math.Pow((double)PatientAge, 2)), 2);
+                            pParameter.PredictedValue = Math.Pow((1.832 + 1.838 * Math.Log(Patient.Height / 100) + 0.0078 * PatientAge - 0.000172 * Math.Pow(PatientAge, 2)), 2);
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else
@@ -167,12 +167,12 @@ namespace TordaTix
                     {
                         if (PatientAge <= 17)
                         {
-                            pParameter.PredictedValue = Math.Pow(2.7183, (-1.576 + 1.166 * (Patient.Height / 100) + 0.0219 * (double)PatientAge + 0.0021 * Patient.Weight));
+                            pParameter.PredictedValue = Math.Pow(2.7183, (-1.576 + 1.166 * (Patient.Height / 100) + 0.0219 * PatientAge + 0.0021 * Patient.Weight));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else if (PatientAge <= 69)  // 69 años fijo
                         {
-                            pParameter.PredictedValue = Math.Pow((1.314 + 0.898 * Math.Log(Patient.Height / 100) - 0.0083 * (double)PatientAge - 0.000026 * Math.Pow((double)PatientAge, 2)), 2);
+                            pParameter.PredictedValue = Math.Pow((1.314 + 0.898 * Math.Log(Patient.Height / 100) - 0.0083 * PatientAge - 0.000026 * Math.Pow(PatientAge, 2)), 2);
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
                         }
@@ -195,7 +195,7 @@ namespace TordaTix
                         }
                         else if (PatientAge <= 69)  // 69 años fijo
                         {
-                            pParameter.PredictedValue = Math.Pow((1.372 + 0.938 * Math.Log(Patient.Height / 100) - 0.0152 * (double)PatientAge + 0.000036 * Math.Pow((double)PatientAge, 2)), 2);
+                            pParameter.PredictedValue = Math.Pow((1.372 + 0.938 * Math.Log(Patient.Height / 100) - 0.0152 * PatientAge + 0.000036 * Math.Pow(PatientAge, 2)), 2);
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
                         }
@@ -224,7 +224,7 @@ namespace TordaTix
                         }
                         else if (PatientAge <= 69)  // 69 años fijo
                         {
-                            pParameter.PredictedValue = -0.4057 + 0.0300 * Patient.Height - 0.0309 * (double)PatientAge;
+                            pParameter.PredictedValue = -0.4057 + 0.0300 * Patient.Height - 0.0309 * PatientAge;
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
                         }
@@ -246,7 +246,7 @@ namespace TordaTix
                         }
                         else if (PatientAge <= 69)   // 69 años fijo
                         {
-                            pParameter.PredictedValue = -4.5175 + 0.0579 * Patient.Height - 0.0363 * (double)PatientAge;
+                            pParameter.PredictedValue = -4.5175 + 0.0579 * Patient.Height - 0.0363 * PatientAge;
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
                         }
@@ -276,13 +276,13 @@ namespace TordaTix
                     {
                         if (PatientAge <= 17)
                         {
-                            pParameter.PredictedValue = 101.99 - 1.191 * Math.Pow(Patient.Height / 100, 2) - 3.962 * Math.Log((double)PatientAge);
+                            pParameter.PredictedValue = 101.99 - 1.191 * Math.Pow(Patient.Height / 100, 2) - 3.962 * Math.Log(PatientAge);
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
                         }
                         else if (PatientAge <= 69)
                         {
-                            pParameter.PredictedValue = 101.99 - 1.191 * Math.Pow(Patient.Height / 100, 2) - 3.962 * Math.Log((double)PatientAge);
+                            pParameter.PredictedValue = 101.99 - 1.191 * Math.Pow(Patient.Height / 100, 2) - 3.962 * Math.Log(PatientAge);
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
                         }
@@ -305,7 +305,7 @@ namespace TordaTix
                         }
                         else if (PatientAge <= 69)
                         {
-                            pParameter.PredictedValue = 118.993 - 3.032 * Math.Pow(Patient.Height / 100, 2) - 6.9053 * Math.Log((double)PatientAge);
+                            pParameter.PredictedValue = 118.993 - 3.032 * Math.Pow(Patient.Height / 100, 2) - 6.9053 * Math.Log(PatientAge);
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
                         }
@@ -329,12 +329,12 @@ namespace TordaTix
                     {
                         if (PatientAge <= 17)
                         {
-                            pParameter.PredictedValue = Math.Pow(2.7183, (-1.142 + 1.259 * (Patient.Height / 100) + 0.00407 * (double)PatientAge * Math.Sqrt(Patient.Weight)));
+                            pParameter.PredictedValue = Math.Pow(2.7183, (-1.142 + 1.259 * (Patient.Height / 100) + 0.00407 * PatientAge * Math.Sqrt(Patient.Weight)));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else if (PatientAge <= 69)   //69 años fijo
                         {
-                            pParameter.PredictedValue = (-11.606 + 8.172 * (Patient.Height / 100) - 0.0339 * (double)PatientAge * (Patient.Height / 100) + 1.2869 * Math.Log((double)PatientAge));
+                            pParameter.PredictedValue = (-11.606 + 8.172 * (Patient.Height / 100) - 0.0339 * PatientAge * (Patient.Height / 100) + 1.2869 * Math.Log(PatientAge));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
                         }
@@ -351,12 +351,12 @@ namespace TordaTix
                     {
                         if (PatientAge <= 15)
                         {
-                            pParameter.PredictedValue = Math.Pow(2.7183, -3.842 + 4.1632 * (Math.Sqrt(Patient.Height / 100)) + 0.1341 * Math.Sqrt((double)PatientAge) - 1.614 * (Patient.Height / 100) / Math.Sqrt(Patient.Weight));
+                            pParameter.PredictedValue = Math.Pow(2.7183, -3.842 + 4.1632 * (Math.Sqrt(Patient.Height / 100)) + 0.1341 * Math.Sqrt(PatientAge) - 1.614 * (Patient.Height / 100) / Math.Sqrt(Patient.Weight));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else if (PatientAge <= 69)  // 69 años fijo
                         {
-                            pParameter.PredictedValue = (-10.851 + 6.64 * (Patient.Height / 100) - 0.0408 * (double)PatientAge * (Patient.Height / 100) + 1.7293 * Math.Log(PatientAge));
+                            pParameter.PredictedValue = (-10.851 + 6.64 * (Patient.Height / 100) - 0.0408 * PatientAge * (Patient.Height / 100) + 1.7293 * Math.Log(PatientAge));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else
@@ -378,7 +378,7 @@ namespace TordaTix
                     {
                         if (PatientAge > 18 && PatientAge <= 69)
                         {
-                            pParameter.PredictedValue = (-11.606 + 8.172 * (Patient.Height / 100) - 0.0339 * (double)PatientAge * (Patient.Height / 100) + 1.2869 * Math.Log((double)PatientAge)) * 0.95;
+                            pParameter.PredictedValue = (-11.606 + 8.172 * (Patient.Height / 100) - 0.0339 * PatientAge * (Patient.Height / 100) + 1.2869 * Math.Log(PatientAge)) * 0.95;
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
                         }
@@ -393,7 +393,7 @@ namespace TordaTix
                     {
                         if (PatientAge > 18 && PatientAge <= 69)
                         {
-                            pParameter.PredictedValue = (-10.851 + 6.64 * (Patient.Height / 100) - 0.0408 * (double)PatientAge * (Patient.Height / 100) + 1.7293 * Math.Log((double)PatientAge)) * 0.95;
+                            pParameter.PredictedValue = (-10.851 + 6.64 * (Patient.Height / 100) - 0.0408 * PatientAge * (Patient.Height / 100) + 1.7293 * Math.Log(PatientAge)) * 0.95;
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
                         }
@@ -416,12 +416,12 @@ namespace TordaTix
                     {
                         if (PatientAge <= 69)
                         {
-                            pParameter.PredictedValue = 101.99 - 1.191 * Math.Pow(Patient.Height / 100, 2) - 3.962 * Math.Log((double)PatientAge);
+                            pParameter.PredictedValue = 101.99 - 1.191 * Math.Pow(Patient.Height / 100, 2) - 3.962 * Math.Log(PatientAge);
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else
                         {
-                            pParameter.PredictedValue = (108.8060 - 0.1201 * Patient.Height - 0.12530 * (double)PatientAge);
+                            pParameter.PredictedValue = (108.8060 - 0.1201 * Patient.Height - 0.12530 * PatientAge);
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         break;
@@ -435,12 +435,12 @@ namespace TordaTix
                         }
                         else if (PatientAge <= 69)
                         {
-                            pParameter.PredictedValue = 118.993 - 3.032 * Math.Pow(Patient.Height / 100, 2) - 6.9053 * Math.Log((double)PatientAge);
+                            pParameter.PredictedValue = 118.993 - 3.032 * Math.Pow(Patient.Height / 100, 2) - 6.9053 * Math.Log(PatientAge);
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else //70 o más años
                         {
-                            pParameter.PredictedValue = 114.715 - 0.1691 * Patient.Height - 0.13049 * (double)PatientAge;
+                            pParameter.PredictedValue = 114.715 - 0.1691 * Patient.Height - 0.13049 * PatientAge;
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         break;
@@ -457,12 +457,12 @@ namespace TordaTix
                     {
                         if (PatientAge <= 17)
                         {
-                            pParameter.PredictedValue = Math.Pow(2.7183, (-0.077 + 0.770 * (Patient.Height / 100) + 0.0373 * (double)PatientAge + 0.0025 * Patient.Weight));
+                            pParameter.PredictedValue = Math.Pow(2.7183, (-0.077 + 0.770 * (Patient.Height / 100) + 0.0373 * PatientAge + 0.0025 * Patient.Weight));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else if (PatientAge <= 69)  // 69 años fijo
                         {
-                            pParameter.PredictedValue = Math.Pow((1.581 + 1.854 * Math.Log(Patient.Height / 100) + 0.0213 * (double)PatientAge - 0.000283 * Math.Pow((double)PatientAge, 2)), 2);
+                            pParameter.PredictedValue = Math.Pow((1.581 + 1.854 * Math.Log(Patient.Height / 100) + 0.0213 * PatientAge - 0.000283 * Math.Pow(PatientAge, 2)), 2);
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
                         }
@@ -489,7 +489,7 @@ namespace TordaTix
                         else if (PatientAge <= 69)   // 69 años fijo
                         {
                             //FEF25
-                            pParameter.PredictedValue = Math.Pow((1.779 + 1.421 * Math.Log(Patient.Height / 100) + 0.0096 * (double)PatientAge - 0.000179 * Math.Pow((double)PatientAge, 2)), 2);
+                            pParameter.PredictedValue = Math.Pow((1.779 + 1.421 * Math.Log(Patient.Height / 100) + 0.0096 * PatientAge - 0.000179 * Math.Pow(PatientAge, 2)), 2);
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else
@@ -512,12 +512,12 @@ namespace TordaTix
                     {
                         if (PatientAge <= 17)
                         {
-                            pParameter.PredictedValue = Math.Pow(2.7183, (-0.522 + 0.843 * (Patient.Height / 100) + 0.03 * (double)PatientAge + 0.0035 * Patient.Weight));
+                            pParameter.PredictedValue = Math.Pow(2.7183, (-0.522 + 0.843 * (Patient.Height / 100) + 0.03 * PatientAge + 0.0035 * Patient.Weight));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else if (PatientAge <= 69)  // 69 años fijo
                         {
-                            pParameter.PredictedValue = Math.Pow((1.49 + 1.29 * Math.Log(Patient.Height / 100) + 0.0125 * (double)PatientAge - 0.000218 * Math.Pow((double)PatientAge, 2)), 2);
+                            pParameter.PredictedValue = Math.Pow((1.49 + 1.29 * Math.Log(Patient.Height / 100) + 0.0125 * PatientAge - 0.000218 * Math.Pow(PatientAge, 2)), 2);
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
                         }
@@ -540,7 +540,7 @@ namespace TordaTix
                         else if (PatientAge <= 69)   // 69 años fijo
                         {
                             //FEF50
-                            pParameter.PredictedValue = Math.Pow((1.561 + 1.177 * Math.Log(Patient.Height / 100) + 0.0045 * (double)PatientAge - 0.00014 * Math.Pow((double)PatientAge, 2)), 2);
+                            pParameter.PredictedValue = Math.Pow((1.561 + 1.177 * Math.Log(Patient.Height / 100) + 0.0045 * PatientAge - 0.00014 * Math.Pow(PatientAge, 2)), 2);
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else
@@ -563,12 +563,12 @@ namespace TordaTix
                     {
                         if (PatientAge <= 17)
                         {
-                            pParameter.PredictedValue = Math.Pow(2.7183, (-1.142 + 1.259 * (Patient.Height / 100) + 0.00407 * (double)PatientAge * Math.Sqrt(Patient.Weight)));
+                            pParameter.PredictedValue = Math.Pow(2.7183, (-1.142 + 1.259 * (Patient.Height / 100) + 0.00407 * PatientAge * Math.Sqrt(Patient.Weight)));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else if (PatientAge <= 69) //69 años fijo
                         {
-                            pParameter.PredictedValue = (-11.606 + 8.172 * (Patient.Height / 100) - 0.0339 * (double)PatientAge * (Patient.Height / 100) + 1.2869 * Math.Log((double)PatientAge));
+                            pParameter.PredictedValue = (-11.606 + 8.172 * (Patient.Height / 100) - 0.0339 * PatientAge * (Patient.Height / 100) + 1.2869 * Math.Log(PatientAge));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
                         }
@@ -585,12 +585,12 @@ namespace TordaTix
                     {
                         if (PatientAge <= 15)
                         {
-                            pParameter.PredictedValue = Math.Pow(2.7183, -3.842 + 4.1632 * (Math.Sqrt(Patient.Height / 100)) + 0.1341 * Math.Sqrt((double)PatientAge) - 1.614 * (Patient.Height / 100) / Math.Sqrt(Patient.Weight));
+                            pParameter.PredictedValue = Math.Pow(2.7183, -3.842 + 4.1632 * (Math.Sqrt(Patient.Height / 100)) + 0.1341 * Math.Sqrt(PatientAge) - 1.614 * (Patient.Height / 100) / Math.Sqrt(Patient.Weight));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else if (PatientAge <= 69) //69 años fijo
                         {
-                            pParameter.PredictedValue = (-10.851 + 6.64 * (Patient.Height / 100) - 0.0408 * (double)PatientAge * (Patient.Height / 100) + 1.7293 * Math.Log(PatientAge));
+                            pParameter.PredictedValue = (-10.851 + 6.64 * (Patient.Height / 100) - 0.0408 * PatientAge * (Patient.Height / 100) + 1.7293 * Math.Log(PatientAge));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else
@@ -611,12 +611,12 @@ namespace TordaTix
                     {
                         if (PatientAge <= 17)
                         {
-                            pParameter.PredictedValue = Math.Pow(2.7183, (-1.178 + 1.221 * (Patient.Height / 100) + 0.003841 * (double)PatientAge * Math.Sqrt(Patient.Weight)));
+                            pParameter.PredictedValue = Math.Pow(2.7183, (-1.178 + 1.221 * (Patient.Height / 100) + 0.003841 * PatientAge * Math.Sqrt(Patient.Weight)));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else if (PatientAge <= 69)  // 69 años fijo
                         {
-                            pParameter.PredictedValue = (-8.125 + 6.212 * (Patient.Height / 100) - 0.030 * (double)PatientAge * (Patient.Height / 100) + 0.977 * Math.Log((double)PatientAge));
+                            pParameter.PredictedValue = (-8.125 + 6.212 * (Patient.Height / 100) - 0.030 * PatientAge * (Patient.Height / 100) + 0.977 * Math.Log(PatientAge));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
                         }
@@ -634,13 +634,13 @@ namespace TordaTix
                         if (PatientAge <= 15)
                         {
                             //FIV1 infantil
-                            pParameter.PredictedValue = Math.Pow(2.7183, -3.877 + 3.9809 * (Math.Sqrt(Patient.Height / 100)) + 0.1485 * Math.Sqrt((double)PatientAge) - 1.3220 * (Patient.Height / 100) / Math.Sqrt(Patient.Weight));
+                            pParameter.PredictedValue = Math.Pow(2.7183, -3.877 + 3.9809 * (Math.Sqrt(Patient.Height / 100)) + 0.1485 * Math.Sqrt(PatientAge) - 1.3220 * (Patient.Height / 100) / Math.Sqrt(Patient.Weight));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else if (PatientAge <= 69) // 69 años fijo
                         {
                             //FIV1
-                            pParameter.PredictedValue = (-6.995 + 5.174 * (Patient.Height / 100) - 0.0314 * (double)PatientAge * (Patient.Height / 100) + 1.0251 * Math.Log((double)PatientAge));
+                            pParameter.PredictedValue = (-6.995 + 5.174 * (Patient.Height / 100) - 0.0314 * PatientAge * (Patient.Height / 100) + 1.0251 * Math.Log(PatientAge));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else
@@ -663,7 +663,7 @@ namespace TordaTix
                     {
                         if (PatientAge <= 69) 
                         {
-                            pParameter.PredictedValue = 101.99 - 1.191 * Math.Pow(Patient.Height / 100, 2) - 3.962 * Math.Log((double)PatientAge);
+                            pParameter.PredictedValue = 101.99 - 1.191 * Math.Pow(Patient.Height / 100, 2) - 3.962 * Math.Log(PatientAge);
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else
@@ -684,7 +684,7 @@ namespace TordaTix
                         }
                         else if (PatientAge <= 69)
                         {
-                            pParameter.PredictedValue = 118.993 - 3.032 * Math.Pow(Patient.Height / 100, 2) - 6.9053 * Math.Log((double)PatientAge);
+                            pParameter.PredictedValue = 118.993 - 3.032 * Math.Pow(Patient.Height / 100, 2) - 6.9053 * Math.Log(PatientAge);
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else
@@ -706,12 +706,12 @@ namespace TordaTix
                     {
                         if (PatientAge <= 17)
                         {
-                            pParameter.PredictedValue = Math.Pow(2.7183, (-0.214 + 0.921 * (Patient.Height / 100) + 0.0467 * (double)PatientAge + 0.0020 * Patient.Weight));
+                            pParameter.PredictedValue = Math.Pow(2.7183, (-0.214 + 0.921 * (Patient.Height / 100) + 0.0467 * PatientAge + 0.0020 * Patient.Weight));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else if (PatientAge <= 69)   // 69 años fijo
                         {
-                            pParameter.PredictedValue = Math.Pow((1.798 + 2.311 * Math.Log(Patient.Height / 100) + 0.0159 * (double)PatientAge - 0.000248 * Math.Pow((double)PatientAge, 2)), 2);
+                            pParameter.PredictedValue = Math.Pow((1.798 + 2.311 * Math.Log(Patient.Height / 100) + 0.0159 * PatientAge - 0.000248 * Math.Pow(PatientAge, 2)), 2);
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
                         }
@@ -732,7 +732,7 @@ namespace TordaTix
                         }
                         else if (PatientAge <= 69)  // 69 años fijo 
                         {
-                            pParameter.PredictedValue = Math.Pow((1.832 + 1.838 * Math.Log(Patient.Height / 100) + 0.0078 * (double)PatientAge - 0.000172 * Math.Pow((double)PatientAge, 2)), 2);
+                            pParameter.PredictedValue = Math.Pow((1.832 + 1.838 * Math.Log(Patient.Height / 100) + 0.0078 * PatientAge - 0.000172 * Math.Pow(PatientAge, 2)), 2);
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
                         }
@@ -755,12 +755,12 @@ namespace TordaTix
                     {
                         if (PatientAge <= 17)
                         {
-                            pParameter.PredictedValue = ((Math.Pow(2.7183, (-1.178 + 1.221 * (Patient.Height / 100) + 0.003841 * (double)PatientAge * Math.Sqrt(Patient.Weight))) / Math.Pow(2.7183, (-1.142 + 1.259 * (Patient.Height / 100) + 0.00407 * (double)PatientAge * Math.Sqrt(Patient.Weight)))) * 100);
+                            pParameter.PredictedValue = ((Math.Pow(2.7183, (-1.178 + 1.221 * (Patient.Height / 100) + 0.003841 * PatientAge * Math.Sqrt(Patient.Weight))) / Math.Pow(2.7183, (-1.142 + 1.259 * (Patient.Height / 100) + 0.00407 * PatientAge * Math.Sqrt(Patient.Weight)))) * 100);
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else if (PatientAge <= 69) //69 años fijo
                         {
-                            pParameter.PredictedValue = (-8.125 + 6.212 * (Patient.Height / 100) - 0.030 * (double)PatientAge * (Patient.Height / 100) + 0.977 * Math.Log((double)PatientAge)) * 100 / (-11.606 + 8.172 * (Patient.Height / 100) - 0.0339 * (double)PatientAge * (Patient.Height / 100) + 1.2869 * Math.Log((double)PatientAge));
+                            pParameter.PredictedValue = (-8.125 + 6.212 * (Patient.Height / 100) - 0.030 * PatientAge * (Patient.Height / 100) + 0.977 * Math.Log(PatientAge)) * 100 / (-11.606 + 8.172 * (Patient.Height / 100) - 0.0339 * PatientAge * (Patient.Height / 100) + 1.2869 * Math.Log(PatientAge));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
                         }
@@ -775,12 +775,12 @@ namespace TordaTix
                     {
                         if (PatientAge <= 15)
                         {
-                            pParameter.PredictedValue = ((Math.Pow(2.7183, -3.877 + 3.9809 * (Math.Sqrt(Patient.Height / 100)) + 0.1485 * Math.Sqrt((double)PatientAge) - 1.322 * (Patient.Height / 100) / Math.Sqrt(Patient.Weight))) / (Math.Pow(2.7183, -3.842 + 4.1632 * (Math.Sqrt(Patient.Height / 100)) + 0.1341 * Math.Sqrt((double)PatientAge) - 1.614 * (Patient.Height / 100) / Math.Sqrt(Patient.Weight)))) * 100;
+                            pParameter.PredictedValue = ((Math.Pow(2.7183, -3.877 + 3.9809 * (Math.Sqrt(Patient.Height / 100)) + 0.1485 * Math.Sqrt(PatientAge) - 1.322 * (Patient.Height / 100) / Math.Sqrt(Patient.Weight))) / (Math.Pow(2.7183, -3.842 + 4.1632 * (Math.Sqrt(Patient.Height / 100)) + 0.1341 * Math.Sqrt(PatientAge) - 1.614 * (Patient.Height / 100) / Math.Sqrt(Patient.Weight)))) * 100;
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else if (PatientAge <= 69)  // 69 años fijo
                         {
-                            pParameter.PredictedValue = ((-6.995 + 5.174 * (Patient.Height / 100) - 0.0314 * (double)PatientAge * (Patient.Height / 100) + 1.0251 * Math.Log((double)PatientAge))) * 100 / (-10.851 + 6.64 * (Patient.Height / 100) - 0.0408 * (double)PatientAge * (Patient.Height / 100) + 1.7293 * Math.Log((double)PatientAge));
+                            pParameter.PredictedValue = ((-6.995 + 5.174 * (Patient.Height / 100) - 0.0314 * PatientAge * (Patient.Height / 100) + 1.0251 * Math.Log(PatientAge))) * 100 / (-10.851 + 6.64 * (Patient.Height / 100) - 0.0408 * PatientAge * (Patient.Height / 100) + 1.7293 * Math.Log(PatientAge));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else
@@ -801,12 +801,12 @@ namespace TordaTix
                     {
                         if (PatientAge <= 15)
                         {
-                            pParameter.PredictedValue = (0.066 * (double)PatientAge + 0.05197 * Patient.Height - 5.531) / Math.Pow(2.7183, (-1.142 + 1.259 * (Patient.Height / 100) + 0.00407 * (double)PatientAge * Math.Sqrt(Patient.Weight))) * 100;
+                            pParameter.PredictedValue = (0.066 * PatientAge + 0.05197 * Patient.Height - 5.531) / Math.Pow(2.7183, (-1.142 + 1.259 * (Patient.Height / 100) + 0.00407 * PatientAge * Math.Sqrt(Patient.Weight))) * 100;
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else if (PatientAge <= 69)    // 69 años fijo 
                         {
-                            pParameter.PredictedValue = (-11.606 + 8.172 * (Patient.Height / 100) - 0.0339 * (double)PatientAge * (Patient.Height / 100) + 1.2869 * Math.Log((double)PatientAge)) * 95 / 100 / (-11.606 + 8.172 * (Patient.Height / 100) - 0.0339 * (double)PatientAge * (Patient.Height / 100) + 1.2869 * Math.Log((double)PatientAge)) * 100;
+                            pParameter.PredictedValue = (-11.606 + 8.172 * (Patient.Height / 100) - 0.0339 * PatientAge * (Patient.Height / 100) + 1.2869 * Math.Log(PatientAge)) * 95 / 100 / (-11.606 + 8.172 * (Patient.Height / 100) - 0.0339 * PatientAge * (Patient.Height / 100) + 1.2869 * Math.Log(PatientAge)) * 100;
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
                         }
@@ -821,12 +821,12 @@ namespace TordaTix
                     {
                         if (PatientAge <= 15)
                         {
-                            pParameter.PredictedValue = (0.086 * (double)PatientAge + 0.033 * Patient.Height - 3.417) / Math.Pow(2.7183, (-3.842 + 4.1632 * (Math.Sqrt(Patient.Height / 100)) + 0.1341 * Math.Sqrt((double)PatientAge) - 1.614 * (Patient.Height / 100) / Math.Sqrt(Patient.Weight))) * 100;
+                            pParameter.PredictedValue = (0.086 * PatientAge + 0.033 * Patient.Height - 3.417) / Math.Pow(2.7183, (-3.842 + 4.1632 * (Math.Sqrt(Patient.Height / 100)) + 0.1341 * Math.Sqrt(PatientAge) - 1.614 * (Patient.Height / 100) / Math.Sqrt(Patient.Weight))) * 100;
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else if (PatientAge <= 69)  // 69 años fijo 
                         {
-                            pParameter.PredictedValue = (-10.851 + 6.64 * (Patient.Height / 100) - 0.0408 * (double)PatientAge * (Patient.Height / 100) + 1.7293 * Math.Log((double)PatientAge)) * 0.95 / (-10.851 + 6.64 * (Patient.Height / 100) - 0.0408 * (double)PatientAge * (Patient.Height / 100) + 1.7293 * Math.Log((double)PatientAge)) * 100;
+                            pParameter.PredictedValue = (-10.851 + 6.64 * (Patient.Height / 100) - 0.0408 * PatientAge * (Patient.Height / 100) + 1.7293 * Math.Log(PatientAge)) * 0.95 / (-10.851 + 6.64 * (Patient.Height / 100) - 0.0408 * PatientAge * (Patient.Height / 100) + 1.7293 * Math.Log(PatientAge)) * 100;
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else
@@ -848,12 +848,12 @@ namespace TordaTix
                     {
                         if (PatientAge <= 17)
                         {
-                            pParameter.PredictedValue = Math.Pow(2.7183, (-1.142 + 1.259 * (Patient.Height / 100) + 0.00407 * (double)PatientAge * Math.Sqrt(Patient.Weight)));
+                            pParameter.PredictedValue = Math.Pow(2.7183, (-1.142 + 1.259 * (Patient.Height / 100) + 0.00407 * PatientAge * Math.Sqrt(Patient.Weight)));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else if (PatientAge <= 69)   // 69 años fijo
                         {
-                            pParameter.PredictedValue = (-11.606 + 8.172 * (Patient.Height / 100) - 0.0339 * (double)PatientAge * (Patient.Height / 100) + 1.2869 * Math.Log((double)PatientAge));
+                            pParameter.PredictedValue = (-11.606 + 8.172 * (Patient.Height / 100) - 0.0339 * PatientAge * (Patient.Height / 100) + 1.2869 * Math.Log(PatientAge));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
                         }
@@ -869,12 +869,12 @@ namespace TordaTix
 
                         if (PatientAge <= 15)
                         {
-                            pParameter.PredictedValue = Math.Pow(2.7183, -3.842 + 4.1632 * (Math.Sqrt(Patient.Height / 100)) + 0.1341 * Math.Sqrt((double)PatientAge) - 1.614 * (Patient.Height / 100) / Math.Sqrt(Patient.Weight));
+                            pParameter.PredictedValue = Math.Pow(2.7183, -3.842 + 4.1632 * (Math.Sqrt(Patient.Height / 100)) + 0.1341 * Math.Sqrt(PatientAge) - 1.614 * (Patient.Height / 100) / Math.Sqrt(Patient.Weight));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else if (PatientAge <= 69) // 69 años fijo
                         {
-                            pParameter.PredictedValue = (-10.851 + 6.64 * (Patient.Height / 100) - 0.0408 * (double)PatientAge * (Patient.Height / 100) + 1.7293 * Math.Log(PatientAge));
+                            pParameter.PredictedValue = (-10.851 + 6.64 * (Patient.Height / 100) - 0.0408 * PatientAge * (Patient.Height / 100) + 1.7293 * Math.Log(PatientAge));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
                         }
@@ -897,12 +897,12 @@ namespace TordaTix
                     {
                         if (PatientAge <= 17)
                         {
-                            pParameter.PredictedValue = Math.Pow(2.7183, (-1.142 + 1.259 * (Patient.Height / 100) + 0.00407 * (double)PatientAge * Math.Sqrt(Patient.Weight)));
+                            pParameter.PredictedValue = Math.Pow(2.7183, (-1.142 + 1.259 * (Patient.Height / 100) + 0.00407 * PatientAge * Math.Sqrt(Patient.Weight)));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else if (PatientAge <= 69)   // 69 años fijo
                         {
-                            pParameter.PredictedValue = (-11.606 + 8.172 * (Patient.Height / 100) - 0.0339 * (double)PatientAge * (Patient.Height / 100) + 1.2869 * Math.Log((double)PatientAge));
+                            pParameter.PredictedValue = (-11.606 + 8.172 * (Patient.Height / 100) - 0.0339 * PatientAge * (Patient.Height / 100) + 1.2869 * Math.Log(PatientAge));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
                         }
@@ -919,12 +919,12 @@ namespace TordaTix
                     {
                         if (PatientAge <= 15)
                         {
-                            pParameter.PredictedValue = Math.Pow(2.7183, -3.842 + 4.1632 * (Math.Sqrt(Patient.Height / 100)) + 0.1341 * Math.Sqrt((double)PatientAge) - 1.614 * (Patient.Height / 100) / Math.Sqrt(Patient.Weight));
+                            pParameter.PredictedValue = Math.Pow(2.7183, -3.842 + 4.1632 * (Math.Sqrt(Patient.Height / 100)) + 0.1341 * Math.Sqrt(PatientAge) - 1.614 * (Patient.Height / 100) / Math.Sqrt(Patient.Weight));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else if (PatientAge <= 69)    //69 años fijo
                         {
-                            pParameter.PredictedValue = (-10.851 + 6.64 * (Patient.Height / 100) - 0.0408 * (double)PatientAge * (Patient.Height / 100) + 1.7293 * Math.Log(PatientAge));
+                            pParameter.PredictedValue = (-10.851 + 6.64 * (Patient.Height / 100) - 0.0408 * PatientAge * (Patient.Height / 100) + 1.7293 * Math.Log(PatientAge));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else
@@ -947,12 +947,12 @@ namespace TordaTix
                     {
                         if (PatientAge <= 17)
                         {
-                            pParameter.PredictedValue = Math.Pow(2.7183, (-1.142 + 1.259 * (Patient.Height / 100) + 0.00407 * (double)PatientAge * Math.Sqrt(Patient.Weight))) + 1.3730 - 0.01494 * Patient.Height;
+                            pParameter.PredictedValue = Math.Pow(2.7183, (-1.142 + 1.259 * (Patient.Height / 100) + 0.00407 * PatientAge * Math.Sqrt(Patient.Weight))) + 1.3730 - 0.01494 * Patient.Height;
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else if (PatientAge <= 69) //69 años fijo
                         {
-                            pParameter.PredictedValue = (-11.606 + 8.172 * (Patient.Height / 100) - 0.0339 * (double)PatientAge * (Patient.Height / 100) + 1.2869 * Math.Log((double)PatientAge)) - 1 - 0.00428 * Patient.Height + 0.0150 * (double)PatientAge;
+                            pParameter.PredictedValue = (-11.606 + 8.172 * (Patient.Height / 100) - 0.0339 * PatientAge * (Patient.Height / 100) + 1.2869 * Math.Log(PatientAge)) - 1 - 0.00428 * Patient.Height + 0.0150 * PatientAge;
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
                         }
@@ -967,12 +967,12 @@ namespace TordaTix
                     {
                         if (PatientAge <= 15)
                         {
-                            pParameter.PredictedValue = Math.Pow(2.7183, -3.842 + 4.1632 * (Math.Sqrt(Patient.Height / 100)) + 0.1341 * Math.Sqrt((double)PatientAge) - 1.614 * (Patient.Height / 100) / Math.Sqrt(Patient.Weight)) - 9.3716 + 0.14152 * Patient.Height - 0.000602 * Math.Pow(Patient.Height, 2) - 1.0519 + 0.0127 * Patient.Height;
+                            pParameter.PredictedValue = Math.Pow(2.7183, -3.842 + 4.1632 * (Math.Sqrt(Patient.Height / 100)) + 0.1341 * Math.Sqrt(PatientAge) - 1.614 * (Patient.Height / 100) / Math.Sqrt(Patient.Weight)) - 9.3716 + 0.14152 * Patient.Height - 0.000602 * Math.Pow(Patient.Height, 2) - 1.0519 + 0.0127 * Patient.Height;
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else if (PatientAge <= 69)    // 69 años fijo
                         {
-                            pParameter.PredictedValue = (-10.851 + 6.64 * (Patient.Height / 100) - 0.0408 * (double)PatientAge * (Patient.Height / 100) + 1.7293 * Math.Log((double)PatientAge)) - 0.14 - 0.01028 * Patient.Height + 0.013 * (double)PatientAge;
+                            pParameter.PredictedValue = (-10.851 + 6.64 * (Patient.Height / 100) - 0.0408 * PatientAge * (Patient.Height / 100) + 1.7293 * Math.Log(PatientAge)) - 0.14 - 0.01028 * Patient.Height + 0.013 * PatientAge;
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
                         }
@@ -996,12 +996,12 @@ namespace TordaTix
                     {
                         if (PatientAge <= 17)
                         {
-                            pParameter.PredictedValue = Math.Pow(2.7183, (-1.142 + 1.259 * (Patient.Height / 100) + 0.00407 * (double)PatientAge * Math.Sqrt(Patient.Weight)));
+                            pParameter.PredictedValue = Math.Pow(2.7183, (-1.142 + 1.259 * (Patient.Height / 100) + 0.00407 * PatientAge * Math.Sqrt(Patient.Weight)));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else if (PatientAge <= 69) //69 años fijo
                         {
-                            pParameter.PredictedValue = (-11.606 + 8.172 * (Patient.Height / 100) - 0.0339 * (double)PatientAge * (Patient.Height / 100) + 1.2869 * Math.Log((double)PatientAge));
+                            pParameter.PredictedValue = (-11.606 + 8.172 * (Patient.Height / 100) - 0.0339 * PatientAge * (Patient.Height / 100) + 1.2869 * Math.Log(PatientAge));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
                         }
@@ -1017,12 +1017,12 @@ namespace TordaTix
                     {
                         if (PatientAge <= 15)
                         {
-                            pParameter.PredictedValue = Math.Pow(2.7183, -3.842 + 4.1632 * (Math.Sqrt(Patient.Height / 100)) + 0.1341 * Math.Sqrt((double)PatientAge) - 1.614 * (Patient.Height / 100) / Math.Sqrt(Patient.Weight));
+                            pParameter.PredictedValue = Math.Pow(2.7183, -3.842 + 4.1632 * (Math.Sqrt(Patient.Height / 100)) + 0.1341 * Math.Sqrt(PatientAge) - 1.614 * (Patient.Height / 100) / Math.Sqrt(Patient.Weight));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else if (PatientAge <= 69)   // 69 años fijo
                         {
-                            pParameter.PredictedValue = (-10.851 + 6.64 * (Patient.Height / 100) - 0.0408 * (double)PatientAge * (Patient.Height / 100) + 1.7293 * Math.Log((double)PatientAge));
+                            pParameter.PredictedValue = (-10.851 + 6.64 * (Patient.Height / 100) - 0.0408 * PatientAge * (Patient.Height / 100) + 1.7293 * Math.Log(PatientAge));
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else
@@ -1049,7 +1049,7 @@ namespace TordaTix
                         }
                         else if (PatientAge <= 69)
                         {
-                            pParameter.PredictedValue = 1.0000 + 0.00428 * Patient.Height - 0.0150 * (double)PatientAge;
+                            pParameter.PredictedValue = 1.0000 + 0.00428 * Patient.Height - 0.0150 * PatientAge;
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
                         }
@@ -1070,7 +1070,7 @@ namespace TordaTix
                         }
                         else if (PatientAge <= 69)
                         {
-                            pParameter.PredictedValue = 0.1400 + 0.01028 * Patient.Height - 0.0130 * (double)PatientAge;
+                            pParameter.PredictedValue = 0.1400 + 0.01028 * Patient.Height - 0.0130 * PatientAge;
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
                         }
@@ -1095,7 +1095,7 @@ namespace TordaTix
                     {
                         if (PatientAge >= 18 && PatientAge <= 69) //69 años fijo
                         {
-                            pParameter.PredictedValue = -4.8690 + 0.8418800 * Patient.Height - 0.68503 * (double)PatientAge;
+                            pParameter.PredictedValue = -4.8690 + 0.8418800 * Patient.Height - 0.68503 * PatientAge;
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else
@@ -1110,7 +1110,7 @@ namespace TordaTix
                     {
                         if (PatientAge >= 16 && PatientAge <= 69) //69 años fijo
                         {
-                            pParameter.PredictedValue = -37.948 + 1.1926 * Patient.Height - 0.81621 * (double)PatientAge;
+                            pParameter.PredictedValue = -37.948 + 1.1926 * Patient.Height - 0.81621 * PatientAge;
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else
@@ -1132,12 +1132,12 @@ namespace TordaTix
                     {
                         if (PatientAge <= 17)
                         {
-                            pParameter.PredictedValue = Math.Pow(2.7183, (-0.214 + 0.921 * (Patient.Height / 100) + 0.0467 * (double)PatientAge + 0.0020 * Patient.Weight)) * 60;
+                            pParameter.PredictedValue = Math.Pow(2.7183, (-0.214 + 0.921 * (Patient.Height / 100) + 0.0467 * PatientAge + 0.0020 * Patient.Weight)) * 60;
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else if (PatientAge <= 69)  // 69 años fijo
                         {
-                            pParameter.PredictedValue = Math.Pow((1.798 + 2.311 * Math.Log(Patient.Height / 100) + 0.0159 * (double)PatientAge - 0.000248 * Math.Pow((double)PatientAge, 2)), 2) * 60;
+                            pParameter.PredictedValue = Math.Pow((1.798 + 2.311 * Math.Log(Patient.Height / 100) + 0.0159 * PatientAge - 0.000248 * Math.Pow(PatientAge, 2)), 2) * 60;
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
                         }
@@ -1157,7 +1157,7 @@ namespace TordaTix
                         }
                         else if (PatientAge <= 69)  // 69 años fijo 
                         {
-                            pParameter.PredictedValue = Math.Pow((1.832 + 1.838 * Math.Log(Patient.Height / 100) + 0.0078 * (double)PatientAge - 0.000172 * Math.Pow((double)PatientAge, 2)), 2) * 60;
+                            pParameter.PredictedValue = Math.Pow((1.832 + 1.838 * Math.Log(Patient.Height / 100) + 0.0078 * PatientAge - 0.000172 * Math.Pow(PatientAge, 2)), 2) * 60;
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
                         }
@@ -1179,12 +1179,12 @@ namespace TordaTix
                     {
                         if (PatientAge <= 17)
                         {
-                            pParameter.PredictedValue = Math.Pow(2.7183, (-0.214 + 0.921 * (Patient.Height / 100) + 0.0467 * (double)PatientAge + 0.0020 * Patient.Weight)) * 60;
+                            pParameter.PredictedValue = Math.Pow(2.7183, (-0.214 + 0.921 * (Patient.Height / 100) + 0.0467 * PatientAge + 0.0020 * Patient.Weight)) * 60;
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         }
                         else if (PatientAge <= 69)  // 69 años fijo
                         {
-                            pParameter.PredictedValue = Math.Pow((1.798 + 2.311 * Math.Log(Patient.Height / 100) + 0.0159 * (double)PatientAge - 0.000248 * Math.Pow((double)PatientAge, 2)), 2) * 60; ;
+                            pParameter.PredictedValue = Math.Pow((1.798 + 2.311 * Math.Log(Patient.Height / 100) + 0.0159 * PatientAge - 0.000248 * Math.Pow(PatientAge, 2)), 2) * 60; ;
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
                         }
@@ -1206,7 +1206,7 @@ namespace TordaTix
                         }
                         else if (PatientAge <= 69) // 69 años fijo
                         {
-                            pParameter.PredictedValue = Math.Pow((1.832 + 1.838 * Math.Log(Patient.Height / 100) + 0.0078 * (double)PatientAge - 0.000172 * Math.Pow((double)PatientAge, 2)), 2) * 60; ;
+                            pParameter.PredictedValue = Math.Pow((1.832 + 1.838 * Math.Log(Patient.Height / 100) + 0.0078 * PatientAge - 0.000172 * Math.Pow(PatientAge, 2)), 2) * 60; ;
                             pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
                         }
@@ -1257,10 +1257,10 @@ namespace TordaTix
 
             if (pParameter.MeasuredValue != 0)
             {
-                pParameter.MeasuredValue = pParameter.MeasuredValue < (double)PatientAge ? (double)PatientAge : pParameter.MeasuredValue;
+                pParameter.MeasuredValue = pParameter.MeasuredValue < PatientAge ? PatientAge : pParameter.MeasuredValue;
                 pParameter.MeasuredValue = pParameter.MeasuredValue > 95 ?  95: pParameter.MeasuredValue ;
             }
-            pParameter.PredictedValue = (double)PatientAge;
+            pParameter.PredictedValue = PatientAge;
         }
 
 

@@ -2262,7 +2262,7 @@ namespace TordaTix
                 // Lung age is never stored below the real age. A 60-year-old whose equation gives
                 // 53.45 is stored as 60, and any negative rounded result is likewise raised to the
                 // patient's age.
-                pParameter.MeasuredValue = pParameter.MeasuredValue < PatientAge ? (double)PatientAge : pParameter.MeasuredValue;
+                pParameter.MeasuredValue = pParameter.MeasuredValue < PatientAge ? PatientAge : pParameter.MeasuredValue;
                 // The cap of 95 is applied after the raise, so a 97-year-old with any non-zero
                 // result ends at 95, below the real age.
                 pParameter.MeasuredValue = pParameter.MeasuredValue > 95 ? 95 : pParameter.MeasuredValue;

@@ -507,7 +507,7 @@ namespace TordaTix
                         // × 0.0075) ≈ 19.5, so within this band it still rises with each year.
                         // Height 160, age 15: −4.4009 + 3.888 + 4.3845 − 1.6875 = 2.1841. The
                         // offset 1.184729 = 1.645 × 0.7202.
-                        pParameter.PredictedValue = (-4.4009 + 0.0243 * Patient.Height + 0.2923 * PatientAge - 0.0075 * Math.Pow((double)PatientAge, 2));
+                        pParameter.PredictedValue = (-4.4009 + 0.0243 * Patient.Height + 0.2923 * PatientAge - 0.0075 * Math.Pow(PatientAge, 2));
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue - 1.184729;
                         if (pParameter.MeasuredValue > 0)

@@ -103,7 +103,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                         // The divisor is fixed at 0.11: a measurement 0.22 below the prediction
                         // scores -2.0 at any height.
                         pParameter.zScoreValue =
-                            (double)(pParameter.MeasuredValue - pParameter.PredictedValue) / 0.11;
+                            (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.11;
                     }
                 }
                 else if ((int)PatientAge > 18 && (int)PatientAge < 20)
@@ -186,7 +186,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                     if (pParameter.MeasuredValue > 0)
                     {
                         pParameter.zScoreValue =
-                            (double)(pParameter.MeasuredValue - pParameter.PredictedValue) / 0.1145;
+                            (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.1145;
                     }
                 }
                 else
@@ -261,7 +261,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                     if (pParameter.MeasuredValue > 0)
                     {
                         pParameter.zScoreValue =
-                            (double)(pParameter.MeasuredValue - pParameter.PredictedValue) / 0.113;
+                            (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.113;
                     }
                 }
                 else if ((int)PatientAge > 18 && (int)PatientAge < 20)
@@ -340,7 +340,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                     if (pParameter.MeasuredValue > 0)
                     {
                         pParameter.zScoreValue =
-                            (double)(pParameter.MeasuredValue - pParameter.PredictedValue) / 0.1149;
+                            (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.1149;
                     }
                 }
                 else
@@ -537,7 +537,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                     if (pParameter.MeasuredValue > 0)
                     {
                         pParameter.zScoreValue =
-                            (double)(pParameter.MeasuredValue - pParameter.PredictedValue) / 0.224;
+                            (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.224;
                     }
                 }
                 else if ((int)PatientAge > 18 && (int)PatientAge < 20)
@@ -619,7 +619,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                         // A measurement 0.4488 below the prediction scores exactly -2.0 with this
                         // divisor.
                         pParameter.zScoreValue =
-                            (double)(pParameter.MeasuredValue - pParameter.PredictedValue) / 0.2244;
+                            (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.2244;
                     }
                 }
                 else
@@ -685,7 +685,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                         // Dividing by 0.066 and then by 100 is the same as dividing by 6.6. A
                         // prediction of 85 with a measurement of 80 gives -5 / 6.6 ≈ -0.76.
                         pParameter.zScoreValue =
-                            (double)(pParameter.MeasuredValue - pParameter.PredictedValue) / 0.066 / 100;
+                            (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.066 / 100;
                     }
                 }
                 else
@@ -720,7 +720,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                     if (pParameter.MeasuredValue > 0)
                     {
                         pParameter.zScoreValue =
-                            (double)(pParameter.MeasuredValue - pParameter.PredictedValue) / 0.063 / 100;
+                            (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.063 / 100;
                     }
                 }
                 else
@@ -782,7 +782,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                     if (pParameter.MeasuredValue > 0)
                     {
                         pParameter.zScoreValue =
-                            (double)(pParameter.MeasuredValue - pParameter.PredictedValue) / 0.11;
+                            (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.11;
                     }
                 }
                 else if ((int)PatientAge > 18 && (int)PatientAge < 20)
@@ -855,7 +855,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                     if (pParameter.MeasuredValue > 0)
                     {
                         pParameter.zScoreValue =
-                            (double)(pParameter.MeasuredValue - pParameter.PredictedValue) / 0.1145;
+                            (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.1145;
                     }
                 }
                 else
@@ -925,7 +925,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                     if (pParameter.MeasuredValue > 0)
                     {
                         pParameter.zScoreValue =
-                            (double)(pParameter.MeasuredValue - pParameter.PredictedValue) / 0.11;
+                            (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.11;
                     }
                 }
                 else if ((int)PatientAge > 18 && (int)PatientAge < 20)
@@ -996,7 +996,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                     if (pParameter.MeasuredValue > 0)
                     {
                         pParameter.zScoreValue =
-                            (double)(pParameter.MeasuredValue - pParameter.PredictedValue) / 0.1145;
+                            (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.1145;
                     }
                 }
                 else
@@ -1043,7 +1043,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                     if (pParameter.MeasuredValue > 0)
                     {
                         pParameter.zScoreValue =
-                            (double)(pParameter.MeasuredValue - pParameter.PredictedValue) / 0.066 / 100;
+                            (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.066 / 100;
                     }
                 }
                 else
@@ -1075,7 +1075,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                     if (pParameter.MeasuredValue > 0)
                     {
                         pParameter.zScoreValue =
-                            (double)(pParameter.MeasuredValue - pParameter.PredictedValue) / 0.063 / 100;
+                            (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.063 / 100;
                     }
                 }
                 else
@@ -1172,7 +1172,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                     if (pParameter.MeasuredValue > 0)
                     {
                         pParameter.zScoreValue =
-                            (double)(pParameter.MeasuredValue - pParameter.PredictedValue) / 0.11;
+                            (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.11;
                     }
                 }
                 else if ((int)PatientAge > 18 && (int)PatientAge < 20)
@@ -1239,7 +1239,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                     if (pParameter.MeasuredValue > 0)
                     {
                         pParameter.zScoreValue =
-                            (double)(pParameter.MeasuredValue - pParameter.PredictedValue) / 0.1145;
+                            (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.1145;
                     }
                 }
                 else
@@ -1302,7 +1302,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                     if (pParameter.MeasuredValue > 0)
                     {
                         pParameter.zScoreValue =
-                            (double)(pParameter.MeasuredValue - pParameter.PredictedValue) / 0.113;
+                            (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.113;
                     }
                 }
                 else if ((int)PatientAge > 18 && (int)PatientAge < 20)
@@ -1368,7 +1368,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                     if (pParameter.MeasuredValue > 0)
                     {
                         pParameter.zScoreValue =
-                            (double)(pParameter.MeasuredValue - pParameter.PredictedValue) / 0.1149;
+                            (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.1149;
                     }
                 }
                 else
@@ -1413,7 +1413,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                     if (pParameter.MeasuredValue > 0)
                     {
                         pParameter.zScoreValue =
-                            (double)(pParameter.MeasuredValue - pParameter.PredictedValue) / 0.066 / 100;
+                            (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.066 / 100;
                     }
                 }
                 else
@@ -1443,7 +1443,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                     if (pParameter.MeasuredValue > 0)
                     {
                         pParameter.zScoreValue =
-                            (double)(pParameter.MeasuredValue - pParameter.PredictedValue) / 0.063 / 100;
+                            (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.063 / 100;
                     }
                 }
                 else
@@ -1571,7 +1571,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                     if (pParameter.MeasuredValue > 0)
                     {
                         pParameter.zScoreValue =
-                            (double)(pParameter.MeasuredValue - pParameter.PredictedValue) / 0.066 / 100;
+                            (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.066 / 100;
                     }
                 }
                 else
@@ -1601,7 +1601,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                     if (pParameter.MeasuredValue > 0)
                     {
                         pParameter.zScoreValue =
-                            (double)(pParameter.MeasuredValue - pParameter.PredictedValue) / 0.063 / 100;
+                            (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.063 / 100;
                     }
                 }
                 else
@@ -1689,7 +1689,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                     if (pParameter.MeasuredValue > 0)
                     {
                         pParameter.zScoreValue =
-                            (double)(pParameter.MeasuredValue - pParameter.PredictedValue) / 0.11;
+                            (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.11;
                     }
                 }
                 else if ((int)PatientAge > 18 && (int)PatientAge < 20)
@@ -1755,7 +1755,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                     if (pParameter.MeasuredValue > 0)
                     {
                         pParameter.zScoreValue =
-                            (double)(pParameter.MeasuredValue - pParameter.PredictedValue) / 0.1145;
+                            (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.1145;
                     }
                 }
                 else
@@ -1814,7 +1814,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                     if (pParameter.MeasuredValue > 0)
                     {
                         pParameter.zScoreValue =
-                            (double)(pParameter.MeasuredValue - pParameter.PredictedValue) / 0.11;
+                            (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.11;
                     }
                 }
                 else if ((int)PatientAge > 18 && (int)PatientAge < 20)
@@ -1880,7 +1880,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                     if (pParameter.MeasuredValue > 0)
                     {
                         pParameter.zScoreValue =
-                            (double)(pParameter.MeasuredValue - pParameter.PredictedValue) / 0.1145;
+                            (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.1145;
                     }
                 }
                 else
@@ -2045,7 +2045,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                     if (pParameter.MeasuredValue > 0)
                     {
                         pParameter.zScoreValue =
-                            (double)(pParameter.MeasuredValue - pParameter.PredictedValue) / 0.11;
+                            (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.11;
                     }
                 }
                 else if ((int)PatientAge > 18 && (int)PatientAge < 20)
@@ -2111,7 +2111,7 @@ internal class Nhanes_III_Wang_Caucasian : BasePredicted
                     if (pParameter.MeasuredValue > 0)
                     {
                         pParameter.zScoreValue =
-                            (double)(pParameter.MeasuredValue - pParameter.PredictedValue) / 0.1145;
+                            (pParameter.MeasuredValue - pParameter.PredictedValue) / 0.1145;
                     }
                 }
                 else

@@ -95,7 +95,7 @@ namespace TordaTix
                         // H^1.31·A^0.317·W^0.3529 times a constant; a weight of 0 makes Math.Log
                         // return −Infinity and drives the prediction to 0, and a negative weight
                         // gives NaN.
-                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log((double)Patient.Height) * 1.31 + Math.Log((double)PatientAge) * 0.317 + Math.Log(Patient.Weight) * 0.3529 - 7.6487);
+                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 1.31 + Math.Log(PatientAge) * 0.317 + Math.Log(Patient.Weight) * 0.3529 - 7.6487);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         // LLN at 81 % of the corrected prediction, so the z divisor below is
                         // pred·0.19.
@@ -146,7 +146,7 @@ namespace TordaTix
                         // Girls 6–14 use a linear fit in height, age and weight rather than a
                         // power law. Height 140, age 10, weight 35: −2.2197 + 3.3838 + 0.561 +
                         // 0.35 = 2.0751.
-                        pParameter.PredictedValue = -2.2197 + ((double)Patient.Height * 0.02417) + ((double)PatientAge * 0.0561) + (Patient.Weight * 0.01);
+                        pParameter.PredictedValue = -2.2197 + (Patient.Height * 0.02417) + (PatientAge * 0.0561) + (Patient.Weight * 0.01);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         // Fixed-offset LLN in this band, 1.5981 for the example; the z divisor
                         // below is the same 0.477.
@@ -163,7 +163,7 @@ namespace TordaTix
                         // Power law in height, age and weight for ages 15–19; a non-positive age
                         // or weight breaks the logarithm in the same way as for the males' young
                         // band.
-                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log((double)Patient.Height) * 1.7374 + Math.Log((double)PatientAge) * 0.2823 + Math.Log((double)Patient.Weight) * 0.1491 - 9.0562);
+                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 1.7374 + Math.Log(PatientAge) * 0.2823 + Math.Log(Patient.Weight) * 0.1491 - 9.0562);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         // (1 − 0.13) is 87 % of the prediction, and the z divisor below is the
                         // matching pred·0.13.
@@ -180,7 +180,7 @@ namespace TordaTix
                     {
                         // Adult female linear fit. Height 165, age 40: −2.848 + 7.2765 − 0.756 =
                         // 3.6725.
-                        pParameter.PredictedValue = -2.848 + 0.0441 * Patient.Height - 0.0189 * (double)PatientAge;
+                        pParameter.PredictedValue = -2.848 + 0.0441 * Patient.Height - 0.0189 * PatientAge;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         // LLN 0.64 below the prediction, 3.0325 for the example; the z-score
                         // divides by the same constant.
@@ -220,7 +220,7 @@ namespace TordaTix
                     {
                         // Height-only power law for boys 6–14. Height 140: 4.9416·2.5431 ≈ 12.567,
                         // minus 11.8832 ≈ 0.684, giving about 1.982.
-                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log((double)Patient.Height) * 2.5431 - 11.8832);
+                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 2.5431 - 11.8832);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         // LLN at 80 %, about 1.585 for the example; the z divisor below is
                         // pred·0.2.
@@ -236,7 +236,7 @@ namespace TordaTix
                     {
                         // Males 15–24: height, age and weight powers like the FVC equation for
                         // this band, with smaller exponents.
-                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log((double)Patient.Height) * 1.2158 + Math.Log((double)PatientAge) * 0.19 + Math.Log(Patient.Weight) * 0.3077 - 6.683);
+                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 1.2158 + Math.Log(PatientAge) * 0.19 + Math.Log(Patient.Weight) * 0.3077 - 6.683);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         // LLN at 82 % of the prediction; the z divisor below is pred·0.18.
                         pParameter.LlnValue = pParameter.PredictedValue * 0.82;
@@ -277,7 +277,7 @@ namespace TordaTix
                     {
                         // Girls 6–14 linear fit with weight. The FVC example inputs (140, 10, 35)
                         // give −2.124 + 3.2704 + 0.499 + 0.28 = 1.9254.
-                        pParameter.PredictedValue = -2.124 + ((double)Patient.Height * 0.02336) + ((double)PatientAge * 0.0499) + ((double)Patient.Weight * 0.008);
+                        pParameter.PredictedValue = -2.124 + (Patient.Height * 0.02336) + (PatientAge * 0.0499) + (Patient.Weight * 0.008);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         // LLN 0.429 below the prediction; the z-score divides by the same 0.429.
                         pParameter.LlnValue = pParameter.PredictedValue - 0.429;
@@ -291,7 +291,7 @@ namespace TordaTix
                     if (PatientAge <= 19)
                     {
                         // Girls 15–19: power law in height, age and weight with FEV1 exponents.
-                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log((double)Patient.Height) * 1.9293 + Math.Log((double)PatientAge) * 0.2255 + Math.Log(Patient.Weight) * 0.1105 - 9.81);
+                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 1.9293 + Math.Log(PatientAge) * 0.2255 + Math.Log(Patient.Weight) * 0.1105 - 9.81);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         // LLN at 87 %, matched by the pred·0.13 divisor below.
                         pParameter.LlnValue = pParameter.PredictedValue * (1 - 0.13);
@@ -306,7 +306,7 @@ namespace TordaTix
                     {
                         // Adult female FEV1. Height 165, age 40: −1.353 + 5.181 − 0.812 = 3.016;
                         // ELA inverts this same line for women.
-                        pParameter.PredictedValue = -1.353 + 0.0314 * (double)Patient.Height - 0.0203 * (double)PatientAge;
+                        pParameter.PredictedValue = -1.353 + 0.0314 * Patient.Height - 0.0203 * PatientAge;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         // Fixed 0.61 offset, equal to the z divisor below.
                         pParameter.LlnValue = pParameter.PredictedValue - 0.61;
@@ -346,7 +346,7 @@ namespace TordaTix
                         // Roughly H^0.83·A^−0.114·e^−1.432: rises with height, falls slowly with
                         // age. Height 175, age 40: 0.83·5.1648 − 0.114·3.6889 − 1.432 ≈ 2.4343,
                         // giving about 11.41.
-                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log((double)Patient.Height) * 0.83 - Math.Log((double)PatientAge) * 0.114 - 1.432);
+                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 0.83 - Math.Log(PatientAge) * 0.114 - 1.432);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         // LLN at 76 % of the corrected prediction; the z divisor below is the
                         // matching 24 %.
@@ -376,7 +376,7 @@ namespace TordaTix
                         // Steeper height exponent and lower intercept than the male equation.
                         // Height 165, age 40: 1.442·5.1059 − 0.125·3.6889 − 4.863 ≈ 2.0387, giving
                         // about 7.68.
-                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 1.442 - Math.Log((double)PatientAge) * 0.125 - 4.863);
+                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 1.442 - Math.Log(PatientAge) * 0.125 - 4.863);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         // Same 76/24 split between LLN and z divisor as the male band.
                         pParameter.LlnValue = pParameter.PredictedValue * 0.76;
@@ -412,7 +412,7 @@ namespace TordaTix
                     {
                         // Age-only power law e^4.462·A^−1.071, so height has no effect for men.
                         // Age 40: 4.462 − 1.071·3.6889 ≈ 0.5112, giving about 1.667.
-                        pParameter.PredictedValue = Math.Pow(2.7183, 4.462 - Math.Log((double)PatientAge) * 1.071);
+                        pParameter.PredictedValue = Math.Pow(2.7183, 4.462 - Math.Log(PatientAge) * 1.071);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         // LLN at 60 %, about 1.000 for the example, with a 40 % z divisor.
                         pParameter.LlnValue = pParameter.PredictedValue * 0.6;
@@ -438,7 +438,7 @@ namespace TordaTix
                     {
                         // Women: height and age powers. Height 165, age 40: 1.097·5.1059 −
                         // 0.952·3.6889 − 1.922 ≈ 0.1674, giving about 1.182.
-                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 1.097 - Math.Log((double)PatientAge) * 0.952 - 1.922);
+                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 1.097 - Math.Log(PatientAge) * 0.952 - 1.922);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         // LLN at 53 %, about 0.627 for the example; the z divisor below is
                         // pred·0.47.
@@ -502,7 +502,7 @@ namespace TordaTix
                     {
                         // Age-only for adult men. Age 40: 3.93 − 0.687·3.6889 ≈ 1.3957, giving
                         // about 4.038, with an LLN of about 2.382 at 59 %.
-                        pParameter.PredictedValue = Math.Pow(2.7183, 3.93 - Math.Log((double)PatientAge) * 0.687);
+                        pParameter.PredictedValue = Math.Pow(2.7183, 3.93 - Math.Log(PatientAge) * 0.687);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue * 0.59;
 
@@ -527,7 +527,7 @@ namespace TordaTix
                     {
                         // Girls 6–14 and 15–19 share this power law in height and age; only their
                         // LLN percentages differ, 74 % here and 91 % in the next band.
-                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 2.0561 + (Math.Log((double)PatientAge) * 0.2791) - 9.9287);
+                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 2.0561 + (Math.Log(PatientAge) * 0.2791) - 9.9287);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue * 0.74;
 
@@ -544,7 +544,7 @@ namespace TordaTix
                         // Same prediction as the band above but with a 91 % LLN. The divisor
                         // shrinks from pred·0.26 to pred·0.09, so the same shortfall gives a
                         // z-score about 2.9 times larger.
-                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 2.0561 + (Math.Log((double)PatientAge) * 0.2791) - 9.9287);
+                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 2.0561 + (Math.Log(PatientAge) * 0.2791) - 9.9287);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue * 0.91;
 
@@ -558,7 +558,7 @@ namespace TordaTix
                     {
                         // Adult women: height and age powers. Height 165, age 40: 0.998·5.1059 −
                         // 0.588·3.6889 − 1.852 ≈ 1.0747, giving about 2.929.
-                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 0.998 - Math.Log((double)PatientAge) * 0.588 - 1.852);
+                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 0.998 - Math.Log(PatientAge) * 0.588 - 1.852);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         // LLN at 57 %, about 1.670 for the example.
                         pParameter.LlnValue = pParameter.PredictedValue * 0.57;
@@ -734,7 +734,7 @@ namespace TordaTix
                     else
                     if (PatientAge <= 24)
                     {
-                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log((double)Patient.Height) * 1.31 + Math.Log((double)PatientAge) * 0.317 + Math.Log(Patient.Weight) * 0.3529 - 7.6487);
+                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 1.31 + Math.Log(PatientAge) * 0.317 + Math.Log(Patient.Weight) * 0.3529 - 7.6487);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue * 0.81;
 
@@ -770,7 +770,7 @@ namespace TordaTix
                     else
                     if (PatientAge <= 14)
                     {
-                        pParameter.PredictedValue = -2.2197 + ((double)Patient.Height * 0.02417) + ((double)PatientAge * 0.0561) + (Patient.Weight * 0.01);
+                        pParameter.PredictedValue = -2.2197 + (Patient.Height * 0.02417) + (PatientAge * 0.0561) + (Patient.Weight * 0.01);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue - 0.477;
 
@@ -782,7 +782,7 @@ namespace TordaTix
                     else
                     if (PatientAge <= 19)
                     {
-                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log((double)Patient.Height) * 1.7374 + Math.Log((double)PatientAge) * 0.2823 + Math.Log((double)Patient.Weight) * 0.1491 - 9.0562);
+                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 1.7374 + Math.Log(PatientAge) * 0.2823 + Math.Log(Patient.Weight) * 0.1491 - 9.0562);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         // (1 − 0.13) equals the 0.87 written in VC, IVC, EVC and FIVC for this
                         // band.
@@ -797,7 +797,7 @@ namespace TordaTix
                     else
                     if (PatientAge <= 85)
                     {
-                        pParameter.PredictedValue = -2.848 + 0.0441 * Patient.Height - 0.0189 * (double)PatientAge;
+                        pParameter.PredictedValue = -2.848 + 0.0441 * Patient.Height - 0.0189 * PatientAge;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue - 0.64;
 
@@ -867,7 +867,7 @@ namespace TordaTix
                         // Adult men: the adult FVC line times 0.95. This band ends at 86, as in
                         // FVC, so men above 86 are delegated. Height 175, age 40:
                         // 5.0395·0.95 ≈ 4.7875.
-                        pParameter.PredictedValue = (-3.18 + 0.0517 * Patient.Height - 0.0207 * (double)PatientAge) * 0.95;
+                        pParameter.PredictedValue = (-3.18 + 0.0517 * Patient.Height - 0.0207 * PatientAge) * 0.95;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         // Offset 0.9·0.95 = 0.855 below the scaled prediction; 4.7875 gives
                         // 3.9325.
@@ -895,7 +895,7 @@ namespace TordaTix
                     {
                         // Girls 6–14: linear FVC fit times 0.95; the example 2.0751 becomes about
                         // 1.9713.
-                        pParameter.PredictedValue = (-2.2197 + ((double)Patient.Height * 0.02417) + ((double)PatientAge * 0.0561) + ((double)Patient.Weight * 0.01)) * 0.95;
+                        pParameter.PredictedValue = (-2.2197 + (Patient.Height * 0.02417) + (PatientAge * 0.0561) + (Patient.Weight * 0.01)) * 0.95;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         // Offset 0.477·0.95 = 0.45315.
                         pParameter.LlnValue = pParameter.PredictedValue - 0.477 * 0.95;
@@ -926,7 +926,7 @@ namespace TordaTix
                     if (PatientAge <= 85)
                     {
                         // Adult women: FVC line times 0.95; 3.6725 becomes about 3.4889.
-                        pParameter.PredictedValue = (-2.848 + 0.0441 * Patient.Height - 0.0189 * (double)PatientAge) * 0.95;
+                        pParameter.PredictedValue = (-2.848 + 0.0441 * Patient.Height - 0.0189 * PatientAge) * 0.95;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         // Offset 0.64·0.95 = 0.608, giving about 2.8809 for the example.
                         pParameter.LlnValue = pParameter.PredictedValue - 0.64 * 0.95;
@@ -1007,7 +1007,7 @@ namespace TordaTix
                     {
                         // Girls 6–14. Height 140, age 10, weight 35: 1.9254 and 2.0751 round to
                         // 1.93 and 2.08, giving about 92.79.
-                        pParameter.PredictedValue = (Math.Round(-2.124 + ((double)Patient.Height * 0.02336) + ((double)PatientAge * 0.0499) + ((double)Patient.Weight * 0.008), 2) / Math.Round(-2.2197 + ((double)Patient.Height * 0.02417) + ((double)PatientAge * 0.0561) + ((double)Patient.Weight * 0.01), 2)) * 100;
+                        pParameter.PredictedValue = (Math.Round(-2.124 + (Patient.Height * 0.02336) + (PatientAge * 0.0499) + (Patient.Weight * 0.008), 2) / Math.Round(-2.2197 + (Patient.Height * 0.02417) + (PatientAge * 0.0561) + (Patient.Weight * 0.01), 2)) * 100;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     else
@@ -1065,7 +1065,7 @@ namespace TordaTix
                     {
                         // Age-only power law for men. Age 40: 3.552 − 0.529·3.6889 ≈ 1.6006,
                         // giving about 4.956.
-                        pParameter.PredictedValue = Math.Pow(2.7183, 3.552 - Math.Log((double)PatientAge) * 0.529);
+                        pParameter.PredictedValue = Math.Pow(2.7183, 3.552 - Math.Log(PatientAge) * 0.529);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         // LLN at 60 %, with a 40 % z divisor.
                         pParameter.LlnValue = pParameter.PredictedValue * 0.6;
@@ -1090,7 +1090,7 @@ namespace TordaTix
                     {
                         // Women: height and age powers. Height 165, age 40: 0.839·5.1059 −
                         // 0.44·3.6889 − 1.369 ≈ 1.2918, giving about 3.639.
-                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 0.839 - Math.Log((double)PatientAge) * 0.44 - 1.369);
+                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 0.839 - Math.Log(PatientAge) * 0.44 - 1.369);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         // LLN at 56 %, about 2.038 for the example; the divisor below is
                         // pred·0.44.
@@ -1139,7 +1139,7 @@ namespace TordaTix
                     else
                     if (PatientAge <= 24)
                     {
-                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log((double)Patient.Height) * 1.31 + Math.Log((double)PatientAge) * 0.317 + Math.Log(Patient.Weight) * 0.3529 - 7.6487);
+                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 1.31 + Math.Log(PatientAge) * 0.317 + Math.Log(Patient.Weight) * 0.3529 - 7.6487);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue * 0.81;
 
@@ -1175,7 +1175,7 @@ namespace TordaTix
                     else
                     if (PatientAge <= 14)
                     {
-                        pParameter.PredictedValue = -2.2197 + ((double)Patient.Height * 0.02417) + ((double)PatientAge * 0.0561) + (Patient.Weight * 0.01);
+                        pParameter.PredictedValue = -2.2197 + (Patient.Height * 0.02417) + (PatientAge * 0.0561) + (Patient.Weight * 0.01);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue - 0.477;
 
@@ -1187,7 +1187,7 @@ namespace TordaTix
                     else
                     if (PatientAge <= 19)
                     {
-                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log((double)Patient.Height) * 1.7374 + Math.Log((double)PatientAge) * 0.2823 + Math.Log((double)Patient.Weight) * 0.1491 - 9.0562);
+                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 1.7374 + Math.Log(PatientAge) * 0.2823 + Math.Log(Patient.Weight) * 0.1491 - 9.0562);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         // 0.87 equals the (1 − 0.13) that FVC writes for this band.
                         pParameter.LlnValue = pParameter.PredictedValue * 0.87;
@@ -1200,7 +1200,7 @@ namespace TordaTix
                     else
                     if (PatientAge <= 85)
                     {
-                        pParameter.PredictedValue = -2.848 + 0.0441 * Patient.Height - 0.0189 * (double)PatientAge;
+                        pParameter.PredictedValue = -2.848 + 0.0441 * Patient.Height - 0.0189 * PatientAge;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue - 0.64;
 
@@ -1234,7 +1234,7 @@ namespace TordaTix
                     if (PatientAge <= 14)
                     {
                         // Boys' FEV1 power law; height 140 again gives about 1.982.
-                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log((double)Patient.Height) * 2.5431 - 11.8832);
+                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 2.5431 - 11.8832);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue * 0.8;
 
@@ -1246,7 +1246,7 @@ namespace TordaTix
                     else
                     if (PatientAge <= 24)
                     {
-                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log((double)Patient.Height) * 1.2158 + Math.Log((double)PatientAge) * 0.19 + Math.Log(Patient.Weight) * 0.3077 - 6.683);
+                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 1.2158 + Math.Log(PatientAge) * 0.19 + Math.Log(Patient.Weight) * 0.3077 - 6.683);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue * 0.82;
 
@@ -1282,7 +1282,7 @@ namespace TordaTix
                     else
                     if (PatientAge <= 14)
                     {
-                        pParameter.PredictedValue = -2.124 + ((double)Patient.Height * 0.02336) + ((double)PatientAge * 0.0499) + ((double)Patient.Weight * 0.008);
+                        pParameter.PredictedValue = -2.124 + (Patient.Height * 0.02336) + (PatientAge * 0.0499) + (Patient.Weight * 0.008);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         // Fixed 0.429 offset, as in FEV1 for girls 6–14.
                         pParameter.LlnValue = pParameter.PredictedValue - 0.429;
@@ -1295,7 +1295,7 @@ namespace TordaTix
                     else
                     if (PatientAge <= 19)
                     {
-                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log((double)Patient.Height) * 1.9293 + Math.Log((double)PatientAge) * 0.2255 + Math.Log(Patient.Weight) * 0.1105 - 9.81);
+                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 1.9293 + Math.Log(PatientAge) * 0.2255 + Math.Log(Patient.Weight) * 0.1105 - 9.81);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue * 0.87;
 
@@ -1307,7 +1307,7 @@ namespace TordaTix
                     else
                     if (PatientAge <= 85)
                     {
-                        pParameter.PredictedValue = -1.353 + 0.0314 * (double)Patient.Height - 0.0203 * (double)PatientAge;
+                        pParameter.PredictedValue = -1.353 + 0.0314 * Patient.Height - 0.0203 * PatientAge;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         // Fixed 0.61 offset, as in the adult female FEV1 band.
                         pParameter.LlnValue = pParameter.PredictedValue - 0.61;
@@ -1448,7 +1448,7 @@ namespace TordaTix
                     else
                     if (PatientAge <= 86)
                     {
-                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log((double)Patient.Height) * 0.83 - Math.Log((double)PatientAge) * 0.114 - 1.432);
+                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 0.83 - Math.Log(PatientAge) * 0.114 - 1.432);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         // Male LLN at 76 %, as in PEF.
                         pParameter.LlnValue = pParameter.PredictedValue * 0.76;
@@ -1472,7 +1472,7 @@ namespace TordaTix
                     else
                     if (PatientAge <= 85)
                     {
-                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 1.442 - Math.Log((double)PatientAge) * 0.125 - 4.863);
+                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 1.442 - Math.Log(PatientAge) * 0.125 - 4.863);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         // Women's LLN at 75 %, so the z divisor below is pred·0.25; the
                         // height-165, age-40 prediction of about 7.68 gives about 5.76.
@@ -1673,7 +1673,7 @@ namespace TordaTix
                     else
                     if (PatientAge <= 24)
                     {
-                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log((double)Patient.Height) * 1.31 + Math.Log((double)PatientAge) * 0.317 + Math.Log(Patient.Weight) * 0.3529 - 7.6487);
+                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 1.31 + Math.Log(PatientAge) * 0.317 + Math.Log(Patient.Weight) * 0.3529 - 7.6487);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue * 0.81;
 
@@ -1709,7 +1709,7 @@ namespace TordaTix
                     else
                     if (PatientAge <= 14)
                     {
-                        pParameter.PredictedValue = -2.2197 + ((double)Patient.Height * 0.02417) + ((double)PatientAge * 0.0561) + (Patient.Weight * 0.01);
+                        pParameter.PredictedValue = -2.2197 + (Patient.Height * 0.02417) + (PatientAge * 0.0561) + (Patient.Weight * 0.01);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue - 0.477;
 
@@ -1721,7 +1721,7 @@ namespace TordaTix
                     else
                     if (PatientAge <= 19)
                     {
-                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log((double)Patient.Height) * 1.7374 + Math.Log((double)PatientAge) * 0.2823 + Math.Log((double)Patient.Weight) * 0.1491 - 9.0562);
+                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 1.7374 + Math.Log(PatientAge) * 0.2823 + Math.Log(Patient.Weight) * 0.1491 - 9.0562);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         // 87 % LLN, matched by the pred·0.13 divisor below.
                         pParameter.LlnValue = pParameter.PredictedValue * 0.87;
@@ -1734,7 +1734,7 @@ namespace TordaTix
                     else
                     if (PatientAge <= 85)
                     {
-                        pParameter.PredictedValue = -2.848 + 0.0441 * Patient.Height - 0.0189 * (double)PatientAge;
+                        pParameter.PredictedValue = -2.848 + 0.0441 * Patient.Height - 0.0189 * PatientAge;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue - 0.64;
 
@@ -1782,7 +1782,7 @@ namespace TordaTix
                     {
                         // Males 15–24 power law in height, age and weight; a zero weight drives
                         // the prediction to 0 as in FVC.
-                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log((double)Patient.Height) * 1.31 + Math.Log((double)PatientAge) * 0.317 + Math.Log(Patient.Weight) * 0.3529 - 7.6487);
+                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 1.31 + Math.Log(PatientAge) * 0.317 + Math.Log(Patient.Weight) * 0.3529 - 7.6487);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue * 0.81;
 
@@ -1818,7 +1818,7 @@ namespace TordaTix
                     else
                     if (PatientAge <= 14)
                     {
-                        pParameter.PredictedValue = -2.2197 + ((double)Patient.Height * 0.02417) + ((double)PatientAge * 0.0561) + (Patient.Weight * 0.01);
+                        pParameter.PredictedValue = -2.2197 + (Patient.Height * 0.02417) + (PatientAge * 0.0561) + (Patient.Weight * 0.01);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue - 0.477;
 
@@ -1830,7 +1830,7 @@ namespace TordaTix
                     else
                     if (PatientAge <= 19)
                     {
-                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log((double)Patient.Height) * 1.7374 + Math.Log((double)PatientAge) * 0.2823 + Math.Log((double)Patient.Weight) * 0.1491 - 9.0562);
+                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 1.7374 + Math.Log(PatientAge) * 0.2823 + Math.Log(Patient.Weight) * 0.1491 - 9.0562);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue * 0.87;
 
@@ -1844,7 +1844,7 @@ namespace TordaTix
                     {
                         // Height 160, age 60: −2.848 + 7.056 − 1.134 = 3.074, with an LLN of
                         // 2.434.
-                        pParameter.PredictedValue = -2.848 + 0.0441 * Patient.Height - 0.0189 * (double)PatientAge;
+                        pParameter.PredictedValue = -2.848 + 0.0441 * Patient.Height - 0.0189 * PatientAge;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue - 0.64;
 
@@ -1876,7 +1876,7 @@ namespace TordaTix
                         // Collects to a quadratic in height with no age or weight term: constants
                         // −3.3756 − 9.3716 − 1.0519 = −13.7991, linear coefficient 0.0409 +
                         // 0.14152 + 0.0127 = 0.19512, and −0.000602·H².
-                        pParameter.PredictedValue = -3.3756 + 0.0409 * Patient.Height - 9.3716 + 0.14152 * (double)Patient.Height - 0.000602 * Math.Pow(Patient.Height, 2) - 1.0519 + 0.0127 * (double)Patient.Height;
+                        pParameter.PredictedValue = -3.3756 + 0.0409 * Patient.Height - 9.3716 + 0.14152 * Patient.Height - 0.000602 * Math.Pow(Patient.Height, 2) - 1.0519 + 0.0127 * Patient.Height;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     else
@@ -1892,7 +1892,7 @@ namespace TordaTix
                     {
                         // Boys above 11 up to 14: the FVC power law plus 2.45 − 0.0256·H +
                         // 0.0117·A. The same added term is used in the next two male bands.
-                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 2.7093 - 12.6205) + 2.45 - 0.0256 * (double)Patient.Height + 0.0117 * PatientAge;
+                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 2.7093 - 12.6205) + 2.45 - 0.0256 * Patient.Height + 0.0117 * PatientAge;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     else
@@ -1900,7 +1900,7 @@ namespace TordaTix
                     {
                         // Males 15–24: the FVC power law in height, age and weight plus the same
                         // added term.
-                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log((double)Patient.Height) * 1.31 + Math.Log((double)PatientAge) * 0.317 + Math.Log((double)Patient.Weight) * 0.3529 - 7.6487) + 2.45 - 0.0256 * (double)Patient.Height + 0.0117 * PatientAge;
+                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 1.31 + Math.Log(PatientAge) * 0.317 + Math.Log(Patient.Weight) * 0.3529 - 7.6487) + 2.45 - 0.0256 * Patient.Height + 0.0117 * PatientAge;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     else
@@ -1908,7 +1908,7 @@ namespace TordaTix
                     {
                         // Adult men: the FVC line plus the added term. Height 175, age 40: 5.0395
                         // + 2.45 − 4.48 + 0.468 = 3.4775.
-                        pParameter.PredictedValue = (-3.18 + 0.0517 * Patient.Height - 0.0207 * (double)PatientAge) + 2.45 - 0.0256 * (double)Patient.Height + 0.0117 * PatientAge;
+                        pParameter.PredictedValue = (-3.18 + 0.0517 * Patient.Height - 0.0207 * PatientAge) + 2.45 - 0.0256 * Patient.Height + 0.0117 * PatientAge;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     else
@@ -1927,7 +1927,7 @@ namespace TordaTix
                     {
                         // Girls 6–10: the FVC linear fit plus 1.373 − 0.01494·H. Height 140, age
                         // 10, weight 35: 2.0751 + 1.373 − 2.0916 = 1.3565.
-                        pParameter.PredictedValue = (-2.2197 + ((double)Patient.Height * 0.02417) + ((double)PatientAge * 0.0561) + (Patient.Weight * 0.01)) + 1.373 - 0.01494 * (double)Patient.Height;
+                        pParameter.PredictedValue = (-2.2197 + (Patient.Height * 0.02417) + (PatientAge * 0.0561) + (Patient.Weight * 0.01)) + 1.373 - 0.01494 * Patient.Height;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     else
@@ -1935,14 +1935,14 @@ namespace TordaTix
                     {
                         // Girls above 10 up to 14 switch to 0.761 − 0.01632·H + 0.017·A, which is
                         // also used for both older female bands.
-                        pParameter.PredictedValue = (-2.2197 + ((double)Patient.Height * 0.02417) + ((double)PatientAge * 0.0561) + (Patient.Weight * 0.01)) + 0.761 - 0.01632 * (double)Patient.Height + 0.017 * PatientAge;
+                        pParameter.PredictedValue = (-2.2197 + (Patient.Height * 0.02417) + (PatientAge * 0.0561) + (Patient.Weight * 0.01)) + 0.761 - 0.01632 * Patient.Height + 0.017 * PatientAge;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     else
                     if (PatientAge <= 19)
                     {
                         // Girls 15–19: the FVC power law plus the same added term.
-                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log((double)Patient.Height) * 1.7374 + Math.Log((double)PatientAge) * 0.2823 + Math.Log((double)Patient.Weight) * 0.1491 - 9.0562) + 0.761 - 0.01632 * (double)Patient.Height + 0.017 * PatientAge;
+                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 1.7374 + Math.Log(PatientAge) * 0.2823 + Math.Log(Patient.Weight) * 0.1491 - 9.0562) + 0.761 - 0.01632 * Patient.Height + 0.017 * PatientAge;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     else
@@ -1950,7 +1950,7 @@ namespace TordaTix
                     {
                         // Adult women. Height 165, age 40: 3.6725 + 0.761 − 2.6928 + 0.68 =
                         // 2.4207.
-                        pParameter.PredictedValue = (-2.848 + 0.0441 * Patient.Height - 0.0189 * (double)PatientAge) + 0.761 - 0.01632 * (double)Patient.Height + 0.017 * PatientAge;
+                        pParameter.PredictedValue = (-2.848 + 0.0441 * Patient.Height - 0.0189 * PatientAge) + 0.761 - 0.01632 * Patient.Height + 0.017 * PatientAge;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     }
                     else
@@ -1990,7 +1990,7 @@ namespace TordaTix
                     else
                     if (PatientAge <= 24)
                     {
-                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log((double)Patient.Height) * 1.31 + Math.Log((double)PatientAge) * 0.317 + Math.Log(Patient.Weight) * 0.3529 - 7.6487);
+                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 1.31 + Math.Log(PatientAge) * 0.317 + Math.Log(Patient.Weight) * 0.3529 - 7.6487);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue * 0.81;
 
@@ -2026,7 +2026,7 @@ namespace TordaTix
                     else
                     if (PatientAge <= 14)
                     {
-                        pParameter.PredictedValue = -2.2197 + ((double)Patient.Height * 0.02417) + ((double)PatientAge * 0.0561) + (Patient.Weight * 0.01);
+                        pParameter.PredictedValue = -2.2197 + (Patient.Height * 0.02417) + (PatientAge * 0.0561) + (Patient.Weight * 0.01);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue - 0.477;
 
@@ -2038,7 +2038,7 @@ namespace TordaTix
                     else
                     if (PatientAge <= 19)
                     {
-                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log((double)Patient.Height) * 1.7374 + Math.Log((double)PatientAge) * 0.2823 + Math.Log((double)Patient.Weight) * 0.1491 - 9.0562);
+                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 1.7374 + Math.Log(PatientAge) * 0.2823 + Math.Log(Patient.Weight) * 0.1491 - 9.0562);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         // 87 % LLN for girls 15–19.
                         pParameter.LlnValue = pParameter.PredictedValue * 0.87;
@@ -2053,7 +2053,7 @@ namespace TordaTix
                     {
                         // Adult female line; height 165, age 40 gives 3.6725 with an LLN of
                         // 3.0325.
-                        pParameter.PredictedValue = -2.848 + 0.0441 * Patient.Height - 0.0189 * (double)PatientAge;
+                        pParameter.PredictedValue = -2.848 + 0.0441 * Patient.Height - 0.0189 * PatientAge;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue - 0.64;
 
@@ -2099,7 +2099,7 @@ namespace TordaTix
                     if ((PatientAge >= 25 && PatientAge <= 86))
                     {
                         // Height 175, age 40: −164.6 − 42.4 + 376.25 = 169.25.
-                        pParameter.PredictedValue = (-164.6 + (-1.06 * (double)PatientAge) + 2.15 * Patient.Height);
+                        pParameter.PredictedValue = (-164.6 + (-1.06 * PatientAge) + 2.15 * Patient.Height);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         // Fixed offset of 39, 130.25 for the example; the z divisor below is the
                         // same 39.
@@ -2122,7 +2122,7 @@ namespace TordaTix
                     {
                         // Height 165, age 40: 344.85 − 37.6 − 162.9 = 144.35, with an LLN of
                         // 104.35.
-                        pParameter.PredictedValue = (2.09 * Patient.Height - 0.94 * (double)PatientAge - 162.9);
+                        pParameter.PredictedValue = (2.09 * Patient.Height - 0.94 * PatientAge - 162.9);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue - 40;
 
@@ -2158,7 +2158,7 @@ namespace TordaTix
                     if (PatientAge <= 86)
                     {
                         // The height-175, age-40 PEF of about 11.41 becomes about 684.4.
-                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log((double)Patient.Height) * 0.83 - Math.Log((double)PatientAge) * 0.114 - 1.432) * 60;
+                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 0.83 - Math.Log(PatientAge) * 0.114 - 1.432) * 60;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         // LLN at 76 % of the scaled value, about 520.2 for the example.
                         pParameter.LlnValue = pParameter.PredictedValue * 0.76;
@@ -2183,7 +2183,7 @@ namespace TordaTix
                     if (PatientAge <= 85)
                     {
                         // Height 165, age 40: the female PEF of about 7.68 becomes about 460.8.
-                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 1.442 - Math.Log((double)PatientAge) * 0.125 - 4.863) * 60;
+                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 1.442 - Math.Log(PatientAge) * 0.125 - 4.863) * 60;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         // LLN at 75 %, so the divisor below is pred·0.25.
                         pParameter.LlnValue = pParameter.PredictedValue * 0.75;
@@ -2217,7 +2217,7 @@ namespace TordaTix
                     if (PatientAge <= 86)
                     {
                         // The male PEF power law times 60, as in PEF60.
-                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log((double)Patient.Height) * 0.83 - Math.Log((double)PatientAge) * 0.114 - 1.432) * 60;
+                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 0.83 - Math.Log(PatientAge) * 0.114 - 1.432) * 60;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue * 0.76;
 
@@ -2242,7 +2242,7 @@ namespace TordaTix
                     if (PatientAge <= 85)
                     {
                         // The female PEF power law times 60, with LLN at 75 %.
-                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 1.442 - Math.Log((double)PatientAge) * 0.125 - 4.863) * 60;
+                        pParameter.PredictedValue = Math.Pow(2.7183, Math.Log(Patient.Height) * 1.442 - Math.Log(PatientAge) * 0.125 - 4.863) * 60;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue * 0.75;
 

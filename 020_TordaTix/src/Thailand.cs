@@ -33,7 +33,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.FVC(pParameter);
                         return;
                     }
-                    pParameter.PredictedValue = -5.914 + 0.088 * (int) this.PatientAge - 0.0003 * Math.Pow((int) PatientAge, 2) + 0.056 * (double) Patient.Height - 0.0005 * (int) PatientAge * Patient.Height;
+                    pParameter.PredictedValue = -5.914 + 0.088 * (int) this.PatientAge - 0.0003 * Math.Pow((int) PatientAge, 2) + 0.056 * Patient.Height - 0.0005 * (int) PatientAge * Patient.Height;
                     pParameter.PredictedValue = this.VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 0.53298;
                     if (pParameter.MeasuredValue > 0.0)
@@ -52,7 +52,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.FEV1(pParameter);
                         return;
                     }
-                    pParameter.PredictedValue = -7.697 + 0.123 * (int) PatientAge + 0.067 * (double) Patient.Height - 0.00034 * Math.Pow((int) PatientAge, 2) - 0.0007 * (int) PatientAge * Patient.Height;
+                    pParameter.PredictedValue = -7.697 + 0.123 * (int) PatientAge + 0.067 * Patient.Height - 0.00034 * Math.Pow((int) PatientAge, 2) - 0.0007 * (int) PatientAge * Patient.Height;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 0.610295;
                     if (pParameter.MeasuredValue > 0.0)
@@ -64,7 +64,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.FEV1(pParameter);
                         return;
                     }
-                    pParameter.PredictedValue = -10.603 + 0.085 * (int) PatientAge - 0.00019 * Math.Pow((int) PatientAge, 2) + 0.12 * (double) Patient.Height - 0.00022 * Math.Pow(Patient.Height, 2) - 0.00056 * (int) PatientAge * Patient.Height;
+                    pParameter.PredictedValue = -10.603 + 0.085 * (int) PatientAge - 0.00019 * Math.Pow((int) PatientAge, 2) + 0.12 * Patient.Height - 0.00022 * Math.Pow(Patient.Height, 2) - 0.00056 * (int) PatientAge * Patient.Height;
                     pParameter.PredictedValue = this.VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 0.452375;
                     if (pParameter.MeasuredValue > 0.0)
@@ -83,7 +83,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.PEF(pParameter);
                         return;
                     }
-                    pParameter.PredictedValue = -16.859 + 0.307 * (int) PatientAge + 0.141 * (double) Patient.Height - 0.0018 * Math.Pow((int) PatientAge, 2) - 0.001 * (int) PatientAge * Patient.Height;
+                    pParameter.PredictedValue = -16.859 + 0.307 * (int) PatientAge + 0.141 * Patient.Height - 0.0018 * Math.Pow((int) PatientAge, 2) - 0.001 * (int) PatientAge * Patient.Height;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 2.538235;
                     if (pParameter.MeasuredValue > 0.0)
@@ -95,7 +95,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.PEF(pParameter);
                         return;
                     }
-                    pParameter.PredictedValue = -31.355 + 0.162 * (int) PatientAge - 0.00084 * Math.Pow((int) PatientAge, 2) + 0.391 * (double) Patient.Height - 0.00099 * Math.Pow(Patient.Height, 2) - 0.00072 * (int) PatientAge * Patient.Height;
+                    pParameter.PredictedValue = -31.355 + 0.162 * (int) PatientAge - 0.00084 * Math.Pow((int) PatientAge, 2) + 0.391 * Patient.Height - 0.00099 * Math.Pow(Patient.Height, 2) - 0.00072 * (int) PatientAge * Patient.Height;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 1.837465;
                     if (pParameter.MeasuredValue > 0.0)
@@ -127,7 +127,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.FEF2575(pParameter);
                         return;
                     }
-                    pParameter.PredictedValue = -19.049 + 0.201 * (int) PatientAge + 0.207 * (double) Patient.Height - 0.00042 * Math.Pow((int) PatientAge, 2) - 0.00039 * Math.Pow(Patient.Height, 2);
+                    pParameter.PredictedValue = -19.049 + 0.201 * (int) PatientAge + 0.207 * Patient.Height - 0.00042 * Math.Pow((int) PatientAge, 2) - 0.00039 * Math.Pow(Patient.Height, 2);
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 1.45089;
                     if (pParameter.MeasuredValue > 0.0)
@@ -139,7 +139,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.FEF2575(pParameter);
                         return;
                     }
-                    pParameter.PredictedValue = -21.528 + 0.11 * (int) PatientAge - 0.00017 * Math.Pow((int) PatientAge, 2) + 0.272 * (double) Patient.Height - 0.0007 * Math.Pow(Patient.Height, 2) - 0.00082 * (int) PatientAge * Patient.Height;
+                    pParameter.PredictedValue = -21.528 + 0.11 * (int) PatientAge - 0.00017 * Math.Pow((int) PatientAge, 2) + 0.272 * Patient.Height - 0.0007 * Math.Pow(Patient.Height, 2) - 0.00082 * (int) PatientAge * Patient.Height;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 1.0922800000000001;
                     if (pParameter.MeasuredValue > 0.0)
@@ -163,7 +163,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.FEV1_FVC(pParameter);
                         return;
                     }
-                    pParameter.PredictedValue = 19.362 + 0.49 * (int) PatientAge + 0.829 * (double) Patient.Height - 0.0023 * Math.Pow(Patient.Height, 2) - 0.0041 * (int) PatientAge * Patient.Height;
+                    pParameter.PredictedValue = 19.362 + 0.49 * (int) PatientAge + 0.829 * Patient.Height - 0.0023 * Math.Pow(Patient.Height, 2) - 0.0041 * (int) PatientAge * Patient.Height;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 8.82378;
                     if (pParameter.MeasuredValue > 0.0)
@@ -175,7 +175,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.FEV1_FVC(pParameter);
                         return;
                     }
-                    pParameter.PredictedValue = 83.126 + 0.243 * (int) PatientAge + 0.002 * Math.Pow((int) PatientAge, 2) + 0.08 * (double) Patient.Height - 0.0036 * (int) PatientAge * Patient.Height;
+                    pParameter.PredictedValue = 83.126 + 0.243 * (int) PatientAge + 0.002 * Math.Pow((int) PatientAge, 2) + 0.08 * Patient.Height - 0.0036 * (int) PatientAge * Patient.Height;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 8.20197;
                     if (pParameter.MeasuredValue > 0.0)
@@ -206,7 +206,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.FEV6(pParameter);
                         return;
                     }
-                    pParameter.PredictedValue = -5.914 + 0.088 * (int) PatientAge - 0.0003 * Math.Pow((int) PatientAge, 2) + 0.056 * (double) Patient.Height - 0.0005 * (int) PatientAge * (double) Patient.Height;
+                    pParameter.PredictedValue = -5.914 + 0.088 * (int) PatientAge - 0.0003 * Math.Pow((int) PatientAge, 2) + 0.056 * Patient.Height - 0.0005 * (int) PatientAge * Patient.Height;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 0.53298;
                     if (pParameter.MeasuredValue > 0.0)
@@ -225,7 +225,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.FEV3(pParameter);
                         return;
                     }
-                    pParameter.PredictedValue = (-2.601 + 0.122 * (int) PatientAge - 0.00046 * Math.Pow((int) PatientAge, 2) + 0.00023 * Math.Pow(Patient.Height, 2) - 0.00061 * (int) PatientAge * (double) Patient.Height) * 0.95;
+                    pParameter.PredictedValue = (-2.601 + 0.122 * (int) PatientAge - 0.00046 * Math.Pow((int) PatientAge, 2) + 0.00023 * Math.Pow(Patient.Height, 2) - 0.00061 * (int) PatientAge * Patient.Height) * 0.95;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 0.9204597499999999;
                     if (pParameter.MeasuredValue > 0.0)
@@ -237,7 +237,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.FEV3(pParameter);
                         return;
                     }
-                    pParameter.PredictedValue = (-5.914 + 0.088 * (int) PatientAge - 0.0003 * Math.Pow((int) PatientAge, 2) + 0.056 * (double) Patient.Height - 0.0005 * (int) PatientAge * Patient.Height) * 0.95;
+                    pParameter.PredictedValue = (-5.914 + 0.088 * (int) PatientAge - 0.0003 * Math.Pow((int) PatientAge, 2) + 0.056 * Patient.Height - 0.0005 * (int) PatientAge * Patient.Height) * 0.95;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 0.506331;
                     if (pParameter.MeasuredValue > 0.0)
@@ -256,7 +256,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.FEV1_FEV6(pParameter);
                         return;
                     }
-                    pParameter.PredictedValue = 19.362 + 0.49 * (int) PatientAge + 0.829 * (double) Patient.Height - 0.0023 * Math.Pow(Patient.Height, 2) - 0.0041 * (int) PatientAge * Patient.Height;
+                    pParameter.PredictedValue = 19.362 + 0.49 * (int) PatientAge + 0.829 * Patient.Height - 0.0023 * Math.Pow(Patient.Height, 2) - 0.0041 * (int) PatientAge * Patient.Height;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 8.82378;
                     if (pParameter.MeasuredValue > 0.0)
@@ -268,7 +268,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.FEV1_FEV6(pParameter);
                         return;
                     }
-                    pParameter.PredictedValue = 83.126 + 0.243 * (int) PatientAge + 0.002 * Math.Pow((int) PatientAge, 2) + 0.08 * (double) Patient.Height - 0.0036 * (int) PatientAge * Patient.Height;
+                    pParameter.PredictedValue = 83.126 + 0.243 * (int) PatientAge + 0.002 * Math.Pow((int) PatientAge, 2) + 0.08 * Patient.Height - 0.0036 * (int) PatientAge * Patient.Height;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 8.20197;
                     if (pParameter.MeasuredValue > 0.0)
@@ -325,7 +325,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.FIVC(pParameter);
                         return;
                     }
-                    pParameter.PredictedValue = -5.914 + 0.088 * (int) PatientAge - 0.0003 * Math.Pow((int) PatientAge, 2) + 0.056 * (double) Patient.Height - 0.0005 * (int) PatientAge * Patient.Height;
+                    pParameter.PredictedValue = -5.914 + 0.088 * (int) PatientAge - 0.0003 * Math.Pow((int) PatientAge, 2) + 0.056 * Patient.Height - 0.0005 * (int) PatientAge * Patient.Height;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 0.53298;
                     if (pParameter.MeasuredValue > 0.0)
@@ -344,7 +344,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.FIV1(pParameter);
                         return;
                     }
-                    pParameter.PredictedValue = -7.697 + 0.123 * (int) PatientAge + 0.067 * (double) Patient.Height - 0.00034 * Math.Pow((int) PatientAge, 2) - 0.0007 * (int) PatientAge * Patient.Height;
+                    pParameter.PredictedValue = -7.697 + 0.123 * (int) PatientAge + 0.067 * Patient.Height - 0.00034 * Math.Pow((int) PatientAge, 2) - 0.0007 * (int) PatientAge * Patient.Height;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 0.610295;
                     if (pParameter.MeasuredValue > 0.0)
@@ -356,7 +356,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.FIV1(pParameter);
                         return;
                     }
-                    pParameter.PredictedValue = -10.603 + 0.085 * (int) PatientAge - 0.00019 * Math.Pow((int) PatientAge, 2) + 0.12 * (double) Patient.Height - 0.00022 * Math.Pow(Patient.Height, 2) - 0.00056 * (int) PatientAge * Patient.Height;
+                    pParameter.PredictedValue = -10.603 + 0.085 * (int) PatientAge - 0.00019 * Math.Pow((int) PatientAge, 2) + 0.12 * Patient.Height - 0.00022 * Math.Pow(Patient.Height, 2) - 0.00056 * (int) PatientAge * Patient.Height;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 0.452375;
                     if (pParameter.MeasuredValue > 0.0)
@@ -375,7 +375,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.FIV1_FIVC(pParameter);
                         return;
                     }
-                    pParameter.PredictedValue = 19.362 + 0.49 * (int) PatientAge + 0.829 * (double) Patient.Height - 0.0023 * Math.Pow(Patient.Height, 2) - 0.0041 * (int) PatientAge * Patient.Height;
+                    pParameter.PredictedValue = 19.362 + 0.49 * (int) PatientAge + 0.829 * Patient.Height - 0.0023 * Math.Pow(Patient.Height, 2) - 0.0041 * (int) PatientAge * Patient.Height;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 8.82378;
                     if (pParameter.MeasuredValue > 0.0)
@@ -387,7 +387,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.FIV1_FIVC(pParameter);
                         return;
                     }
-                    pParameter.PredictedValue = 83.126 + 0.243 * (int) PatientAge + 0.002 * Math.Pow((int) PatientAge, 2) + 0.08 * (double) Patient.Height - 0.0036 * (int) PatientAge * Patient.Height;
+                    pParameter.PredictedValue = 83.126 + 0.243 * (int) PatientAge + 0.002 * Math.Pow((int) PatientAge, 2) + 0.08 * Patient.Height - 0.0036 * (int) PatientAge * Patient.Height;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 8.20197;
                     if (pParameter.MeasuredValue > 0.0)
@@ -406,7 +406,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.PIF(pParameter);
                         return;
                     }
-                    pParameter.PredictedValue = -16.859 + 0.307 * (int) PatientAge + 0.141 * (double) Patient.Height - 0.0018 * Math.Pow((int) PatientAge, 2) - 0.001 * (int) PatientAge * Patient.Height;
+                    pParameter.PredictedValue = -16.859 + 0.307 * (int) PatientAge + 0.141 * Patient.Height - 0.0018 * Math.Pow((int) PatientAge, 2) - 0.001 * (int) PatientAge * Patient.Height;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 2.538235;
                     if (pParameter.MeasuredValue > 0.0)
@@ -418,7 +418,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.PIF(pParameter);
                         return;
                     }
-                    pParameter.PredictedValue = -31.355 + 0.162 * (int) PatientAge - 0.00084 * Math.Pow((int) PatientAge, 2) + 0.391 * (double) Patient.Height - 0.00099 * Math.Pow(Patient.Height, 2) - 0.00072 * (int) PatientAge * Patient.Height;
+                    pParameter.PredictedValue = -31.355 + 0.162 * (int) PatientAge - 0.00084 * Math.Pow((int) PatientAge, 2) + 0.391 * Patient.Height - 0.00099 * Math.Pow(Patient.Height, 2) - 0.00072 * (int) PatientAge * Patient.Height;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 1.837465;
                     if (pParameter.MeasuredValue > 0.0)
@@ -437,7 +437,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.FEV1_VC(pParameter);
                         return;
                     }
-                    pParameter.PredictedValue = 19.362 + 0.49 * (int) PatientAge + 0.829 * (double) Patient.Height - 0.0023 * Math.Pow(Patient.Height, 2) - 0.0041 * (int) PatientAge * Patient.Height;
+                    pParameter.PredictedValue = 19.362 + 0.49 * (int) PatientAge + 0.829 * Patient.Height - 0.0023 * Math.Pow(Patient.Height, 2) - 0.0041 * (int) PatientAge * Patient.Height;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 8.82378;
                     if (pParameter.MeasuredValue > 0.0)
@@ -449,7 +449,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.FEV1_VC(pParameter);
                         return;
                     }
-                    pParameter.PredictedValue = 83.126 + 0.243 * (int) PatientAge + 0.002 * Math.Pow((int) PatientAge, 2) + 0.08 * (double) Patient.Height - 0.0036 * (int) PatientAge * Patient.Height;
+                    pParameter.PredictedValue = 83.126 + 0.243 * (int) PatientAge + 0.002 * Math.Pow((int) PatientAge, 2) + 0.08 * Patient.Height - 0.0036 * (int) PatientAge * Patient.Height;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 8.20197;
                     if (pParameter.MeasuredValue > 0.0)
@@ -505,7 +505,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.EVC(pParameter);
                         return;
                     }
-                    pParameter.PredictedValue = -5.914 + 0.088 * (int) PatientAge - 0.0003 * Math.Pow((int) PatientAge, 2) + 0.056 * (double) Patient.Height - 0.0005 * (int) PatientAge * Patient.Height;
+                    pParameter.PredictedValue = -5.914 + 0.088 * (int) PatientAge - 0.0003 * Math.Pow((int) PatientAge, 2) + 0.056 * Patient.Height - 0.0005 * (int) PatientAge * Patient.Height;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 0.53298;
                     if (pParameter.MeasuredValue > 0.0)
@@ -536,7 +536,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.IVC(pParameter);
                         return;
                     }
-                    pParameter.PredictedValue = -5.914 + 0.088 * (int) PatientAge - 0.0003 * Math.Pow((int) PatientAge, 2) + 0.056 * (double) Patient.Height - 0.0005 * (int) PatientAge * Patient.Height;
+                    pParameter.PredictedValue = -5.914 + 0.088 * (int) PatientAge - 0.0003 * Math.Pow((int) PatientAge, 2) + 0.056 * Patient.Height - 0.0005 * (int) PatientAge * Patient.Height;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 0.53298;
                     if (pParameter.MeasuredValue > 0.0)
@@ -580,7 +580,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.VC(pParameter);
                         return;
                     }
-                    pParameter.PredictedValue = -5.914 + 0.088 * (int) PatientAge - 0.0003 * Math.Pow((int) PatientAge, 2) + 0.056 * (double) Patient.Height - 0.0005 * (int) PatientAge * Patient.Height;
+                    pParameter.PredictedValue = -5.914 + 0.088 * (int) PatientAge - 0.0003 * Math.Pow((int) PatientAge, 2) + 0.056 * Patient.Height - 0.0005 * (int) PatientAge * Patient.Height;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 0.53298;
                     if (pParameter.MeasuredValue > 0.0)
@@ -625,7 +625,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.PEF60(pParameter);
                         return;
                     }
-                    pParameter.PredictedValue = (-16.859 + 0.307 * (int) PatientAge + 0.141 * (double) Patient.Height - 0.0018 * Math.Pow((int) PatientAge, 2) - 0.001 * (int) PatientAge * Patient.Height) * 60.0;
+                    pParameter.PredictedValue = (-16.859 + 0.307 * (int) PatientAge + 0.141 * Patient.Height - 0.0018 * Math.Pow((int) PatientAge, 2) - 0.001 * (int) PatientAge * Patient.Height) * 60.0;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 152.2941;
                     if (pParameter.MeasuredValue > 0.0)
@@ -637,7 +637,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.PEF60(pParameter);
                         return;
                     }
-                    pParameter.PredictedValue = (-31.355 + 0.162 * (int) PatientAge - 0.00084 * Math.Pow((int) PatientAge, 2) + 0.391 * (double) Patient.Height - 0.00099 * Math.Pow(Patient.Height, 2) - 0.00072 * (int) PatientAge * Patient.Height) * 60.0;
+                    pParameter.PredictedValue = (-31.355 + 0.162 * (int) PatientAge - 0.00084 * Math.Pow((int) PatientAge, 2) + 0.391 * Patient.Height - 0.00099 * Math.Pow(Patient.Height, 2) - 0.00072 * (int) PatientAge * Patient.Height) * 60.0;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 110.24789999999999;
                     if (pParameter.MeasuredValue > 0.0)
@@ -656,7 +656,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.PIF60(pParameter);
                         return;
                     }
-                    pParameter.PredictedValue = (-16.859 + 0.307 * (int) PatientAge + 0.141 * (double) Patient.Height - 0.0018 * Math.Pow((int) PatientAge, 2) - 0.001 * (int) PatientAge * Patient.Height) * 60.0;
+                    pParameter.PredictedValue = (-16.859 + 0.307 * (int) PatientAge + 0.141 * Patient.Height - 0.0018 * Math.Pow((int) PatientAge, 2) - 0.001 * (int) PatientAge * Patient.Height) * 60.0;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 152.2941;
                     if (pParameter.MeasuredValue > 0.0)
@@ -668,7 +668,7 @@ namespace TordaTix
                         SecondaryPredictedProvider?.PIF60(pParameter);
                         return;
                     }
-                    pParameter.PredictedValue = (-31.355 + 0.162 * (int) PatientAge - 0.00084 * Math.Pow((int) PatientAge, 2) + 0.391 * (double) Patient.Height - 0.00099 * Math.Pow(Patient.Height, 2) - 0.00072 * (int) PatientAge * Patient.Height) * 60.0;
+                    pParameter.PredictedValue = (-31.355 + 0.162 * (int) PatientAge - 0.00084 * Math.Pow((int) PatientAge, 2) + 0.391 * Patient.Height - 0.00099 * Math.Pow(Patient.Height, 2) - 0.00072 * (int) PatientAge * Patient.Height) * 60.0;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                     pParameter.LlnValue = pParameter.PredictedValue - 110.24789999999999;
                     if (pParameter.MeasuredValue > 0.0)
@@ -684,14 +684,14 @@ namespace TordaTix
                 case 0:
                     if ((int) PatientAge >= 25)
                     {
-                        pParameter.MeasuredValue = Math.Round((-(0.123 - 0.0007 * (double) Patient.Height) - Math.Sqrt(Math.Pow(0.123 - 0.0007 * (double) Patient.Height, 2) - -0.00136 * (-7.697 + 0.067 * (double) Patient.Height - VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient)))) / -0.00068);
+                        pParameter.MeasuredValue = Math.Round((-(0.123 - 0.0007 * Patient.Height) - Math.Sqrt(Math.Pow(0.123 - 0.0007 * Patient.Height, 2) - -0.00136 * (-7.697 + 0.067 * Patient.Height - VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient)))) / -0.00068);
                         break;
                     }
                     break;
                 case 1:
                     if ((int) PatientAge >= 25)
                     {
-                        pParameter.MeasuredValue = (-(-0.00056 * (double) Patient.Height + 0.085) - Math.Sqrt(Math.Pow(-0.00056 * (double) Patient.Height + 0.085, 2) - -0.00076 * (-0.00022 * Math.Pow(Patient.Height, 2) + 0.12 * (double) Patient.Height - 10.603 - VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient)))) / -0.00038;
+                        pParameter.MeasuredValue = (-(-0.00056 * Patient.Height + 0.085) - Math.Sqrt(Math.Pow(-0.00056 * Patient.Height + 0.085, 2) - -0.00076 * (-0.00022 * Math.Pow(Patient.Height, 2) + 0.12 * Patient.Height - 10.603 - VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELA(fev1MeasuredValue, Patient)))) / -0.00038;
                         break;
                     }
                     break;
