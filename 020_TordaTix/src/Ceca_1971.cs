@@ -16,9 +16,9 @@ namespace TordaTix
             {
                 case GenderCode.Male when PatientAge >= 18 && PatientAge <= 86:
                     pParameter.PredictedValue = Math.Pow(Patient.Height / 100, 3) * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75);
-                    var auxVariable = pParameter.PredictedValue;
+                    var uncorrectedPredictedValue = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                    var ethnicCorrectionFactor = pParameter.PredictedValue / auxVariable;
+                    var ethnicCorrectionFactor = pParameter.PredictedValue / uncorrectedPredictedValue;
                     
                     pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.2 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75) * ethnicCorrectionFactor;
 
@@ -34,9 +34,9 @@ namespace TordaTix
                 case GenderCode.Female when PatientAge >= 18 && PatientAge <= 86:
 
                     pParameter.PredictedValue = (Math.Pow(Patient.Height / 100, 3) / 1.1 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75));
-                    auxVariable = pParameter.PredictedValue;
+                    uncorrectedPredictedValue = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                    ethnicCorrectionFactor = pParameter.PredictedValue / auxVariable;
+                    ethnicCorrectionFactor = pParameter.PredictedValue / uncorrectedPredictedValue;
                     
                     
                     pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.33 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75) * ethnicCorrectionFactor;
@@ -56,9 +56,9 @@ namespace TordaTix
             {
                 case GenderCode.Male when PatientAge >= 18 && PatientAge <= 86:
                     pParameter.PredictedValue = Math.Pow(Patient.Height / 100, 3) * (0.82 - Math.Pow((PatientAge - 22), 2) / 10000);
-                    var auxVariable = pParameter.PredictedValue;
+                    var uncorrectedPredictedValue = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                    var ethnicCorrectionFactor = pParameter.PredictedValue / auxVariable;
+                    var ethnicCorrectionFactor = pParameter.PredictedValue / uncorrectedPredictedValue;
                     
                     pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.23 * (0.82 - Math.Pow((PatientAge - 22), 2) / 10000) * ethnicCorrectionFactor;
 
@@ -75,9 +75,9 @@ namespace TordaTix
                     
                     pParameter.PredictedValue = Math.Pow(Patient.Height / 100, 3) * (0.82 - Math.Pow((PatientAge - 22), 2) / 10000);
                     
-                    auxVariable = pParameter.PredictedValue;
+                    uncorrectedPredictedValue = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                    ethnicCorrectionFactor = pParameter.PredictedValue / auxVariable;
+                    ethnicCorrectionFactor = pParameter.PredictedValue / uncorrectedPredictedValue;
                     
                     
                     pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.37 * (0.82 - Math.Pow((PatientAge - 22), 2) / 10000) * ethnicCorrectionFactor;
@@ -194,9 +194,9 @@ namespace TordaTix
                 case GenderCode.Male when PatientAge >= 18 && PatientAge <= 86:
                     pParameter.PredictedValue = (Math.Pow(Patient.Height / 100, 3) * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75));
                     
-                    var auxVariable = pParameter.PredictedValue;
+                    var uncorrectedPredictedValue = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                    var ethnicCorrectionFactor = pParameter.PredictedValue / auxVariable;
+                    var ethnicCorrectionFactor = pParameter.PredictedValue / uncorrectedPredictedValue;
                     
                     
                     pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.2 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75) * ethnicCorrectionFactor;
@@ -213,11 +213,11 @@ namespace TordaTix
                 case GenderCode.Female when PatientAge >= 18 && PatientAge <= 86:
 
                     pParameter.PredictedValue = Math.Pow(Patient.Height / 100, 3) / 1.1 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75);
-                    var auxiliary = pParameter.PredictedValue;
+                    var uncorrectedValue = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                    var auxiliary2 = pParameter.PredictedValue / auxiliary;
+                    var correctionFactor = pParameter.PredictedValue / uncorrectedValue;
                     
-                    pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.33 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75) * auxiliary2;
+                    pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.33 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75) * correctionFactor;
                     
                     if (pParameter.MeasuredValue > 0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) * 1.645 * 1.209 / (pParameter.PredictedValue * 0.209);
@@ -235,11 +235,11 @@ namespace TordaTix
             {
                 case GenderCode.Male when PatientAge >= 18 && PatientAge <= 69:
                     pParameter.PredictedValue = Math.Pow(Patient.Height / 100, 3) * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75) * (95.0 / 100);
-                    var auxiliary = pParameter.PredictedValue;
+                    var uncorrectedValue = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                    var auxiliary2 = pParameter.PredictedValue / auxiliary;
+                    var correctionFactor = pParameter.PredictedValue / uncorrectedValue;
                     
-                    pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.20 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75) * (95.0 / 100) * auxiliary2;
+                    pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.20 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75) * (95.0 / 100) * correctionFactor;
                     
                     if (pParameter.MeasuredValue > 0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) * 1.645 * 1.200 / (pParameter.PredictedValue * 0.200);
@@ -251,11 +251,11 @@ namespace TordaTix
                 
                 case GenderCode.Female when PatientAge >= 18 && PatientAge <= 69:
                     pParameter.PredictedValue = (Math.Pow(Patient.Height / 100, 3) / 1.1 * (1.03 - Math.Pow((PatientAge - 25.0) / 100, 2) * 0.75)) * 95.0 / 100;
-                    auxiliary = pParameter.PredictedValue;
+                    uncorrectedValue = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                    auxiliary2 = pParameter.PredictedValue / auxiliary;
+                    correctionFactor = pParameter.PredictedValue / uncorrectedValue;
                     
-                    pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.33 * (1.03 - Math.Pow((PatientAge - 25.0) / 100, 2) * 0.75) * (95.0 / 100) * auxiliary2;
+                    pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.33 * (1.03 - Math.Pow((PatientAge - 25.0) / 100, 2) * 0.75) * (95.0 / 100) * correctionFactor;
                     
                     if (pParameter.MeasuredValue > 0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) * 1.645 * 1.209 / (pParameter.PredictedValue * 0.209);
@@ -346,9 +346,9 @@ namespace TordaTix
             {
                 case GenderCode.Male when PatientAge >= 18 && PatientAge <= 86:
                     pParameter.PredictedValue = Math.Pow(Patient.Height / 100, 3) * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75);
-                    var auxVariable = pParameter.PredictedValue;
+                    var uncorrectedPredictedValue = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                    var ethnicCorrectionFactor = pParameter.PredictedValue / auxVariable;
+                    var ethnicCorrectionFactor = pParameter.PredictedValue / uncorrectedPredictedValue;
                     
                     pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.2 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75) * ethnicCorrectionFactor;
                     
@@ -363,11 +363,11 @@ namespace TordaTix
                 
                 case GenderCode.Female when PatientAge >= 18 && PatientAge <= 86:
                     pParameter.PredictedValue = Math.Pow(Patient.Height / 100, 3) / 1.1 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75);
-                    var auxiliary = pParameter.PredictedValue;
+                    var uncorrectedValue = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                    var auxiliary2 = pParameter.PredictedValue / auxiliary;
+                    var correctionFactor = pParameter.PredictedValue / uncorrectedValue;
                     
-                    pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.33 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75) * auxiliary2;
+                    pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.33 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75) * correctionFactor;
                     
                     if (pParameter.MeasuredValue > 0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) * 1.645 * 1.209 / (pParameter.PredictedValue * 0.209);
@@ -386,9 +386,9 @@ namespace TordaTix
                 case GenderCode.Male when PatientAge >= 18 && PatientAge <= 86:
                     
                     pParameter.PredictedValue = Math.Pow(Patient.Height / 100, 3) * (0.82 - Math.Pow((PatientAge - 22), 2) / 10000);
-                    var auxVariable = pParameter.PredictedValue;
+                    var uncorrectedPredictedValue = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                    var ethnicCorrectionFactor = pParameter.PredictedValue / auxVariable;
+                    var ethnicCorrectionFactor = pParameter.PredictedValue / uncorrectedPredictedValue;
                     
                     pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.23 * (0.82 - Math.Pow((PatientAge - 22), 2) / 10000) * ethnicCorrectionFactor;
                     
@@ -403,12 +403,12 @@ namespace TordaTix
                 
                 case GenderCode.Female when PatientAge >= 18 && PatientAge <= 86:
                     pParameter.PredictedValue = Math.Pow(Patient.Height / 100, 3) * (0.82 - Math.Pow((PatientAge - 22), 2) / 10000);
-                    var auxiliary = pParameter.PredictedValue;
+                    var uncorrectedValue = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                    var auxiliary2 = pParameter.PredictedValue / auxiliary;
+                    var correctionFactor = pParameter.PredictedValue / uncorrectedValue;
                     
                     
-                    pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.37 * (0.82 - Math.Pow((PatientAge - 22), 2) / 10000) * auxiliary2;
+                    pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.37 * (0.82 - Math.Pow((PatientAge - 22), 2) / 10000) * correctionFactor;
                     
                     if (pParameter.MeasuredValue > 0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) * 1.645 * 1.37 / (pParameter.PredictedValue * 0.37);
@@ -533,9 +533,9 @@ namespace TordaTix
             {
                 case GenderCode.Male when PatientAge >= 18 && PatientAge <= 86:
                     pParameter.PredictedValue = (Math.Pow(Patient.Height / 100, 3) * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75));
-                    var auxVariable = pParameter.PredictedValue;
+                    var uncorrectedPredictedValue = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                    var ethnicCorrectionFactor = pParameter.PredictedValue / auxVariable;
+                    var ethnicCorrectionFactor = pParameter.PredictedValue / uncorrectedPredictedValue;
                     
                     pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.2 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75) * ethnicCorrectionFactor;
                     
@@ -549,11 +549,11 @@ namespace TordaTix
                 
                 case GenderCode.Female when PatientAge >= 18 && PatientAge <= 86:
                     pParameter.PredictedValue = Math.Pow(Patient.Height / 100, 3) / 1.1 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75);
-                    var auxiliary = pParameter.PredictedValue;
+                    var uncorrectedValue = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                    var auxiliary2 = pParameter.PredictedValue / auxiliary;
+                    var correctionFactor = pParameter.PredictedValue / uncorrectedValue;
                     
-                    pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.33 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75) * auxiliary2;
+                    pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.33 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75) * correctionFactor;
                     if (pParameter.MeasuredValue > 0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) * 1.645 * 1.209 / (pParameter.PredictedValue * 0.209);
                     break;
@@ -570,9 +570,9 @@ namespace TordaTix
             {
                 case GenderCode.Male when PatientAge >= 18 && PatientAge <= 86:
                     pParameter.PredictedValue = (Math.Pow(Patient.Height / 100, 3) * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75));
-                    var auxVariable = pParameter.PredictedValue;
+                    var uncorrectedPredictedValue = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                    var ethnicCorrectionFactor = pParameter.PredictedValue / auxVariable;
+                    var ethnicCorrectionFactor = pParameter.PredictedValue / uncorrectedPredictedValue;
                     
                     pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.2 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75) * ethnicCorrectionFactor;
                     
@@ -586,11 +586,11 @@ namespace TordaTix
                 
                 case GenderCode.Female when PatientAge >= 18 && PatientAge <= 86:
                     pParameter.PredictedValue = Math.Pow(Patient.Height / 100, 3) / 1.1 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75);
-                    var auxiliary = pParameter.PredictedValue;
+                    var uncorrectedValue = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                    var auxiliary2 = pParameter.PredictedValue / auxiliary;
+                    var correctionFactor = pParameter.PredictedValue / uncorrectedValue;
                     
-                    pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.33 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75) * auxiliary2;
+                    pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.33 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75) * correctionFactor;
                     
                     if (pParameter.MeasuredValue > 0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) * 1.645 * 1.209 / (pParameter.PredictedValue * 0.209);
@@ -642,9 +642,9 @@ namespace TordaTix
             {
                 case GenderCode.Male when PatientAge >= 18 && PatientAge <= 86:
                     pParameter.PredictedValue = (Math.Pow(Patient.Height / 100, 3) * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75));
-                    var auxVariable = pParameter.PredictedValue;
+                    var uncorrectedPredictedValue = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                    var ethnicCorrectionFactor = pParameter.PredictedValue / auxVariable;
+                    var ethnicCorrectionFactor = pParameter.PredictedValue / uncorrectedPredictedValue;
                     
                     pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.2 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75) * ethnicCorrectionFactor;
                     
@@ -658,11 +658,11 @@ namespace TordaTix
                 
                 case GenderCode.Female when PatientAge >= 18 && PatientAge <= 86:
                     pParameter.PredictedValue = Math.Pow(Patient.Height / 100, 3) / 1.1 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75);
-                    var auxiliary = pParameter.PredictedValue;
+                    var uncorrectedValue = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                    var auxiliary2 = pParameter.PredictedValue / auxiliary;
+                    var correctionFactor = pParameter.PredictedValue / uncorrectedValue;
                     
-                    pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.33 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75) * auxiliary2;
+                    pParameter.LlnValue = Math.Pow(Patient.Height / 100, 3) / 1.33 * (1.03 - Math.Pow((PatientAge - 25), 2) / 10000 * 0.75) * correctionFactor;
                     
                     if (pParameter.MeasuredValue > 0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) * 1.645 * 1.209 / (pParameter.PredictedValue * 0.209);
@@ -712,9 +712,9 @@ namespace TordaTix
             {
                 case GenderCode.Male when PatientAge >= 18 && PatientAge <= 69:
                     pParameter.PredictedValue = (0.15 + 0.0614 * Patient.Height - 0.043 * PatientAge) * 60;
-                    var auxVariable = pParameter.PredictedValue;
+                    var uncorrectedPredictedValue = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                    var ethnicCorrectionFactor = pParameter.PredictedValue / auxVariable;
+                    var ethnicCorrectionFactor = pParameter.PredictedValue / uncorrectedPredictedValue;
                     
                     pParameter.LlnValue = -1.99045 * ethnicCorrectionFactor;
                     
@@ -729,11 +729,11 @@ namespace TordaTix
                 case GenderCode.Female when PatientAge >= 18 && PatientAge <= 69:
                     pParameter.PredictedValue = (-1.11 + 0.055 * Patient.Height - 0.03 * PatientAge) * 60;
                     
-                    var auxiliary = pParameter.PredictedValue;
+                    var uncorrectedValue = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                    var auxiliary2 = pParameter.PredictedValue / auxiliary;
+                    var correctionFactor = pParameter.PredictedValue / uncorrectedValue;
                     
-                    pParameter.LlnValue = -0.9 * 1.645 * auxiliary2;
+                    pParameter.LlnValue = -0.9 * 1.645 * correctionFactor;
                     
                     if (pParameter.MeasuredValue > 0)
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (0.9000 * 60);
@@ -751,9 +751,9 @@ namespace TordaTix
             {
                 case GenderCode.Male when PatientAge >= 18 && PatientAge <= 69:
                     pParameter.PredictedValue = (0.15 + 0.0614 * Patient.Height - 0.043 * PatientAge) * 60;
-                    var auxVariable = pParameter.PredictedValue;
+                    var uncorrectedPredictedValue = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
-                    var ethnicCorrectionFactor = pParameter.PredictedValue / auxVariable;
+                    var ethnicCorrectionFactor = pParameter.PredictedValue / uncorrectedPredictedValue;
                     
                     pParameter.LlnValue = -1.99045 * ethnicCorrectionFactor;
                     
