@@ -63,12 +63,12 @@ namespace TordaTix
 
                     // Ratio of corrected to raw prediction; it is 1 when the correction leaves the
                     // value unchanged, and it carries the same adjustment over to the lower limit.
-                    double coeficient = pParameter.PredictedValue / predValueCorrection;
+                    double coefficient = pParameter.PredictedValue / predValueCorrection;
 
                     // Same equation as the prediction with a smaller height coefficient. For
                     // Height 175 and age 40 it gives -5.258 + 10.49825 - 0.988 = 4.25225, before
                     // the ratio is applied.
-                    pParameter.LlnValue = (-5.258 + 0.05999 * Patient.Height - 0.0247 * (int)this.PatientAge) * coeficient;
+                    pParameter.LlnValue = (-5.258 + 0.05999 * Patient.Height - 0.0247 * (int)this.PatientAge) * coefficient;
                     // A measured value of zero or less means nothing was measured, so any
                     // zScoreValue already on the parameter is left as it was.
                     if (pParameter.MeasuredValue > 0)
@@ -101,11 +101,11 @@ namespace TordaTix
                     var predValueCorrection = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
-                    double coeficient = pParameter.PredictedValue / predValueCorrection;
+                    double coefficient = pParameter.PredictedValue / predValueCorrection;
 
                     // For Height 160 and age 50 this gives 2.738, which is 0.712 below the 3.45
                     // prediction before the ratio is applied.
-                    pParameter.LlnValue = (-1.964 + 0.03545 * Patient.Height - 0.0194 * (int)this.PatientAge) * coeficient;
+                    pParameter.LlnValue = (-1.964 + 0.03545 * Patient.Height - 0.0194 * (int)this.PatientAge) * coefficient;
                     if (pParameter.MeasuredValue > 0)
                     {
                         // 0.00445 is the gap between the two height coefficients (0.0399 -
@@ -143,11 +143,11 @@ namespace TordaTix
                     var predValueCorrection = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
-                    double coeficient = pParameter.PredictedValue / predValueCorrection;
+                    double coefficient = pParameter.PredictedValue / predValueCorrection;
 
                     // For Height 175 and age 40 this gives 3.3665, which is 0.777 below the
                     // prediction before the ethnic ratio is applied.
-                    pParameter.LlnValue = (-2.728 + 0.04166 * Patient.Height - 0.0299 * (int)this.PatientAge) * coeficient;
+                    pParameter.LlnValue = (-2.728 + 0.04166 * Patient.Height - 0.0299 * (int)this.PatientAge) * coefficient;
                     if (pParameter.MeasuredValue > 0)
                     {
                         // 0.00444 equals 0.0461 - 0.04166, so the divisor is again the raw
@@ -170,11 +170,11 @@ namespace TordaTix
                     var predValueCorrection = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
-                    double coeficient = pParameter.PredictedValue / predValueCorrection;
+                    double coefficient = pParameter.PredictedValue / predValueCorrection;
                     
                     // For Height 160 and age 50 this gives 2.1512, a gap of 0.5728 from the
                     // prediction.
-                    pParameter.LlnValue = (-0.912 + 0.02652 * Patient.Height - 0.0236 * (int)this.PatientAge) * coeficient;
+                    pParameter.LlnValue = (-0.912 + 0.02652 * Patient.Height - 0.0236 * (int)this.PatientAge) * coefficient;
                     if (pParameter.MeasuredValue > 0)
                     {
                         // 0.00358 equals 0.0301 - 0.02652, so for Height 160 the divisor is
@@ -241,11 +241,11 @@ namespace TordaTix
                     var predValueCorrection = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
-                    double coeficient = pParameter.PredictedValue / predValueCorrection;
+                    double coefficient = pParameter.PredictedValue / predValueCorrection;
 
                     // For Height 175 and age 40 this gives 2.31475, which is 1.70975 below the
                     // prediction before correction.
-                    pParameter.LlnValue = (1.438 + 0.01653 * Patient.Height - 0.0504 * (int)this.PatientAge) * coeficient;
+                    pParameter.LlnValue = (1.438 + 0.01653 * Patient.Height - 0.0504 * (int)this.PatientAge) * coefficient;
                     if (pParameter.MeasuredValue > 0)
                     {
                         // 0.00977 equals 0.0263 - 0.01653; at Height 175 the divisor is 1.70975,
@@ -268,11 +268,11 @@ namespace TordaTix
                     var predValueCorrection = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
-                    double coeficient = pParameter.PredictedValue / predValueCorrection;
+                    double coefficient = pParameter.PredictedValue / predValueCorrection;
                     
                     // For Height 160 and age 50 this gives 1.4448, a gap of 1.2112 from the raw
                     // prediction.
-                    pParameter.LlnValue = (2.131 + 0.00893 * Patient.Height - 0.0423 * (int)this.PatientAge)*coeficient;
+                    pParameter.LlnValue = (2.131 + 0.00893 * Patient.Height - 0.0423 * (int)this.PatientAge)*coefficient;
                     if (pParameter.MeasuredValue > 0)
                     {
                         // 0.00757 equals 0.0165 - 0.00893, so at Height 160 the divisor is 1.2112.
@@ -314,11 +314,11 @@ namespace TordaTix
                     var predValueCorrection = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
-                    double coeficient = pParameter.PredictedValue / predValueCorrection;
+                    double coefficient = pParameter.PredictedValue / predValueCorrection;
                     
                     // The LLN uses a steeper negative height coefficient; Height 175 and age 40
                     // give 69.0175, about 10.43 points below the prediction.
-                    pParameter.LlnValue = (109.155 - 0.17402 * Patient.Height - 0.2421 * (int)this.PatientAge) * coeficient;
+                    pParameter.LlnValue = (109.155 - 0.17402 * Patient.Height - 0.2421 * (int)this.PatientAge) * coefficient;
                     if (pParameter.MeasuredValue > 0)
                     {
                         // 0.05962 equals 0.17402 - 0.1144, so at Height 175 the divisor is
@@ -341,10 +341,10 @@ namespace TordaTix
                     var predValueCorrection = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
-                    double coeficient = pParameter.PredictedValue / predValueCorrection;
+                    double coefficient = pParameter.PredictedValue / predValueCorrection;
                     
                     // Height 160 and age 50 give 69.7964 here, 8.9696 below the prediction.
-                    pParameter.LlnValue = (101.484 - 0.11786 * Patient.Height - 0.2566 * (int)this.PatientAge)*coeficient;
+                    pParameter.LlnValue = (101.484 - 0.11786 * Patient.Height - 0.2566 * (int)this.PatientAge)*coefficient;
                     if (pParameter.MeasuredValue > 0)
                     {
                         // 0.05606 equals 0.11786 - 0.0618; at Height 160 the divisor is 8.9696.
@@ -377,9 +377,9 @@ namespace TordaTix
                     var predValueCorrection = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
-                    double coeficient = pParameter.PredictedValue / predValueCorrection;
+                    double coefficient = pParameter.PredictedValue / predValueCorrection;
                     
-                    pParameter.LlnValue = (-5.258 + 0.05999 * Patient.Height - 0.0247 * (int)this.PatientAge) * coeficient;
+                    pParameter.LlnValue = (-5.258 + 0.05999 * Patient.Height - 0.0247 * (int)this.PatientAge) * coefficient;
                     if (pParameter.MeasuredValue > 0)
                     {
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (0.00551 * Patient.Height) * 1.645;
@@ -400,9 +400,9 @@ namespace TordaTix
                     var predValueCorrection = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
-                    double coeficient = pParameter.PredictedValue / predValueCorrection;
+                    double coefficient = pParameter.PredictedValue / predValueCorrection;
                     
-                    pParameter.LlnValue = (-1.964 + 0.03545 * Patient.Height - 0.0194 * (int)this.PatientAge) * coeficient;
+                    pParameter.LlnValue = (-1.964 + 0.03545 * Patient.Height - 0.0194 * (int)this.PatientAge) * coefficient;
                     if (pParameter.MeasuredValue > 0)
                     {
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (0.00445 * Patient.Height) * 1.645;
@@ -434,11 +434,11 @@ namespace TordaTix
                     var predValueCorrection = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
-                    double coeficient = pParameter.PredictedValue / predValueCorrection;
+                    double coefficient = pParameter.PredictedValue / predValueCorrection;
                     
                     // The same 0.95 factor applies before the ethnic ratio, so the raw gap shrinks
                     // to 0.95 * 0.00551 * Height, about 0.916 at Height 175.
-                    pParameter.LlnValue = (-5.258 + 0.05999 * Patient.Height - 0.0247 * (int)this.PatientAge) * 0.95 * coeficient;
+                    pParameter.LlnValue = (-5.258 + 0.05999 * Patient.Height - 0.0247 * (int)this.PatientAge) * 0.95 * coefficient;
                     if (pParameter.MeasuredValue > 0)
                     {
                         // The difference is multiplied by 1.05 while the divisor stays at the full
@@ -459,9 +459,9 @@ namespace TordaTix
                     var predValueCorrection = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
-                    double coeficient = pParameter.PredictedValue / predValueCorrection;
+                    double coefficient = pParameter.PredictedValue / predValueCorrection;
                     
-                    pParameter.LlnValue = (-1.964 + 0.03545 * Patient.Height - 0.0194 * (int)this.PatientAge) * 0.95 * coeficient;
+                    pParameter.LlnValue = (-1.964 + 0.03545 * Patient.Height - 0.0194 * (int)this.PatientAge) * 0.95 * coefficient;
                     if (pParameter.MeasuredValue > 0)
                     {
                         // Same 1.05 rescaling as the male branch; at Height 160 the divisor is
@@ -495,9 +495,9 @@ namespace TordaTix
                     var predValueCorrection = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
-                    double coeficient = pParameter.PredictedValue / predValueCorrection;
+                    double coefficient = pParameter.PredictedValue / predValueCorrection;
                     
-                    pParameter.LlnValue = (109.155 - 0.17402 * Patient.Height - 0.2421 * (int)this.PatientAge) * coeficient;
+                    pParameter.LlnValue = (109.155 - 0.17402 * Patient.Height - 0.2421 * (int)this.PatientAge) * coefficient;
                     if (pParameter.MeasuredValue > 0)
                     {
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (0.05962 * Patient.Height) * 1.645;
@@ -517,9 +517,9 @@ namespace TordaTix
                     var predValueCorrection = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
-                    double coeficient = pParameter.PredictedValue / predValueCorrection;
+                    double coefficient = pParameter.PredictedValue / predValueCorrection;
                     
-                    pParameter.LlnValue = (101.484 - 0.11786 * Patient.Height - 0.2566 * (int)this.PatientAge) * coeficient;
+                    pParameter.LlnValue = (101.484 - 0.11786 * Patient.Height - 0.2566 * (int)this.PatientAge) * coefficient;
                     if (pParameter.MeasuredValue > 0)
                     {
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (0.05606 * Patient.Height) * 1.645;
@@ -582,9 +582,9 @@ namespace TordaTix
                     var predValueCorrection = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
-                    double coeficient = pParameter.PredictedValue / predValueCorrection;
+                    double coefficient = pParameter.PredictedValue / predValueCorrection;
                     
-                    pParameter.LlnValue = (-5.258 + 0.05999 * Patient.Height - 0.0247 * (int)this.PatientAge) * coeficient;
+                    pParameter.LlnValue = (-5.258 + 0.05999 * Patient.Height - 0.0247 * (int)this.PatientAge) * coefficient;
                     if (pParameter.MeasuredValue > 0)
                     {
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (0.00551 * Patient.Height) * 1.645;
@@ -604,9 +604,9 @@ namespace TordaTix
                     var predValueCorrection = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
-                    double coeficient = pParameter.PredictedValue / predValueCorrection;
+                    double coefficient = pParameter.PredictedValue / predValueCorrection;
                     
-                    pParameter.LlnValue = (-1.964 + 0.03545 * Patient.Height - 0.0194 * (int)this.PatientAge) * coeficient;
+                    pParameter.LlnValue = (-1.964 + 0.03545 * Patient.Height - 0.0194 * (int)this.PatientAge) * coefficient;
                     if (pParameter.MeasuredValue > 0)
                     {
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (0.00445 * Patient.Height) * 1.645;
@@ -637,8 +637,8 @@ namespace TordaTix
                     var predValueCorrection = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
-                    double coeficient = pParameter.PredictedValue / predValueCorrection; 
-                    pParameter.LlnValue = (-2.728 + 0.04166 * Patient.Height - 0.0299 * (int)this.PatientAge) * coeficient;
+                    double coefficient = pParameter.PredictedValue / predValueCorrection; 
+                    pParameter.LlnValue = (-2.728 + 0.04166 * Patient.Height - 0.0299 * (int)this.PatientAge) * coefficient;
                     if (pParameter.MeasuredValue > 0)
                     {
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (0.00444 * Patient.Height) * 1.645;
@@ -659,9 +659,9 @@ namespace TordaTix
                     var predValueCorrection = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
-                    double coeficient = pParameter.PredictedValue / predValueCorrection;
+                    double coefficient = pParameter.PredictedValue / predValueCorrection;
                     
-                    pParameter.LlnValue = (-0.912 + 0.02652 * Patient.Height - 0.0236 * (int)this.PatientAge) * coeficient;
+                    pParameter.LlnValue = (-0.912 + 0.02652 * Patient.Height - 0.0236 * (int)this.PatientAge) * coefficient;
                     if (pParameter.MeasuredValue > 0)
                     {
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (0.00358 * Patient.Height) * 1.645;
@@ -692,9 +692,9 @@ namespace TordaTix
                     var predValueCorrection = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
-                    double coeficient = pParameter.PredictedValue / predValueCorrection;
+                    double coefficient = pParameter.PredictedValue / predValueCorrection;
                     
-                    pParameter.LlnValue = (109.155 - 0.17402 * Patient.Height - 0.2421 * (int)this.PatientAge) * coeficient;
+                    pParameter.LlnValue = (109.155 - 0.17402 * Patient.Height - 0.2421 * (int)this.PatientAge) * coefficient;
                     if (pParameter.MeasuredValue > 0)
                     {
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (0.05962 * Patient.Height) * 1.645;
@@ -714,9 +714,9 @@ namespace TordaTix
                     var predValueCorrection = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
-                    double coeficient = pParameter.PredictedValue / predValueCorrection;
+                    double coefficient = pParameter.PredictedValue / predValueCorrection;
                     
-                    pParameter.LlnValue = (101.484 - 0.11786 * Patient.Height - 0.2566 * (int)this.PatientAge) * coeficient;
+                    pParameter.LlnValue = (101.484 - 0.11786 * Patient.Height - 0.2566 * (int)this.PatientAge) * coefficient;
                     if (pParameter.MeasuredValue > 0)
                     {
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (0.05606 * Patient.Height) * 1.645;
@@ -763,9 +763,9 @@ namespace TordaTix
                     var predValueCorrection = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
-                    double coeficient = pParameter.PredictedValue / predValueCorrection;
+                    double coefficient = pParameter.PredictedValue / predValueCorrection;
                     
-                    pParameter.LlnValue = (109.155 - 0.17402 * Patient.Height - 0.2421 * (int)this.PatientAge) * coeficient;
+                    pParameter.LlnValue = (109.155 - 0.17402 * Patient.Height - 0.2421 * (int)this.PatientAge) * coefficient;
                     if (pParameter.MeasuredValue > 0)
                     {
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (0.05962 * Patient.Height) * 1.645;
@@ -785,9 +785,9 @@ namespace TordaTix
                     var predValueCorrection = pParameter.PredictedValue;
                     pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
-                    double coeficient = pParameter.PredictedValue / predValueCorrection;
+                    double coefficient = pParameter.PredictedValue / predValueCorrection;
                     
-                    pParameter.LlnValue = (101.484 - 0.11786 * Patient.Height - 0.2566 * (int)this.PatientAge) * coeficient;
+                    pParameter.LlnValue = (101.484 - 0.11786 * Patient.Height - 0.2566 * (int)this.PatientAge) * coefficient;
                     if (pParameter.MeasuredValue > 0)
                     {
                         pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (0.05606 * Patient.Height) * 1.645;
@@ -854,9 +854,9 @@ namespace TordaTix
                         var predValueCorrection = pParameter.PredictedValue;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
-                        double coeficient = pParameter.PredictedValue / predValueCorrection;
+                        double coefficient = pParameter.PredictedValue / predValueCorrection;
                         
-                        pParameter.LlnValue = (-5.258 + 0.05999 * Patient.Height - 0.0247 * (int)this.PatientAge) *coeficient;
+                        pParameter.LlnValue = (-5.258 + 0.05999 * Patient.Height - 0.0247 * (int)this.PatientAge) *coefficient;
                         if (pParameter.MeasuredValue > 0)
                         {
                             pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (0.00551 * Patient.Height) * 1.645;
@@ -875,9 +875,9 @@ namespace TordaTix
                         var predValueCorrection = pParameter.PredictedValue;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
-                        double coeficient = pParameter.PredictedValue / predValueCorrection;
+                        double coefficient = pParameter.PredictedValue / predValueCorrection;
                         
-                        pParameter.LlnValue = (-1.964 + 0.03545 * Patient.Height - 0.0194 * (int)this.PatientAge) * coeficient;
+                        pParameter.LlnValue = (-1.964 + 0.03545 * Patient.Height - 0.0194 * (int)this.PatientAge) * coefficient;
                         if (pParameter.MeasuredValue > 0)
                         {
                             pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (0.00445 * Patient.Height) * 1.645;
@@ -910,9 +910,9 @@ namespace TordaTix
                         var predValueCorrection = pParameter.PredictedValue;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
-                        double coeficient = pParameter.PredictedValue / predValueCorrection;
+                        double coefficient = pParameter.PredictedValue / predValueCorrection;
                         
-                        pParameter.LlnValue = (-5.258 + 0.05999 * Patient.Height - 0.0247 * (int)this.PatientAge) *coeficient;
+                        pParameter.LlnValue = (-5.258 + 0.05999 * Patient.Height - 0.0247 * (int)this.PatientAge) *coefficient;
                         if (pParameter.MeasuredValue > 0)
                         {
                             pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (0.00551 * Patient.Height) * 1.645;
@@ -932,9 +932,9 @@ namespace TordaTix
                         var predValueCorrection = pParameter.PredictedValue;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
-                        double coeficient = pParameter.PredictedValue / predValueCorrection;
+                        double coefficient = pParameter.PredictedValue / predValueCorrection;
                         
-                        pParameter.LlnValue = (-1.964 + 0.03545 * Patient.Height - 0.0194 * (int)this.PatientAge) * coeficient;
+                        pParameter.LlnValue = (-1.964 + 0.03545 * Patient.Height - 0.0194 * (int)this.PatientAge) * coefficient;
                         if (pParameter.MeasuredValue > 0)
                         {
                             pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (0.00445 * Patient.Height) * 1.645;
@@ -981,9 +981,9 @@ namespace TordaTix
                         var predValueCorrection = pParameter.PredictedValue;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
-                        double coeficient = pParameter.PredictedValue / predValueCorrection;
+                        double coefficient = pParameter.PredictedValue / predValueCorrection;
                         
-                        pParameter.LlnValue = (-5.258 + 0.05999 * Patient.Height - 0.0247 * (int)this.PatientAge) *coeficient;
+                        pParameter.LlnValue = (-5.258 + 0.05999 * Patient.Height - 0.0247 * (int)this.PatientAge) *coefficient;
                         if (pParameter.MeasuredValue > 0)
                         {
                             pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (0.00551 * Patient.Height) * 1.645;
@@ -1002,9 +1002,9 @@ namespace TordaTix
                         var predValueCorrection = pParameter.PredictedValue;
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
-                        double coeficient = pParameter.PredictedValue / predValueCorrection;
+                        double coefficient = pParameter.PredictedValue / predValueCorrection;
                         
-                        pParameter.LlnValue = (-1.964 + 0.03545 * Patient.Height - 0.0194 * (int)this.PatientAge) * coeficient;
+                        pParameter.LlnValue = (-1.964 + 0.03545 * Patient.Height - 0.0194 * (int)this.PatientAge) * coefficient;
                         if (pParameter.MeasuredValue > 0)
                         {
                             pParameter.zScoreValue = (pParameter.MeasuredValue - pParameter.PredictedValue) / (0.00445 * Patient.Height) * 1.645;
