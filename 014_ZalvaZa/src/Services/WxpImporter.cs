@@ -206,7 +206,6 @@ public class WxpImporter
     }
     #endregion
     
-    // VALNEVIA-6354
     private static ProtocolExportedMainId GetMainIdEnum(string mainId)
     {
         //HospitalProtocol

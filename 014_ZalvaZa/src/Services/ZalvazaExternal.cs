@@ -201,7 +201,7 @@ namespace ZalvaZa.Services
                 ? (sess as SessionSpiro)?.GetBestTrial(trial.TrialType) == (trial as TrialSpiro) ? "X" : string.Empty
                 : string.Empty));
 
-            if (trial.TrialSubType == TrialSubTypeCode.Oxi6MWT)//MED-36
+            if (trial.TrialSubType == TrialSubTypeCode.Oxi6MWT)
             {
                 WalkTestAnalysis walkTestAnalysis = new();
                 TrialOxi trialOximertyWalkTest = walkTestAnalysis.Get6MwtParams((TrialOxi)trial, (trial as TrialOxi).TimeStep_sec, trial.Session.Patient.Height, trial.Session.Patient.Weight);
