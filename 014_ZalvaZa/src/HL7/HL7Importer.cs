@@ -170,17 +170,17 @@ namespace ZalvaZa.HL7
                                             else
                                             {
                                                 ParameterCode paramCode = (ParameterCode)Enum.Parse(typeof(ParameterCode), fld[j][3]);
-                                                bool bFounded = false;
+                                                bool bFound = false;
                                                 foreach (ParameterSpiro p in ((SessionSpiro)session).SpirometryDetails.BestAndPredictedValues)
                                                 {
                                                     if (paramCode == p.Code)
                                                     {
                                                         p.PredictedValue = double.Parse(fld[j][5], CultureInfo.InvariantCulture);
-                                                        bFounded = true;
+                                                        bFound = true;
                                                         break;
                                                     }
                                                 }
-                                                if (!bFounded)
+                                                if (!bFound)
                                                 {
                                                     ParameterSpiro param = new ParameterSpiro();
                                                     param.Code = paramCode;
@@ -371,16 +371,16 @@ namespace ZalvaZa.HL7
                         oximetryTrial.AddParameter(paramOxi);
 
                         char[] curveSeparator = new char[] { '~' };
-                        string[] sColl3 = fld[14][5].Split(curveSeparator, StringSplitOptions.RemoveEmptyEntries);
-                        string[] sColl7 = fld[18][5].Split(curveSeparator, StringSplitOptions.RemoveEmptyEntries);
+                        string[] spo2Values = fld[14][5].Split(curveSeparator, StringSplitOptions.RemoveEmptyEntries);
+                        string[] heartRateValues = fld[18][5].Split(curveSeparator, StringSplitOptions.RemoveEmptyEntries);
 
                         DateTime timeStamp = oximetryTrial.DateAndTime;
 
-                        for (int i = 0; i < Math.Min(sColl3.Length, sColl7.Length); i++)
+                        for (int i = 0; i < Math.Min(spo2Values.Length, heartRateValues.Length); i++)
                         {
                             CurvePoint cp = new CurvePointOxi(timeStamp);
-                            bool ok1 = Byte.TryParse(sColl3[i], out byte SpO2);
-                            bool ok2 = Byte.TryParse(sColl7[i], out byte HR);
+                            bool ok1 = Byte.TryParse(spo2Values[i], out byte SpO2);
+                            bool ok2 = Byte.TryParse(heartRateValues[i], out byte HR);
                             if (ok1 && ok2)
                             {
                                 ((CurvePointOxi)cp).SpO2 = SpO2;

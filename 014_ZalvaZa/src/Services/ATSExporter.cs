@@ -168,12 +168,12 @@ public class ATSExporter : MellaLorer<string>
         var record_buffer = new StringBuilder();
 
         // effort
-        var isEffotCheckable = tr.Parameters.Any(p => p.Code == ParameterCode.FVC && p.MeasuredValue > 0);
-        var isEffotUsable = tr.Parameters.Any(p => p.Code == ParameterCode.IVC && p.MeasuredValue > 0);
+        var isEffortCheckable = tr.Parameters.Any(p => p.Code == ParameterCode.FVC && p.MeasuredValue > 0);
+        var isEffortUsable = tr.Parameters.Any(p => p.Code == ParameterCode.IVC && p.MeasuredValue > 0);
         var effort_string = string.Empty;
-        if (isEffotCheckable)
+        if (isEffortCheckable)
             effort_string += 'E';
-        if (isEffotUsable)
+        if (isEffortUsable)
             effort_string += 'I';
         var interpretationCode = $"SP{effort_string}{'S'}";
 
@@ -256,8 +256,8 @@ public class ATSExporter : MellaLorer<string>
             field_num++;
 
             // Plateau achieved (Y or N)
-            var fk = tr.Parameters.FirstOrDefault(p => p.Code == ParameterCode.FET);
-            var plateauAchieved = fk != null && fk.MeasuredValue > 6;
+            var fetParameter = tr.Parameters.FirstOrDefault(p => p.Code == ParameterCode.FET);
+            var plateauAchieved = fetParameter != null && fetParameter.MeasuredValue > 6;
             record_buffer.Append(plateauAchieved ? "Y" : "N").Append(',');
             field_num++;
 
@@ -538,7 +538,7 @@ public class ATSExporter : MellaLorer<string>
 
         try
         {
-            var str2 = tr is TrialSpiro trialSpiro && trialSpiro.PrePostTrial == 0
+            var str2 = tr is TrialSpiro trialSpiro && trialSpiro.PrePostTrial == PrePostTrialCode.Pre
                 ? System.Enum.GetName(typeof(PrePostTrialCode), PrePostTrialCode.Pre)
                 : System.Enum.GetName(typeof(PostTrialCode), ((TrialSpiro)tr).TypeOfPost);
             record_buffer.Append(str2).Append(',');
@@ -605,8 +605,8 @@ public class ATSExporter : MellaLorer<string>
                 var pred_fvc_par = s.SpirometryDetails.BestAndPredictedValues.Find(x => x.Code == ParameterCode.FVC);
                 if (pred_fvc_par != null)
                 {
-                    var fvc_untit = pred_fvc_par.MeasureUnit;
-                    record_buffer.Append(MeasureUnitConverter.ConvertMeasureUnit(fvc_untit, pred_fvc_par.PredictedValue, MeasureUnitCode.L)
+                    var fvc_unit = pred_fvc_par.MeasureUnit;
+                    record_buffer.Append(MeasureUnitConverter.ConvertMeasureUnit(fvc_unit, pred_fvc_par.PredictedValue, MeasureUnitCode.L)
                         .ToString("F2", _mEAInvCult)).Append(',');
                 }
                 else
@@ -619,9 +619,9 @@ public class ATSExporter : MellaLorer<string>
                 var pred_fev1_par = s.SpirometryDetails.BestAndPredictedValues.Find(x => x.Code == ParameterCode.FEV1);
                 if (pred_fev1_par != null)
                 {
-                    var fvc_untit = pred_fev1_par.MeasureUnit;
+                    var fev1_unit = pred_fev1_par.MeasureUnit;
                     record_buffer.Append(MeasureUnitConverter
-                        .ConvertMeasureUnit(fvc_untit, pred_fev1_par.PredictedValue, MeasureUnitCode.L).ToString("F2", _mEAInvCult))
+                        .ConvertMeasureUnit(fev1_unit, pred_fev1_par.PredictedValue, MeasureUnitCode.L).ToString("F2", _mEAInvCult))
                         .Append(',');
                 }
                 else

@@ -116,8 +116,8 @@ namespace ZalvaZa.Services
                     {
                         case "031":
                             {
-                                string[] tempLine = sData.Split("=");
-                                if (tempLine[0] == "EthnicOrigin" && int.TryParse(tempLine[1], out int ethnicity))
+                                string[] keyValue = sData.Split("=");
+                                if (keyValue[0] == "EthnicOrigin" && int.TryParse(keyValue[1], out int ethnicity))
                                 {
                                     if (ethnicity > 0 && ethnicity <= 24)
                                     {
@@ -128,10 +128,10 @@ namespace ZalvaZa.Services
                             }
                         case "025":
                             {
-                                string[] tempLine1 = sData.Split("=");
-                                if (tempLine1.Length >= 2)
+                                string[] keyValue = sData.Split("=");
+                                if (keyValue.Length >= 2)
                                 {
-                                    if (tempLine1[0] == "Smoker" && int.TryParse(tempLine1[1], out int smoker))
+                                    if (keyValue[0] == "Smoker" && int.TryParse(keyValue[1], out int smoker))
                                     {
                                         if (smoker >= 1 && smoker <= 2)
                                         {
@@ -139,9 +139,9 @@ namespace ZalvaZa.Services
                                         }
                                     }
 
-                                    if (tempLine1[0] == "Provider")
+                                    if (keyValue[0] == "Provider")
                                     {
-                                        patientData.SpecificProvider = tempLine1[1];
+                                        patientData.SpecificProvider = keyValue[1];
                                     }
                                 }
 

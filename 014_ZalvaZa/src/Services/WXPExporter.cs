@@ -50,10 +50,10 @@ namespace ZalvaZa.Services
                                 break;
                         }
                     }
-                    List<TrialSpiro> lst = spiro.GetTrialsOrderedByBest(BradeRio.TrialTypeCode.FVC, BradeRio.PrePostTrialCode.Post).Take(1).ToList();
-                    if (lst.Count == 1)
+                    List<TrialSpiro> bestPostTrials = spiro.GetTrialsOrderedByBest(BradeRio.TrialTypeCode.FVC, BradeRio.PrePostTrialCode.Post).Take(1).ToList();
+                    if (bestPostTrials.Count == 1)
                     {
-                        wxpFile.ResultsPostBd = GetTrialPostWxpString(lst[0], trialPreSelected);
+                        wxpFile.ResultsPostBd = GetTrialPostWxpString(bestPostTrials[0], trialPreSelected);
                     }
                     wxpFile.SpiroResults = GetSpiroResultsWxpString(spiro);
                 }//gestione Oximetria
@@ -178,7 +178,7 @@ namespace ZalvaZa.Services
         }
         private string GetSpiroResultsWxpString(SessionSpiro s)
         {
-            string rowSeparator = '\t'.ToString();// tabulatore
+            string columnSeparator = '\t'.ToString();// tabulatore
             string riga = "\r\n";
             string parName = "";
             string par_um = "";
@@ -193,16 +193,16 @@ namespace ZalvaZa.Services
             string par_chg = "0";
             // intestazione
             string txt = "";
-            txt += "SESSIONDATE" + rowSeparator + this.sesDate + riga;
-            txt += "SESSIONTIME" + rowSeparator + this.sesTime + riga;
-            txt += "PARAM" + rowSeparator + "UM" + rowSeparator + "LLN" + rowSeparator + "ULN" + rowSeparator + "PRED";
-            txt += rowSeparator + "BEST" + rowSeparator + "% PRED" + rowSeparator + "Zscore" + rowSeparator + "POST" + rowSeparator + "% PRED" + rowSeparator + "% CHG" + riga;
+            txt += "SESSIONDATE" + columnSeparator + this.sesDate + riga;
+            txt += "SESSIONTIME" + columnSeparator + this.sesTime + riga;
+            txt += "PARAM" + columnSeparator + "UM" + columnSeparator + "LLN" + columnSeparator + "ULN" + columnSeparator + "PRED";
+            txt += columnSeparator + "BEST" + columnSeparator + "% PRED" + columnSeparator + "Zscore" + columnSeparator + "POST" + columnSeparator + "% PRED" + columnSeparator + "% CHG" + riga;
 
-            txt += "ID" + rowSeparator + s.Id + riga;
+            txt += "ID" + columnSeparator + s.Id + riga;
             // risultati predetti
-            List<ParameterSpiro> lst1 = s.SpirometryDetails.BestAndPredictedValues;
-            List<ParameterSpiro> lst2 = s.SpirometryDetails.BestPostValues;
-            foreach (ParameterSpiro p in lst1)
+            List<ParameterSpiro> bestAndPredictedValues = s.SpirometryDetails.BestAndPredictedValues;
+            List<ParameterSpiro> bestPostValues = s.SpirometryDetails.BestPostValues;
+            foreach (ParameterSpiro p in bestAndPredictedValues)
             {
                 parName = p.Name;
                 par_um = FromValneviaToWxp_MeasureUnit(p.MeasureUnit);
@@ -213,7 +213,7 @@ namespace ZalvaZa.Services
                 par_per = Math.Round(p.MeasuredValuePercPred, 2).ToString();
                 par_zsc = Math.Round(p.zScoreValue, 2).ToString();
 
-                ParameterSpiro pb = this.GetParameter(p.Code, lst2);
+                ParameterSpiro pb = this.GetParameter(p.Code, bestPostValues);
                 if (pb != null)
                 {
                     par_pos = Math.Round(pb.MeasuredValue, 2).ToString();
@@ -227,12 +227,12 @@ namespace ZalvaZa.Services
                     par_chg = "0";
                 }
 
-                txt += parName + rowSeparator + par_um + rowSeparator + par_lln + rowSeparator + par_uln + rowSeparator + par_pre + rowSeparator + par_att +
-                     rowSeparator + par_per + rowSeparator + par_zsc + rowSeparator + par_pos + rowSeparator + par_ppos + rowSeparator + par_chg + riga;
+                txt += parName + columnSeparator + par_um + columnSeparator + par_lln + columnSeparator + par_uln + columnSeparator + par_pre + columnSeparator + par_att +
+                     columnSeparator + par_per + columnSeparator + par_zsc + columnSeparator + par_pos + columnSeparator + par_ppos + columnSeparator + par_chg + riga;
             }
-            txt += "PREDICTION EQUATIONS" + rowSeparator + s.SpirometryDetails.PrimaryPredictedProvider.ToCustomString() + riga;
+            txt += "PREDICTION EQUATIONS" + columnSeparator + s.SpirometryDetails.PrimaryPredictedProvider.ToCustomString() + riga;
             string interpretazione = s.SpirometryDetails.GetInterpretation();
-            txt += "INTERPRETATION" + rowSeparator + interpretazione + riga;
+            txt += "INTERPRETATION" + columnSeparator + interpretazione + riga;
             // get the grade score
             string gradePre = "UNKNOWN";
             if (s.SpirometryDetails.QualityControlGradeVersion != BradeRio.QualityControlGradeVersion.ATS_2019)
@@ -246,7 +246,7 @@ namespace ZalvaZa.Services
                     gradePre = s.SpirometryDetails.ATS2005QualityControlGradePOST.ToCustomString();
                 }
             }
-            txt += "QUALITY GRADE" + rowSeparator + gradePre + riga;
+            txt += "QUALITY GRADE" + columnSeparator + gradePre + riga;
 
             string gradeNew = "UNKNOWN";
             if (s.SpirometryDetails.QualityControlGradeVersion == BradeRio.QualityControlGradeVersion.ATS_2019)
@@ -262,7 +262,7 @@ namespace ZalvaZa.Services
                     gradeNew += ", FEV1 " + Enum.GetName(typeof(QualityControlGradeCode), s.SpirometryDetails.Fev1QualityControlGradePOST);
                 }
             }
-            txt += "QUALITYGRADEATS2019" + rowSeparator + gradeNew + riga;
+            txt += "QUALITYGRADEATS2019" + columnSeparator + gradeNew + riga;
 
             // retrieve comments
             TrialSpiro ts = s.GetBestTrial(TrialTypeCode.FVC, PrePostTrialCode.Post);
@@ -275,12 +275,12 @@ namespace ZalvaZa.Services
             {
                 comment += qm.ToCustomString() + ". ";
             }
-            txt += "QUALITYREPORT" + rowSeparator + comment + riga;
+            txt += "QUALITYREPORT" + columnSeparator + comment + riga;
             txt += "REPRODUCIBILITY" + riga;
-            txt += "BTPS" + rowSeparator + ts.Btps.ToString() + riga;
-            txt += "TEMPERATURE" + rowSeparator + ts.TempCelsius + "°C" + rowSeparator + ts.TempFahrenheit + "°F" + riga;
-            txt += "DEVICE" + rowSeparator + ts.Device?.Name + riga;
-            txt += "SERIAL" + rowSeparator + ts.Device?.SerialNumber + riga;
+            txt += "BTPS" + columnSeparator + ts.Btps.ToString() + riga;
+            txt += "TEMPERATURE" + columnSeparator + ts.TempCelsius + "°C" + columnSeparator + ts.TempFahrenheit + "°F" + riga;
+            txt += "DEVICE" + columnSeparator + ts.Device?.Name + riga;
+            txt += "SERIAL" + columnSeparator + ts.Device?.SerialNumber + riga;
             return txt;
         }
         private string GetTrialOxiWxpString(SessionOxi s)

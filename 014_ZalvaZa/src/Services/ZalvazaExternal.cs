@@ -140,21 +140,21 @@ namespace ZalvaZa.Services
                 sessSpiro.SpirometryDetails != null &&
                 trial.TrialType != TrialTypeCode.MVV)
             {
-                var speciroDetails = sessSpiro.SpirometryDetails;
+                var spiroDetails = sessSpiro.SpirometryDetails;
                 if (sessSpiro.IsPost(trial.TrialType))
                 {
                     if (trial.TrialType == TrialTypeCode.FVC)
                     {
                         reproducibility = string.Format("FVC:{0}-FEV1:{1}-PEF:{2}",
-                                                        ConvertNullableBoolToYesNoString(speciroDetails.FvcPostRepeatability),
-                                                        ConvertNullableBoolToYesNoString(speciroDetails.Fev1PostRepeatability),
-                                                        ConvertNullableBoolToYesNoString(speciroDetails.PefPostRepeatability)
+                                                        ConvertNullableBoolToYesNoString(spiroDetails.FvcPostRepeatability),
+                                                        ConvertNullableBoolToYesNoString(spiroDetails.Fev1PostRepeatability),
+                                                        ConvertNullableBoolToYesNoString(spiroDetails.PefPostRepeatability)
                                                        );
                     }
                     else
                     {
                         reproducibility = string.Format("VC:{0}",
-                                                        ConvertNullableBoolToYesNoString(speciroDetails.VcPostRepeatability)
+                                                        ConvertNullableBoolToYesNoString(spiroDetails.VcPostRepeatability)
                                                        );
                     }
                 }
@@ -163,15 +163,15 @@ namespace ZalvaZa.Services
                     if (trial.TrialType == TrialTypeCode.FVC)
                     {
                         reproducibility = string.Format("FVC:{0}-FEV1:{1}-PEF:{2}",
-                                                        ConvertNullableBoolToYesNoString(speciroDetails.FvcPreRepeatability),
-                                                        ConvertNullableBoolToYesNoString(speciroDetails.Fev1PreRepeatability),
-                                                        ConvertNullableBoolToYesNoString(speciroDetails.PefPreRepeatability)
+                                                        ConvertNullableBoolToYesNoString(spiroDetails.FvcPreRepeatability),
+                                                        ConvertNullableBoolToYesNoString(spiroDetails.Fev1PreRepeatability),
+                                                        ConvertNullableBoolToYesNoString(spiroDetails.PefPreRepeatability)
                                                        );
                     }
                     else
                     {
                         reproducibility = string.Format("VC:{0}",
-                                                        ConvertNullableBoolToYesNoString(speciroDetails.VcPreRepeatability)
+                                                        ConvertNullableBoolToYesNoString(spiroDetails.VcPreRepeatability)
                                                        );
                     }
                 }
@@ -204,8 +204,8 @@ namespace ZalvaZa.Services
             if (trial.TrialSubType == TrialSubTypeCode.Oxi6MWT)
             {
                 WalkTestAnalysis walkTestAnalysis = new();
-                TrialOxi trialOximertyWalkTest = walkTestAnalysis.Get6MwtParams((TrialOxi)trial, (trial as TrialOxi).TimeStep_sec, trial.Session.Patient.Height, trial.Session.Patient.Weight);
-                trial.Parameters = trialOximertyWalkTest.Parameters;
+                TrialOxi trialOximetryWalkTest = walkTestAnalysis.Get6MwtParams((TrialOxi)trial, (trial as TrialOxi).TimeStep_sec, trial.Session.Patient.Height, trial.Session.Patient.Weight);
+                trial.Parameters = trialOximetryWalkTest.Parameters;
             }
             foreach (var parameterToSearch in _parameterCodes)
             {

@@ -187,16 +187,16 @@ public class GdtExporter : MellaLorer<string>
 
                 gdt.AppendLine(FormatField("8461", $"{Math.Round(percentPredicted, 1).ToString(_cultureFormat)}"));
 
-                var zIndex = 0d;
+                var zScore = 0d;
                 var zScoreParameter = !exportConfiguration.IsPost
                     ? session?.SpirometryDetails?.BestAndPredictedValues
                         .SingleOrDefault(p => p.Code == gdtParameter.ValneviaParameterCode)
                     : session?.SpirometryDetails?.BestPostValues
                         .SingleOrDefault(p => p.Code == gdtParameter.ValneviaParameterCode);
                 if (zScoreParameter != null)
-                    zIndex = zScoreParameter.zScoreValue;
+                    zScore = zScoreParameter.zScoreValue;
 
-                gdt.AppendLine(FormatField("8465", $"{Math.Round(zIndex, 2).ToString(_cultureFormat)}"));
+                gdt.AppendLine(FormatField("8465", $"{Math.Round(zScore, 2).ToString(_cultureFormat)}"));
             }
             catch (Exception ex)
             {
