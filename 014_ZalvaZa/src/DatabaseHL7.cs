@@ -35,7 +35,7 @@ namespace ZalvaZa
             {
 
                 List<string[]> packets;
-                Exception catchex = null;
+                Exception caughtException = null;
                 if (!SourceHl7String.Contains("MSH"))
                 {
                     NotifyErrorInString();
@@ -52,7 +52,7 @@ namespace ZalvaZa
                 }
                 DatabaseImportStartInfo importStartParam = new DatabaseImportStartInfo("", 0, 0, packets.Count, 0, 0);
                 this.RaiseEvent(OnDatabaseImportStart, importStartParam);
-                int importedPatientsCount=0, importedSessionsCount=0, importedTrialsCount=0;
+                int importedPatientsCount=0, importedTrialsCount=0, importedPacketsCount=0;
                 for (int p = 0; p < packets.Count; p++)
                 {
 
@@ -60,7 +60,7 @@ namespace ZalvaZa
                     if (stopped)
                     {
                         DatabaseImportCompleteInfo importCompleteParam1 = new DatabaseImportCompleteInfo(
-                            ImportStatus.StoppedByUser, importedPatientsCount, importedSessionsCount, importedTrialsCount, catchex);
+                            ImportStatus.StoppedByUser, importedPatientsCount, importedTrialsCount, importedPacketsCount, caughtException);
 
 
                         this.RaiseEvent(OnDatabaseImportComplete, importCompleteParam1);
@@ -70,24 +70,24 @@ namespace ZalvaZa
                     try
                     {
                         var patients = importer.ConvertToPatients(out int subjectsCount);
-                        BradeRio.Archive a = new();
+                        BradeRio.Archive archive = new();
                         foreach (var patient in patients)
                         {
                             if (patient.Sessions.Count == 0)
                             {
-                                a.PatientsWithoutSessions.Add(patient);
+                                archive.PatientsWithoutSessions.Add(patient);
                                 continue;
                             }
                             foreach (var session in patient.Sessions)
-                                a.Sessions.Add(session);
+                                archive.Sessions.Add(session);
                         }
                         importedPatientsCount += patients.Distinct().Count();
-                        importedSessionsCount += a.Sessions.SelectMany(s => s.Trials).Distinct().Count();
-                        importedTrialsCount += 1;
+                        importedTrialsCount += archive.Sessions.SelectMany(s => s.Trials).Distinct().Count();
+                        importedPacketsCount += 1;
                        
 
                         DatabasePacket databasePacketParam = new DatabasePacket(
-                               a, 0, importedTrialsCount, 0, 0, p == 0, p == packets.Count - 1, "");
+                               archive, 0, importedPacketsCount, 0, 0, p == 0, p == packets.Count - 1, "");
                         this.RaiseEvent(OnDatabasePacketImported, databasePacketParam);
 
                         var percent = (p + 1) * 100 / packets.Count;
@@ -98,14 +98,14 @@ namespace ZalvaZa
                     }
                     catch (Exception ex)
                     {
-                        catchex = ex;
+                        caughtException = ex;
                         continue;
                     }
 
                 }
 
                 DatabaseImportCompleteInfo importCompleteParam = new DatabaseImportCompleteInfo(
-                    ImportStatus.CompleteSuccefully, importedPatientsCount, importedSessionsCount, importedTrialsCount, catchex);
+                    ImportStatus.CompleteSuccefully, importedPatientsCount, importedTrialsCount, importedPacketsCount, caughtException);
                 this.RaiseEvent(OnDatabaseImportComplete, importCompleteParam);
             });
         }

@@ -26,8 +26,8 @@ namespace ZalvaZa
         public void StartImport()
         {
             mContext = SynchronizationContext.Current;
-            Thread thred = new Thread(ParseDatabaseOnOtherThread);
-            thred.Start(null);
+            Thread thread = new Thread(ParseDatabaseOnOtherThread);
+            thread.Start(null);
         }
         public void StopImport()
         { }

@@ -11,7 +11,7 @@ namespace ZalvaZa.Services
 
         static string GetMessage(string? message, ExportingExceptionCategory exportingExceptionCategory)
         {
-            var ret = exportingExceptionCategory switch
+            var categoryMessage = exportingExceptionCategory switch
             {
                 ExportingExceptionCategory.None => "Uncategorizable error.",
                 ExportingExceptionCategory.ATS_NotSessionSpiro => "ATS: unexpected not spirometry session error.",
@@ -31,7 +31,7 @@ namespace ZalvaZa.Services
                 _ => throw new NotImplementedException()
             };
 
-            return string.IsNullOrEmpty(message) ? ret : $"{ret} {message}";
+            return string.IsNullOrEmpty(message) ? categoryMessage : $"{categoryMessage} {message}";
         }
     }
 }

@@ -68,8 +68,8 @@ namespace ZalvaZa.Xml
                     return;
                 }
 
-                int idIncremental;
-                IEnumerable<BradeRio.Patient> patients = dbImporter.ConvertToPatients(out idIncremental);
+                int countFromSource;
+                IEnumerable<BradeRio.Patient> patients = dbImporter.ConvertToPatients(out countFromSource);
                 UpdateProgress(20);
                 if (stopped)
                 {
@@ -77,7 +77,7 @@ namespace ZalvaZa.Xml
                     return;
                 }
 
-                IEnumerable<BradeRio.Session> sessions = dbImporter.ConvertToSessions(out idIncremental);
+                IEnumerable<BradeRio.Session> sessions = dbImporter.ConvertToSessions(out countFromSource);
                 UpdateProgress(60);
                 if (stopped)
                 {
