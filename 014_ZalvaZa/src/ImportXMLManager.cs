@@ -15,8 +15,7 @@ namespace ZalvaZa
                 case XmlType.NDD:
                     try
                     {
-                        ZalvaZa.Xml.iXml objXML = new ZalvaZa.Xml.XmlNDD(XMLPath);
-                        return objXML;
+                        return new ZalvaZa.Xml.XmlNDD(XMLPath);
                     }
                     catch (System.Exception e) { throw e; }
                 case XmlType.Cosmed:

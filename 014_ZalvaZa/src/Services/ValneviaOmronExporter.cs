@@ -59,7 +59,7 @@ public partial class ValneviaOmronExporter(string csvFileName) : MellaLorer<File
         internal TrialRecord(TrialSpiro trial, SessionSpiro session, bool isPost)
         {
             _trial = trial;
-            _patient = (Patient)(session).Patient;
+            _patient = session.Patient;
             _spirometryDetails = (session).SpirometryDetails;
 
             PatientCode = _patient.InteroperabilityId;

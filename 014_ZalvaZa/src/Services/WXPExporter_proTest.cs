@@ -14,8 +14,7 @@ namespace ZalvaZa.Services
         public List<WXPDataFiles> ExportSessions(List<Session> sess)
         {
             WXPExporter expWXP = new WXPExporter();
-            List<WXPDataFiles> resultsWXP = expWXP.ExportSessions(sess);
-            return resultsWXP;
+            return expWXP.ExportSessions(sess);
         }
     }
 }
