@@ -320,22 +320,22 @@ namespace ZalvaZa.Services
                 txt += "BPM-MAX" + tab + "BPM" + tab + Math.Round(par.MeasuredValue, 1).ToString() + crlf;
 
                 par = this.GetParameter(BradeRio.ParameterCode.OXI_GENERIC_T90, t);
-                TimeSpan ts = new TimeSpan((long)(par.MeasuredValue * 10000000));
+                TimeSpan ts = new TimeSpan((long)(par.MeasuredValue * TimeSpan.TicksPerSecond));
                 hr_time = ts.Hours.ToString("00") + ":" + ts.Minutes.ToString("00") + ":" + ts.Seconds.ToString("00");
                 txt += "T90-TIME" + tab + "hhmmss" + tab + hr_time + crlf;
 
                 par = this.GetParameter(BradeRio.ParameterCode.OXI_GENERIC_T89, t);
-                ts = new TimeSpan((long)(par.MeasuredValue * 10000000));
+                ts = new TimeSpan((long)(par.MeasuredValue * TimeSpan.TicksPerSecond));
                 hr_time = ts.Hours.ToString("00") + ":" + ts.Minutes.ToString("00") + ":" + ts.Seconds.ToString("00");
                 txt += "T89-TIME" + tab + "hhmmss" + tab + hr_time + crlf;
 
                 par = this.GetParameter(BradeRio.ParameterCode.OXI_GENERIC_T40, t);
-                ts = new TimeSpan((long)(par.MeasuredValue * 10000000));
+                ts = new TimeSpan((long)(par.MeasuredValue * TimeSpan.TicksPerSecond));
                 hr_time = ts.Hours.ToString("00") + ":" + ts.Minutes.ToString("00") + ":" + ts.Seconds.ToString("00");
                 txt += "T40-TIME" + tab + "hhmmss" + tab + hr_time + crlf;
 
                 par = this.GetParameter(BradeRio.ParameterCode.OXI_GENERIC_T120, t);
-                ts = new TimeSpan((long)(par.MeasuredValue * 10000000));
+                ts = new TimeSpan((long)(par.MeasuredValue * TimeSpan.TicksPerSecond));
                 hr_time = ts.Hours.ToString("00") + ":" + ts.Minutes.ToString("00") + ":" + ts.Seconds.ToString("00");
                 txt += "T120-TIME" + tab + "hhmmss" + tab + hr_time + crlf;
 
