@@ -10,7 +10,7 @@ namespace IxvaNia;
 internal class ValneviaSpiroAuthenticator : OAuthAuthenticator<ValneviaSpiroOAuthToken>
 {
     private readonly HttpClient httpClient = new();
-    private DiscoveryDocumentResponse? _dDocument;
+    private DiscoveryDocumentResponse? _discoveryDocument;
 
     internal ValneviaSpiroAuthenticator(string clientId, string clientSecret, string serverUrl, string scope) : base(
         clientId, clientSecret, serverUrl)
@@ -22,7 +22,7 @@ internal class ValneviaSpiroAuthenticator : OAuthAuthenticator<ValneviaSpiroOAut
 
     private async Task<DiscoveryDocumentResponse?> GetDiscoveryDocument()
     {
-        if (_dDocument is null)
+        if (_discoveryDocument is null)
         {
             var discovery = await httpClient.GetDiscoveryDocumentAsync(ServerUrl);
 
@@ -31,10 +31,10 @@ internal class ValneviaSpiroAuthenticator : OAuthAuthenticator<ValneviaSpiroOAut
                 return null;
             }
 
-            _dDocument = discovery;
+            _discoveryDocument = discovery;
         }
 
-        return _dDocument;
+        return _discoveryDocument;
     }
 
 
@@ -48,7 +48,7 @@ internal class ValneviaSpiroAuthenticator : OAuthAuthenticator<ValneviaSpiroOAut
                 AuthenticationResult.Unreachable_Server.ToLocalizedString());
         }
 
-        var r = await httpClient.RequestClientCredentialsTokenAsync(new ClientCredentialsTokenRequest
+        var tokenResponse = await httpClient.RequestClientCredentialsTokenAsync(new ClientCredentialsTokenRequest
         {
             Address = documentResponse.TokenEndpoint,
             ClientId = ClientId,
@@ -56,13 +56,13 @@ internal class ValneviaSpiroAuthenticator : OAuthAuthenticator<ValneviaSpiroOAut
             Scope = Scope
         });
 
-        if (r.IsError)
+        if (tokenResponse.IsError)
         {
             return new InteroperabilityResult<ValneviaSpiroOAuthToken>(System.Net.HttpStatusCode.Unauthorized,
                 AuthenticationResult.Failed.ToString());
         }
 
-        return GetExchangeResult(r.Json.Value);
+        return GetExchangeResult(tokenResponse.Json.Value);
     }
 
     public override Task<InteroperabilityResult<ValneviaSpiroOAuthToken>> RefreshToken(string refreshToken,
@@ -90,7 +90,7 @@ internal class ValneviaSpiroAuthenticator : OAuthAuthenticator<ValneviaSpiroOAut
 
     public override async Task<bool> CheckEndpoints()
     {
-        var r = await GetDiscoveryDocument();
-        return r is not null;
+        var discoveryDocument = await GetDiscoveryDocument();
+        return discoveryDocument is not null;
     }
 }
