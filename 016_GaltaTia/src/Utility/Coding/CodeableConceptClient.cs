@@ -66,8 +66,7 @@ namespace GaltaTia.Utility.Coding
         {
             var webClient = new WebClient();
             var uri = $"{CodingWebApiUrl}{name}";
-            var jsonArray =  JsonConvert.DeserializeObject(webClient.DownloadString(uri)) as JArray;
-            return jsonArray;
+            return JsonConvert.DeserializeObject(webClient.DownloadString(uri)) as JArray;
         }
 
         private static JArray GetCodesArray(JArray namesArray)
@@ -76,8 +75,7 @@ namespace GaltaTia.Utility.Coding
             webClient.Headers[HttpRequestHeader.ContentType] = "application/json";
             byte[] json = Encoding.UTF8.GetBytes(namesArray.ToString());
             byte[] response = webClient.UploadData(CodingWebApiUrl, json);
-            var jsonArray = JsonConvert.DeserializeObject(Encoding.UTF8.GetString(response)) as JArray;
-            return jsonArray;
+            return JsonConvert.DeserializeObject(Encoding.UTF8.GetString(response)) as JArray;
         }
     }
 }
