@@ -29,8 +29,8 @@ namespace GaltaTia.Models.Authentication
 
             if (ClientSecret != null)
             {
-                var encoding = Convert.ToBase64String(Encoding.UTF8.GetBytes(exchangeParameter.ClientId + ":" + ClientSecret));
-                webClient.Headers.Add(HttpRequestHeader.Authorization, "Basic " + encoding);
+                var encodedCredentials = Convert.ToBase64String(Encoding.UTF8.GetBytes(exchangeParameter.ClientId + ":" + ClientSecret));
+                webClient.Headers.Add(HttpRequestHeader.Authorization, "Basic " + encodedCredentials);
             }
 
             string response;
