@@ -18,14 +18,14 @@ namespace LandaBex.Web
         internal SmartAuthenticator(string serverUrl, string clientId, string clientSecret, params SmartScope[] scopes)
         : base(clientId, clientSecret, serverUrl)
         {
-            var perspectiveScopes = scopes.Length != 0 ? string.Join(" ", scopes.Select(s => s.ToScopeString())) : ValneviaSmartConstants.PATIENT_READ_SEARCH_SCOPES;
+            var prospectiveScopes = scopes.Length != 0 ? string.Join(" ", scopes.Select(s => s.ToScopeString())) : ValneviaSmartConstants.PATIENT_READ_SEARCH_SCOPES;
 
             if (clientId != null)
             {
                 RegistrationResult = new RegisterResponse
                 {
                     ClientId = clientId,
-                    Scope = perspectiveScopes,
+                    Scope = prospectiveScopes,
                     ClientIssuedDate = DateTime.Now,
                     RedirectUri = ValneviaSmartConstants.VALNEVIA_REDIRECT_URI
                 };

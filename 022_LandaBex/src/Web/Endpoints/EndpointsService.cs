@@ -62,14 +62,14 @@ namespace LandaBex.Web.Endpoints
 
         private async Task<String> GetMetadata()
         {
-            string serverPreReq = new string(FhirServerUrl.ToCharArray());
-            if (!serverPreReq.EndsWith("/"))
+            string metadataUrl = new string(FhirServerUrl.ToCharArray());
+            if (!metadataUrl.EndsWith("/"))
             {
-                serverPreReq += "/";
+                metadataUrl += "/";
             }
 
-            serverPreReq += "metadata?_format=json";
-            var response = await httpClient.GetStringAsync(serverPreReq);
+            metadataUrl += "metadata?_format=json";
+            var response = await httpClient.GetStringAsync(metadataUrl);
             return response;
         }
 
