@@ -93,8 +93,7 @@ namespace LandaBex.Web
             smartOauthToken.Token = accessToken.GetString();
             smartOauthToken.RefreshToken = responseJsonObject.GetStringOrNull("refresh_token");
 
-            var now = DateTime.Now;
-            smartOauthToken.TokenExpiration = now.AddSeconds(responseJsonObject.GetIntOrNull("expires_in") ?? 0);
+            smartOauthToken.TokenExpiration = DateTime.Now.AddSeconds(responseJsonObject.GetIntOrNull("expires_in") ?? 0);
             smartOauthToken.ClientId = RegistrationResult?.ClientId ?? ClientId;
             smartOauthToken.SinglePatientId = responseJsonObject.GetStringOrNull("patient");
 

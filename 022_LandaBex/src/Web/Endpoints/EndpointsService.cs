@@ -69,8 +69,7 @@ namespace LandaBex.Web.Endpoints
             }
 
             metadataUrl += "metadata?_format=json";
-            var response = await httpClient.GetStringAsync(metadataUrl);
-            return response;
+            return await httpClient.GetStringAsync(metadataUrl);
         }
 
         private SmartFhirEndpoints BuildEndpoints(JArray oAuthArray)
