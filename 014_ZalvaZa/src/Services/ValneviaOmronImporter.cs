@@ -76,7 +76,7 @@ public class ValneviaOmronImporter(FileInfo source) : ZalvaZaer<FileInfo>(source
         // Treat patients as one
         patientCountFromSource = 1;
 
-        var patientsConverted =
+        return
         new List<Patient>
         {
             new()
@@ -90,7 +90,5 @@ public class ValneviaOmronImporter(FileInfo source) : ZalvaZaer<FileInfo>(source
                 Weight = weight
             }
         };
-
-        return patientsConverted;
     }
 }
