@@ -187,17 +187,17 @@ namespace BelvaDex
             }
             else
             {
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_ODI, (double)PAR_ODI));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_AVGDESATLEN, (double)PAR_AVG_DES_LEN));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_AVGDROPS, (double)PAR_AVG_DROPS));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_MAXDESATLEN, (double)PAR_MAX_DES_LEN));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_ODI, PAR_ODI));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_AVGDESATLEN, PAR_AVG_DES_LEN));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_AVGDROPS, PAR_AVG_DROPS));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_MAXDESATLEN, PAR_MAX_DES_LEN));
                 oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_MAXDROP, (double)PAR_MAX_DROP));
                 oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_MINSATUR, (double)PAR_MIN_SATUR));
                 oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NUMDESAT, (double)PAR_NUM_DESAT));
 
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_SUPINE_ODI, (double)PAR_ODI_SUPINE));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NON_SUPINE_ODI, (double)PAR_ODI_NON_SUPINE));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_DESAT_AVG, (double)PAR_AVG_MIN));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_SUPINE_ODI, PAR_ODI_SUPINE));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NON_SUPINE_ODI, PAR_ODI_NON_SUPINE));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_DESAT_AVG, PAR_AVG_MIN));
             }
 
             if (Get_NOD(SpO2_buffer, SpO2_TimeStep, 300, 180) < 0)
@@ -216,13 +216,13 @@ namespace BelvaDex
             {
                 oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD4DURATION, (double)NOD4_Duration_sec));
                 oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD4EVENTS, (double)NOD4_Tot_Events));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD4PERCENTOFTIME, (double)NOD4_PercTime));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD4PERCENTOFTIME, NOD4_PercTime));
                 oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD85DURATION, (double)NOD85_Duration_sec));
                 oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD85EVENTS, (double)NOD85_Tot_Events));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD85PERCENTOFTIME, (double)NOD85_PercTime));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD85PERCENTOFTIME, NOD85_PercTime));
                 oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD89DURATION, (double)NOD89_Duration_sec));
                 oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD89EVENTS, (double)NOD89_Tot_Events));
-                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD89PERCENTOFTIME, (double)NOD89_PercTime));
+                oximetryTrialRet.AddParameter(new ParameterOxi(ParameterCode.OXI_SLEEP_NOD89PERCENTOFTIME, NOD89_PercTime));
             }
             #endregion
 
@@ -268,9 +268,9 @@ namespace BelvaDex
             tmpMDmax = Math.Truncate(tmpMDmax);
             L_TR_MD_min = Convert.ToByte(tmpMDmin);
             L_TR_MD_max = Convert.ToByte(tmpMDmax);
-            List<byte> tmpArrayes = new();
+            List<byte> desaturationRecords = new();
             byte[] tmpArray = new byte[2];
-            tmpArrayes.AddRange(tmpArray);
+            desaturationRecords.AddRange(tmpArray);
             Get_DesFile_Offset();
             #endregion
 
@@ -373,7 +373,7 @@ namespace BelvaDex
                                 {
                                     if (CurrMAX1pos < PositionsBuffer.Length)
                                     {
-                                        if (PositionsBuffer[CurrMAX1pos] == 5)
+                                        if (PositionsBuffer[CurrMAX1pos] == (byte)PositionCode.Back)
                                             NumOfSupine++;
                                         else
                                             NumOfNonSupine++;
@@ -386,7 +386,7 @@ namespace BelvaDex
                                         Convert.ToByte((CurrMAX1pos >> 8) & 0xFF), Convert.ToByte(CurrMAX1pos & 0xFF), Convert.ToByte((CurrMDpos >> 8) & 0xFF), Convert.ToByte(CurrMDpos & 0xFF), Convert.ToByte((CurrMINpos >> 8) & 0xFF), Convert.ToByte(CurrMINpos & 0xFF), Convert.ToByte((FIpos >> 8) & 0xFF), Convert.ToByte(FIpos & 0xFF), Convert.ToByte((CurrMAX2pos >> 8) & 0xFF), Convert.ToByte(CurrMAX2pos & 0xFF),
                                         Convert.ToByte(CurrREFval)
                                 };
-                                tmpArrayes.AddRange(tmpTriggerValues);
+                                desaturationRecords.AddRange(tmpTriggerValues);
                                 #endregion
 
                                 i = CurrMAX2pos - 1;
@@ -405,8 +405,8 @@ namespace BelvaDex
                 return -1;
             }
 
-            tmpArrayes[0] = Convert.ToByte((OxiBuffCount + 1) >> 8);
-            tmpArrayes[1] = Convert.ToByte((OxiBuffCount + 1) & 0xFF);
+            desaturationRecords[0] = Convert.ToByte((OxiBuffCount + 1) >> 8);
+            desaturationRecords[1] = Convert.ToByte((OxiBuffCount + 1) & 0xFF);
             SpO2_ValidPoints = GetValidPoints(OxiPointsBuffer);
             int SpO2_SupinePoints = 0;
 
@@ -414,14 +414,14 @@ namespace BelvaDex
             {
                 for (int x = 0; x < PositionsBuffer.Length; x++)
                 {
-                    if (PositionsBuffer[x] == 5)
+                    if (PositionsBuffer[x] == (byte)PositionCode.Back)
                     {
                         SpO2_SupinePoints++;
                     }
                 }
             }
 
-            CalculateDesParameters(tmpArrayes, SpO2_TimeStep, SpO2_SupinePoints);
+            CalculateDesParameters(desaturationRecords, SpO2_TimeStep, SpO2_SupinePoints);
             #endregion
             return 0;
         }
@@ -511,13 +511,13 @@ namespace BelvaDex
         private int Get_FlowInversion(int pInversionType, byte[] pBuffer, int pStartIndex, int pCurrResearchTimeoutIndex, byte SpO2_TimeStep)
         {
             int currResearchTimeoutIndex = pCurrResearchTimeoutIndex;
-            int TmpVarLng = 0;
+            int windowPoints = 0;
             int return_value = pStartIndex;
             int scBuff = pStartIndex;
             int refVal = 0;
             int i = 0;
 
-            TmpVarLng = Convert.ToInt16(Math.Round(Convert.ToDouble(TR_FI / SpO2_TimeStep), 1));
+            windowPoints = Convert.ToInt16(Math.Round(Convert.ToDouble(TR_FI / SpO2_TimeStep), 1));
 
             for (int FItmp = pStartIndex; FItmp <= currResearchTimeoutIndex; FItmp++)
             {
@@ -531,12 +531,12 @@ namespace BelvaDex
                     return (-FItmp);
                 }
 
-                if (FItmp + TmpVarLng > currResearchTimeoutIndex)
+                if (FItmp + windowPoints > currResearchTimeoutIndex)
                 {
                     return (0);
                 }
 
-                for (i = FItmp; i <= FItmp + TmpVarLng; i++)
+                for (i = FItmp; i <= FItmp + windowPoints; i++)
                 {
                     if (pBuffer[i] == 0)
                     {
@@ -597,10 +597,10 @@ namespace BelvaDex
 
         private int Get_DesMAX2(byte[] pBuffer, int pFI_1pos, int pFI_2pos, int pCurrResearchTimeoutIndex, byte SpO2_TimeStep)
         {
-            byte currMAX2val, scBuff;
-            int ret_pos;
-            scBuff = pBuffer[pFI_1pos];
-            ret_pos = pFI_1pos;
+            byte currMAX2val, max2Val;
+            int max2Pos;
+            max2Val = pBuffer[pFI_1pos];
+            max2Pos = pFI_1pos;
 
             MAX2_StopWOffset = TR_MAX2 / SpO2_TimeStep;
             if (pFI_2pos > 0 && pFI_2pos < (pFI_1pos + MAX2_StopWOffset))
@@ -613,8 +613,8 @@ namespace BelvaDex
             {
                 if (i > (pBuffer.Length - 1))
                 {
-                    scBuff = pBuffer[(pBuffer.Length - 1)];
-                    ret_pos = pBuffer.Length - 1;
+                    max2Val = pBuffer[(pBuffer.Length - 1)];
+                    max2Pos = pBuffer.Length - 1;
                     break;
                 }
 
@@ -624,14 +624,14 @@ namespace BelvaDex
                     break;
                 }
 
-                if (currMAX2val > scBuff)
+                if (currMAX2val > max2Val)
                 {
-                    scBuff = currMAX2val;
-                    ret_pos = i;
+                    max2Val = currMAX2val;
+                    max2Pos = i;
                 }
             }
 
-            return ret_pos;
+            return max2Pos;
         }
 
         private void Get_DesFile_Offset()

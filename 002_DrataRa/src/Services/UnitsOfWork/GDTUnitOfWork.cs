@@ -195,8 +195,8 @@ namespace DrataRa.Services.UnitsOfWork
 
                         if (sessionSpiro.GetEnabledAndUndeletedTrials().Any())
                         {
-                            var removedRets = sessionSpiro.Trials.OfType<TrialSpiro>().Where(t => t.PrePostTrial == PrePostTrialCode.Post).ToList();
-                            foreach (var ret in removedRets) sessionSpiro!.Trials.Remove(ret);
+                            var removedPostTrials = sessionSpiro.Trials.OfType<TrialSpiro>().Where(t => t.PrePostTrial == PrePostTrialCode.Post).ToList();
+                            foreach (var postTrial in removedPostTrials) sessionSpiro!.Trials.Remove(postTrial);
                             
                             //Send FVC image
                             var fvcChartStream = RenraLio.WinFormChartUtility.GetImage(ChartType.FVC_FlowVolume, sessionSpiro);
@@ -206,7 +206,7 @@ namespace DrataRa.Services.UnitsOfWork
                             var fvcVTChartStream = RenraLio.WinFormChartUtility.GetImage(ChartType.FVC_VolumeTime, sessionSpiro);
                             WriteStreamToFile(_exchangeFolderImagesOut, FvcVtImageFileName, fvcVTChartStream);
 
-                            sessionSpiro!.Trials.AddRange(removedRets);
+                            sessionSpiro!.Trials.AddRange(removedPostTrials);
 
                             // Send POST FVC image
 
@@ -274,31 +274,31 @@ namespace DrataRa.Services.UnitsOfWork
 
         private static Stream? GenerateVcImageStream(SessionSpiro sessionSpiro, bool isPost = false)
         {
-            var vctrials = new List<TrialSpiro>(sessionSpiro.Trials
+            var vcTrials = new List<TrialSpiro>(sessionSpiro.Trials
                     .FindAll(t => t.TrialType == TrialTypeCode.VC && !t.Deleted)
                     .ConvertAll(t => (TrialSpiro)t)
                     .FindAll(t => t.PrePostTrial == PrePostTrialCode.Pre)
                     .OrderBy(t => t.BestOrder));
 
-            if (vctrials.Count == 0) return null;
+            if (vcTrials.Count == 0) return null;
 
             if (isPost)
             {
                 if (!sessionSpiro.IsPost(TrialTypeCode.VC)) return null;
-                var vc_post_Trial = sessionSpiro.GetEnabledAndUndeletedTrials(TrialTypeCode.VC)
+                var vcPostTrial = sessionSpiro.GetEnabledAndUndeletedTrials(TrialTypeCode.VC)
                     .FindAll(t => t.PrePostTrial == PrePostTrialCode.Post)
                     .OrderBy(t => t.BestOrder)
                     .ElementAtOrDefault(0);
                 return RenraLio.WinFormSpiroChartUtility.GetImage(ChartType.VC_VolumeTime,
-                    vctrials[0].CurvePoints,
-                    vc_post_Trial?.CurvePoints,
+                    vcTrials[0].CurvePoints,
+                    vcPostTrial?.CurvePoints,
                     null, 0, 0, 0, 0, 0, 0, 0, 0, 0, true);
             }
 
             return RenraLio.WinFormSpiroChartUtility.GetImage(ChartType.VC_VolumeTime,
-                vctrials[0].CurvePoints,
-                vctrials.ElementAtOrDefault(1)?.CurvePoints,
-                vctrials.ElementAtOrDefault(2)?.CurvePoints, 0, 0, 0, 0, 0, 0, 0, 0, 0);
+                vcTrials[0].CurvePoints,
+                vcTrials.ElementAtOrDefault(1)?.CurvePoints,
+                vcTrials.ElementAtOrDefault(2)?.CurvePoints, 0, 0, 0, 0, 0, 0, 0, 0, 0);
         }
 
         private void WriteStreamToFile(string directory, string fileName, Stream stream)

@@ -62,15 +62,14 @@ namespace LandaBex.Web.Endpoints
 
         private async Task<String> GetMetadata()
         {
-            string serverPreReq = new string(FhirServerUrl.ToCharArray());
-            if (!serverPreReq.EndsWith("/"))
+            string metadataUrl = new string(FhirServerUrl.ToCharArray());
+            if (!metadataUrl.EndsWith("/"))
             {
-                serverPreReq += "/";
+                metadataUrl += "/";
             }
 
-            serverPreReq += "metadata?_format=json";
-            var response = await httpClient.GetStringAsync(serverPreReq);
-            return response;
+            metadataUrl += "metadata?_format=json";
+            return await httpClient.GetStringAsync(metadataUrl);
         }
 
         private SmartFhirEndpoints BuildEndpoints(JArray oAuthArray)
