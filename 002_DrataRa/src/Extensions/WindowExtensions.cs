@@ -37,14 +37,14 @@ namespace DrataRa.Extensions
                 return;
             }
 
-            double heightRatio = Application.Current.MainWindow.Height / 900;
+            double heightRatio = Application.Current.MainWindow.Height / ViewConstants.WINDOW_HEIGHT;
             if (heightRatio != 1)
             {
                 window.Height *= heightRatio;
                 window.Top = applicationMainWindow.Top + ((applicationMainWindow.Height - window.Height) / 2);
             }
 
-            double widthRatio = Application.Current.MainWindow.Width / 1477;
+            double widthRatio = Application.Current.MainWindow.Width / ViewConstants.WINDOW_WIDTH;
             if (widthRatio != 1)
             {
                 window.Width *= widthRatio;
