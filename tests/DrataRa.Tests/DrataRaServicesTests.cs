@@ -14,7 +14,7 @@ using DrataRa.Interfaces.Models;
 using DrataRa.Interfaces.UnitsOfWork;
 using DrataRa.Interfaces.Views;
 using DrataRa.Models;
-using DrataRa.Models.Starutp;
+using DrataRa.Models.Startup;
 using DrataRa.Services;
 using DrataRa.Services.DbAppContextFactory.Interface;
 using DrataRa.Services.DDS.Utilities;

@@ -12,7 +12,7 @@ using DrataRa.Interfaces.Models;
 using DrataRa.Interfaces.UnitsOfWork;
 using DrataRa.Models;
 using DrataRa.Models.Services.DDS;
-using DrataRa.Models.Starutp;
+using DrataRa.Models.Startup;
 using DrataRa.Services.Startup;
 using DrataRa.Services.UnitsOfWork;
 using GaltaTia.Enums;

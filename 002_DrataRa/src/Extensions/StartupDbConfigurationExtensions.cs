@@ -4,7 +4,7 @@ using Microsoft.Extensions.DependencyInjection;
 using System;
 using System.Linq;
 using DrataRa.Helper;
-using DrataRa.Models.Starutp;
+using DrataRa.Models.Startup;
 using DrataRa.Services;
 using DrataRa.Services.Startup;
 using PelnoRia.DbContexts;

@@ -40,7 +40,7 @@ using DrataRa.Interfaces.UnitsOfWork;
 using DrataRa.Interfaces.UnitsOfWork.Net;
 using DrataRa.Interfaces.Views;
 using DrataRa.Models;
-using DrataRa.Models.Starutp;
+using DrataRa.Models.Startup;
 using DrataRa.Properties;
 using DrataRa.Services;
 using DrataRa.Services.Activation;

@@ -24,7 +24,7 @@ using DrataRa.Helpers;
 using DrataRa.Helpers.GlobalVariables;
 using DrataRa.Helpers.Services;
 using DrataRa.Model.Services;
-using DrataRa.Models.Starutp;
+using DrataRa.Models.Startup;
 using DrataRa.Properties;
 using DrataRa.Services;
 using DrataRa.Services.Activation;

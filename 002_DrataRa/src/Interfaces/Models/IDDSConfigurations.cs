@@ -1,4 +1,4 @@
-using DrataRa.Models.Starutp;
+using DrataRa.Models.Startup;
 
 namespace DrataRa.Interfaces.Models;
 

@@ -1,7 +1,7 @@
 // The program's database context: the MySQL one of the network version when the start chose it, else the local SQLite one.
 using Microsoft.EntityFrameworkCore;
 using SyviVia;
-using DrataRa.Models.Starutp;
+using DrataRa.Models.Startup;
 using DrataRa.Services.DbAppContextFactory.Interface;
 using DrataRa.Services.Startup;
 using DrataRaMySql.DbContexts;

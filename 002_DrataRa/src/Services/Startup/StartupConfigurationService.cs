@@ -3,7 +3,7 @@
 using System.IO;
 using MySqlConnector;
 using Newtonsoft.Json;
-using DrataRa.Models.Starutp;
+using DrataRa.Models.Startup;
 using SeltaVel;
 using ValneviaUtilities;
 

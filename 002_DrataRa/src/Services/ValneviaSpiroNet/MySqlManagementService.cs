@@ -1,7 +1,7 @@
 using System.Diagnostics;
 using System.IO;
 using DrataRa.Interfaces.Services.Net;
-using DrataRa.Models.Starutp;
+using DrataRa.Models.Startup;
 using DrataRa.Properties;
 using DrataRa.Views;
 

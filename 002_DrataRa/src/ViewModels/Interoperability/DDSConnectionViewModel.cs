@@ -11,7 +11,7 @@ using DrataRa.Helpers.Services;
 using DrataRa.Interfaces.Services;
 using DrataRa.Interfaces.UnitsOfWork;
 using DrataRa.Interfaces.Views;
-using DrataRa.Models.Starutp;
+using DrataRa.Models.Startup;
 using DrataRa.Properties;
 using DrataRa.Services;
 using DrataRa.Views;

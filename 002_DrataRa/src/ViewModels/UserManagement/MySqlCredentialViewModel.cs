@@ -6,7 +6,7 @@ using Microsoft.Win32;
 using DrataRa.Helper;
 using DrataRa.Helper.Utilities;
 using DrataRa.Interfaces.Services.Net;
-using DrataRa.Models.Starutp;
+using DrataRa.Models.Startup;
 using DrataRa.Properties;
 using DrataRa.Services.Startup;
 using DrataRa.Views;

@@ -1,5 +1,5 @@
 using System.Threading.Tasks;
-using DrataRa.Models.Starutp;
+using DrataRa.Models.Startup;
 
 namespace DrataRa.Interfaces.Services.Net;
 

@@ -1,5 +1,5 @@
 using SyviVia;
-using DrataRa.Models.Starutp;
+using DrataRa.Models.Startup;
 
 namespace DrataRa.Services.DbAppContextFactory.Interface;
 

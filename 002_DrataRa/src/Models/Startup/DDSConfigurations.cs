@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using DrataRa.Models.Services.DDS;
 
-namespace DrataRa.Models.Starutp;
+namespace DrataRa.Models.Startup;
 
 public class DDSConfigurations : Interfaces.Models.IDDSConfigurations
 {

@@ -1,4 +1,4 @@
-namespace DrataRa.Models.Starutp;
+namespace DrataRa.Models.Startup;
 
 public class StartupConfiguration
 {
