@@ -119,7 +119,7 @@ namespace ZalvaZa
             ArchivePacket = archivePacket;
             PacketId = packetId;
             FirstPatientId = firstPatientId;
-            LasttPatientId = lastPatientId;
+            LastPatientId = lastPatientId;
             IsFirstPacket = isFirstPacket;
             IsLastPacket = isLastPacket;
             StartPacketId = startPacketId;
@@ -150,7 +150,7 @@ namespace ZalvaZa
         /// <summary>
         /// Property contening the integer last patinet id
         /// </summary>
-        public int LasttPatientId { get; }
+        public int LastPatientId { get; }
 
         /// <summary>
         /// Property contening the boolean first packet's controll

@@ -115,7 +115,7 @@ namespace DrataRa.ViewModels
             base.OnPacketCorrectlySaved(currPacket);
             // The packet id written here is where a resumed import restarts; both ids are stored
             // as strings.
-            var currPatientId = currPacket.LasttPatientId.ToString();
+            var currPatientId = currPacket.LastPatientId.ToString();
             var packetId = currPacket.PacketId.ToString();
             CreateUpdateImportPendingFile(currPatientId, packetId, WinspiroDbTagName);
         }
