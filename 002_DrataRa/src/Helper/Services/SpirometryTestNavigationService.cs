@@ -270,8 +270,8 @@ namespace DrataRa.Helper.Services
                 {
                     using (IBcAgentUnitOfWork bcAgentUnitOfWork = DrataRaDependencyInjector.Instance.Resolve<IBcAgentUnitOfWork>())
                     {
-                        var methalcolineId = await bcAgentUnitOfWork.GetMethalcolineIdAsync();
-                        PopupUtility.ShowNewPopup(new BcAgentManagementPopup(methalcolineId, null, null), PopupType.MEDICINE_MANAGEMENT_POPUP);
+                        var methacolineId = await bcAgentUnitOfWork.GetMethacolineIdAsync();
+                        PopupUtility.ShowNewPopup(new BcAgentManagementPopup(methacolineId, null, null), PopupType.MEDICINE_MANAGEMENT_POPUP);
                         return false;
                     }
                 }

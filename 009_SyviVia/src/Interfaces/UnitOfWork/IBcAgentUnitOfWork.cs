@@ -14,7 +14,7 @@ public interface IBcAgentUnitOfWork : IUnitOfWork
 
     Task<BcAgent> GetByIdNoTrackAsync(int id);
 
-    Task<int?> GetMethalcolineIdAsync();
+    Task<int?> GetMethacolineIdAsync();
 
     Task<BcAgent> GetByDescriptionAsync(string description);
 

@@ -35,7 +35,7 @@ public class BcAgentUnitOfWork : EntityFrameworkUnitOfWork, IBcAgentUnitOfWork
         return await this.Set<BcAgent>().AsNoTracking().SingleOrDefaultAsync(d => d.Id == id);
     }
 
-    public async Task<int?> GetMethalcolineIdAsync()
+    public async Task<int?> GetMethacolineIdAsync()
     {
         return (await this.Set<BcAgent>().SingleOrDefaultAsync(d => d.IsMethacoline))?.Id;
     }
