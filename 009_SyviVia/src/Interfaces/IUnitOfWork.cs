@@ -118,7 +118,7 @@ namespace SyviVia.Interfaces
         /// <typeparam name="T">The entity type that must be inherited from BaseModel</typeparam>
         /// <param name="entity">The entity instance</param>
         /// <returns></returns>
-        Task<SaveActionResult> SaveEntity<T>(T entity, bool writeLog = true, LogAction? category = null) where T : BaseModel;
+        Task<SaveActionResult> SaveEntity<T>(T entity, bool writeLog = true, LogAction? action = null) where T : BaseModel;
 
         /// <summary>
         /// Saves or Updates a list of entities using a transaction in order to allow rollback in case of error.

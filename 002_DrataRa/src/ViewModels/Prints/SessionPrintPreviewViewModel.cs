@@ -844,7 +844,7 @@ namespace DrataRa.ViewModels.Prints
             updatedSession.DoctorSignatureId = session.DoctorSignatureId;
             updatedSession.TechnicianSignatureId = session.TechnicianSignatureId;
 
-            await sessionUnitOfWork.SaveEntity(updatedSession, category: LogAction.SESSION_UPDATED_SIGNATURES);
+            await sessionUnitOfWork.SaveEntity(updatedSession, action: LogAction.SESSION_UPDATED_SIGNATURES);
         }
     }
 }
