@@ -47,8 +47,7 @@ namespace ELLERA
                     builder.Append(str.Trim());
                 }
             }
-            string str2 = builder.ToString();
-            return str2.Trim();
+            return builder.ToString().Trim();
         }
 
         internal static void ShowMsg(string Msg, MessageBoxIcon Icon)
@@ -149,9 +148,9 @@ namespace ELLERA
                             pageId = dp.DOCUMENTPAGEID;
                         }
                     }
-                    catch (Exception eSavingDoucmentPages)
+                    catch (Exception eSavingDocumentPages)
                     {
-                        throw new Exception("Error saving clinical image to DoucmentPages. " + eSavingDoucmentPages.Message);
+                        throw new Exception("Error saving clinical image to DoucmentPages. " + eSavingDocumentPages.Message);
                     }
                 }
 
@@ -477,7 +476,7 @@ namespace ELLERA
 
                     var smoking = (from t in context.TOBACCO where t.INTERNALID == patientId select t).SingleOrDefault();
                     if (smoking != null) 
-                        patient.Smoking = (Smoking)Convert.ToInt32(smoking.SMOKINGCODE);
+                        patient.Smoking = (Smoking)smoking.SMOKINGCODE;
                 }
             }
 

@@ -54,16 +54,16 @@ namespace SymeTro
                     var vol = currProtocol.step_FV_base_A.Value / elongationFactor;
                     var flow = currProtocol.ampli_FLUSSO_A.Value / elongationFactor;
 
-                    double divisorBase = 253;
-                    if ((byte)(ThisDevice.Family) == 192 || (int)ThisDevice.TypeId == 213 || (int)ThisDevice.TypeId == 197 || (int)ThisDevice.TypeId == 200 ||
-                        ((byte)(ThisDevice.Family) == 240 && (int)ThisDevice.TypeId != 241 && (int)ThisDevice.TypeId != 246 && (int)ThisDevice.TypeId != 247 && (int)ThisDevice.TypeId != 242 && (int)ThisDevice.TypeId != 250))
-                        divisorBase = 253;
+                    double divisorBase = ParserUtils.AMPLI_VOLUME_SPIRODOC_FAMILY;
+                    if ((byte)(ThisDevice.Family) == 192 || ThisDevice.TypeId == DeviceType.MINISPIR_S || ThisDevice.TypeId == DeviceType.SPIROBANK_II_NEW || ThisDevice.TypeId == DeviceType.SPIROBANK_II_BLE ||
+                        ((byte)(ThisDevice.Family) == 240 && ThisDevice.TypeId != DeviceType.SPIROLAB_NEW_19 && ThisDevice.TypeId != DeviceType.SPIROLAB_LITE_19 && ThisDevice.TypeId != DeviceType.SPIROLAB_SUPER_19 && ThisDevice.TypeId != DeviceType.SPIROLAB_UK_19 && ThisDevice.TypeId != DeviceType.SPIROLAB_KOREA))
+                        divisorBase = ParserUtils.AMPLI_VOLUME_SPIRODOC_FAMILY;
                     else
-                        divisorBase = 100;
+                        divisorBase = ParserUtils.AMPLI_VOLUME_SPIROLAB_FAMILY;
 
                     //Tronco di base ->> v==100
                     if (ThisDevice.Family == DeviceFamily.TroncoDiBase)
-                        divisorBase = 100;
+                        divisorBase = ParserUtils.AMPLI_VOLUME_SPIROLAB_FAMILY;
 
                     if (currProtocol.CURVE_FVC_EX != null && currProtocol.CURVE_FVC_IN != null)
                     {
@@ -160,7 +160,7 @@ namespace SymeTro
                     case 0:
                         data.AddRange(realTimeTestResult);
                         currProtocol.StructureID = 2;
-                        if ((int)ThisDevice.TypeId == 197 || (int)ThisDevice.TypeId == 200)
+                        if (ThisDevice.TypeId == DeviceType.SPIROBANK_II_NEW || ThisDevice.TypeId == DeviceType.SPIROBANK_II_BLE)
                             currProtocol.StructureVersion = 2;
                         else
                             currProtocol.StructureVersion = 1;

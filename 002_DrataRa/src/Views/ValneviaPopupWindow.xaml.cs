@@ -8,7 +8,7 @@ namespace DrataRa.Views;
 
 public partial class ValneviaPopupWindow : Window
 {
-    private const int HeightAdjustmentEveryCicle = 5;
+    private const int HeightAdjustmentEveryCycle = 5;
 
     public ValneviaPopupWindow(string text, string leftButtonText = null, string rightButtonText = null)
     {
@@ -27,9 +27,9 @@ public partial class ValneviaPopupWindow : Window
         int lineCount = ((PopupText.LineCount == -1) ? 1 : PopupText.LineCount);
         double lineHeight = PopupText.FontSize * PopupText.FontFamily.LineSpacing;
         double height = Math.Round(lineCount * lineHeight) + 120.0;
-        if (height % 5.0 > 0.0)
+        if (height % HeightAdjustmentEveryCycle > 0.0)
         {
-            height = ((int)height / 5 + 1) * 5;
+            height = ((int)height / HeightAdjustmentEveryCycle + 1) * HeightAdjustmentEveryCycle;
         }
         base.Height = height;
     }

@@ -10,7 +10,7 @@ namespace VeldaTia.Spirometry
             double FEF2575pre, double FEV1postPercPred, double FEF2575post)
         {
             List<Warning> warningsResult = new List<Warning>();
-            int increment = 0;
+            int lowPreFef2575WarningFound = 0;
 
             if ( (FEF2575pre == 0) || (FEF2575post == 0))
             {
@@ -27,11 +27,11 @@ namespace VeldaTia.Spirometry
                     break;
                 }
 
-                increment = 1;
+                lowPreFef2575WarningFound = 1;
                 break;
             }
 
-            if (increment == 1)
+            if (lowPreFef2575WarningFound == 1)
             {
                 if (retBDResult != BronchoDilatationResult.NoSignificant)
                 {
@@ -224,25 +224,25 @@ namespace VeldaTia.Spirometry
         {
             double post = 0;
             double pre = 0;
-            double fIPost = 0;
-            double fIPre = 0;
+            double fvcPost = 0;
+            double fvcPre = 0;
             double deltaAbs = 0;
-            double deltaAbsFI = 0;
+            double deltaAbsFvc = 0;
             double dPredicted = 0;
 
             pre = session.GetBestSessionParameter(ParameterCode.FEV1, MeasureUnitCode.L);
             post = session.GetBestPostSessionParameter(ParameterCode.FEV1, MeasureUnitCode.L);
             dPredicted = session.GetPredictedParameter(ParameterCode.FEV1, MeasureUnitCode.L);
 
-            fIPre = session.GetBestSessionParameter(ParameterCode.FVC, MeasureUnitCode.L);
-            fIPost = session.GetBestPostSessionParameter(ParameterCode.FVC, MeasureUnitCode.L);
+            fvcPre = session.GetBestSessionParameter(ParameterCode.FVC, MeasureUnitCode.L);
+            fvcPost = session.GetBestPostSessionParameter(ParameterCode.FVC, MeasureUnitCode.L);
 
             deltaAbs = 100 * ((post - pre) / pre);
-            deltaAbsFI = 100 * ((fIPost - fIPre) / fIPre);
+            deltaAbsFvc = 100 * ((fvcPost - fvcPre) / fvcPre);
             deltaAbs = Utils.TruncateAndRound(deltaAbs, 2);
-            deltaAbsFI = Utils.TruncateAndRound(deltaAbsFI, 2);
+            deltaAbsFvc = Utils.TruncateAndRound(deltaAbsFvc, 2);
 
-            if (((post - pre) > 0.2 && deltaAbs > 12) || ((fIPost - fIPre) > 0.2 && deltaAbsFI > 12))
+            if (((post - pre) > 0.2 && deltaAbs > 12) || ((fvcPost - fvcPre) > 0.2 && deltaAbsFvc > 12))
             {
                 if (post / dPredicted * 100 >= 80)
                 {

@@ -24,7 +24,7 @@ using DrataRa.Helpers;
 using DrataRa.Helpers.GlobalVariables;
 using DrataRa.Helpers.Services;
 using DrataRa.Model.Services;
-using DrataRa.Models.Starutp;
+using DrataRa.Models.Startup;
 using DrataRa.Properties;
 using DrataRa.Services;
 using DrataRa.Services.Activation;
@@ -310,14 +310,14 @@ namespace DrataRa.Helper.Utilities
             }
 
             // check last time survey showed
-            bool checkLastSurveyDone = SettingService.HasDefaultValue(SettingKey.LastSurveyDate);
-            if (!checkLastSurveyDone)
+            bool isSurveyDue = SettingService.HasDefaultValue(SettingKey.LastSurveyDate);
+            if (!isSurveyDue)
             {
                 var lastSurveyDate = SettingService.GetDateTime(SettingKey.LastSurveyDate, false);
-                checkLastSurveyDone = DateTime.Now.Date - lastSurveyDate.Date > new TimeSpan(21, 0, 0, 0);
+                isSurveyDue = DateTime.Now.Date - lastSurveyDate.Date > new TimeSpan(21, 0, 0, 0);
             }
 
-            if (checkLastSurveyDone)
+            if (isSurveyDue)
             {
                 await Application.Current.Dispatcher.InvokeAsync(async () =>
                 {
@@ -359,8 +359,8 @@ namespace DrataRa.Helper.Utilities
                     if (SettingService.HasDefaultValue(SettingKey.App_First_Opening_Date))
                     {
                         // the first startup did not happen yet
-                        var d = UserService.Instance.User?.CreationDate;
-                        showFeedbackThreeDayAfterFirstStartup = (DateTime.Now - d!.Value).TotalDays > 3d;
+                        var userCreationDate = UserService.Instance.User?.CreationDate;
+                        showFeedbackThreeDayAfterFirstStartup = (DateTime.Now - userCreationDate!.Value).TotalDays > 3d;
                     }
                     else
                     {
@@ -387,7 +387,7 @@ namespace DrataRa.Helper.Utilities
         /// <returns>Asynchronous task.</returns>
         public static async Task CommunicateActiveUserAsync()
         {
-            await Application.Current.Dispatcher.InvokeAsync(async () => await DrataRaWebApiService.Instance.ComunicateActiveUsertToWebServer());
+            await Application.Current.Dispatcher.InvokeAsync(async () => await DrataRaWebApiService.Instance.CommunicateActiveUserToWebServer());
         }
 
         /// <summary>
@@ -498,8 +498,8 @@ namespace DrataRa.Helper.Utilities
             ValneviaDbContext? dbContext = DrataRaDependencyInjector.Instance.Resolve<ValneviaDbContext>();
             try
             {
-                var dr = await dbContext.Patients.FirstOrDefaultAsync(i => i.LastName.Trim().ToUpper() == "BIANCHI" && i.FirstName.Trim().ToUpper() == "MARCO" && i.DateOfBirth.Year == 1975);
-                if (dr == null)
+                var demoPatient = await dbContext.Patients.FirstOrDefaultAsync(i => i.LastName.Trim().ToUpper() == "BIANCHI" && i.FirstName.Trim().ToUpper() == "MARCO" && i.DateOfBirth.Year == 1975);
+                if (demoPatient == null)
                 {
                     FileDialogResult backFileResult = new FileDialogResult(filePath, ValneviaFilePaths.ValneviaSpiroMainAppDataFolder, "BackupBianchiMarco080224_171055.wsp", ".wsp")
                                                           {
@@ -560,14 +560,14 @@ namespace DrataRa.Helper.Utilities
                     return;
                 }
 
-                bool checkForUpdates = SettingService.GetBoolean(SettingKey.Automatic_Download_Available_Updates, false);
+                bool downloadUpdatesAutomatically = SettingService.GetBoolean(SettingKey.Automatic_Download_Available_Updates, false);
                 if (!VersionUtility.IsUpdateNeeded(versionResponse.LatestVersion))
                 {
                     // no need to update
                     return;
                 }
 
-                if (!checkForUpdates && !versionResponse.IsCritical)
+                if (!downloadUpdatesAutomatically && !versionResponse.IsCritical)
                 {
                     return;
                 }
@@ -586,9 +586,9 @@ namespace DrataRa.Helper.Utilities
                 filePath = Path.Combine(MiscellaneousVariables.GetVALNEVIADownloadPath(), MiscellaneousVariables.SetupFileName);
                 var drive = Path.GetPathRoot(filePath);
                 bool enoughDiskSpace = false;
-                foreach (DriveInfo dry in DriveInfo.GetDrives())
+                foreach (DriveInfo driveInfo in DriveInfo.GetDrives())
                 {
-                    if (dry.Name == drive && dry.TotalFreeSpace > versionResponse.FileSize)
+                    if (driveInfo.Name == drive && driveInfo.TotalFreeSpace > versionResponse.FileSize)
                     {
                         enoughDiskSpace = true;
                     }

@@ -209,7 +209,7 @@ namespace DrataRa.Helpers.Services
         #region Main Logic
 
         /// <summary>
-        /// Call this method in Inicialization as a preparation task for the next calls to Desert API.
+        /// Call this method in Initialization as a preparation task for the next calls to Desert API.
         /// It is not a regular call to web service.
         /// </summary>
         /// <returns></returns>
@@ -360,9 +360,7 @@ namespace DrataRa.Helpers.Services
 
             var errorRequest = new ApplicationErrorRequest(e, email, programId);
 
-            var response = await SendErrorToWebApi(errorRequest);
-
-            return response;
+            return await SendErrorToWebApi(errorRequest);
         }
         /// <summary>
         /// Send error traces to Web API cfrom requests
@@ -459,17 +457,17 @@ namespace DrataRa.Helpers.Services
         {
             await TokenExists();
 
-            var apiURl = $"{ApiHost}/api/apps/desktop/2.x/artiq/quality-control";
+            var apiUrl = $"{ApiHost}/api/apps/desktop/2.x/artiq/quality-control";
 
             return await ExecuteWithTokenRefresh(async () =>
             {
                 if (_httpClientProxyV5 != null)
                 {
-                    return await _httpClientProxyV5.SendArtiqQualityRequestAsync(apiURl, request);
+                    return await _httpClientProxyV5.SendArtiqQualityRequestAsync(apiUrl, request);
                 }
                 else
                 {
-                    return await HttpClientV5.SendArtiqQualityRequestAsync(apiURl, request);
+                    return await HttpClientV5.SendArtiqQualityRequestAsync(apiUrl, request);
                 }
             }, TryToRefreshToken);
         }
@@ -483,17 +481,17 @@ namespace DrataRa.Helpers.Services
         {
             await TokenExists();
 
-            var apiURl = $"{ApiHost}/api/apps/desktop/2.x/artiq/pft-report";
+            var apiUrl = $"{ApiHost}/api/apps/desktop/2.x/artiq/pft-report";
 
             return await ExecuteWithTokenRefresh(async () =>
             {
                 if (_httpClientProxyV5 != null)
                 {
-                    return await _httpClientProxyV5.SendArtiqInterpretationRequestAsync(apiURl, request);
+                    return await _httpClientProxyV5.SendArtiqInterpretationRequestAsync(apiUrl, request);
                 }
                 else
                 {
-                    return await HttpClientV5.SendArtiqInterpretationRequestAsync(apiURl, request);
+                    return await HttpClientV5.SendArtiqInterpretationRequestAsync(apiUrl, request);
                 }
             }, TryToRefreshToken);
         }
@@ -719,7 +717,7 @@ namespace DrataRa.Helpers.Services
 
             if (Is2xVersion)
             {
-                var request5 = new IxvaNia.V3.FeedbackRequestV3((int)mainEnum, true, feedbackText, "-----", "-----", rating, softwareVersion, os, systemModel, (int)0);
+                var request5 = new IxvaNia.V3.FeedbackRequestV3((int)mainEnum, true, feedbackText, "-----", "-----", rating, softwareVersion, os, systemModel, 0);
                 return await ExecuteWithTokenRefresh(async () =>
                 {
                     if (_httpClientProxyV6 != null)
@@ -733,7 +731,7 @@ namespace DrataRa.Helpers.Services
                 }, TryToRefreshToken);
             }
 
-            var request = new IxvaNia.V3.NET.FeedbackRequestV3((int)mainEnum, true, feedbackText, "-----", "-----", rating, softwareVersion, os, systemModel, (int)0);
+            var request = new IxvaNia.V3.NET.FeedbackRequestV3((int)mainEnum, true, feedbackText, "-----", "-----", rating, softwareVersion, os, systemModel, 0);
             var responseNet = await HttpClientV3.SendFeedback(request);
 
             var response = new FeedbackResponse();
@@ -1016,7 +1014,7 @@ namespace DrataRa.Helpers.Services
         /// <summary>
         /// Send an "active user" to Web Server to count log-ins
         /// </summary>
-        internal async Task ComunicateActiveUsertToWebServer()
+        internal async Task CommunicateActiveUserToWebServer()
         {
             string email = SettingService.GetString(SettingKey.Spirometry_User_Email);
             if (string.IsNullOrWhiteSpace(email))
@@ -1052,7 +1050,7 @@ namespace DrataRa.Helpers.Services
             ValneviaLogger.WriteErrorLog(" *************  WEB API ERROR     **********************");
             ValneviaLogger.WriteErrorLog(" *************                    **********************");
             ValneviaLogger.WriteErrorLog(" *************                    **********************");
-            ValneviaLogger.WriteDebugLog("  ComunicateActiveUsertToWebServer(): " + result);
+            ValneviaLogger.WriteDebugLog("  CommunicateActiveUserToWebServer(): " + result);
             ValneviaLogger.WriteErrorLog(" *************                    **********************");
             ValneviaLogger.WriteErrorLog(" *************                    **********************");
             ValneviaLogger.WriteErrorLog(" *******************************************************");
@@ -1153,7 +1151,7 @@ namespace DrataRa.Helpers.Services
                         return false;
 
                     using (sourceStream)
-                    using (var ouputStream = File.Create(destinationTemporaryFileName))
+                    using (var outputStream = File.Create(destinationTemporaryFileName))
                     {
                         var bufferSize = 10 * 1024 * 1024; //10MB. Data from web is read in blocks of this size
                         var buffer = new byte[bufferSize];
@@ -1162,10 +1160,10 @@ namespace DrataRa.Helpers.Services
                         int readDataWithLength;
                         while ((readDataWithLength = sourceStream.Read(buffer, 0, buffer.Length)) > 0)
                         {
-                            ouputStream.Write(buffer, 0, readDataWithLength); //Writes to temporary file
+                            outputStream.Write(buffer, 0, readDataWithLength); //Writes to temporary file
                             bytesRead += readDataWithLength;
                         }
-                        ouputStream.Close();
+                        outputStream.Close();
 
                         if (bytesRead != fileSize ||
                             !File.Exists(destinationTemporaryFileName))
@@ -1283,9 +1281,8 @@ namespace DrataRa.Helpers.Services
             }
             else
             {
-                var _property = typeof(T).GetProperty("NeedRefreshToken");
-                var _importStatus = _property != null && _property.PropertyType == typeof(bool) && (bool)_property.GetValue(result);
-                return _importStatus;
+                var property = typeof(T).GetProperty("NeedRefreshToken");
+                return property != null && property.PropertyType == typeof(bool) && (bool)property.GetValue(result);
             }
         }
 

@@ -14,10 +14,10 @@ namespace VeldaTia.Spirometry.Extensions
 		/// </summary>
 		/// <param name="session">the session object</param>
 		/// <returns>session object</returns>
-		public static Session SetRepeatibility(this SessionSpiro session, QualityControlGradeVersion qualityCGVersion = QualityControlGradeVersion.ATS_2019)
+		public static Session SetRepeatability(this SessionSpiro session, QualityControlGradeVersion qualityCGVersion = QualityControlGradeVersion.ATS_2019)
 		{
-			SetRepeatibility(session, PrePostTrialCode.Pre, qualityCGVersion);
-			SetRepeatibility(session, PrePostTrialCode.Post, qualityCGVersion);
+			SetRepeatability(session, PrePostTrialCode.Pre, qualityCGVersion);
+			SetRepeatability(session, PrePostTrialCode.Post, qualityCGVersion);
 			return session;
 		}
 
@@ -27,18 +27,18 @@ namespace VeldaTia.Spirometry.Extensions
 		/// <param name="session">the session object</param>
 		/// <param name="prePostTrialCode">Pre/Post trial code</param>
 		/// <returns>session object</returns>
-		public static Session SetRepeatibility(this SessionSpiro session, PrePostTrialCode prePostTrialCode, QualityControlGradeVersion qualityCGVersion = QualityControlGradeVersion.ATS_2019)
+		public static Session SetRepeatability(this SessionSpiro session, PrePostTrialCode prePostTrialCode, QualityControlGradeVersion qualityCGVersion = QualityControlGradeVersion.ATS_2019)
 		{
 			var spiroTrials = session.GetEnabledAndUndeletedTrials();
 
 			if (qualityCGVersion == QualityControlGradeVersion.ATS_2019)
 			{
-				session.SetFvcRepetabilityAts19(spiroTrials, prePostTrialCode);
+				session.SetFvcRepeatabilityAts19(spiroTrials, prePostTrialCode);
 				session.SetVcRepeatabilityAts19(spiroTrials, prePostTrialCode);
 			}
 			else
 			{
-				session.SetFvcRepetability(spiroTrials, prePostTrialCode);
+				session.SetFvcRepeatability(spiroTrials, prePostTrialCode);
 				session.SetVcRepeatability(spiroTrials, prePostTrialCode);
 			}
 			session.SetPefRepeatability(spiroTrials, prePostTrialCode);
@@ -51,7 +51,7 @@ namespace VeldaTia.Spirometry.Extensions
 		/// <param name="session"></param>
 		/// <param name="spiroTrials"></param>
 		/// <param name="preOrPost"></param>
-		private static void SetFvcRepetabilityAts19(this SessionSpiro session, List<TrialSpiro> spiroTrials, PrePostTrialCode preOrPost)
+		private static void SetFvcRepeatabilityAts19(this SessionSpiro session, List<TrialSpiro> spiroTrials, PrePostTrialCode preOrPost)
 		{
 			var isPatientAdult = session.Patient.CalculateAge(session.DateAndTime) > 6.0;
 
@@ -134,7 +134,7 @@ namespace VeldaTia.Spirometry.Extensions
 		/// <param name="session"></param>
 		/// <param name="spiroTrials"></param>
 		/// <param name="preOrPost"></param>
-		private static void SetFvcRepetability(this SessionSpiro session, List<TrialSpiro> spiroTrials, PrePostTrialCode preOrPost)
+		private static void SetFvcRepeatability(this SessionSpiro session, List<TrialSpiro> spiroTrials, PrePostTrialCode preOrPost)
 		{
 			// Filter.
 			List<TrialSpiro> filteredTrials = spiroTrials.FindAll(t => t.PrePostTrial == preOrPost &&
@@ -232,18 +232,18 @@ namespace VeldaTia.Spirometry.Extensions
 		{
 			var threshold = 0.67;
 
-			List<TrialSpiro> vcSortedBasedOnParameter = spiroTrials.FindAll(
+			List<TrialSpiro> pefSortedBasedOnParameter = spiroTrials.FindAll(
 				t =>
 					t.TrialType == TrialTypeCode.FVC && t.PrePostTrial == preOrPost &&
 					t.Parameters.Any(p => p.Code == ParameterCode.PEF)).OrderByDescending(
 						t => t.Parameters.Find(p => p.Code == ParameterCode.PEF).MeasuredValue).ToList();
 			// Evaluation
-			if (vcSortedBasedOnParameter.Count >= 2)
+			if (pefSortedBasedOnParameter.Count >= 2)
 			{
-				var bestVcValue = vcSortedBasedOnParameter[0].Parameters.Find(p => p.Code == ParameterCode.PEF).MeasuredValue;
-				var secondVcValue = vcSortedBasedOnParameter[1].Parameters.Find(p => p.Code == ParameterCode.PEF).MeasuredValue;
+				var bestPefValue = pefSortedBasedOnParameter[0].Parameters.Find(p => p.Code == ParameterCode.PEF).MeasuredValue;
+				var secondPefValue = pefSortedBasedOnParameter[1].Parameters.Find(p => p.Code == ParameterCode.PEF).MeasuredValue;
 
-				var repeatability = bestVcValue - secondVcValue <= threshold;
+				var repeatability = bestPefValue - secondPefValue <= threshold;
 
 				if (preOrPost == PrePostTrialCode.Pre)
 					session.SpirometryDetails.PefPreRepeatability = repeatability;
