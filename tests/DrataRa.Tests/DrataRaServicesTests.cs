@@ -322,6 +322,33 @@ namespace DrataRa.Tests
         }
 
         [Fact]
+        public async Task SuperAdminPasswordSavedAgainChangesTheOneNetworkAdmin()
+        {
+            // the network version's database on the MariaDB server; the PC id is read from the program's own database file
+            string server = Environment.GetEnvironmentVariable("DRATARA_TEST_MYSQL") ?? "Server=127.0.0.1;Port=3306;Database=drataratest;Uid=dratara;Pwd=dratara;";
+            var net = new MySqlConnector.MySqlConnectionStringBuilder(server) { Database = $"dratara_net_{Guid.NewGuid():N}" };
+            var options = new DbContextOptionsBuilder<ValneviaDbContext>().UseMySql(net.ConnectionString, ServerVersion.AutoDetect(server)).Options;
+            string localPath = Path.Combine(Environment.CurrentDirectory, ValneviaDbContext.DbFileNameAndPath.Replace('\\', '/'));
+            Directory.CreateDirectory(Path.GetDirectoryName(localPath));
+            using (var startup = new StartupDbContext(localPath)) startup.Database.Migrate();
+            using (var db = new DrataRaMySql.DbContexts.DrataRaMySqlDbContext(options)) db.Database.Migrate();
+            DrataRaDependencyInjector.Instance.SetServiceProvider(new ServiceCollection().AddTransient(_ => new DrataRaMySql.DbContexts.DrataRaMySqlDbContext(options)).BuildServiceProvider());
+            try
+            {
+                var login = new DrataRa.Services.UnitsOfWork.Net.NetLoginUserUnitOfWork();
+                int adminId = await login.SaveSuperAdminPasswordAsync("first", "hint");
+                Assert.Equal(adminId, await login.SaveSuperAdminPasswordAsync("second", "new hint"));
+                Assert.Equal((DrataRa.Interfaces.UnitsOfWork.Net.Enum.NetUserLoginResult.AccessGranted, adminId), await login.UserLoginAsync("MIRSPIRO", "second"));
+            }
+            finally
+            {
+                using (var db = new DrataRaMySql.DbContexts.DrataRaMySqlDbContext(options)) db.Database.EnsureDeleted();
+                SqliteConnection.ClearAllPools();
+                File.Delete(localPath);
+            }
+        }
+
+        [Fact]
         public async Task TestListIsFilteredByTrialKindAndPaged()
         {
             int patientId = await SavePatient(NewPatient("P-1", "Jane", "Smith"));

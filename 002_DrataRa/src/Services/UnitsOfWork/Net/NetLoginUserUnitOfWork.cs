@@ -107,7 +107,7 @@ namespace DrataRa.Services.UnitsOfWork.Net
             {
                 List<User> adminUsersList = await dbContext.Users
                                                            .Where(u => u.IsSuperUser || u.Username == "MIRSPIRO")
-                                                           .Where(u => !u.Deleted && u.Password == password)
+                                                           .Where(u => !u.Deleted)
                                                            .ToListAsync();
                 if (adminUsersList.Count > 1) throw new TooManyAdminException("More than one admin user exists.");
 
