@@ -337,8 +337,8 @@ namespace DrataRa.Tests
             {
                 var login = new DrataRa.Services.UnitsOfWork.Net.NetLoginUserUnitOfWork();
                 int adminId = await login.SaveSuperAdminPasswordAsync("first", "hint");
-                Assert.Equal(adminId, await login.SaveSuperAdminPasswordAsync("second", "new hint"));
-                Assert.Equal((DrataRa.Interfaces.UnitsOfWork.Net.Enum.NetUserLoginResult.AccessGranted, adminId), await login.UserLoginAsync("MIRSPIRO", "second"));
+                Assert.Equal(adminId, await login.SaveSuperAdminPasswordAsync("second ", "new hint"));
+                Assert.Equal((DrataRa.Interfaces.UnitsOfWork.Net.Enum.NetUserLoginResult.AccessGranted, adminId), await login.UserLoginAsync("MIRSPIRO", "second "));
             }
             finally
             {

@@ -111,7 +111,7 @@ namespace DrataRa.Services.UnitsOfWork.Net
                                                            .ToListAsync();
                 if (adminUsersList.Count > 1) throw new TooManyAdminException("More than one admin user exists.");
 
-                var encryptResult = ValneviaEncrypter.Encrypt(password, EncryptKey);
+                var encryptResult = ValneviaEncrypter.Encrypt(password.Trim(), EncryptKey);
                 
                 var adminUser = adminUsersList.FirstOrDefault();
 
