@@ -290,8 +290,12 @@ namespace DrataRa.Services.UnitsOfWork
                 }
 
                 // Delete RFI xprotocol that we generate, in order to not overwrite the patient
-                DeleteFile(resultsWspPath, SPIRO_RESULTS_WSP_FILE_NAME);
-                DeleteFile(spiroResultsPdfPath, PDF_FILE_NAME);
+                if (Patient != null)
+                {
+                    DeleteFile(resultsWspPath, SPIRO_RESULTS_WSP_FILE_NAME.Replace("{InteroperabilityId}", Patient.InteroperabilityId));
+                    DeleteFile(spiroResultsPdfPath, PDF_FILE_NAME.Replace("{InteroperabilityId}", Patient.InteroperabilityId).Replace("{testType}", "FVC"));
+                    DeleteFile(spiroResultsPdfPath, PDF_FILE_NAME.Replace("{InteroperabilityId}", Patient.InteroperabilityId).Replace("{testType}", "VC"));
+                }
 
                 // If we don't have the patient or session we cannot generate the results for them
                 if (Patient == null || Session == null)
