@@ -363,6 +363,13 @@ namespace DrataRa.Tests
         }
 
         [Fact]
+        public void DriverInstallationWithoutItsInstallerIsReportedAsFailed()
+        {
+            // no driver installer lies beside the program here
+            Assert.NotEqual(0, VersionUtility.CheckDriverInstallation());
+        }
+
+        [Fact]
         public async Task CalibrationIsSavedUpdatedAndListed()
         {
             // A new calibration is saved as SaveCalibrationAsync saves one made with no RFID turbine: its new-calibration

@@ -496,13 +496,14 @@ namespace DrataRa.Services
                         };
                         exeProcess.Start();
                         exeProcess.WaitForExit();
+                        return exeProcess.ExitCode;
                     }
                 }
                 catch
                 {
                     return -1;
                 }
-                return exeProcess.ExitCode;
+                return -1;
             }
         }
 
