@@ -23,6 +23,7 @@ namespace DrataRa.ViewModels
         private int checkedId;
 
         private bool isLoading = true;
+        private bool isRenameVisible;
         private EditType editType;
 
         private bool _isDeletionPopupVisible;
@@ -69,7 +70,11 @@ namespace DrataRa.ViewModels
             get { return isLoading; }
             private set { ChangeProperty(ref isLoading, value); }
         }
-        public bool IsRenameVisible { get; set; }
+        public bool IsRenameVisible
+        {
+            get { return isRenameVisible; }
+            set { ChangeProperty(ref isRenameVisible, value); }
+        }
         public bool IsMultiPatientManager { get; }
 
         public bool IsDeleteVisible { get; } = true;
