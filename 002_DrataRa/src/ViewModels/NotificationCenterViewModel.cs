@@ -313,10 +313,10 @@ public class NotificationCenterViewModel : DesertViewModel
 			while (!_stopped)
 			{
 				waitHandle.WaitOne(notificationUpdatePeriod);
+				waitHandle.Reset();
+				_forcedWakeup = false;
 				if (notificationQueue.Any())
 				{
-					waitHandle.Reset();
-					_forcedWakeup = false;
 					await ManageNotificationPersistence();
 				}
 				if (!_forcedWakeup && !_stopped && currentIndex >= updateIndexThreshold)
