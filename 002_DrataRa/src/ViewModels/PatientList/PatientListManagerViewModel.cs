@@ -578,6 +578,10 @@ namespace DrataRa.ViewModels.PatientList
                             {
                                 PatientsOrTests.Clear();
                             }
+                            else
+                            {
+                                PatientsOrTests.Remove(PatientsOrTests.FirstOrDefault(p => p.Id == newPatient));
+                            }
 
                             PatientsOrTests.Insert(0, patientFromAdd);
                             SelectedPatient = PatientsOrTests.First();
