@@ -394,6 +394,23 @@ namespace DrataRa.Tests
             }
         }
 
+        // the VC layout stored as the user's default (the last choice in the preview, or an RFI run, leaves it), and a session of
+        // slow vital capacity trials: the preview selects that layout among those it offers
+        [Fact]
+        public void PrintPreviewOffersTheStoredVcLayoutItSelects()
+        {
+            Store(new SyviVia.AdditionalModels.User { Username = "ANN", Password = "", CreationDate = DateTime.Now, Settings = new() { new SyviVia.AdditionalModels.UserSetting
+                { SettingKey = SyviVia.Enums.SettingKey.Default_Spirometry_Print_Type, Value = ((int)PrintType.VC_STANDARD).ToString(), CreationDate = DateTime.Now } } });
+            var session = new SessionSpiro { Patient = NewPatient("V1", "Ugo", "Bassi"), DateAndTime = new DateTime(2025, 3, 5, 9, 0, 0) };
+            session.AddTrial(new TrialSpiro { TrialType = TrialTypeCode.VC, PrePostTrial = PrePostTrialCode.Pre, DateAndTime = session.DateAndTime });
+            var preview = new DrataRa.ViewModels.Prints.SessionPrintPreviewViewModel { ItemsToPrint = new List<BaseModel> { session } };
+
+            var selected = preview.SelectedSpirometryPrintType;
+
+            Assert.Equal(PrintType.VC_STANDARD, selected.PrintType.EnumElement);
+            Assert.Contains(selected, preview.SpirometryPrintTypes);
+        }
+
         [Fact]
         public async Task OximetryScreenSendsItsSessionToTheEhr()
         {

@@ -180,7 +180,7 @@ namespace DrataRa.ViewModels.Prints
                             else if (SpirometryPrintTypes.Any(pt => pt.PrintType.EnumElement == PrintType.MVV_STANDARD))
                                 _selectedSpirometryPrintType = SpirometryPrintTypes.Find(pt => pt.PrintType.EnumElement == PrintType.MVV_STANDARD);
                         }
-                        else
+                        else if (_selectedSpirometryPrintType.PrintType.EnumElement is not (PrintType.VC_STANDARD or PrintType.MVV_STANDARD))
                         {
                             SpirometryPrintTypes = SpirometryPrintTypes.Where(pt =>
                                 pt.PrintType.EnumElement != PrintType.VC_STANDARD
