@@ -215,22 +215,22 @@ namespace DrataRa.ViewModels
       {
         var context = DrataRaDependencyInjector.Instance.Resolve<ValneviaDbContext>();
         var connection = context.InteroperabilityConnections.Find(connectionId);
-        if (connection.Provider == ValneviaSupportedProvider.VALNEVIA_HL7 && connection.CreationDate.Year > 2019)
+        if (connection?.Provider == ValneviaSupportedProvider.VALNEVIA_HL7 && connection.CreationDate.Year > 2019)
         {
           PopupUtility.PushPopup(new CustomInteroperabilityUserControl(connectionId), PopupType.GENERAL_POPUP);
           return;
         }
-        if (connection.Provider == ValneviaSupportedProvider.ATHENA_HEALTH)
+        if (connection?.Provider == ValneviaSupportedProvider.ATHENA_HEALTH)
         {
           PopupUtility.PushPopup(new EHRConnectionUserControl(connectionId), PopupType.GENERAL_POPUP);
           return;
         }
-        if (connection.Provider == ValneviaSupportedProvider.DDS)
+        if (connection?.Provider == ValneviaSupportedProvider.DDS)
         {
           PopupUtility.PushPopup(new DDSConnectionUserControl(connectionId), PopupType.GENERAL_POPUP);
           return;
         }
-        if (connection.Provider == ValneviaSupportedProvider.DORTARIO)
+        if (connection?.Provider == ValneviaSupportedProvider.DORTARIO)
         {
           PopupUtility.PushPopup(new DortarioConnectionUserControl(connectionId), PopupType.GENERAL_POPUP);
           return;
