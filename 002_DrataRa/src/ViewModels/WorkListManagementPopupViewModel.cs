@@ -244,7 +244,7 @@ public class WorkListManagementPopupViewModel : DesertViewModel
         }
 
         using IBcAgentUnitOfWork unitOfWork = DrataRaDependencyInjector.Instance.Resolve<IBcAgentUnitOfWork>();
-        SaveActionResult queryResult = await unitOfWork.SoftDelete(SelectedItem.Model as PostStep, true);
+        SaveActionResult queryResult = await unitOfWork.SoftDelete(SelectedItem.Model as Worklist, true);
         bool success = queryResult.IsSuccessful;
         if (success)
         {
