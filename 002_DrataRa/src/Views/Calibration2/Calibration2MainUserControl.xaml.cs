@@ -175,17 +175,21 @@ namespace DrataRa.Views.Calibration2
             }
             else
             {
-                if (Math.Abs(flow) > 0.1 && Math.Abs(flow) < rangeUpperValue)
+                if (Math.Abs(flow) < rangeUpperValue)
                 {
-                    BlinkLowThresholdBorder(true);
+                    BlinkLowThresholdBorder(Math.Abs(flow) > 0.1);
+                    BlinkPositiveThresholdBorder(false);
+                    BlinkNegativeThresholdBorder(false);
                 }
                 else if (flow > 0)
                 {
+                    BlinkLowThresholdBorder(false);
                     BlinkPositiveThresholdBorder(true);
                     BlinkNegativeThresholdBorder(false);
                 }
                 else
                 {
+                    BlinkLowThresholdBorder(false);
                     BlinkPositiveThresholdBorder(false);
                     BlinkNegativeThresholdBorder(true);
                 }
