@@ -40,6 +40,32 @@ public class ValsaToTests
         Assert.Same(first.Result, second.Result);
     }
 
+    // a manager holding an expired token that came with a refresh token
+    private sealed class ExpiredAthenaTokenManager : AthenaTokenManager
+    {
+        public ExpiredAthenaTokenManager(string serverUrl, string refreshToken) : base(serverUrl, "athena-app", "s3cret")
+            => Token = new AthenaOAuthToken { Token = "old", RefreshToken = refreshToken, ClientId = "athena-app", TokenExpiration = DateTime.Now.AddMinutes(-1) };
+    }
+
+    [Fact]
+    public async System.Threading.Tasks.Task TokenManager_RenewsExpiredTokenWithItsRefreshToken()
+    {
+        using var server = StartAthena();
+        using var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
+        var redirect = Uri.EscapeDataString("http://127.0.0.1/back");
+        var authorize = await http.GetAsync(server.BaseUrl + "auth/authorize?response_type=code&client_id=athena-app&redirect_uri=" + redirect);
+        var code = System.Web.HttpUtility.ParseQueryString(authorize.Headers.Location!.Query)["code"];
+        http.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Basic", Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("athena-app:s3cret")));
+        var exchange = await http.PostAsync(server.TokenUrl, new StringContent($"grant_type=authorization_code&code={code}&redirect_uri={redirect}",
+            System.Text.Encoding.UTF8, "application/x-www-form-urlencoded"));
+        var refreshToken = System.Text.Json.JsonDocument.Parse(await exchange.Content.ReadAsStringAsync()).RootElement.GetProperty("refresh_token").GetString();
+
+        var renewed = await new ExpiredAthenaTokenManager(server.TokenUrl, refreshToken).GetToken();
+
+        Assert.Equal(HttpStatusCode.OK, renewed.HttpStatus);
+        Assert.NotEqual("old", renewed.Result.Token);
+    }
+
     [Fact]
     public async System.Threading.Tasks.Task TokenManager_WrongSecretIsRefused()
     {

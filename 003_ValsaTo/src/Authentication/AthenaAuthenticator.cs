@@ -23,7 +23,7 @@ internal class AthenaAuthenticator : OAuthAuthenticator<AthenaOAuthToken> {
     }
 
     public async override Task<InteroperabilityResult<AthenaOAuthToken>> RefreshToken(string refreshToken, string clientId) {
-        var authenticationParameter = new AthenaExchangeParameter(OAuthTokenExchangeType.REFRESH_TOKEN, ServerUrl, ClientId);
+        var authenticationParameter = new AthenaExchangeParameter(OAuthTokenExchangeType.REFRESH_TOKEN, ServerUrl, ClientId, refreshToken);
         return await GetToken(authenticationParameter);
     }
 
