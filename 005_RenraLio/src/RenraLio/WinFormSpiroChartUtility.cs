@@ -216,8 +216,8 @@ public static class WinFormSpiroChartUtility
             llnPef,
             llnFev1,
             predFef25,
-            predFef75,
             predFef50,
+            predFef75,
             true,
             usePredictedArea
         );
@@ -574,8 +574,8 @@ public static class WinFormSpiroChartUtility
                 llnPef,
                 llnFev1,
                 predFef25,
-                predFef75,
                 predFef50,
+                predFef75,
                 true,
                 usePredictedArea,
                 provider
@@ -595,8 +595,8 @@ public static class WinFormSpiroChartUtility
             llnPef,
             llnFev1,
             predFef25,
-            predFef75,
             predFef50,
+            predFef75,
             false,
             usePredictedArea,
             provider
