@@ -15,7 +15,7 @@ public static class ValneviaDeviceExtensions
         var deviceInfo = valneviaDevice.Info;
         var deviceStatus = valneviaDevice.Status;
 
-        if (deviceInfo.TypeId == DeviceType.UNKNOWN)
+        if (deviceInfo?.TypeId == DeviceType.UNKNOWN)
             return false;
 
         if (capability != DeviceCapability.None && !valneviaDevice.IsCapabilitySupported(DeviceCapability.None))

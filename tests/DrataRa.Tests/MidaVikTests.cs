@@ -309,6 +309,15 @@ public class MidaVikTests
     }
 
     [Fact]
+    public void Capability_OnADeviceWithoutInfo_IsNotRestrictedByType()
+    {
+        var device = UsbDevice(new AlvaRoTests.StandInUsb());
+        device.Info = null;
+
+        Assert.True(device.IsCapabilitySupported(DeviceCapability.SendArchive));
+    }
+
+    [Fact]
     public void RealTimeVc_OnADisposableTurbineOnlyDevice_StreamsItsVolumes()
     {
         var usb = new AlvaRoTests.StandInUsb();
