@@ -73,7 +73,7 @@ namespace MellaLor
                                                 { //MEASURED SPIROMETRY PARAMETERS
                                                     ParameterSpiro lParameter = new ParameterSpiro();
                                                     lParameter.Code = (ParameterCode)Enum.Parse(ParameterCode.FVC.GetType(), fld[j][3]);
-                                                    lParameter.MeasuredValue = double.Parse(fld[j][5].Replace(".", ","));
+                                                    lParameter.MeasuredValue = double.Parse(fld[j][5], System.Globalization.CultureInfo.InvariantCulture);
                                                     ((SessionSpiro)s).SpirometryDetails.BestAndPredictedValues.Add(lParameter);
                                                 }
                                                 j++;
@@ -95,7 +95,7 @@ namespace MellaLor
                                                     {
                                                         if (lCode == lParam.Code)
                                                         {
-                                                            lParam.PredictedValue = double.Parse(fld[k][5].Replace(".", ","));
+                                                            lParam.PredictedValue = double.Parse(fld[k][5], System.Globalization.CultureInfo.InvariantCulture);
                                                             lFound = true;
                                                             break;
                                                         }
@@ -104,7 +104,7 @@ namespace MellaLor
                                                     {
                                                         ParameterSpiro lParameter = new ParameterSpiro();
                                                         lParameter.Code = lCode;
-                                                        lParameter.PredictedValue = double.Parse(fld[k][5].Replace(".", ","));
+                                                        lParameter.PredictedValue = double.Parse(fld[k][5], System.Globalization.CultureInfo.InvariantCulture);
                                                         ((SessionSpiro)s).SpirometryDetails.BestAndPredictedValues.Add(lParameter);
                                                     }
                                                 }
@@ -135,7 +135,7 @@ namespace MellaLor
                                                     ParameterSpiro lParameter = new ParameterSpiro();
 
                                                     lParameter.Code = (ParameterCode)Enum.Parse(ParameterCode.FVC.GetType(), fld[l][3]);
-                                                    lParameter.MeasuredValue = double.Parse(fld[l][5].Replace(".", ","));
+                                                    lParameter.MeasuredValue = double.Parse(fld[l][5], System.Globalization.CultureInfo.InvariantCulture);
                                                     lTrial.Parameters.Add(lParameter);
                                                 }
                                             }
@@ -173,17 +173,17 @@ namespace MellaLor
 
                         ParameterOxi lParam = new ParameterOxi();
                         lParam.Code = ParameterCode.minS_O2;
-                        lParam.MeasuredValue = double.Parse(fld[11 + 0][5].Replace(".", ","));
+                        lParam.MeasuredValue = double.Parse(fld[11 + 0][5], System.Globalization.CultureInfo.InvariantCulture);
                         lOxiTrial.AddParameter(lParam);
 
                         lParam = new ParameterOxi();
                         lParam.Code = ParameterCode.meanS_O2;
-                        lParam.MeasuredValue = double.Parse(fld[11 + 1][5].Replace(".", ","));
+                        lParam.MeasuredValue = double.Parse(fld[11 + 1][5], System.Globalization.CultureInfo.InvariantCulture);
                         lOxiTrial.AddParameter(lParam);
 
                         lParam = new ParameterOxi();
                         lParam.Code = ParameterCode.meanHR;
-                        lParam.MeasuredValue = double.Parse(fld[11 + 2][5].Replace(".", ","));
+                        lParam.MeasuredValue = double.Parse(fld[11 + 2][5], System.Globalization.CultureInfo.InvariantCulture);
                         lOxiTrial.AddParameter(lParam);
 
 
@@ -201,17 +201,17 @@ namespace MellaLor
 
                         lParam = new ParameterOxi();
                         lParam.Code = ParameterCode.DSI;
-                        lParam.MeasuredValue = double.Parse(fld[15][5].Replace(".", ","));
+                        lParam.MeasuredValue = double.Parse(fld[15][5], System.Globalization.CultureInfo.InvariantCulture);
                         lOxiTrial.AddParameter(lParam);
 
                         lParam = new ParameterOxi();
                         lParam.Code = ParameterCode.PGI;
-                        lParam.MeasuredValue = double.Parse(fld[16][5].Replace(".", ","));
+                        lParam.MeasuredValue = double.Parse(fld[16][5], System.Globalization.CultureInfo.InvariantCulture);
                         lOxiTrial.AddParameter(lParam);
 
                         lParam = new ParameterOxi();
                         lParam.Code = ParameterCode.MinMaxDifferenceSpO2;
-                        lParam.MeasuredValue = double.Parse(fld[17][5].Replace(".", ","));
+                        lParam.MeasuredValue = double.Parse(fld[17][5], System.Globalization.CultureInfo.InvariantCulture);
                         lOxiTrial.AddParameter(lParam);
 
                         s.Trials.Add(lOxiTrial);
