@@ -901,7 +901,7 @@ namespace TordaTix
                 case (int)GenderCode.Male when (int)this.PatientAge <= 18:
                     SecondaryPredictedProvider?.IVC(pParameter);
                     break;
-                case (int)GenderCode.Male when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 94:
+                case (int)GenderCode.Male when (int)this.PatientAge >= 19 && (int)this.PatientAge <= 84:
                     // Men in the guarded range get the FVC equation: 5.2165 for Height 175 and age
                     // 40.
                     pParameter.PredictedValue = -5.258 + 0.0655 * Patient.Height - 0.0247 * (int)this.PatientAge;

@@ -90,6 +90,16 @@ public class TordaTixTests
         Assert.Equal(expected, fvc.PredictedValue, 6);
     }
 
+    [Theory]
+    [InlineData(ParameterCode.IVC, 3.3062)]  // Knudson man 70-99: -8.7818 + 0.0844 H - 0.0298 A
+    public void Chile2014_ManOver84_UsesSecondaryProvider(ParameterCode code, double expected)
+    {
+        // the men's equations hold from 19 to 84, as for FVC; at 90 the secondary answers
+        var value = Predict(PredictedValuesProvider.Chile_2014, Man(175), 90, code, secondary: PredictedValuesProvider.Knudson_Knudson);
+
+        Assert.Equal(expected, value.PredictedValue, 6);
+    }
+
     [Fact]
     public void Knudson_AgeOver99_GivesNoPrediction()
     {
