@@ -448,6 +448,9 @@ namespace TordaTix
                     }
                     break;
                 }
+                case (int)GenderCode.Male:
+                    SecondaryPredictedProvider?.FEV3(pParameter);
+                    break;
                 case (int)GenderCode.Female when (int)this.PatientAge <= 18:
                     SecondaryPredictedProvider?.FEV3(pParameter);
                     break;

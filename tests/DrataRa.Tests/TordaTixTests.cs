@@ -92,6 +92,7 @@ public class TordaTixTests
 
     [Theory]
     [InlineData(ParameterCode.IVC, 3.3062)]  // Knudson man 70-99: -8.7818 + 0.0844 H - 0.0298 A
+    [InlineData(ParameterCode.FEV3, 2.98825)] // Knudson man 70-99: -0.031 A + 0.06299 H - 5.245
     public void Chile2014_ManOver84_UsesSecondaryProvider(ParameterCode code, double expected)
     {
         // the men's equations hold from 19 to 84, as for FVC; at 90 the secondary answers
