@@ -634,6 +634,8 @@ namespace TordaTix
                         SecondaryPredictedProvider?.IC(pParameter);
                     break;
                 case GenderCode.Female:
+                    if (PatientAge >= 0 && PatientAge < 5)
+                        SecondaryPredictedProvider?.IC(pParameter);
                     if (PatientAge >= 5 && PatientAge <= 80)
                     {
                         pParameter.PredictedValue = Math.Pow(2.7183, -9.4438787 + 2.0312769 * Math.Log(Patient.Height) - 0.0002484 * PatientAge + MSPLINE);

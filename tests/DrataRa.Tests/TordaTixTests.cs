@@ -102,6 +102,17 @@ public class TordaTixTests
     }
 
     [Fact]
+    public void GliCaucasian_GirlUnderFiveIc_UsesSecondaryProvider()
+    {
+        // Knudson girl under 11: -3.7486 + 0.043 H + 1.373 - 0.01494 H at 100 cm
+        var girl = new Patient(Dob, GenderCode.Female, 100, 16, EthnicCode.Caucasian);
+
+        var ic = Predict(PredictedValuesProvider.GLI, girl, 4, ParameterCode.IC, secondary: PredictedValuesProvider.Knudson_Knudson);
+
+        Assert.Equal(0.4304, ic.PredictedValue, 6);
+    }
+
+    [Fact]
     public void Knudson_AgeOver99_GivesNoPrediction()
     {
         Assert.Equal(0, Predict(PredictedValuesProvider.Knudson_Knudson, Man(175), 100, ParameterCode.FVC).PredictedValue);
