@@ -290,7 +290,7 @@ namespace TordaTix
                     if (PatientAge >= 0 && PatientAge < 3)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FEV1_FVC(pParameter);
 
-                    if (PatientAge >= 11 && PatientAge < 96)
+                    if (PatientAge >= 3 && PatientAge < 96)
                     {
                         pParameter.PredictedValue = Math.Pow(
                          2.7183, (0.5506 - 0.1078 * Math.Log(Patient.Height) - 0.0544 * Math.Log(PatientAge) + 0.028543 + MSPLINE)) * 100;
@@ -451,7 +451,7 @@ namespace TordaTix
                     if (PatientAge >= 0 && PatientAge < 3)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FEV1_FEV6(pParameter);
 
-                    if (PatientAge >= 11 && PatientAge < 96)
+                    if (PatientAge >= 3 && PatientAge < 96)
                     {
                         pParameter.PredictedValue = Math.Pow(
                          2.7183, (0.5506 - 0.1078 * Math.Log(Patient.Height) - 0.0544 * Math.Log(PatientAge) + 0.028543 + MSPLINE)) * 100;
@@ -647,7 +647,7 @@ namespace TordaTix
                     if (PatientAge >= 0 && PatientAge < 3)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FEV1_FVC(pParameter);
 
-                    if (PatientAge >= 11 && PatientAge < 96)
+                    if (PatientAge >= 3 && PatientAge < 96)
                     {
                         pParameter.PredictedValue = Math.Pow(
                          2.7183, (0.5506 - 0.1078 * Math.Log(Patient.Height) - 0.0544 * Math.Log(PatientAge) + 0.028543 + MSPLINE)) * 100;
@@ -718,7 +718,7 @@ namespace TordaTix
                     if (PatientAge >= 0 && PatientAge < 3)
                         if (SecondaryPredictedProvider != null) SecondaryPredictedProvider.FEV1_VC(pParameter);
 
-                    if (PatientAge >= 11 && PatientAge < 96)
+                    if (PatientAge >= 3 && PatientAge < 96)
                     {
                         pParameter.PredictedValue = Math.Pow(
                          2.7183, (0.5506 - 0.1078 * Math.Log(Patient.Height) - 0.0544 * Math.Log(PatientAge) + 0.028543 + MSPLINE)) * 100;

@@ -112,6 +112,21 @@ public class TordaTixTests
         Assert.Equal(0.4304, ic.PredictedValue, 6);
     }
 
+    [Theory]
+    [InlineData(ParameterCode.FEV1FVC)]
+    [InlineData(ParameterCode.FEV1FEV6)]
+    [InlineData(ParameterCode.FIV1FIVC)]
+    [InlineData(ParameterCode.FEV1VC)]
+    public void GliSouthEastAsia_GirlRatioFromThree(ParameterCode code)
+    {
+        // same girls' ratio equation as GLI Other from age 3, with the offset 0.028543 in place of 0.0106
+        var girl = new Patient(Dob, GenderCode.Female, 125, 25, EthnicCode.SouthEastAsian);
+        double other = Predict(PredictedValuesProvider.GLI_Other, girl, 8, code).PredictedValue;
+
+        Assert.NotEqual(0, other);
+        Assert.Equal(other * Math.Pow(2.7183, 0.028543 - 0.0106), Predict(PredictedValuesProvider.GLI_SouthEastAsia, girl, 8, code).PredictedValue, 6);
+    }
+
     [Fact]
     public void Knudson_AgeOver99_GivesNoPrediction()
     {
