@@ -90,6 +90,43 @@ public class TordaTixTests
         Assert.Equal(expected, fvc.PredictedValue, 6);
     }
 
+    [Theory]
+    [InlineData(ParameterCode.IVC, 3.3062)]  // Knudson man 70-99: -8.7818 + 0.0844 H - 0.0298 A
+    [InlineData(ParameterCode.FEV3, 2.98825)] // Knudson man 70-99: -0.031 A + 0.06299 H - 5.245
+    public void Chile2014_ManOver84_UsesSecondaryProvider(ParameterCode code, double expected)
+    {
+        // the men's equations hold from 19 to 84, as for FVC; at 90 the secondary answers
+        var value = Predict(PredictedValuesProvider.Chile_2014, Man(175), 90, code, secondary: PredictedValuesProvider.Knudson_Knudson);
+
+        Assert.Equal(expected, value.PredictedValue, 6);
+    }
+
+    [Fact]
+    public void GliCaucasian_GirlUnderFiveIc_UsesSecondaryProvider()
+    {
+        // Knudson girl under 11: -3.7486 + 0.043 H + 1.373 - 0.01494 H at 100 cm
+        var girl = new Patient(Dob, GenderCode.Female, 100, 16, EthnicCode.Caucasian);
+
+        var ic = Predict(PredictedValuesProvider.GLI, girl, 4, ParameterCode.IC, secondary: PredictedValuesProvider.Knudson_Knudson);
+
+        Assert.Equal(0.4304, ic.PredictedValue, 6);
+    }
+
+    [Theory]
+    [InlineData(ParameterCode.FEV1FVC)]
+    [InlineData(ParameterCode.FEV1FEV6)]
+    [InlineData(ParameterCode.FIV1FIVC)]
+    [InlineData(ParameterCode.FEV1VC)]
+    public void GliSouthEastAsia_GirlRatioFromThree(ParameterCode code)
+    {
+        // same girls' ratio equation as GLI Other from age 3, with the offset 0.028543 in place of 0.0106
+        var girl = new Patient(Dob, GenderCode.Female, 125, 25, EthnicCode.SouthEastAsian);
+        double other = Predict(PredictedValuesProvider.GLI_Other, girl, 8, code).PredictedValue;
+
+        Assert.NotEqual(0, other);
+        Assert.Equal(other * Math.Pow(2.7183, 0.028543 - 0.0106), Predict(PredictedValuesProvider.GLI_SouthEastAsia, girl, 8, code).PredictedValue, 6);
+    }
+
     [Fact]
     public void Knudson_AgeOver99_GivesNoPrediction()
     {
