@@ -2241,10 +2241,10 @@ namespace TordaTix
                     if (PatientAge >= 20 && PatientAge < 75)
                     {
                         // Same square-root form with 0.0214 (0.0214² = 0.00045796), height slope
-                        // 0.0289 and −0.00001 as the squared coefficient. As in the male branch,
-                        // the result is unrounded and becomes NaN when the value under the root is
-                        // negative.
-                        pParameter.MeasuredValue = (0.0214 - Math.Sqrt(0.00045796 - 4 * (((Patient.Height - 160) * 0.0289 - fev1MeasuredValue + VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELAHispanic(Patient)) * (-0.00001)))) / ((-0.00002)) + 45;
+                        // 0.0289 and −0.0001 as the squared coefficient, as in the female FEV1
+                        // line. As in the male branch, the result is unrounded and becomes NaN
+                        // when the value under the root is negative.
+                        pParameter.MeasuredValue = (0.0214 - Math.Sqrt(0.00045796 - 4 * (((Patient.Height - 160) * 0.0289 - fev1MeasuredValue + VALNEVIA_ATS_EtnhicCorrection.ethnicGroupCorrectionELAHispanic(Patient)) * (-0.0001)))) / ((-0.0002)) + 45;
                     }
                     if (PatientAge >= 75 && PatientAge <= 99)
                     {

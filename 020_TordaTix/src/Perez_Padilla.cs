@@ -319,7 +319,7 @@ namespace TordaTix
                     }
                     else
                     {
-                        pParameter.PredictedValue = 111.92545 - (0.18857203 * (int)PatientAge) + (0.06294803 * Patient.Height);
+                        pParameter.PredictedValue = 111.92545 - (0.18857203 * (int)PatientAge) - (0.06294803 * Patient.Height);
                         pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
                         pParameter.LlnValue = pParameter.PredictedValue - 8.060500000000001;
                         if (pParameter.MeasuredValue > 0)
@@ -539,7 +539,7 @@ namespace TordaTix
             switch (Patient.Gender)
             {
                 case GenderCode.Male:
-                    if ((int)PatientAge <= 9)
+                    if ((int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.FEV1_VC(pParameter);
                     }
@@ -555,7 +555,7 @@ namespace TordaTix
                     }
                     break;
                 case GenderCode.Female:
-                    if ((int)PatientAge <= 9)
+                    if ((int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.FEV1_VC(pParameter);
                     }
@@ -856,7 +856,7 @@ namespace TordaTix
 
                     break;
                 case GenderCode.Female:
-                    if ((int)PatientAge >= 20)
+                    if ((int)PatientAge >= 20 && (int)PatientAge <= 39)
                     {
                         SecondaryPredictedProvider?.ELA(pParameter, fev1MeasuredValue);
                     }

@@ -280,6 +280,38 @@ public class TordaTixTests
         Assert.Equal(40, ela.MeasuredValue);
     }
 
+    [Theory]
+    [InlineData(PredictedValuesProvider.HCHS_SOL_Hispanic, 2.0975, 70.0)]   // -0.0214 (A - 45) - 0.0001 (A - 45)² + 2.695 at 160 cm
+    [InlineData(PredictedValuesProvider.Perez_Padilla, 2.365518821, 60.0)] // -0.513699779 - 0.02398873 A + 0.02699089 H
+    public void Ela_WomanSolvesTheFev1Equation(PredictedValuesProvider provider, double fev1, double lungAge)
+    {
+        // woman, 160 cm, 50 years: the FEV1 that her standard predicts at lungAge gives back lungAge
+        var ela = new ParameterSpiro(ParameterCode.ELA);
+        var session = Session(new Patient(Dob, GenderCode.Female, 160, 60, EthnicCode.Caucasian), 50, ela);
+        session.AddTrial(new TrialSpiro { TrialType = TrialTypeCode.FVC, PrePostTrial = PrePostTrialCode.Pre, BestOrder = 1,
+            Parameters = new List<Parameter> { new ParameterSpiro(ParameterCode.FEV1, fev1), new ParameterSpiro(ParameterCode.ELA) } });
+
+        session.CalculateSessionPredicted(provider, null, false);
+
+        Assert.Equal(lungAge, ela.MeasuredValue, 6);
+    }
+
+    [Fact]
+    public void PerezPadilla_ManFev1Fev6_FallsWithHeight()
+    {
+        // 50 years, 170 cm: 111.92545 - 0.18857203 A - 0.06294803 H, below 100 % like the FEV1/FVC line
+        Assert.Equal(91.7956834, Predict(PredictedValuesProvider.Perez_Padilla, Man(170), 50, ParameterCode.FEV1FEV6).PredictedValue, 6);
+    }
+
+    [Fact]
+    public void PerezPadilla_Fev1VcUnder40_UsesSecondaryProvider()
+    {
+        // Knudson man 25-69: 108.806 - 0.1201 H - 0.1253 A
+        var ratio = Predict(PredictedValuesProvider.Perez_Padilla, Man(175), 30, ParameterCode.FEV1VC, secondary: PredictedValuesProvider.Knudson_Knudson);
+
+        Assert.Equal(84.0295, ratio.PredictedValue, 6);
+    }
+
     [Fact]
     public void Forche_GirlPifUsesThePefEquation()
     {
