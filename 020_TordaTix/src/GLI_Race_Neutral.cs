@@ -538,7 +538,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
         switch (Patient.Gender)
         {
             case GenderCode.Male:
-                if (PatientAge is >= 0 and < 3)
+                if (PatientAge is >= 0 and < 5)
                     this.SecondaryPredictedProvider?.EVC(pParameter);
 
                 if (PatientAge is >= 5 and <= 80)
@@ -549,7 +549,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
                     if (pParameter.MeasuredValue > 0)
                         pParameter.zScoreValue = (Math.Pow((pParameter.MeasuredValue / (Math.Pow(2.7183, -10.134371 + 2.30798 * Math.Log(Patient.Height) - 0.003532 * PatientAge + MSPLINE))), 0.8611) - 1) / (0.8611 * Math.Pow(2.7183, (-2.1367411 + 0.0009367 * PatientAge)));
                 }
-                if (PatientAge > 96 && PatientAge <= 99)
+                if (PatientAge > 80 && PatientAge <= 99)
                     this.SecondaryPredictedProvider?.EVC(pParameter);
                 break;
             case GenderCode.Female:
@@ -575,7 +575,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
         switch (Patient.Gender)
         {
             case GenderCode.Male:
-                if (PatientAge is >= 0 and < 3)
+                if (PatientAge is >= 0 and < 5)
                     this.SecondaryPredictedProvider?.EVC(pParameter);
 
                 if (PatientAge is >= 5 and <= 80)
@@ -586,7 +586,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
                     if (pParameter.MeasuredValue > 0)
                         pParameter.zScoreValue = (Math.Pow((pParameter.MeasuredValue / (Math.Pow(2.7183, -10.134371 + 2.30798 * Math.Log(Patient.Height) - 0.003532 * PatientAge + MSPLINE))), 0.8611) - 1) / (0.8611 * Math.Pow(2.7183, (-2.1367411 + 0.0009367 * PatientAge)));
                 }
-                if (PatientAge > 96 && PatientAge <= 99)
+                if (PatientAge > 80 && PatientAge <= 99)
                     this.SecondaryPredictedProvider?.EVC(pParameter);
                 break;
             case GenderCode.Female:
@@ -601,7 +601,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
                     if (pParameter.MeasuredValue > 0)
                         pParameter.zScoreValue = (Math.Pow((pParameter.MeasuredValue / (Math.Pow(2.7183, -9.2306 + 2.116822 * Math.Log(Patient.Height) - 0.005517 * PatientAge + MSPLINE))), 1.038) - 1) / (1.038 * Math.Pow(2.718, (-2.22026 + 0.002956 * PatientAge)));
                 }
-                if (PatientAge > 96 && PatientAge <= 99)
+                if (PatientAge > 80 && PatientAge <= 99)
                     this.SecondaryPredictedProvider?.IVC(pParameter);
                 break;
         }
@@ -627,6 +627,9 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
                     this.SecondaryPredictedProvider?.IC(pParameter);
                 break;
             case GenderCode.Female:
+                if (PatientAge is >= 0 and < 5)
+                    this.SecondaryPredictedProvider?.IC(pParameter);
+
                 if (PatientAge is >= 5 and <= 80)
                 {
                     pParameter.PredictedValue = Math.Pow(2.7183, -9.4438787 + 2.0312769 * Math.Log(Patient.Height) - 0.0002484 * PatientAge + MSPLINE);
@@ -646,7 +649,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
         switch (Patient.Gender)
         {
             case GenderCode.Male:
-                if (PatientAge is >= 0 and < 3)
+                if (PatientAge is >= 0 and < 5)
                     this.SecondaryPredictedProvider?.VC(pParameter);
 
                 if (PatientAge is >= 5 and <= 80)
@@ -657,11 +660,11 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
                     if (pParameter.MeasuredValue > 0)
                         pParameter.zScoreValue = (Math.Pow((pParameter.MeasuredValue / (Math.Pow(2.7183, -10.134371 + 2.30798 * Math.Log(Patient.Height) - 0.003532 * PatientAge + MSPLINE))), 0.8611) - 1) / (0.8611 * Math.Pow(2.7183, (-2.1367411 + 0.0009367 * PatientAge)));
                 }
-                if (PatientAge > 96 && PatientAge <= 99)
+                if (PatientAge > 80 && PatientAge <= 99)
                     this.SecondaryPredictedProvider?.VC(pParameter);
                 break;
             case GenderCode.Female:
-                if (PatientAge is >= 0 and < 3)
+                if (PatientAge is >= 0 and < 5)
                     this.SecondaryPredictedProvider?.VC(pParameter);
 
                 if (PatientAge is >= 5 and <= 80)
@@ -672,7 +675,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
                     if (pParameter.MeasuredValue > 0)
                         pParameter.zScoreValue = (Math.Pow((pParameter.MeasuredValue / (Math.Pow(2.7183, -9.2306 + 2.116822 * Math.Log(Patient.Height) - 0.005517 * PatientAge + MSPLINE))), 1.038) - 1) / (1.038 * Math.Pow(2.718, (-2.22026 + 0.002956 * PatientAge)));
                 }
-                if (PatientAge > 96 && PatientAge <= 99)
+                if (PatientAge > 80 && PatientAge <= 99)
                     this.SecondaryPredictedProvider?.VC(pParameter);
                 break;
         }

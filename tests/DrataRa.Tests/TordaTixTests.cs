@@ -91,6 +91,21 @@ public class TordaTixTests
     }
 
     [Theory]
+    [InlineData(ParameterCode.EVC, GenderCode.Male, 4, 105)]
+    [InlineData(ParameterCode.VC, GenderCode.Female, 90, 160)]
+    [InlineData(ParameterCode.IVC, GenderCode.Male, 90, 170)]
+    [InlineData(ParameterCode.IC, GenderCode.Female, 4, 105)]
+    public void GliRaceNeutral_VolumesOutside5To80_UseSecondaryProvider(ParameterCode code, GenderCode gender, double age, double height)
+    {
+        // the EVC/IVC/IC/VC/ERV equations hold from 5 to 80, as in the other GLI tables
+        var patient = new Patient(Dob, gender, height, 60, EthnicCode.Caucasian);
+        double knudson = Predict(PredictedValuesProvider.Knudson_Knudson, patient, age, code).PredictedValue;
+
+        Assert.NotEqual(0, knudson);
+        Assert.Equal(knudson, Predict(PredictedValuesProvider.GLI_Race_Neutral, patient, age, code, secondary: PredictedValuesProvider.Knudson_Knudson).PredictedValue, 6);
+    }
+
+    [Theory]
     [InlineData(ParameterCode.IVC, 3.3062)]  // Knudson man 70-99: -8.7818 + 0.0844 H - 0.0298 A
     [InlineData(ParameterCode.FEV3, 2.98825)] // Knudson man 70-99: -0.031 A + 0.06299 H - 5.245
     public void Chile2014_ManOver84_UsesSecondaryProvider(ParameterCode code, double expected)
