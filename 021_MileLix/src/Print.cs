@@ -410,29 +410,29 @@ namespace MileLix
                 reportSpiro.PictogramParam1Zscore = param.zScoreValue;
 
                 param = preParametersToPrint.Find(p => p.Code == ParameterCode.FEV1);
-                reportSpiro.PictogramParam2Name = param.Name;
-                reportSpiro.PictogramParam2PREvalue = param.GetPictogramValue() ?? -100;
-                reportSpiro.PictogramParam2Zscore = param.zScoreValue;
+                reportSpiro.PictogramParam2Name = param?.Name;
+                reportSpiro.PictogramParam2PREvalue = param?.GetPictogramValue() ?? -100;
+                reportSpiro.PictogramParam2Zscore = param?.zScoreValue ?? 0;
 
                 param = preParametersToPrint.Find(p => p.Code == ParameterCode.FEV1FVC);
-                reportSpiro.PictogramParam3Name = param.Name;
-                reportSpiro.PictogramParam3PREvalue = param.GetPictogramValue() ?? -100;
-                reportSpiro.PictogramParam3Zscore = param.zScoreValue;
+                reportSpiro.PictogramParam3Name = param?.Name;
+                reportSpiro.PictogramParam3PREvalue = param?.GetPictogramValue() ?? -100;
+                reportSpiro.PictogramParam3Zscore = param?.zScoreValue ?? 0;
             }
 
             if (postParametersToPrint is { Count: > 0 })
             {
                 param = postParametersToPrint.Find(p => p.Code == ParameterCode.FVC);
-                reportSpiro.PictogramParam1POSTvalue = param.GetPictogramValue() ?? -100;
-                reportSpiro.PictogramParam1ZscorePost = param.zScoreValue;
+                reportSpiro.PictogramParam1POSTvalue = param?.GetPictogramValue() ?? -100;
+                reportSpiro.PictogramParam1ZscorePost = param?.zScoreValue ?? 0;
 
                 param = postParametersToPrint.Find(p => p.Code == ParameterCode.FEV1);
-                reportSpiro.PictogramParam2POSTvalue = param.GetPictogramValue() ?? -100;
-                reportSpiro.PictogramParam2ZscorePost = param.zScoreValue;
+                reportSpiro.PictogramParam2POSTvalue = param?.GetPictogramValue() ?? -100;
+                reportSpiro.PictogramParam2ZscorePost = param?.zScoreValue ?? 0;
 
                 param = postParametersToPrint.Find(p => p.Code == ParameterCode.FEV1FVC);
-                reportSpiro.PictogramParam3POSTvalue = param.GetPictogramValue() ?? -100;
-                reportSpiro.PictogramParam3ZscorePost = param.zScoreValue;
+                reportSpiro.PictogramParam3POSTvalue = param?.GetPictogramValue() ?? -100;
+                reportSpiro.PictogramParam3ZscorePost = param?.zScoreValue ?? 0;
             }
 
             if (preTrials.Count > 0)

@@ -252,6 +252,18 @@ public class MileLixTests
 
         Assert.Contains("Rossi", Text(Print.CreatePdfReportFromSession(SpiroSession(), configuration)));
     }
+
+    // the FVC, FEV1 and FEV1/FVC pictograms with only some of them printed, PRE and POST
+    [Theory]
+    [InlineData(ParameterCode.FVC)]
+    [InlineData(ParameterCode.PEF)]
+    public void PrePostFvcReportPrintingFewOfThePictogramParametersIsMade(ParameterCode printed)
+    {
+        var configuration = Config(PrintType.FVC_ATS_STANDARD);
+        configuration.ParametersCodeToPrintOrdered = new[] { printed };
+
+        Assert.Contains("Rossi", Text(Print.CreatePdfReportFromSession(PrePostSession(), configuration)));
+    }
 }
 
 /// <summary>
