@@ -524,13 +524,13 @@ public static class WinFormSpiroChartUtility
             .SpirometryDetails.BestAndPredictedValues.Find(p =>
                 p.Code == ParameterCode.FVC
             )
-            .PredictedValue;
+            ?.PredictedValue ?? 0;
         var predPef = sessionSpiro
             .SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.PEF)
-            .PredictedValue;
+            ?.PredictedValue ?? 0;
         var predFev1 = sessionSpiro
             .SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.FEV1)
-            .PredictedValue;
+            ?.PredictedValue ?? 0;
         var predFef25 =
             sessionSpiro.SpirometryDetails.BestAndPredictedValues.Find(p =>
                 p.Code == ParameterCode.FEF25
@@ -545,13 +545,13 @@ public static class WinFormSpiroChartUtility
             )?.PredictedValue ?? 0;
         var llnFvc = sessionSpiro
             .SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.FVC)
-            .LlnValue;
+            ?.LlnValue ?? 0;
         var llnPef = sessionSpiro
             .SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.PEF)
-            .LlnValue;
+            ?.LlnValue ?? 0;
         var llnFev1 = sessionSpiro
             .SpirometryDetails.BestAndPredictedValues.Find(p => p.Code == ParameterCode.FEV1)
-            .LlnValue;
+            ?.LlnValue ?? 0;
         var provider = sessionSpiro.SpirometryDetails.PrimaryPredictedProvider;
         if (postTrials.Count > 0)
         {
