@@ -349,6 +349,27 @@ namespace DrataRa.Tests
         }
 
         [Fact]
+        public async Task NetworkPasswordChangeStoresTheNewHint()
+        {
+            string server = Environment.GetEnvironmentVariable("DRATARA_TEST_MYSQL") ?? "Server=127.0.0.1;Port=3306;Database=drataratest;Uid=dratara;Pwd=dratara;";
+            var net = new MySqlConnector.MySqlConnectionStringBuilder(server) { Database = $"dratara_net_{Guid.NewGuid():N}" };
+            var options = new DbContextOptionsBuilder<ValneviaDbContext>().UseMySql(net.ConnectionString, ServerVersion.AutoDetect(server)).Options;
+            using (var db = new DrataRaMySql.DbContexts.DrataRaMySqlDbContext(options)) db.Database.Migrate();
+            DrataRaDependencyInjector.Instance.SetServiceProvider(new ServiceCollection().AddTransient(_ => new DrataRaMySql.DbContexts.DrataRaMySqlDbContext(options)).BuildServiceProvider());
+            try
+            {
+                var login = new DrataRa.Services.UnitsOfWork.Net.NetLoginUserUnitOfWork();
+                await login.AddNewUserAsync("nurse", "first", "old hint");
+                Assert.Equal(DrataRa.Interfaces.UnitsOfWork.Net.Enum.NetUserChangePasswordResult.Ok, await login.ChangeUserPasswordAsync("nurse", null, "second", "new hint", false));
+                Assert.Equal("new hint", await login.GetPasswordHintByUserName("nurse"));
+            }
+            finally
+            {
+                using (var db = new DrataRaMySql.DbContexts.DrataRaMySqlDbContext(options)) db.Database.EnsureDeleted();
+            }
+        }
+
+        [Fact]
         public async Task TestListIsFilteredByTrialKindAndPaged()
         {
             int patientId = await SavePatient(NewPatient("P-1", "Jane", "Smith"));

@@ -210,7 +210,7 @@ namespace DrataRa.ViewModels.Calibrations
                     }
 
                     if (MainUserControlViewModel.Instance.ConnectedDevice != null && MainUserControlViewModel.Instance.ConnectedDevice.Info.Family == DeviceFamily.MIRSPIRO_FAMILY &&
-                        MainUserControlViewModel.Instance.ConnectedDevice.GetRfidData().IsReadingTagError)
+                        (MainUserControlViewModel.Instance.ConnectedDevice.GetRfidData()?.IsReadingTagError ?? true))
                     {
                         ValneviaMessageBox.Instance.ShowErrorMessage(RealTimeTestResources.CalibrationTagReadingError);
                         return;

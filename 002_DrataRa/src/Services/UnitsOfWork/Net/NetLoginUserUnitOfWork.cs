@@ -198,6 +198,7 @@ namespace DrataRa.Services.UnitsOfWork.Net
 
                 string encryptedNewPassword = ValneviaEncrypter.Encrypt(newPassword.Trim(), EncryptKey);
                 user.Password = encryptedNewPassword;
+                user.PasswordHint = newPasswordHint;
 
                 dbContext.Users.Update(user);
                 int savingResult = await dbContext.SaveChangesAsync();

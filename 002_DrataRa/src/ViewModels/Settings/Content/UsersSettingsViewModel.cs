@@ -194,6 +194,7 @@ namespace DrataRa.ViewModels.Settings.Content
                 await Task.Run(VersionUtility.IsNetVersion ? 
                     new Func<Task>(async () =>
                     {
+                        if (string.IsNullOrEmpty(newPassword)) return;
                         var result = await DrataRaDependencyInjector.Instance.Resolve<INetLoginUserUnitOfWork>().ChangeUserPasswordAsync(user.Username, null, newPassword, newPasswordHint, false);
                         ManageChangePasswordResult(result);
                     }) 
