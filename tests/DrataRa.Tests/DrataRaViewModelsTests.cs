@@ -477,6 +477,21 @@ namespace DrataRa.Tests
         }
 
         [Fact]
+        public async Task DdsStandardChosenAfterTheCredentialsKeepsThemAndCanBeConfirmed()
+        {
+            var setup = new DrataRa.ViewModels.Interoperability.DDSConnectionViewModel(Resolve<IInteroperabilityUnitOfWork>(), new RecordingMessageBox(),
+                new NoPopups(), Resolve<DrataRa.Interfaces.Services.ISettingService>());
+            await setup.Load(0);
+            setup.ServerUsername = "doc";
+            setup.ServerPassword = "secret";
+            setup.SelectedStandard = new EnumObject<byte>((byte)GaltaTia.Enums.InteroperabilityStandard.DDS_MANDY);
+
+            var configuration = Assert.IsType<SyviVia.AdditionalModels.ValneviaSupportedProviderInteroperabilityConfiguration>(
+                setup.InteroperabilityConnection.InteroperabilityConfigurations.Single());
+            Assert.Equal(("doc", "secret", true), (configuration.EndpointUsername, configuration.EndpointPassword, setup.IsConfirmEnabled));
+        }
+
+        [Fact]
         public async Task BronchoChallengeFilterOfAChosenDayReachesTheTestList()
         {
             StoreFvcSession(); // FVC pre and post, another day

@@ -170,6 +170,11 @@ namespace DrataRa.ViewModels
         }
         private void RenameItemPopup()
         {
+            if (SelectedItem is null)
+            {
+                ValneviaMessageBox.Instance.ShowWarningMessage(AppResources.NoItemSelected);
+                return;
+            }
             EditType = EditType.Edit;
             NewAddItem = SelectedItem.Description;
             FinalizePopupOpening();

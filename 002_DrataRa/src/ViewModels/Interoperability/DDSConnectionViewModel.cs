@@ -131,12 +131,15 @@ namespace DrataRa.ViewModels.Interoperability
                         new ValneviaSupportedProviderInteroperabilityConfiguration
                         {
                             InteroperabilityStandard = (InteroperabilityStandard)value.EnumElement,
-                            OperationTypes = [OperationType.Undefined, OperationType.GET_PATIENTS]
+                            OperationTypes = [OperationType.Undefined, OperationType.GET_PATIENTS],
+                            EndpointUsername = ServerUsername,
+                            EndpointPassword = ServerPassword
                         }
                     ];
                     InteroperabilityConnection.Provider = ValneviaSupportedProvider.DDS;
                     InteroperabilityConnection.Name = $"DDS ({value.EnumElement.ToString().Replace("DDS_", "")})";
                 }
+                ValidateFields();
             }
         }
 

@@ -491,7 +491,7 @@ namespace DrataRa.ViewModels.PatientList
                         LoadMorePatients();
                         break;
                     case DesertEvent.PatientListSearchByNameOrSurname:
-                        SearchArguments = new PatientSearchConfiguration() { Filters = SearchArguments.Filters, IsAscendingOrder = (bool)parameter, OrderBy = PatientSearchConfiguration.OrderType.BY_CREATION_DATE, TextSearch = SearchArguments.TextSearch };
+                        SearchArguments = new PatientSearchConfiguration() { Filters = SearchArguments.Filters, IsAscendingOrder = (bool)parameter, OrderBy = PatientSearchConfiguration.OrderType.BY_NAME, TextSearch = SearchArguments.TextSearch };
                         LoadMorePatients();
                         break;
                     case DesertEvent.PatientListSearchByGroup:
