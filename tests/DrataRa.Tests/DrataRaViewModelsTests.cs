@@ -312,6 +312,43 @@ namespace DrataRa.Tests
             finally { device.UnSubscribeEvents(); }
         }
 
+        // the notification center's unit of work, its unread notifications given when the test completes the task
+        private sealed class PendingNotifications(Task<List<NotificationListItemViewModel>> unread) : INotificationCenterUnitOfWork
+        {
+            public Task SaveNotification(SyviVia.AdditionalModels.Notification notification) => Task.CompletedTask;
+            public Task RemoveNotification(List<int> ids) => Task.CompletedTask;
+            public Task<List<NotificationListItemViewModel>> GetAllUnreadNotification() => unread;
+            public bool HasNotificationToRead() => false;
+            public void Dispose() { }
+        }
+
+        [Fact]
+        public async Task NotificationCenterLoadsIntoTheListItShowsAndKeepsOneAddedMeanwhile()
+        {
+            static NotificationListItemViewModel Item(string description) =>
+                new(new SyviVia.AdditionalModels.Notification("Update", description, SyviVia.Enums.NotificationType.SoftwareUpdateReadyToBeDownloaded));
+            var unread = new TaskCompletionSource<List<NotificationListItemViewModel>>();
+            var center = new NotificationCenterViewModel(new PendingNotifications(unread.Task), null);
+            var shown = center.Notifications; // the list its view binds at once
+            try
+            {
+                // a notification arrives while the stored ones load
+                typeof(NotificationCenterViewModel).GetMethod("AddNotification", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(center, new object[] { Item("added") });
+                unread.SetResult(new List<NotificationListItemViewModel> { Item("stored") });
+
+                for (int i = 0; i < 50 && shown.Count < 2; i++) await Task.Delay(100);
+                Assert.Equal(new[] { "added", "stored" }, shown.Select(n => n.Description));
+            }
+            finally
+            {
+                typeof(NotificationCenterViewModel).GetField("_stopped", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(center, true); // ends its daemon
+                foreach (var appEvent in new[] { DesertEvent.NOTIFICATION_CENTER_ON_OFF, DesertEvent.APPLICATION_KEYDOWN, DesertEvent.REMOVE_NOTIFICATION,
+                    DesertEvent.SOFTWARE_UPDATES_DOWNLOADED, DesertEvent.NEW_SOFTWARE_UPDATES, DesertEvent.SOFTWARE_UPDATES_NOT_ENOUGH_SPACE,
+                    DesertEvent.SOFTWARE_UPDATE_DOWNLOADING_ERROR, DesertEvent.NEW_FTP_MANUAL_AVAILABLE, DesertEvent.NEW_FTP_FIRMWARE_AVAILABLE })
+                    AppEventsNotificationCenter<DesertEvent>.UnsubscribeToEvent(appEvent, center);
+            }
+        }
+
         [Fact]
         public async Task PatientSavedWithoutACodeReportsTheTextOfTheMessage()
         {

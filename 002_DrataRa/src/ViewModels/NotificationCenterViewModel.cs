@@ -297,8 +297,11 @@ public class NotificationCenterViewModel : DesertViewModel
 		{
 			n.NotificationAction = GetNotificationAction(n.Model.NotificationType);
 		});
-		Notifications = new ObservableCollection<NotificationListItemViewModel>(notificationList);
-		NotifyPropertyChanged("IsThereAnyNotification");
+		await AsyncUtility.DoOnMainThread(delegate
+		{
+			notificationList.ForEach(Notifications.Add);
+			NotifyPropertyChanged("IsThereAnyNotification");
+		});
 	}
 
 	private void StartNotificationDaemonThread()
@@ -343,7 +346,7 @@ public class NotificationCenterViewModel : DesertViewModel
 		Action<int> notificationAction = GetNotificationAction(notificationType);
 		NotificationListItemViewModel notificationViewModel = CreateNotificationViewModel(notification, notificationAction);
 		AddNotification(notificationViewModel);
-		CreateWindowsNotifications(notificationViewModel.Description, false);
+		_ = AsyncUtility.DoOnMainThread(() => CreateWindowsNotifications(notificationViewModel.Description, false));
 	}
 
 	public void CreateWindowsNotifications(string message, bool isError, string image = null)
@@ -451,7 +454,11 @@ public class NotificationCenterViewModel : DesertViewModel
 				savedSecondOpinion.SecondOpinionText = soRequest.Diagnostic;
 				savedSecondOpinion.LastStateTransitionDate = DateTime.Now;
 				await secondOpinionUnitOfWork.SaveSecondOpinion(savedSecondOpinion);
-				NotificationListItemViewModel notificationListItemViewModel = Notifications.FirstOrDefault((NotificationListItemViewModel n) => n.Model.LinkedObjectId == savedSecondOpinion.Id && n.Model.LinkedObjectType == LinkedObjectType.SecondOpinion);
+				NotificationListItemViewModel notificationListItemViewModel = null;
+				await AsyncUtility.DoOnMainThread(delegate
+				{
+					notificationListItemViewModel = Notifications.FirstOrDefault((NotificationListItemViewModel n) => n.Model.LinkedObjectId == savedSecondOpinion.Id && n.Model.LinkedObjectType == LinkedObjectType.SecondOpinion);
+				});
 				if (notificationListItemViewModel != null)
 				{
 					RemoveNotification(notificationListItemViewModel, removeFromList: true);
