@@ -160,7 +160,7 @@ namespace SymeTro
                     second = deviceRawInfo[15];
                     day = deviceRawInfo[16];
                     month = deviceRawInfo[17];
-                    year = deviceRawInfo[19];
+                    year = deviceRawInfo[18] * 256 + deviceRawInfo[19];
                     try
                     {
                         newDevice.LastCalibrationCheck = new DateTime(year, month, day, hour, minute, second);
@@ -183,7 +183,7 @@ namespace SymeTro
                     second = deviceRawInfo[15];
                     day = deviceRawInfo[16];
                     month = deviceRawInfo[17];
-                    year = deviceRawInfo[19];
+                    year = deviceRawInfo[18] * 256 + deviceRawInfo[19];
                     try
                     {
                         newDevice.LastCalibrationCheck = new DateTime(year, month, day, hour, minute, second);

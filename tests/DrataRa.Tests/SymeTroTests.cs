@@ -165,4 +165,16 @@ public class SymeTroTests
 
         Assert.Equal(new byte[] { (byte)ParameterCode.VCFV1, 0, 2, 0x01, 0x10 }, trial.ParametersCompressed.TakeLast(5).ToArray());
     }
+
+    [Fact]
+    public void BleDeviceInfo_CalibrationYearIsTwoBytes()
+    {
+        var raw = new byte[25];
+        raw[0] = 1; raw[24] = 1;                                                 // codProt 1: a QRK by its name
+        raw[13] = 10; raw[14] = 30; raw[15] = 5; raw[16] = 15; raw[17] = 3; raw[18] = 0x07; raw[19] = 0xE8;   // 15/03/2024 10:30:05
+
+        var info = ParserBluetooth.GetDeviceInfo(raw, "00:11", "BK-014-0A.0001");
+
+        Assert.Equal(new DateTime(2024, 3, 15, 10, 30, 5), info.LastCalibrationCheck);
+    }
 }
