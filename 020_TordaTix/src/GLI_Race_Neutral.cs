@@ -576,7 +576,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
         {
             case GenderCode.Male:
                 if (PatientAge is >= 0 and < 5)
-                    this.SecondaryPredictedProvider?.EVC(pParameter);
+                    this.SecondaryPredictedProvider?.IVC(pParameter);
 
                 if (PatientAge is >= 5 and <= 80)
                 {
@@ -587,7 +587,7 @@ internal class GLI_Race_Neutral : BaseGLIPredicted
                         pParameter.zScoreValue = (Math.Pow((pParameter.MeasuredValue / (Math.Pow(2.7183, -10.134371 + 2.30798 * Math.Log(Patient.Height) - 0.003532 * PatientAge + MSPLINE))), 0.8611) - 1) / (0.8611 * Math.Pow(2.7183, (-2.1367411 + 0.0009367 * PatientAge)));
                 }
                 if (PatientAge > 80 && PatientAge <= 99)
-                    this.SecondaryPredictedProvider?.EVC(pParameter);
+                    this.SecondaryPredictedProvider?.IVC(pParameter);
                 break;
             case GenderCode.Female:
                 if (PatientAge is >= 0 and < 5)

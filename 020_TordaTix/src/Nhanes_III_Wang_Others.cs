@@ -1316,9 +1316,10 @@ namespace TordaTix
 
                     if ((int)PatientAge >= (int)PredAgeEnum.ANOS6 && (int)PatientAge <= (int)PredAgeEnum.ANOS18)
                     {
-                        // This is the female Wang_table power law times 100. The LLN is then taken
-                        // straight from this value.
+                        // This is the female Wang_table power law times 100. The correction runs
+                        // before the LLN, which is derived from the corrected value.
                         pParameter.PredictedValue = Math.Pow(2.718, Wang_table.ReadALFA(pParameter, Patient, PatientAge) + (Wang_table.ReadBETA(pParameter, Patient, PatientAge) * Math.Log(Patient.Height / 100D))) * 100;
+                        pParameter.PredictedValue = VALNEVIA_ATS_EtnhicCorrection.EthnicGroupCorrection(pParameter, Patient);
 
                         // 10.3635 = 0.063 × 1.645 × 100.
                         pParameter.LlnValue = pParameter.PredictedValue - 10.3635;
