@@ -1079,7 +1079,7 @@ public static class WinFormSpiroChartUtility
                     {
                         var offset = cp.Volume_L;
                         if (i > 0 && chartType == ChartType.FVC_FlowVolumeStaggered)
-                            offset += 0.5;
+                            offset += offsetArray[i];
 
                         series.Points.AddXY(offset, cp.Flow_Ls);
                     }
@@ -1100,7 +1100,7 @@ public static class WinFormSpiroChartUtility
                     {
                         var offset = cp.Volume_L;
                         if (i > 0 && chartType == ChartType.FVC_FlowVolumeStaggered)
-                            offset += 0.5;
+                            offset += offsetArray[i];
 
                         series.Points.AddXY(offset, cp.Flow_Ls);
                     }
