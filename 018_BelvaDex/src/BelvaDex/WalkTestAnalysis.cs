@@ -673,6 +673,7 @@ namespace BelvaDex {
                 PredDistance = Truncate((211 * Height - 229 * Weight - 578 * Age + 66700) / 100, 0);
                 PredDistance_LLN = PredDistance - 139;
             }
+            PredDistance = Math.Round(MeasureUnitConverter.ConvertMeasureUnit(MeasureUnitCode.Feet, PredDistance, MeasureUnitCode.Meters));
             PredDistance_LLN = Math.Round(MeasureUnitConverter.ConvertMeasureUnit(MeasureUnitCode.Feet, PredDistance_LLN, MeasureUnitCode.Meters));
         }
 
