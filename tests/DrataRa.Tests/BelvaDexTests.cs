@@ -252,6 +252,20 @@ public class BelvaDexTests
     }
 
     [Fact]
+    public void WalkTestPredictedDistanceInFeetConvertsThePredictionAsItsLln()
+    {
+        var trial = WalkCurve();
+        var patient = new Patient { Gender = GenderCode.Male, Height = 175, Weight = 70, DateOfBirth = new DateTime(1975, 6, 1) };
+        var analysis = new ObreVan.WalkTestAnalysis();
+
+        analysis.WalkTestPredictedDistanceFeet(patient, 500);
+        var result = analysis.Get6MwtParams(trial, trial.TimeStep_sec, patient.Height, patient.Weight);
+
+        // both values go through the same conversion, 153 apart before it
+        Assert.Equal(Math.Round(153 * 0.3048), Value(result, ParameterCode.OXI_6WT_DISTANCE_PREDICTED) - Value(result, ParameterCode.OXI_6WT_DISTANCE_PREDICTED_LLN));
+    }
+
+    [Fact]
     public void HolterRunOfNineteenHoursIsAnalysedToTheEnd()
     {
         // 70000 s at 96 %, 34000 s of them at 88 %, a dip and a pulse rise after point 65535

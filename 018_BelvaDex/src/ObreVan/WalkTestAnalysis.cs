@@ -908,6 +908,7 @@ public class WalkTestAnalysis
             _predDistanceLln = _predDistance - 139;
         }
 
+        _predDistance = Math.Round(MeasureUnitConverter.ConvertMeasureUnit(MeasureUnitCode.ft, _predDistance, MeasureUnitCode.m), 0);
         _predDistanceLln = Math.Round(MeasureUnitConverter.ConvertMeasureUnit(MeasureUnitCode.ft, _predDistanceLln, MeasureUnitCode.m), 0);
     }
 
