@@ -200,7 +200,8 @@ namespace DrataRa.Tests
                 (PhaseType phase, byte artefact, byte oxygen)[] old =
                 [
                     (PhaseType.Baseline, 0, 0), (PhaseType.Baseline, 1, 0), (PhaseType.Baseline, 1, 25), (PhaseType.Exercise, 0, 25),
-                    (PhaseType.Exercise, 0, 0), (PhaseType.Exercise, 0, 153), (PhaseType.Noone, 1, 153), (PhaseType.Recovery, 0, 0)
+                    (PhaseType.Exercise, 0, 0), (PhaseType.Exercise, 0, 153), (PhaseType.Noone, 1, 153), (PhaseType.Recovery, 0, 0),
+                    (PhaseType.Noone, 0, 175)
                 ];
                 var trial = new TrialOxi { TrialType = TrialTypeCode.Oximetry, TrialSubType = TrialSubTypeCode.OxiMonitor, TimeStep_sec = 1, DateAndTime = t0 };
                 trial.CurvePoints = old.Select((p, i) => (CurvePoint)new CurvePointOxi(t0.AddSeconds(i), 96, 70) { PhaseType = p.phase, ArtefactPoint = p.artefact, Oxygen = p.oxygen }).ToList();
@@ -221,7 +222,7 @@ namespace DrataRa.Tests
             // a phase closes at the last point before another phase starts; the point that starts it is skipped
             Assert.Equal([("Rest", 0, 2), ("Exercise", 4, 5)], upgraded.Phases.OrderBy(p => p.StartTime).Select(p => (p.OxiPhase.Description, (p.StartTime - t0).Seconds, (p.EndTime - t0).Seconds)));
             Assert.Equal([(1, 2), (6, 6)], upgraded.Artifacts.OrderBy(a => a.StartTime).Select(a => ((a.StartTime - t0).Seconds, (a.EndTime - t0).Seconds)));
-            Assert.Equal([(2, 3, 2.5f, OxygenPhaseType.Continuos), (5, 6, 3f, OxygenPhaseType.Pulse)],
+            Assert.Equal([(2, 3, 2.5f, OxygenPhaseType.Continuos), (5, 6, 3f, OxygenPhaseType.Pulse), (8, 8, 2.5f, OxygenPhaseType.Pulse)],
                 upgraded.O2Steps.OrderBy(s => s.StartTime).Select(s => ((s.StartTime - t0).Seconds, (s.EndTime - t0).Seconds, s.Amount, s.OxygenPhaseType)));
             Assert.All(upgraded.CurvePoints.Cast<CurvePointOxi>(), p => Assert.Equal((PhaseType.Noone, 0, 0), (p.PhaseType, (int)p.ArtefactPoint, (int)p.Oxygen)));
             Assert.Equal("1", check.GlobalSettings.Single(s => s.SettingKey == SettingKey.OximetryTestUpdated).Value);

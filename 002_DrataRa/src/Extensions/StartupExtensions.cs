@@ -460,7 +460,7 @@ namespace DrataRa.Extensions
         {
             if (oxiValue > 150)
             {
-                var target = oxiValue - 150;
+                float target = oxiValue - 150;
                 
                 target = target > 10 ? target / 10 : target;
                 

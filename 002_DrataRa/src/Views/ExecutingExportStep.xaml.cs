@@ -171,7 +171,12 @@ namespace DrataRa.Views
             {
                 if (ioEx.HResult == -2147024864)
                     return Tuple.Create(OutcomeType.FAILURE, ExportResources.ExportFileOpened);
-                throw new ArgumentException($"InputOutputException: FileName -> {saveFileDialog?.FileName}; ClientGuid -> {saveFileDialog?.ClientGuid.ToString()}; Filter -> {saveFileDialog?.Filter};", $"exporting session count: {(WizardPopup.ViewModel.ExportingSessions != null ? WizardPopup.ViewModel.ExportingSessions.Count : 0)}; exporting patient count: {(WizardPopup.ViewModel.Info.ExportingItems != null ? WizardPopup.ViewModel.Info.ExportingItems.Count : 0)}; exporting max date: {(WizardPopup.ViewModel.Info.SelectedMaxDateTime != null ? WizardPopup.ViewModel.Info.SelectedMaxDateTime.Value.ToShortDateString() : null)}; exporting min date: {(WizardPopup.ViewModel.Info.SelectedMinDateTime != null ? WizardPopup.ViewModel.Info.SelectedMinDateTime.Value.ToShortDateString() : null)}", ioEx);
+                ValneviaLogger.WriteErrorLog(ioEx);
+                ValneviaLogger.WriteErrorLog(new ArgumentException($"InputOutputException: FileName -> {saveFileDialog?.FileName}; ClientGuid -> {saveFileDialog?.ClientGuid.ToString()}; Filter -> {saveFileDialog?.Filter};", $"exporting session count: {(WizardPopup.ViewModel.ExportingSessions != null ? WizardPopup.ViewModel.ExportingSessions.Count : 0)}; exporting patient count: {(WizardPopup.ViewModel.Info.ExportingItems != null ? WizardPopup.ViewModel.Info.ExportingItems.Count : 0)}; exporting max date: {(WizardPopup.ViewModel.Info.SelectedMaxDateTime != null ? WizardPopup.ViewModel.Info.SelectedMaxDateTime.Value.ToShortDateString() : null)}; exporting min date: {(WizardPopup.ViewModel.Info.SelectedMinDateTime != null ? WizardPopup.ViewModel.Info.SelectedMinDateTime.Value.ToShortDateString() : null)}", ioEx));
+                SetTitles(ExportResources.FinalStep_ErroneousResultCreatedSentence,
+                     ExportResources.FinalStep_ErroneousResultCreatedSentenceDetails,
+                    string.Format(ValneviaFilePaths.ValneviaSpiroErrorLogFolder ?? ""));
+                return Tuple.Create(OutcomeType.FAILURE, tbExportDetails.Text);
             }
             catch (Exception ex)
             {
@@ -224,7 +229,12 @@ namespace DrataRa.Views
             {
                 if (ioEx.HResult == -2147024864)
                     return Tuple.Create(OutcomeType.FAILURE, ExportResources.ExportFileOpened);
-                throw new ArgumentException($"InputOutputException: FileName -> {saveFileDialog?.FileName}; ClientGuid -> {saveFileDialog?.ClientGuid.ToString()}; Filter -> {saveFileDialog?.Filter};", $"exporting session count: {(WizardPopup.ViewModel.ExportingSessions != null ? WizardPopup.ViewModel.ExportingSessions.Count : 0)}; exporting patient count: {(WizardPopup.ViewModel.Info.ExportingItems != null ? WizardPopup.ViewModel.Info.ExportingItems.Count : 0)}; exporting max date: {(WizardPopup.ViewModel.Info.SelectedMaxDateTime != null ? WizardPopup.ViewModel.Info.SelectedMaxDateTime.Value.ToShortDateString() : null)}; exporting min date: {(WizardPopup.ViewModel.Info.SelectedMinDateTime != null ? WizardPopup.ViewModel.Info.SelectedMinDateTime.Value.ToShortDateString() : null)}", ioEx);
+                ValneviaLogger.WriteErrorLog(ioEx);
+                ValneviaLogger.WriteErrorLog(new ArgumentException($"InputOutputException: FileName -> {saveFileDialog?.FileName}; ClientGuid -> {saveFileDialog?.ClientGuid.ToString()}; Filter -> {saveFileDialog?.Filter};", $"exporting session count: {(WizardPopup.ViewModel.ExportingSessions != null ? WizardPopup.ViewModel.ExportingSessions.Count : 0)}; exporting patient count: {(WizardPopup.ViewModel.Info.ExportingItems != null ? WizardPopup.ViewModel.Info.ExportingItems.Count : 0)}; exporting max date: {(WizardPopup.ViewModel.Info.SelectedMaxDateTime != null ? WizardPopup.ViewModel.Info.SelectedMaxDateTime.Value.ToShortDateString() : null)}; exporting min date: {(WizardPopup.ViewModel.Info.SelectedMinDateTime != null ? WizardPopup.ViewModel.Info.SelectedMinDateTime.Value.ToShortDateString() : null)}", ioEx));
+                SetTitles(ExportResources.FinalStep_ErroneousResultCreatedSentence,
+                     ExportResources.FinalStep_ErroneousResultCreatedSentenceDetails,
+                    string.Format(ValneviaFilePaths.ValneviaSpiroErrorLogFolder ?? ""));
+                return Tuple.Create(OutcomeType.FAILURE, tbExportDetails.Text);
             }
             catch (Exception ex)
             {
