@@ -509,6 +509,43 @@ namespace DrataRa.Tests
             finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
         }
 
+        /// <summary>Keeps the patient blocks the HL7 socket link hands to its parser (adding a patient needs the WPF dispatcher).</summary>
+        private sealed class RecordingHl7Parser : DrataRa.Services.HL7.IStandardHl7Parser
+        {
+            public readonly List<string> Blocks = new();
+            public Patient ParsePatient(string hl7Message) => null;
+            public List<Patient> ParsePatients(string[] patientsBlocks) { Blocks.AddRange(patientsBlocks); return new List<Patient>(); }
+            public List<Patient> ParsePatientsFromHl7String(string[] hl7Lines) => new();
+        }
+
+        [Fact]
+        public async Task HL7SocketPatientSentInTwoReadsIsParsedWhole()
+        {
+            var parser = new RecordingHl7Parser();
+            var logs = Resolve<SyviVia.Interfaces.Repositories.ILogEntryRepository>();
+            DrataRaDependencyInjector.Instance.SetServiceProvider(new ServiceCollection().AddSingleton<DrataRa.Services.HL7.IStandardHl7Parser>(parser).BuildServiceProvider());
+            using var db = new PelnoRiaDbContext(dbPath);
+            using var hl7 = new DrataRa.Services.UnitsOfWork.SinglePatient.ValneviaHL7WebSocketPatientUnitOfWork(new DrataRa.Services.HL7.HL7WebSocketService(),
+                GaltaTia.Enums.HL7Standard.Hl7Version251, db, logs, "127.0.0.1", ValneviaWebApiServer.FreePort());
+            // the link's own accept shows a WPF message first, so its reading loop is handed a connection accepted here
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            using var hospital = new System.Net.Sockets.TcpClient();
+            await hospital.ConnectAsync(System.Net.IPAddress.Loopback, ((System.Net.IPEndPoint)listener.LocalEndpoint).Port);
+            var reading = (Task)hl7.GetType().GetMethod("HandleTcpConnection", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(hl7, new object[] { await listener.AcceptTcpClientAsync() });
+            listener.Stop();
+
+            await hospital.GetStream().WriteAsync(Encoding.UTF8.GetBytes("MSH|^~\\&|HIS|WARD|||20240304||ADT^A04|1|P|2.5.1\rPID|1|H-79||^^^^|Ro"));
+            await Task.Delay(300);
+            await hospital.GetStream().WriteAsync(Encoding.UTF8.GetBytes("ssi^Mario||19600215|M\r"));
+            await Task.Delay(300);
+            hospital.Close();
+            await reading;
+
+            Assert.Equal("PID|1|H-79||^^^^|Rossi^Mario||19600215|M\r", Assert.Single(parser.Blocks));
+        }
+
         [Fact]
         public async Task WorklistPatientAddedAfterARemovalTakesTheNextPlace()
         {

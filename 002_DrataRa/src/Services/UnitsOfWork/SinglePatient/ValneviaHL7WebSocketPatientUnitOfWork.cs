@@ -105,7 +105,7 @@ internal class ValneviaHL7WebSocketPatientUnitOfWork : PatientListUnitOfWork
 
 
                     hl7String.Append(receivedText);
-                    if (receivedText.Contains("PID"))
+                    if (hl7String.ToString().Contains("PID") && (receivedText.EndsWith('\r') || receivedText.EndsWith('\n')))
                     {
                         try
                         {
